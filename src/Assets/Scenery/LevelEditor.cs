@@ -1,0 +1,1067 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using JalnoNex;
+
+namespace Scenery
+{
+	internal partial class LevelEditor
+	{
+		public enum EditMode
+		{
+			Cancel,
+			Reload,
+			Save,
+			Apply,
+			Select,
+			Delete,
+			LoadTrack,
+			LoadDecor,
+			LoadZones,
+			LoadLinks,
+			LoadTerrain,
+			Bounds,
+			Close,
+			LoadObjects,
+			Reset,
+			Undo,
+			LoadWaypoints,
+			Redo,
+		}
+
+		private enum BrushMode
+		{
+			Navigate,
+			Mode1,
+			Modified,
+			Mode3,
+			Mode4,
+			Mode5,
+			Mode6,
+			Mode7,
+			Mode8,
+			Mode9,
+			Mode10,
+			Mode11,
+			Mode12,
+			Mode13,
+			Placing,
+			Mode15,
+			Drawing,
+			Mode17,
+			Mode18,
+			Mode19,
+			Mode20,
+			Mode21,
+			Mode22,
+			Mode23,
+		}
+
+		private enum HighlightMode
+		{
+			None,
+			Hover,
+			Selected,
+		}
+
+		private enum EditState
+		{
+			Platform,
+			Gate,
+			State2,
+			State3,
+			State4,
+			State5,
+			State6,
+			State7,
+			State8,
+			State9,
+			State10,
+			State11,
+			State12,
+			State13,
+			State14,
+			State15,
+			State16,
+			State17,
+			State18,
+			State19,
+			State20,
+			State21,
+			State22,
+			State23,
+			State24,
+			State25,
+		}
+
+		private enum Option
+		{
+			Idle,
+			Step1,
+			Picking,
+			Step3,
+			Moving,
+			Step5,
+			Step6,
+			Step7,
+			Finished,
+		}
+
+		private static int[] emptyIndices = new int[0];
+
+		public void SaveScene()
+		{
+			var data = SerializeNodes(true);
+
+			IsSaving = true;
+			contentLocation.e(Resources.StringTable.qA() + contentLocation.J(data) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			IsSaving = false;
+		}
+
+
+		public void SaveAndReset(bool reset = true)
+		{
+			IsSaving = true;
+			var data = contentLocation.J(SerializeSegments(true));
+			contentLocation.e(Resources.StringTable.qa() + data + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+
+			if (reset)
+			{
+				blocks.Clear();
+				anchors3.Clear();
+				annotations.Clear();
+				clusters.Clear();
+			}
+
+			IsSaving = false;
+		}
+
+		public void SaveHeightmap()
+		{
+			IsSaving = true;
+			contentLocation.e(Resources.StringTable.qB() + contentLocation.J(SerializeGroups(true)) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			IsSaving = false;
+		}
+
+		public void SaveMapData()
+		{
+			StringBuilder data = new StringBuilder();
+
+			for (var boundIndex = 0; boundIndex < bounds.Count; boundIndex++)
+			{
+				var bound = bounds[boundIndex];
+
+				data.Append(string.Format(Resources.StringTable.qb(),
+					Math.Round(bound.Box.Min.X, 0),
+					Math.Round(bound.Box.Min.Y + 10, 0),
+					Math.Round(bound.Box.Min.Z, 0),
+					Math.Round(bound.Box.Max.X, 0),
+					Math.Round(bound.Box.Max.Y - 10, 0),
+					Math.Round(bound.Box.Max.Z, 0)));
+			}
+
+			for (ushort itemIndex = 0; itemIndex < itemList.Count; itemIndex++) data.Append(itemList[itemIndex].Describe());
+
+			for (ushort cellIndex = 0; cellIndex < cells.Count; cellIndex++)
+			{
+				var cell = cells[cellIndex];
+
+				ushort lastTexture = 0;
+				var heights = Resources.StringTable.Text48();
+				string groups = Resources.StringTable.Text48();
+
+				var groupIds = FindSpawnGroups(cell.Location);
+
+				var size = (ushort)(100f / cell.Spacing + 1f);
+				if (groupIds != null) groups = Resources.StringTable.Text138() + string.Join(Resources.StringTable.Mr(), groupIds);
+
+				for (var row = 0; row < size; row++)
+				for (var column = 0; column < size; column++)
+				{
+					if (heights != Resources.StringTable.Text48()) heights += Resources.StringTable.Mr();
+					heights += Math.Round(cell.Positions[column, row].Y, 1);
+					if (lastTexture != cell.TextureIds[column, row]) heights += Resources.StringTable.Text102() + cell.TextureIds[column, row];
+					lastTexture = cell.TextureIds[column, row];
+				}
+
+				data.Append(string.Format(Resources.StringTable.qC(), cell.Location.X, cell.Location.Y, cell.Spacing, cell.IsActive ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), heights, groups));
+			}
+
+			cameraController.LoadMap(data.ToString());
+
+			IsSaving = true;
+			contentLocation.e(Resources.StringTable.qc() + contentLocation.J(data.ToString()) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			IsSaving = false;
+		}
+
+		public void SavePointMarkers()
+		{
+			var text = Resources.StringTable.Text48();
+			for (var markerIndex = 0; markerIndex < lights.Count(); markerIndex++)
+			{
+				var marker = lights[markerIndex];
+
+				if (text != Resources.StringTable.Text48()) text += Resources.StringTable.Text138();
+				text += marker.Id + Resources.StringTable.Text405() + (int)marker.Position.X + Resources.StringTable.Text405() + (int)marker.Position.Z + Resources.StringTable.Text405() + marker.Angle + Resources.StringTable.Text405() + marker.Kind;
+				if (marker.IsFlagged) text += Resources.StringTable.Mz();
+			}
+
+			text = contentLocation.J(text);
+
+			IsSaving = true;
+			contentLocation.e(Resources.StringTable.qD() + text + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			lights.Clear();
+			IsSaving = false;
+		}
+
+		public void SaveObjectLayers()
+		{
+			var data = new StringBuilder();
+			data.Append(header);
+
+			for (ushort anchorIndex = 0; anchorIndex < anchors2.Count; anchorIndex++)
+				data.Append(string.Format(Resources.StringTable.qd(),
+					anchors2[anchorIndex].Id,
+					anchors2[anchorIndex].ModelId,
+					Math.Round(anchors2[anchorIndex].Position.X, 1),
+					Math.Round(anchors2[anchorIndex].Height, 1),
+					Math.Round(anchors2[anchorIndex].Position.Z, 1),
+					anchors2[anchorIndex].Rotation.X,
+					anchors2[anchorIndex].Rotation.Y,
+					anchors2[anchorIndex].Rotation.Z,
+					anchors2[anchorIndex].Kind,
+					anchors2[anchorIndex].IsFixed ? Resources.StringTable.Mx() : anchors2[anchorIndex].LinkA > -1 || anchors2[anchorIndex].LinkB > -1 ? Resources.StringTable.Qw() : Resources.StringTable.Text48(),
+					anchors2[anchorIndex].LinkA > -1 ? Resources.StringTable.Text138() + anchors2[anchorIndex].LinkA : anchors2[anchorIndex].LinkB > -1 ? Resources.StringTable.qE() : Resources.StringTable.Text48(),
+					anchors2[anchorIndex].LinkB > -1 ? Resources.StringTable.Text138() + anchors2[anchorIndex].LinkB : Resources.StringTable.Text48()));
+
+			for (ushort linkIndex = 0; linkIndex < links2.Count; linkIndex++)
+				data.Append(string.Format(Resources.StringTable.qe(),
+					links2[linkIndex].Id,
+					links2[linkIndex].TargetId,
+					links2[linkIndex].Kind,
+					Math.Round(links2[linkIndex].Value, 3),
+					links2[linkIndex].Name,
+					links2[linkIndex].Extra != Resources.StringTable.Text48() ? Resources.StringTable.Text138() + links2[linkIndex].Extra : Resources.StringTable.Text48()));
+
+			for (ushort questIndex = 0; questIndex < quests.Count; questIndex++)
+				data.Append(string.Format(Resources.StringTable.qF(),
+					Math.Round(quests[questIndex].Sphere.Center.X, 0),
+					Math.Round(quests[questIndex].Sphere.Center.Z, 0),
+					quests[questIndex].Kind,
+					quests[questIndex].Value != 0 ? Resources.StringTable.Text138() + Math.Round(quests[questIndex].Value, 0) : Resources.StringTable.Text48()));
+
+			for (ushort landmarkIndex = 0; landmarkIndex < landmarks.Count; landmarkIndex++)
+				data.Append(string.Format(Resources.StringTable.qf(),
+					landmarks[landmarkIndex].Id,
+					landmarks[landmarkIndex].GroupId,
+					landmarks[landmarkIndex].Kind,
+					Math.Round(landmarks[landmarkIndex].Position.X, 0),
+					Math.Round(landmarks[landmarkIndex].Height, 0),
+					Math.Round(landmarks[landmarkIndex].Position.Z, 0)));
+
+			IsSaving = true;
+			contentLocation.e(Resources.StringTable.qG() + contentLocation.J(data.ToString()) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+
+			for (var billboardIndex = billboards.Count() - 1; billboardIndex >= 0; billboardIndex--)
+			{
+				if (billboards[billboardIndex].Group == 0) billboards.RemoveAt(billboardIndex);
+			}
+
+			IsSaving = false;
+		}
+
+
+		public string GetRegionName(ushort region)
+		{
+			switch (region)
+			{
+				case 0:
+					return Resources.StringTable.qg();
+				case 1:
+					return Resources.StringTable.qH();
+				case 2:
+					return Resources.StringTable.qh();
+				case 3:
+					return Resources.StringTable.qI();
+				case 4:
+					return Resources.StringTable.qi();
+				case 5:
+					return Resources.StringTable.qJ();
+				case 6:
+					return Resources.StringTable.qj();
+				case 7:
+					return Resources.StringTable.qK();
+				case 8:
+					return Resources.StringTable.qk();
+				case 9:
+					return Resources.StringTable.qL();
+				case 10:
+					return Resources.StringTable.ql();
+				case 11:
+					return Resources.StringTable.qM();
+				case 12:
+					return Resources.StringTable.qm();
+				case 13:
+					return Resources.StringTable.qN();
+				case 14:
+					return Resources.StringTable.qn();
+			}
+
+			return Resources.StringTable.Text48();
+		}
+
+		public string GetObjectName(ushort kind, int value)
+		{
+			if (kind == 0) return value + Resources.StringTable.qO();
+			if (kind == 1) return Resources.StringTable.qo() + value;
+			if (kind == 2) return value.ToString();
+
+			if (kind == 3)
+			{
+				switch (value)
+				{
+					case 0:
+						return Resources.StringTable.qP();
+					case 1:
+						return Resources.StringTable.qp();
+					case 2:
+						return Resources.StringTable.qQ();
+					case 3:
+						return Resources.StringTable.qq();
+					case 4:
+						return Resources.StringTable.qR();
+					case 5:
+						return Resources.StringTable.qr();
+				}
+			}
+			else if (kind == 4)
+			{
+				if (value == 0) return Resources.StringTable.Mp();
+				if (value == 1) return Resources.StringTable.Mo();
+				if (value == 2) return Resources.StringTable.MP();
+			}
+			else if (kind == 5) return Resources.StringTable.qS() + value + Resources.StringTable.QR();
+			else if (kind == 9) return value == 0 ? Resources.StringTable.qT() : Resources.StringTable.qs();
+			else if (kind == 12) return value == 0 ? Resources.StringTable.qU() : Resources.StringTable.qt();
+
+			return Resources.StringTable.Text48();
+		}
+
+		public void UpdateLabel(string text, ushort group, int id, Vector3 position)
+		{
+			for (ushort index = 0; index < billboards.Count(); index++)
+			{
+				if (billboards[index].Group == group && billboards[index].Id == id)
+				{
+					if (text != null)
+					{
+						var billboard = billboards[index];
+						billboard.Text = text;
+						billboard.Origin = font.MeasureString(billboard.Text) / 2;
+						billboards[index] = billboard;
+					}
+
+					if (position != Vector3.Zero)
+					{
+						var billboard = billboards[index];
+						billboard.Position = position;
+						billboard.Position.Y += 100;
+						billboards[index] = billboard;
+					}
+
+					return;
+				}
+			}
+		}
+
+
+		public string SerializeColliders()
+		{
+			var text = Resources.StringTable.Text48();
+
+			for (int animationIndex = 0; animationIndex < animations.Count; animationIndex++)
+			{
+				if (text != Resources.StringTable.Text48()) text += Resources.StringTable.Text343();
+				text += animations[animationIndex].Data;
+			}
+
+			for (ushort sphereIndex = 0; sphereIndex < dialogs.Count; sphereIndex++)
+			{
+				if (text != Resources.StringTable.Text48()) text += Resources.StringTable.Text343();
+				text += Resources.StringTable.qu() + dialogs[sphereIndex].Sphere.Center.X + Resources.StringTable.Text138() + +dialogs[sphereIndex].Sphere.Center.Z + Resources.StringTable.Text138() + Math.Round(dialogs[sphereIndex].Sphere.Radius, 0);
+			}
+
+			for (ushort boxIndex = 0; boxIndex < boxRegions.Count; boxIndex++)
+			{
+				if (text != Resources.StringTable.Text48()) text += Resources.StringTable.Text343();
+				text += Resources.StringTable.qV() + boxRegions[boxIndex].Box.Min.X + Resources.StringTable.Text138() + +boxRegions[boxIndex].Box.Min.Z + Resources.StringTable.Text138() + boxRegions[boxIndex].Box.Max.X + Resources.StringTable.Text138() + +boxRegions[boxIndex].Box.Max.Z;
+			}
+
+			return text;
+		}
+
+		private void ResetPendingRegion()
+		{
+			if (selectedIndex > -1)
+			{
+				var coo = terrain.GetSelectionPoints();
+				AddNode(coo[0], coo[1], terrain.GetSelectedLabel(), 0, coo[2].Y);
+				selectedIds.Clear();
+				selectedIndex = -1;
+				selectedIds.Add(selectedIndex);
+				redoIndices.Clear();
+				redoIndices.Add(selectedIndex);
+
+				terrain.DeleteSelected();
+				ArrangeLabelLine(Resources.StringTable.Text94());
+
+				for (var iii = animations.Count() - 1; iii > 0; iii--)
+				{
+					var cr = animations[iii];
+					var cr1 = new Vector2(coo[0].X, coo[0].Z);
+					var cr2 = new Vector2(cr.Position.X, cr.Position.Z);
+
+					if (cr.Kind == 12 && Vector2.Distance(cr1, cr2) < 25f) animations.RemoveAt(iii);
+				}
+			}
+		}
+
+		private Vector3 FlattenToGround(Vector3 position)
+		{
+			position.Y = 0f;
+			return position;
+		}
+
+		private Vector3 RaiseAboveGround(Vector3 position)
+		{
+			position.Y = GetHeightAt(position, true) + 15f;
+			return position;
+		}
+
+		private void RemoveSpawnAt(Vector2 location)
+		{
+			for (var index = levers.Count() - 1; index >= 0; index--)
+				if (levers[index].Location == location)
+					levers.RemoveAt(index);
+		}
+
+		private int[] FindSpawnGroups(Vector2 location)
+		{
+			for (var index = levers.Count() - 1; index >= 0; index--)
+				if (levers[index].Location == location)
+					return levers[index].Groups;
+
+			return null;
+		}
+
+		private Color GetShadowColor(int value)
+		{
+			return colors[9];
+		}
+
+		private Color GetHighlightColor(int value)
+		{
+			return colors[8];
+		}
+
+		private Color GetGridColor(int value)
+		{
+			return colors[2];
+		}
+
+		private Color GetSelectionColor(int value)
+		{
+			return colors[5];
+		}
+
+		private bool MatchesSelected(Building building)
+		{
+			return building.Id == landmarks[focusedIndex].GroupId;
+		}
+
+		private class Node
+		{
+			public int Id;
+			public int ParentId;
+			public int ChildId;
+			public Vector3 Position;
+			public float Angle;
+			public float Pitch;
+			public float Length;
+			public float Width;
+			public ushort Kind;
+			public short Variant;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public VertexPositionNormalTexture[] RangeVertices;
+			public int[] RangeIndices;
+			public uint Color;
+			public bool IsSelected;
+			public BoundingBox Box;
+		}
+
+		private struct MeshChunk
+		{
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+		}
+
+		private struct ActorState
+		{
+			public Vector3 Position;
+			public int Id;
+			public int TargetId;
+			public ushort Kind;
+			public bool IsActive;
+			public ushort Model;
+			public ushort Param1;
+			public ushort Param2;
+			public ushort Param3;
+			public ushort Param4;
+			public bool Flag1;
+			public bool Flag2;
+			public bool Flag3;
+			public ushort Param5;
+			public Matrix Transform;
+			public float Heading;
+			public float Distance;
+			public Matrix BaseTransform;
+			public Vector2 ScreenPosition;
+			public float Scale;
+
+			public Matrix RotationMatrix;
+			public Matrix RangeMatrix;
+			public Matrix WorldMatrix;
+		}
+
+		private class Anchor
+		{
+			public ushort Id;
+			public int ModelId;
+			public float Angle;
+			public Vector3 Position;
+			public Vector3 Start;
+			public Vector3 End;
+			public Vector3 Rotation;
+			public float Height;
+			public ushort Kind;
+			public VertexBuffer VertexData;
+			public IndexBuffer IndexData;
+			public BoundingBox Box;
+			public int PrimitiveCount;
+			public bool IsFixed;
+			public int LinkA;
+			public int LinkB;
+		}
+
+		private struct ActorEntry
+		{
+			public int Id;
+			public int Kind;
+			public Vector3 Position;
+			public Matrix[] Transforms;
+			public ushort Variant;
+			public bool IsVisible;
+			public float Angle;
+		}
+
+		private class Building
+		{
+			public int Id;
+			public int GroupId;
+			public Vector3 Position;
+			public float Height;
+			public float Angle;
+			public ushort Kind;
+			public ushort Variant;
+			public VertexPositionNormalTexture[] BoundingVertices;
+			public int[] BoundingIndices;
+			public BoundingSphere Sphere;
+			public Matrix Transform;
+		}
+
+		private struct Cable
+		{
+			public Vector3[] Points;
+			public float[] Heights;
+			public BoundingBox Box;
+			public VertexPositionNormalTexture[] BoundingVertices;
+			public int[] BoundingIndices;
+		}
+
+		private struct Crossing
+		{
+			public string NameA;
+			public string NameB;
+			public string NameC;
+			public string NameD;
+			public ushort Id1;
+			public ushort Id2;
+			public ushort Id3;
+			public ushort Id4;
+			public ushort Kind;
+			public Vector3 Corner1;
+			public Vector3 Corner2;
+			public Vector3 Corner3;
+			public Vector3 Corner4;
+			public bool IsActive;
+		}
+
+		private class BoundsEntry
+		{
+			public Matrix Transform;
+			public string Name;
+			public BoundingBox Box;
+		}
+
+		private struct Beacon
+		{
+			public Matrix Transform;
+			public Vector3 Position;
+			public float Angle;
+			public short Kind;
+			public bool IsActive;
+		}
+
+		private struct BoundsItem
+		{
+			public int Value1;
+			public int Value2;
+			public int Value3;
+			public int Value4;
+			public int Value5;
+			public int Value6;
+			public Vector3 Center;
+		}
+
+		private class Link
+		{
+			public ushort Id;
+			public short TargetId;
+			public ushort Kind;
+			public float Value;
+			public string Name;
+			public Vector3 Position;
+			public float Angle;
+			public string Extra;
+		}
+
+		private struct Probe
+		{
+			public float ValueA;
+			public float ValueB;
+			public float ValueC;
+			public float ValueD;
+			public Vector3 Position;
+		}
+
+		private struct Button
+		{
+			public int X;
+			public int Y;
+			public string Text;
+			public Vector2 Position;
+			public int Width;
+			public int Height;
+			public float Scale;
+			public string Action;
+			public float Alpha;
+			public string Tooltip;
+			public int Group;
+			public bool IsEnabled;
+			public bool IsHovered;
+			public Vector2 TextOffset;
+		}
+
+		private class Obstacle
+		{
+			public int Id;
+			public Vector3 Position;
+			public float Angle;
+			public int Param1;
+			public int Param2;
+			public int Param3;
+			public int Param4;
+			public int Param5;
+			public int Param6;
+			public int Param7;
+			public int Param8;
+			public int Param9;
+			public string Name;
+			public int Param10;
+			public ushort Kind;
+			public bool IsActive;
+		}
+
+		private struct Panel
+		{
+			public int Id;
+			public bool IsVisible;
+			public bool IsExpanded;
+			public int Width;
+			public int Height;
+			public string Title;
+			public Vector2 Position;
+			public ushort Kind;
+			public string Tooltip;
+		}
+
+		private struct PointMarker
+		{
+			public Vector3 Position;
+			public float Angle;
+			public int Kind;
+			public int Id;
+			public bool IsFlagged;
+		}
+
+		private struct ContentRef
+		{
+			public ushort Id;
+			public string Name;
+			public string Path;
+			public string Category;
+			public bool IsLoaded;
+		}
+
+		private struct SoundRef
+		{
+			public ushort Id;
+			public string Name;
+		}
+
+		private struct Label
+		{
+			public float Time;
+			public string Text;
+		}
+
+		private struct ItemEntry
+		{
+			public string Name;
+			public ushort Id;
+			public ushort Kind;
+			public bool IsActive;
+			public float MinValue;
+			public float MaxValue;
+			public float Step;
+			public float Value;
+			public string Unit;
+		}
+
+		private class Anchor2
+		{
+			public ushort Id;
+			public Vector3 Position;
+			public string Name;
+			public ushort Param1;
+			public ushort Param2;
+			public ushort Param3;
+			public ushort Param4;
+			public bool IsActive;
+			public int Value1;
+			public int Value2;
+			public int Value3;
+			public int Value4;
+		}
+
+		private class Block
+		{
+			public ushort Id;
+			public short TargetId;
+			public ushort Param1;
+			public ushort Param2;
+			public ushort Param3;
+			public ushort Param4;
+			public float Angle;
+			public Vector3 Position;
+			public Vector3 Target;
+		}
+
+		private class Annotation
+		{
+			public ushort Id;
+			public ushort Kind;
+			public ushort Variant;
+			public short Value1;
+			public short Value2;
+			public string Name;
+			public string Text;
+			public string Model;
+			public string Tag;
+			public Vector3 Position;
+			public float Angle;
+		}
+
+		private class Cluster
+		{
+			public ushort Id;
+			public ushort Kind;
+			public string Name;
+			public string Model;
+			public Vector3 Position;
+			public float Angle;
+			public ushort Param1;
+			public ushort Param2;
+			public ushort Param3;
+			public short Value1;
+			public short Value2;
+		}
+
+		private struct AreaEntry
+		{
+			public ushort Id;
+			public string Name;
+			public Vector3 Start;
+			public Vector3 End;
+			public bool IsActive;
+			public float Angle;
+		}
+
+		private struct EditorLink
+		{
+			public ushort Id;
+			public ushort Default2;
+			public Vector2 Position;
+			public string Name;
+			public Vector3[] Points;
+			public ushort Kind;
+			public ushort Variant;
+			public int[] Indices;
+			public ushort Mode;
+			public float Length;
+			public Vector2[] ScreenPoints;
+			public ushort Flags;
+		}
+
+		private class EditorLine
+		{
+			public VertexMultitextured[] Vertices;
+			public int[] Indices;
+			public Vector2 Location;
+			public float Spacing;
+			public Vector3[,] Positions;
+			public Vector4[,] Weights;
+			public ushort[,] TextureIds;
+			public ushort[] Textures;
+			public BoundingBox Box;
+			public bool IsActive;
+
+			public EditorLine(TerrainMap map, float spacing, bool isActive, Vector2 location, string data, int[] groups)
+			{
+				Spacing = spacing;
+				IsActive = isActive;
+				Location = location;
+				int size = (int)(100f / Spacing) + 1;
+				var scale = Spacing * 39.36f;
+
+				var entries = data.Split('_');
+				ushort entryIndex = 0;
+
+				Vector3 center = new Vector3(location.X * 100f * 39.36f, 0f, location.Y * 100f * 39.36f);
+				var min = new Vector3(center.X - 100f * 19.68f, 0f, center.Z - 100f * 19.68f);
+				var max = new Vector3(center.X + 100f * 19.68f, 0f, center.Z + 100f * 19.68f);
+
+				Box = new BoundingBox(min, max);
+
+				var heights = new float[size, size];
+				Weights = new Vector4[size, size];
+
+				TextureIds = new ushort[size, size];
+
+				ushort texture = 0;
+				ushort lastTexture = 0;
+				var textures = new List<ushort>();
+
+				for (var row = 0; row < size; row++)
+				for (var column = 0; column < size; column++)
+				{
+					var parts = entries[entryIndex].Split(';');
+					entryIndex++;
+
+					heights[column, row] = Convert.ToSingle(parts[0]);
+
+					if (parts.Count() > 1)
+					{
+						texture = Convert.ToUInt16(parts[1]);
+						lastTexture = texture;
+					}
+					else texture = lastTexture;
+
+					if (!textures.Contains(texture))
+					{
+						if (textures.Count() > 4) texture = textures[0];
+						else textures.Add(texture);
+					}
+
+					for (ushort channel = 0; channel < textures.Count; channel++)
+						if (textures[channel] == texture)
+							Weights[column, row] = map.GetTextureChannel(channel);
+
+					TextureIds[column, row] = texture;
+				}
+
+				var count = size * size;
+				Vertices = map.BuildGroundVertices(count, size, scale, heights, Weights, center);
+				Positions = global::Scenery.LevelEditor.ToPositionGrid(Vertices, size);
+
+				Indices = map.BuildGroundIndices(count * 6, size, groups);
+
+				Vertices = global::Simulation2.GeometryUtil.RecalculateNormalsMultitextured(Vertices, Indices);
+
+				Textures = textures.ToArray();
+				emptyIndices = Indices;
+
+				UpdateBounds();
+			}
+
+			public void Rebuild(TerrainMap map, int[] groups)
+			{
+				var size = (int)(100f / Spacing + 1f);
+				var count = size * size;
+				var scale = Spacing * 39.36f;
+				var center = new Vector3(Location.X * 100f * 39.36f, 0f, Location.Y * 100f * 39.36f);
+
+				Vertices = map.BuildGroundVertices(count, size, scale, global::Scenery.LevelEditor.ExtractHeights(Positions), Weights, center);
+				Positions = global::Scenery.LevelEditor.ToPositionGrid(Vertices, size);
+
+				Indices = map.BuildGroundIndices(count * 6, size, groups);
+
+				Vertices = global::Simulation2.GeometryUtil.RecalculateNormalsMultitextured(Vertices, Indices);
+
+				UpdateBounds();
+			}
+
+			public void UpdateHeights(TerrainMap map)
+			{
+				var size = (int)(100f / Spacing + 1f);
+
+				for (var row = 0; row < size; row++)
+				for (var column = 0; column < size; column++)
+					Vertices[row * size + column].Position.Y = Positions[column, row].Y;
+
+				UpdateBounds();
+			}
+
+			public void UpdateBounds()
+			{
+				for (var row = 0; row < Positions.GetLength(0); row++)
+				for (var column = 0; column < Positions.GetLength(1); column++)
+				{
+					if (Box.Min.Y > Positions[column, row].Y) Box.Min.Y = Positions[column, row].Y;
+					if (Box.Max.Y < Positions[column, row].Y) Box.Max.Y = Positions[column, row].Y;
+				}
+			}
+
+			public void RefreshTextures(TerrainMap map)
+			{
+				var textures = new List<ushort>();
+
+				for (var row = 0; row < Positions.GetLength(0); row++)
+				{
+					for (var column = 0; column < Positions.GetLength(1); column++)
+					{
+						if (!textures.Contains(TextureIds[column, row]))
+						{
+							if (textures.Count == 4) TextureIds[column, row] = textures[0];
+							else textures.Add(TextureIds[column, row]);
+						}
+
+						for (ushort channel = 0; channel < textures.Count; channel++)
+							if (textures[channel] == TextureIds[column, row])
+								Weights[column, row] = map.GetTextureChannel(channel);
+					}
+				}
+
+				Textures = textures.ToArray();
+			}
+		}
+
+		private struct Billboard
+		{
+			public string Text;
+			public Vector3 Position;
+			public ushort Kind;
+			public Vector2 Origin;
+			public Matrix Transform;
+			public ushort Group;
+			public int Id;
+		}
+
+		private struct ArrowGroup
+		{
+			public BoundingBox Box;
+			public ushort Order;
+			public Vector3[] Points;
+			public Vector3[] Normals;
+			public VertexBuffer VertexData;
+			public IndexBuffer IndexData;
+			public int PrimitiveCount;
+			public uint Color;
+			public bool IsVisible;
+		}
+
+		private class Region
+		{
+			public Vector2 Location;
+			public int[] Groups;
+		}
+
+		private struct Bounds
+		{
+			public Vector3[] Corners;
+			public BoundingBox Box;
+		}
+
+		private struct BrushSetting
+		{
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public Texture2D Texture;
+			public ushort Size;
+			public ushort Strength;
+			public string Name;
+			public ushort Kind;
+			public ushort Mode;
+			public bool IsActive;
+			public uint Color;
+		}
+
+		private class Beacon2
+		{
+			public BoundingSphere Sphere;
+			public int Kind;
+			public float Value;
+
+			public Beacon2(Vector3 position, int kind, float value)
+			{
+				Sphere = new BoundingSphere(position, 10);
+				Value = value;
+				Kind = kind;
+			}
+		}
+
+		private class BoundingSphereItem
+		{
+			public BoundingSphere Sphere;
+		}
+
+		private class BoundingBoxItem
+		{
+			public BoundingBox Box;
+		}
+
+		private struct Entity
+		{
+			public Vector3 Position;
+			public string Data;
+			public ushort Kind;
+		}
+	}
+}

@@ -1,0 +1,684 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Resources;
+using Scenery;
+using Simulation2;
+
+namespace Simulation
+{
+    internal partial class DrivingScreen : IGameScreen
+    {
+        public void SetVisible(bool effectsOnly)
+        {
+            if (!effectsOnly)
+            {
+                if (!((Game2.Camera.typ == CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko)) || Game2.Camera.pohledSberace)
+                {
+                    if (Game2.Camera.rezimZrcatka && edl)
+                    {
+                        DrawModel(Transforms[0], StringTable.aGX());
+                    }
+                    else
+                    {
+                        DrawModel(Transforms[0], StringTable.aGW());
+                    }
+                    if (s)
+                    {
+                        for (ushort i = 0; i < Weights[1] + 1f; i++)
+                        {
+                            ushort effectSlot = 5;
+                            if (eee && i == (int)(Weights[1] / 2f))
+                                effectSlot = 6;
+                            effectSets[(int)effectSlot].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), BindPoses[(int)i]);
+                        }
+                        if (Game2.Camera.rezimZrcatka && edl)
+                        {
+                            DrawModel(Transforms[1], StringTable.aGY());
+                        }
+                        else
+                        {
+                            DrawModel(Transforms[1], StringTable.agA());
+                        }
+                    }
+
+                    for (ushort partIndex = 0; partIndex < Effects.Length; partIndex++)
+                    {
+                        if (Game2.Camera.indexAktivniKamery == 0 || Game2.Camera.indexAktivniKamery == 2)
+                            effectSets[(int)Effects[(int)partIndex].dqk].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
+                        if (Game2.Camera.indexAktivniKamery <= 1)
+                            effectSets[(int)Effects[(int)partIndex].dqk].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
+                    }
+                    inputHandler.A(Transforms, basePath, false);
+                    if (!Game2.Camera.rezimZrcatka)
+                    {
+                        if (effectSets[2].a)
+                            effectSets[2].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), ProjectionBuffer * Transforms[0]);
+                        if (effectSets[3].a)
+                            effectSets[3].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), CameraMatrix * Transforms[0]);
+
+                        for (int nodeIndex = 0; nodeIndex < boneNodes.Count; nodeIndex++)
+                        {
+                            BoneNode item = boneNodes[nodeIndex];
+                            if (!(item.MaterialId >= 80 && item.MaterialId <= 120) || ege == 0)
+                            {
+                                foreach (ModelMesh modelMesh in MainModel.Meshes)
+                                {
+                                    foreach (BasicEffect basicEffect in modelMesh.Effects)
+                                    {
+                                        basicEffect.Texture = Textures[nodeIndex];
+                                        basicEffect.View = Game2.Camera.MaticeView();
+                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.LightingEnabled = false;
+                                        basicEffect.DirectionalLight0.Enabled = false;
+                                        if (item.Group == 0)
+                                            basicEffect.World = item.World * Transforms[0];
+                                        else
+                                            basicEffect.World = item.World * Transforms[1];
+                                    }
+                                    modelMesh.Draw();
+                                }
+                            }
+                            else if (item.MaterialId >= 100)
+                            {
+                                foreach (ModelMesh modelMesh in MainModel.Meshes)
+                                {
+                                    foreach (BasicEffect basicEffect in modelMesh.Effects)
+                                    {
+                                        basicEffect.Texture = DiffuseTextures[(int)egd];
+                                        basicEffect.View = Game2.Camera.MaticeView();
+                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.LightingEnabled = false;
+                                        basicEffect.DirectionalLight0.Enabled = false;
+                                        if (item.Group == 0)
+                                            basicEffect.World = item.World * Transforms[0];
+                                        else
+                                            basicEffect.World = item.World * Transforms[1];
+                                    }
+                                    modelMesh.Draw();
+                                }
+                            }
+                            else
+                            {
+                                foreach (ModelMesh modelMesh in MainModel.Meshes)
+                                {
+                                    foreach (BasicEffect basicEffect in modelMesh.Effects)
+                                    {
+                                        basicEffect.Texture = NormalTextures[(int)egd];
+                                        basicEffect.View = Game2.Camera.MaticeView();
+                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.LightingEnabled = false;
+                                        basicEffect.DirectionalLight0.Enabled = false;
+                                        if (item.Group == 0)
+                                            basicEffect.World = item.World * Transforms[0];
+                                        else
+                                            basicEffect.World = item.World * Transforms[1];
+                                    }
+                                    modelMesh.Draw();
+                                }
+                            }
+                        }
+
+                        if (Game2.Camera.typ == CameraType.Kabina || (Game2.Camera.typ != CameraType.Kabina && !sceneData.axn))
+                        {
+                            effectSets[8].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
+                        }
+                    }
+                }
+                if (ad)
+                {
+                    RenderHelpers.A(eil + StringTable.Text249() + eim, Level, ecj, ecp[1], Throttle, eci);
+                }
+                if (!Game2.Camera.rezimZrcatka)
+                {
+                    if (!sceneData.axn || (sceneData.axn && Game2.Camera.typ == CameraType.Kabina))
+                    {
+                        for (int objectIndex = 0; objectIndex < sceneData.axe.Count; objectIndex++)
+                        {
+                            Matrix objectWorld = GeometryUtil.RotationYDegrees(sceneData.axe[objectIndex].avy) * sceneData.axe[objectIndex].avq * Transforms[0];
+                            foreach (ModelMesh modelMesh in ModelCache[sceneData.axe[objectIndex].avt].Meshes)
+                            {
+                                if (modelMesh.Name == sceneData.axe[objectIndex].B)
+                                {
+                                    sceneData.axe[objectIndex].avr = Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index], objectWorld);
+                                }
+                            }
+                            sceneData.axe[objectIndex].awb = Game2.Camera.JeKolizeFrustum(sceneData.axe[objectIndex].avr);
+                            foreach (ModelMesh modelMesh in ModelCache[sceneData.axe[objectIndex].avt].Meshes)
+                            {
+                                foreach (BasicEffect basicEffect in modelMesh.Effects)
+                                {
+                                    basicEffect.FogEnabled = Game2.Fog.jeMlha;
+                                    basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                                    basicEffect.FogStart = 100f;
+                                    basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                                    basicEffect.LightingEnabled = true;
+                                    basicEffect.DirectionalLight0.Enabled = true;
+                                    basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
+                                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
+                                    basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                                    basicEffect.View = Game2.Camera.MaticeView();
+                                    basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                    basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
+                                    if (modelMesh.Name == sceneData.axe[objectIndex].B)
+                                    {
+                                        if (Game2.Camera.typ == CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && Game2.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        {
+                                            basicEffect.Texture = sceneData.axe[objectIndex].A;
+                                            basicEffect.LightingEnabled = false;
+                                            basicEffect.DirectionalLight0.Enabled = false;
+                                        }
+                                        else
+                                        {
+                                            basicEffect.Texture = TextureCache[sceneData.axe[objectIndex].avu];
+                                        }
+                                    }
+                                }
+                                modelMesh.Draw();
+                            }
+                        }
+                    }
+                    for (int propIndex = 0; propIndex < sceneData.axf.Count; propIndex++)
+                    {
+                        foreach (ModelMesh modelMesh in ModelCache[sceneData.axf[propIndex].awc].Meshes)
+                        {
+                            foreach (BasicEffect basicEffect in modelMesh.Effects)
+                            {
+                                basicEffect.FogEnabled = Game2.Fog.jeMlha;
+                                basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                                basicEffect.FogStart = 100f;
+                                basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                                basicEffect.LightingEnabled = true;
+                                basicEffect.DirectionalLight0.Enabled = true;
+                                basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
+                                basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
+                                basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                                basicEffect.View = Game2.Camera.MaticeView();
+                                basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                basicEffect.World = BoneCache[sceneData.axf[propIndex].awc][modelMesh.ParentBone.Index] * sceneData.axf[propIndex].A * Transforms[0];
+                            }
+                            modelMesh.Draw();
+                        }
+                    }
+                }
+            }
+
+            Matrix lift = Matrix.CreateTranslation(new Vector3(0f, 8f, 0f));
+            Matrix partMatrix = default(Matrix);
+            for (int stateIndex = 0; stateIndex < EffectList.Count; stateIndex++)
+            {
+                if (!EffectList[stateIndex].IsVisible || EffectList[stateIndex].WasLit) continue;
+                Bounds.Center = EffectList[stateIndex].LastPosition;
+                Bounds.Center.Y += 36f;
+                if (Game2.Camera.JeKolizeFrustum(Bounds, 0))
+                {
+                    SimulationState state = EffectList[stateIndex];
+                    foreach (ModelMesh modelMesh in ModelCache[StringTable.afc() + state.ColumnCount].Meshes)
+                    {
+                        if (modelMesh.Name == StringTable.aIc())
+                            partMatrix = GeometryUtil.RotationXDegrees(state.Volume * 0.65f) * Matrix.CreateTranslation(Positions[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aID())
+                            partMatrix = GeometryUtil.RotationXDegrees(-state.Volume * 0.65f) * Matrix.CreateTranslation(Positions[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aId())
+                            partMatrix = GeometryUtil.RotationXDegrees(-state.Volume) * Matrix.CreateTranslation(Normals[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aIE())
+                            partMatrix = GeometryUtil.RotationXDegrees(state.Volume) * Matrix.CreateTranslation(Normals[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aIe())
+                            partMatrix = Matrix.CreateTranslation(TexCoords3D[state.ColumnCount]) * GeometryUtil.RotationXDegrees(state.Volume) * Matrix.CreateTranslation(Normals[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aIF())
+                            partMatrix = Matrix.CreateTranslation(TexCoords3D[state.ColumnCount]) * GeometryUtil.RotationXDegrees(-state.Volume) * Matrix.CreateTranslation(Normals[state.ColumnCount]) * GeometryUtil.RotationYDegrees(state.OffsetZ);
+                        else if (modelMesh.Name == StringTable.aIf())
+                            partMatrix = GeometryUtil.RotationYDegrees(state.OffsetZ);
+
+                        foreach (BasicEffect basicEffect in modelMesh.Effects)
+                        {
+                            basicEffect.FogEnabled = Game2.Fog.jeMlha;
+                            basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                            basicEffect.FogStart = 100f;
+                            basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                            basicEffect.LightingEnabled = true;
+                            basicEffect.DirectionalLight0.Enabled = true;
+                            basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
+                            basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
+                            basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                            basicEffect.View = Game2.Camera.MaticeView();
+                            basicEffect.Projection = Game2.Camera.MaticeProjection();
+                            basicEffect.Texture = SpecularTextures[state.RowCount];
+                            basicEffect.World = partMatrix * BoneCache[StringTable.afc() + state.ColumnCount][modelMesh.ParentBone.Index] * Matrix.CreateTranslation(state.LastPosition) * lift;
+                        }
+                        modelMesh.Draw();
+                    }
+                }
+            }
+        }
+
+        public void Reset()
+        {
+            sceneData.axp = inputHandler.a(false) > 0;
+            for (int i = 0; i < sceneData.axd.Length; i++)
+            {
+                switch (sceneData.axd[i].Frame)
+                {
+                    case 16:
+                        sceneData.axd[i].Blend = eet;
+                        break;
+                    case 17:
+                        sceneData.axd[i].Blend = eet;
+                        break;
+                    case 1000:
+                        sceneData.axd[i].Loop = inputHandler.a(false) > 0;
+                        break;
+                    case 1001:
+                        sceneData.axd[i].Loop = eer && (inputHandler.atq <= 0f || inputHandler.a(false) > 0);
+                        sceneData.axd[i].Blend = inputHandler.a(true);
+                        break;
+                    case 1002:
+                        sceneData.axd[i].Blend = efi == 1 ? 1 : 0;
+                        sceneData.axd[i].Loop = (efi == 1);
+                        break;
+                    case 1003:
+                        sceneData.axd[i].Loop = (efi == 0);
+                        break;
+                    case 1004:
+                        sceneData.axd[i].Blend = efi == -1 ? 1 : 0;
+                        sceneData.axd[i].Loop = (efi == -1);
+                        break;
+                    case 1005:
+                        sceneData.axd[i].Blend = eem ? 1 : 0;
+                        break;
+                    case 1006:
+                        sceneData.axd[i].Blend = eek ? 1 : 0;
+                        break;
+                    case 1007:
+                        sceneData.axd[i].Blend = (bothActive ? 0 : (leftActive ? 1 : (rightActive ? -1 : 0)));
+                        break;
+                    case 1008:
+                        sceneData.axd[i].Loop = edn;
+                        break;
+                    case 1009:
+                        sceneData.axd[i].Loop = edm;
+                        break;
+                    case 1010:
+                        sceneData.axd[i].Loop = een;
+                        break;
+                    case 1015:
+                        sceneData.axd[i].Blend = eet;
+                        break;
+                    case 1017:
+                        sceneData.axd[i].Loop = ProjectileList[1].auz;
+                        break;
+                    case 1018:
+                        sceneData.axd[i].Loop = ProjectileList[2].auz;
+                        break;
+                    case 1019:
+                        sceneData.axd[i].Loop = ProjectileList[3].auz;
+                        break;
+                    case 1100:
+                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || leftActive || rightActive));
+                        break;
+                    case 1101:
+                        sceneData.axd[i].Loop = eek;
+                        break;
+                    case 1102:
+                        sceneData.axd[i].Loop = inputHandler.a(false) > 0;
+                        break;
+                    case 1103:
+                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot13);
+                        break;
+                    case 1104:
+                        sceneData.axd[i].Loop = isVisible;
+                        break;
+                    case 1105:
+                        sceneData.axd[i].Loop = false;
+                        break;
+                    case 1106:
+                        sceneData.axd[i].Loop = false;
+                        break;
+                    case 1107:
+                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot4);
+                        break;
+                    case 1108:
+                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot8);
+                        break;
+                    case 1109:
+                        sceneData.axd[i].Loop = inputHandler.a(false) == 2;
+                        break;
+                    case 1110:
+                        sceneData.axd[i].Loop = (eet == 1 && egg > 0f && egg < 6.77f);
+                        break;
+                    case 1111:
+                        sceneData.axd[i].Loop = (eet == 1 && egg > 0f && egg < 6.77f);
+                        break;
+                    case 1112:
+                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot0);
+                        break;
+                    case 1113:
+                        sceneData.axd[i].Loop = false;
+                        break;
+                    case 1114:
+                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || leftActive));
+                        break;
+                    case 1115:
+                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || rightActive));
+                        break;
+                    case 1116:
+                        sceneData.axd[i].Loop = (ehf > 20f && ehc > 10f);
+                        break;
+                    case 1117:
+                        sceneData.axd[i].Loop = aa;
+                        break;
+                    case 1118:
+                        sceneData.axd[i].Loop = eel;
+                        break;
+                    case 1210:
+                        sceneData.axd[i].Blend = bothActive ? 1 : 0;
+                        sceneData.axd[i].Enabled = (bothActive && ehl > 0f && eet > 0);
+                        break;
+                    case 1225:
+                        sceneData.axd[i].Enabled = aa;
+                        break;
+                    case 1227:
+                        sceneData.axd[i].Blend = ProjectileList[0].avg - 1;
+                        break;
+                    case 1228:
+                        sceneData.axd[i].Enabled = edz;
+                        break;
+                    case 1229:
+                        sceneData.axd[i].Enabled = edz;
+                        break;
+                    case 1244:
+                        sceneData.axd[i].Blend = een ? 1 : 0;
+                        break;
+                    case 1247:
+                        sceneData.axd[i].Enabled = edn;
+                        break;
+                    case 1248:
+                        sceneData.axd[i].Enabled = edm;
+                        break;
+                }
+                if (egg > 0)
+                {
+                    if (sceneData.axd[i].Frame >= 1100 && sceneData.axd[i].Frame < 1200 && egg < 6.77f)
+                    {
+                        switch (sceneData.axd[i].Frame)
+                        {
+                            case 1100:
+                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                break;
+                            case 1101:
+                                sceneData.axd[i].Loop = ((eek && egg > 0) || egg > 3.10f);
+                                break;
+                            case 1102:
+                                sceneData.axd[i].Loop = (egg > 3.20f);
+                                break;
+                            case 1103:
+                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                break;
+                            case 1104:
+                                sceneData.axd[i].Loop = (egg > 3.15f);
+                                break;
+                            case 1105:
+                                sceneData.axd[i].Loop = (egg > 3.25f);
+                                break;
+                            case 1106:
+                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                break;
+                            case 1107:
+                                sceneData.axd[i].Loop = (egg > 3.15f);
+                                break;
+                            case 1108:
+                                sceneData.axd[i].Loop = (egg > 9.00f);
+                                break;
+                            case 1109:
+                                sceneData.axd[i].Loop = (egg > 3.05f);
+                                break;
+                            case 1113:
+                                sceneData.axd[i].Loop = (egg > 3.20f);
+                                break;
+                        }
+                    }
+                }
+            }
+            sceneData.A(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), ehc, eer, eet, 1f);
+            inputHandler.A(Transforms, basePath, true);
+            DrawVehicleModels();
+            sceneData.A(Transforms[0], 1f);
+            effectSets[8].A(Game2.Camera.PohledKabina.maticeView, Game2.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-Game2.Camera.poziceRidice));
+        }
+
+        public void Configure(int index, float value, bool flag = false)
+        {
+        }
+
+        private void DrawModel(Matrix world, string modelKey)
+        {
+            foreach (ModelMesh modelMesh in ModelCache[modelKey].Meshes)
+            {
+                foreach (BasicEffect basicEffect in modelMesh.Effects)
+                {
+                    basicEffect.FogEnabled = Game2.Fog.jeMlha;
+                    basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                    basicEffect.FogStart = 100f;
+                    basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                    basicEffect.LightingEnabled = true;
+                    basicEffect.DirectionalLight0.Enabled = true;
+                    basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
+                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
+                    basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                    basicEffect.View = Game2.Camera.MaticeView();
+                    basicEffect.Projection = Game2.Camera.MaticeProjection();
+                    basicEffect.World = BoneCache[modelKey][modelMesh.ParentBone.Index] * world;
+                }
+                modelMesh.Draw();
+            }
+        }
+
+        private void LoadModel(string key, string path)
+        {
+            if (!ModelCache.ContainsKey(key))
+            {
+                path = path.Replace(StringTable.Text307(), StringTable.Text138());
+                ModelCache.Add(key, Content.Load<Model>(path));
+                BoneCache.Add(key, new Matrix[ModelCache[key].Bones.Count]);
+                ModelCache[key].CopyAbsoluteBoneTransformsTo(BoneCache[key]);
+            }
+        }
+
+        public Vector3 GetPosition()
+        {
+            return ecj;
+        }
+
+        public float GetHeading()
+        {
+            return eci.Y;
+        }
+
+        private void PlaySound(string key, string fileName, string folder = "", float volume = 1f, float pitch = 0f, bool looped = false, bool fromContentRoot = false)
+        {
+            if (folder == StringTable.Text48())
+                folder = basePath;
+
+            if (key == StringTable.aIG())
+            {
+                key = StringTable.aIT();
+                volume = eic;
+            }
+            else if (key == StringTable.aIg())
+            {
+                key = StringTable.aIt();
+                volume = eic;
+            }
+            else if (key == StringTable.aIH())
+            {
+                key = StringTable.aIU();
+                volume = eic;
+                looped = true;
+            }
+            else if (key == StringTable.aIh())
+            {
+                key = StringTable.aIu();
+                volume = eic;
+            }
+            else if (key == StringTable.aII())
+            {
+                key = StringTable.aIV();
+                volume = eic;
+            }
+            else if (key == StringTable.aIi())
+            {
+                key = StringTable.aIv();
+                volume = eic;
+                looped = true;
+            }
+            else if (key == StringTable.aIJ())
+            {
+                key = StringTable.aIW();
+            }
+            else if (key == StringTable.UK())
+            {
+                key = StringTable.aHM();
+            }
+            else if (key == StringTable.aIj())
+            {
+                key = StringTable.aIw();
+                volume = eic;
+                looped = true;
+            }
+            else if (key == StringTable.aIK())
+            {
+                key = StringTable.aIX();
+            }
+            else if (key == StringTable.aIk())
+            {
+                key = StringTable.aIx();
+            }
+            else if (key == StringTable.aIL())
+            {
+                key = StringTable.aIY();
+            }
+            else if (key == StringTable.aIl())
+            {
+                key = StringTable.agK();
+            }
+            else if (key == StringTable.aIM())
+            {
+                key = StringTable.agL();
+            }
+            else if (key == StringTable.aIm())
+            {
+                key = StringTable.agM();
+            }
+            else if (key == StringTable.aIN())
+            {
+                key = StringTable.aIy();
+            }
+            else if (key == StringTable.aIn())
+            {
+                key = StringTable.aIZ();
+            }
+            else if (key == StringTable.aIO())
+            {
+                key = StringTable.ahS();
+            }
+            else if (key == StringTable.aIo())
+            {
+                key = StringTable.aIz();
+            }
+            else if (key == StringTable.aIP())
+            {
+                key = StringTable.aiA();
+            }
+            else if (key == StringTable.UO())
+            {
+                key = StringTable.aia();
+            }
+            else if (key == StringTable.aIp())
+            {
+                key = StringTable.agO();
+            }
+            else if (key == StringTable.aIQ())
+            {
+                key = StringTable.ago();
+            }
+            else if (key == StringTable.aIq())
+            {
+                key = StringTable.agd();
+            }
+            else if (key == StringTable.aIR())
+            {
+                key = StringTable.agb();
+            }
+            else if (key == StringTable.aIr())
+            {
+                key = StringTable.agc();
+            }
+            else if (key == StringTable.aHI())
+            {
+                key = StringTable.ahA();
+            }
+            else if (key == StringTable.aHJ())
+            {
+                key = StringTable.aha();
+            }
+            else if (key == StringTable.aHK())
+            {
+                key = StringTable.ahB();
+            }
+            else if (key == StringTable.aHL())
+            {
+                key = StringTable.ahb();
+            }
+            else if (key == StringTable.aHG())
+            {
+                key = StringTable.ahr();
+            }
+            else if (key == StringTable.aHH())
+            {
+                key = StringTable.aIB();
+            }
+            else if (key == StringTable.aHD())
+            {
+                key = StringTable.aHM();
+            }
+            else if (key == StringTable.aHC())
+            {
+                key = StringTable.aIA();
+            }
+            else if (key == StringTable.aHE())
+            {
+                key = StringTable.aIC();
+            }
+            else if (key == StringTable.aIS())
+            {
+                key = StringTable.aiB();
+            }
+            else if (key == StringTable.aHF())
+            {
+                key = StringTable.ahC();
+            }
+            else if (key == StringTable.aIs())
+            {
+                key = StringTable.agU();
+            }
+
+            if (!SoundCache.ContainsKey(key))
+            {
+                if (fromContentRoot)
+                    SoundStream = TitleContainer.OpenStream(StringTable.aib() + fileName);
+                else
+                    SoundStream = TitleContainer.OpenStream(StringTable.Uf() + folder + StringTable.Text138() + fileName);
+                MainSound = SoundEffect.FromStream(SoundStream);
+                SoundCache.Add(key, MainSound.CreateInstance());
+                SoundCache[key].Volume = volume;
+                SoundCache[key].Pitch = pitch;
+                SoundCache[key].IsLooped = looped;
+            }
+        }
+
+        public Vector3[] GetPoints()
+        {
+            return Corners;
+        }
+    }
+}

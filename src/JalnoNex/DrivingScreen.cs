@@ -1,0 +1,839 @@
+using System;
+using System.IO;
+using System.Linq;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+
+using Hashing;
+using Resources;
+using Scenery;
+using Simulation2;
+
+namespace Simulation {
+    internal partial class DrivingScreen : IGameScreen {
+        public void LoadLevel(string user, string vehicle, string[] position, string defPosition, float[] pos, string brzdy, string velMax, string rezim, string usedModule, string soundSize, short fileSize)
+        {
+            dzm = new VehicleSoundPlayer(host.dnv, host.dnw, host.dkx, host.dkw);
+
+            dzt = new ModelInstance[50];
+            for (ushort ushort0 = 0; ushort0 < dzt.Count(); ushort0++) dzt[ushort0] = default(ModelInstance);
+
+            Indices = new ushort[0];
+            Models = new Model[0];
+            BoneTransforms = new Matrix[0];
+
+            string iniDataMainUser = StringTable.Text48();
+            MainModel = Content.Load<Model>(StringTable.UF());
+            CameraState2.dve = fileSize;
+            CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Timetable.cas.Hour, (float)fileSize);
+            CameraState2.dwx = false;
+            transforms.A();
+
+            Locomotive.A( 0 );
+
+            string iniDataSecUser = StringTable.Text48();
+
+            string[] variables = usedModule.Split('_');
+            Scores = new int[variables.Count()];
+            for (int os0 = 0; os0 < variables.Count(); os0++) { Scores[os0] = Convert.ToInt16(variables[os0]); }
+
+            Effect = new BasicEffect(Graphics.GraphicsDevice);
+            Effect.VertexColorEnabled = true;
+
+            eio = brzdy;
+            eil = user;
+            eim = vehicle;
+            eex = host.b(eil, eim);
+
+            ecj = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
+            eci.Y = Convert.ToSingle(position[1]);
+
+            if (position.Count() == 4) {
+                ejc.Y = Convert.ToInt16(position[3]);
+                ehz = ejc.Y;
+                ehd = ejc.Y * -0.8f;
+                eib = ehd;
+            }
+
+            float[] retardation = new float[2];
+
+            basePath = StringTable.GetString603() + defPosition;
+            BoundingVolume = new BoundingSphere(ecj, 50);
+
+            zoom = pos[0];
+            scrollX = pos[3];
+            scrollY = pos[7];
+            frameIndex = (int)pos[4];
+            lapCount = (int)pos[5];
+            phase = (int)pos[6];
+
+            string[] set = rezim.Split('|');
+            for (ushort ushort0 = 0; ushort0 < set.Count(); ushort0++) if (set[ushort0].Contains('E')) set[ushort0] = StringTable.Text404();
+
+            Phase       = Convert.ToInt16(set[0]);
+            Timer       = Convert.ToSingle(set[1]);
+            hunger      = Convert.ToSingle(set[2]);
+            thirst      = Convert.ToSingle(set[3]);
+            fatigue     = Convert.ToSingle(set[4]);
+            stress      = Convert.ToSingle(set[5]);
+            cleanliness = Convert.ToSingle(set[6]);
+            sleep       = Convert.ToSingle(set[7]);
+            sickness    = Convert.ToSingle(set[8]);
+            ah          = Convert.ToSingle(set[9]);
+            bruises     = Convert.ToInt16(set[10]);
+            wounds      = Convert.ToInt16(set[11]);
+
+            host.A(1);
+            isPaused = false;
+            StreamReader reader = new StreamReader(TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text239()));
+            int int1 = 0;
+            while (reader.Peek() > -1) {
+                string inputString = reader.ReadLine();
+                variables = inputString.Split(' ');
+                if (inputString.Trim() != StringTable.Text100()) {
+                    variables[1] = variables[1].Replace(StringTable.Text141(), StringTable.Text48());
+                    variables[1] = variables[1].Replace(StringTable.Text142(), StringTable.Text48());
+                    if (variables[1] == StringTable.UG()) {
+                        if (int1 > 0) iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim(); else iniDataMainUser = variables[0];
+                        int1++;
+                    } else iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim();
+                } else if (int1 > 1) {
+                    int1--;
+                    iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim();
+                } else {
+                    ParseEntry(iniDataMainUser, basePath);
+                    int1--;
+                    iniDataMainUser = StringTable.Text48();
+                }
+                string string0 = variables[0];
+                switch (Fnv1aHash.ComputeHash(string0)) {
+                    case 68963164U:
+                        if (!(string0 == StringTable.aGT())) { break; }
+                        IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
+                        CameraState2.dwj = IsPaused2;
+                        break;
+                    case 126493673U:
+                        if (!(string0 == StringTable.Uo())) { break; }
+                        eja = (variables[1] == StringTable.Text94() ? true : false);
+                        break;
+                    case 392810960U:
+                        if (!(string0 == StringTable.afa())) { break; }
+                        egk = Convert.ToSingle(variables[1]);
+                        break;
+                    case 416797868U:
+                        if (!(string0 == StringTable.Uk())) { break; }
+                        aK = Convert.ToSingle(variables[1]) * 1.3f;
+                        break;
+                    case 477430860U:
+                        if (!(string0 == StringTable.afA())) { break; }
+                        egj = Convert.ToSingle(variables[1]);
+                        break;
+                    case 498783582U:
+                        if (!(string0 == StringTable.Ug())) { break; }
+                        isPaused = true;
+                        break;
+                    case 587685023U:
+                        if (!(string0 == StringTable.UL())) { break; }
+                        ai = Convert.ToSingle(variables[1]);
+                        break;
+                    case 740338321U:
+                        if (!(string0 == StringTable.aGu())) { break; }
+                        eeg = (variables[1] == StringTable.Text94() ? true : false);
+                        CameraState2.dwz = eeg;
+                        break;
+                    case 910790543U:
+                        if (!(string0 == StringTable.UK())) { break; }
+                        aj = Convert.ToSingle(variables[1]);
+                        break;
+                    case 1018880643U:
+                        if (!(string0 == StringTable.UJ())) { break; }
+                        eji = Convert.ToInt16(variables[1]);
+                        break;
+                    case 1784597119U:
+                        if (!(string0 == StringTable.Ui())) { break; }
+                        s = (variables[1] == StringTable.Text404() ? false : true);
+                        break;
+                    case 1804522661U:
+                        if (!(string0 == StringTable.aGv())) { break; }
+                        edq = (variables[1] == StringTable.Text94() ? true : false);
+                        break;
+                    case 1817665653U:
+                        if (!(string0 == StringTable.Un())) { break; }
+                        isLoaded = true;
+                        break;
+                    case 2030449540U:
+                        if (!(string0 == StringTable.UN())) { break; }
+                        isInMirrorSection = (variables[1] == StringTable.Text94() ? true : false);
+                        break;
+                    case 2112188875U:
+                        if (!(string0 == StringTable.aGt())) { break; }
+                        ejj = Convert.ToInt16(variables[1]);
+                        CameraState2.dwa = ejj;
+                        break;
+                    case 2321964895U:
+                        if (!(string0 == StringTable.Text143())) { break; }
+                        eed = true;
+                        break;
+                    case 2360633322U:
+                        if (!(string0 == StringTable.UH())) { break; }
+                        MaxStage = Convert.ToInt16(variables[1]);
+                        break;
+                    case 2506603627U:
+                        if (!(string0 == StringTable.aGV())) { break; }
+                        iniDataSecUser = variables[1];
+                        break;
+                    case 2881378921U:
+                        if (!(string0 == StringTable.Um())) { break; }
+                        ejl = Convert.ToInt16(variables[1]);
+                        break;
+                    case 3586403607U:
+                        if (!(string0 == StringTable.aGU())) { break; }
+                        CameraState2.a(variables[1]);
+                        break;
+                    case 3862992595U:
+                        if (!(string0 == StringTable.Ul())) { break; }
+                        Weights[1] = GeometryUtil.ParseMetersToInches(variables[1]);
+                        break;
+                    case 3879770214U:
+                        if (!(string0 == StringTable.UM())) { break; }
+                        Weights[2] = GeometryUtil.ParseMetersToInches(variables[1]);
+                        break;
+                    case 4034581294U:
+                        if (!(string0 == StringTable.UI())) { break; }
+                        Velocity = new Vector3(0f, Convert.ToSingle(GeometryUtil.ParseMetersToInches(variables[1])), 0f);
+                        break;
+                    case 4188739694U:
+                        if (!(string0 == StringTable.Uj())) { break; }
+                        aJ = Convert.ToSingle(variables[1]);
+                        break;
+                    case 4230409629U:
+                        if (!(string0 == StringTable.Uh())) { break; }
+                        Acceleration = new Vector3(GeometryUtil.ParseMetersToInches(variables[1]), 0f, 0f);
+                        break;
+                    case 4279973397U:
+                        if (!(string0 == StringTable.UO())) { break; }
+                        eea = (variables[1] == StringTable.Text94() ? true : false);
+                        break;
+                }
+                if (!eed) {
+                    switch (Fnv1aHash.ComputeHash(string0)) {
+                        case 371350564U:
+                            if (!(string0 == StringTable.Text151())) break;
+                            ebu = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 603288171U:
+                            if (!(string0 == StringTable.Text152())) break;
+                            ebx = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 783703126U:
+                            if (!(string0 == StringTable.Text148())) break;
+                            ecb = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 938154209U:
+                            if (!(string0 == StringTable.Text144())) break;
+                            ebq = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 2007464569U:
+                            if (!(string0 == StringTable.Text149())) break;
+                            ebt = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 2312342104U:
+                            if (!(string0 == StringTable.Text145())) break;
+                            eby = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 2440793904U:
+                            if (!(string0 == StringTable.Text150())) break;
+                            eca = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 2500971040U:
+                            if (!(string0 == StringTable.Text147())) break;
+                            ebz = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                        case 3309933737U:
+                            if (!(string0 == StringTable.Text146())) break;
+                            ebr = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                            break;
+                    }
+                    if (variables[0] == StringTable.Text155()) {
+                        try {
+                            ebs = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                        }
+                        catch { }
+                    } else if (variables[0] == StringTable.Text153()) {
+                        ebv = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                        S = true;
+                    }
+
+                    if (variables[0] == StringTable.Text156() && variables[1] != StringTable.Text157()) {
+                        ebw = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                        r = true;
+                    }
+                } else {
+                    if (variables[0] == StringTable.Text158()) {
+                        string[] lista = variables[1].Split('/');
+                        ModelCache.Add(lista[1], Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text197() + lista[0]));
+                        if (lista[1] == StringTable.Text194()) S = true;
+                    }
+                }
+                if (string0 == StringTable.Text114()) {
+                    Stream input9 = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1] + StringTable.Text337());
+                    long lnd0 = input9.Length;
+                    lnd0 /= 1024;
+                    long lnd1 = Convert.ToInt16(soundSize);
+                    if (!(lnd0 <= (lnd1 - 2) || lnd0 >= (lnd1 + 2)) || host.dlr) LoadModel(StringTable.aGW(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    else host.aG();
+                } else if (string0 == StringTable.aGw()) {
+                    LoadModel(StringTable.aGX(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    edl = true;
+                } else if (string0 == StringTable.aGx()) LoadModel(StringTable.aGY(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                else if (string0 == StringTable.UP()) {
+                    ecc = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    V = true;
+                } else if (string0 == StringTable.Up()) {
+                    ecd = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    v = true;
+                } else if (string0 == StringTable.UQ()) {
+                    ece = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    v = true;
+                } else if (string0 == StringTable.Uq() || string0 == StringTable.aGy()) {
+                    string[] str05 = variables[1].Split('/');
+                    string str06 = StringTable.Text139() + basePath + StringTable.Text138() + str05[0];
+
+                    if (string0 == StringTable.aGy()) {
+                        str06 = StringTable.aGZ() + str05[0] + StringTable.aGz();
+                    }
+
+                    dzt[8] = new ModelInstance(Content, str06, true);
+
+                    float num05 = 20f;
+                    Vector3 vector007 = GeometryUtil.ParseVector3Scaled(str05[1], str05[2], str05[3], true);
+                    vector007.Z *= -1f;
+
+                    if (str05.Count() == 5) {
+                        num05 = Convert.ToSingle(str05[4]);
+                    }
+
+                    CurrentMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(num05)) * Matrix.CreateTranslation(vector007);
+                }
+                if (variables[0] == StringTable.UR()) {
+                    dzt[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
+                    dzt[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
+                }
+                if (variables[0] == StringTable.UT()) {
+                    string[] _var08 = variables[1].Split('/');
+                    int int2 = 0;
+                    foreach (string string09 in _var08) {
+                        dzt[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
+                        int2++;
+                        if (int2 > 1) int2 = 1;
+                    }
+                    host.A(1);
+                }
+                if (variables[0] == StringTable.Ut()) {
+                    string[] _var0a = variables[1].Split('/');
+                    ejb[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
+                    ejb[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
+                    aI = ejb[0] + ejb[1];
+                }
+                if (variables[0] == StringTable.UU()) {
+                    string[] var0b = variables[1].Split('/');
+                    string[] var0c = var0b[1].Split(':');
+                    dzt[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
+                    dzt[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
+                    LoadModel(StringTable.agA(), StringTable.Text139() + basePath + StringTable.Text138() + var0b[2]);
+                    for (int os1 = 0; os1 < Slots.Count(); os1++) Slots[os1] = Rng.Next(5, 7);
+                    Weights[0] = GeometryUtil.ParseMetersToInches(var0b[3]);
+                    Weights[1] = Convert.ToSingle(var0b[4]);
+                    Weights[2] = GeometryUtil.ParseMetersToInches(var0b[5]);
+                    Weights[3] = GeometryUtil.ParseMetersToInches(var0b[6]);
+                    BindPoses = new Matrix[(int)Weights[1] + 1];
+                    eee = false;
+                    if (var0b.Count() == 8) eee = (var0b[7] == StringTable.Text94() ? true : false);
+                    if (eee) Heights = new float[(int)(Weights[1] / 2f) + 1];
+                    else Heights = new float[(int)(Weights[1] + 1f)];
+                    for (ushort ushort6 = 0; ushort6 < Heights.Count(); ushort6++) Heights[ushort6] = 0;
+                }
+                if (variables[0] == StringTable.Uu()) {
+                    string[] _var0d = variables[1].Split('/');
+                    ejk = Convert.ToInt16(_var0d[0]);
+                    host.A(1);
+                }
+                if (variables[0] == StringTable.qg()) {
+                    string[] _var0e = variables[1].Split('/');
+                    ejh = _var0e.Count();
+                    Counters = new int[ejh];
+                    for (int os1 = 0; os1 < ejh; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
+                    host.A(1);
+                }
+                if (variables[0] == StringTable.UV()) {
+                    string[] _var0f = variables[1].Split('/');
+                    eck.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
+                    eck.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
+                    eck.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
+                }
+                if (variables[0] == StringTable.Uv()) {
+                    string[] _var10 = variables[1].Split('/');
+                    mirrorCenterLeft.Z = -GeometryUtil.ParseMetersToInches(_var10[0]);
+                    mirrorCenterLeft.Y = GeometryUtil.ParseMetersToInches(_var10[1]);
+                    mirrorCenterLeft.X = -GeometryUtil.ParseMetersToInches(_var10[2]);
+                    if (_var10.Count() > 3) {
+                        mirrorCenterRight.Z = -GeometryUtil.ParseMetersToInches(_var10[3]);
+                        mirrorCenterRight.Y = GeometryUtil.ParseMetersToInches(_var10[4]);
+                        mirrorCenterRight.X = GeometryUtil.ParseMetersToInches(_var10[5]);
+                    } else {
+                        mirrorCenterRight = mirrorCenterLeft;
+                        mirrorCenterRight.X *= -1;
+                    }
+                } else if (variables[0] == StringTable.UW()) {
+                    string[] _var11 = variables[1].Split('/');
+                    Effects = new SceneState[_var11.Count()];
+                    for (ushort ushort3 = 0; ushort3 < _var11.Count(); ushort3++) {
+                        string[] string3 = _var11[ushort3].Split(':');
+                        SceneState hhh = new SceneState();
+                        hhh.Size = Vector3.Zero;
+                        hhh.SizeOffset = Vector3.Zero;
+                        hhh.Scale = Vector3.Zero;
+                        hhh.ThresholdScale = 0;
+                        hhh.LaneIndex = Convert.ToUInt16(string3[0]);
+                        hhh.Origin = new Vector3(0, 0, Convert.ToSingle(string3[3]));
+                        hhh.OriginOffset = Acceleration;
+                        hhh.Heading = 0;
+                        hhh.Elevation = 0;
+                        hhh.Distance = 0;
+                        hhh.Duration = 0;
+                        hhh.IsBlocked = true;
+                        hhh.SegmentIndex = 1;
+                        if (hhh.LaneIndex == 1 || hhh.LaneIndex == 2) hhh.SegmentIndex = 0;
+                        Effects[ushort3] = hhh;
+                        if (string3[0] == StringTable.Text94()) retardation[0] = Convert.ToSingle(string3[3]);
+                        else if (string3[0] == StringTable.GetString529()) retardation[1] = Convert.ToSingle(string3[3]);
+                    }
+                    host.A(1);
+                } else if (variables[0] == StringTable.Uw()) {
+                    string[] _var13 = variables[1].Split('/');
+                    Pair[0] = Convert.ToInt16(_var13[0]);
+                    Pair[1] = Convert.ToInt16(_var13[1]);
+                    host.A(1);
+                } else if (variables[0].IndexOf(StringTable.UX()) != -1 && variables[0] != StringTable.UX()) {
+                    string[] pipe = variables[1].Split('/');
+                    if (variables.Length == 3) ProjectileList.Add(new AnimatedProp(Content, pipe, basePath, true, Convert.ToInt16(variables[2])));
+                    else ProjectileList.Add(new AnimatedProp(Content, pipe, basePath, true, -1));
+                }
+                if (iniDataSecUser == StringTable.Text48()) {
+                    if (variables[0] == StringTable.aga()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebe = MainSound.CreateInstance();
+                    } else if (variables[0] == StringTable.agB()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agb(), MainSound.CreateInstance());
+                    } else if (variables[0] == StringTable.agC()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agc(), MainSound.CreateInstance());
+                    } else if (variables[0] == StringTable.agD()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agd(), MainSound.CreateInstance());
+                    } else if (variables[0] == StringTable.agE()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.age(), MainSound.CreateInstance());
+                    } else if (variables[0] == StringTable.agF()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebi = MainSound.CreateInstance();
+                    } else if (variables[0] == StringTable.agf() && isInMirrorSection) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebg = MainSound.CreateInstance();
+                        ebg.Volume = 0;
+                        ebg.IsLooped = true;
+                    } else if (variables[0] == StringTable.agG()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebh = MainSound.CreateInstance();
+                        ebh.Volume = 0;
+                        ebh.IsLooped = true;
+                    } else if (variables[0] == StringTable.agg()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebc = MainSound.CreateInstance();
+                        ebc.Volume = eic;
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agH()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebd = MainSound.CreateInstance();
+                        ebd.Volume = eic;
+                    } else if (variables[0] == StringTable.agh()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        ebl = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agI()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        ebm = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agi() && ebj == null) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        ebj = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agJ() && ebk == null) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        ebk = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agj()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agk()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agL(), MainSound.CreateInstance());
+                        SoundCache[StringTable.agL()].Volume = 0.6f;
+                    } else if (variables[0] == StringTable.agl()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agM(), MainSound.CreateInstance());
+                        SoundCache[StringTable.agM()].Volume = 0.6f;
+                    } else if (variables[0] == StringTable.agm()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ActiveSound = MainSound.CreateInstance();
+                        variables[1] = variables[1].Replace(StringTable.Text87(), StringTable.agN());
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        eax = SoundEffect.FromStream(SoundStream);
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agn()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agO(), MainSound.CreateInstance());
+                        SoundCache[StringTable.agO()].Volume = 0.7f;
+                        if (variables.Count() == 3) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[2]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.ago(), MainSound.CreateInstance());
+                            SoundCache[StringTable.ago()].Volume = 0.7f;
+                        }
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agP()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebb = MainSound.CreateInstance();
+                    } else if (variables[0] == StringTable.agp()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        eba = MainSound.CreateInstance();
+                        eba.Volume = eic;
+                        eba.IsLooped = true;
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agQ()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebf = MainSound.CreateInstance();
+                        ebf.Volume = eic;
+                        ebf.IsLooped = true;
+                        eeh = true;
+                    } else if (variables[0] == StringTable.agf()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        ebg = MainSound.CreateInstance();
+                        ebg.Volume = eic;
+                        ebg.IsLooped = true;
+                        eeh = true;
+                    } else if (variables[0] == StringTable.agq()) {
+                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                            PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                            ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        }
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agr()) {
+                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                            PlaySound(StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
+                            ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        }
+                        host.A(1);
+                    } else if (variables[0] == StringTable.ags()) {
+                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                            PlaySound(StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                            ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        }
+                        host.A(1);
+                    } else if (variables[0] == StringTable.agt()) {
+                        SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
+                        MainSound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agU(), MainSound.CreateInstance());
+                    }
+                }
+                if (variables[0] == StringTable.agu()) {
+                    string[] carvService = variables[1].Split('/');
+                    var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
+                    if (entryName != StringTable.Text48()) CameraState2.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                } else if (variables[0] == StringTable.Uy()) {
+                    string[] _var16 = variables[1].Split('/');
+                    if (_var16[0] == StringTable.UZ()) {
+                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
+                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
+                    }
+                    else if (_var16[0] == StringTable.uA())
+                    {
+                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
+                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
+                        dzt[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
+                        CameraMatrix = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[4], _var16[5], _var16[6], true));
+                    }
+                }
+            }
+            if (inputHandler != null) reader.Close();
+            else {
+                reader.DiscardBufferedData();
+                reader.BaseStream.Seek(0, SeekOrigin.Begin);
+                inputHandler = new Signal2(resources, Content, reader, basePath, s);
+            }
+            if (aJ > 0f) {
+                CameraState2.dxa = true;
+                SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
+            }
+            else CameraState2.dxa = false;
+
+            string string2;
+            if (iniDataSecUser != StringTable.Text48()) {
+                Stream Dink = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text239());
+                reader = new StreamReader(Dink);
+                while (reader.Peek() > -1) {
+                    string2 = reader.ReadLine();
+                    string2 = string2.Trim();
+                    if (string2 != StringTable.Text100()) {
+                        string[] array18 = string2.Split(' ');
+                        array18[1] = array18[1].Replace(StringTable.Text141(), StringTable.Text48());
+                        array18[1] = array18[1].Replace(StringTable.Text142(), StringTable.Text48());
+                        if (array18[0] == StringTable.UN()) isInMirrorSection = (array18[1] == StringTable.Text94() ? true : false);
+                        if (array18[0] == StringTable.aga() && ebe == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebe = MainSound.CreateInstance();
+                        } else if (array18[0] == StringTable.agB() && !SoundCache.ContainsKey(StringTable.agb()) )
+                        {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agb(), MainSound.CreateInstance());
+                        } else if (array18[0] == StringTable.agC() && !SoundCache.ContainsKey(StringTable.agc()) )
+                        {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agc(), MainSound.CreateInstance());
+                        } else if (array18[0] == StringTable.agD() && !SoundCache.ContainsKey(StringTable.agd()) )
+                        {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agd(), MainSound.CreateInstance());
+                        } else if (array18[0] == StringTable.agE() && !SoundCache.ContainsKey(StringTable.age()) )
+                        {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.age(), MainSound.CreateInstance());
+                        } else if (array18[0] == StringTable.agF()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebi = MainSound.CreateInstance();
+                        } else if (array18[0] == StringTable.agf() && isInMirrorSection) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebg = MainSound.CreateInstance();
+                            ebg.Volume = 0;
+                            ebg.IsLooped = true;
+                        } else if (array18[0] == StringTable.agG()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebh = MainSound.CreateInstance();
+                            ebh.Volume = 0;
+                            ebh.IsLooped = true;
+                        } else if (array18[0] == StringTable.agg()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebc = MainSound.CreateInstance();
+                            ebc.Volume = eic;
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agH()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebd = MainSound.CreateInstance();
+                            ebd.Volume = eic;
+                        } else if (array18[0] == StringTable.agh() && ebl == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            ebl = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agI() && ebm == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            ebm = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agi() && ebj == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            ebj = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agJ() && ebk == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            ebk = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agj()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agk()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agL(), MainSound.CreateInstance());
+                            SoundCache[StringTable.agL()].Volume = 0.6f;
+                        } else if (array18[0] == StringTable.agl()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agM(), MainSound.CreateInstance());
+                            SoundCache[StringTable.agM()].Volume = 0.6f;
+                        } else if (array18[0] == StringTable.agm()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ActiveSound = MainSound.CreateInstance();
+                            array18[1] = array18[1].Replace(StringTable.Text87(), StringTable.agN());
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            eax = SoundEffect.FromStream(SoundStream);
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agO(), MainSound.CreateInstance());
+                            SoundCache[StringTable.agO()].Volume = 0.7f;
+                            if (array18.Count() == 3) {
+                                SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[2]);
+                                MainSound = SoundEffect.FromStream(SoundStream);
+                                SoundCache.Add(StringTable.ago(), MainSound.CreateInstance());
+                                SoundCache[StringTable.ago()].Volume = 0.7f;
+                            }
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agP()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebb = MainSound.CreateInstance();
+                        } else if (array18[0] == StringTable.agp() && eba == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            eba = MainSound.CreateInstance();
+                            eba.Volume = eic;
+                            eba.IsLooped = true;
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agQ()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebf = MainSound.CreateInstance();
+                            ebf.Volume = eic;
+                            ebf.IsLooped = true;
+                            eeh = true;
+                        } else if (array18[0] == StringTable.agf() && ebg == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            ebg = MainSound.CreateInstance();
+                            ebg.Volume = eic;
+                            ebg.IsLooped = true;
+                            eeh = true;
+                        } else if (array18[0] == StringTable.agq()) {
+                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                                if (ProjectileList[os2].TertiaryLabel == StringTable.Text48())
+                                {
+                                    PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                                    ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                                }
+                            }
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agr()) {
+                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                                if (ProjectileList[os2].MainLabel == StringTable.Text48())
+                                {
+                                    PlaySound(StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
+                                    ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                                }
+                            }
+                            host.A(1);
+                        } else if (array18[0] == StringTable.ags()) {
+                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
+                                if (ProjectileList[os2].SecondaryLabel == StringTable.Text48()) {
+                                    PlaySound(StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                                    ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                                }
+                            }
+                            host.A(1);
+                        } else if (array18[0] == StringTable.agt() && !SoundCache.ContainsKey(StringTable.agU()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            MainSound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agU(), MainSound.CreateInstance());
+                        }
+                    }
+                }
+                reader.Close();
+            }
+            SceneState[] array13 = Effects;
+            Effects = new SceneState[Effects.Count()];
+            ushort ushort5 = 0;
+            while (ushort5 < array13.Count()) {
+                for (ushort ushort6 = 0; ushort6 < array13.Count(); ushort6++) {
+                    if ((ushort5 == 0 && array13[ushort6].LaneIndex == 1) || (ushort5 ==
+                        1 && array13[ushort6].LaneIndex == 0) || (ushort5 == 2 && array13[ushort6].LaneIndex == 2) || (ushort5 == 2 && array13[ushort6].LaneIndex == 3))
+                        Effects[ushort5] = array13[ushort6];
+                }
+                ushort5++;
+            }
+            for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { efw = 2; Effects[1].IsBlocked = false; }
+
+            egj = MathHelper.Clamp(egj, 0, 1);
+            egk = MathHelper.Clamp(egk, 0, 1);
+
+            Textures = new Texture2D[boneNodes.Count()];
+            host.A(3);
+
+            CameraState2.dxc = eja;
+            ehv = retardation[0] / retardation[1];
+            SoundStream = TitleContainer.OpenStream(StringTable.agW());
+            eay = SoundEffect.FromStream(SoundStream);
+            aj = MathHelper.Clamp(aj, 0, 3.5f);
+            aK = MathHelper.Clamp(aK, 0, 20000);
+            Remaining = 2 * Velocity.Y * 3.1415f;
+            LoadModel(StringTable.agw(), StringTable.agX());
+            LoadModel(StringTable.agx(), StringTable.agY());
+
+            SpecularTextures = new Texture2D[7];
+            SpecularTextures[0] = Content.Load<Texture2D>(StringTable.agy());
+            SpecularTextures[1] = Content.Load<Texture2D>(StringTable.agZ());
+            SpecularTextures[2] = Content.Load<Texture2D>(StringTable.agz());
+            SpecularTextures[3] = Content.Load<Texture2D>(StringTable.aHA());
+            SpecularTextures[4] = Content.Load<Texture2D>(StringTable.aHa());
+            SpecularTextures[5] = Content.Load<Texture2D>(StringTable.aHB());
+            SpecularTextures[6] = Content.Load<Texture2D>(StringTable.aHb());
+            Positions = new Vector3[2];
+            Positions[0] = new Vector3(0, 54.83f, 3.62f);
+            Positions[1] = new Vector3(0, 54.15f, 0);
+            Normals = new Vector3[2];
+            Normals[0] = new Vector3(0, 30.34f, 1.34f);
+            Normals[1] = new Vector3(0, 28.89f, -1.18f);
+            TexCoords3D = new Vector3[2];
+            TexCoords3D[0] = new Vector3(0, -13.5f, 1.89f);
+            TexCoords3D[1] = new Vector3(0, -8.89f, 1.18f);
+            host.A(2);
+            PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0, 0, true, true);
+            PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 0.7f, 0, false, true);
+            PlaySound(StringTable.aHE(), StringTable.aHe(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHF(), StringTable.aHf(), StringTable.Text48(), 0, -0.5f, true, true);
+            PlaySound(StringTable.aHG(), StringTable.aHg(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHH(), StringTable.aHh(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHI(), StringTable.aHi(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHJ(), StringTable.aHj(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1, 0, false, true);
+            PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1, 0, false, true);
+            ehs = (efh * 75 + eji) / 880;
+            host.A(1);
+            UpdateSteeringRotation();
+            host.A(1);
+            Game2.Camera.maxPosunVenkovniKamery = ejb[0];
+
+            CameraState2.dvd = new ushort[ProjectileList.Count()];
+            UpdateTrafficStates( false );
+            ScreenSize = host.S() / 2f;
+            ScreenSize.X /= 40;
+            ScreenSize.Y /= 50;
+        }
+    }
+}

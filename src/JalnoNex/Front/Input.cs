@@ -1,0 +1,651 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Graphics;
+using System;
+using System.Linq;
+
+namespace Scenery
+{
+    internal partial class LevelEditor
+    {
+        private void BuildActionButtons()
+        {
+            string[] actions = new string[] { Resources.StringTable.Text48() };
+            if (currentMode == EditMode.Select)
+            {
+                if (currentLayer == EditState.Gate && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
+                else if (currentLayer == EditState.D && selectedIndex > -1)
+                {
+                    Node node = nodes[selectedIndex];
+                    focusedIndex = this.FindFittingIndex(node.A);
+                    if (focusedIndex == -1)
+                    {
+                        if (node.a > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString706() };
+                        else actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString706() };
+                    }
+                    else actions = new string[] { Resources.StringTable.GetString694(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString706() };
+                }
+                else if (currentLayer == EditState.B) actions = new string[] { Resources.StringTable.GetString682() };
+                else if (currentLayer == EditState.l && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString672() };
+                else if (currentLayer == EditState.M && selectedIndex > -1 && selectedIndices[1] > -1) actions = new string[] { Resources.StringTable.GetString674() };
+            }
+            if (currentMode == EditMode.Reset)
+            {
+                if (currentTool == CameraMode.Mode0) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString734(), Resources.StringTable.GetString684(), Resources.StringTable.GetString728(), Resources.StringTable.GetString674() };
+            }
+            else if (currentMode == EditMode.Cancel)
+            {
+                if (currentState == BrushState.Step0 && selectedIndex > -1 && anchors2.Count > selectedIndex)
+                {
+                    if (anchors2[selectedIndex].bzu > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString674(), Resources.StringTable.GetString694(), Resources.StringTable.GetString692() };
+                    else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString674(), Resources.StringTable.GetString694(), Resources.StringTable.GetString690() };
+                }
+                else if (currentState == BrushState.Step4 && focusedIndex > -1)
+                {
+                    Building building = landmarks[focusedIndex];
+                    if (building.a > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString674() };
+                    else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString690(), Resources.StringTable.GetString674() };
+                }
+                else if (currentState == BrushState.Step9 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
+                else if (currentState == BrushState.Step16)
+                {
+                    if (selectedIndex == -1) actions = new string[] { Resources.StringTable.GetString672() };
+                    else actions = new string[] { Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
+                }
+            }
+            else if (currentMode == EditMode.LoadLinks)
+            {
+                if (currentSort == Option.a && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString690(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
+            }
+            if (currentMode == EditMode.Reload)
+            {
+                if (currentPhase == ChunkState.Stage0) actions = new string[] { Resources.StringTable.GetString676(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString730(), Resources.StringTable.GetString728(), Resources.StringTable.GetString674() };
+                else if (currentPhase == ChunkState.Stage13) actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString730(), Resources.StringTable.GetString706() };
+                else if (currentPhase == ChunkState.Stage1 && selectedIndex > -1)
+                {
+                    if (focusedIndex == arrowGroups[selectedIndex].ccx.Count() - 1 || focusedIndex == 0) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString684(), Resources.StringTable.GetString676(), Resources.StringTable.GetString674(), Resources.StringTable.GetString690(), Resources.StringTable.GetString686() };
+                    else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString684(), Resources.StringTable.GetString676(), Resources.StringTable.GetString674(), Resources.StringTable.GetString692(), Resources.StringTable.GetString686() };
+                }
+                else if (currentPhase == ChunkState.Stage2) actions = new string[] { Resources.StringTable.GetString682(), Resources.StringTable.GetString678() };
+                else if (currentPhase == ChunkState.Stage3) actions = new string[] { Resources.StringTable.GetString682(), Resources.StringTable.GetString680() };
+                else if (currentPhase == ChunkState.Stage7)
+                {
+                    if (focusedIndex == 0) actions = new string[] { Resources.StringTable.GetString688(), Resources.StringTable.GetString726(), Resources.StringTable.GetString686() };
+                    else if (focusedIndex == arrowGroups[selectedIndex].ccx.Count() - 1) actions = new string[] { Resources.StringTable.GetString726()};
+                    else actions = new string[] { Resources.StringTable.GetString688(), Resources.StringTable.GetString726(), Resources.StringTable.GetString686() };
+                }
+                else if (currentPhase == ChunkState.Stage10) actions = new string[] { Resources.StringTable.GetString682(), Resources.StringTable.GetString684() };
+            }
+            else if (currentMode == EditMode.Bounds)
+            {
+                if (currentStep == BrushMode.g && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString706(), Resources.StringTable.GetString674() };
+                else if (currentStep == BrushMode.a) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString708(), Resources.StringTable.GetString706() };
+                else if (currentStep == BrushMode.Modified)
+                {
+                    if (cells[selectedIndex].cdm) actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString708(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706(), Resources.StringTable.GetString712() };
+                    else actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString710(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
+                }
+                else if (currentStep == BrushMode.C)
+                {
+                    if (cells[selectedIndex].cdg == 2.5f) actions = new string[] { Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].cdg == 5) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].cdg == 10) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].cdg == 50) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].cdg == 100) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString706() };
+                }
+                else if (currentStep == BrushMode.c) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString714(), Resources.StringTable.GetString716(), Resources.StringTable.GetString718(), Resources.StringTable.GetString720(), Resources.StringTable.GetString732(), Resources.StringTable.GetString706() };
+                else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
+                else if (currentStep == BrushMode.i) actions = new string[] { Resources.StringTable.GetString682() };
+            }
+            else if (currentMode == EditMode.b)
+            {
+                if (currentView == HighlightMode.A) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
+            }
+            else if (currentMode == EditMode.F)
+            {
+                if (currentTheme == ChunkToggle.Toggle0)
+                {
+                    if (focusedIndex > -1) actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674(), Resources.StringTable.GetString738() };
+                    else actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString738() };
+                }
+                else if (currentTheme == ChunkToggle.Toggle1)
+                {
+                    if (selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString674(), Resources.StringTable.GetString736() };
+                    else actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString736() };
+                }
+            }
+            if (actions[0] != Resources.StringTable.Text48())
+            {
+                for (ushort count = (ushort)actions.Count(), index = 0; index < count; index++)
+                {
+                    float scale = 0.2f * (5 - alpha);
+                    Vector2 position = selectionOffset;
+                    if (count < 5)
+                    {
+                        if (index == 0) position.X -= 50 * scale;
+                        else if (count == 2 && index == 1 || index == 2) position.X += 50 * scale;
+                        else if (count > 2 && index == 1) position.Y -= 50 * scale;
+                        else if (index == 3) position.Y += 50 * scale;
+                    }
+                    else if (count == 5)
+                    {
+                        if (index == 0) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 36, 60 * scale);
+                        else if (index == 1) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 108, 60 * scale);
+                        else if (index == 2) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 180, 60 * scale);
+                        else if (index == 3) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 252, 60 * scale);
+                        else if (index == 4) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 324, 60 * scale);
+                    }
+                    else if (count == 6)
+                    {
+                        if (index == 0) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 30, 70 * scale);
+                        else if (index == 1) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 90, 70 * scale);
+                        else if (index == 2) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 150, 70 * scale);
+                        else if (index == 3) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 210, 70 * scale);
+                        else if (index == 4) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 270, 70 * scale);
+                        else if (index == 5) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 330, 70 * scale);
+                    }
+                    else if (count == 7)
+                    {
+                        if (index == 0) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 51.42f, 70 * scale);
+                        else if (index == 1) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 102.84f, 70 * scale);
+                        else if (index == 2) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 154.26f, 70 * scale);
+                        else if (index == 3) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 205.68f, 70 * scale);
+                        else if (index == 4) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 257.1f, 70 * scale);
+                        else if (index == 5) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 308.52f, 70 * scale);
+                        else if (index == 6) position = Simulation2.GeometryUtil.MoveAlongHeading2D(selectionOffset, 0, 70 * scale);
+                    }
+                    if (anchor.X - 30 < position.X && anchor.X + 30 > position.X && anchor.Y - 30 < position.Y && anchor.Y + 30 > position.Y)
+                    {
+                        lastSlot = 20;
+                        scale += 0.1f;
+                        hovered = true;
+                        if (mouseState.LeftButton == ButtonState.Pressed && previousMouseState.LeftButton == ButtonState.Released && scale > 0.7f) HandleCommand(actions[index], -1, Resources.StringTable.Text48());
+                    }
+                    spriteBatch.Draw(textures2[actions[index]], position, null, colors[6], 0, panelSize, scale - 0.2f, SpriteEffects.None, 0);
+                }
+            }
+        }
+        private void ClampPanelPosition(bool clamp)
+        {
+            if (clamp && anchor.Y > 50)
+            {
+                Vector2 position = anchor;
+                ushort margin = 120;
+                if (position.X < margin) position.X = margin;
+                if (position.X > screenWidth - margin) position.X = screenWidth - margin;
+                if (position.Y < margin) position.Y = margin;
+                if (position.Y > screenHeight - margin) position.Y = screenHeight - margin;
+                selectionOffset = position;
+                alpha = 5;
+            }
+            else selectionOffset = Vector2.Zero;
+        }
+        private float HandleHoverAction(Vector2 position, ushort radius, float scale, string command, int value, string argument = "")
+        {
+            if (anchor.X - radius < position.X && anchor.X + radius > position.X && anchor.Y - radius < position.Y && anchor.Y + radius > position.Y)
+            {
+                lastSlot = 20;
+                scale += 0.1f;
+                hovered = true;
+                if (mouseState.LeftButton == ButtonState.Pressed && previousMouseState.LeftButton == ButtonState.Released && scale > 0.7f)
+                {
+                    HandleCommand(command, value, argument);
+                }
+            }
+            return scale;
+        }
+        private int FindIndexByKey(int key)
+        {
+            for (int index = 0; index < railNodes.Count; index++) if (railNodes[index].A == key) return index;
+            return -1;
+        }
+        /// <summary>
+        /// upravi souradnici Y vektoru o zadanou hodnotu
+        /// </summary>
+        public Vector3 OffsetHeight(Vector3 vector, float offset, ushort mode = 0)
+        {
+            if (mode == 0) vector.Y += offset;
+            else if (mode == 1) vector.Y += offset + 216.48f;
+            return vector;
+        }
+        private void DrawModelPart(ushort itemIndex, string textureName, Matrix world)
+        {
+            meshBuilder.A(items[itemIndex].A, items[itemIndex].bwx, textures2[textureName], world);
+        }
+        private void DrawQuad(Vector3 corner1, Vector3 corner2, Vector3 corner3, Vector3 corner4, string textureName)
+        {
+            vertices[0].Position = corner1;
+            vertices[1].Position = corner2;
+            vertices[2].Position = corner3;
+            vertices[3].Position = corner4;
+            vertices[0].Position.Y += 6;
+            vertices[1].Position.Y += 6;
+            vertices[2].Position.Y += 6;
+            vertices[3].Position.Y += 6;
+            meshBuilder.A(vertices, indices, textures2[textureName], Matrix.Identity);
+        }
+        /// <summary>
+        /// zarizuje vzdalenost kamery
+        /// </summary>
+        private ushort HandleScrollInput(KeyboardState previousKeyboard, ushort upperLimit, ushort lowerLimit = 0)
+        {
+            if (pendingIndex > upperLimit) pendingIndex = 0;
+            if (pendingIndex < lowerLimit) pendingIndex = lowerLimit;
+            scene.arh.rolovatVzdalenostKamery = false;
+            if (previousMouseState.ScrollWheelValue - mouseState.ScrollWheelValue < 0 && pendingIndex > 0)
+            {
+                pendingIndex--;
+                return 1;
+            }
+            else if (previousMouseState.ScrollWheelValue - mouseState.ScrollWheelValue > 0 && pendingIndex < upperLimit)
+            {
+                pendingIndex++;
+                return 2;
+            }
+            else if (IsMouseButtonPressed(1) || (previousKeyboard.IsKeyUp(Keys.Enter) && keyboard.IsKeyDown(Keys.Enter)))
+            {
+                scene.arh.rolovatVzdalenostKamery = true;
+                return 3;
+            }
+            return 0;
+        }
+        private void DrawTooltipBox(string text, string hints)
+        {
+            string[] hintLines = hints.Split('/');
+            if (text == Resources.StringTable.Text48())
+            {
+                for (ushort line = 0; line < hintLines.Count(); line++)
+                {
+                    if (line > 0) text += Resources.StringTable.Text138();
+                    text += pendingIndex == line ? Resources.StringTable.nq() : Resources.StringTable.Text48();
+                }
+            }
+            string[] textLines = text.Split('/');
+            float height = 10 + textLines.Count() * 20;
+            float width = 0;
+            float hintWidth = 0;
+            for (ushort line = 0; line < textLines.Count(); line++)
+            {
+                float textLineWidth = hudFont.MeasureString(textLines[line]).X;
+                float hintLineWidth = hudFont.MeasureString(hintLines[line]).X;
+                if (textLineWidth > width) width = textLineWidth;
+                if (hintLineWidth > hintWidth) hintWidth = hintLineWidth;
+            }
+            width = width + hintWidth + 30;
+            spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], new Vector2(anchor.X + 100, anchor.Y), new Microsoft.Xna.Framework.Rectangle(0, 0, (int)width * 1, (int)height), colors[10]);
+            for (ushort line = 0; line < textLines.Count(); line++)
+            {
+                DrawText(textLines[line], anchor.X + 105, anchor.Y + 5 + line * 20, hudFont, 11);
+                DrawText(hintLines[line], anchor.X + 95 + width - hudFont.MeasureString(hintLines[line]).X, anchor.Y + 5 + line * 20, hudFont);
+            }
+        }
+        /// <summary>  
+        /// vykresli text  
+        /// </summary>  
+        private void DrawText(string text, float x, float y, SpriteFont font, ushort colorIndex = 2)
+        {
+            spriteBatch.DrawString(font, text, new Vector2(x, y), colors[colorIndex]);
+        }
+        /// <summary>Vrati pocet prvku s danym ID. aa = ID, ab = hledany typ</summary>
+        public ushort CountItemsOfKind(ushort id, ushort kind)
+        {
+            ushort count = 0;
+            if (kind == 0)
+            {
+                for (int index = 0; index < portals.Count(); index++)
+                {
+                    if (portals[index].A == id) count++;
+                }
+            }
+            else if (kind == 1)
+            {
+                for (int index = 0; index < waypoints.Count(); index++)
+                {
+                    if (waypoints[index].A == id) count++;
+                }
+            }
+            else if (kind == 2)
+            {
+                for (int index = 0; index < doors.Count(); index++)
+                {
+                    if (doors[index].a == id) count++;
+                }
+            }
+            else if (kind == 3)
+            {
+                for (int index = 0; index < brushSettings.Count(); index++)
+                {
+                    if (brushSettings[index].cdr == id) count++;
+                }
+            }
+            return count;
+        }
+        /// <summary>Vrati nazev v ramci editoru. aa = hodnota, ab = typ prvku</summary>
+        public string GetLabel(ushort value, ushort kind)
+        {
+            if (kind == 0) return indexToText[value];
+            else if (kind == 1) return labels[value];
+            else if (kind == 2) return names[value];
+            return Resources.StringTable.Text48();
+        }
+        /// <summary>
+        /// nacte model prvku
+        /// </summary>
+        public void ApplyModelSelection(bool keepCurrent = false)
+        {
+            if (!keepCurrent)
+            {
+                if (currentLineIndex < 0) currentLineIndex = 0;
+                ContentRef entry = portals[currentLineIndex];
+                if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
+                else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
+                logLimit = entry.A;
+                fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
+                fieldValues[3] = Resources.StringTable.ns() + entry.a + Resources.StringTable.mx() + entry.bzr;
+            }
+            else
+            {
+                bool found = false;
+                for (int index = 0; index < portals.Count(); index++)
+                {
+                    ContentRef entry = portals[index];
+                    if (entry.A == logLimit)
+                    {
+                        logLimit = entry.A;
+                        currentLineIndex = index;
+                        if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
+                        else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
+                        fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
+                        fieldValues[3] = Resources.StringTable.ns() + entry.a + Resources.StringTable.mx() + entry.bzr;
+                        found = true;
+                        break;
+                    }
+                }
+                if (!found)
+                {
+                    activeIndex = -600;
+                    currentLineIndex = 0;
+                    ApplyModelSelection(false);
+                }
+            }
+        }
+        /// <summary>
+        /// dle textu v poli nacte model prvku
+        /// </summary>
+        public void ApplyPropSelection(bool keepCurrent = false)
+        {
+            if (!keepCurrent)
+            {
+                SoundRef entry = waypoints[channelIndex];
+                string[] parts = entry.bzt.Split('_');
+                if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
+                else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
+                channelStep = entry.A;
+                fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
+                fieldValues[3] = Resources.StringTable.nT() + entry.bzt;
+            }
+            else
+            {
+                bool found = false;
+                for (int index = 0; index < waypoints.Count(); index++)
+                {
+                    SoundRef entry = waypoints[index];
+                    if (entry.A == channelStep)
+                    {
+                        channelStep = entry.A;
+                        channelIndex = index;
+                        string[] parts = entry.bzt.Split('_');
+                        if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
+                        else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
+                        fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
+                        fieldValues[3] = Resources.StringTable.nT() + entry.bzt;
+                        found = true;
+                    }
+                }
+                if (!found)
+                {
+                    activeIndex = -600;
+                    channelIndex = 0;
+                    ApplyPropSelection(false);
+                }
+            }
+        }
+        public void BuildInfoText()
+        {
+            Vector2 panelPosition = RemoveWidget(11);
+            string text = Resources.StringTable.Text48();
+            int rowOffset = 57;
+            if (isHighlighted)
+            {
+                Crossing crossing = cameras[channelTarget];
+                text += Resources.StringTable.nt();
+                text += Resources.StringTable.nU() + crossing.byl + Resources.StringTable.nu();
+                text += Resources.StringTable.nV();
+                text += Resources.StringTable.nU() + (crossing.byk == 0 ? Resources.StringTable.nW() : Resources.StringTable.nv()) + Resources.StringTable.nw();
+                text += Resources.StringTable.nX();
+                text += Resources.StringTable.nx();
+                text += Resources.StringTable.nY() + crossing.A + Resources.StringTable.ny();
+                text += Resources.StringTable.nZ();
+                text += Resources.StringTable.nz() + crossing.B + Resources.StringTable.OA();
+                text += Resources.StringTable.Oa();
+                text += Resources.StringTable.OB() + crossing.b + Resources.StringTable.Ob();
+                text += Resources.StringTable.OC();
+                text += Resources.StringTable.nU() + crossing.bym + Resources.StringTable.Oc();
+                text += Resources.StringTable.OD();
+                text += Resources.StringTable.Od();
+                text += Resources.StringTable.OE();
+                text += Resources.StringTable.nU() + crossing.byn + Resources.StringTable.Oe();
+                text += Resources.StringTable.OF();
+                text += Resources.StringTable.Of();
+                text += Resources.StringTable.OG();
+                text += Resources.StringTable.nU() + (crossing.bys ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.Oh();
+                text += Resources.StringTable.OI();
+                text += Resources.StringTable.Oi();
+                text += Resources.StringTable.OJ();
+                text += Resources.StringTable.nU() + crossing.byo.Y + Resources.StringTable.Oj();
+                text += Resources.StringTable.OK();
+                text += Resources.StringTable.Ok();
+                text += Resources.StringTable.OL();
+                text += Resources.StringTable.Ol();
+                if (crossing.byk == 2)
+                {
+                    text += Resources.StringTable.OM();
+                    text += Resources.StringTable.Om();
+                    text += Resources.StringTable.ON() + crossing.byo.X + Resources.StringTable.On();
+                }
+                if (!System.IO.File.Exists(contentLocation.dmn + Resources.StringTable.OO() + crossing.B + Resources.StringTable.Text87())) text += Resources.StringTable.Oo();
+            }
+            else
+            {
+                text += Resources.StringTable.OP();
+                text += Resources.StringTable.Op();
+                text += Resources.StringTable.OQ();
+                text += Resources.StringTable.Oq();
+                text += Resources.StringTable.OR();
+                text += Resources.StringTable.Or();
+                text += Resources.StringTable.OS();
+                text += Resources.StringTable.Os();
+                text += Resources.StringTable.OT();
+                text += Resources.StringTable.Ot();
+                text += Resources.StringTable.OU();
+                text += Resources.StringTable.Ou() + footerText + Resources.StringTable.OV();
+                int shown = 0;
+                int buttonId = buttons.Count + 1500;
+                for (int index = 0; index < cameras.Count(); index++)
+                {
+                    if (shown < 20)
+                    {
+                        Crossing entry = cameras[index];
+                        if (entry.A.Contains(footerText) && footerText != Resources.StringTable.Text48() || footerText == Resources.StringTable.Text48())
+                        {
+                            text += Resources.StringTable.nU() + entry.byl + Resources.StringTable.Ov() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.A + Resources.StringTable.OW() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.b + Resources.StringTable.Ow() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.byn + Resources.StringTable.OX() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.bym + Resources.StringTable.Ox() + rowOffset;
+                            text += Resources.StringTable.nU() + (entry.bys ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.OY() + rowOffset;
+                            text += Resources.StringTable.Oy() + buttonId + Resources.StringTable.OZ() + index + Resources.StringTable.Oz() + rowOffset + Resources.StringTable.oA();
+                            text += Resources.StringTable.Oy() + buttonId + 1 + Resources.StringTable.oa() + index + Resources.StringTable.oB() + rowOffset + Resources.StringTable.oA();
+                            text += Resources.StringTable.Oy() + buttonId + 2 + Resources.StringTable.ob() + index + Resources.StringTable.oC() + rowOffset + Resources.StringTable.oA();
+                            rowOffset += 27;
+                            buttonId += 3;
+                            shown++;
+                        }
+                    }
+                }
+                if (shown == 0) text += Resources.StringTable.oc();
+            }
+            AddWidget(570, 600, Resources.StringTable.LookupString1214(), true, text, (int)panelPosition.X, (int)panelPosition.Y, 11);
+        }
+        public string StripDiacritics(string text)
+        {
+            char[] accented = { 'ě', 'š', 'č', 'ř', 'ž', 'ý', 'á', 'í', 'é', 'ů', 'ů' };
+            char[] plain = { 'e', 's', 'c', 'r', 'z', 'y', 'a', 'i', 'e', 'u', 'u' };
+            for (ushort index = 0; index < plain.Count(); index++) text = text.Replace(accented[index], plain[index]);
+            return text;
+        }
+        private void AddTextEntry(string text)
+        {
+            Label entry = new Label
+            {
+                A = 20,
+                cbd = text
+            };
+            pickups.Add(entry);
+        }
+        private void PlaceConnectedNode(int entryIndex)
+        {
+            ItemEntry entry = enemies[entryIndex];
+            AddTextEntry(Resources.StringTable.oD() + entry.A + Resources.StringTable.NZ());
+            Anchor baseAnchor = anchors2[minIndex];
+            float bearing = Simulation2.GeometryUtil.ComputeBearing(baseAnchor.bzw, cameraPosition2);
+            bearing = GetAngleDifference(baseAnchor.b.Y, bearing, false);
+            float firstHeading = bearing > 0 ? baseAnchor.b.Y - entry.cbg : baseAnchor.b.Y + entry.cbg;
+            float secondHeading = bearing > 0 ? baseAnchor.b.Y - entry.cbg * 2 : baseAnchor.b.Y + entry.cbg * 2;
+            if (entry.cbf)
+            {
+                if (maxIndex > -1)
+                {
+                    int removedIndex = stepLimit;
+                    stepLimit = stepIndex;
+                    stepIndex = maxIndex;
+                    anchors2.RemoveAt(removedIndex);
+                    maxIndex = -1;
+                    Anchor last = anchors2[stepLimit];
+                    last.bzu = -1;
+                    anchors2[stepLimit] = last;
+                }
+                Anchor current = anchors2[stepIndex];
+                current.bzw = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.bzw, firstHeading, entry.cbh);
+                current.b.Y = secondHeading;
+                anchors2[stepIndex] = current;
+                RefreshNode(stepIndex, true);
+            }
+            else
+            {
+                if (maxIndex == -1)
+                {
+                    int newId = AddNode(cameraPosition2, brushScale, 1);
+                    maxIndex = stepIndex;
+                    stepIndex = stepLimit;
+                    stepLimit = anchors2.Count() - 1;
+                    Anchor linked = anchors2[stepIndex];
+                    linked.bzu = newId;
+                    anchors2[stepIndex] = linked;
+                }
+                Anchor middle = anchors2[maxIndex];
+                Anchor current = anchors2[stepIndex];
+                middle.bzw = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.bzw, firstHeading, entry.cbh);
+                middle.b.Y = secondHeading;
+                anchors2[maxIndex] = middle;
+                current.bzw = Simulation2.GeometryUtil.MoveAlongHeading(middle.bzw, middle.b.Y, entry.B);
+                current.b.Y = middle.b.Y;
+                anchors2[stepIndex] = current;
+                RefreshNode(maxIndex, true);
+            }
+        }
+        private void MoveNodeTo(int fromIndex, int toIndex, bool followCamera)
+        {
+            Anchor next = anchors2[toIndex];
+            Anchor current = anchors2[fromIndex];
+            if (followCamera) next.bzw = cameraPosition2;
+            float bearing = Simulation2.GeometryUtil.ComputeBearing(current.bzw, next.bzw);
+            brushScale.Y = GetAngleDifference(current.b.Y, bearing, false) * -2 + current.b.Y;
+            next.b = brushScale;
+            current.bzv = MeasureCurveLength(current.bzw, current.b.Y, next.bzw, brushScale.Y, borderWidth);
+            if (bearing > 2 || bearing < -2) spinAngle = MeasureTurnDistance(current.bzw, current.b.Y, next.bzw, next.b.Y);
+            anchors2[toIndex] = next;
+            anchors2[fromIndex] = current;
+            RefreshNode(fromIndex, false);
+            if (minIndex > -1 && !isFinished)
+            {
+                Anchor first = anchors2[minIndex];
+                float distance = MeasureTurnDistance(first.bzw, first.b.Y, next.bzw, next.b.Y);
+                ItemEntry currentEntry = enemies[roundNumber];
+                if (distance >= currentEntry.cbe && distance < currentEntry.a && currentEntry.cbf == isReady) { }
+                else
+                {
+                    for (int index = 0; index < enemies.Count(); index++)
+                    {
+                        ItemEntry entry = enemies[index];
+                        if (distance >= entry.cbe && distance < entry.a && entry.cbf == isReady)
+                        {
+                            roundNumber = index;
+                            PlaceConnectedNode(index);
+                            break;
+                        }
+                    }
+                }
+            }
+        }
+        private int FindNodeIndex2(int id)
+        {
+            for (int index = 0; index < anchors2.Count(); index++)
+            {
+                Anchor entry = anchors2[index];
+                if (entry.A == id) return index;
+            }
+            return 0;
+        }
+        private void ResetSelectionSlots()
+        {
+            channelVolumes[0] = -1;
+            channelVolumes[1] = -1;
+        }
+        /// <summary>
+        /// kontroluje stisk zadaneho tlacitka
+        /// </summary>
+        /// <param name="button">Tlačítko: 0 = L, 1 = M, 2 = R</param>
+        /// <param name="held">true = drzeni, false = nove stisknuti</param>
+        public bool IsMouseButtonPressed(ushort button, bool held = false)
+        {
+            if (lastSlot == 0)
+            {
+                if (button == 0)
+                {
+                    if (held && mouseState.LeftButton == ButtonState.Pressed) lastSlot = 1;
+                    else if (lastMouseState.LeftButton == ButtonState.Released && mouseState.LeftButton == ButtonState.Pressed) lastSlot = 20;
+                }
+                else if (button == 1)
+                {
+                    if (held && mouseState.MiddleButton == ButtonState.Pressed) lastSlot = 1;
+                    else if (lastMouseState.MiddleButton == ButtonState.Released && mouseState.MiddleButton == ButtonState.Pressed) lastSlot = 20;
+                }
+                else if (button == 2)
+                {
+                    if (held && mouseState.RightButton == ButtonState.Pressed) lastSlot = 1;
+                    else if (lastMouseState.RightButton == ButtonState.Released && mouseState.RightButton == ButtonState.Pressed) lastSlot = 20;
+                }
+                if (lastSlot > 0) return true;
+            }
+            return false;
+        }
+        public void UpdateCameraTarget()
+        {
+            float[] samples = CreateHeightSamples(scene.arh.editor_poziceKurzoru, 0);
+            target = new Vector3(samples[2], samples[3], samples[4]);
+            Vector3 position = ComputeNodePosition((ushort)samples[0], samples[1] + 0.005f);
+            speed = Simulation2.GeometryUtil.ComputeBearing(target, position);
+        }
+    }
+}

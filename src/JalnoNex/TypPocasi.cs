@@ -1,0 +1,14 @@
+namespace JalnoNex {
+  public enum TypPocasi {
+    Jasno,
+    Oblacno,
+    Zatazeno,
+    MirnaMlha,
+    HustaMlha,
+    MirnyDest,
+    HustyDest,
+    Bourka,
+    Snezeni,
+    SnehovaVanice
+  }
+}

@@ -1,0 +1,1127 @@
+using System;
+using System.IO;
+using System.Linq;
+using els;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Resources;
+using Scenery;
+using Simulation2;
+
+namespace Simulation
+{
+    internal partial class DrivingScreen2 : IGameScreen
+    {
+        public void LoadLevel(string music, string effect, string[] placement, string levelFolder, float[] parameters, string icon, string reserved, string statValues, string lapValues, string expectedSizeKb, short hour)
+        {
+            this.audioManager = new VehicleSoundPlayer(Session.dnv, Session.dnw, Session.dkx, Session.dkw);
+            this.carName = StringTable.Text48();
+            this.checkpoints = new ModelInstance[50];
+            for (ushort index = 0; index < Enumerable.Count<ModelInstance>(this.checkpoints); index += 1)
+            {
+                this.checkpoints[(int)index] = default(ModelInstance);
+            }
+            this.indices = new ushort[0];
+            this.models = new Microsoft.Xna.Framework.Graphics.Model[0];
+            this.modelOffsets = new Matrix[0];
+            string block = StringTable.Text48();
+            this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
+            Hud.dve = hour;
+            Hud.dvv = GeometryUtil.AdjustByRange((float)DateFormatter.cas.Hour, (float)hour);
+            this.interaction.A(1);
+            this.sceneLoader.A();
+            string[] lapParts = lapValues.Split(new char[]
+            {
+                '_'
+            });
+            this.lapTimes = new int[Enumerable.Count<string>(lapParts)];
+            for (int i = 0; i < Enumerable.Count<string>(lapParts); i++)
+            {
+                this.lapTimes[i] = Convert.ToInt16(lapParts[i]);
+            }
+            this.basicEffect = new BasicEffect(this.graphicsManager.GraphicsDevice)
+            {
+                VertexColorEnabled = true
+            };
+            this.clearColor = new Microsoft.Xna.Framework.Color(45, 45, 45);
+            this.iconName = icon;
+            this.musicName = music;
+            this.effectName = effect;
+            this.lastCheckpoint = Session.b(this.musicName, this.effectName);
+            this.cabPosition.X = Convert.ToInt32(placement[0]);
+            this.cabPosition.Z = Convert.ToInt32(placement[2]);
+            this.cabRotation.Y = Convert.ToInt16(placement[1]);
+            if (Enumerable.Count<string>(placement) == 4)
+            {
+                this.couplerOffset.Y = (float)Convert.ToInt16(placement[3]);
+                this.ambientLevel = this.couplerOffset.Y;
+                this.panPosition = this.couplerOffset.Y * -0.8f;
+                this.diffuseLevel = this.panPosition;
+            }
+            float[] referenceDepths = new float[2];
+            this.defaultFolder = StringTable.GetString603() + levelFolder;
+            this.boundingVolume = new BoundingSphere(this.cabPosition, 50f);
+            this.nearPlane = parameters[1];
+            this.alphaValue = parameters[3];
+            this.gearIndex = (int)parameters[4];
+            this.difficulty = (int)parameters[5];
+            this.brakeLevel = (int)parameters[6];
+            string[] stats = statValues.Split(new char[]
+            {
+                '|'
+            });
+            for (ushort index = 0; index < Enumerable.Count<string>(stats); index += 1)
+            {
+                if (Enumerable.Contains<char>(stats[(int)index], 'E'))
+                {
+                    stats[(int)index] = StringTable.Text404();
+                }
+            }
+            this.dayCounter = Convert.ToInt16(stats[0]);
+            this.coolantLevel = Convert.ToSingle(stats[1]);
+            this.brakeForce = Convert.ToSingle(stats[2]);
+            this.airPressure = Convert.ToSingle(stats[3]);
+            this.fuelLevel2 = Convert.ToSingle(stats[4]);
+            this.moodLevel = Convert.ToSingle(stats[5]);
+            this.cameraDistance = Convert.ToSingle(stats[6]);
+            this.boilerHeat = Convert.ToSingle(stats[7]);
+            this.boilerPressure = Convert.ToSingle(stats[8]);
+            this.headingAngle = Convert.ToSingle(stats[9]);
+            this.hitCount = Convert.ToInt16(stats[10]);
+            this.frameCounter = Convert.ToInt16(stats[11]);
+            Session.A(1);
+            this.isEndOfRace = false;
+            string line = StringTable.Text48();
+            bool keepActivationRange = false;
+            Stream stream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text239());
+            StreamReader reader = new StreamReader(stream);
+            int depth = 0;
+            string[] parts;
+            while (reader.Peek() > -1)
+            {
+                line = reader.ReadLine();
+                parts = line.Split(new char[]
+                {
+                    ' '
+                });
+
+                if (line.Trim() != StringTable.Text100())
+                {
+                    parts[1] = parts[1].Replace(StringTable.Text141(), StringTable.Text48());
+                    parts[1] = parts[1].Replace(StringTable.Text142(), StringTable.Text48());
+                    if (parts[1] == StringTable.UG())
+                    {
+                        if (depth > 0)
+                        {
+                            block = block + StringTable.Ri() + line.Trim();
+                        }
+                        else
+                        {
+                            block = parts[0];
+                        }
+                        depth++;
+                    }
+                    else
+                    {
+                        block = block + StringTable.Ri() + line.Trim();
+                    }
+                }
+                else
+                {
+                    if (depth > 1)
+                    {
+                        depth--;
+                        block = block + StringTable.Ri() + line.Trim();
+                    }
+                    else
+                    {
+                        this.LoadDefinition(block, this.defaultFolder);
+                        depth--;
+                        block = StringTable.Text48();
+                    }
+                }
+                if (depth == 0)
+                {
+                    string key = parts[0];
+                    if (key == StringTable.Ug())
+                    {
+                        this.isEndOfRace = true;
+                    }
+                    else if (key == StringTable.UH())
+                    {
+                        this.startFrame = Convert.ToInt16(parts[1]);
+                    }
+                    else if (key == StringTable.Uh())
+                    {
+                        this.carVelocity = new Vector3(GeometryUtil.ParseMetersToInches(parts[1]), 0f, 0f);
+                    }
+                    else if (key == StringTable.UI())
+                    {
+                        this.carPosition = new Vector3(0f, GeometryUtil.ParseMetersToInches(parts[1]), 0f);
+                    }
+                    else if (key == StringTable.Ui())
+                    {
+                        this.couplingAttached = (parts[1] != StringTable.Text404());
+                    }
+                    else if (key == StringTable.UJ())
+                    {
+                        this.raceStage = Convert.ToInt16(parts[1]);
+                    }
+                    else if (key == StringTable.Uj())
+                    {
+                        this.totalDistance = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.UK())
+                    {
+                        this.speedMultiplier = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.Uk())
+                    {
+                        this.accelerationRate = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.aGt())
+                    {
+                        this.finishedCount = Convert.ToInt16(parts[1]);
+                        Hud.dwa = this.finishedCount;
+                    }
+                    else if (key == StringTable.UL())
+                    {
+                        this.timeScale = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.Ul())
+                    {
+                        this.laneWidths[1] = GeometryUtil.ParseMetersToInches(parts[1]);
+                    }
+                    else if (key == StringTable.UM())
+                    {
+                        this.laneWidths[2] = GeometryUtil.ParseMetersToInches(parts[1]);
+                    }
+                    else if (key == StringTable.Um())
+                    {
+                        this.idleTicks = Convert.ToInt16(parts[1]);
+                    }
+                    else if (key == StringTable.aGU())
+                    {
+                        Hud.a(parts[1]);
+                    }
+                    else if (key == StringTable.UN())
+                    {
+                        this.isGameActive = (parts[1] == StringTable.Text94());
+                    }
+                    else if (key == StringTable.aJN())
+                    {
+                        this.hornReady = (parts[1] == StringTable.Text94());
+                        Hud.dwx = this.hornReady;
+                    }
+                    else if (key == StringTable.aJn())
+                    {
+                        this.isScoreShown = (parts[1] == StringTable.Text94());
+                        Hud.dwy = this.isScoreShown;
+                    }
+                    else if (key == StringTable.aJO())
+                    {
+                        this.sceneHeight = 100f / Convert.ToSingle(parts[1]) * 12f;
+                    }
+                    else if (key == StringTable.aGu())
+                    {
+                        this.isPaused = (parts[1] == StringTable.Text94());
+                        Hud.dwz = this.isPaused;
+                    }
+                    else if (key == StringTable.aGV())
+                    {
+                        this.carName = parts[1];
+                    }
+                    else if (key == StringTable.Un())
+                    {
+                        keepActivationRange = true;
+                    }
+                    else if (key == StringTable.aIS())
+                    {
+                        this.isIntro = (parts[1] != StringTable.Text404());
+                    }
+                    else if (key == StringTable.afA())
+                    {
+                        this.modelScale = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.afa())
+                    {
+                        this.modelScale2 = Convert.ToSingle(parts[1]);
+                    }
+                    else if (key == StringTable.aGv())
+                    {
+                        this.ignitionOn = (parts[1] == StringTable.Text94());
+                        Hud.dxb = this.ignitionOn;
+                    }
+                    else if (key == StringTable.aJo())
+                    {
+                        this.highlightMeshName = parts[1];
+                    }
+
+                    if (parts[0] == StringTable.aJP())
+                    {
+                        if (parts[1] == StringTable.aJp())
+                        {
+                            parts[1] = StringTable.aJQ();
+                        }
+                        this.volume = Convert.ToSingle(parts[1]);
+                    }
+                    if (parts[0] == StringTable.Text114())
+                    {
+                        Stream levelStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1] + StringTable.Text337());
+                        long sizeKb = levelStream.Length;
+                        sizeKb /= 1024L;
+                        long expectedKb = Convert.ToInt16(expectedSizeKb);
+                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || Session.dlr)
+                        {
+                            this.LoadModel(StringTable.aGW(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        }
+                        else
+                        {
+                            Session.aG();
+                        }
+                    }
+                    else if (parts[0] == StringTable.aGw())
+                    {
+                        this.LoadModel(StringTable.aGX(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.isStarted = true;
+                    }
+                    else if (parts[0] == StringTable.aGx())
+                    {
+                        this.LoadModel(StringTable.aGY(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                    }
+                    else if (parts[0] == StringTable.UP())
+                    {
+                        this.cabModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.cabVisible = true;
+                    }
+                    else if (parts[0] == StringTable.Up())
+                    {
+                        this.leftMirrorModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.isWinnerShown = true;
+                    }
+                    else if (parts[0] == StringTable.UQ())
+                    {
+                        this.rightMirrorModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.isWinnerShown = true;
+                    }
+                    else if (parts[0] == StringTable.Uq() || parts[0] == StringTable.aGy())
+                    {
+                        string[] markerParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        string markerPath = StringTable.Text139() + this.defaultFolder + StringTable.Text138() + markerParts[0];
+                        if (parts[0] == StringTable.aGy())
+                        {
+                            markerPath = StringTable.aGZ() + markerParts[0] + StringTable.aGz();
+                        }
+                        this.checkpoints[8] = new ModelInstance(this.contentManager, markerPath, true);
+                        float tilt = 23f;
+                        Vector3 markerPosition = GeometryUtil.ParseVector3Scaled(markerParts[1], markerParts[2], markerParts[3], true);
+                        markerPosition.Z *= -1f;
+                        if (Enumerable.Count<string>(markerParts) == 5)
+                        {
+                            tilt = Convert.ToSingle(markerParts[4]);
+                        }
+                        this.carTransform = Matrix.CreateRotationX(MathHelper.ToRadians(tilt)) * Matrix.CreateTranslation(markerPosition);
+                    }
+                    if (parts[0] == StringTable.UR())
+                    {
+                        this.checkpoints[0] = new ModelInstance(this.contentManager, StringTable.Ur() + parts[1] + StringTable.US(), true);
+                        this.checkpoints[1] = new ModelInstance(this.contentManager, StringTable.Ur() + parts[1] + StringTable.Us(), true);
+                    }
+                    if (parts[0] == StringTable.UT())
+                    {
+                        string[] moduleNames = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        int slot = 0;
+                        foreach (string moduleName in moduleNames)
+                        {
+                            this.checkpoints[slot] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + moduleName, true);
+                            slot++;
+                            if (slot > 1)
+                            {
+                                slot = 1;
+                            }
+                        }
+                        Session.A(1);
+                    }
+                    if (parts[0] == StringTable.Ut())
+                    {
+                        string[] timeParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.checkpointTimes[0] = (int)GeometryUtil.ParseMetersToInches(timeParts[0]);
+                        this.checkpointTimes[1] = (int)GeometryUtil.ParseMetersToInches(timeParts[1]);
+                        this.maxHealth = this.checkpointTimes[0] + this.checkpointTimes[1];
+                    }
+                    if (parts[0] == StringTable.UU())
+                    {
+                        string[] trackParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        string[] sideModels = trackParts[1].Split(new char[]
+                        {
+                            ':'
+                        });
+                        this.LoadModel(StringTable.agA(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + trackParts[2]);
+                        this.checkpoints[5] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + sideModels[0], true);
+                        this.checkpoints[6] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + sideModels[1], true);
+                        for (int k = 0; k < Enumerable.Count<int>(this.sectorTimes); k++)
+                        {
+                            this.sectorTimes[k] = this.random.Next(5, 7);
+                        }
+                        this.laneWidths[0] = GeometryUtil.ParseMetersToInches(trackParts[3]);
+                        this.laneWidths[1] = Convert.ToSingle(trackParts[4]);
+                        this.laneWidths[2] = GeometryUtil.ParseMetersToInches(trackParts[5]);
+                        this.laneWidths[3] = GeometryUtil.ParseMetersToInches(trackParts[6]);
+                        this.boneTransforms = new Matrix[(int)this.laneWidths[1] + 1];
+                        this.hasCenterMarker = false;
+                        if (Enumerable.Count<string>(trackParts) == 8)
+                        {
+                            this.hasCenterMarker = (trackParts[7] == StringTable.Text94());
+                        }
+                        if (this.hasCenterMarker)
+                        {
+                            this.wallHeights = new float[(int)(this.laneWidths[1] / 2f) + 1];
+                        }
+                        else
+                        {
+                            this.wallHeights = new float[(int)(this.laneWidths[1] + 1f)];
+                        }
+                        ushort wallIndex = 0;
+                        while ((int)wallIndex < Enumerable.Count<float>(this.wallHeights))
+                        {
+                            this.wallHeights[(int)wallIndex] = 0f;
+                            wallIndex += 1;
+                        }
+                    }
+                    if (parts[0] == StringTable.qg())
+                    {
+                        string[] rankParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.countdown = Enumerable.Count<string>(rankParts);
+                        this.ranking = new int[this.countdown];
+                        int rankIndex = 0;
+                        while (rankIndex < this.countdown)
+                        {
+                            this.ranking[rankIndex] = (int)GeometryUtil.ParseSpeedConverted(rankParts[rankIndex]);
+                            rankIndex++;
+                        }
+                        Session.A(1);
+                    }
+                    if (parts[0] == StringTable.UV())
+                    {
+                        string[] forceParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.downforce.Z = GeometryUtil.ParseMetersToInches(forceParts[0]) * -1f;
+                        this.downforce.Y = GeometryUtil.ParseMetersToInches(forceParts[1]);
+                        this.downforce.X = GeometryUtil.ParseMetersToInches(forceParts[2]) * -1f;
+                    }
+                    if (parts[0] == StringTable.Uv())
+                    {
+                        string[] motionParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.angularVelocity.Z = GeometryUtil.ParseMetersToInches(motionParts[0]) * -1f;
+                        this.angularVelocity.Y = GeometryUtil.ParseMetersToInches(motionParts[1]);
+                        this.angularVelocity.X = GeometryUtil.ParseMetersToInches(motionParts[2]) * -1f;
+                        if (Enumerable.Count<string>(motionParts) > 3)
+                        {
+                            this.contactNormal.Z = GeometryUtil.ParseMetersToInches(motionParts[3]) * -1f;
+                            this.contactNormal.Y = GeometryUtil.ParseMetersToInches(motionParts[4]);
+                            this.contactNormal.X = GeometryUtil.ParseMetersToInches(motionParts[5]);
+                        }
+                        else
+                        {
+                            this.contactNormal = this.angularVelocity;
+                            this.contactNormal.X *= -1f;
+                        }
+                    }
+                    else if (parts[0] == StringTable.UW())
+                    {
+                        string[] lightDefinitions = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.lightParts = new SceneState[Enumerable.Count<string>(lightDefinitions)];
+                        for (ushort lightIndex = 0; lightIndex < Enumerable.Count<string>(lightDefinitions); lightIndex += 1)
+                        {
+                            string[] lightFields = lightDefinitions[(int)lightIndex].Split(new char[]
+                            {
+                                ':'
+                            });
+                            SceneState light = new SceneState();
+                            light.Size = Vector3.Zero;
+                            light.SizeOffset = Vector3.Zero;
+                            light.Scale = Vector3.Zero;
+                            light.ThresholdScale = 0f;
+                            light.LaneIndex = Convert.ToUInt16(lightFields[0]);
+                            light.Origin = new Vector3(0f, 0f, Convert.ToSingle(lightFields[3]));
+                            light.OriginOffset = this.carVelocity;
+                            light.Heading = 0f;
+                            light.Elevation = 0f;
+                            light.Distance = 0f;
+                            light.Duration = 0f;
+                            light.IsBlocked = true;
+                            light.SegmentIndex = 1;
+                            if (light.LaneIndex == 1 || light.LaneIndex == 2)
+                            {
+                                light.SegmentIndex = 0;
+                            }
+                            this.lightParts[(int)lightIndex] = light;
+                            if (lightFields[0] == StringTable.Text94())
+                            {
+                                referenceDepths[0] = Convert.ToSingle(lightFields[3]);
+                            }
+                            else if (lightFields[0] == StringTable.GetString529())
+                            {
+                                referenceDepths[1] = Convert.ToSingle(lightFields[3]);
+                            }
+                        }
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.Uw())
+                    {
+                        string[] laneParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        this.junctionLanes[0] = Convert.ToInt16(laneParts[0]);
+                        this.junctionLanes[1] = Convert.ToInt16(laneParts[1]);
+                        Session.A(1);
+                    }
+                    else if (parts[0].IndexOf(StringTable.UX()) != -1 && parts[0] != StringTable.UX())
+                    {
+                        string[] propParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        if (parts.Length == 3)
+                        {
+                            this.gauges.Add(new AnimatedProp(this.contentManager, propParts, this.defaultFolder, true, Convert.ToInt16(parts[2])));
+                        }
+                        else
+                        {
+                            this.gauges.Add(new AnimatedProp(this.contentManager, propParts, this.defaultFolder, true, -1));
+                        }
+                    }
+                    else if (parts[0] == StringTable.aJq())
+                    {
+                        string[] labelParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        int gaugeIndex = (int)Convert.ToInt16(labelParts[0]);
+                        this.gauges[gaugeIndex].MainLabel = labelParts[1];
+                        this.gauges[gaugeIndex].SecondaryLabel = labelParts[2];
+                        this.gauges[gaugeIndex].TertiaryLabel = labelParts[3];
+                    }
+
+                    if (parts[0] == StringTable.aga())
+                    {
+                        this.PlaySound(StringTable.aIW(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agB())
+                    {
+                        this.PlaySound(StringTable.aIR(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agC())
+                    {
+                        this.PlaySound(StringTable.aIr(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agD())
+                    {
+                        this.PlaySound(StringTable.aIq(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJR())
+                    {
+                        this.PlaySound(StringTable.aJr(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJS())
+                    {
+                        this.PlaySound(StringTable.aJs(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agF())
+                    {
+                        this.PlaySound(StringTable.aiA(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agf() && this.isGameActive)
+                    {
+                        this.PlaySound(StringTable.aIw(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
+                    }
+                    else if (parts[0] == StringTable.agQ())
+                    {
+                        this.PlaySound(StringTable.aJT(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
+                        this.endingSoundPlayed = true;
+                    }
+                    else if (parts[0] == StringTable.aJt())
+                    {
+                        this.PlaySound(StringTable.aJU(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
+                        this.alternateEndingPlayed = true;
+                    }
+                    else if (parts[0] == StringTable.agG())
+                    {
+                        this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.engineSound = SoundEffect.FromStream(this.soundStream);
+                        this.brakeLoop = this.engineSound.CreateInstance();
+                        this.brakeLoop.Volume = 0f;
+                        this.brakeLoop.IsLooped = true;
+                    }
+                    else if (parts[0] == StringTable.aJu())
+                    {
+                        this.PlaySound(StringTable.aIu(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJV())
+                    {
+                        this.PlaySound(StringTable.aIV(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agg())
+                    {
+                        this.PlaySound(StringTable.aIT(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agH())
+                    {
+                        this.PlaySound(StringTable.aIt(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agh())
+                    {
+                        this.PlaySound(StringTable.aIZ(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agI())
+                    {
+                        this.PlaySound(StringTable.aIy(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agi())
+                    {
+                        this.PlaySound(StringTable.aIz(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agJ())
+                    {
+                        this.PlaySound(StringTable.ahS(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agj())
+                    {
+                        this.PlaySound(StringTable.agK(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agk())
+                    {
+                        this.PlaySound(StringTable.agL(), parts[1], StringTable.Text48(), 0.6f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agl())
+                    {
+                        this.PlaySound(StringTable.agM(), parts[1], StringTable.Text48(), 0.6f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agm())
+                    {
+                        this.PlaySound(StringTable.aIX(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                        parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
+                        this.PlaySound(StringTable.aIx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agn())
+                    {
+                        this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1]);
+                        this.engineSound = SoundEffect.FromStream(this.soundStream);
+                        this.soundInstances2.Add(StringTable.agO(), this.engineSound.CreateInstance());
+                        this.soundInstances2[StringTable.agO()].Volume = 0.7f;
+                        if (Enumerable.Count<string>(parts) == 3)
+                        {
+                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[2]);
+                            this.engineSound = SoundEffect.FromStream(this.soundStream);
+                            this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
+                            this.soundInstances2[StringTable.ago()].Volume = 0.7f;
+                        }
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agP())
+                    {
+                        this.PlaySound(StringTable.aIY(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agp())
+                    {
+                        this.PlaySound(StringTable.aIU(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agf())
+                    {
+                        this.PlaySound(StringTable.aIw(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
+                    }
+                    else if (parts[0] == StringTable.aJv())
+                    {
+                        this.PlaySound(StringTable.aIv(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
+                    }
+                    else if (parts[0] == StringTable.agq())
+                    {
+                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                        {
+                            this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
+                            this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                        }
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.agr())
+                    {
+                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                        {
+                            this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
+                            this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                        }
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.ags())
+                    {
+                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                        {
+                            this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
+                            this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                        }
+                        Session.A(1);
+                    }
+                    else if (parts[0] == StringTable.aJW())
+                    {
+                        this.PlaySound(StringTable.aJw(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJX())
+                    {
+                        this.PlaySound(StringTable.aJx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJY())
+                    {
+                        this.PlaySound(StringTable.Text179(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJy())
+                    {
+                        this.PlaySound(StringTable.aJZ(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.aJz())
+                    {
+                        this.PlaySound(StringTable.ajA(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+                    else if (parts[0] == StringTable.agt())
+                    {
+                        this.PlaySound(StringTable.agU(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
+                    }
+
+                    if (parts[0] == StringTable.agu())
+                    {
+                        string[] viewParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        string viewName = this.cameraRig.A(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                        if (viewName != StringTable.Text48())
+                        {
+                            Hud.A(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                        }
+                    }
+                    else if (parts[0] == StringTable.Uy())
+                    {
+                        string[] signParts = parts[1].Split(new char[]
+                        {
+                            '/'
+                        });
+                        if (signParts[0] == StringTable.UZ())
+                        {
+                            this.checkpoints[2] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.Uz(), true);
+                            this.markerTransform = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[1], signParts[2], signParts[3], true));
+                        }
+                        else if (signParts[0] == StringTable.uA())
+                        {
+                            this.checkpoints[2] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.ua(), true);
+                            this.markerTransform = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[1], signParts[2], signParts[3], true));
+                            this.checkpoints[3] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.uB(), true);
+                            this.cameraView = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[4], signParts[5], signParts[6], true));
+                        }
+                    }
+                }
+            }
+            if (this.gauges.Count > 0)
+            {
+                Hud.dur = this.gauges[0].VariantIndex;
+            }
+
+            if (this.actorController == null)
+            {
+                reader.DiscardBufferedData();
+                reader.BaseStream.Seek(0L, SeekOrigin.Begin);
+                this.actorController = new Signal2(this.context, this.contentManager, reader, this.defaultFolder, this.couplingAttached);
+            }
+            else reader.Close();
+
+            if (this.totalDistance > 0f)
+            {
+                Hud.dxa = true;
+                this.soundInstances2.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1f));
+            }
+            else
+            {
+                Hud.dxa = false;
+            }
+
+            if (this.carName != StringTable.Text48())
+            {
+                stream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text239());
+                reader = new StreamReader(stream);
+                depth = 0;
+                block = StringTable.Text48();
+                while (reader.Peek() > -1)
+                {
+                    line = reader.ReadLine();
+                    parts = line.Split(new char[]
+                    {
+                        ' '
+                    });
+                    if (line.Trim() != StringTable.Text100())
+                    {
+                        parts[1] = parts[1].Replace(StringTable.Text141(), StringTable.Text48());
+                        parts[1] = parts[1].Replace(StringTable.Text142(), StringTable.Text48());
+                        if (parts[1] == StringTable.UG())
+                        {
+                            if (parts[0] == StringTable.UN())
+                            {
+                                if (depth > 0)
+                                {
+                                    block = block + StringTable.Ri() + line.Trim();
+                                }
+                                else
+                                {
+                                    block = parts[0];
+                                }
+                            }
+                            depth++;
+                        }
+                        else
+                        {
+                            block = block + StringTable.Ri() + line.Trim();
+                        }
+                    }
+                    else
+                    {
+                        if (depth > 1)
+                        {
+                            depth--;
+                            block = block + StringTable.Ri() + line.Trim();
+                        }
+                        else
+                        {
+                            this.LoadDefinition(block, this.carName);
+                            depth--;
+                            block = StringTable.Text48();
+                        }
+                    }
+                    if (depth == 0)
+                    {
+                        if (parts[0] == StringTable.UN())
+                        {
+                            this.isGameActive = (parts[1] == StringTable.Text94());
+                        }
+                        if (parts[0] == StringTable.aga())
+                        {
+                            this.PlaySound(StringTable.aIW(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agB() && !this.soundInstances2.ContainsKey(StringTable.agb()))
+                        {
+                            this.PlaySound(StringTable.aIR(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agC() && !this.soundInstances2.ContainsKey(StringTable.agc()))
+                        {
+                            this.PlaySound(StringTable.aIr(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agD() && !this.soundInstances2.ContainsKey(StringTable.agd()))
+                        {
+                            this.PlaySound(StringTable.aIq(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJR() && !this.soundInstances2.ContainsKey(StringTable.age()))
+                        {
+                            this.PlaySound(StringTable.aJr(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJS() && !this.soundInstances2.ContainsKey(StringTable.aJs()))
+                        {
+                            this.PlaySound(StringTable.aJs(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agF())
+                        {
+                            this.PlaySound(StringTable.aiA(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agf() && this.isGameActive)
+                        {
+                            this.PlaySound(StringTable.aIw(), parts[1], this.carName, 0f, 0f, true, false);
+                        }
+                        else if (parts[0] == StringTable.agQ())
+                        {
+                            this.PlaySound(StringTable.aJT(), parts[1], this.carName, 0f, 0f, true, false);
+                            this.endingSoundPlayed = true;
+                        }
+                        else if (parts[0] == StringTable.aJt())
+                        {
+                            this.PlaySound(StringTable.aJU(), parts[1], this.carName, 0f, 0f, true, false);
+                            this.alternateEndingPlayed = true;
+                        }
+                        else if (parts[0] == StringTable.agG())
+                        {
+                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[1]);
+                            this.engineSound = SoundEffect.FromStream(this.soundStream);
+                            this.brakeLoop = this.engineSound.CreateInstance();
+                            this.brakeLoop.Volume = 0f;
+                            this.brakeLoop.IsLooped = true;
+                        }
+                        else if (parts[0] == StringTable.aJu())
+                        {
+                            this.PlaySound(StringTable.aIu(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJV())
+                        {
+                            this.PlaySound(StringTable.aIV(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agg())
+                        {
+                            this.PlaySound(StringTable.aIT(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agH())
+                        {
+                            this.PlaySound(StringTable.aIt(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agh())
+                        {
+                            this.PlaySound(StringTable.aIZ(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agI())
+                        {
+                            this.PlaySound(StringTable.aIy(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agi())
+                        {
+                            this.PlaySound(StringTable.aIz(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agJ())
+                        {
+                            this.PlaySound(StringTable.ahS(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agj())
+                        {
+                            this.PlaySound(StringTable.agK(), parts[1], this.carName, 1f, 0f, false, false);
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agk())
+                        {
+                            this.PlaySound(StringTable.agL(), parts[1], this.carName, 0.6f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agl())
+                        {
+                            this.PlaySound(StringTable.agM(), parts[1], this.carName, 0.6f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agm())
+                        {
+                            this.PlaySound(StringTable.aIX(), parts[1], this.carName, 1f, 0f, false, false);
+                            parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
+                            this.PlaySound(StringTable.aIx(), parts[1], this.carName, 1f, 0f, false, false);
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agn() && !this.soundInstances2.ContainsKey(StringTable.agO()))
+                        {
+                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[1]);
+                            this.engineSound = SoundEffect.FromStream(this.soundStream);
+                            this.soundInstances2.Add(StringTable.agO(), this.engineSound.CreateInstance());
+                            this.soundInstances2[StringTable.agO()].Volume = 0.7f;
+                            if (Enumerable.Count<string>(parts) == 3)
+                            {
+                                this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[2]);
+                                this.engineSound = SoundEffect.FromStream(this.soundStream);
+                                this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
+                                this.soundInstances2[StringTable.ago()].Volume = 0.7f;
+                            }
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agP())
+                        {
+                            this.PlaySound(StringTable.aIY(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agp())
+                        {
+                            this.PlaySound(StringTable.aIU(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agf())
+                        {
+                            this.PlaySound(StringTable.aIw(), parts[1], this.carName, 0f, 0f, true, false);
+                            this.endingSoundPlayed = true;
+                        }
+                        else if (parts[0] == StringTable.aJv())
+                        {
+                            this.PlaySound(StringTable.aIv(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
+                        }
+                        else if (parts[0] == StringTable.agq())
+                        {
+                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                            {
+                                if (this.gauges[gaugeIndex].TertiaryLabel == StringTable.Text48())
+                                {
+                                    this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
+                                    this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                                }
+                            }
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.agr())
+                        {
+                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                            {
+                                if (this.gauges[gaugeIndex].MainLabel == StringTable.Text48())
+                                {
+                                    this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
+                                    this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                                }
+                            }
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.ags())
+                        {
+                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                            {
+                                if (this.gauges[gaugeIndex].SecondaryLabel == StringTable.Text48())
+                                {
+                                    this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
+                                    this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
+                                }
+                            }
+                            Session.A(1);
+                        }
+                        else if (parts[0] == StringTable.aJW())
+                        {
+                            this.PlaySound(StringTable.aJw(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJX())
+                        {
+                            this.PlaySound(StringTable.aJx(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJY())
+                        {
+                            this.PlaySound(StringTable.Text179(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJy())
+                        {
+                            this.PlaySound(StringTable.aJZ(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.aJz())
+                        {
+                            this.PlaySound(StringTable.ajA(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                        else if (parts[0] == StringTable.agt())
+                        {
+                            this.PlaySound(StringTable.agU(), parts[1], this.carName, 1f, 0f, false, false);
+                        }
+                    }
+                }
+                reader.Close();
+            }
+            SceneState[] unorderedLights = this.lightParts;
+            this.lightParts = new SceneState[Enumerable.Count<SceneState>(unorderedLights)];
+            for (ushort target = 0; target < Enumerable.Count<SceneState>(unorderedLights); target += 1)
+            {
+                for (ushort source = 0; source < Enumerable.Count<SceneState>(unorderedLights); source += 1)
+                {
+                    if ((target == 0 && unorderedLights[(int)source].LaneIndex == 1) || (target == 1 && unorderedLights[(int)source].LaneIndex == 0) || (target == 2 && unorderedLights[(int)source].LaneIndex == 2) || (target == 2 && unorderedLights[(int)source].LaneIndex == 3))
+                    {
+                        this.lightParts[(int)target] = unorderedLights[(int)source];
+                    }
+                }
+            }
+            for (ushort lightIndex = 0; lightIndex < Enumerable.Count<SceneState>(this.lightParts); lightIndex += 1)
+            {
+                if (this.lightParts[(int)lightIndex].LaneIndex == 2)
+                {
+                    this.selectedCar = 2;
+                    this.lightParts[1].IsBlocked = false;
+                }
+            }
+            this.modelScale = MathHelper.Clamp(this.modelScale, 0f, 1f);
+            this.modelScale2 = MathHelper.Clamp(this.modelScale2, 0f, 1f);
+            this.carTextures = new Texture2D[Enumerable.Count<PlacedModel>(this.boneBindings)];
+            Session.A(3);
+            this.fovScale = referenceDepths[0] / referenceDepths[1];
+            this.soundStream = TitleContainer.OpenStream(StringTable.agW());
+            this.brakeSound = SoundEffect.FromStream(this.soundStream);
+            this.speedMultiplier = MathHelper.Clamp(this.speedMultiplier, 0f, 3.5f);
+            this.accelerationRate = MathHelper.Clamp(this.accelerationRate, 0f, 20000f);
+            this.throttleInput = 2f * this.carPosition.Y * 3.1415f;
+            this.LoadModel(StringTable.agw(), StringTable.agX());
+            this.LoadModel(StringTable.agx(), StringTable.agY());
+            this.highlightTextures = new Texture2D[7];
+            this.highlightTextures[0] = this.contentManager.Load<Texture2D>(StringTable.agy());
+            this.highlightTextures[1] = this.contentManager.Load<Texture2D>(StringTable.agZ());
+            this.highlightTextures[2] = this.contentManager.Load<Texture2D>(StringTable.agz());
+            this.highlightTextures[3] = this.contentManager.Load<Texture2D>(StringTable.aHA());
+            this.highlightTextures[4] = this.contentManager.Load<Texture2D>(StringTable.aHa());
+            this.highlightTextures[5] = this.contentManager.Load<Texture2D>(StringTable.aHB());
+            this.highlightTextures[6] = this.contentManager.Load<Texture2D>(StringTable.aHb());
+            this.lightPositionsA = new Vector3[2];
+            this.lightPositionsA[0] = new Vector3(0f, 54.83f, 3.62f);
+            this.lightPositionsA[1] = new Vector3(0f, 54.15f, 0f);
+            this.lightPositionsB = new Vector3[2];
+            this.lightPositionsB[0] = new Vector3(0f, 30.34f, 1.34f);
+            this.lightPositionsB[1] = new Vector3(0f, 28.89f, -1.18f);
+            this.lightPositionsC = new Vector3[2];
+            this.lightPositionsC[0] = new Vector3(0f, -13.5f, 1.89f);
+            this.lightPositionsC[1] = new Vector3(0f, -8.89f, 1.18f);
+            Session.A(2);
+            this.LoadModel(StringTable.aja(), StringTable.ajB());
+            this.PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0f, 0f, true, true);
+            this.PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHE(), StringTable.aHe(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aIS(), StringTable.ajb(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHF(), StringTable.aHf(), StringTable.Text48(), 0f, -0.5f, true, true);
+            this.PlaySound(StringTable.aHG(), StringTable.aHg(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHH(), StringTable.aHh(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHI(), StringTable.aHi(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHJ(), StringTable.aHj(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1f, 0f, false, true);
+            this.PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1f, 0f, false, true);
+            this.soundInstances = new SoundEffectInstance[]
+            {
+                GeometryUtil.LoadSoundInstance(StringTable.ajC(), 1f),
+                GeometryUtil.LoadSoundInstance(StringTable.ajc(), 1f)
+            };
+            this.soundInstances[0].Volume = 0.35f;
+            this.soundInstances[1].Volume = 0.35f;
+            this.redTint = (this.occupiedSlots * 75 + this.raceStage) / 1000;
+            Session.A(1);
+            this.UpdateRotation();
+            Session.A(1);
+            if (!this.couplingAttached)
+            {
+                this.couplerOffset.Y = 0f;
+                this.ambientLevel = 0f;
+            }
+            Camera.maxPosunVenkovniKamery = this.checkpointTimes[0];
+
+            if (!keepActivationRange)
+            {
+                for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
+                {
+                    this.gauges[gaugeIndex].ActivationRange = -1f;
+                }
+            }
+            Hud.dvd = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
+
+            this.UpdateGauges(false);
+
+            this.textureOffset = Session.S() / 2f;
+            this.textureOffset.X /= 40f;
+            this.textureOffset.Y /= 50f;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Simulation2 {
+  internal enum Alignment {
+    AlignLeft,
+    AlignCenter,
+    AlignRight
+  }
+}

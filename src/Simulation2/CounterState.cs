@@ -1,0 +1,9 @@
+namespace Simulation2 {
+  internal struct CounterState {
+    public int Total;
+
+    public bool IsLocked;
+
+    public int Limit;
+  }
+}

@@ -1,0 +1,8 @@
+namespace Simulation2 {
+  internal enum InputMode {
+    ModeNone,
+    ModeKeyboard,
+    ModeMouse,
+    ModeGamepad
+  }
+}

@@ -1,0 +1,6 @@
+namespace Simulation2 {
+  internal enum ToggleState {
+    Off,
+    On
+  }
+}

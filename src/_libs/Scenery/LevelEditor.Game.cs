@@ -1,0 +1,503 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Graphics;
+using Resources;
+using Simulation2;
+
+namespace Scenery
+{
+  internal partial class LevelEditor
+  {
+    private void FindHoveredAnchor()
+    {
+      this.focusedIndex = -1;
+      this.selectedPosition = Vector3.Zero;
+      this.boundingSphere.Radius = 30f;
+      for (ushort index = 0; (int) index < this.anchors2.Count; ++index)
+      {
+        LevelEditor.Anchor anchor = this.anchors2[(int) index];
+        if (this.scene.Camera.JeKolizeFrustum(anchor.cab, (ushort) 1))
+        {
+          this.boundingSphere.Center = anchor.bzw;
+          this.boundingSphere.Center.Y += anchor.bzx;
+          if (this.pickRay.Intersects(this.boundingSphere).HasValue)
+          {
+            this.focusedIndex = (int) index;
+            this.selectedPosition = anchor.bzw;
+            break;
+          }
+        }
+      }
+    }
+
+    private void UpdateMeasureLabel(Vector3 start, Vector3 end, bool onGround)
+    {
+      if (onGround)
+      {
+        start.Y += this.GetHeightAt(start, true);
+        end.Y += this.GetHeightAt(end, true);
+      }
+      Vector2 vector2_1 = new Vector2(start.X, start.Z);
+      Vector2 vector2_2 = new Vector2(end.X, end.Z);
+      float num1 = start.Y - end.Y;
+      float num2 = Vector2.Distance(vector2_1, vector2_2);
+      float num3 = Vector3.Distance(start, end);
+      float num4 = GeometryUtil.AngleOppositeFirst(num1, num2, num3);
+      float num5 = 90f - GeometryUtil.AngleOppositeSecond(num1, num2, num3);
+      this.fieldValues[3] = StringTable.ng().ToString() + num4.ToString() + StringTable.nH().ToString() + num5.ToString();
+    }
+
+    private void AttachLinkToAnchor()
+    {
+      for (int index = 0; index < this.anchors2.Count; ++index)
+      {
+        if (this.anchors2[index].bzu > -1 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < (double) this.anchors2[index].bzv + 400.0)
+        {
+          float num1 = 0.0f;
+          float num2 = 1f / ((float) ((double) this.anchors2[index].bzv / ((double) this.anchors2[index].bzv / 25.0)));
+          while ((double) num1 < 1.0)
+          {
+            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].A, num1);
+            if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
+            {
+              this.links2[this.selectedIndex].cav = vector3;
+              double num3 = (double) this.links2[this.selectedIndex].cat + 0.0500000007450581;
+              vector3 = this.ComputeNodePosition((int) this.links2[this.selectedIndex].a, (float) num3);
+              this.links2[this.selectedIndex].caw = GeometryUtil.ComputeBearing(vector3, this.links2[this.selectedIndex].cav);
+              this.links2[this.selectedIndex].a = this.anchors2[index].A;
+              this.links2[this.selectedIndex].cat = num1;
+              this.currentState = LevelEditor.BrushState.Step9;
+              this.selectedIndex = -1;
+              break;
+            }
+            num1 += num2;
+          }
+        }
+      }
+    }
+
+    private void StartLinkAtAnchor()
+    {
+      for (int index = 0; index < this.anchors2.Count; ++index)
+      {
+        if (this.anchors2[index].bzu > -1 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < (double) this.anchors2[index].bzv + 400.0)
+        {
+          float num1 = 0.0f;
+          float num2 = 1f / ((float) ((double) this.anchors2[index].bzv / ((double) this.anchors2[index].bzv / 25.0)));
+          while ((double) num1 < 1.0)
+          {
+            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].A, num1);
+            if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
+            {
+              LevelEditor.Link link = new LevelEditor.Link();
+              link.a = this.anchors2[index].A;
+              link.cat = num1;
+              link.car = 0;
+              link.A = 0;
+              link.cav = vector3;
+              double num3 = (double) link.cat + 0.0500000007450581;
+              vector3 = this.ComputeNodePosition((int) link.a, (float) num3);
+              link.caw = GeometryUtil.ComputeBearing(vector3, link.cav);
+              link.cau = StringTable.Text48();
+              link.cax = StringTable.Text48();
+              this.links2.Add(link);
+              this.currentState = LevelEditor.BrushState.Step9;
+              this.selectedIndex = this.links2.Count - 1;
+              this.ClampPanelPosition(true);
+              break;
+            }
+            num1 += num2;
+          }
+        }
+      }
+    }
+
+    public void DrawPreviewModel()
+    {
+      if (this.currentMode != LevelEditor.EditMode.Select || this.currentLayer != LevelEditor.EditState.m)
+        return;
+      if (this.keyboard.IsKeyDown(Keys.RightShift) && this.IsMouseButtonPressed((ushort) 0, true))
+        this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(20f) * Matrix.CreateTranslation(this.cameraPosition2), false, StringTable.GetString745(), false, false, 0.2f);
+      else if (this.keyboard.IsKeyDown(Keys.RightControl) && this.IsMouseButtonPressed((ushort) 0, true))
+        this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(20f) * Matrix.CreateTranslation(this.cameraPosition2), false, StringTable.GetString747(), false, false, 0.2f);
+      else
+        this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(20f) * Matrix.CreateTranslation(this.cameraPosition2), false, StringTable.GetString744(), false, false, 0.2f);
+    }
+
+    public void ExportDirectives()
+    {
+      this.isExporting = true;
+      for (int index = 0; index < this.buttons.Count; ++index)
+      {
+        string[] strArray = this.buttons[index].byz.Split('=');
+        if (this.buttons[index].a == (short) 28 && (double) this.buttons[index].bza.Y >= 0.0)
+        {
+          if (strArray[1] == StringTable.Text94())
+            this.contentLocation.a(this.terrain.BuildDescription(), StringTable.nh() + this.contentLocation.U(), StringTable.nI());
+          else if (strArray[1] == StringTable.GetString529())
+            this.contentLocation.a(this.SerializeNodes(false), StringTable.nh() + this.contentLocation.U(), StringTable.ni());
+          else if (strArray[1] == StringTable.GetString534())
+            this.contentLocation.a(this.SerializeSegments(false), StringTable.nh() + this.contentLocation.U(), StringTable.nJ());
+          else if (strArray[1] == StringTable.nj())
+            this.contentLocation.a(this.SerializeGroups(false), StringTable.nh() + this.contentLocation.U(), StringTable.nK());
+        }
+      }
+      this.isExporting = false;
+    }
+
+    public void DrawScene()
+    {
+      if (this.currentMode == LevelEditor.EditMode.Select)
+      {
+        if (this.currentLayer == LevelEditor.EditState.Gate && this.selectedIndex > -1)
+        {
+          LevelEditor.Node node = this.nodes[this.selectedIndex];
+          Vector3 start = this.OffsetHeight(node.bwy, node.bwz, (ushort) 1);
+          Vector3 end = this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1);
+          float num1 = GeometryUtil.ComputeBearing(start, end);
+          Vector3 vector3_1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
+          Vector3 vector3_2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
+          Vector3 vector3_3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
+          Vector3 vector3_4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
+          VertexPositionNormalTexture[] vertexData;
+          int[] indices;
+          BoundingBox boundingBox;
+          vertexData = this.meshBuilder2.A(out indices, out boundingBox, vector3_1, vector3_2, vector3_3, vector3_4, num1);
+          Matrix matrix = GeometryUtil.RotationYDegrees(num1) * Matrix.CreateTranslation(this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1));
+          k k = this.meshBuilder2.A((ushort) 8);
+          this.meshBuilder.A(vertexData, indices, this.textures2[StringTable.GetString744()], Matrix.Identity, false);
+          this.meshBuilder.A(k.A, k.bbo, this.textures2[StringTable.GetString747()], matrix, false);
+        }
+      }
+      bool cableLayerActive = false;
+      if (this.currentLayer == LevelEditor.EditState.L || this.currentLayer == LevelEditor.EditState.M || this.currentLayer == LevelEditor.EditState.l)
+      {
+        cableLayerActive = true;
+        if (this.selectedIndex > -1 && this.selectedIndex < this.buy.Count && this.currentLayer == LevelEditor.EditState.L)
+        {
+          LevelEditor.Cable cable = this.buy[this.selectedIndex];
+          if (cable.A.Count<Vector3>() > 0)
+          {
+            Vector3[] vectorArray = new Vector3[2]{ cable.A[cable.A.Count<Vector3>() - 1], this.selectedPosition };
+            vectorArray[0].Y += cable.byg[cable.byg.Count<float>() - 1];
+            int[] indices;
+            VertexPositionNormalTexture[] vertexData = this.meshBuilder2.A(out indices, vectorArray, 4.5f);
+            cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
+            this.meshBuilder.A(vertexData, indices, this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+          }
+        }
+      }
+      for (ushort index = 0; (int) index < this.buy.Count; ++index)
+      {
+        LevelEditor.Cable cable = this.buy[(int) index];
+        this.meshBuilder.A(cable.byi, cable.byj, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.a((ushort) 0), Matrix.Identity, false);
+      }
+      bool isFocused = false;
+      this.boundingSphere.Radius = 120f;
+      for (ushort index = 0; (int) index < this.constraints.Count; ++index)
+      {
+        LevelEditor.ActorEntry entry = this.constraints[(int) index];
+        this.boundingSphere.Center = entry.byb;
+        if (this.scene.Camera.JeKolizeFrustum(this.boundingSphere, (ushort) 1))
+        {
+          isFocused = false;
+          ushort partId = 30;
+          k k = this.meshBuilder2.A((ushort) 29);
+          if ((double) entry.byf <= 35.0)
+            partId = (ushort) 35;
+          else if ((double) entry.byf <= 40.0)
+            partId = (ushort) 34;
+          else if ((double) entry.byf <= 45.0)
+            partId = (ushort) 33;
+          else if ((double) entry.byf <= 55.0)
+            partId = (ushort) 32;
+          if (this.currentLayer == LevelEditor.EditState.J && this.focusedIndex == (int) index)
+            isFocused = true;
+          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[0], false);
+          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[1], false);
+          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[2], false);
+          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[3], false);
+          k armPart = this.meshBuilder2.A(partId);
+          this.meshBuilder.A(armPart.A, armPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(armPart.bbp)), entry.byc[4], false);
+          this.meshBuilder.A(armPart.A, armPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(armPart.bbp)), entry.byc[5], false);
+          k capPart = this.meshBuilder2.A((ushort) 31);
+          this.meshBuilder.A(capPart.A, capPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(capPart.bbp)), entry.byc[6], false);
+          this.meshBuilder.A(capPart.A, capPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(capPart.bbp)), entry.byc[7], false);
+        }
+      }
+      for (int index = 0; index < this.nodes.Count; ++index)
+      {
+        LevelEditor.Node node = this.nodes[index];
+        if (this.scene.Camera.JeKolizeFrustum(node.bxk, (ushort) 1))
+        {
+          if (this.currentLayer == LevelEditor.EditState.m)
+          {
+            if (node.bxe != null)
+              this.meshBuilder.A(node.bxe, node.bxf, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+            if (node.bxg != null)
+            {
+              this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(node.bwy.X, node.bwy.Y + 220f, node.bwy.Z), false, node.bxj ? StringTable.GetString745() : StringTable.GetString747(), false, false, 1f);
+              this.meshBuilder.A(node.bxg, node.bxh, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+            }
+          }
+          else
+          {
+            if (node.bxe != null)
+              this.meshBuilder.A(node.bxe, node.bxf, cableLayerActive ? this.meshBuilder2.a((ushort) 0) : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+            if (node.bxg != null)
+              this.meshBuilder.A(node.bxg, node.bxh, (double) node.b > 30.0 ? this.textures2[StringTable.GetString747()] : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+          }
+          if (node.bxd > -1 && node.bxc != (ushort) 7)
+          {
+            float num = 30f;
+            if ((int) node.bxc == 2 || (int) node.bxc == 3)
+              num = 5f;
+            k k = this.meshBuilder2.A((ushort) node.bxd);
+            Matrix matrix = GeometryUtil.RotationXDegrees(node.bxb) * GeometryUtil.RotationYDegrees(node.bxa) * Matrix.CreateTranslation(this.OffsetHeight(node.bwy, node.bwz, (ushort) 1));
+            if (this.currentMode == LevelEditor.EditMode.Select)
+            {
+              if (this.selectedIndex == index || this.selectedIndices[0] == index)
+              {
+                k marker = this.meshBuilder2.A((ushort) 8);
+                Vector3 offset = new Vector3(0.0f, k.B, 0.0f);
+                if ((int) k.a == 2 || (int) k.a == 3)
+                  offset = GeometryUtil.MoveAlongHeading(offset, node.bxa, 57f);
+                this.meshBuilder.A(marker.A, marker.bbo, this.textures2[StringTable.GetString747()], matrix * Matrix.CreateTranslation(offset), false);
+              }
+            }
+            this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), matrix, false);
+            if ((int) node.bxc == 4)
+            {
+              k = this.meshBuilder2.A((ushort) 21);
+              int fittingIndex = this.FindFittingIndex(node.A);
+              if (fittingIndex > -1)
+              {
+                LevelEditor.ActorState state = this.links[fittingIndex];
+                if ((int) state.bxo == 0)
+                {
+                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxy, false);
+                  k = this.meshBuilder2.A((ushort) 22);
+                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxz, false);
+                  k = this.meshBuilder2.A((ushort) 23);
+                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bya, false);
+                  k = this.meshBuilder2.A((ushort) ((uint) state.D + 25U));
+                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(k.bbp), state.bxs, false);
+                  k = this.meshBuilder2.A((ushort) 28);
+                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(state.bxm), state.bxs, false);
+                  k = this.meshBuilder2.A((ushort) 24);
+                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(k.bbp), state.bxv, false);
+                }
+                else if ((int) state.bxo == 1)
+                {
+                  k = this.meshBuilder2.A((ushort) 46);
+                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bya, false);
+                  k = this.meshBuilder2.A((ushort) 45);
+                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxz, false);
+                }
+              }
+            }
+          }
+        }
+      }
+    }
+
+    private void UpdateSnapPoint()
+    {
+      bool found = false;
+      for (int index = 0; index < this.nodes.Count; ++index)
+      {
+        LevelEditor.Node node = this.nodes[index];
+        if ((double) Vector3.Distance(node.bwy, this.cameraPosition2) < 15.0)
+        {
+          found = true;
+          this.selectedPosition = node.bwy;
+          this.elapsedTime = node.bwz + 216.48f;
+          if (node.bxd > -1)
+          {
+            k k = this.meshBuilder2.A((ushort) node.bxd);
+            this.elapsedTime += k.B;
+            break;
+          }
+          break;
+        }
+      }
+      for (int index = 0; index < this.landmarks.Count; ++index)
+      {
+        LevelEditor.Building building = this.landmarks[index];
+        if ((double) Vector3.Distance(building.cag, this.cameraPosition2) < 15.0)
+        {
+          found = true;
+          this.selectedPosition = building.cag;
+          this.elapsedTime = building.cah + 216.48f;
+          if (building.caj > 0)
+          {
+            MeshData meshData = this.audioManager.GetWaypoint(building.cak);
+            this.elapsedTime += meshData.Weight;
+            break;
+          }
+          break;
+        }
+      }
+      if (!found)
+      {
+        Vector3 marker = this.terrain.FindNearbyMarker(this.cameraPosition2);
+        if (marker != Vector3.Zero)
+        {
+          found = true;
+          this.selectedPosition = marker;
+          this.elapsedTime = 255.84f;
+        }
+      }
+      if (found)
+        return;
+      for (ushort index1 = 0; (int) index1 < this.buy.Count; ++index1)
+      {
+        if ((int) index1 != this.selectedIndex)
+        {
+          LevelEditor.Cable cable = this.buy[(int) index1];
+          ushort num = 0;
+          while ((int) num < cable.A.Count<Vector3>())
+          {
+            if ((double) Vector3.Distance(cable.A[(int) num], this.cameraPosition2) < 30.0)
+            {
+              this.selectedPosition = cable.A[(int) num];
+              this.elapsedTime = cable.byg[(int) num];
+              found = true;
+              break;
+            }
+            ++num;
+          }
+          if (found)
+            break;
+        }
+      }
+    }
+
+    private int FindIntersectingCable()
+    {
+      for (int index = 0; index < this.buy.Count; ++index)
+      {
+        LevelEditor.Cable cable = this.buy[index];
+        if (this.pickRay.Intersects(cable.byh).HasValue && cable.A.Count<Vector3>() > 1)
+        {
+          ushort num1 = 0;
+          float num2 = 0.0f;
+          float num3 = 0.0f;
+          float num4 = 0.0f;
+          float num5 = 0.0f;
+          for (this.boundingSphere.Radius = 15f; (int) num1 < cable.A.Count<Vector3>() - 1; ++num1)
+          {
+            this.boundingSphere.Center = cable.A[(int) num1];
+            this.boundingSphere.Center.Y += cable.byg[(int) num1];
+            num2 = GeometryUtil.ComputeBearing(cable.A[(int) num1], cable.A[(int) num1 + 1]);
+            num3 = Vector3.Distance(cable.A[(int) num1], cable.A[(int) num1 + 1]);
+            double num6 = (double) cable.A[(int) num1].Y + (double) cable.byg[(int) num1];
+            Vector3 nextPoint = cable.A[(int) num1 + 1];
+            double num7 = (double) cable.byg[(int) num1 + 1];
+            double num8 = (double) nextPoint.Y + num7;
+            num5 = (float) (num6 - num8);
+            num5 /= num3 / 20f;
+            for (num4 = 0.0f; (double) num4 < (double) num3; num4 += 20f)
+            {
+              if (this.pickRay.Intersects(this.boundingSphere).HasValue)
+                return index;
+              this.boundingSphere.Center = GeometryUtil.MoveAlongHeading(this.boundingSphere.Center, num2, 20f);
+              this.boundingSphere.Center.Y -= num5;
+            }
+          }
+        }
+      }
+      return -1;
+    }
+
+    private void RebuildCableMesh(int cableIndex)
+    {
+      LevelEditor.Cable cable = this.buy[cableIndex];
+      if (cable.A.Count<Vector3>() > 1)
+      {
+        Vector3[] vectorArray = new Vector3[cable.A.Count<Vector3>()];
+        for (ushort index = 0; (int) index < vectorArray.Count<Vector3>(); ++index)
+        {
+          vectorArray[(int) index] = cable.A[(int) index];
+          vectorArray[(int) index].Y += cable.byg[(int) index];
+        }
+        cable.byi = this.meshBuilder2.A(out cable.byj, vectorArray, 3f);
+        cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
+      }
+      else
+      {
+        cable.byi = new VertexPositionNormalTexture[0];
+        cable.byj = new int[0];
+      }
+      this.buy[cableIndex] = cable;
+    }
+
+    private short FindFittingIndex(int id)
+    {
+      for (short index = 0; (int) index < this.links.Count; ++index)
+      {
+        LevelEditor.ActorState state = this.links[(int) index];
+        if (state.bxl == id || state.a == id)
+          return index;
+      }
+      return -1;
+    }
+
+    private void AddPlacement(int id, Vector3 position, int parentId = -1, int groupId = -1, ushort kind = 0, float height = 0.0f)
+    {
+      LevelEditor.Node node = new LevelEditor.Node();
+      node.A = id;
+      node.a = parentId;
+      node.B = groupId;
+      node.bwy = position;
+      node.bwz = height;
+      node.bxc = kind;
+      this.nodes.Add(node);
+    }
+
+    private void RefreshPlacement(int nodeIndex, bool refreshChild = false, bool refreshParent = false, bool rebuildCurbs = true)
+    {
+      if (nodeIndex <= -1)
+        return;
+      LevelEditor.Node node = this.nodes[nodeIndex];
+      if (node.a > -1)
+      {
+        LevelEditor.Node parent = this.nodes[this.FindIndexById(node.a)];
+        Vector3 start = this.OffsetHeight(node.bwy, node.bwz, (ushort) 1);
+        Vector3 end = this.OffsetHeight(parent.bwy, parent.bwz, (ushort) 1);
+        float num1 = GeometryUtil.ComputeBearing(start, end);
+        int childIndex = this.FindIndexByParentId(node.A);
+        if (childIndex > -1)
+        {
+          LevelEditor.Node child = this.nodes[childIndex];
+          float childBearing = GeometryUtil.ComputeBearing(child.bwy, node.bwy);
+          node.b = GeometryUtil.WrapAngleDifference(childBearing, num1, true);
+          if (refreshChild)
+            this.RefreshPlacement(childIndex, false, false, true);
+        }
+        if (refreshParent)
+          this.RefreshPlacement(this.FindIndexById(node.a), false, false, true);
+        Vector3 corner1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
+        Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
+        Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
+        Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
+        node.bxe = this.meshBuilder2.A(out node.bxf, out node.bxk, corner1, corner2, corner3, corner4, num1);
+        this.nodes[nodeIndex] = node;
+        this.UpdateNodeGeometry(nodeIndex, rebuildCurbs);
+        if (rebuildCurbs)
+          this.CreateCurbPieces(nodeIndex);
+        this.AdjustEdgeHeights(nodeIndex);
+      }
+      else if ((int) node.bxc == 10)
+        this.UpdateNodeGeometry(nodeIndex, false);
+      else
+      {
+        if (!refreshChild)
+          return;
+        this.RefreshPlacement(this.FindIndexByParentId(node.A), false, false, true);
+      }
+    }
+  }
+}

@@ -1,0 +1,709 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace Simulation
+{
+#pragma warning disable 108 // Suppresses the warnings about missing keyword 'new' 
+    internal partial class GameScene : Simulation2.IGameScreen
+    {
+        //Funkce
+        public void Reset()
+        {
+            for (int i = 0; i < actorManager.MeshStates.Length; i++)
+            {
+                switch (actorManager.MeshStates[i].Frame)
+                {
+                    case 0:
+                        {
+                            actorManager.MeshStates[i].Blend = brakeLevel;
+                            break;
+                        }
+                    case 1:
+                        {
+                            actorManager.MeshStates[i].Blend = indexJ;
+                            break;
+                        }
+                    case 2:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 3:
+                        {
+                            actorManager.MeshStates[i].Loop = accelerating && forwardSpeed > 0f ? !false : !true;
+                            break;
+                        }
+                    case 4:
+                        {
+                            actorManager.MeshStates[i].Loop = decelerating && forwardSpeed > 0f;
+                            break;
+                        }
+                    case 7:
+                        {
+                            actorManager.MeshStates[i].Loop = false;
+                            break;
+                        }
+                    case 8:
+                        {
+                            actorManager.MeshStates[i].Loop = flagZ || flagY;
+                            break;
+                        }
+                    case 9:
+                        {
+                            actorManager.MeshStates[i].Loop = flagZ || flagY;
+                            break;
+                        }
+                    case 10:
+                        {
+                            actorManager.MeshStates[i].Loop = flagS && !flagY;
+                            break;
+                        }
+                    case 11:
+                        {
+                            actorManager.MeshStates[i].Loop = flagN || flagF ? !false : !true;
+                            break;
+                        }
+                    case 12:
+                        {
+                            actorManager.MeshStates[i].Loop = allowInput ? !false : !true;
+                            break;
+                        }
+                    case 13:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 14:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 15:
+                        {
+                            actorManager.MeshStates[i].Blend = rangeA;
+                            break;
+                        }
+                    case 16:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 17:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 18:
+                        {
+                            actorManager.MeshStates[i].Loop = dynamicBrakeOn && forwardSpeed > 0f;
+                            break;
+                        }
+                    case 19:
+                        {
+                            actorManager.MeshStates[i].Loop = cabLightOn ? !false : !true;
+                            break;
+                        }
+                    case 20:
+                        {
+                            actorManager.MeshStates[i].Loop = indexK > 0 && (flagZ || flagY) ? !false : !true;
+                            break;
+                        }
+                    case 21:
+                        {
+                            actorManager.MeshStates[i].Loop = false;
+                            break;
+                        }
+                    case 22:
+                        {
+                            actorManager.MeshStates[i].Loop = indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 23:
+                        {
+                            actorManager.MeshStates[i].Blend = isBoosting ? 1f : 0f;
+                            actorManager.MeshStates[i].Loop = isBoosting;
+                            break;
+                        }
+                    case 25:
+                        {
+                            actorManager.MeshStates[i].Loop = indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 26:
+                        {
+                            actorManager.MeshStates[i].Loop = doorState == 2 ? !false : !true;
+                            break;
+                        }
+                    case 27:
+                        {
+                            actorManager.MeshStates[i].Loop = doorState == 1 ? !false : !true;
+                            break;
+                        }
+                    case 28:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK;
+                            break;
+                        }
+                    case 29:
+                        {
+                            actorManager.MeshStates[i].Loop = indexJ != 1 && indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 30:
+                        {
+                            actorManager.MeshStates[i].Loop = indexJ != 2 && indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 31:
+                        {
+                            actorManager.MeshStates[i].Loop = indexJ == 1 && indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 32:
+                        {
+                            actorManager.MeshStates[i].Loop = indexJ == 2 && indexK > 0 ? !false : !true;
+                            break;
+                        }
+                    case 33:
+                        {
+                            actorManager.MeshStates[i].Blend = indexJ;
+                            break;
+                        }
+                    case 35:
+                        {
+                            actorManager.MeshStates[i].Loop = dynamicBrakeOn;
+                            break;
+                        }
+                    case 36:
+                        {
+                            actorManager.MeshStates[i].Loop = !(flagZ || flagY);
+                            break;
+                        }
+                    case 37:
+                        {
+                            actorManager.MeshStates[i].Loop = isMuted;
+                            break;
+                        }
+                    case 39:
+                        {
+                            actorManager.MeshStates[i].Blend = brakePressure;
+                            break;
+                        }
+                    case 43:
+                        {
+                            actorManager.MeshStates[i].Loop = !(indexK == 0);
+                            break;
+                        }
+                    case 44:
+                        {
+                            actorManager.MeshStates[i].Loop = indexK != 0 ? !false : !true;
+                            break;
+                        }
+                    case 45:
+                        {
+                            actorManager.MeshStates[i].Loop = powerLimit == 680f ? !false : !true;
+                            break;
+                        }
+                    case 46:
+                        {
+                            actorManager.MeshStates[i].Loop = isShielded ? !false : !true;
+                            break;
+                        }
+                    case 49:
+                        {
+                            actorManager.MeshStates[i].Blend = MathHelper.Clamp(Math.Abs(config.smoothedTilt) / 50f, 0f, 1f);
+                            break;
+                        }
+                    case 54:
+                        {
+                            actorManager.MeshStates[i].Loop = flagS;
+                            break;
+                        }
+                    case 56:
+                        {
+                            actorManager.MeshStates[i].Blend = doorState;
+                            break;
+                        }
+                    case 57:
+                        {
+                            actorManager.MeshStates[i].Blend = indexK > 0 ? 1f : 0f;
+                            break;
+                        }
+                    case 58:
+                        {
+                            actorManager.MeshStates[i].Loop = false;
+                            break;
+                        }
+                }
+                //Znělka
+                if (actorManager.MeshStates[i].Frame == 5)
+                {
+                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.IsStatic) ? !false : !true;
+                }
+                //Cvak
+                else if (actorManager.MeshStates[i].Frame == 6)
+                {
+                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.Rotation) ? !false : !true;
+                }
+                //Tón mena FH
+                else if (actorManager.MeshStates[i].Frame == 7)
+                {
+                    //Hlídač
+                }
+                //Nouze
+                else if (actorManager.MeshStates[i].Frame == 24)
+                {
+                    actorManager.MeshStates[i].Blend = dynamicBrakeOn ? 0f : accelerating ? 1f : decelerating ? -1f : 0f;
+                }
+                //Brzdič
+                else if (actorManager.MeshStates[i].Frame == 34)
+                {
+                    actorManager.MeshStates[i].Loop = flagS && !flagY ? !false : !true;
+                    actorManager.MeshStates[i].Blend = emergencyBrake ? 0f : flagY && brakeReleased ? 2f : 1f;
+                }
+                //Tón netón
+                else if (actorManager.MeshStates[i].Frame == 38)
+                {
+                    //Hlídač
+                }
+                //Návěst volna
+                else if (actorManager.MeshStates[i].Frame == 47)
+                {
+                    if (isShielded && listH[0].IsStatic)
+                        actorManager.MeshStates[i].Loop = true;
+                }
+                //Návěst výstraha
+                else if (actorManager.MeshStates[i].Frame == 48)
+                {
+                    if (isShielded && listH.Count > 1)
+                        if (listH[1].IsStatic)
+                            actorManager.MeshStates[i].Loop = true;
+                }
+            }
+
+            float glassMultiply = 1f;
+
+            //Simulace
+            if (activeSignalIndex > -1) glassMultiply = distanceScaler.SampleSection(carriages[0].Transform.Translation, activeSignalIndex);
+            actorManager.DrawMeshes(carriages[0].Transform, new Vector2(mouseState.X, mouseState.Y), nearestDistance, indexK > 0 ? !false : !true, indexK, glassMultiply);
+            DrawLinkedParts();
+            actorManager.DrawModel(carriages[0].Transform, glassMultiply);
+        }
+        public void Configure(int node, float offset, bool force = false) //Přesun systému
+        {
+            Simulation2.ParticleEmitter emitter = landmarks[0];
+            Vector3 previousPosition = distanceScaler.GetNodePosition(emitter.Capacity, emitter.Spread);
+            positionF = distanceScaler.GetNodePosition(node, offset);
+            if (Vector3.Distance(positionF, previousPosition) > 4000f && !force)
+            {
+                return;
+            }
+            emitter.Extent = positionF;
+            emitter.Capacity = node;
+            emitter.Spread = offset;
+            emitter.Emitted = emitter.Capacity;
+            emitter.Gravity = emitter.Spread;
+            float height = distanceScaler.GetHeight(emitter.Capacity);
+            emitter.Alpha = 1f / height / 1.4f;
+            emitter.Contrast = height;
+            emitter.Brightness = emitter.Alpha;
+            emitter.Saturation = emitter.Contrast;
+            for (float travelled = 0f; travelled < emitter.Size.X * 2f; travelled = Vector3.Distance(emitter.Extent, emitter.Pivot))
+            {
+                emitter.Gravity -= 1f * emitter.Brightness;
+                if (emitter.Gravity < 0f)
+                {
+                    emitter.Gravity += 1f;
+                    float[] info = distanceScaler.GetNodeInfo(emitter.Emitted, true, false);
+                    emitter.Emitted = (ushort)info[0];
+                    emitter.Brightness = info[1];
+                    cornerAngle = info[2];
+                }
+                emitter.Pivot = distanceScaler.GetNodePosition(emitter.Emitted, emitter.Gravity);
+            }
+            landmarks[0] = emitter;
+            if (force)
+            {
+                feed.A(1);
+                soundsByName[Resources.StringTable.ahC()].Pitch = -0.2f;
+                soundsByName[Resources.StringTable.ahC()].Volume = 0f;
+                Console.WriteLine(driverId);
+                distanceScaler.AddSpawner(lineId, fontPath, positionF, node, driverId);
+            }
+        }
+        public Vector3 GetPosition() //Získat souřadnici hlavního pojezdu
+        {
+            return carriages[0].MinBounds;
+        }
+        public float GetHeading() //Získat natočení vozu první posuvné soupravy
+        {
+            return landmarks[(landmarks.Count - 1)].Normal.Y;
+        }
+        public Vector3[] GetPoints() //Získat kusy paprsku ze značek
+        {
+            return cornerPoints;
+        }
+        public void Stop2()
+        {
+            //Prázdný
+        }
+        public float GetElapsed() //Získat mezivzdálenost od předchozího uzlu do aktuální trati
+        {
+            return nearestDistance;
+        }
+        public void UpdateDoorStates(bool addInterval)
+        {
+            float interval = 0f;
+            if (addInterval)
+            {
+                if (arrivals.Count() > 0)
+                {
+                    distanceToStop = Vector3.Distance(positionF, indexer.GetStationPosition(arrivals[countC].Version, 2, false));
+                    interval = distanceToStop - 100f;
+                }
+            }
+            for (int i = 0; i < doors.Count(); i++)
+            {
+                if (doors[i].IsEnabled || doors[i].IsVisible)
+                {
+                    config.layerCodes[i] = 2;
+                }
+                else if (doors[i].IsAnimated && addInterval && (random.Next(0, (int)Math.Truncate(interval / 400f)) == 1 || distanceToStop < 5000f))
+                {
+                    flagS = true;
+                    config.layerCodes[i] = 3;
+                }
+                else if (config.layerCodes[i] != 3)
+                {
+                    config.layerCodes[i] = 1;
+                }
+            }
+        }
+        public void Initialize() //HUD
+        {
+            string message = cameraController.statusMessage;
+            if (message != Resources.StringTable.Text48())
+            {
+                cameraController.statusMessage = Resources.StringTable.Text48();
+                string[] s2 = message.Split(new char[] { '/' });
+                //Zahájit jízdu
+                if (s2[0] == Resources.StringTable.Text404())
+                {
+                    environment.IsDirty = true;
+                    flagAa = false;
+                    configPath = lineId;
+                    lastTag = fontPath;
+                    arrivalTime = arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas;
+                    startTime = arrivals != null && arrivals.Count() > 0 ? arrivals[arrivals.Count() - 1].CreatedAt : DateTime.MinValue;
+                    lineId = s2[1];
+                    fontPath = s2[2];
+                    targetC = feed.b(lineId, fontPath);
+                    areDoorsOpen = false;
+                    ClearArrivals();
+                    this.FormatText(lineId, false, fontPath);
+                    configPath = Resources.StringTable.Text48();
+                    lastTag = Resources.StringTable.Text48();
+                    arrivalTime = new DateTime();
+                    startTime = new DateTime();
+                    Refresh();
+                    indexer.LoadPathData(lineId, fontPath);
+                    environment.IsDirty = false;
+                    cameraController.showDialog = false;
+                    delayMinutes = 0; flagQ = false; brakeReleased = false; isSpawning = false; crossingAllowed = false;
+                }
+                //Spustit situaci
+                else if (s2[0] == Resources.StringTable.Text94() && indexK == 0)
+                {
+                    cameraController.StartSession(false, Resources.StringTable.Text48(), Resources.StringTable.Text48(), Resources.StringTable.Text48(), Resources.StringTable.Text48());
+                }
+                //Přemístit
+                else if (s2[0] == Resources.StringTable.GetString529())
+                {
+                    ushort stopIndex = Convert.ToUInt16(s2[1]);
+                    if (stopIndex != countC)
+                    {
+                        if (stopIndex > countC)
+                        {
+                            delayMinutes = (ushort)((stopIndex - countC) * 4);
+                            if (delayMinutes > delayLimit)
+                            {
+                                delayMinutes = delayLimit;
+                            }
+                            this.config.PlayNotice(2, 10, string.Format(this.environment.GameWorld.a(Resources.StringTable.aiC()), this.delayMinutes));
+                        }
+                        countC = stopIndex;
+                        BoardPedestrians(true);
+                        for (int i = 0; i < arrivals.Count; i++)
+                        {
+                            if (i == countC)
+                            {
+                                currentStopId = arrivals[i].Version;
+                            }
+                        }
+                        cameraController.ResetSelection();
+                        flagU = indexer.IsRecordEnabled(currentStopId);
+                        countQ = indexer.GetRecordLevel(currentStopId);
+                        Refresh();
+                        announcer.SetTarget(countC, true);
+                    }
+                }
+                //Zastávka
+                else if (s2[0] == Resources.StringTable.GetString530())
+                {
+
+                }
+                //Místo nesjízdnosti
+                else if (s2[0] == Resources.StringTable.GetString531())
+                {
+                    string text = Resources.StringTable.Text48();
+                    flagAa = true;
+                    indexO = 0;
+                    indexN = 0;
+                    for (ushort side = 1; side < 5; side = (ushort)(side + 1))
+                    {
+                        if (s2[(int)side] != Resources.StringTable.Text48())
+                        {
+                            text = System.IO.File.ReadAllText(s2[(int)side]).Split(new char[]
+                            {
+                                    '_'
+                            })[3];
+                        }
+                        else
+                        {
+                            text = Resources.StringTable.Text48();
+                        }
+                        for (ushort j = 0; j < this.listD.Count; j = (ushort)(j + 1))
+                        {
+                            Simulation2.MaterialData value = this.listD[(int)j];
+                            //Strana FU
+                            if (value.Columns <= 32 && side == 4)
+                            {
+                                value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
+                                value.Quality = 0;
+                                this.listD[(int)j] = value;
+                            }
+                            //Strana FO
+                            else if (value.Columns <= 90 && side == 3)
+                            {
+                                value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
+                                value.Quality = 0;
+                                this.listD[(int)j] = value;
+                            }
+                            //Buňka dole
+                            else if (value.Columns <= 120 && side == 2)
+                            {
+                                value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
+                                value.Quality = 0;
+                                this.listD[(int)j] = value;
+                            }
+                            //Buňka nahoře
+                            else if (value.Columns > 120 && side == 1)
+                            {
+                                value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
+                                value.Quality = 0;
+                                this.listD[(int)j] = value;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        public void Resume()
+        {
+            //Prázdné
+        }
+        public void Pause2()
+        {
+            cameraController.Draw();
+        }
+        public void SendDisplayData() //HUD
+        {
+            config.stage = indexK;
+            config.needleActive = indexK > 0 ? !false : !true;
+            config.displayedCount = countH;
+            config.currentSpeed = nearestDistance / 11.1749f;
+            config.SetRunning(environment.Light.jeTma);
+            config.isParked = flagR;
+        }
+        public float GetForwardSpeed() //HUD - Zjištění brzdového tlaku
+        {
+            return forwardSpeed;
+        }
+        public int GetIndex(bool includeEmitters = false) //HUD - Zjištění spotřeby trakční energie
+        {
+            if (includeEmitters)
+            {
+                float total = pairCounts[0] + pairCounts[1];
+                for (int i = 0; i < landmarks.Count; i++)
+                {
+                    total += landmarks[i].Lifetime;
+                }
+                return (int)Math.Round(total, 0);
+            }
+            else
+            {
+                return pairCounts[1];
+            }
+        }
+        public string GetRouteDescription() //HUD - Zjištění času odjezdu
+        {
+            if (lineId == Resources.StringTable.Text404())
+            {
+                return Resources.StringTable.aFr() + environment.Clock.cas.Hour.ToString() + Resources.StringTable.Text249() + environment.Clock.cas.Minute.ToString() + Resources.StringTable.Text249() + environment.Clock.cas.Second.ToString();
+            }
+            else
+            {
+                return lineId + Resources.StringTable.Text249() + fontPath + Resources.StringTable.Text249() + arrivals[0].CreatedAt.Hour.ToString() + Resources.StringTable.Text249() + arrivals[0].CreatedAt.Minute.ToString() + Resources.StringTable.Text249() + arrivals[0].CreatedAt.Second.ToString();
+            }
+        }
+        public string GetName() //HUD - Zjištění anotace
+        {
+            string value = countK.ToString() + Resources.StringTable.Mr() + routeCode.ToString() + Resources.StringTable.Mr() + ((int)positionF.X).ToString() + Resources.StringTable.Mr() + ((int)positionF.Z).ToString() + Resources.StringTable.Mr() + ((int)headPosition.Y).ToString() + Resources.StringTable.Mr() + this.feed.T();
+            return value;
+        }
+        public bool[] GetDoorStates() //HUD - Zjištění zastávek
+        {
+            int value = this.doors.Count();
+            bool[] states = new bool[value];
+            for (int i = 0; i < value; i++)
+            {
+                states[i] = this.doors[i].IsEnabled;
+            }
+            return states;
+        }
+        public string GetDescription() //HUD - Zjištění pozice podle ODN
+        {
+            accumulatedDistance = 0f;
+            return lineId + Resources.StringTable.Text249() + fontPath + Resources.StringTable.Ri() + driverId + Resources.StringTable.Ri() + countO.ToString() + Resources.StringTable.Ri() + countH.ToString() + Resources.StringTable.Ri() + currentStopId.ToString();
+        }
+        public void Unload() //Pozice kamery
+        {
+            environment.Camera.rotaceVozidla = carriages[0].MaxBounds;
+            environment.Camera.poziceVozidla = carriages[0].MinBounds;
+            if (environment.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+            {
+                for (int i = 0; i < actorManager.Sliders.Count; i++)
+                {
+                    if (actorManager.Sliders[i].avv == 0)
+                    {
+                        if (actorManager.Sliders[i].awa == 0)
+                        {
+                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(leftMirrorOffset) * carriages[0].Transform).Translation;
+                        }
+                        else if (actorManager.Sliders[i].awa == 1)
+                        {
+                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(pivotAxisY) * carriages[0].Transform).Translation;
+                        }
+                        else if (actorManager.Sliders[i].awa == 2 || actorManager.Sliders[i].awa == 3)
+                        {
+                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(cameraOffset) * carriages[0].Transform).Translation;
+                        }
+                        environment.Camera.NastavitPoziciKamery(actorManager.Sliders[i].avs, i + 1);
+                        actorManager.Sliders[i].a = actorManager.GetSliderOffset(actorManager.Sliders[i].avs, actorManager.Sliders[i].awa, actorManager.Sliders[i].avy, carriages[0].MaxBounds.Y, actorManager.Sliders[i].b);
+                        environment.Camera.NastavitCilKamery(actorManager.Sliders[i].a, i + 1);
+                    }
+                }
+            }
+            if (environment.Camera.pohledLeveZrcatko || environment.Camera.pohledSberace)
+            {
+                environment.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(leftMirrorOffset) * carriages[0].Transform).Translation;
+            }
+            if (environment.Camera.pohledPraveZrcatko)
+            {
+                environment.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(pivotAxisY) * carriages[0].Transform).Translation;
+            }
+            if (environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
+            {
+                environment.Camera.poziceRidice = (Matrix.CreateTranslation(actorManager.StartPosition) * carriages[0].Transform).Translation;
+            }
+            else if (environment.Camera.typ == JalnoNex.Kamera.CameraType.ZadniPojezd)
+            {
+                environment.Camera.poziceRidice = (Matrix.CreateTranslation(acceleration) * carriages[(carriages.Count() - 1)].Transform).Translation;
+                environment.Camera.editor_nastavitRotaceKamery = carriages[(carriages.Count() - 1)].MaxBounds.Y;
+            }
+        }
+        public void SetSpeed(float elapsed) //Animace vlaků na nádraží
+        {
+            bool soundStarted = false;
+            for (int i = 0; i < doors.Count(); i++)
+            {
+                Simulation2.ObjectSettings value = doors[i];
+                if (value.IsSolid && !value.IsVisible)
+                {
+                    soundInstances[i].Stop();
+                    if (!soundStarted)
+                    {
+                        musicInstances[i].Play();
+                        soundStarted = true;
+                    }
+                }
+                else if (!value.IsSolid && value.IsVisible)
+                {
+                    musicInstances[i].Stop();
+                    if (!soundStarted)
+                    {
+                        soundInstances[i].Play();
+                        soundStarted = true;
+                    }
+                }
+                if (value.IsVisible)
+                {
+                    if (value.TextureIndex == 0)
+                    {
+                        if (value.MaxSpeed < value.Acceleration)
+                        {
+                            value.MaxSpeed += value.Scale * elapsed;
+                        }
+                    }
+                    else if (value.TextureIndex == 1)
+                    {
+                        if (value.MaxSpeed < value.Acceleration)
+                        {
+                            value.MaxSpeed += value.Scale * elapsed;
+                        }
+                    }
+                    if (value.MaxSpeed >= value.Acceleration)
+                    {
+                        value.IsEnabled = true;
+                    }
+                }
+                else
+                {
+                    if (value.TextureIndex == 0)
+                    {
+                        if (value.MaxSpeed > 0f)
+                        {
+                            value.MaxSpeed -= value.Scale * elapsed;
+                        }
+                    }
+                    else if (value.TextureIndex == 1)
+                    {
+                        if (value.MaxSpeed < 10f && value.MaxSpeed > 0f)
+                        {
+                            value.MaxSpeed -= (value.Scale - 5f) * elapsed;
+                        }
+                        else if (value.MaxSpeed > 0f)
+                        {
+                            value.MaxSpeed -= value.Scale * elapsed;
+                        }
+                    }
+                    if (value.MaxSpeed <= 0f)
+                    {
+                        value.IsEnabled = false;
+                    }
+                }
+                value.IsSolid = value.IsVisible;
+                doors[i] = value;
+            }
+        }
+        public bool CanAccept(ushort value)
+        {
+            return false;
+        }
+    }
+#pragma warning restore 108
+}
