@@ -1,14 +1,9 @@
-using System.Windows.Forms;
 using BCrypt.Net;
 using Microsoft.Xna.Framework;
-using Label     = System.Windows.Forms.Label;
-using TextBox   = System.Windows.Forms.TextBox;
-using Keys      = System.Windows.Forms.Keys;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 using Color     = Microsoft.Xna.Framework.Color;
 using XColor    = System.Drawing.Color;
 using XPoint    = System.Drawing.Point;
-using Timer     = System.Windows.Forms.Timer;
 
 namespace Scenery
 {

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Resources
 {
 	[StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-	internal class StringTable
+	internal partial class StringTable
 	{
 		internal static byte[] EncodedData;
 		internal static string[] Cache;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 
 namespace Scenery
 {

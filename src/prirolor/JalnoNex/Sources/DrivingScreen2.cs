@@ -7,7 +7,7 @@ using els;
 using Resources;
 using Scenery;
 using Simulation2;
-using JalnoNex.Kamera;
+using static JalnoNex.Kamera;
 
 namespace Simulation
 {
