@@ -148,15 +148,15 @@ namespace Simulation
                             {
                                 foreach (BasicEffect basicEffect in modelMesh.Effects)
                                 {
-                                    basicEffect.FogEnabled = Game2.Fog.jeMlha;
-                                    basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                                    basicEffect.FogEnabled = Game2.Light.jeMlha;
+                                    basicEffect.FogColor = Game2.Light.mlhaBarva;
                                     basicEffect.FogStart = 100f;
-                                    basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                                    basicEffect.FogEnd = Game2.Light.mlhaKonec;
                                     basicEffect.LightingEnabled = true;
                                     basicEffect.DirectionalLight0.Enabled = true;
-                                    basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                    basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                                    basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
+                                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                    basicEffect.AmbientLightColor = Game2.Light.barvaV1;
                                     basicEffect.View = Game2.Camera.MaticeView();
                                     basicEffect.Projection = Game2.Camera.MaticeProjection();
                                     basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
@@ -184,15 +184,15 @@ namespace Simulation
                         {
                             foreach (BasicEffect basicEffect in modelMesh.Effects)
                             {
-                                basicEffect.FogEnabled = Game2.Fog.jeMlha;
-                                basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                                basicEffect.FogEnabled = Game2.Light.jeMlha;
+                                basicEffect.FogColor = Game2.Light.mlhaBarva;
                                 basicEffect.FogStart = 100f;
-                                basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                                basicEffect.FogEnd = Game2.Light.mlhaKonec;
                                 basicEffect.LightingEnabled = true;
                                 basicEffect.DirectionalLight0.Enabled = true;
-                                basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                                basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
+                                basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                basicEffect.AmbientLightColor = Game2.Light.barvaV1;
                                 basicEffect.View = Game2.Camera.MaticeView();
                                 basicEffect.Projection = Game2.Camera.MaticeProjection();
                                 basicEffect.World = BoneCache[sceneData.axf[propIndex].awc][modelMesh.ParentBone.Index] * sceneData.axf[propIndex].A * Transforms[0];
@@ -232,15 +232,15 @@ namespace Simulation
 
                         foreach (BasicEffect basicEffect in modelMesh.Effects)
                         {
-                            basicEffect.FogEnabled = Game2.Fog.jeMlha;
-                            basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                            basicEffect.FogEnabled = Game2.Light.jeMlha;
+                            basicEffect.FogColor = Game2.Light.mlhaBarva;
                             basicEffect.FogStart = 100f;
-                            basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                            basicEffect.FogEnd = Game2.Light.mlhaKonec;
                             basicEffect.LightingEnabled = true;
                             basicEffect.DirectionalLight0.Enabled = true;
-                            basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
-                            basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                            basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                            basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
+                            basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                            basicEffect.AmbientLightColor = Game2.Light.barvaV1;
                             basicEffect.View = Game2.Camera.MaticeView();
                             basicEffect.Projection = Game2.Camera.MaticeProjection();
                             basicEffect.Texture = SpecularTextures[state.RowCount];
@@ -456,15 +456,15 @@ namespace Simulation
             {
                 foreach (BasicEffect basicEffect in modelMesh.Effects)
                 {
-                    basicEffect.FogEnabled = Game2.Fog.jeMlha;
-                    basicEffect.FogColor = Game2.Fog.mlhaBarva;
+                    basicEffect.FogEnabled = Game2.Light.jeMlha;
+                    basicEffect.FogColor = Game2.Light.mlhaBarva;
                     basicEffect.FogStart = 100f;
-                    basicEffect.FogEnd = Game2.Fog.mlhaKonec;
+                    basicEffect.FogEnd = Game2.Light.mlhaKonec;
                     basicEffect.LightingEnabled = true;
                     basicEffect.DirectionalLight0.Enabled = true;
-                    basicEffect.DirectionalLight0.Direction = Game2.Fog.smer;
-                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                    basicEffect.AmbientLightColor = Game2.Fog.barvaV1;
+                    basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
+                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                    basicEffect.AmbientLightColor = Game2.Light.barvaV1;
                     basicEffect.View = Game2.Camera.MaticeView();
                     basicEffect.Projection = Game2.Camera.MaticeProjection();
                     basicEffect.World = BoneCache[modelKey][modelMesh.ParentBone.Index] * world;

@@ -928,7 +928,7 @@ namespace Scenery
                 else if (theSkins[u] < 1000)
                     p2 = StringTable.Text404();
 
-                if (scene.Season.jeZima == true && System.IO.File.Exists(contentLocation.DataRoot + StringTable.GetString442() + p2 + theSkins[u] + StringTable.Text339()))
+                if (scene.Light.jeZima == true && System.IO.File.Exists(contentLocation.DataRoot + StringTable.GetString442() + p2 + theSkins[u] + StringTable.Text339()))
                     textures[u] = content.Load<Texture2D>(StringTable.GetString444() + p2 + theSkins[u] + StringTable.Text341());
                 else
                     textures[u] = content.Load<Texture2D>(StringTable.GetString444() + p2 + theSkins[u]);

@@ -17,7 +17,7 @@ namespace Simulation {
             actorManager.axo=false;
             shipModel = contentManager.Load<Model>(StringTable.UF());
             config.dve = timeOffset;
-            config.dvv = GeometryUtil.AdjustByRange(environment.ark.cas.Hour, timeOffset);
+            config.dvv = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
             cameraController.A((ushort)2);
             backgroundRenderer.A();
             string secondFile = StringTable.Text48();
@@ -698,7 +698,7 @@ namespace Simulation {
                 targetD = 0;
 
             Configure(startIndex, startOffset, true);
-            environment.arh.maxPosunVenkovniKamery = pairCounts[0];
+            environment.Camera.maxPosunVenkovniKamery = pairCounts[0];
 
             positionsD = indexer.L();
         }

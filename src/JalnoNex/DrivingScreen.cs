@@ -27,7 +27,7 @@ namespace Simulation {
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
             CameraState2.dve = fileSize;
-            CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Timetable.cas.Hour, (float)fileSize);
+            CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Clock.cas.Hour, (float)fileSize);
             CameraState2.dwx = false;
             transforms.A();
 

@@ -20,10 +20,10 @@ namespace Simulation2
 			{
 				EntityHolder holder = new EntityHolder();
 				holder.Entity = this.trains[trainIndex];
-				if (holder.Entity.Kind >= 0 && Vector3.Distance(holder.Entity.Position, this.context.camera.PoziceKamery()) < 40000f)
+				if (holder.Entity.Kind >= 0 && Vector3.Distance(holder.Entity.Position, this.context.Camera.PoziceKamery()) < 40000f)
 				{
-					bool visible = this.context.camera.JeKolizeFrustum(holder.Entity.TriggerBounds, this.context.camera.rezimZrcatka ? 1 : 2);
-					if (!this.context.camera.rezimZrcatka)
+					bool visible = this.context.Camera.JeKolizeFrustum(holder.Entity.TriggerBounds, this.context.Camera.rezimZrcatka ? 1 : 2);
+					if (!this.context.Camera.rezimZrcatka)
 					{
 						for (ushort wireIndex = 0; wireIndex < this.overheadWires.Count; wireIndex++)
 						{
@@ -123,13 +123,13 @@ namespace Simulation2
 										{
 											foreach (BasicEffect billboardEffect in billboardMesh.Effects)
 											{
-												billboardEffect.FogEnabled = this.context.environment.jeMlha;
-												billboardEffect.FogColor = this.context.environment.mlhaBarva;
+												billboardEffect.FogEnabled = this.context.Light.jeMlha;
+												billboardEffect.FogColor = this.context.Light.mlhaBarva;
 												billboardEffect.FogStart = 100f;
-												billboardEffect.FogEnd = this.context.environment.mlhaKonec;
+												billboardEffect.FogEnd = this.context.Light.mlhaKonec;
 												billboardEffect.Texture = billboard.Texture;
-												billboardEffect.View = this.context.camera.MaticeView();
-												billboardEffect.Projection = this.context.camera.MaticeProjection();
+												billboardEffect.View = this.context.Camera.MaticeView();
+												billboardEffect.Projection = this.context.Camera.MaticeProjection();
 												billboardEffect.LightingEnabled = false;
 												billboardEffect.DirectionalLight0.Enabled = false;
 												billboardEffect.World = billboard.World * sign.Placement;
@@ -140,8 +140,8 @@ namespace Simulation2
 								}
 								if (sign.Hash == 0u)
 								{
-									float viewAngle = GeometryUtil.ComputeBearing(this.context.camera.PoziceKamery(), sign.Location);
-									viewAngle = GeometryUtil.WrapAngleDifference(viewAngle, this.context.camera.RotaceKamery(), false);
+									float viewAngle = GeometryUtil.ComputeBearing(this.context.Camera.PoziceKamery(), sign.Location);
+									viewAngle = GeometryUtil.WrapAngleDifference(viewAngle, this.context.Camera.RotaceKamery(), false);
 									if (viewAngle < 70f && viewAngle > -70f)
 									{
 										this.DrawLitModel((!holder.Entity.IsPinned) ? StringTable.HeadSignModel() : StringTable.HeadSignPinnedModel(), holder.Entity.Transform * sign.Placement, holder.Entity.Index);
@@ -211,17 +211,17 @@ namespace Simulation2
 												{
 													foreach (BasicEffect pathEffect in pathMesh.Effects)
 													{
-														pathEffect.FogEnabled = this.context.environment.jeMlha;
-														pathEffect.FogColor = this.context.environment.mlhaBarva;
+														pathEffect.FogEnabled = this.context.Light.jeMlha;
+														pathEffect.FogColor = this.context.Light.mlhaBarva;
 														pathEffect.FogStart = 100f;
-														pathEffect.FogEnd = this.context.environment.mlhaKonec;
+														pathEffect.FogEnd = this.context.Light.mlhaKonec;
 														pathEffect.LightingEnabled = true;
 														pathEffect.DirectionalLight0.Enabled = true;
-														pathEffect.DirectionalLight0.Direction = this.context.environment.smer;
-														pathEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1;
-														pathEffect.AmbientLightColor = this.context.environment.barvaV1;
-														pathEffect.View = this.context.camera.MaticeView();
-														pathEffect.Projection = this.context.camera.MaticeProjection();
+														pathEffect.DirectionalLight0.Direction = this.context.Light.smer;
+														pathEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1;
+														pathEffect.AmbientLightColor = this.context.Light.barvaV1;
+														pathEffect.View = this.context.Camera.MaticeView();
+														pathEffect.Projection = this.context.Camera.MaticeProjection();
 														pathEffect.World = Matrix.CreateScale(path.Heuristic, 1f, 1f) * this.loadedModels[path.FromName].bones[pathMesh.ParentBone.Index] * GeometryUtil.RotationXDegrees(path.Cost) * GeometryUtil.RotationYDegrees(path.Progress) * Matrix.CreateTranslation(path.Entry);
 													}
 													pathMesh.Draw();
@@ -539,17 +539,17 @@ namespace Simulation2
 													}
 													foreach (BasicEffect doorEffect in doorMesh.Effects)
 													{
-														doorEffect.FogEnabled = this.context.environment.jeMlha;
-														doorEffect.FogColor = this.context.environment.mlhaBarva;
+														doorEffect.FogEnabled = this.context.Light.jeMlha;
+														doorEffect.FogColor = this.context.Light.mlhaBarva;
 														doorEffect.FogStart = 100f;
-														doorEffect.FogEnd = this.context.environment.mlhaKonec;
+														doorEffect.FogEnd = this.context.Light.mlhaKonec;
 														doorEffect.LightingEnabled = true;
 														doorEffect.DirectionalLight0.Enabled = true;
-														doorEffect.DirectionalLight0.Direction = this.context.environment.smer;
-														doorEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1 * brightness;
-														doorEffect.AmbientLightColor = this.context.environment.barvaV1 * brightness;
-														doorEffect.View = this.context.camera.MaticeView();
-														doorEffect.Projection = this.context.camera.MaticeProjection();
+														doorEffect.DirectionalLight0.Direction = this.context.Light.smer;
+														doorEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1 * brightness;
+														doorEffect.AmbientLightColor = this.context.Light.barvaV1 * brightness;
+														doorEffect.View = this.context.Camera.MaticeView();
+														doorEffect.Projection = this.context.Camera.MaticeProjection();
 														doorEffect.World = doorWorld;
 													}
 													doorMesh.Draw();
@@ -566,12 +566,12 @@ namespace Simulation2
 			}
 			for (ushort crossingIndex = 0; crossingIndex < this.crossings.Count; crossingIndex++)
 			{
-				if (Vector3.Distance(this.crossings[crossingIndex].Anchor, this.context.camera.PoziceKamery()) < this.context.camera.dohledovaVzdalenost)
+				if (Vector3.Distance(this.crossings[crossingIndex].Anchor, this.context.Camera.PoziceKamery()) < this.context.Camera.dohledovaVzdalenost)
 				{
 					this.worldBounds.Center = this.crossings[crossingIndex].Anchor;
 					this.worldBounds.Center.Y += 109f;
 					this.worldBounds.Radius = 109f;
-					if (this.context.camera.JeKolizeFrustum(this.worldBounds, 0))
+					if (this.context.Camera.JeKolizeFrustum(this.worldBounds, 0))
 					{
 						Trigger barrier = this.crossings[crossingIndex];
 						this.projectionMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(barrier.Range)) * Matrix.CreateTranslation(barrier.Anchor);
@@ -630,17 +630,17 @@ namespace Simulation2
 							}
 							foreach (BasicEffect barrierEffect in barrierMesh.Effects)
 							{
-								barrierEffect.FogEnabled = this.context.environment.jeMlha;
-								barrierEffect.FogColor = this.context.environment.mlhaBarva;
+								barrierEffect.FogEnabled = this.context.Light.jeMlha;
+								barrierEffect.FogColor = this.context.Light.mlhaBarva;
 								barrierEffect.FogStart = 100f;
-								barrierEffect.FogEnd = this.context.environment.mlhaKonec;
+								barrierEffect.FogEnd = this.context.Light.mlhaKonec;
 								barrierEffect.LightingEnabled = true;
 								barrierEffect.DirectionalLight0.Enabled = true;
-								barrierEffect.DirectionalLight0.Direction = this.context.environment.smer;
-								barrierEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1;
-								barrierEffect.AmbientLightColor = this.context.environment.barvaV1;
-								barrierEffect.View = this.context.camera.MaticeView();
-								barrierEffect.Projection = this.context.camera.MaticeProjection();
+								barrierEffect.DirectionalLight0.Direction = this.context.Light.smer;
+								barrierEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1;
+								barrierEffect.AmbientLightColor = this.context.Light.barvaV1;
+								barrierEffect.View = this.context.Camera.MaticeView();
+								barrierEffect.Projection = this.context.Camera.MaticeProjection();
 								barrierEffect.World = this.overlayMatrix;
 							}
 							barrierMesh.Draw();
@@ -648,7 +648,7 @@ namespace Simulation2
 					}
 				}
 			}
-			if (this.context.camera.JeKolizeFrustum(this.cameraBounds, 0))
+			if (this.context.Camera.JeKolizeFrustum(this.cameraBounds, 0))
 			{
 				bool lightingEnabled = false;
 				string centralTexture = StringTable.Text48();
@@ -702,23 +702,23 @@ namespace Simulation2
 					foreach (BasicEffect centralEffect in centralMesh.Effects)
 					{
 						centralEffect.LightingEnabled = lightingEnabled;
-						centralEffect.FogEnabled = this.context.environment.jeMlha;
-						centralEffect.FogColor = this.context.environment.mlhaBarva;
+						centralEffect.FogEnabled = this.context.Light.jeMlha;
+						centralEffect.FogColor = this.context.Light.mlhaBarva;
 						centralEffect.FogStart = 100f;
-						centralEffect.FogEnd = this.context.environment.mlhaKonec;
+						centralEffect.FogEnd = this.context.Light.mlhaKonec;
 						if (lightingEnabled)
 						{
 							centralEffect.DirectionalLight0.Enabled = true;
-							centralEffect.DirectionalLight0.Direction = this.context.environment.smer;
-							centralEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1;
-							centralEffect.AmbientLightColor = this.context.environment.barvaV1;
+							centralEffect.DirectionalLight0.Direction = this.context.Light.smer;
+							centralEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1;
+							centralEffect.AmbientLightColor = this.context.Light.barvaV1;
 						}
 						if (centralTexture != StringTable.Text48())
 						{
 							centralEffect.Texture = this.textures[centralTexture];
 						}
-						centralEffect.View = this.context.camera.MaticeView();
-						centralEffect.Projection = this.context.camera.MaticeProjection();
+						centralEffect.View = this.context.Camera.MaticeView();
+						centralEffect.Projection = this.context.Camera.MaticeProjection();
 						centralEffect.World = centralWorld;
 					}
 					centralMesh.Draw();
@@ -727,19 +727,19 @@ namespace Simulation2
 			textureKey = StringTable.Text48();
 			for (ushort linkIndex = 0; linkIndex < this.controlLinks.Count; linkIndex++)
 			{
-				if (Vector3.Distance(this.controlLinks[linkIndex].Center, this.context.camera.PoziceKamery()) < this.context.camera.dohledovaVzdalenost + 4000f)
+				if (Vector3.Distance(this.controlLinks[linkIndex].Center, this.context.Camera.PoziceKamery()) < this.context.Camera.dohledovaVzdalenost + 4000f)
 				{
-					if (this.controlLinks[linkIndex].Level == 0 && this.context.camera.JeKolizeFrustum(this.controlLinks[linkIndex].Bounds, 2))
+					if (this.controlLinks[linkIndex].Level == 0 && this.context.Camera.JeKolizeFrustum(this.controlLinks[linkIndex].Bounds, 2))
 					{
 						this.DrawModel(this.controlLinks[linkIndex].Root, StringTable.LinkRootShader(), this.controlLinks[linkIndex].Title);
 					}
 					for (int alternateIndex = 0; alternateIndex < this.controlLinks[linkIndex].Alternates.Length; alternateIndex++)
 					{
-						if (this.context.camera.JeKolizeFrustum(this.controlLinks[linkIndex].MeshBounds[alternateIndex], 2))
+						if (this.context.Camera.JeKolizeFrustum(this.controlLinks[linkIndex].MeshBounds[alternateIndex], 2))
 						{
 							this.DrawModel(this.controlLinks[linkIndex].AbsoluteTransforms[alternateIndex], StringTable.LinkPartShader(), this.controlLinks[linkIndex].Notes[alternateIndex]);
 						}
-						if (this.controlLinks[linkIndex].Level == 0 && this.context.camera.JeKolizeFrustum(this.controlLinks[linkIndex].PartBounds[alternateIndex], 2))
+						if (this.controlLinks[linkIndex].Level == 0 && this.context.Camera.JeKolizeFrustum(this.controlLinks[linkIndex].PartBounds[alternateIndex], 2))
 						{
 							this.DrawModel(this.controlLinks[linkIndex].Transforms[alternateIndex], StringTable.LinkPartShader(), this.controlLinks[linkIndex].Labels[alternateIndex]);
 						}
@@ -748,23 +748,23 @@ namespace Simulation2
 			}
 			for (ushort platformIndex = 0; platformIndex < this.platforms.Count; platformIndex++)
 			{
-				if (this.platforms[platformIndex].ShowModel && this.context.camera.JeKolizeFrustum(this.platforms[platformIndex].ModelBounds, 0))
+				if (this.platforms[platformIndex].ShowModel && this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].ModelBounds, 0))
 				{
 					foreach (ModelMesh platformMesh in this.loadedModels[this.platforms[platformIndex].ModelKey].Model.Meshes)
 					{
 						foreach (BasicEffect platformEffect in platformMesh.Effects)
 						{
-							platformEffect.FogEnabled = this.context.environment.jeMlha;
-							platformEffect.FogColor = this.context.environment.mlhaBarva;
+							platformEffect.FogEnabled = this.context.Light.jeMlha;
+							platformEffect.FogColor = this.context.Light.mlhaBarva;
 							platformEffect.FogStart = 100f;
-							platformEffect.FogEnd = this.context.environment.mlhaKonec;
+							platformEffect.FogEnd = this.context.Light.mlhaKonec;
 							platformEffect.LightingEnabled = true;
 							platformEffect.DirectionalLight0.Enabled = true;
-							platformEffect.DirectionalLight0.Direction = this.context.environment.smer;
-							platformEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1;
-							platformEffect.AmbientLightColor = this.context.environment.barvaV1;
-							platformEffect.View = this.context.camera.MaticeView();
-							platformEffect.Projection = this.context.camera.MaticeProjection();
+							platformEffect.DirectionalLight0.Direction = this.context.Light.smer;
+							platformEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1;
+							platformEffect.AmbientLightColor = this.context.Light.barvaV1;
+							platformEffect.View = this.context.Camera.MaticeView();
+							platformEffect.Projection = this.context.Camera.MaticeProjection();
 							if (platformMesh.Name == StringTable.PlatformMovingMesh1() || platformMesh.Name == StringTable.PlatformMovingMesh2())
 							{
 								platformEffect.World = this.platforms[platformIndex].MovingTransform * this.loadedModels[this.platforms[platformIndex].ModelKey].bones[platformMesh.ParentBone.Index] * this.platforms[platformIndex].Transform;
@@ -780,7 +780,7 @@ namespace Simulation2
 				if (this.platforms[platformIndex].ShowDisplay)
 				{
 					bool drawMesh = false;
-					if (this.context.camera.JeKolizeFrustum(this.platforms[platformIndex].DisplayBounds, 1))
+					if (this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].DisplayBounds, 1))
 					{
 						textureKey = StringTable.DisplayTexturePrefix() + this.platforms[platformIndex].DisplayType.ToString() + this.ChooseStatusLabel(this.platforms[platformIndex].ModelKey, this.platforms[platformIndex].IsOpen, this.platforms[platformIndex].Level, this.platforms[platformIndex].DisplayType);
 						foreach (ModelMesh displayMesh in this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].DisplayType.ToString()].Model.Meshes)
@@ -788,10 +788,10 @@ namespace Simulation2
 							drawMesh = true;
 							foreach (BasicEffect displayEffect in displayMesh.Effects)
 							{
-								displayEffect.FogEnabled = this.context.environment.jeMlha;
-								displayEffect.FogColor = this.context.environment.mlhaBarva;
+								displayEffect.FogEnabled = this.context.Light.jeMlha;
+								displayEffect.FogColor = this.context.Light.mlhaBarva;
 								displayEffect.FogStart = 100f;
-								displayEffect.FogEnd = this.context.environment.mlhaKonec;
+								displayEffect.FogEnd = this.context.Light.mlhaKonec;
 								if (displayMesh.Name == StringTable.DisplayScreenMesh())
 								{
 									displayEffect.LightingEnabled = false;
@@ -802,12 +802,12 @@ namespace Simulation2
 								{
 									displayEffect.LightingEnabled = true;
 									displayEffect.DirectionalLight0.Enabled = true;
-									displayEffect.DirectionalLight0.Direction = this.context.environment.smer;
-									displayEffect.DirectionalLight0.DiffuseColor = this.context.environment.difuseV1;
-									displayEffect.AmbientLightColor = this.context.environment.barvaV1;
+									displayEffect.DirectionalLight0.Direction = this.context.Light.smer;
+									displayEffect.DirectionalLight0.DiffuseColor = this.context.Light.difuseV1;
+									displayEffect.AmbientLightColor = this.context.Light.barvaV1;
 								}
-								displayEffect.View = this.context.camera.MaticeView();
-								displayEffect.Projection = this.context.camera.MaticeProjection();
+								displayEffect.View = this.context.Camera.MaticeView();
+								displayEffect.Projection = this.context.Camera.MaticeProjection();
 								displayEffect.World = this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].DisplayType.ToString()].bones[displayMesh.ParentBone.Index] * this.platforms[platformIndex].DisplayTransform;
 							}
 							if (displayMesh.Name == StringTable.DisplayScreenMesh() && !this.platforms[platformIndex].ShowDisplay && this.platforms[platformIndex].DisplayType == 1)

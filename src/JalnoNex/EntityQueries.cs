@@ -297,8 +297,8 @@ namespace Simulation2
 			filter.Queries = this;
 			this.SpawnMissingVehicles(filter.OwnerName);
 			double surplus = this.GetRouteWaitTime(filter.OwnerName, filter.EntityName) - (double)System.Linq.Enumerable.Count<EntityRecord>(this.trains, new System.Func<EntityRecord, bool>(filter.MatchesOwnerEntity)) - 1.0;
-			int hourly = System.Linq.Enumerable.First<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesRecord)).Weekdays[this.context.Clock.Now.Hour] - System.Linq.Enumerable.Count<EntityRecord>(this.trains, new System.Func<EntityRecord, bool>(filter.IsStaleOwnerEntity));
-			bool hourEnded = time.Hour != this.context.Clock.Now.Hour && this.GetStopTimeAtHour(filter.OwnerName, filter.EntityName, time.Hour) < 0;
+			int hourly = System.Linq.Enumerable.First<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesRecord)).Weekdays[this.context.Clock.cas.Hour] - System.Linq.Enumerable.Count<EntityRecord>(this.trains, new System.Func<EntityRecord, bool>(filter.IsStaleOwnerEntity));
+			bool hourEnded = time.Hour != this.context.Clock.cas.Hour && this.GetStopTimeAtHour(filter.OwnerName, filter.EntityName, time.Hour) < 0;
 			if (surplus > 0.0)
 			{
 				Timetable timetable = System.Linq.Enumerable.FirstOrDefault<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesRecordByKey));
@@ -307,7 +307,7 @@ namespace Simulation2
 					return false;
 				}
 				int lastStart = timetable.Starts.Length - 1;
-				System.DateTime start = this.context.Clock.Now.AddMinutes((double)(-(double)timetable.Interval)).AddSeconds((double)(-(double)this.context.Clock.Now.Second));
+				System.DateTime start = this.context.Clock.cas.AddMinutes((double)(-(double)timetable.Interval)).AddSeconds((double)(-(double)this.context.Clock.cas.Second));
 				this.EnsureVisibleStop(filter.OwnerName, EntityQueries.NormalizeCode(filter.EntityName), lastStart, lastStart, start);
 			}
 			else
@@ -940,7 +940,7 @@ namespace Simulation2
 			{
 				return 0.0;
 			}
-			int hour = Microsoft.Xna.Framework.MathHelper.Clamp(this.context.Clock.Now.Hour, 0, 23);
+			int hour = Microsoft.Xna.Framework.MathHelper.Clamp(this.context.Clock.cas.Hour, 0, 23);
 			return (double)(timetable.Interval + 2) / (double)interval + timetable.Weekdays[hour];
 		}
 
@@ -1024,7 +1024,7 @@ namespace Simulation2
 
 		private int GetDefaultStopTime(string category, string key)
 		{
-			return this.GetRouteStopTime(category, key, this.context.Clock.Now.Hour);
+			return this.GetRouteStopTime(category, key, this.context.Clock.cas.Hour);
 		}
 
 		private int GetStopTimeAtHour(string label, string key, int hour)
@@ -1049,12 +1049,12 @@ namespace Simulation2
 
 		public System.DateTime GetNextDeparture(string category, string key, System.DateTime earliest)
 		{
-			int minute = this.GetStopTimeAtHour(category, key, this.context.Clock.Now.Hour);
+			int minute = this.GetStopTimeAtHour(category, key, this.context.Clock.cas.Hour);
 			if (minute < 0)
 			{
 				minute = 0;
 			}
-			System.DateTime last = this.GetFirstDeparture(category, key)?.LastSeen ?? this.context.Clock.Now;
+			System.DateTime last = this.GetFirstDeparture(category, key)?.LastSeen ?? this.context.Clock.cas;
 			if (last < earliest)
 			{
 				last = earliest;

@@ -299,7 +299,7 @@ namespace Simulation2
 				IsPaused = false;
 				foreach (var box in collisionBoxes)
 				{
-					if (box.Intersects(Host.arh.kolizniKouleKamery) || Host.arh.PoziceKamery().Y < -50f)
+					if (box.Intersects(Host.Camera.kolizniKouleKamery) || Host.Camera.PoziceKamery().Y < -50f)
 					{
 						IsPaused = true;
 						break;
@@ -325,9 +325,9 @@ namespace Simulation2
 					{
 						continue;
 					}
-					if (Host.ark.cas.Hour + 1 == Sensors[(int)sensorIndex].a && Host.ark.cas.Minute == 59)
+					if (Host.Clock.cas.Hour + 1 == Sensors[(int)sensorIndex].a && Host.Clock.cas.Minute == 59)
 					{
-						if (Host.ark.cas.Second == 45)
+						if (Host.Clock.cas.Second == 45)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -339,7 +339,7 @@ namespace Simulation2
 								}
 							}
 						}
-						else if (Host.ark.cas.Second == 50)
+						else if (Host.Clock.cas.Second == 50)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -351,7 +351,7 @@ namespace Simulation2
 								}
 							}
 						}
-						else if (Host.ark.cas.Second == 57)
+						else if (Host.Clock.cas.Second == 57)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -382,7 +382,7 @@ namespace Simulation2
 								}
 							}
 						}
-						else if (Host.ark.cas.Second == 59)
+						else if (Host.Clock.cas.Second == 59)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -420,11 +420,11 @@ namespace Simulation2
 					}
 					else
 					{
-						if (Host.ark.cas.Hour + 1 != Sensors[(int)sensorIndex].B || Host.ark.cas.Minute != 59)
+						if (Host.Clock.cas.Hour + 1 != Sensors[(int)sensorIndex].B || Host.Clock.cas.Minute != 59)
 						{
 							continue;
 						}
-						if (Host.ark.cas.Second == 47)
+						if (Host.Clock.cas.Second == 47)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -444,7 +444,7 @@ namespace Simulation2
 								}
 							}
 						}
-						else if (Host.ark.cas.Second == 50)
+						else if (Host.Clock.cas.Second == 50)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
@@ -457,7 +457,7 @@ namespace Simulation2
 						}
 						else
 						{
-							if (Host.ark.cas.Second != 59)
+							if (Host.Clock.cas.Second != 59)
 							{
 								continue;
 							}
@@ -720,7 +720,7 @@ namespace Simulation2
 							body.Mass = distance;
 						}
 					}
-					else if (lineHeight == 10 && Vector3.Distance(body.Offset, Host.arh.poziceVozidla) < 24000f && GeometryUtil.SharedRandom.Next(1, (int)body.Priority) == 1 && HasNoTrain((int)switchIndex))
+					else if (lineHeight == 10 && Vector3.Distance(body.Offset, Host.Camera.poziceVozidla) < 24000f && GeometryUtil.SharedRandom.Next(1, (int)body.Priority) == 1 && HasNoTrain((int)switchIndex))
 					{
 						global::Scenery.BoneSet train = new global::Scenery.BoneSet();
 						train.Skeleton = switchIndex;
@@ -753,7 +753,7 @@ namespace Simulation2
 							else
 							{
 								train.IsBlended = true;
-								if (Host.ark.VratitDenVtydnu() == 0 || Host.ark.VratitDenVtydnu() == 6)
+								if (Host.Clock.VratitDenVtydnu() == 0 || Host.Clock.VratitDenVtydnu() == 6)
 								{
 									train.cur = new int[1] { StringIds[41] };
 								}
@@ -896,7 +896,7 @@ namespace Simulation2
 								float trainDistance = Vector3.Distance(activeTrain.Scale, body.Offset);
 								if (landSound.State == SoundState.Stopped)
 								{
-									float cameraDistance = Vector3.Distance(activeTrain.Offset, Host.arh.PoziceKamery());
+									float cameraDistance = Vector3.Distance(activeTrain.Offset, Host.Camera.PoziceKamery());
 									if (cameraDistance < 40000f)
 									{
 										if (activeTrain.IsBlended)
@@ -906,7 +906,7 @@ namespace Simulation2
 												shotSound.Play();
 											}
 										}
-										else if (Vector3.Distance(activeTrain.Offset, Host.arh.PoziceKamery()) < ((activeTrain.Weight > 440f) ? 4000 : 2500))
+										else if (Vector3.Distance(activeTrain.Offset, Host.Camera.PoziceKamery()) < ((activeTrain.Weight > 440f) ? 4000 : 2500))
 										{
 											landSound.Play();
 										}
@@ -947,10 +947,10 @@ namespace Simulation2
 						{
 							float range = 3000f;
 							float pitch = 0f;
-							if (body.Flags == 100 && viewMode == 2 && Host.arh.typ == Kamera.CameraType.Kabina)
+							if (body.Flags == 100 && viewMode == 2 && Host.Camera.typ == Kamera.CameraType.Kabina)
 							{
 								range = 1500f;
-								float cameraDistance = Vector3.Distance(Host.arh.PoziceKamery(), body.Offset);
+								float cameraDistance = Vector3.Distance(Host.Camera.PoziceKamery(), body.Offset);
 								if (cameraDistance < 1500f)
 								{
 									pitch = ((body.MaskBits != 0) ? jumpSound.Pitch : crashSound.Pitch);
@@ -970,13 +970,13 @@ namespace Simulation2
 							{
 								crashSound.Play();
 								crashSound.Pitch = pitch;
-								crashSound.Volume = GeometryUtil.ComputeFalloff(body.Offset, Host.arh.PoziceKamery(), range, 1f);
+								crashSound.Volume = GeometryUtil.ComputeFalloff(body.Offset, Host.Camera.PoziceKamery(), range, 1f);
 							}
 							else if (body.MaskBits == 1)
 							{
 								jumpSound.Play();
 								jumpSound.Pitch = pitch;
-								jumpSound.Volume = GeometryUtil.ComputeFalloff(body.Offset, Host.arh.PoziceKamery(), range, 1f);
+								jumpSound.Volume = GeometryUtil.ComputeFalloff(body.Offset, Host.Camera.PoziceKamery(), range, 1f);
 							}
 						}
 					}
@@ -1075,7 +1075,7 @@ namespace Simulation2
 				{
 					Trains[(int)trainIndex].Offset = GeometryUtil.MoveAlongHeading(Trains[(int)trainIndex].Offset, Trains[(int)trainIndex].Threshold, Trains[(int)trainIndex].Weight * ParticleTime);
 					Trains[(int)trainIndex].Blend -= Trains[(int)trainIndex].Weight * ParticleTime;
-					shotSound.Volume = GeometryUtil.ComputeFalloff(Trains[(int)trainIndex].Offset, Host.arh.PoziceKamery(), 4000f, 1f);
+					shotSound.Volume = GeometryUtil.ComputeFalloff(Trains[(int)trainIndex].Offset, Host.Camera.PoziceKamery(), 4000f, 1f);
 					landSound.Volume = shotSound.Volume;
 				}
 			}
@@ -1102,7 +1102,7 @@ namespace Simulation2
 								door.LastFrame--;
 							}
 						}
-						else if (Vector3.Distance(Host.arh.poziceVozidla, door.RootMotion) > 580f)
+						else if (Vector3.Distance(Host.Camera.poziceVozidla, door.RootMotion) > 580f)
 						{
 							door.IsLooped = false;
 							door.Repeats = 0;
@@ -1141,7 +1141,7 @@ namespace Simulation2
 			}
 			for (ushort soundIndex = 0; soundIndex < Sounds.Count; soundIndex = (ushort)(soundIndex + 1))
 			{
-				float distance = Vector3.Distance(Host.arh.PoziceKamery(), Sounds[(int)soundIndex].Position);
+				float distance = Vector3.Distance(Host.Camera.PoziceKamery(), Sounds[(int)soundIndex].Position);
 				float volume = 1f - distance / Sounds[(int)soundIndex].Priority;
 				if (volume < 0f)
 				{
@@ -1158,7 +1158,7 @@ namespace Simulation2
 					Sounds[(int)soundIndex].Instance.Volume = volume;
 				}
 			}
-			if ((Host.ark.cas.Hour == 5 || Host.ark.cas.Hour == 0) && Host.ark.cas.Minute == 0 && Host.ark.cas.Second == 0)
+			if ((Host.Clock.cas.Hour == 5 || Host.Clock.cas.Hour == 0) && Host.Clock.cas.Minute == 0 && Host.Clock.cas.Second == 0)
 			{
 				for (ushort checkpointIndex = 0; checkpointIndex < checkpoints.Count; checkpointIndex = (ushort)(checkpointIndex + 1))
 				{
@@ -1167,7 +1167,7 @@ namespace Simulation2
 					{
 						checkpoint.IsEnabled = true;
 					}
-					else if (checkpoint.Height == 2 && (GeometryUtil.SharedRandom.Next(0, 6) == 1 || (Host.ark.cas.Hour >= 5 && Host.ark.cas.Hour <= 23 && GeometryUtil.SharedRandom.Next(0, 2) == 1)))
+					else if (checkpoint.Height == 2 && (GeometryUtil.SharedRandom.Next(0, 6) == 1 || (Host.Clock.cas.Hour >= 5 && Host.Clock.cas.Hour <= 23 && GeometryUtil.SharedRandom.Next(0, 2) == 1)))
 					{
 						checkpoint.IsEnabled = true;
 					}
@@ -1179,7 +1179,7 @@ namespace Simulation2
 					{
 						checkpoint.IsOrtho = true;
 					}
-					else if (checkpoint.Mode == 2 && (GeometryUtil.SharedRandom.Next(0, 2) == 1 || (Host.ark.cas.Hour >= 5 && Host.ark.cas.Hour <= 23)))
+					else if (checkpoint.Mode == 2 && (GeometryUtil.SharedRandom.Next(0, 2) == 1 || (Host.Clock.cas.Hour >= 5 && Host.Clock.cas.Hour <= 23)))
 					{
 						checkpoint.IsOrtho = true;
 					}
@@ -1227,7 +1227,7 @@ namespace Simulation2
 					}
 					if (emitter.Volume == 2f)
 					{
-						emitterDistance = Vector3.Distance(Host.arh.PoziceKamery(), emitter.Position);
+						emitterDistance = Vector3.Distance(Host.Camera.PoziceKamery(), emitter.Position);
 						if (emitterDistance < 2000f)
 						{
 							emitter.Instance.Play();

@@ -56,38 +56,38 @@ namespace Simulation
                 {
                     CueState cue = ActorList[stop];
                     float dayFactor = 1f;
-                    if ( Game2.Timetable.VratitDenVtydnu() == 6 || Game2.Timetable.cas.Hour < 19 )
+                    if ( Game2.Clock.VratitDenVtydnu() == 6 || Game2.Clock.cas.Hour < 19 )
                         {
                             dayFactor -= 0.6f;
                         }
-                    else if ( Game2.Timetable.VratitDenVtydnu() == 0 )
+                    else if ( Game2.Clock.VratitDenVtydnu() == 0 )
                         {
                             dayFactor -= 0.8f;
                         };
-                    if ( Game2.Timetable.VratitDenVtydnu() == 5 || Game2.Timetable.VratitDenVtydnu() == 6 )
+                    if ( Game2.Clock.VratitDenVtydnu() == 5 || Game2.Clock.VratitDenVtydnu() == 6 )
                         {
-                            if ( Game2.Timetable.cas.Hour == 19 )
+                            if ( Game2.Clock.cas.Hour == 19 )
                                 {
                                     dayFactor += 0.3f;
                                 }
-                            else if ( Game2.Timetable.cas.Hour == 20 )
+                            else if ( Game2.Clock.cas.Hour == 20 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Timetable.cas.Hour == 21 )
+                            else if ( Game2.Clock.cas.Hour == 21 )
                                 {
                                     dayFactor += 0.6f;
                                 }
-                            else if ( Game2.Timetable.cas.Hour == 22 )
+                            else if ( Game2.Clock.cas.Hour == 22 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Timetable.cas.Hour == 23 )
+                            else if ( Game2.Clock.cas.Hour == 23 )
                                 {
                                     dayFactor += 0.2f;
                                 };
                         }
-                    int halfHour = Game2.Timetable.cas.Hour*2 + (Game2.Timetable.cas.Minute > 29 ? 1 : 0);
+                    int halfHour = Game2.Clock.cas.Hour*2 + (Game2.Clock.cas.Minute > 29 ? 1 : 0);
                     double positionFactor = (100-100/stopCount*(stop+1))/100d;
                     int rating = RenderHelpers.GetStopRating ( cue.Count, 0 );
                     int count = Convert.ToInt16 ( Rng.Next ( 0, 40-rating )*positionFactor*Curve[halfHour]*dayFactor );
@@ -223,7 +223,7 @@ namespace Simulation
                                                         {
                                                             if ( !capacityMessageShown)
                                                                 {
-                                                                    CameraState2.ShowMessage ( 2, 6, Game2.Localizer.Translate ( StringTable.CapacityMessageKey() ) );
+                                                                    CameraState2.ShowMessage ( 2, 6, Game2.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
                                                                     capacityMessageShown = true;
                                                                 };
                                                         };
@@ -540,15 +540,15 @@ namespace Simulation
                                                 {
                                                     foreach ( BasicEffect effect in mesh.Effects )
                                                         {
-                                                            effect.FogEnabled = Game2.Fog.jeMlha;
-                                                            effect.FogColor = Game2.Fog.mlhaBarva;
+                                                            effect.FogEnabled = Game2.Light.jeMlha;
+                                                            effect.FogColor = Game2.Light.mlhaBarva;
                                                             effect.FogStart = 100f;
-                                                            effect.FogEnd = Game2.Fog.mlhaKonec;
+                                                            effect.FogEnd = Game2.Light.mlhaKonec;
                                                             effect.LightingEnabled = true;
                                                             effect.DirectionalLight0.Enabled = true;
-                                                            effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                                            effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                                            effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                                            effect.AmbientLightColor = Game2.Light.barvaV1;
                                                             effect.View = Game2.Camera.MaticeView();
                                                             effect.Projection = Game2.Camera.MaticeProjection();
                                                             if ( Indices[(int)index] == 0 )
@@ -576,15 +576,15 @@ namespace Simulation
                                         {
                                             foreach ( BasicEffect effect in driverMesh.Effects )
                                                 {
-                                                    effect.FogEnabled = Game2.Fog.jeMlha;
-                                                    effect.FogColor = Game2.Fog.mlhaBarva;
+                                                    effect.FogEnabled = Game2.Light.jeMlha;
+                                                    effect.FogColor = Game2.Light.mlhaBarva;
                                                     effect.FogStart = 100f;
-                                                    effect.FogEnd = Game2.Fog.mlhaKonec;
+                                                    effect.FogEnd = Game2.Light.mlhaKonec;
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
                                                     effect.View = Game2.Camera.MaticeView();
                                                     effect.Projection = Game2.Camera.MaticeProjection();
                                                     effect.World = driverBones[driverMesh.ParentBone.Index]*Transforms[0]*Matrix.CreateTranslation ( new Vector3 ( 0f, -driverOffset.Y+1.12f, 0f ) );
@@ -604,15 +604,15 @@ namespace Simulation
                                                         {
                                                             foreach ( BasicEffect effect in mesh.Effects )
                                                                 {
-                                                                    effect.FogEnabled = Game2.Fog.jeMlha;
-                                                                    effect.FogColor = Game2.Fog.mlhaBarva;
+                                                                    effect.FogEnabled = Game2.Light.jeMlha;
+                                                                    effect.FogColor = Game2.Light.mlhaBarva;
                                                                     effect.FogStart = 100f;
-                                                                    effect.FogEnd = Game2.Fog.mlhaKonec;
+                                                                    effect.FogEnd = Game2.Light.mlhaKonec;
                                                                     effect.LightingEnabled = true;
                                                                     effect.DirectionalLight0.Enabled = true;
-                                                                    effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                                                    effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                                                    effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
                                                                     effect.View = Game2.Camera.MaticeView();
                                                                     effect.Projection = Game2.Camera.MaticeProjection();
                                                                     if ( Indices[(int)index] == 0 )
@@ -647,9 +647,9 @@ namespace Simulation
                                                 {
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
                                                     effect.View = Game2.Camera.MaticeView();
                                                     effect.Projection = Game2.Camera.MaticeProjection();
                                                     if ( Indices[(int)index] == 0 )
@@ -684,15 +684,15 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Fog.jeMlha;
-                                            effect.FogColor = Game2.Fog.mlhaBarva;
+                                            effect.FogEnabled = Game2.Light.jeMlha;
+                                            effect.FogColor = Game2.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Fog.mlhaKonec;
+                                            effect.FogEnd = Game2.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                            effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                            effect.AmbientLightColor = Game2.Light.barvaV1;
                                             effect.View = Game2.Camera.MaticeView();
                                             effect.Projection = Game2.Camera.MaticeProjection();
                                             effect.World = rotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].MainSlide )*Matrix.CreateTranslation ( ProjectileList[i].MainStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];
@@ -711,15 +711,15 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Fog.jeMlha;
-                                            effect.FogColor = Game2.Fog.mlhaBarva;
+                                            effect.FogEnabled = Game2.Light.jeMlha;
+                                            effect.FogColor = Game2.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Fog.mlhaKonec;
+                                            effect.FogEnd = Game2.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Fog.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Fog.difuseV1;
-                                            effect.AmbientLightColor = Game2.Fog.barvaV1;
+                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
+                                            effect.AmbientLightColor = Game2.Light.barvaV1;
                                             effect.View = Game2.Camera.MaticeView();
                                             effect.Projection = Game2.Camera.MaticeProjection();
                                             effect.World = secondaryRotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].SecondarySlide )*Matrix.CreateTranslation ( ProjectileList[i].SecondaryStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];

@@ -45,7 +45,7 @@ namespace Simulation
         {
             for (ushort i = 0; i < models.Count(); i++)
             {
-                if (models[i].IsLoaded) models[i].ApplyLighting(true, resources.Fog);
+                if (models[i].IsLoaded) models[i].ApplyLighting(true, resources.Light);
             }
         }
 
@@ -63,7 +63,7 @@ namespace Simulation
                 string[] args = command.Split('/');
                 if (args[0] == StringTable.Text404())
                 {
-                    resources.IsReloading = true;
+                    resources.IsDirty = true;
                     customTexts = false;
                     lineName = args[1];
                     lineVariant = args[2];
@@ -77,7 +77,7 @@ namespace Simulation
                     Refresh();
                     track.LoadRoute(lineName, lineVariant);
 
-                    resources.IsReloading = false;
+                    resources.IsDirty = false;
                     dispatcher.CommandActive = false;
 
                     delayMinutes = 0;
@@ -99,7 +99,7 @@ namespace Simulation
                         {
                             delayMinutes = (ushort)((stopIndex - currentStopIndex) * 4);
                             if (delayMinutes > maxDelay) delayMinutes = maxDelay;
-                            hud.PlayNotice(2, 10, String.Format(resources.Localizer.Translate(StringTable.DelayMessageKey()), delayMinutes));
+                            hud.PlayNotice(2, 10, String.Format(resources.GameWorld.Translate(StringTable.DelayMessageKey()), delayMinutes));
                         }
                         currentStopIndex = stopIndex;
                         ResolveApproach(true);
@@ -219,7 +219,7 @@ namespace Simulation
             }
             hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.IsSwitchOn(SlotKind.Slot6), inputHandler.IsSwitchOn(SlotKind.Slot5), hornActive, isVisible, leftIndicator, rightIndicator, tiltAngle != 0f, inputHandler.GetSwitchState(false), inputHandler.IsSwitchOn(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
 
-            hud.SetRunning(resources.Fog.jeTma);
+            hud.SetRunning(resources.Light.jeTma);
         }
 
         public int GetIndex(bool useCurrent = false)
@@ -348,50 +348,50 @@ namespace Simulation
             {
                 if (variant == StringTable.ServiceVariant1())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader1());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText1()), resources.Localizer.Translate(StringTable.ServiceText1()), StringTable.ServiceNumber1(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader1());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText1()), resources.GameWorld.Translate(StringTable.ServiceText1()), StringTable.ServiceNumber1(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
                     host.LogEvent(StringTable.ServiceLog1() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant2())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader2());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText2()), resources.Localizer.Translate(StringTable.ServiceText2()), StringTable.ServiceNumber2(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader2());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText2()), resources.GameWorld.Translate(StringTable.ServiceText2()), StringTable.ServiceNumber2(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
                     host.LogEvent(StringTable.ServiceLog2() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant3())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader3());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText3()), resources.Localizer.Translate(StringTable.ServiceText3()), StringTable.ServiceNumber3(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.SecondaryStyle());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader3());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText3()), resources.GameWorld.Translate(StringTable.ServiceText3()), StringTable.ServiceNumber3(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.SecondaryStyle());
                     host.LogEvent(StringTable.ServiceLog3() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.GetString466())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader4());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText4()), resources.Localizer.Translate(StringTable.ServiceText4Alt()), StringTable.ServiceNumber4(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader4());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText4()), resources.GameWorld.Translate(StringTable.ServiceText4Alt()), StringTable.ServiceNumber4(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                     host.LogEvent(StringTable.ServiceLog4() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant5())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader5());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText5()), resources.Localizer.Translate(StringTable.ServiceText5()), StringTable.Text48(), true, StringTable.Text48(), StringTable.TertiaryStyle(), StringTable.Text48(), StringTable.TertiaryStyle());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader5());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText5()), resources.GameWorld.Translate(StringTable.ServiceText5()), StringTable.Text48(), true, StringTable.Text48(), StringTable.TertiaryStyle(), StringTable.Text48(), StringTable.TertiaryStyle());
                     host.LogEvent(StringTable.ServiceLog5() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant6())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader6());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText6()), resources.Localizer.Translate(StringTable.ServiceText6Alt()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader6());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText6()), resources.GameWorld.Translate(StringTable.ServiceText6Alt()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                     host.LogEvent(StringTable.ServiceLog6() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant7())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader7());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText7()), resources.Localizer.Translate(StringTable.ServiceText7()), StringTable.Text48(), false, StringTable.Text48(), StringTable.SecondaryStyle(), StringTable.Text48(), StringTable.SecondaryStyle());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader7());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText7()), resources.GameWorld.Translate(StringTable.ServiceText7()), StringTable.Text48(), false, StringTable.Text48(), StringTable.SecondaryStyle(), StringTable.Text48(), StringTable.SecondaryStyle());
                     host.LogEvent(StringTable.ServiceLog7() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant8())
                 {
-                    hud.headerText = resources.Localizer.Translate(StringTable.ServiceHeader8());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.Localizer.Translate(StringTable.ServiceText8()), resources.Localizer.Translate(StringTable.ServiceText8Alt()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.SecondaryStyle());
+                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader8());
+                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText8()), resources.GameWorld.Translate(StringTable.ServiceText8Alt()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.SecondaryStyle());
                     host.LogEvent(StringTable.ServiceLog8() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 dispatcher.SetSchedule(hud.headerText + StringTable.HeaderSuffix(), new Vector3(1));
@@ -468,7 +468,7 @@ namespace Simulation
                         }
                         if (parts[0] == StringTable.GetString530())
                         {
-                            DateTime time = resources.Timetable.CurrentTime;
+                            DateTime time = resources.Clock.cas;
                             firstStopPosition = track.GetStopPosition(Convert.ToInt16(stops[0]), 0, false);
                             if (randomizeStart)
                             {

@@ -196,7 +196,7 @@ namespace JalnoNex
 
                 if (ksClavier.IsKeyDown(Keys.NumPad2) && ksClavierPredchozi.IsKeyUp(Keys.NumPad2))
                 {
-                    kontext.Light.povolenoStridaniDneNoci = true;
+                    kontext.Light.set_povolenoStridaniDneNoci = true;
                     AktualizovatOsvetleni(true, 23);
                 }
             }

@@ -231,7 +231,7 @@ namespace Scenery
         {
             if (pendingIndex > upperLimit) pendingIndex = 0;
             if (pendingIndex < lowerLimit) pendingIndex = lowerLimit;
-            scene.arh.rolovatVzdalenostKamery = false;
+            scene.Camera.rolovatVzdalenostKamery = false;
             if (previousMouseState.ScrollWheelValue - mouseState.ScrollWheelValue < 0 && pendingIndex > 0)
             {
                 pendingIndex--;
@@ -244,7 +244,7 @@ namespace Scenery
             }
             else if (IsMouseButtonPressed(1) || (previousKeyboard.IsKeyUp(Keys.Enter) && keyboard.IsKeyDown(Keys.Enter)))
             {
-                scene.arh.rolovatVzdalenostKamery = true;
+                scene.Camera.rolovatVzdalenostKamery = true;
                 return 3;
             }
             return 0;
@@ -642,7 +642,7 @@ namespace Scenery
         }
         public void UpdateCameraTarget()
         {
-            float[] samples = CreateHeightSamples(scene.arh.editor_poziceKurzoru, 0);
+            float[] samples = CreateHeightSamples(scene.Camera.editor_poziceKurzoru, 0);
             target = new Vector3(samples[2], samples[3], samples[4]);
             Vector3 position = ComputeNodePosition((ushort)samples[0], samples[1] + 0.005f);
             speed = Simulation2.GeometryUtil.ComputeBearing(target, position);

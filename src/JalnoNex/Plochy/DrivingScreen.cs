@@ -98,7 +98,7 @@ namespace Simulation {
 							fine = 2500;
 						else
 							fine = 10000;
-						CameraState2.ShowMessage(2, 20, string.Format(Game2.Localizer.Translate(StringTable.LookupString3457()), fine, signalValue));
+						CameraState2.ShowMessage(2, 20, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
 						lapCount -= fine;
 					}
 					break;
@@ -107,7 +107,7 @@ namespace Simulation {
 			}
 			if (deliveryPending)
 				if (scene.GetSignalValue(deliverySignal) == 9) {
-					CameraState2.ShowMessage(0, 8, Game2.Localizer.Translate(StringTable.LookupString3458()));
+					CameraState2.ShowMessage(0, 8, Game2.GameWorld.Translate(StringTable.LookupString3458()));
 					energy = 100f;
 					deliveryPending = false;
 				}
@@ -154,7 +154,7 @@ namespace Simulation {
 				isVisible2 = !isVisible2;
 				if (isVisible2) {
 					tutorialStep = -1;
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3459()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3459()));
 				}
 			}
 			if (isVisible2) {
@@ -180,81 +180,81 @@ namespace Simulation {
 					handbrakeOn = true;
 				}
 				else if (tutorialStep == 0) {
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3460()));
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3461()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3460()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3461()));
 					tutorialStep = 1;
 				}
 				else if (tutorialStep == 1 && cabin.isRunning == false) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 12, Game2.Localizer.Translate(StringTable.LookupString3462()));
-					CameraState2.ShowMessage(0, 12, Game2.Localizer.Translate(StringTable.LookupString3463()));
+					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3462()));
+					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3463()));
 					tutorialStep = 2;
 				}
 				else if (tutorialStep == 2 && ignitionStage == 1) {
-					CameraState2.ShowMessage(0, 12, Game2.Localizer.Translate(StringTable.LookupString3464()));
-					CameraState2.ShowMessage(0, 12, Game2.Localizer.Translate(StringTable.LookupString3465()));
+					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3464()));
+					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3465()));
 					tutorialStep = 3;
 				}
 				else if (tutorialStep == 3 && engineRunning) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3466()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3466()));
 					tutorialStep = 4;
 				}
 				else if (tutorialStep == 4 && direction == 1) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3467()));
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3468()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3467()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
 				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3469()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
 				}
 				else if (tutorialStep == 6 && rightActive) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3470()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3470()));
 					tutorialStep = 7;
 				}
 				else if (tutorialStep == 7 && leftActive) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3471()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3471()));
 					tutorialStep = 8;
 				}
 				else if (tutorialStep == 8 && leftActive == false && rightActive == false) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3472()));
+					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3472()));
 					tutorialStep = 9;
 				}
 				else if (tutorialStep == 9 && handbrakeOn == false) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.Localizer.Translate(StringTable.LookupString3473()));
+					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3473()));
 					tutorialStep = 10;
 				}
 				else if (tutorialStep == 10 && absSpeed > 5f) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.Localizer.Translate(StringTable.LookupString3474()));
+					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3474()));
 					tutorialStep = 11;
 				}
 				else if (tutorialStep == 11 && absSpeed == 0f) {
 					CameraState2.ClearMessages();
 					if (hasStopBrake) {
 						tutorialStep = 12;
-						CameraState2.ShowMessage(0, 15, Game2.Localizer.Translate(StringTable.LookupString3475()));
+						CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3475()));
 					}
 					else {
 						tutorialStep = 13;
-						CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3476()));
+						CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
 					}
 				}
 				else if (tutorialStep == 12 & stopBrakeOn) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3476()));
+					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
 					tutorialStep = 13;
 				}
 				else if (tutorialStep == 13 && tutorialGoalReached) {
 					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.Localizer.Translate(StringTable.LookupString3477()));
+					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3477()));
 					tutorialStep = 0;
 					isVisible2 = false;
 				}
@@ -265,7 +265,7 @@ namespace Simulation {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
-						CameraState2.ShowMessage(0, 8, string.Format(Game2.Localizer.Translate(StringTable.LookupString3478()), 20));
+						CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3478()), 20));
 						heaterNoticeShown = true;
 					}
 				}
@@ -277,16 +277,16 @@ namespace Simulation {
 					if (passengerCount > 3)
 						if (CameraState2.Temperature < 10f) {
 							if (heaterOn)
-								CameraState2.ShowMessage(2, 6, Game2.Localizer.Translate(StringTable.LookupString3479()));
+								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3479()));
 							else
-								CameraState2.ShowMessage(2, 6, Game2.Localizer.Translate(StringTable.LookupString3480()));
+								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3480()));
 							coldWarningDelay = 200;
 						}
 				}
 				else coldWarningDelay--;
-				if (lineName != StringTable.Text404() && resources.timetableOff == false) {
+				if (lineName != StringTable.Text404() && resources.IsDirty == false) {
 					var cue = ActorList[currentStop];
-					delaySeconds = Game2.Timetable.VratitRozdilSekund(cue.Timestamp);
+					delaySeconds = Game2.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
 					CameraState2.StatusText = scene.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
 					cabin.UpdateSpeed(delayText, delaySeconds, absSpeed);
@@ -353,17 +353,17 @@ namespace Simulation {
 						case 0:
 							cabin.hideOverlay = false;
 							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3481()));
+							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
 							cabin.hideOverlay = false;
 							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3482()));
+							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
 							cabin.hideOverlay = true;
 							CameraState2.CursorHidden = true;
-							CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3483()));
+							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
 					ScreenOffset = Vector2.Zero;
@@ -726,12 +726,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[30] < lapCount)
 								refuelAmount += 1f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.Localizer.Translate(StringTable.LookupString3489()));
+								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3490()));
+							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -740,12 +740,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[4] < lapCount)
 								refuelAmount += 2f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.Localizer.Translate(StringTable.LookupString3489()));
+								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3490()));
+							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -773,28 +773,28 @@ namespace Simulation {
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
-							CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3491()), Game2.Localizer.Translate(StringTable.LookupString3492()), 0);
+							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3492()), 0);
 						else
-							CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3491()), Game2.Localizer.Translate(StringTable.LookupString3493()), 0);
+							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3493()), 0);
 					}
 					else if (promptKind == 2)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3494()), Game2.Localizer.Translate(StringTable.LookupString3495()), 0);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3494()), Game2.GameWorld.Translate(StringTable.LookupString3495()), 0);
 					else if (promptKind == 3)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3496()), Game2.Localizer.Translate(StringTable.LookupString3497()), 0);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3496()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 4)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3498()), Game2.Localizer.Translate(StringTable.LookupString3497()), 0);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3498()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 5)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3499()), Game2.Localizer.Translate(StringTable.LookupString3500()), 0);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3499()), Game2.GameWorld.Translate(StringTable.LookupString3500()), 0);
 					else if (promptKind == 6) {
 						if (isElectric)
-							CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3501()), Game2.Localizer.Translate(StringTable.LookupString3502()), 0);
+							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3502()), 0);
 						else
-							CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3501()), Game2.Localizer.Translate(StringTable.LookupString3503()), 0);
+							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3503()), 0);
 					}
 					else if (promptKind == 999)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString3504()), Game2.Localizer.Translate(StringTable.LookupString3505()), 4);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3504()), Game2.GameWorld.Translate(StringTable.LookupString3505()), 4);
 					else if (promptKind == 998)
-						CameraState2.SetPrompt(Game2.Localizer.Translate(StringTable.LookupString2527()), Game2.Localizer.Translate(StringTable.LookupString3506()), 4);
+						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString2527()), Game2.GameWorld.Translate(StringTable.LookupString3506()), 4);
 				}
 				else CameraState2.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 			}
@@ -804,7 +804,7 @@ namespace Simulation {
 					isReportReady = false;
 					reportText = StringTable.Text48();
 					CameraState2.HideReport();
-					CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3507()));
+					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
@@ -823,10 +823,10 @@ namespace Simulation {
 						if (entry.IsHidden) total += entry.Kind;
 					}
 					if (lapCount - total < 100) {
-						CameraState2.ShowMessage(2, 10, Game2.Localizer.Translate(StringTable.LookupString3508()));
+						CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3508()));
 					}
 					else {
-						CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3509()));
+						CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3509()));
 						lapCount -= total;
 						for (ushort i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
@@ -881,12 +881,12 @@ namespace Simulation {
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
-								CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3490()));
+								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.Localizer.Translate(StringTable.LookupString3512()));
+								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3512()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.Localizer.Translate(StringTable.LookupString3513()));
+								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3513()));
 							}
 						}
 						else if (promptKind == 2) {
@@ -908,7 +908,7 @@ namespace Simulation {
 							if (scene.GetSignalValue(deliverySignal) == 0) {
 								var dropPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 								scene.SetOrigin(dropPosition, markerValue);
-								CameraState2.ShowMessage(0, 8, string.Format(Game2.Localizer.Translate(StringTable.LookupString3514()), Scores[22]));
+								CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
 								scene.SetSignal(1, deliverySignal);
 								deliveryPending = true;
 							}
@@ -916,16 +916,16 @@ namespace Simulation {
 						else if (promptKind == 6 && isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollY)
-								CameraState2.ShowMessage(0, 6, Game2.Localizer.Translate(StringTable.LookupString3490()));
+								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.Localizer.Translate(StringTable.LookupString3515()));
+								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3515()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.Localizer.Translate(StringTable.LookupString3516()));
+								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3516()));
 							}
 						}
 					}
-					else CameraState2.ShowMessage(2, 10, Game2.Localizer.Translate(StringTable.LookupString3517()));
+					else CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3517()));
 				}
 			}
 			deceleration = 0f;
@@ -979,7 +979,7 @@ namespace Simulation {
 						var signalState = scene.GetSignalValue(deliverySignal);
 						if (signalState > 0 && signalState < 9) {
 							deliveryPending = false;
-							CameraState2.ShowMessage(2, 10, Game2.Localizer.Translate(StringTable.LookupString3518()));
+							CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3518()));
 							scene.SetSignal(0, deliverySignal);
 						}
 						if (isMuted == false) {
@@ -1368,26 +1368,26 @@ namespace Simulation {
 								phase += count;
 								if (host.IsCareerMode()) cleanliness -= count * 0.002f;
 								if (rating <= 0)
-									CameraState2.ShowMessage(2, 15, Game2.Localizer.Translate(StringTable.LookupString3521()));
+									CameraState2.ShowMessage(2, 15, Game2.GameWorld.Translate(StringTable.LookupString3521()));
 								else {
 									if (fareOverride == -1) lapCount += count * Scores[5];
 									else lapCount += fareOverride;
-									string countText = Game2.Localizer.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.Localizer.Translate(StringTable.LookupString2996());
-									string ratingText = string.Format(Game2.Localizer.Translate(StringTable.LookupString3523()), rating);
-									if (count == 1) countText = Game2.Localizer.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + Game2.Localizer.Translate(StringTable.LookupString2997());
-									else if (count >= 2 && count <= 4) countText = Game2.Localizer.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.Localizer.Translate(StringTable.LookupString2997());
-									if (rating == 1) ratingText = Game2.Localizer.Translate(StringTable.LookupString3527());
-									else if (rating >= 2 && rating <= 4) ratingText = string.Format(Game2.Localizer.Translate(StringTable.LookupString3528()), rating);
+									string countText = Game2.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2996());
+									string ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3523()), rating);
+									if (count == 1) countText = Game2.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + Game2.GameWorld.Translate(StringTable.LookupString2997());
+									else if (count >= 2 && count <= 4) countText = Game2.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2997());
+									if (rating == 1) ratingText = Game2.GameWorld.Translate(StringTable.LookupString3527());
+									else if (rating >= 2 && rating <= 4) ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3528()), rating);
 									int fare = 0;
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
-									CameraState2.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + Game2.Localizer.Translate(StringTable.LookupString3530()));
+									CameraState2.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString3530()));
 									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
 						else
-							CameraState2.ShowMessage(0, 10, Game2.Localizer.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
+							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
 						PlaceVehiclesOnNodes();
 						if (host.autoMirrorView) Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
 						atStop = true;
@@ -1481,10 +1481,10 @@ namespace Simulation {
 					}
 				}
 			}
-			if (lineName != StringTable.Text404() && resources.timetableOff == false)
+			if (lineName != StringTable.Text404() && resources.IsDirty == false)
 				Signals.Update(currentStop, CameraPosition, cabin.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
 			if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift)) {
-				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.timetableOff == false && currentStop < ActorList.Count - 1) {
+				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.IsDirty == false && currentStop < ActorList.Count - 1) {
 					sceneData.SetState(StateKind.State12, 1);
 					sceneData.SetState(StateKind.State13, 1);
 					cabin.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
@@ -1512,15 +1512,15 @@ namespace Simulation {
 			float delta = leanTarget - lean;
 			lean += delta * 4f * deltaTime;
 			if (keyboard.IsKeyUp(Keys.F2) && KeyboardInput.IsKeyDown(Keys.F2)) {
-				if (lineName == StringTable.Text404()) CameraState2.ShowMessage(1, 5, Game2.Localizer.Translate(StringTable.LookupString3533()));
+				if (lineName == StringTable.Text404()) CameraState2.ShowMessage(1, 5, Game2.GameWorld.Translate(StringTable.LookupString3533()));
 				else {
 					if (announcementsOn) {
 						announcementsOn = false;
-						CameraState2.ShowMessage(0, 5, Game2.Localizer.Translate(StringTable.LookupString3534()));
+						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3534()));
 					}
 					else {
 						announcementsOn = true;
-						CameraState2.ShowMessage(0, 5, Game2.Localizer.Translate(StringTable.LookupString3535()));
+						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3535()));
 					}
 				}
 			}
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + Game2.Timetable.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + Game2.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
@@ -1904,7 +1904,7 @@ namespace Simulation {
 			}
 			if (isElectric) {
 				if (scrollY < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.Localizer.Translate(StringTable.LookupString3539()), Scores[23]));
+					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollY = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
@@ -1912,7 +1912,7 @@ namespace Simulation {
 			}
 			else {
 				if (scrollX < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.Localizer.Translate(StringTable.LookupString3539()), Scores[23]));
+					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollX = 50f;
 					lapCount -= Scores[23];
 					OnStopped();

@@ -27,7 +27,7 @@ namespace Simulation
 				if (!(array[0] != StringTable.Text404()))
 				{
 					this.isResetting = false;
-					this.context.B = (true);
+					this.context.IsDirty = (true);
 					this.isVisible = (false);
 					this.musicName = ((array[1]));
 					this.effectName = ((array[2]));
@@ -40,7 +40,7 @@ namespace Simulation
 					this.FormatText(this.musicName, false, this.effectName);
 					this.Refresh();
 					this.meshRenderer.A(this.musicName, this.effectName);
-					this.context.B = (false);
+					this.context.IsDirty = (false);
 					this.interaction.cic = (false);
 					this.sfxTrack = ((System.Convert.ToUInt16(0)));
 					this.isPhotoMode = (false);

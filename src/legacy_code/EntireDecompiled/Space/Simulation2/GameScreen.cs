@@ -64,7 +64,7 @@ namespace Simulation2
 			this.Textures[1] = this.content.Load<Texture2D>(StringTable.BaseTexturePath1());
 			this.Textures[2] = this.content.Load<Texture2D>(StringTable.BaseTexturePath2());
 			this.Textures[3] = this.content.Load<Texture2D>(StringTable.BaseTexturePath3());
-			this.TexturesByName.Add(StringTable.Text407(), this.content.Load<Texture2D>(StringTable.TerrainTexturePrefix() + (this.Host.Season.jeZima ? StringTable.WinterTextureSuffix() : StringTable.SummerTextureSuffix())));
+			this.TexturesByName.Add(StringTable.Text407(), this.content.Load<Texture2D>(StringTable.TerrainTexturePrefix() + (this.Host.Light.jeZima ? StringTable.WinterTextureSuffix() : StringTable.SummerTextureSuffix())));
 			this.TexturesByName.Add(StringTable.TextureKey2(), this.content.Load<Texture2D>(StringTable.GetString780()));
 			this.TexturesByName.Add(StringTable.TextureKey3(), this.content.Load<Texture2D>(StringTable.GetString782()));
 			this.TexturesByName.Add(StringTable.TextureKey4(), this.content.Load<Texture2D>(StringTable.GetString784()));
@@ -568,7 +568,7 @@ namespace Simulation2
 									{
 										checkpoint.IsEnabled = true;
 									}
-									else if (checkpoint.Height == 2 && (GeometryUtil.SharedRandom.Next(0, 6) == 1 || (this.Host.Clock.CurrentTime.Hour >= 5 && this.Host.Clock.CurrentTime.Hour <= 23 && GeometryUtil.SharedRandom.Next(0, 2) == 1)))
+									else if (checkpoint.Height == 2 && (GeometryUtil.SharedRandom.Next(0, 6) == 1 || (this.Host.Clock.cas.Hour >= 5 && this.Host.Clock.cas.Hour <= 23 && GeometryUtil.SharedRandom.Next(0, 2) == 1)))
 									{
 										checkpoint.IsEnabled = true;
 									}
@@ -580,7 +580,7 @@ namespace Simulation2
 									{
 										checkpoint.IsOrtho = true;
 									}
-									else if (checkpoint.Mode == 2 && (GeometryUtil.SharedRandom.Next(0, 2) == 1 || (this.Host.Clock.CurrentTime.Hour >= 5 && !(this.Host.Clock.CurrentTime.Hour > 23))))
+									else if (checkpoint.Mode == 2 && (GeometryUtil.SharedRandom.Next(0, 2) == 1 || (this.Host.Clock.cas.Hour >= 5 && !(this.Host.Clock.cas.Hour > 23))))
 									{
 										checkpoint.IsOrtho = true;
 									}
@@ -856,7 +856,7 @@ namespace Simulation2
 			for (int s = 0; s < this.Sensors.Count; s++)
 			{
 				InputState current = this.Sensors[s];
-				if ((current.Released == 1 && !(current.Axes <= this.Host.Clock.CurrentTime.Hour && current.Pressed > this.Host.Clock.CurrentTime.Hour)) || current.Released == 2)
+				if ((current.Released == 1 && !(current.Axes <= this.Host.Clock.cas.Hour && current.Pressed > this.Host.Clock.cas.Hour)) || current.Released == 2)
 				{
 					for (int r = 0; r < this.Aspects.Count; r++)
 					{

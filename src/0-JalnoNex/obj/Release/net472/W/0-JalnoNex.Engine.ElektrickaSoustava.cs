@@ -164,15 +164,15 @@ namespace Simulation
                                             {
                                                 foreach (BasicEffect effect in mesh.Effects)
                                                 {
-                                                    effect.FogEnabled = environment.Weather.jeMlha;
-                                                    effect.FogColor = environment.Weather.mlhaBarva;
+                                                    effect.FogEnabled = environment.Light.jeMlha;
+                                                    effect.FogColor = environment.Light.mlhaBarva;
                                                     effect.FogStart = 100;
-                                                    effect.FogEnd = environment.Weather.mlhaKonec;
+                                                    effect.FogEnd = environment.Light.mlhaKonec;
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = environment.Weather.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = environment.Weather.difuseV1;
-                                                    effect.AmbientLightColor = environment.Weather.barvaV1;
+                                                    effect.DirectionalLight0.Direction = environment.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = environment.Light.difuseV1;
+                                                    effect.AmbientLightColor = environment.Light.barvaV1;
                                                     effect.View = environment.Camera.MaticeView();
                                                     effect.Projection = environment.Camera.MaticeProjection();
                                                     effect.World = Matrix.CreateScale(k.Phase, 1, 1) * boneTransformsByName[k.Prefix][mesh.ParentBone.Index] * X.RotationXDegrees(k.Frequency) * X.RotationYDegrees(k.Amplitude) * Matrix.CreateTranslation(k.Direction);
@@ -548,15 +548,15 @@ namespace Simulation
 
                                     foreach (BasicEffect effect in mesh.Effects)
                                     {
-                                        effect.FogEnabled = environment.Weather.jeMlha;
-                                        effect.FogColor = environment.Weather.mlhaBarva;
+                                        effect.FogEnabled = environment.Light.jeMlha;
+                                        effect.FogColor = environment.Light.mlhaBarva;
                                         effect.FogStart = 100;
-                                        effect.FogEnd = environment.Weather.mlhaKonec;
+                                        effect.FogEnd = environment.Light.mlhaKonec;
                                         effect.LightingEnabled = true;
                                         effect.DirectionalLight0.Enabled = true;
-                                        effect.DirectionalLight0.Direction = environment.Weather.smer;
-                                        effect.DirectionalLight0.DiffuseColor = environment.Weather.difuseV1 * ko;
-                                        effect.AmbientLightColor = environment.Weather.barvaV1 * ko;
+                                        effect.DirectionalLight0.Direction = environment.Light.smer;
+                                        effect.DirectionalLight0.DiffuseColor = environment.Light.difuseV1 * ko;
+                                        effect.AmbientLightColor = environment.Light.barvaV1 * ko;
                                         effect.View = environment.Camera.MaticeView();
                                         effect.Projection = environment.Camera.MaticeProjection();
                                         effect.World = kr;
@@ -628,15 +628,15 @@ namespace Simulation
                                         
                                     }
 
-                                    effect.FogEnabled = environment.Weather.jeMlha;
-                                    effect.FogColor = environment.Weather.mlhaBarva;
+                                    effect.FogEnabled = environment.Light.jeMlha;
+                                    effect.FogColor = environment.Light.mlhaBarva;
                                     effect.FogStart = 100;
-                                    effect.FogEnd = environment.Weather.mlhaKonec;
+                                    effect.FogEnd = environment.Light.mlhaKonec;
                                     effect.LightingEnabled = true;
                                     effect.DirectionalLight0.Enabled = true;
-                                    effect.DirectionalLight0.Direction = environment.Weather.smer;
-                                    effect.DirectionalLight0.DiffuseColor = environment.Weather.difuseV1 * ks;
-                                    effect.AmbientLightColor = environment.Weather.barvaV1 * ks;
+                                    effect.DirectionalLight0.Direction = environment.Light.smer;
+                                    effect.DirectionalLight0.DiffuseColor = environment.Light.difuseV1 * ks;
+                                    effect.AmbientLightColor = environment.Light.barvaV1 * ks;
                                     effect.View = environment.Camera.MaticeView();
                                     effect.Projection = environment.Camera.MaticeProjection();
                                     effect.World = ku;
@@ -760,15 +760,15 @@ namespace Simulation
 
                         foreach (BasicEffect effect in mesh.Effects)
                         {
-                            effect.FogEnabled = environment.Weather.jeMlha;
-                            effect.FogColor = environment.Weather.mlhaBarva;
+                            effect.FogEnabled = environment.Light.jeMlha;
+                            effect.FogColor = environment.Light.mlhaBarva;
                             effect.FogStart = 100;
-                            effect.FogEnd = environment.Weather.mlhaKonec;
+                            effect.FogEnd = environment.Light.mlhaKonec;
                             effect.LightingEnabled = true;
                             effect.DirectionalLight0.Enabled = true;
-                            effect.DirectionalLight0.Direction = environment.Weather.smer;
-                            effect.DirectionalLight0.DiffuseColor = environment.Weather.difuseV1 * af;
-                            effect.AmbientLightColor = environment.Weather.barvaV1 * af;
+                            effect.DirectionalLight0.Direction = environment.Light.smer;
+                            effect.DirectionalLight0.DiffuseColor = environment.Light.difuseV1 * af;
+                            effect.AmbientLightColor = environment.Light.barvaV1 * af;
                             effect.View = environment.Camera.MaticeView();
                             effect.Projection = environment.Camera.MaticeProjection();
                             effect.World = a6;
@@ -835,15 +835,15 @@ namespace Simulation
 
                             foreach (BasicEffect effect in mesh.Effects)
                             {
-                                effect.FogEnabled = environment.Weather.jeMlha;
-                                effect.FogColor = environment.Weather.mlhaBarva;
+                                effect.FogEnabled = environment.Light.jeMlha;
+                                effect.FogColor = environment.Light.mlhaBarva;
                                 effect.FogStart = 100;
-                                effect.FogEnd = environment.Weather.mlhaKonec;
+                                effect.FogEnd = environment.Light.mlhaKonec;
                                 effect.LightingEnabled = true;
                                 effect.DirectionalLight0.Enabled = true;
-                                effect.DirectionalLight0.Direction = environment.Weather.smer;
-                                effect.DirectionalLight0.DiffuseColor = environment.Weather.difuseV1;
-                                effect.AmbientLightColor = environment.Weather.barvaV1;
+                                effect.DirectionalLight0.Direction = environment.Light.smer;
+                                effect.DirectionalLight0.DiffuseColor = environment.Light.difuseV1;
+                                effect.AmbientLightColor = environment.Light.barvaV1;
                                 effect.View = environment.Camera.MaticeView();
                                 effect.Projection = environment.Camera.MaticeProjection();
                                 effect.Texture = diffuseTextures[kx.RowCount];
