@@ -20,49 +20,49 @@ namespace Simulation
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zo());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aic()), environment.GameWorld.a(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
-						feed.e(StringTable.aiD() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aiD() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.tQ())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zQ());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiE()), environment.GameWorld.a(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
-						feed.e(StringTable.aie() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aie() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.tq())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zr());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiF()), environment.GameWorld.a(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
-						feed.e(StringTable.aif() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aif() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.GetString466())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zT());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiG()), environment.GameWorld.a(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-						feed.e(StringTable.aiH() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aiH() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.tR())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zu());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aih()), environment.GameWorld.a(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
-						feed.e(StringTable.aiI() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aiI() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.tr())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zW());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aii()), environment.GameWorld.a(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-						feed.e(StringTable.aij() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aij() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.tS())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zx());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiK()), environment.GameWorld.a(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
-						feed.e(StringTable.aik() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aik() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					else if (variant == StringTable.ts())
 					{
 						config.headerText = environment.GameWorld.a(StringTable.zZ());
 						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiL()), environment.GameWorld.a(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
-						feed.e(StringTable.aiM() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
+						feed.SendStatus(StringTable.aiM() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.GetClientTag());
 					}
 					cameraController.LoadStopList(config.headerText + StringTable.aim(), new Vector3(1f));
 					break;
@@ -77,7 +77,7 @@ namespace Simulation
 						string[] stopIds = new string[30];
 						string[] names = new string[30];
 						Vector3 stopPosition = new Vector3(0f);
-						string routeData = feed.d(routeName, variant);
+						string routeData = feed.GetLineData(routeName, variant);
 						string[] insertion = new string[]
 						{
 							StringTable.GetString443(), null, null, null, null
@@ -176,7 +176,7 @@ namespace Simulation
 									bool fromHost = useHostTime;
 									if (fromHost)
 									{
-										departure = feed.dgd;
+										departure = feed.FixedTime;
 									}
 									else
 									{
@@ -308,7 +308,7 @@ namespace Simulation
 						arrivalCount = arrivals.Count<FileTimestamp>();
 						SpawnPedestrians(demandFactor);
 						countQ = indexer.GetRecordLevel(currentStopId);
-						feed.e(string.Concat(new object[]
+						feed.SendStatus(string.Concat(new object[]
 						{
 							StringTable.aiO(),
 							routeName,
@@ -323,7 +323,7 @@ namespace Simulation
 							StringTable.Mr(),
 							arrivals.Count<FileTimestamp>(),
 							StringTable.Mr(),
-							feed.T()
+							feed.GetClientTag()
 						}));
 						string summary = StringTable.Text48();
 						Vector3[] positions = new Vector3[arrivals.Count];
@@ -726,7 +726,7 @@ namespace Simulation
 				bool available = !door.IsHidden;
 				if (available)
 				{
-					ushort mode = feed.X();
+					ushort mode = feed.GetDoorSide();
 					bool matches;
 					bool allDoors = mode == 0;
 					if (allDoors)

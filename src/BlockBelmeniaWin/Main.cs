@@ -173,7 +173,7 @@ namespace Scenery
             font = content.Load<SpriteFont>(StringTable.GetString600());
             hudFont = content.Load<SpriteFont>(StringTable.GetString601());
 
-            string[] largeDatas = contentLocation.LoadText(StringTable.GetString602() + contentLocation.LevelName().Replace(StringTable.GetString603(), StringTable.Text48()), false).Split('|');
+            string[] largeDatas = contentLocation.Query(StringTable.GetString602() + contentLocation.GetRouteName().Replace(StringTable.GetString603(), StringTable.Text48()), false).Split('|');
             if (largeDatas[3] != StringTable.Text48())
             {
                 string[] threeSplit = largeDatas[3].Split('\n');
@@ -1092,9 +1092,9 @@ namespace Scenery
                 for (int ia = 0; ia < landmarks.Count; ia++) UpdateSegment(ia, true, false);
             }
 
-            string partsText = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.LevelName(), StringTable.LookupString1225()));
+            string partsText = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.GetRouteName(), StringTable.LookupString1225()));
             LoadParts(partsText);
-            string[] entityLines = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.LevelName(), StringTable.LookupString1226())).Split('\n');
+            string[] entityLines = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.GetRouteName(), StringTable.LookupString1226())).Split('\n');
             if (entityLines.Count() > 0)
             {
                 for (int id = 0; id < entityLines.Count(); id++)

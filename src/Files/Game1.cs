@@ -12,7 +12,7 @@ namespace Simulation {
 
     internal partial class GameScene : IGameScreen {
         public void LoadLevel(string lineName,string fontName,string[]startOptions,string driverName,float[]parameters,string subtitle,string reserved1,string weather,string counterList,string reserved2,short timeOffset) {
-            announcer = new VehicleSoundPlayer(feed.dnv, feed.dnw, feed.dkx, feed.dkw);
+            announcer = new VehicleSoundPlayer(feed.GongVariant, feed.VoiceFolder, feed.NextStopAnnouncement, feed.CurrentStopAnnouncement);
             flagAh=false;
             actorManager.axo=false;
             shipModel = contentManager.Load<Model>(StringTable.UF());
@@ -32,16 +32,16 @@ namespace Simulation {
             subtitleText = subtitle;
             lineId = lineName;
             fontPath = fontName;
-            targetC = feed.b(lineId, fontPath);
+            targetC = feed.ResolveRoute(lineId, fontPath);
             float[] ratio = new float[2];
             driverId = StringTable.GetString603() + driverName;
             routeCode = parameters[2];
             countJ = (int)parameters[4];
             countK = (int)parameters[5];
             countL = (int)parameters[6];
-            feed.A((ushort)1);
+            feed.SetProgress((ushort)1);
             int passes = 1;
-            if (feed.dlg) passes = 2;
+            if (feed.LoadSecondUnit) passes = 2;
             string folder=StringTable.Text48();
             for (ushort pass = 0; pass < passes; pass++)
             {
@@ -422,7 +422,7 @@ namespace Simulation {
                     if (entry[0]==StringTable.qg() && pass==0)
                     {
                         currentIndex = (int)GeometryUtil.ParseSpeedConverted(entry[1]);
-                        feed.A((ushort)1);
+                        feed.SetProgress((ushort)1);
                     }
 
                     if (entry[0] == StringTable.Uv() && pass == 0)
@@ -449,7 +449,7 @@ namespace Simulation {
                         string[] parts = entry[1].Split('/');
                         offsets[0] += Convert.ToInt16(parts[0]);
                         offsets[1] += Convert.ToInt16(parts[1]);
-                        feed.A((ushort)1);
+                        feed.SetProgress((ushort)1);
                     }
                     else
                     if (entry[0] == StringTable.UX())
@@ -518,7 +518,7 @@ namespace Simulation {
                         }
                         doors.Add(settings);
                         objectCount += 1;
-                        feed.A((ushort)1);
+                        feed.SetProgress((ushort)1);
                     }
                     else
                     if(entry[0]==StringTable.afH()){
@@ -611,7 +611,7 @@ namespace Simulation {
             texturesByName.Add(StringTable.aEK(), contentManager.Load<Texture2D>(StringTable.VJ()));
             texturesByName.Add(StringTable.aEk(), contentManager.Load<Texture2D>(StringTable.Vj()));
 
-            feed.A((ushort)3);
+            feed.SetProgress((ushort)3);
             valueY = ratio[0] / ratio[1];
 
             soundsByName.Add(StringTable.aKa(), GeometryUtil.LoadSoundInstance(StringTable.aKB(), 1.0f));
@@ -672,9 +672,9 @@ namespace Simulation {
             positionsC = new Vector3[2];
             positionsC[0] = new Vector3(0.0f, -13.5f, 1.89f);
             positionsC[1] = new Vector3(0.0f, -8.89f, 1.18f);
-            feed.A((ushort)2);
+            feed.SetProgress((ushort)2);
             valueW = (countH * 80 + phaseA) / 880;
-            feed.A((ushort)1);
+            feed.SetProgress((ushort)1);
             curveValues = new float[landmarks.Count()-1];
             for(int i=1;i<landmarks.Count();i++){
                 ParticleEmitter emitter = landmarks[i];

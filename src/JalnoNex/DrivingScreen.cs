@@ -15,7 +15,7 @@ namespace Simulation {
     internal partial class DrivingScreen : IGameScreen {
         public void LoadLevel(string user, string vehicle, string[] position, string defPosition, float[] pos, string brzdy, string velMax, string rezim, string usedModule, string soundSize, short fileSize)
         {
-            dzm = new VehicleSoundPlayer(host.dnv, host.dnw, host.dkx, host.dkw);
+            dzm = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
 
             dzt = new ModelInstance[50];
             for (ushort ushort0 = 0; ushort0 < dzt.Count(); ushort0++) dzt[ushort0] = default(ModelInstance);
@@ -45,7 +45,7 @@ namespace Simulation {
             eio = brzdy;
             eil = user;
             eim = vehicle;
-            eex = host.b(eil, eim);
+            eex = host.ResolveRoute(eil, eim);
 
             ecj = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
             eci.Y = Convert.ToSingle(position[1]);
@@ -85,7 +85,7 @@ namespace Simulation {
             bruises     = Convert.ToInt16(set[10]);
             wounds      = Convert.ToInt16(set[11]);
 
-            host.A(1);
+            host.SetProgress(1);
             isPaused = false;
             StreamReader reader = new StreamReader(TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text239()));
             int int1 = 0;
@@ -282,8 +282,8 @@ namespace Simulation {
                     long lnd0 = input9.Length;
                     lnd0 /= 1024;
                     long lnd1 = Convert.ToInt16(soundSize);
-                    if (!(lnd0 <= (lnd1 - 2) || lnd0 >= (lnd1 + 2)) || host.dlr) LoadModel(StringTable.aGW(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    else host.aG();
+                    if (!(lnd0 <= (lnd1 - 2) || lnd0 >= (lnd1 + 2)) || host.AllowModifiedVehicles) LoadModel(StringTable.aGW(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    else host.ReportModifiedVehicle();
                 } else if (string0 == StringTable.aGw()) {
                     LoadModel(StringTable.aGX(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     edl = true;
@@ -329,7 +329,7 @@ namespace Simulation {
                         int2++;
                         if (int2 > 1) int2 = 1;
                     }
-                    host.A(1);
+                    host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.Ut()) {
                     string[] _var0a = variables[1].Split('/');
@@ -358,14 +358,14 @@ namespace Simulation {
                 if (variables[0] == StringTable.Uu()) {
                     string[] _var0d = variables[1].Split('/');
                     ejk = Convert.ToInt16(_var0d[0]);
-                    host.A(1);
+                    host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.qg()) {
                     string[] _var0e = variables[1].Split('/');
                     ejh = _var0e.Count();
                     Counters = new int[ejh];
                     for (int os1 = 0; os1 < ejh; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
-                    host.A(1);
+                    host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.UV()) {
                     string[] _var0f = variables[1].Split('/');
@@ -410,12 +410,12 @@ namespace Simulation {
                         if (string3[0] == StringTable.Text94()) retardation[0] = Convert.ToSingle(string3[3]);
                         else if (string3[0] == StringTable.GetString529()) retardation[1] = Convert.ToSingle(string3[3]);
                     }
-                    host.A(1);
+                    host.SetProgress(1);
                 } else if (variables[0] == StringTable.Uw()) {
                     string[] _var13 = variables[1].Split('/');
                     Pair[0] = Convert.ToInt16(_var13[0]);
                     Pair[1] = Convert.ToInt16(_var13[1]);
-                    host.A(1);
+                    host.SetProgress(1);
                 } else if (variables[0].IndexOf(StringTable.UX()) != -1 && variables[0] != StringTable.UX()) {
                     string[] pipe = variables[1].Split('/');
                     if (variables.Length == 3) ProjectileList.Add(new AnimatedProp(Content, pipe, basePath, true, Convert.ToInt16(variables[2])));
@@ -463,7 +463,7 @@ namespace Simulation {
                         MainSound = SoundEffect.FromStream(SoundStream);
                         ebc = MainSound.CreateInstance();
                         ebc.Volume = eic;
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -485,7 +485,7 @@ namespace Simulation {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
                         SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agk()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -503,7 +503,7 @@ namespace Simulation {
                         variables[1] = variables[1].Replace(StringTable.Text87(), StringTable.agN());
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         eax = SoundEffect.FromStream(SoundStream);
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agn()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -515,7 +515,7 @@ namespace Simulation {
                             SoundCache.Add(StringTable.ago(), MainSound.CreateInstance());
                             SoundCache[StringTable.ago()].Volume = 0.7f;
                         }
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agP()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -526,7 +526,7 @@ namespace Simulation {
                         eba = MainSound.CreateInstance();
                         eba.Volume = eic;
                         eba.IsLooped = true;
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agQ()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -546,19 +546,19 @@ namespace Simulation {
                             PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
                             ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                         }
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agr()) {
                         for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                             PlaySound(StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
                             ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                         }
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.ags()) {
                         for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                             PlaySound(StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
                             ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                         }
-                        host.A(1);
+                        host.SetProgress(1);
                     } else if (variables[0] == StringTable.agt()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -653,7 +653,7 @@ namespace Simulation {
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ebc = MainSound.CreateInstance();
                             ebc.Volume = eic;
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -675,7 +675,7 @@ namespace Simulation {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agk()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -693,7 +693,7 @@ namespace Simulation {
                             array18[1] = array18[1].Replace(StringTable.Text87(), StringTable.agN());
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             eax = SoundEffect.FromStream(SoundStream);
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -705,7 +705,7 @@ namespace Simulation {
                                 SoundCache.Add(StringTable.ago(), MainSound.CreateInstance());
                                 SoundCache[StringTable.ago()].Volume = 0.7f;
                             }
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agP()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -716,7 +716,7 @@ namespace Simulation {
                             eba = MainSound.CreateInstance();
                             eba.Volume = eic;
                             eba.IsLooped = true;
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agQ()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -739,7 +739,7 @@ namespace Simulation {
                                     ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                                 }
                             }
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agr()) {
                             for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                                 if (ProjectileList[os2].MainLabel == StringTable.Text48())
@@ -748,7 +748,7 @@ namespace Simulation {
                                     ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                                 }
                             }
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.ags()) {
                             for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                                 if (ProjectileList[os2].SecondaryLabel == StringTable.Text48()) {
@@ -756,7 +756,7 @@ namespace Simulation {
                                     ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
                                 }
                             }
-                            host.A(1);
+                            host.SetProgress(1);
                         } else if (array18[0] == StringTable.agt() && !SoundCache.ContainsKey(StringTable.agU()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
@@ -783,7 +783,7 @@ namespace Simulation {
             egk = MathHelper.Clamp(egk, 0, 1);
 
             Textures = new Texture2D[boneNodes.Count()];
-            host.A(3);
+            host.SetProgress(3);
 
             CameraState2.dxc = eja;
             ehv = retardation[0] / retardation[1];
@@ -812,7 +812,7 @@ namespace Simulation {
             TexCoords3D = new Vector3[2];
             TexCoords3D[0] = new Vector3(0, -13.5f, 1.89f);
             TexCoords3D[1] = new Vector3(0, -8.89f, 1.18f);
-            host.A(2);
+            host.SetProgress(2);
             PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0, 0, true, true);
             PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 0.7f, 0, false, true);
             PlaySound(StringTable.aHE(), StringTable.aHe(), StringTable.Text48(), 1, 0, false, true);
@@ -824,14 +824,14 @@ namespace Simulation {
             PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1, 0, false, true);
             PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1, 0, false, true);
             ehs = (efh * 75 + eji) / 880;
-            host.A(1);
+            host.SetProgress(1);
             UpdateSteeringRotation();
-            host.A(1);
+            host.SetProgress(1);
             Game2.Camera.maxPosunVenkovniKamery = ejb[0];
 
             CameraState2.dvd = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );
-            ScreenSize = host.S() / 2f;
+            ScreenSize = host.GetResolution() / 2f;
             ScreenSize.X /= 40;
             ScreenSize.Y /= 50;
         }

@@ -131,7 +131,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
         MeshInstance sign = Signs[n];
         MoveLabel(sign.ModelName, sign.WorldMatrix.Translation, sign.Position.Y);
       }
-      Signals.SetLoadingProgress((ushort)15);
+      Signals.SetProgress((ushort)15);
       Signals.SetLoadingText(StringTable.Text48());
       string[] modelFiles = Directory.GetFiles(Path.Combine(content.RootDirectory, StringTable.LookupString1222()), StringTable.LookupString1220(), SearchOption.AllDirectories);
       for (int m = 0; m < modelFiles.Length; m++)

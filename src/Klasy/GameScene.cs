@@ -29,7 +29,7 @@ namespace Simulation
 				forecastText = StringTable.Text3887();
 				break;
 			}
-			forecastText = forecastText + StringTable.Text342() + environment.Clock.VratitDatum(StringTable.Text3537()) + StringTable.Text1848() + environment.Clock.VratitCas(StringTable.Text315()) + StringTable.Text342() + feed.GetTitle() + StringTable.Text342() + feed.GetDriverName(driverId) + StringTable.Text342();
+			forecastText = forecastText + StringTable.Text342() + environment.Clock.VratitDatum(StringTable.Text3537()) + StringTable.Text1848() + environment.Clock.VratitCas(StringTable.Text315()) + StringTable.Text342() + feed.GetClientTag() + StringTable.Text342() + feed.GetVehicleName(driverId) + StringTable.Text342();
 			if (flags16 != 22)
 			{
 				int missing = 22 - flags16;

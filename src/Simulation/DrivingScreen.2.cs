@@ -359,7 +359,7 @@ namespace Simulation
         // Metoda
         public void PlaceVehiclesOnNodes (  )
         {
-            UInt16 side = host.GetActiveDoorSide();
+            UInt16 side = host.GetDoorSide();
             List<int> candidates = new List<int>();
             for ( int i = 0; i < ProjectileList.Count; i++ )
                 {

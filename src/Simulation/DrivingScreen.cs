@@ -350,49 +350,49 @@ namespace Simulation
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader1());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText1()), resources.GameWorld.Translate(StringTable.ServiceText1()), StringTable.ServiceNumber1(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
-                    host.LogEvent(StringTable.ServiceLog1() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog1() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant2())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader2());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText2()), resources.GameWorld.Translate(StringTable.ServiceText2()), StringTable.ServiceNumber2(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
-                    host.LogEvent(StringTable.ServiceLog2() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog2() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant3())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader3());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText3()), resources.GameWorld.Translate(StringTable.ServiceText3()), StringTable.ServiceNumber3(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.LogEvent(StringTable.ServiceLog3() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog3() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.GetString466())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader4());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText4()), resources.GameWorld.Translate(StringTable.ServiceText4Alt()), StringTable.ServiceNumber4(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                    host.LogEvent(StringTable.ServiceLog4() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog4() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant5())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader5());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText5()), resources.GameWorld.Translate(StringTable.ServiceText5()), StringTable.Text48(), true, StringTable.Text48(), StringTable.TertiaryStyle(), StringTable.Text48(), StringTable.TertiaryStyle());
-                    host.LogEvent(StringTable.ServiceLog5() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog5() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant6())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader6());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText6()), resources.GameWorld.Translate(StringTable.ServiceText6Alt()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                    host.LogEvent(StringTable.ServiceLog6() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog6() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant7())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader7());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText7()), resources.GameWorld.Translate(StringTable.ServiceText7()), StringTable.Text48(), false, StringTable.Text48(), StringTable.SecondaryStyle(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.LogEvent(StringTable.ServiceLog7() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog7() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 else if (variant == StringTable.ServiceVariant8())
                 {
                     hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader8());
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText8()), resources.GameWorld.Translate(StringTable.ServiceText8Alt()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.LogEvent(StringTable.ServiceLog8() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
+                    host.SendStatus(StringTable.ServiceLog8() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
                 dispatcher.SetSchedule(hud.headerText + StringTable.HeaderSuffix(), new Vector3(1));
             }
@@ -407,7 +407,7 @@ namespace Simulation
                 string[] stops = new string[30];
                 string[] stopNames = new string[30];
                 Vector3 firstStopPosition = new Vector3(0);
-                string lineData = host.ReadText(StringTable.LineFilePrefix() + lineFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.PathSeparator() + lineId + StringTable.Text249() + variant, false);
+                string lineData = host.Query(StringTable.LineFilePrefix() + lineFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.PathSeparator() + lineId + StringTable.Text249() + variant, false);
                 string[] detour = new String[5];
 
                 detour[0] = StringTable.GetString443();
@@ -555,7 +555,7 @@ namespace Simulation
                 entry[11] = ActorList.Count();
                 entry[12] = StringTable.LogSeparator();
                 entry[13] = host.GetClientTag();
-                host.LogEvent(string.Concat(entry));
+                host.SendStatus(string.Concat(entry));
                 string schedule = StringTable.Text48();
                 Vector3[] stopPositions = new Vector3[ActorList.Count];
                 string[] stopLabels = new string[ActorList.Count];

@@ -340,7 +340,7 @@ namespace Simulation2
                 {
                     if (this.lanes[(int)i].Type == 10)
                     {
-                        this.clock.d();
+                        this.clock.ReportCheckpoint();
                         return this.lanes[(int)i].Type;
                     }
                 }
@@ -908,7 +908,7 @@ namespace Simulation2
             }
             if (text == Resources.StringTable.LookupString3273())
             {
-                if (this.context.Clock.cas.Hour < this.clock.djj && this.context.Clock.cas.Hour > this.clock.djk)
+                if (this.context.Clock.cas.Hour < this.clock.DayEndHour && this.context.Clock.cas.Hour > this.clock.DayStartHour)
                 {
                     return 1;
                 }

@@ -130,7 +130,7 @@ namespace Simulation2
             // Nacteni modelu
             LoadMap(StringTable.adm(), StringTable.adN());
             LoadMap(StringTable.adn(), StringTable.adO());
-            ushort ushortVar2 = clock.Y();
+            ushort ushortVar2 = clock.VariantIndex;
             LoadMap(StringTable.ado(), StringTable.adP());
             LoadMap(StringTable.adp(), StringTable.adQ());
             LoadMap(StringTable.adq(), StringTable.adR());

@@ -728,7 +728,7 @@ namespace JalnoNex
 
                         slhodnota = Convert.ToUInt16(trasa[8]);
 
-                        kontext.Camera.ResetDefault(zatizeni.FieldOfView, GraphicsDevice.Viewport.AspectRatio, slhodnota);
+                        kontext.Camera.ResetDefault(zatizeni.CameraFollowsSteering, GraphicsDevice.Viewport.AspectRatio, slhodnota);
 
                         kontext.IsSuspended = zatizeni.DetailLevel == 0;
 
@@ -842,10 +842,10 @@ namespace JalnoNex
                             komponent[5] += dalsiPopisky;
                             meridlo.Load(komponent[1]);
                             silnice.LoadRoad(zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())));
-                            povrch.Load(komponent[5], zatizeni.QualityPreset, zatizeni.DetailLevel);
+                            povrch.Load(komponent[5], zatizeni.ContentRoot, zatizeni.DetailLevel);
                             scena.Build(trasa[5], graphics.GraphicsDevice, komponent, zatizeni.GetResolution(), jeZima);
                             entity.UpdateBounds();
-                            krajina.LoadObjects(komponent[8], zatizeni.QualityPreset);
+                            krajina.LoadObjects(komponent[8], zatizeni.ContentRoot);
                         }
                         else
                         {
@@ -882,7 +882,7 @@ namespace JalnoNex
                         zatizeni.SetProgress(3);
                         string cestaModelu = zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1780()));
                         zatizeni.SetProgress(3);
-                        doprava.LoadScene(teren, trasa[5], cestaDopravy, cestaModelu, zatizeni.TrafficDensity, zatizeni.TrafficLimit, trasa[3].Split('.'), Convert.ToSingle(parametryTrasy[36]), zatizeni.QualityPreset);
+                        doprava.LoadScene(teren, trasa[5], cestaDopravy, cestaModelu, zatizeni.TrafficDensity, zatizeni.TrafficLimit, trasa[3].Split('.'), Convert.ToSingle(parametryTrasy[36]), zatizeni.ContentRoot);
                         if (obsahNacten == false)
                             scena.UpdateTriggers();
                         zatizeni.SetProgress(6);

@@ -119,7 +119,7 @@ namespace Scenery
 			var data = SerializeNodes(true);
 
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.qA() + contentLocation.J(data) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.qA() + contentLocation.Encode(data) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 			IsSaving = false;
 		}
 
@@ -127,8 +127,8 @@ namespace Scenery
 		public void SaveAndReset(bool reset = true)
 		{
 			IsSaving = true;
-			var data = contentLocation.J(SerializeSegments(true));
-			contentLocation.e(Resources.StringTable.qa() + data + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			var data = contentLocation.Encode(SerializeSegments(true));
+			contentLocation.SendStatus(Resources.StringTable.qa() + data + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 
 			if (reset)
 			{
@@ -144,7 +144,7 @@ namespace Scenery
 		public void SaveHeightmap()
 		{
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.qB() + contentLocation.J(SerializeGroups(true)) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.qB() + contentLocation.Encode(SerializeGroups(true)) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 			IsSaving = false;
 		}
 
@@ -195,7 +195,7 @@ namespace Scenery
 			cameraController.LoadMap(data.ToString());
 
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.qc() + contentLocation.J(data.ToString()) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.qc() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 			IsSaving = false;
 		}
 
@@ -211,10 +211,10 @@ namespace Scenery
 				if (marker.IsFlagged) text += Resources.StringTable.Mz();
 			}
 
-			text = contentLocation.J(text);
+			text = contentLocation.Encode(text);
 
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.qD() + text + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.qD() + text + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 			lights.Clear();
 			IsSaving = false;
 		}
@@ -265,7 +265,7 @@ namespace Scenery
 					Math.Round(landmarks[landmarkIndex].Position.Z, 0)));
 
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.qG() + contentLocation.J(data.ToString()) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.qG() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 
 			for (var billboardIndex = billboards.Count() - 1; billboardIndex >= 0; billboardIndex--)
 			{

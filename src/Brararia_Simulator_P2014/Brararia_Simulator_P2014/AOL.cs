@@ -646,7 +646,7 @@ namespace Simulation
 		{
 			this.terrain = terrain;
 			this.cabinScreen = new CabinScreen(content, graphics, context, host);
-			this.transforms = new TextRenderer(content, graphics, host.SpriteBatch);
+			this.transforms = new TextRenderer(content, graphics, host.UseMipmaps);
 			this.sceneData = new SceneRenderer(content, graphics, context, host, hud, this.cabinScreen);
 			this.Graphics = graphics;
 			this.Content = content;

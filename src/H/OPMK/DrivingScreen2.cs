@@ -25,7 +25,7 @@ namespace Simulation
                 case 7: modelName = StringTable.aiT(); break;
             }
             modelName = modelName + StringTable.Text342() + context.Clock.VratitDatum(StringTable.aIa()) + StringTable.rO() + context.Clock.VratitCas(StringTable.Text315())
-                + StringTable.Text342() + inputState.T() + StringTable.Text342() + inputState.i(defaultFolder) + StringTable.Text342();
+                + StringTable.Text342() + inputState.GetClientTag() + StringTable.Text342() + inputState.GetVehicleName(defaultFolder) + StringTable.Text342();
 
             if (dayCounter != 22)
             {
@@ -158,7 +158,7 @@ namespace Simulation
 
         public void Update()
         {
-            if (pendingSound != StringTable.Text48()) { inputState.e(pendingSound); pendingSound = StringTable.Text48(); }
+            if (pendingSound != StringTable.Text48()) { inputState.SendStatus(pendingSound); pendingSound = StringTable.Text48(); }
         }
 
         public void DrawModel(Matrix world, string name)

@@ -201,7 +201,7 @@ namespace Simulation2
 								'-'
 							});
 							int num5 = this.GetValue(0, 0, array2[0], array2[1]);
-							float[] array3 = this.clock.A(num5, array2[0], array2[1], (short)i);
+							float[] array3 = this.clock.GetStopPoint(num5, array2[0], array2[1], (short)i);
 							bool flag7 = array3[0] != (float)num5;
 							if (flag7)
 							{
@@ -398,7 +398,7 @@ namespace Simulation2
 						}
 					}
 				}
-				int[] values = this.clock.C(line, route).dee;
+				int[] values = this.clock.GetLineInfo(line, route).dee;
 				bool flag5 = index < values.Length;
 				if (flag5)
 				{
@@ -500,7 +500,7 @@ namespace Simulation2
 			bool flag = !this.loadedModels.ContainsKey(key);
 			if (flag)
 			{
-				this.clock.dfs = StringTable.aFs() + key + StringTable.ma() + path;
+				this.clock.SetLoadingText(StringTable.aFs() + key + StringTable.ma() + path);
 				path = path.Replace(StringTable.Text307(), StringTable.Text138());
 				this.loadedModels.Add(key, new CachedModel(this.contentManager, path));
 			}
@@ -509,12 +509,12 @@ namespace Simulation2
 		private string PickLabel(string line, out int kind)
 		{
 			kind = 1;
-			bool flag = this.clock.a(line);
+			bool flag = this.clock.IsNightLine(line);
 			bool flag2 = true;
 			string text = StringTable.aFT();
 			string text2 = StringTable.aFt();
 			string text3 = StringTable.aFT();
-			string text4 = this.clock.aC();
+			string text4 = this.clock.GetFleetStyle();
 			string[] array = new string[]
 			{
 				StringTable.aFU(),
@@ -617,7 +617,7 @@ namespace Simulation2
 							}
 							else
 							{
-								bool flag12 = this.clock.B(line);
+								bool flag12 = this.clock.HasWeekendService(line);
 								if (flag12)
 								{
 									bool flag13 = this.context.Clock.VratitDenVtydnu() == 6 || this.context.Clock.VratitDenVtydnu() == 0;

@@ -453,7 +453,7 @@ namespace Scenery
                     text += Resources.StringTable.Om();
                     text += Resources.StringTable.ON() + crossing.byo.X + Resources.StringTable.On();
                 }
-                if (!System.IO.File.Exists(contentLocation.dmn + Resources.StringTable.OO() + crossing.B + Resources.StringTable.Text87())) text += Resources.StringTable.Oo();
+                if (!System.IO.File.Exists(contentLocation.DataRoot + Resources.StringTable.OO() + crossing.B + Resources.StringTable.Text87())) text += Resources.StringTable.Oo();
             }
             else
             {

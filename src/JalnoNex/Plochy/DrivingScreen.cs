@@ -348,8 +348,8 @@ namespace Simulation {
 				else if (absSpeed > 220f) steerRate = 0.0128f;
 				else if (absSpeed > 110f) steerRate = 0.0115f;
 				if (keyboard.IsKeyDown(Keys.OemTilde) && KeyboardInput.IsKeyUp(Keys.OemTilde)) {
-					host.controlMode = host.controlMode == 3 ? host.defaultControlMode : 3;
-					switch (host.controlMode) {
+					host.ControlMode = host.ControlMode == 3 ? host.DefaultControlMode : 3;
+					switch (host.ControlMode) {
 						case 0:
 							cabin.hideOverlay = false;
 							CameraState2.CursorHidden = false;
@@ -372,7 +372,7 @@ namespace Simulation {
 					throttleInput = 0f;
 					brakeInput = 0f;
 				}
-				if (host.controlMode >= 2) {
+				if (host.ControlMode >= 2) {
 					if (!(mouse.RightButton != ButtonState.Pressed && Game2.Camera.typ != CameraType.NasazovaniSberacu) || (cabin.isRunning && !cabin.isLowered)) {
 						mouseThrottle = 0f;
 						throttleInput = 0f;
@@ -389,7 +389,7 @@ namespace Simulation {
 						if (ScreenOffset == Vector2.Zero) {
 							cabin.hideOverlay = true;
 							CameraState2.CursorHidden = true;
-							ScreenOffset = host.GetScreenSize() / 2;
+							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
 						}
 						steering = (ScreenOffset.X - mouse.X) / ScreenSize.X;
@@ -405,7 +405,7 @@ namespace Simulation {
 				else if (speed > 0f) {
 					float returnZone = 1f;
 					float returnDivisor = 20f;
-					if (host.autoCenterSteering) {
+					if (host.AutoCenterSteering) {
 						returnZone = steering;
 						returnDivisor = 4f;
 						if (steering < 0) returnZone *= -1f;
@@ -529,9 +529,9 @@ namespace Simulation {
 					}
 					else throttleInput = 0f;
 				}
-				else if (host.controlMode != 3) {
+				else if (host.ControlMode != 3) {
 					if (keyboard.IsKeyDown(Keys.Up) && !stopMode) {
-						if (host.controlMode == 0) {
+						if (host.ControlMode == 0) {
 							if (keyboard.IsKeyDown(Keys.Q)) {
 								if (throttleInput == 0f) throttleInput = 10f;
 								throttleInput += 60f * deltaTime;
@@ -934,7 +934,7 @@ namespace Simulation {
 				if (brakeInput > 0f) brakeInput = 50f / Controller.AxisRange * brakeInput;
 				else brakeInput = 0f;
 			}
-			else if (host.controlMode == 3) {
+			else if (host.ControlMode == 3) {
 				if (ScreenOffset != Vector2.Zero) {
 					mouseThrottle = (ScreenOffset.Y - mouse.Y) / ScreenSize.Y;
 					mouseThrottle = MathHelper.Clamp(mouseThrottle, -50f, 50f);
@@ -957,7 +957,7 @@ namespace Simulation {
 			}
 			else {
 				if (keyboard.IsKeyDown(Keys.Down)) {
-					if (host.controlMode == 0) {
+					if (host.ControlMode == 0) {
 						if (keyboard.IsKeyDown(Keys.Q)) {
 							if (brakeInput == 0f) brakeInput = 2f;
 							brakeInput += 60f * deltaTime;
@@ -1389,7 +1389,7 @@ namespace Simulation {
 						else
 							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
 						PlaceVehiclesOnNodes();
-						if (host.autoMirrorView) Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
+						if (host.AutoMirrorView) Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
 						atStop = true;
 						isVisible = false;
 					}

@@ -499,7 +499,7 @@ namespace Scenery
 
 		public void LoadModel()
 		{
-			playerName = contentLocation.A(Resources.StringTable.GetString602() + contentLocation.U(), false);
+			playerName = contentLocation.Query(Resources.StringTable.GetString602() + contentLocation.GetRouteName(), false);
 			playerName = playerName.Replace(Resources.StringTable.Text342(), Resources.StringTable.Text48());
 			string[] lines = playerName.Split('\n');
 			bool searching = true;
@@ -559,7 +559,7 @@ namespace Scenery
 					output += lines[lineIndex];
 				}
 			}
-			output = contentLocation.J(output);
+			output = contentLocation.Encode(output);
 		}
 
 		public void RunInSta(string text)
@@ -652,7 +652,7 @@ namespace Scenery
 				stringBuilder.Append(string.Format(Resources.StringTable.QM(), attachment.VertexCount, Math.Round(attachment.Origin.X, 0), Math.Round(attachment.Origin.Z, 0), Math.Round(attachment.Size.Y, 0), countText, heightText, sizeXText, sizeZText));
 			}
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.Qm() + contentLocation.J(stringBuilder.ToString()) + Resources.StringTable.Mr() + contentLocation.U().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.SendStatus(Resources.StringTable.Qm() + contentLocation.Encode(stringBuilder.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
 			IsSaving = false;
 		}
 
@@ -686,9 +686,9 @@ namespace Scenery
 					output += string.Format(Resources.StringTable.Qn(), crossing.byl, crossing.byo.X, crossing.bys ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.bym, crossing.byn, crossing.A, crossing.B, (int)crossing.byr.X, (int)crossing.byr.Z, (int)crossing.byq.X, (int)crossing.byq.Z, (int)crossing.byo.Y, crossing.C, crossing.b);
 				}
 			}
-			output = contentLocation.J(output);
+			output = contentLocation.Encode(output);
 			IsSaving = true;
-			contentLocation.e(Resources.StringTable.QO() + output + Resources.StringTable.Mr() + contentLocation.U());
+			contentLocation.SendStatus(Resources.StringTable.QO() + output + Resources.StringTable.Mr() + contentLocation.GetRouteName());
 			cameras.Clear();
 			IsSaving = false;
 		}
@@ -976,8 +976,8 @@ namespace Scenery
 		public void SaveWires()
 		{
 			IsSaving = true;
-			string output = contentLocation.J(SerializeWires());
-			contentLocation.e(Resources.StringTable.Qz() + output + Resources.StringTable.Mr() + contentLocation.U());
+			string output = contentLocation.Encode(SerializeWires());
+			contentLocation.SendStatus(Resources.StringTable.Qz() + output + Resources.StringTable.Mr() + contentLocation.GetRouteName());
 			hasQueuedChanges = false;
 			railNodes.Clear();
 			IsSaving = false;

@@ -233,7 +233,7 @@ namespace Scenery
 
 		public void LoadScreen(ushort mode)
 		{
-			string[] settings = host.A(new ushort[] { 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 });
+			string[] settings = host.GetSettings(new ushort[] { 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 });
 			alarmDelay = Convert.ToUInt16(settings[0]);
 			idleThreshold = Convert.ToUInt16(settings[1]);
 			dayBrightness = Convert.ToUInt16(settings[2]);
@@ -342,14 +342,14 @@ namespace Scenery
 			colors[14].G = colors[14].R;
 			colors[14].B = colors[14].R;
 			framePosition = new Vector2(0f);
-			Stream listStream = TitleContainer.OpenStream(StringTable.rN() + host.dnw + StringTable.rn());
+			Stream listStream = TitleContainer.OpenStream(StringTable.rN() + host.VoiceFolder + StringTable.rn());
 			StreamReader streamReader = new StreamReader(listStream);
 			while (streamReader.Peek() > -1)
 			{
 				string line = streamReader.ReadLine();
 				string[] parts = line.Split(' ');
 				if (!char.IsNumber(parts[0][0])) continue;
-				stream = TitleContainer.OpenStream(StringTable.rN() + host.dnw + StringTable.Text138() + parts[1]);
+				stream = TitleContainer.OpenStream(StringTable.rN() + host.VoiceFolder + StringTable.Text138() + parts[1]);
 				soundEffect = SoundEffect.FromStream(stream);
 				AnnouncementItem announcement = new AnnouncementItem();
 				announcement.Title = parts[0];
@@ -1841,11 +1841,11 @@ namespace Scenery
 					}
 					else
 					{
-						driverId = host.T();
+						driverId = host.GetClientTag();
 						logoutStage = 0;
 						if (lineCode == StringTable.Text404())
 						{
-							LoadTrains(host.u());
+							LoadTrains(host.GetServiceList());
 							listIndex = 0;
 							page = 2;
 						}
@@ -2144,7 +2144,7 @@ namespace Scenery
 				}
 				else if (parts[1] == StringTable.PB())
 				{
-					LoadTrains(host.u());
+					LoadTrains(host.GetServiceList());
 					isReturning = true;
 					standTime.Z = 1f;
 					page = 2;
@@ -2292,7 +2292,7 @@ namespace Scenery
 				}
 				if (page >= 13 && page <= 17)
 				{
-					host.A(new ushort[] { 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, new string[10]
+					host.SetSettings(new ushort[] { 2, 3, 4, 5, 6, 7, 8, 9, 10, 11 }, new string[10]
 					{
 						alarmDelay.ToString(),
 						idleThreshold.ToString(),
@@ -2332,7 +2332,7 @@ namespace Scenery
 					}
 					else
 					{
-						LoadTrains(host.u());
+						LoadTrains(host.GetServiceList());
 						listIndex = 0;
 					}
 				}
@@ -2347,7 +2347,7 @@ namespace Scenery
 				if (page == 3)
 				{
 					page = 2;
-					LoadTrains(host.u());
+					LoadTrains(host.GetServiceList());
 				}
 				else if (page == 4)
 				{
@@ -2421,7 +2421,7 @@ namespace Scenery
 				stops.Clear();
 				currentStop = 0;
 				stopCount = 0;
-				LoadTrains(host.u());
+				LoadTrains(host.GetServiceList());
 				listIndex = 0;
 				page = 6;
 			}

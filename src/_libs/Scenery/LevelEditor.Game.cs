@@ -135,13 +135,13 @@ namespace Scenery
         if (this.buttons[index].a == (short) 28 && (double) this.buttons[index].bza.Y >= 0.0)
         {
           if (strArray[1] == StringTable.Text94())
-            this.contentLocation.a(this.terrain.BuildDescription(), StringTable.nh() + this.contentLocation.U(), StringTable.nI());
+            this.contentLocation.WriteFile(this.terrain.BuildDescription(), StringTable.nh() + this.contentLocation.GetRouteName(), StringTable.nI());
           else if (strArray[1] == StringTable.GetString529())
-            this.contentLocation.a(this.SerializeNodes(false), StringTable.nh() + this.contentLocation.U(), StringTable.ni());
+            this.contentLocation.WriteFile(this.SerializeNodes(false), StringTable.nh() + this.contentLocation.GetRouteName(), StringTable.ni());
           else if (strArray[1] == StringTable.GetString534())
-            this.contentLocation.a(this.SerializeSegments(false), StringTable.nh() + this.contentLocation.U(), StringTable.nJ());
+            this.contentLocation.WriteFile(this.SerializeSegments(false), StringTable.nh() + this.contentLocation.GetRouteName(), StringTable.nJ());
           else if (strArray[1] == StringTable.nj())
-            this.contentLocation.a(this.SerializeGroups(false), StringTable.nh() + this.contentLocation.U(), StringTable.nK());
+            this.contentLocation.WriteFile(this.SerializeGroups(false), StringTable.nh() + this.contentLocation.GetRouteName(), StringTable.nK());
         }
       }
       this.isExporting = false;

@@ -328,7 +328,7 @@ namespace Simulation
             landmarks[0] = emitter;
             if (force)
             {
-                feed.A(1);
+                feed.SetProgress(1);
                 soundsByName[Resources.StringTable.ahC()].Pitch = -0.2f;
                 soundsByName[Resources.StringTable.ahC()].Volume = 0f;
                 Console.WriteLine(driverId);
@@ -401,7 +401,7 @@ namespace Simulation
                     startTime = arrivals != null && arrivals.Count() > 0 ? arrivals[arrivals.Count() - 1].CreatedAt : DateTime.MinValue;
                     lineId = s2[1];
                     fontPath = s2[2];
-                    targetC = feed.b(lineId, fontPath);
+                    targetC = feed.ResolveRoute(lineId, fontPath);
                     areDoorsOpen = false;
                     ClearArrivals();
                     this.FormatText(lineId, false, fontPath);
@@ -562,7 +562,7 @@ namespace Simulation
         }
         public string GetName() //HUD - Zjištění anotace
         {
-            string value = countK.ToString() + Resources.StringTable.Mr() + routeCode.ToString() + Resources.StringTable.Mr() + ((int)positionF.X).ToString() + Resources.StringTable.Mr() + ((int)positionF.Z).ToString() + Resources.StringTable.Mr() + ((int)headPosition.Y).ToString() + Resources.StringTable.Mr() + this.feed.T();
+            string value = countK.ToString() + Resources.StringTable.Mr() + routeCode.ToString() + Resources.StringTable.Mr() + ((int)positionF.X).ToString() + Resources.StringTable.Mr() + ((int)positionF.Z).ToString() + Resources.StringTable.Mr() + ((int)headPosition.Y).ToString() + Resources.StringTable.Mr() + this.feed.GetClientTag();
             return value;
         }
         public bool[] GetDoorStates() //HUD - Zjištění zastávek

@@ -27,7 +27,7 @@ namespace Simulation
         public GameScene(Microsoft.Xna.Framework.Content.ContentManager content, Microsoft.Xna.Framework.GraphicsDeviceManager deviceManager, Simulation2.GameScreen gameScreen, Simulation2.GameHost gameHost, Scenery.SimulationContext simulationContext, Simulation2.EntityQueries entityQueries, Simulation2.HudRenderer hudRenderer, Scenery.RoadBuilder roadBuilder, Simulation2.JoystickInput joystickInput, Scenery.TerrainMap terrainMap)
         {
             cameraController = new Scenery.CabinScreen(content, deviceManager, simulationContext, gameHost);
-            backgroundRenderer = new Simulation2.TextRenderer(content, deviceManager, gameHost.dlj);
+            backgroundRenderer = new Simulation2.TextRenderer(content, deviceManager, gameHost.UseMipmaps);
             actorManager = new Scenery.SceneRenderer(content, deviceManager, simulationContext, gameHost, hudRenderer, cameraController);
             graphicsDeviceManager = deviceManager;
             contentManager = content;

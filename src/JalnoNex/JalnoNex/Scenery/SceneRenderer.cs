@@ -408,7 +408,7 @@ namespace Scenery
 					currentZ += num4 * 10f * deltaTime;
 				}
 			}
-			if (host.did != 3 || context.FrameCounter == 2)
+			if (host.ControlMode != 3 || context.FrameCounter == 2)
 			{
 				if (hoveredControl > -1 && ActiveControl == -1 && mouse.LeftButton == ButtonState.Pressed)
 				{

@@ -955,7 +955,7 @@ namespace Simulation2
                 string routeKey = (this.trains[t].Owner + Resources.StringTable.Text249() + this.trains[t].Name).ToString();
                 if (filters.Any(routeKey.Contains))
                 {
-                    DialogLine line = this.clock.C(this.trains[t].Owner, this.trains[t].Name);
+                    DialogLine line = this.clock.GetLineInfo(this.trains[t].Owner, this.trains[t].Name);
                     if (line != null)
                     {
                         int stopIndex = -1;

@@ -326,7 +326,7 @@ namespace Simulation2
                         box.Entity.IsLocked = false;
                      }
                      int stopNode = this.GetValue(0, (ushort)0, box.Entity.Owner, box.Entity.Name);
-                     float[] stopInfo = this.clock.A(stopNode, box.Entity.Owner, box.Entity.Name, (short)0);
+                     float[] stopInfo = this.clock.GetStopPoint(stopNode, box.Entity.Owner, box.Entity.Name, (short)0);
                      if (stopInfo[0] != stopNode)
                      {
                         stopInfo[0] = this.indexMap.IndexOf((int)stopInfo[0]);
@@ -346,7 +346,7 @@ namespace Simulation2
                         box.Entity.Mass = 0f;
                      }
                      int elapsedSeconds = this.context.Clock.VratitRozdilSekund(box.Entity.LastSeen);
-                     if (elapsedSeconds < this.clock.A(box.Entity.Owner, box.Entity.Name))
+                     if (elapsedSeconds < this.clock.GetDwellTime(box.Entity.Owner, box.Entity.Name))
                      {
                         box.Entity.IsVerified = false;
                         box.Entity.IsLocked = false;
@@ -410,7 +410,7 @@ namespace Simulation2
                               {
                                  Console.WriteLine(StringTable.afO(), box.Entity.Kind);
                               }
-                              DialogLine dialog = this.clock.C(box.Entity.Owner, box.Entity.Name);
+                              DialogLine dialog = this.clock.GetLineInfo(box.Entity.Owner, box.Entity.Name);
                               this.carModel.SetUnitFlag(dialog.Counts[box.Entity.Level]);
                               box.Entity.IsHidden = false;
                               box.Entity.Rank = (this.context.Clock.cas - box.Entity.History[box.Entity.Level]).Minutes;
@@ -429,14 +429,14 @@ namespace Simulation2
                                  if (dispatched || filter.Box.Entity.IsDeleted)
                                  {
                                     EntityQueries.Timetable timetable = this.lights2.FirstOrDefault<EntityQueries.Timetable>(new Func<EntityQueries.Timetable, bool>(filter.MatchesBoxedOwner));
-                                    string schedule = timetable == null ? this.clock.C(filter.Box.Entity.Owner, filter.Key)?.Category : timetable.Schedule;
+                                    string schedule = timetable == null ? this.clock.GetLineInfo(filter.Box.Entity.Owner, filter.Key)?.Category : timetable.Schedule;
                                     schedule = schedule ?? StringTable.zn();
                                     string[] parts = schedule.Split(new char[] { '-' });
                                     filter.Box.Entity.Owner = parts[0];
                                     filter.Box.Entity.Name = parts[1];
                                     filter.Box.Entity.History = null;
                                     filter.Box.Entity.IsDeleted = true;
-                                    DialogLine nextDialog = this.clock.C(filter.Box.Entity.Owner, filter.Box.Entity.Name);
+                                    DialogLine nextDialog = this.clock.GetLineInfo(filter.Box.Entity.Owner, filter.Box.Entity.Name);
                                     if (filter.Box.Entity.Owner != StringTable.Text404() && nextDialog != null)
                                     {
                                        DateTime? firstDeparture = this.GetFirstDeparture(filter.Box.Entity.Owner, next.Item2.Split(new char[] { '-' })[1])?.LastSeen;

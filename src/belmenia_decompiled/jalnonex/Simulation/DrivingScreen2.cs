@@ -340,7 +340,7 @@ namespace Simulation {
 
         public DrivingScreen2(Microsoft.Xna.Framework.Content.ContentManager content, Microsoft.Xna.Framework.GraphicsDeviceManager graphics, Simulation2.GameScreen screen, Simulation2.GameHost host, Scenery.SimulationContext simulationContext, Simulation2.HudRenderer hud, Simulation2.JoystickInput joystick, Scenery.TerrainMap terrain, Scenery.DistanceGauge gauge) {
             interaction = new Scenery.CabinScreen(content, graphics, simulationContext, host);
-            sceneLoader = new Simulation2.TextRenderer(content, graphics, host.dlj);
+            sceneLoader = new Simulation2.TextRenderer(content, graphics, host.UseMipmaps);
             cameraRig = new Scenery.SceneRenderer(content, graphics, simulationContext, host, hud, interaction);
             graphicsManager = graphics;
             contentManager = content;

@@ -57,7 +57,7 @@ namespace Simulation
                     }
             }
 
-            reportText = reportText + StringTable.Text342 () + resources.Clock.VratitDatum (StringTable.aIa ()) + StringTable.rO () + resources.Clock.VratitCas (StringTable.Text315 ()) + StringTable.Text342 () + host.T () + StringTable.Text342 () + host.i (basePath) + StringTable.Text342 ();
+            reportText = reportText + StringTable.Text342 () + resources.Clock.VratitDatum (StringTable.aIa ()) + StringTable.rO () + resources.Clock.VratitCas (StringTable.Text315 ()) + StringTable.Text342 () + host.GetClientTag () + StringTable.Text342 () + host.GetVehicleName (basePath) + StringTable.Text342 ();
 
             if (Phase != 22)
             {
@@ -334,7 +334,7 @@ namespace Simulation
         {
             if (PendingCommand != StringTable.Text48 ())
             {
-                host.e (PendingCommand);
+                host.SendStatus (PendingCommand);
                 PendingCommand = StringTable.Text48 ();
             }
         }

@@ -31,7 +31,7 @@ namespace Simulation
 					this.isVisible = (false);
 					this.musicName = ((array[1]));
 					this.effectName = ((array[2]));
-					this.lastCheckpoint = ((this.inputState.b(this.musicName, this.effectName)));
+					this.lastCheckpoint = ((this.inputState.ResolveRoute(this.musicName, this.effectName)));
 					this.textureName = ((StringTable.Text48()));
 					this.fontName = ((StringTable.Text48()));
 					this.isSpectating = (false);
@@ -242,7 +242,7 @@ namespace Simulation
 
 		public string GetName()
 		{
-			return (this.alphaValue.ToString() + StringTable.Mr() + this.difficulty + StringTable.Mr() + this.nearPlane.ToString() + StringTable.Mr() + ((int)this.cabPosition.X).ToString() + StringTable.Mr() + ((int)this.cabPosition.Z).ToString() + StringTable.Mr() + ((int)this.cabRotation.Y).ToString() + StringTable.Mr() + this.inputState.T());
+			return (this.alphaValue.ToString() + StringTable.Mr() + this.difficulty + StringTable.Mr() + this.nearPlane.ToString() + StringTable.Mr() + ((int)this.cabPosition.X).ToString() + StringTable.Mr() + ((int)this.cabPosition.Z).ToString() + StringTable.Mr() + ((int)this.cabRotation.Y).ToString() + StringTable.Mr() + this.inputState.GetClientTag());
 		}
 
 		public bool[] GetActiveFlags()
@@ -315,7 +315,7 @@ namespace Simulation
 				{
 					this.messages.headerText = (Localizer.a(StringTable.zo()));
 					this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aic()), Localizer.a(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
-					this.inputState.e(StringTable.aiD() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+					this.inputState.SendStatus(StringTable.aiD() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 				}
 				else
 				{
@@ -323,7 +323,7 @@ namespace Simulation
 					{
 						this.messages.headerText = (Localizer.a(StringTable.zQ()));
 						this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiE()), Localizer.a(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
-						this.inputState.e(StringTable.aie() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+						this.inputState.SendStatus(StringTable.aie() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 					}
 					else
 					{
@@ -331,7 +331,7 @@ namespace Simulation
 						{
 							this.messages.headerText = (Localizer.a(StringTable.zr()));
 							this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiF()), Localizer.a(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
-							this.inputState.e(StringTable.aif() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+							this.inputState.SendStatus(StringTable.aif() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 						}
 						else
 						{
@@ -339,7 +339,7 @@ namespace Simulation
 							{
 								this.messages.headerText = (Localizer.a(StringTable.zT()));
 								this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiG()), Localizer.a(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-								this.inputState.e(StringTable.aiH() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+								this.inputState.SendStatus(StringTable.aiH() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 							}
 							else
 							{
@@ -347,7 +347,7 @@ namespace Simulation
 								{
 									this.messages.headerText = (Localizer.a(StringTable.zu()));
 									this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aih()), Localizer.a(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
-									this.inputState.e(StringTable.aiI() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+									this.inputState.SendStatus(StringTable.aiI() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 								}
 								else
 								{
@@ -355,7 +355,7 @@ namespace Simulation
 									{
 										this.messages.headerText = (Localizer.a(StringTable.zW()));
 										this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aii()), Localizer.a(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-										this.inputState.e(StringTable.aij() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+										this.inputState.SendStatus(StringTable.aij() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 									}
 									else
 									{
@@ -363,7 +363,7 @@ namespace Simulation
 										{
 											this.messages.headerText = (Localizer.a(StringTable.zx()));
 											this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiK()), Localizer.a(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
-											this.inputState.e(StringTable.aik() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+											this.inputState.SendStatus(StringTable.aik() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 										}
 										else
 										{
@@ -371,7 +371,7 @@ namespace Simulation
 											{
 												this.messages.headerText = (Localizer.a(StringTable.zZ()));
 												this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiL()), Localizer.a(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
-												this.inputState.e(StringTable.aiM() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
+												this.inputState.SendStatus(StringTable.aiM() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.GetClientTag());
 											}
 										}
 									}
@@ -393,7 +393,7 @@ namespace Simulation
 				string[] array2 = ((new string[30]));
 				string[] array3 = ((new string[30]));
 				Vector3 v = ((new Vector3(0f)));
-				string str = (this.inputState.A(StringTable.aiN() + this.iconName.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Ri() + text + StringTable.Text249() + title, false));
+				string str = (this.inputState.Query(StringTable.aiN() + this.iconName.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Ri() + text + StringTable.Text249() + title, false));
 				string[] array4 = new string[5];
 				array4[0] = StringTable.GetString443();
 				float num = 1f;
@@ -478,9 +478,9 @@ namespace Simulation
 							v = ((this.meshRenderer.A((int)System.Convert.ToInt16(array2[0]), (ushort)0, false)));
 							if (want)
 							{
-								if (this.inputState.dlq)
+								if (this.inputState.UseFixedTime)
 								{
-									cas = this.inputState.dgd;
+									cas = this.inputState.FixedTime;
 								}
 								else
 								{
@@ -603,7 +603,7 @@ namespace Simulation
 				this.gear = (0);
 				this.SpawnPassengers(num);
 				this.playerIndex = ((this.meshRenderer.e(this.currentRoute)));
-				this.inputState.e(StringTable.aiO() + text + StringTable.Text249() + title + StringTable.Mr() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Mr() + this.landmarks[0].Timestamp.Hour.ToString() + StringTable.Text405() + this.landmarks[0].Timestamp.Minute.ToString() + StringTable.Mr() + this.landmarks.Count<TimedRecord>().ToString() + StringTable.Mr() + this.inputState.T());
+				this.inputState.SendStatus(StringTable.aiO() + text + StringTable.Text249() + title + StringTable.Mr() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Mr() + this.landmarks[0].Timestamp.Hour.ToString() + StringTable.Text405() + this.landmarks[0].Timestamp.Minute.ToString() + StringTable.Mr() + this.landmarks.Count<TimedRecord>().ToString() + StringTable.Mr() + this.inputState.GetClientTag());
 				string a6 = (StringTable.Text48());
 				var v2 = (new Microsoft.Xna.Framework.Vector3[this.landmarks.Count]);
 				var s2 = (new string[this.landmarks.Count]);
@@ -979,7 +979,7 @@ namespace Simulation
 		{
 			float num = (4000f);
 			int result = (1);
-			int num2 = this.inputState.X();
+			int num2 = this.inputState.GetDoorSide();
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
 				if (num2 == 0 || (num2 == 1 && this.gauges[i].auu == 1) || (num2 == 2 && (this.gauges[i].auu == 0 || this.gauges[i].auu == 2)))

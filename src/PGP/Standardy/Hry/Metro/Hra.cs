@@ -28,7 +28,7 @@ namespace Simulation
                     return;
                 }
 
-                ushort mode = feed.x();
+                ushort mode = feed.GetDoorSide();
                 string candidates = Resources.StringTable.Text48();
 
                 for (int i = 0; i < doors.Count(); i++) {

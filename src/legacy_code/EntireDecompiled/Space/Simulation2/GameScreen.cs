@@ -215,7 +215,7 @@ namespace Simulation2
 			List<BoundingBox> collisionList = new List<BoundingBox>();
 			List<BoundingSphere> shieldList = new List<BoundingSphere>();
 			List<BoundingBox> zoneList = new List<BoundingBox>();
-			this.Signals.Advance(1);
+			this.Signals.SetProgress(1);
 			this.statusText = sections[1];
 			for (int i = 0; i < sections.Length; i++)
 			{
@@ -233,7 +233,7 @@ namespace Simulation2
 						{
 							if (i == 2)
 							{
-								this.Signals.SetStatus(StringTable.LoadingSwitchesStatus());
+								this.Signals.SetLoadingText(StringTable.LoadingSwitchesStatus());
 								string[] parts = text.Split(new char[]
 								{
 									'/'
@@ -308,7 +308,7 @@ namespace Simulation2
 								});
 								array[0] = array[0].Trim();
 								array[5] = array[5].Trim();
-								this.Signals.SetStatus(StringTable.LoadingStationsStatus());
+								this.Signals.SetLoadingText(StringTable.LoadingStationsStatus());
 								bool isNumbered = false;
 								if (char.IsNumber(text[0]) && text[1] == '/')
 								{
@@ -408,7 +408,7 @@ namespace Simulation2
 							}
 							else if (i == 4)
 							{
-								this.Signals.SetStatus(StringTable.LoadingSceneryStatus());
+								this.Signals.SetLoadingText(StringTable.LoadingSceneryStatus());
 								text = text.Trim();
 								array = text.Split(new char[]
 								{
@@ -816,35 +816,35 @@ namespace Simulation2
 				this.boxBounds = zoneList.ToArray();
 				if (i == 0)
 				{
-					this.Signals.Advance(3);
+					this.Signals.SetProgress(3);
 				}
 				else if (i == 1)
 				{
-					this.Signals.Advance(2);
+					this.Signals.SetProgress(2);
 				}
 				else if (i == 2)
 				{
-					this.Signals.Advance(0);
+					this.Signals.SetProgress(0);
 				}
 				else if (i == 3)
 				{
-					this.Signals.Advance(3);
+					this.Signals.SetProgress(3);
 				}
 				else if (i == 4)
 				{
-					this.Signals.Advance(3);
+					this.Signals.SetProgress(3);
 				}
 				else if (i == 5)
 				{
-					this.Signals.Advance(1);
+					this.Signals.SetProgress(1);
 				}
 				else if (i == 6)
 				{
-					this.Signals.Advance(3);
+					this.Signals.SetProgress(3);
 				}
 				else if (i == 7)
 				{
-					this.Signals.Advance(3);
+					this.Signals.SetProgress(3);
 				}
 			}
 			this.collisionBoxes = new BoundingBox[collisionList.Count];
@@ -977,13 +977,13 @@ namespace Simulation2
 				}
 				this.Switches[sw].Bounds.Radius += 120f;
 			}
-			this.Signals.Advance(2);
-			this.Signals.SetStatus(StringTable.Text48());
-			this.Signals.Advance(1);
-			this.Signals.Advance(1);
+			this.Signals.SetProgress(2);
+			this.Signals.SetLoadingText(StringTable.Text48());
+			this.Signals.SetProgress(1);
+			this.Signals.SetProgress(1);
 			if (this.musicEnabled)
 			{
-				this.Signals.Advance(1);
+				this.Signals.SetProgress(1);
 				this.StringIds[8] = this.Assets.Register(StringTable.AssetName8(), StringTable.AssetFile8(), 0, true);
 				this.StringIds[9] = this.Assets.Register(StringTable.AssetName9(), StringTable.AssetFile9(), 0, false);
 				this.StringIds[10] = this.Assets.Register(StringTable.AssetName10(), StringTable.AssetFile10(), 0, false);
@@ -1023,7 +1023,7 @@ namespace Simulation2
 				this.shotSound = soundEffect.CreateInstance();
 			}
 			this.StringIds[7] = this.Assets.Register(StringTable.AssetName7(), StringTable.AssetFile7(), 0, true);
-			this.Signals.Advance(1);
+			this.Signals.SetProgress(1);
 			this.Tunnels.Clear();
 			Vector3[] anchors = this.LoadAnchorPoints(StringTable.GetString470());
 			this.ZoneBounds = GeometryUtil.CreateCubeBounds(anchors[0], 140f);
