@@ -41,6 +41,7 @@ namespace Simulation2
 		private string[] routeFolders = new string[0];
 		private string[] drives = new string[0];
 		private string chosenRoute;
+		private string currentRoute = StringTable.Text48();
 		private Dictionary<string, string> routeInfo = new Dictionary<string, string>();
 		private List<DialogLine> timetable = new List<DialogLine>();
 		private Dictionary<short, Vector3> routePoints = new Dictionary<short, Vector3>();
@@ -159,6 +160,12 @@ namespace Simulation2
 				previousKeys = keys;
 				previousMouse = mouse;
 				return;
+			}
+			if (ShowGameList)
+			{
+				ShowGameList = false;
+				menuPage = 1;
+				menuCursor = 0;
 			}
 			string[] items = MenuItems();
 			bool clicked = mouse.LeftButton == ButtonState.Pressed && previousMouse.LeftButton == ButtonState.Released;
@@ -562,8 +569,8 @@ namespace Simulation2
 
 		public bool CanEdit()
 		{
-			string folder = RouteFolder(RequestedRoute);
-			return RequestedRoute != StringTable.Text48() && Directory.Exists(folder)
+			string folder = RouteFolder(currentRoute);
+			return currentRoute != StringTable.Text48() && Directory.Exists(folder)
 				&& !File.Exists(Path.Combine(folder, StringTable.RouteLockedFile()));
 		}
 
@@ -785,13 +792,14 @@ namespace Simulation2
 				string[] p = line.Split('/');
 				routePoints[short.Parse(p[0], CultureInfo.InvariantCulture)] = new Vector3(float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), float.Parse(p[3], CultureInfo.InvariantCulture));
 			}
-			LoadedRoute = route;
+			LoadedRoute = currentRoute;
+			currentRoute = route;
 			return parts;
 		}
 
 		public string GetRouteName()
 		{
-			return LoadedRoute;
+			return currentRoute;
 		}
 
 		public string GetVehicleName(string folder = null)
@@ -838,7 +846,7 @@ namespace Simulation2
 
 		public string GetLineData(string line, string variant)
 		{
-			return ReadFileText(Path.Combine(RouteFolder(LoadedRoute), StringTable.RouteLinesFolder(), line + StringTable.Text249() + variant + StringTable.LineFileExtension()));
+			return ReadFileText(Path.Combine(RouteFolder(currentRoute), StringTable.RouteLinesFolder(), line + StringTable.Text249() + variant + StringTable.LineFileExtension()));
 		}
 
 		public string GetRoutePoints(string line, string variant)
@@ -948,14 +956,14 @@ namespace Simulation2
 
 		public void SetText(string name, string text, string folder)
 		{
-			string path = Path.Combine(RouteFolder(LoadedRoute), folder, name);
+			string path = Path.Combine(RouteFolder(currentRoute), folder, name);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, text);
 		}
 
 		public void ClearText(string name, string folder)
 		{
-			string path = Path.Combine(RouteFolder(LoadedRoute), folder, name);
+			string path = Path.Combine(RouteFolder(currentRoute), folder, name);
 			if (File.Exists(path))
 				File.Delete(path);
 		}
@@ -1000,6 +1008,9 @@ namespace Simulation2
 			catch (InvalidOperationException)
 			{
 			}
+			catch (UriFormatException)
+			{
+			}
 		}
 
 		public string Query(string request, bool encode)
@@ -1014,6 +1025,14 @@ namespace Simulation2
 				return StringTable.Text48();
 			}
 			catch (System.Threading.Tasks.TaskCanceledException)
+			{
+				return StringTable.Text48();
+			}
+			catch (InvalidOperationException)
+			{
+				return StringTable.Text48();
+			}
+			catch (UriFormatException)
 			{
 				return StringTable.Text48();
 			}
