@@ -52,7 +52,6 @@ namespace Simulation2
 		private float messageSeconds;
 		private bool messageConfirm;
 		private int messageKind;
-		private string noticeText = StringTable.Text48();
 
 		public GameHost(ContentManager content, GraphicsDeviceManager graphics, CryptoHelper crypto, SimulationContext context, JoystickInput joystick)
 		{
@@ -147,7 +146,6 @@ namespace Simulation2
 
 		public void ShowNotice(string text)
 		{
-			noticeText = text;
 			DrawPanel(text, new Color(120, 20, 20));
 		}
 
