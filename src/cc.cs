@@ -18,50 +18,50 @@ namespace Simulation
 				case true:
 					if (variant == StringTable.tp())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zo());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aic()), environment.GameWorld.a(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
+						config.headerText = environment.GameWorld.Translate(StringTable.zo());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aic()), environment.GameWorld.Translate(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
 						feed.e(StringTable.aiD() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.tQ())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zQ());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiE()), environment.GameWorld.a(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
+						config.headerText = environment.GameWorld.Translate(StringTable.zQ());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aiE()), environment.GameWorld.Translate(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
 						feed.e(StringTable.aie() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.tq())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zr());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiF()), environment.GameWorld.a(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
+						config.headerText = environment.GameWorld.Translate(StringTable.zr());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aiF()), environment.GameWorld.Translate(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
 						feed.e(StringTable.aif() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.GetString466())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zT());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiG()), environment.GameWorld.a(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+						config.headerText = environment.GameWorld.Translate(StringTable.zT());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aiG()), environment.GameWorld.Translate(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 						feed.e(StringTable.aiH() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.tR())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zu());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aih()), environment.GameWorld.a(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
+						config.headerText = environment.GameWorld.Translate(StringTable.zu());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aih()), environment.GameWorld.Translate(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
 						feed.e(StringTable.aiI() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.tr())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zW());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aii()), environment.GameWorld.a(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+						config.headerText = environment.GameWorld.Translate(StringTable.zW());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aii()), environment.GameWorld.Translate(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 						feed.e(StringTable.aij() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.tS())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zx());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiK()), environment.GameWorld.a(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
+						config.headerText = environment.GameWorld.Translate(StringTable.zx());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aiK()), environment.GameWorld.Translate(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
 						feed.e(StringTable.aik() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					else if (variant == StringTable.ts())
 					{
-						config.headerText = environment.GameWorld.a(StringTable.zZ());
-						ShowSignText(StringTable.Text48(), environment.GameWorld.a(StringTable.aiL()), environment.GameWorld.a(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
+						config.headerText = environment.GameWorld.Translate(StringTable.zZ());
+						ShowSignText(StringTable.Text48(), environment.GameWorld.Translate(StringTable.aiL()), environment.GameWorld.Translate(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
 						feed.e(StringTable.aiM() + driverId.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + feed.T());
 					}
 					cameraController.LoadStopList(config.headerText + StringTable.aim(), new Vector3(1f));
@@ -814,7 +814,7 @@ namespace Simulation
 										}
 										else if (!blocked)
 										{
-											config.PlayNotice(2, 6, environment.GameWorld.a(StringTable.aio()));
+											config.PlayNotice(2, 6, environment.GameWorld.Translate(StringTable.aio()));
 											blocked = true;
 										}
 									}

@@ -369,7 +369,7 @@ namespace Simulation
                     doors[doors.Count() - 1 - i].IsSolid = doors[doors.Count() - 1 - i].IsVisible;
                 }
             }
-            display.PlayNotice(0, 20, environment.GameWorld.GetText(StringTable.StatusNoticeKey()));
+            display.PlayNotice(0, 20, environment.GameWorld.Translate(StringTable.StatusNoticeKey()));
             accelerating = false;
             decelerating = false;
             nodeIndex = distanceScaler.GetTrackObjectLink(indexC);

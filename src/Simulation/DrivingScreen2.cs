@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using els;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
@@ -15,7 +14,7 @@ namespace Simulation
     {
         public void LoadLevel(string music, string effect, string[] placement, string levelFolder, float[] parameters, string icon, string reserved, string statValues, string lapValues, string expectedSizeKb, short hour)
         {
-            this.audioManager = new VehicleSoundPlayer(Session.dnv, Session.dnw, Session.dkx, Session.dkw);
+            this.audioManager = new VehicleSoundPlayer(this.inputState.dnv, this.inputState.dnw, this.inputState.dkx, this.inputState.dkw);
             this.carName = StringTable.Text48();
             this.checkpoints = new ModelInstance[50];
             for (ushort index = 0; index < Enumerable.Count<ModelInstance>(this.checkpoints); index += 1)
@@ -27,8 +26,8 @@ namespace Simulation
             this.modelOffsets = new Matrix[0];
             string block = StringTable.Text48();
             this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
-            Hud.dve = hour;
-            Hud.dvv = GeometryUtil.AdjustByRange((float)DateFormatter.cas.Hour, (float)hour);
+            this.messages.dve = hour;
+            this.messages.dvv = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
             this.interaction.A(1);
             this.sceneLoader.A();
             string[] lapParts = lapValues.Split(new char[]
@@ -48,7 +47,7 @@ namespace Simulation
             this.iconName = icon;
             this.musicName = music;
             this.effectName = effect;
-            this.lastCheckpoint = Session.b(this.musicName, this.effectName);
+            this.lastCheckpoint = this.inputState.b(this.musicName, this.effectName);
             this.cabPosition.X = Convert.ToInt32(placement[0]);
             this.cabPosition.Z = Convert.ToInt32(placement[2]);
             this.cabRotation.Y = Convert.ToInt16(placement[1]);
@@ -90,7 +89,7 @@ namespace Simulation
             this.headingAngle = Convert.ToSingle(stats[9]);
             this.hitCount = Convert.ToInt16(stats[10]);
             this.frameCounter = Convert.ToInt16(stats[11]);
-            Session.A(1);
+            this.inputState.A(1);
             this.isEndOfRace = false;
             string line = StringTable.Text48();
             bool keepActivationRange = false;
@@ -183,7 +182,7 @@ namespace Simulation
                     else if (key == StringTable.aGt())
                     {
                         this.finishedCount = Convert.ToInt16(parts[1]);
-                        Hud.dwa = this.finishedCount;
+                        this.messages.dwa = this.finishedCount;
                     }
                     else if (key == StringTable.UL())
                     {
@@ -203,7 +202,7 @@ namespace Simulation
                     }
                     else if (key == StringTable.aGU())
                     {
-                        Hud.a(parts[1]);
+                        this.messages.a(parts[1]);
                     }
                     else if (key == StringTable.UN())
                     {
@@ -212,12 +211,12 @@ namespace Simulation
                     else if (key == StringTable.aJN())
                     {
                         this.hornReady = (parts[1] == StringTable.Text94());
-                        Hud.dwx = this.hornReady;
+                        this.messages.dwx = this.hornReady;
                     }
                     else if (key == StringTable.aJn())
                     {
                         this.isScoreShown = (parts[1] == StringTable.Text94());
-                        Hud.dwy = this.isScoreShown;
+                        this.messages.dwy = this.isScoreShown;
                     }
                     else if (key == StringTable.aJO())
                     {
@@ -226,7 +225,7 @@ namespace Simulation
                     else if (key == StringTable.aGu())
                     {
                         this.isPaused = (parts[1] == StringTable.Text94());
-                        Hud.dwz = this.isPaused;
+                        this.messages.dwz = this.isPaused;
                     }
                     else if (key == StringTable.aGV())
                     {
@@ -251,7 +250,7 @@ namespace Simulation
                     else if (key == StringTable.aGv())
                     {
                         this.ignitionOn = (parts[1] == StringTable.Text94());
-                        Hud.dxb = this.ignitionOn;
+                        this.messages.dxb = this.ignitionOn;
                     }
                     else if (key == StringTable.aJo())
                     {
@@ -272,13 +271,13 @@ namespace Simulation
                         long sizeKb = levelStream.Length;
                         sizeKb /= 1024L;
                         long expectedKb = Convert.ToInt16(expectedSizeKb);
-                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || Session.dlr)
+                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.dlr)
                         {
                             this.LoadModel(StringTable.aGW(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
                         }
                         else
                         {
-                            Session.aG();
+                            this.inputState.aG();
                         }
                     }
                     else if (parts[0] == StringTable.aGw())
@@ -347,7 +346,7 @@ namespace Simulation
                                 slot = 1;
                             }
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     if (parts[0] == StringTable.Ut())
                     {
@@ -415,7 +414,7 @@ namespace Simulation
                             this.ranking[rankIndex] = (int)GeometryUtil.ParseSpeedConverted(rankParts[rankIndex]);
                             rankIndex++;
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     if (parts[0] == StringTable.UV())
                     {
@@ -489,7 +488,7 @@ namespace Simulation
                                 referenceDepths[1] = Convert.ToSingle(lightFields[3]);
                             }
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.Uw())
                     {
@@ -499,7 +498,7 @@ namespace Simulation
                         });
                         this.junctionLanes[0] = Convert.ToInt16(laneParts[0]);
                         this.junctionLanes[1] = Convert.ToInt16(laneParts[1]);
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0].IndexOf(StringTable.UX()) != -1 && parts[0] != StringTable.UX())
                     {
@@ -589,7 +588,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agg())
                     {
                         this.PlaySound(StringTable.aIT(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agH())
                     {
@@ -614,7 +613,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agj())
                     {
                         this.PlaySound(StringTable.agK(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agk())
                     {
@@ -629,7 +628,7 @@ namespace Simulation
                         this.PlaySound(StringTable.aIX(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
                         parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                         this.PlaySound(StringTable.aIx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agn())
                     {
@@ -644,7 +643,7 @@ namespace Simulation
                             this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                             this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agP())
                     {
@@ -653,7 +652,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agp())
                     {
                         this.PlaySound(StringTable.aIU(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agf())
                     {
@@ -670,7 +669,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.agr())
                     {
@@ -679,7 +678,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
                             this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.ags())
                     {
@@ -688,7 +687,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        Session.A(1);
+                        this.inputState.A(1);
                     }
                     else if (parts[0] == StringTable.aJW())
                     {
@@ -724,7 +723,7 @@ namespace Simulation
                         string viewName = this.cameraRig.A(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         if (viewName != StringTable.Text48())
                         {
-                            Hud.A(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                            this.messages.A(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         }
                     }
                     else if (parts[0] == StringTable.Uy())
@@ -750,7 +749,7 @@ namespace Simulation
             }
             if (this.gauges.Count > 0)
             {
-                Hud.dur = this.gauges[0].VariantIndex;
+                this.messages.dur = this.gauges[0].VariantIndex;
             }
 
             if (this.actorController == null)
@@ -763,12 +762,12 @@ namespace Simulation
 
             if (this.totalDistance > 0f)
             {
-                Hud.dxa = true;
+                this.messages.dxa = true;
                 this.soundInstances2.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1f));
             }
             else
             {
-                Hud.dxa = false;
+                this.messages.dxa = false;
             }
 
             if (this.carName != StringTable.Text48())
@@ -889,7 +888,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agg())
                         {
                             this.PlaySound(StringTable.aIT(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agH())
                         {
@@ -914,7 +913,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agj())
                         {
                             this.PlaySound(StringTable.agK(), parts[1], this.carName, 1f, 0f, false, false);
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agk())
                         {
@@ -929,7 +928,7 @@ namespace Simulation
                             this.PlaySound(StringTable.aIX(), parts[1], this.carName, 1f, 0f, false, false);
                             parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                             this.PlaySound(StringTable.aIx(), parts[1], this.carName, 1f, 0f, false, false);
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agn() && !this.soundInstances2.ContainsKey(StringTable.agO()))
                         {
@@ -944,7 +943,7 @@ namespace Simulation
                                 this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                                 this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                             }
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agP())
                         {
@@ -953,7 +952,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agp())
                         {
                             this.PlaySound(StringTable.aIU(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agf())
                         {
@@ -974,7 +973,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.agr())
                         {
@@ -986,7 +985,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.ags())
                         {
@@ -998,7 +997,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            Session.A(1);
+                            this.inputState.A(1);
                         }
                         else if (parts[0] == StringTable.aJW())
                         {
@@ -1051,7 +1050,7 @@ namespace Simulation
             this.modelScale = MathHelper.Clamp(this.modelScale, 0f, 1f);
             this.modelScale2 = MathHelper.Clamp(this.modelScale2, 0f, 1f);
             this.carTextures = new Texture2D[Enumerable.Count<PlacedModel>(this.boneBindings)];
-            Session.A(3);
+            this.inputState.A(3);
             this.fovScale = referenceDepths[0] / referenceDepths[1];
             this.soundStream = TitleContainer.OpenStream(StringTable.agW());
             this.brakeSound = SoundEffect.FromStream(this.soundStream);
@@ -1077,7 +1076,7 @@ namespace Simulation
             this.lightPositionsC = new Vector3[2];
             this.lightPositionsC[0] = new Vector3(0f, -13.5f, 1.89f);
             this.lightPositionsC[1] = new Vector3(0f, -8.89f, 1.18f);
-            Session.A(2);
+            this.inputState.A(2);
             this.LoadModel(StringTable.aja(), StringTable.ajB());
             this.PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0f, 0f, true, true);
             this.PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 1f, 0f, false, true);
@@ -1098,15 +1097,15 @@ namespace Simulation
             this.soundInstances[0].Volume = 0.35f;
             this.soundInstances[1].Volume = 0.35f;
             this.redTint = (this.occupiedSlots * 75 + this.raceStage) / 1000;
-            Session.A(1);
+            this.inputState.A(1);
             this.UpdateRotation();
-            Session.A(1);
+            this.inputState.A(1);
             if (!this.couplingAttached)
             {
                 this.couplerOffset.Y = 0f;
                 this.ambientLevel = 0f;
             }
-            Camera.maxPosunVenkovniKamery = this.checkpointTimes[0];
+            this.context.Camera.maxPosunVenkovniKamery = this.checkpointTimes[0];
 
             if (!keepActivationRange)
             {
@@ -1115,11 +1114,11 @@ namespace Simulation
                     this.gauges[gaugeIndex].ActivationRange = -1f;
                 }
             }
-            Hud.dvd = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
+            this.messages.dvd = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
 
             this.UpdateGauges(false);
 
-            this.textureOffset = Session.S() / 2f;
+            this.textureOffset = this.inputState.S() / 2f;
             this.textureOffset.X /= 40f;
             this.textureOffset.Y /= 50f;
         }

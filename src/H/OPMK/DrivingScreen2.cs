@@ -31,73 +31,73 @@ namespace Simulation
             {
                 int missing = 22 - dayCounter; int extra = missing * 3;
                 int penalty = missing * lapTimes[7] + extra * lapTimes[6];
-                if (dayCounter < 20) { this.ArrangeCarriages(false, penalty, true, missing, context.GameWorld.a(StringTable.ait()) + StringTable.aiU() + lapTimes[7] + StringTable.aiu() + context.GameWorld.a(StringTable.aiV()), 0); }
-                else { this.ArrangeCarriages(false, penalty, false, missing, context.GameWorld.a(StringTable.ait()) + StringTable.aiU() + lapTimes[7] + StringTable.aiu() + context.GameWorld.a(StringTable.aiV()), 0); }
+                if (dayCounter < 20) { this.ArrangeCarriages(false, penalty, true, missing, context.GameWorld.Translate(StringTable.ait()) + StringTable.aiU() + lapTimes[7] + StringTable.aiu() + context.GameWorld.Translate(StringTable.aiV()), 0); }
+                else { this.ArrangeCarriages(false, penalty, false, missing, context.GameWorld.Translate(StringTable.ait()) + StringTable.aiU() + lapTimes[7] + StringTable.aiu() + context.GameWorld.Translate(StringTable.aiV()), 0); }
             }
             if (coolantLevel < 76)
             {
                 float deficit = 100f - coolantLevel; int penalty = (int)(deficit / 100f * lapTimes[8]) + (int)(deficit * lapTimes[6]);
-                if (coolantLevel < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiv()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiW()), (ushort)1); }
-                else if (coolantLevel < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiv()), (ushort)1); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aiv()), (ushort)1); }
+                if (coolantLevel < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiv()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiW()), (ushort)1); }
+                else if (coolantLevel < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiv()), (ushort)1); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aiv()), (ushort)1); }
             }
             if (brakeForce < 70)
             {
                 float deficit = 100f - brakeForce; int penalty = (int)(deficit / 50f * lapTimes[9]) + (int)(deficit * lapTimes[6]);
-                if (brakeForce < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiw()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)2); }
-                else if (brakeForce < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiw()), (ushort)2); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aiw()), (ushort)2); }
+                if (brakeForce < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiw()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)2); }
+                else if (brakeForce < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiw()), (ushort)2); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aiw()), (ushort)2); }
             }
             if (airPressure < 80)
             {
                 float deficit = 100f - airPressure; int penalty = (int)(deficit / 20f * lapTimes[10]) + (int)(deficit * lapTimes[6]);
-                if (airPressure < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aix()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)3); }
-                else if (airPressure < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aix()), (ushort)3); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aix()), (ushort)3); }
+                if (airPressure < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aix()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)3); }
+                else if (airPressure < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aix()), (ushort)3); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aix()), (ushort)3); }
             }
             if (fuelLevel2 < 85)
             {
                 float deficit = 100f - fuelLevel2; int penalty = (int)(deficit * lapTimes[11]) + (int)(deficit * 3f * lapTimes[6]);
-                if (fuelLevel2 < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiY()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiy()), (ushort)4); }
-                else if (fuelLevel2 < 45) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiY()), (ushort)4); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aiY()), (ushort)4); }
+                if (fuelLevel2 < 15) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiY()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiy()), (ushort)4); }
+                else if (fuelLevel2 < 45) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiY()), (ushort)4); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aiY()), (ushort)4); }
             }
             if (moodLevel < 80)
             {
                 float steps = (int)((100f - moodLevel) / 20f); int penalty = (int)(steps * lapTimes[12]) + (int)(steps * 8f * lapTimes[6]);
-                if (moodLevel < 40) { this.ArrangeCarriages(false, penalty, true, (int)steps, context.GameWorld.a(StringTable.aiZ()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)5); }
-                else if (moodLevel < 61) { this.ArrangeCarriages(false, penalty, true, (int)steps, context.GameWorld.a(StringTable.aiZ()), (ushort)5); }
-                else { this.ArrangeCarriages(false, penalty, false, (int)steps, context.GameWorld.a(StringTable.aiZ()), (ushort)5); }
+                if (moodLevel < 40) { this.ArrangeCarriages(false, penalty, true, (int)steps, context.GameWorld.Translate(StringTable.aiZ()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)5); }
+                else if (moodLevel < 61) { this.ArrangeCarriages(false, penalty, true, (int)steps, context.GameWorld.Translate(StringTable.aiZ()), (ushort)5); }
+                else { this.ArrangeCarriages(false, penalty, false, (int)steps, context.GameWorld.Translate(StringTable.aiZ()), (ushort)5); }
             }
             if (cameraDistance < 70)
             {
                 float deficit = 100f - cameraDistance; int penalty = (int)(deficit * lapTimes[13]);
-                if (cameraDistance < 30) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiz()) + StringTable.Text51() + context.GameWorld.a(StringTable.aJA()), (ushort)6); }
-                else if (cameraDistance < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aiz()), (ushort)6); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aiz()), (ushort)6); }
+                if (cameraDistance < 30) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiz()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aJA()), (ushort)6); }
+                else if (cameraDistance < 50) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aiz()), (ushort)6); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aiz()), (ushort)6); }
             }
 
-            if (boilerHeat < 30) { this.ArrangeCarriages(false, lapTimes[14], true, 1, context.GameWorld.a(StringTable.aJa()), (ushort)7); }
-            else if (boilerHeat < 80) { int penalty = (int)((100f - boilerHeat) * lapTimes[15]); this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aJB()), (ushort)7); }
+            if (boilerHeat < 30) { this.ArrangeCarriages(false, lapTimes[14], true, 1, context.GameWorld.Translate(StringTable.aJa()), (ushort)7); }
+            else if (boilerHeat < 80) { int penalty = (int)((100f - boilerHeat) * lapTimes[15]); this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aJB()), (ushort)7); }
 
             if (boilerPressure < 90)
             {
                 float deficit = (int)(100f - boilerPressure); int penalty = (int)(deficit * deficit * deficit * (lapTimes[16] / 10));
-                if (boilerPressure < 20) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aJb()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)8); }
-                else if (boilerPressure < 60) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.a(StringTable.aJb()), (ushort)8); }
-                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.a(StringTable.aJb()), (ushort)8); }
+                if (boilerPressure < 20) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aJb()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)8); }
+                else if (boilerPressure < 60) { this.ArrangeCarriages(false, penalty, true, 1, context.GameWorld.Translate(StringTable.aJb()), (ushort)8); }
+                else { this.ArrangeCarriages(false, penalty, false, 1, context.GameWorld.Translate(StringTable.aJb()), (ushort)8); }
             }
             if (hitCount < 8)
             {
-                if (hitCount < 1) { this.ArrangeCarriages(false, lapTimes[17], true, 1, context.GameWorld.a(StringTable.aJC()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)9); }
-                else if (hitCount < 3) { this.ArrangeCarriages(false, lapTimes[17], true, 1, context.GameWorld.a(StringTable.aJC()), (ushort)9); }
-                else { this.ArrangeCarriages(false, lapTimes[17], false, 1, context.GameWorld.a(StringTable.aJC()), (ushort)9); }
+                if (hitCount < 1) { this.ArrangeCarriages(false, lapTimes[17], true, 1, context.GameWorld.Translate(StringTable.aJC()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)9); }
+                else if (hitCount < 3) { this.ArrangeCarriages(false, lapTimes[17], true, 1, context.GameWorld.Translate(StringTable.aJC()), (ushort)9); }
+                else { this.ArrangeCarriages(false, lapTimes[17], false, 1, context.GameWorld.Translate(StringTable.aJC()), (ushort)9); }
             }
             if (frameCounter < 31)
             {
-                if (frameCounter < 4) { this.ArrangeCarriages(false, lapTimes[18], true, 1, context.GameWorld.a(StringTable.aJc()) + StringTable.Text51() + context.GameWorld.a(StringTable.aiX()), (ushort)10); }
-                else if (frameCounter < 10) { this.ArrangeCarriages(false, lapTimes[18], true, 1, context.GameWorld.a(StringTable.aJc()), (ushort)10); }
-                else { this.ArrangeCarriages(false, lapTimes[18], false, 1, context.GameWorld.a(StringTable.aJc()), (ushort)10); }
+                if (frameCounter < 4) { this.ArrangeCarriages(false, lapTimes[18], true, 1, context.GameWorld.Translate(StringTable.aJc()) + StringTable.Text51() + context.GameWorld.Translate(StringTable.aiX()), (ushort)10); }
+                else if (frameCounter < 10) { this.ArrangeCarriages(false, lapTimes[18], true, 1, context.GameWorld.Translate(StringTable.aJc()), (ushort)10); }
+                else { this.ArrangeCarriages(false, lapTimes[18], false, 1, context.GameWorld.Translate(StringTable.aJc()), (ushort)10); }
             }
             this.ArrangeCarriages(true, 0, false, 0, StringTable.Text48(), (ushort)0);
             ushort lockedCount; ushort unlockedCount; int totalCount; string lockedText, unlockedText; ushort group; ushort maxGroup;
@@ -133,23 +133,23 @@ namespace Simulation
                 group = (ushort)(group + 1);
             }
             totalCount = (ushort)(lockedCount + unlockedCount);
-            if (totalCount == 0) { modelName = modelName + context.GameWorld.a(StringTable.aJd()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJE()) + StringTable.aJe(); }
+            if (totalCount == 0) { modelName = modelName + context.GameWorld.Translate(StringTable.aJd()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJE()) + StringTable.aJe(); }
             else
             {
                 if (unlockedCount > 0 && lockedCount == 0)
                 {
-                    if (unlockedCount > 3) { modelName = modelName + context.GameWorld.a(StringTable.aJF()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJf()) + StringTable.aJe(); }
-                    else { modelName = modelName + context.GameWorld.a(StringTable.aJG()) + StringTable.aJg(); }
+                    if (unlockedCount > 3) { modelName = modelName + context.GameWorld.Translate(StringTable.aJF()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJf()) + StringTable.aJe(); }
+                    else { modelName = modelName + context.GameWorld.Translate(StringTable.aJG()) + StringTable.aJg(); }
                 }
                 else if (lockedCount > 0 && unlockedCount == 0)
                 {
-                    if (lockedCount > 3) { modelName = modelName + context.GameWorld.a(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJh()) + StringTable.aJe(); }
-                    else { modelName = modelName + context.GameWorld.a(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJG()) + StringTable.aJe(); }
+                    if (lockedCount > 3) { modelName = modelName + context.GameWorld.Translate(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJh()) + StringTable.aJe(); }
+                    else { modelName = modelName + context.GameWorld.Translate(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJG()) + StringTable.aJe(); }
                 }
                 else if (lockedCount > 0 && unlockedCount > 0)
                 {
-                    if (lockedCount > 3) { modelName = modelName + context.GameWorld.a(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJh()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJf()) + StringTable.GetString528(); }
-                    else { modelName = modelName + context.GameWorld.a(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.a(StringTable.aJf()) + StringTable.aJe(); }
+                    if (lockedCount > 3) { modelName = modelName + context.GameWorld.Translate(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJh()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJf()) + StringTable.GetString528(); }
+                    else { modelName = modelName + context.GameWorld.Translate(StringTable.aJH()) + StringTable.Text342() + context.GameWorld.Translate(StringTable.aJf()) + StringTable.aJe(); }
                 }
             }
             modelName = modelName + lockedText + StringTable.Text342() + unlockedText;

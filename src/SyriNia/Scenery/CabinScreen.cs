@@ -356,7 +356,7 @@ namespace Scenery
 				announcement.Player = soundEffect.CreateInstance();
 				if (parts[2] == StringTable.Ri())
 				{
-					announcement.Message = context.GameWorld.a(parts[3]);
+					announcement.Message = context.GameWorld.Translate(parts[3]);
 				}
 				else
 				{
@@ -842,7 +842,7 @@ namespace Scenery
 				{
 					spriteBatch.Draw(textures[0], new Vector2(screenOrigin.X + 145f, screenOrigin.Y + 166f), new Rectangle(0, 0, 350, 60), colors[0]);
 					spriteBatch.Draw(textures[0], new Vector2(screenOrigin.X + 147f, screenOrigin.Y + 168f), new Rectangle(0, 0, 346, 56), colors[1]);
-					string message = context.GameWorld.a(StringTable.sL());
+					string message = context.GameWorld.Translate(StringTable.sL());
 					DrawText(message, screenOrigin.X + 147f + CenterOffset(message, 2, 346, 1f), screenOrigin.Y + 180f, colors[0], largeFont, 1f);
 				}
 				if (!isLowered && cursorAlpha > 0f && !hideOverlay)
@@ -922,7 +922,7 @@ namespace Scenery
 			{
 				if (bootTicks > 0)
 				{
-					string[] lines = context.GameWorld.a(StringTable.sl()).Split('|');
+					string[] lines = context.GameWorld.Translate(StringTable.sl()).Split('|');
 					spriteBatch.Draw(textures[0], new Vector2(0f, 0f), new Rectangle(0, 0, 641, 392), colors[9]);
 					if (bootTicks < 11)
 					{
@@ -960,28 +960,28 @@ namespace Scenery
 					if (page == 1)
 					{
 						DrawFrame(2);
-						DrawText(context.GameWorld.a(StringTable.sM()), 96f, 49f, colors[0], regularFont, 1f);
-						text = context.GameWorld.a(StringTable.sm());
+						DrawText(context.GameWorld.Translate(StringTable.sM()), 96f, 49f, colors[0], regularFont, 1f);
+						text = context.GameWorld.Translate(StringTable.sm());
 						DrawText(text, 31f + CenterOffset(text, 1, 234, 1f), 118f, colors[0], regularFont, 1f);
 						DrawText(inputFields[0], 32f + CenterOffset(inputFields[0], 1, 237, 1f), 157f, colors[3], regularFont, 1f);
 						if (loginError)
 						{
 							spriteBatch.Draw(textures[3], new Vector2(29f, 204f), colors[0]);
-							DrawText(context.GameWorld.a(StringTable.sN()), 61f, 208f, colors[4], regularFont, 0.65f);
+							DrawText(context.GameWorld.Translate(StringTable.sN()), 61f, 208f, colors[4], regularFont, 0.65f);
 						}
 						else if (loggedOut)
 						{
 							spriteBatch.Draw(textures[30], new Vector2(29f, 204f), colors[0]);
-							DrawText(context.GameWorld.a(StringTable.sn()), 67f, 212f, colors[4], regularFont, 0.75f);
+							DrawText(context.GameWorld.Translate(StringTable.sn()), 67f, 212f, colors[4], regularFont, 0.75f);
 						}
 						if (logoutStage == 2 || logoutStage == 3)
 						{
 							spriteBatch.Draw(textures[0], new Vector2(10f, 0f), new Rectangle(0, 0, 300, 28), colors[11]);
-							text = context.GameWorld.a(StringTable.sO()) + StringTable.so() + GeometryUtil.FormatPaddedNumber(logoutCountdown.X) + StringTable.Text405() + GeometryUtil.FormatPaddedNumber(logoutCountdown.Y);
+							text = context.GameWorld.Translate(StringTable.sO()) + StringTable.so() + GeometryUtil.FormatPaddedNumber(logoutCountdown.X) + StringTable.Text405() + GeometryUtil.FormatPaddedNumber(logoutCountdown.Y);
 							DrawText(text, 10f + CenterOffset(text, 1, 300, 0.7f), 5f, colors[0], regularFont, 0.8f);
 							spriteBatch.Draw(textures[0], new Vector2(29f, 269f), new Rectangle(0, 0, 239, 65), colors[4]);
 							spriteBatch.Draw(textures[0], new Vector2(30f, 270f), new Rectangle(0, 0, 237, 63), colors[17]);
-							text = context.GameWorld.a(StringTable.sP());
+							text = context.GameWorld.Translate(StringTable.sP());
 							float halfWidth = (regularFont.MeasureString(text).X * 1.15f + 30f) / 2f;
 							spriteBatch.Draw(textures[31], new Vector2(29f + (119f - halfWidth), 288f), colors[0]);
 							DrawText(text, 29f + (119f - halfWidth) + 36f, 288f, colors[1], regularFont, 1.15f);
@@ -990,11 +990,11 @@ namespace Scenery
 					else if (page == 2)
 					{
 						DrawFrame(4);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sQ()), 1, false);
-						text = context.GameWorld.a(StringTable.sq());
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sQ()), 1, false);
+						text = context.GameWorld.Translate(StringTable.sq());
 						DrawText(text, 49f + CenterOffset(text, 1, 594, 1.1f), 39f, colors[0], regularFont, 1.1f);
-						text = context.GameWorld.a(StringTable.sR());
+						text = context.GameWorld.Translate(StringTable.sR());
 						DrawText(text, 63f + CenterOffset(text, 1, 469, 1.3f), 93f, colors[0], regularFont, 1.3f);
 						if (stations.Count > 0)
 						{
@@ -1030,12 +1030,12 @@ namespace Scenery
 					else if (page == 3)
 					{
 						DrawFrame(4);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sQ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sS()), 2, false);
-						text = context.GameWorld.a(StringTable.sq());
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sQ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sS()), 2, false);
+						text = context.GameWorld.Translate(StringTable.sq());
 						DrawText(text, 49f + CenterOffset(text, 1, 594, 1.1f), 39f, colors[0], regularFont, 1.1f);
-						text = context.GameWorld.a(StringTable.ss());
+						text = context.GameWorld.Translate(StringTable.ss());
 						DrawText(text, 63f + CenterOffset(text, 1, 469, 1.3f), 93f, colors[0], regularFont, 1.3f);
 						if (trains.Count > 0)
 						{
@@ -1061,12 +1061,12 @@ namespace Scenery
 					else if (page == 4)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sQ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sS()), 2, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sT()), 3, false);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sQ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sS()), 2, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sT()), 3, false);
 						spriteBatch.Draw(textures[10], new Vector2(249f, 279f), colors[0]);
-						DrawSettingBox(context.GameWorld.a(StringTable.st()), GeometryUtil.FormatPaddedNumber(currentTime.Hour) + StringTable.Text405() + GeometryUtil.FormatPaddedNumber(currentTime.Minute) + StringTable.sU(), 226, 90, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.st()), GeometryUtil.FormatPaddedNumber(currentTime.Hour) + StringTable.Text405() + GeometryUtil.FormatPaddedNumber(currentTime.Minute) + StringTable.sU(), 226, 90, false);
 					}
 					else if (page == 5)
 					{
@@ -1076,20 +1076,20 @@ namespace Scenery
 							DrawStopPanel();
 							if (stopCount > 0)
 							{
-								text = context.GameWorld.a(StringTable.su());
+								text = context.GameWorld.Translate(StringTable.su());
 								DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 90f, colors[0], largeFont, 1f);
-								text = context.GameWorld.a(StringTable.sV());
+								text = context.GameWorld.Translate(StringTable.sV());
 								DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 118f, colors[0], largeFont, 1f);
 								text = StringTable.sv() + countdownText + StringTable.sW();
 								DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 180f, colors[0], largeFont, 1f);
 								if (alarmActive)
 								{
 									spriteBatch.Draw(textures[0], new Vector2(189f, 31f), new Rectangle(0, 0, 380, 258), colors[11]);
-									text = context.GameWorld.a(StringTable.sw());
+									text = context.GameWorld.Translate(StringTable.sw());
 									DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 90f, colors[0], largeFont, 1f);
-									text = context.GameWorld.a(StringTable.sX());
+									text = context.GameWorld.Translate(StringTable.sX());
 									DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 130f, colors[0], largeFont, 1f);
-									text = context.GameWorld.a(StringTable.sx());
+									text = context.GameWorld.Translate(StringTable.sx());
 									DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 158f, colors[0], largeFont, 1f);
 								}
 							}
@@ -1168,9 +1168,9 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(0f, 54f), new Rectangle(0, 0, 641, 81), colors[16]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 201f), new Rectangle(0, 0, 641, 142), colors[16]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 343f), new Rectangle(0, 0, 641, 2), colors[1]);
-						DrawText(string.Format(context.GameWorld.a(StringTable.sY()), lineCode), 4f, 9f, colors[0], largeFont, 1.14f);
-						DrawText(string.Format(context.GameWorld.a(StringTable.sy()), lineCode, vehicleCode), 163f, 10f, colors[4], largeFont, 1.04f);
-						DrawText(string.Format(context.GameWorld.a(StringTable.sZ()), StringTable.Text94()), 369f, 10f, colors[4], largeFont, 1.04f);
+						DrawText(string.Format(context.GameWorld.Translate(StringTable.sY()), lineCode), 4f, 9f, colors[0], largeFont, 1.14f);
+						DrawText(string.Format(context.GameWorld.Translate(StringTable.sy()), lineCode, vehicleCode), 163f, 10f, colors[4], largeFont, 1.04f);
+						DrawText(string.Format(context.GameWorld.Translate(StringTable.sZ()), StringTable.Text94()), 369f, 10f, colors[4], largeFont, 1.04f);
 						DrawText(context.Clock.VratitCas(StringTable.Text315()), 508f, 9f, colors[0], largeFont, 1.14f);
 						DrawText(countdownText, CenterOffset(countdownText, 2, 641, 1.7f), 68f, colors[0], largeFont, 1.7f);
 						StopItem stop = stops[currentStop];
@@ -1200,11 +1200,11 @@ namespace Scenery
 						DrawStopPanel();
 						if (stopCount > 0)
 						{
-							text = context.GameWorld.a(StringTable.TA());
+							text = context.GameWorld.Translate(StringTable.TA());
 							DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 90f, colors[0], largeFont, 1f);
-							text = context.GameWorld.a(StringTable.Ta());
+							text = context.GameWorld.Translate(StringTable.Ta());
 							DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 118f, colors[0], largeFont, 1f);
-							text = context.GameWorld.a(StringTable.sV());
+							text = context.GameWorld.Translate(StringTable.sV());
 							DrawText(text, 189f + CenterOffset(text, 1, 380, 1f), 180f, colors[0], largeFont, 1f);
 						}
 					}
@@ -1212,12 +1212,12 @@ namespace Scenery
 					{
 						DrawFrame(7);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 62, 315), colors[1]);
-						DrawMenuTile(context.GameWorld.a(StringTable.TB()), 11, 0, 195);
-						DrawMenuTile(context.GameWorld.a(StringTable.Tb()), 12, 1, 195);
-						DrawMenuTile(context.GameWorld.a(StringTable.TC()), 13, 2, 195);
-						DrawMenuTile(context.GameWorld.a(StringTable.Tc()), 14, 3, 195);
-						DrawMenuTile(context.GameWorld.a(StringTable.TD()), 15, 4, 195);
-						DrawMenuTile(context.GameWorld.a(StringTable.Td()), 16, 5, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TB()), 11, 0, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Tb()), 12, 1, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TC()), 13, 2, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Tc()), 14, 3, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TD()), 15, 4, 195);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Td()), 16, 5, 195);
 					}
 					else if (page == 10)
 					{
@@ -1225,24 +1225,24 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 62, 315), colors[1]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 641, 54), colors[7]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 81f), new Rectangle(0, 0, 641, 2), colors[0]);
-						text = context.GameWorld.a(StringTable.TE());
+						text = context.GameWorld.Translate(StringTable.TE());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 42f, colors[0], largeFont, 0.9f);
-						text = context.GameWorld.a(StringTable.Te());
+						text = context.GameWorld.Translate(StringTable.Te());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 150f, colors[0], largeFont, 0.9f);
 					}
 					else if (page == 11)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.sQ()), 1, false);
-						DrawMapButton(context.GameWorld.a(StringTable.TF()), 54, 33);
-						DrawMapButton(context.GameWorld.a(StringTable.Tf()), 201, 33);
-						DrawMapButton(context.GameWorld.a(StringTable.TG()), 348, 33);
-						DrawMapButton(context.GameWorld.a(StringTable.Tg()), 495, 33);
-						DrawMapButton(context.GameWorld.a(StringTable.TH()), 54, 109);
-						DrawMapButton(context.GameWorld.a(StringTable.Th()), 201, 109);
-						DrawMapButton(context.GameWorld.a(StringTable.TI()), 348, 109);
-						DrawMapButton(context.GameWorld.a(StringTable.Ti()), 495, 109);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sQ()), 1, false);
+						DrawMapButton(context.GameWorld.Translate(StringTable.TF()), 54, 33);
+						DrawMapButton(context.GameWorld.Translate(StringTable.Tf()), 201, 33);
+						DrawMapButton(context.GameWorld.Translate(StringTable.TG()), 348, 33);
+						DrawMapButton(context.GameWorld.Translate(StringTable.Tg()), 495, 33);
+						DrawMapButton(context.GameWorld.Translate(StringTable.TH()), 54, 109);
+						DrawMapButton(context.GameWorld.Translate(StringTable.Th()), 201, 109);
+						DrawMapButton(context.GameWorld.Translate(StringTable.TI()), 348, 109);
+						DrawMapButton(context.GameWorld.Translate(StringTable.Ti()), 495, 109);
 						ushort buttonX = 54;
 						ushort buttonY = 185;
 						for (ushort mapIndex = 0; mapIndex < maps.Count; mapIndex++)
@@ -1263,21 +1263,21 @@ namespace Scenery
 					else if (page == 12)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TJ()), 1, false);
-						DrawMenuTile(context.GameWorld.a(StringTable.Tj()), 18, 0, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.TK()), 19, 1, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.Tk()), 20, 2, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.TL()), 21, 3, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.Tl()), 22, 4, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.TM()), 23, 5, 184);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TJ()), 1, false);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Tj()), 18, 0, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TK()), 19, 1, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Tk()), 20, 2, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TL()), 21, 3, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.Tl()), 22, 4, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.TM()), 23, 5, 184);
 					}
 					else if (page == 13)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TJ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.Tm()), 2, false);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TJ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.Tm()), 2, false);
 						string idleText = StringTable.Text48();
 						if (idleThreshold < 60)
 						{
@@ -1291,25 +1291,25 @@ namespace Scenery
 						{
 							idleText = StringTable.TO() + GeometryUtil.FormatPaddedNumber(idleThreshold - 120);
 						}
-						DrawSettingBox(context.GameWorld.a(StringTable.To()), displayOption ? context.GameWorld.a(StringTable.Tp()) : context.GameWorld.a(StringTable.TP()), 101, 49, true);
-						DrawSettingBox(context.GameWorld.a(StringTable.TQ()), dayBrightness + StringTable.Tq(), 369, 49, false);
-						DrawSettingBox(context.GameWorld.a(StringTable.TR()), nightBrightness + StringTable.Tq(), 101, 197, false);
-						DrawSettingBox(context.GameWorld.a(StringTable.Tr()), idleText, 369, 197, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.To()), displayOption ? context.GameWorld.Translate(StringTable.Tp()) : context.GameWorld.Translate(StringTable.TP()), 101, 49, true);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.TQ()), dayBrightness + StringTable.Tq(), 369, 49, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.TR()), nightBrightness + StringTable.Tq(), 101, 197, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.Tr()), idleText, 369, 197, false);
 					}
 					else if (page == 14)
 					{
 						spriteBatch.Draw(textures[0], new Vector2(0f, 0f), new Rectangle(0, 0, 641, 392), colors[9]);
-						text = context.GameWorld.a(StringTable.TK());
+						text = context.GameWorld.Translate(StringTable.TK());
 						DrawText(text, CenterOffset(text, 1, 641, 1.07f), 143f, colors[0], regularFont, 1.07f);
-						text = context.GameWorld.a(StringTable.TS());
+						text = context.GameWorld.Translate(StringTable.TS());
 						DrawText(text, CenterOffset(text, 1, 641, 1.07f), 223f, colors[0], regularFont, 1.07f);
 					}
 					else if (page == 15)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TJ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.Ts()), 2, false);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TJ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.Ts()), 2, false);
 						string delayText = StringTable.Text48();
 						if (alarmDelay < 60)
 						{
@@ -1335,26 +1335,26 @@ namespace Scenery
 						{
 							delayText = StringTable.TU() + GeometryUtil.FormatPaddedNumber(alarmDelay - 300);
 						}
-						DrawSettingBox(context.GameWorld.a(StringTable.Tu()), autoAlarmEnabled ? context.GameWorld.a(StringTable.Tp()) : context.GameWorld.a(StringTable.TP()), 101, 121, true);
-						DrawSettingBox(context.GameWorld.a(StringTable.TV()), delayText, 369, 121, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.Tu()), autoAlarmEnabled ? context.GameWorld.Translate(StringTable.Tp()) : context.GameWorld.Translate(StringTable.TP()), 101, 121, true);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.TV()), delayText, 369, 121, false);
 					}
 					else if (page == 16)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TJ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.Tv()), 2, false);
-						DrawSettingBox(context.GameWorld.a(StringTable.TW()), announcementVolume + StringTable.Tq(), 101, 121, false);
-						DrawSettingBox(context.GameWorld.a(StringTable.Tw()), bellVolume + StringTable.Tq(), 369, 121, false);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TJ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.Tv()), 2, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.TW()), announcementVolume + StringTable.Tq(), 101, 121, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.Tw()), bellVolume + StringTable.Tq(), 369, 121, false);
 					}
 					else if (page == 17)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TJ()), 1, true);
-						DrawStepTab(context.GameWorld.a(StringTable.TX()), 2, false);
-						DrawSettingBox(context.GameWorld.a(StringTable.Tx()), sidePanelEnabled ? context.GameWorld.a(StringTable.Tp()) : context.GameWorld.a(StringTable.TP()), 101, 121, true);
-						DrawSettingBox(context.GameWorld.a(StringTable.TY()), clickSoundEnabled ? context.GameWorld.a(StringTable.Tp()) : context.GameWorld.a(StringTable.TP()), 369, 121, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TJ()), 1, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.TX()), 2, false);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.Tx()), sidePanelEnabled ? context.GameWorld.Translate(StringTable.Tp()) : context.GameWorld.Translate(StringTable.TP()), 101, 121, true);
+						DrawSettingBox(context.GameWorld.Translate(StringTable.TY()), clickSoundEnabled ? context.GameWorld.Translate(StringTable.Tp()) : context.GameWorld.Translate(StringTable.TP()), 369, 121, true);
 					}
 					else if (page == 18 || page == 19)
 					{
@@ -1362,11 +1362,11 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 62, 315), colors[1]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 641, 54), colors[7]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 81f), new Rectangle(0, 0, 641, 2), colors[0]);
-						text = context.GameWorld.a((page == 18) ? StringTable.Ty() : StringTable.tA());
+						text = context.GameWorld.Translate((page == 18) ? StringTable.Ty() : StringTable.tA());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 42f, colors[0], largeFont, 0.9f);
-						text = context.GameWorld.a((page == 18) ? StringTable.TZ() : StringTable.ta());
+						text = context.GameWorld.Translate((page == 18) ? StringTable.TZ() : StringTable.ta());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 150f, colors[0], largeFont, 0.9f);
-						text = context.GameWorld.a(StringTable.Tz());
+						text = context.GameWorld.Translate(StringTable.Tz());
 						float halfWidth = (regularFont.MeasureString(text).X * 1.06f + 30f) / 2f;
 						spriteBatch.Draw(textures[10], new Vector2(72f, 259f), colors[0]);
 						spriteBatch.Draw(textures[32], new Vector2(396f, 259f), colors[0]);
@@ -1378,7 +1378,7 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(0f, 0f), new Rectangle(0, 0, 641, 392), colors[9]);
 						if (logoutStage > 6)
 						{
-							DrawText(context.GameWorld.a(StringTable.tB()), 71f, 68f, colors[0], regularFont, 1f);
+							DrawText(context.GameWorld.Translate(StringTable.tB()), 71f, 68f, colors[0], regularFont, 1f);
 						}
 					}
 					else if (page == 31)
@@ -1387,9 +1387,9 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 62, 315), colors[1]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 27f), new Rectangle(0, 0, 641, 54), colors[7]);
 						spriteBatch.Draw(textures[0], new Vector2(0f, 81f), new Rectangle(0, 0, 641, 2), colors[0]);
-						text = context.GameWorld.a(StringTable.tb());
+						text = context.GameWorld.Translate(StringTable.tb());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 42f, colors[0], largeFont, 0.9f);
-						text = context.GameWorld.a(StringTable.Te());
+						text = context.GameWorld.Translate(StringTable.Te());
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 150f, colors[0], largeFont, 0.9f);
 					}
 					else if (page == 40)
@@ -1404,13 +1404,13 @@ namespace Scenery
 						DrawStopPanel();
 						spriteBatch.Draw(textures[33], new Vector2(185f, 272f), colors[0]);
 						spriteBatch.Draw(textures[0], new Vector2(193f, 34f), new Rectangle(0, 0, 119, 42), colors[18]);
-						text = context.GameWorld.a(StringTable.tC());
+						text = context.GameWorld.Translate(StringTable.tC());
 						DrawText(text, 193f + CenterOffset(text, 1, 119, 0.9f), 46f, colors[1], regularFont, 0.9f);
 						spriteBatch.Draw(textures[0], new Vector2(320f, 34f), new Rectangle(0, 0, 119, 42), colors[8]);
-						text = context.GameWorld.a(StringTable.tc());
+						text = context.GameWorld.Translate(StringTable.tc());
 						DrawText(text, 320f + CenterOffset(text, 1, 119, 0.9f), 46f, colors[1], regularFont, 0.9f);
 						spriteBatch.Draw(textures[0], new Vector2(448f, 34f), new Rectangle(0, 0, 119, 42), colors[8]);
-						text = context.GameWorld.a(StringTable.tD());
+						text = context.GameWorld.Translate(StringTable.tD());
 						DrawText(text, 448f + CenterOffset(text, 1, 119, 0.9f), 46f, colors[1], regularFont, 0.9f);
 						spriteBatch.Draw(textures[0], new Vector2(193f, 83f), new Rectangle(0, 0, 375, 219), colors[0]);
 						spriteBatch.Draw(textures[0], new Vector2(193f, 133f), new Rectangle(0, 0, 375, 1), colors[20]);
@@ -1458,7 +1458,7 @@ namespace Scenery
 						spriteBatch.Draw(textures[0], new Vector2(190f, 233f), new Rectangle(0, 0, 377, 1), colors[20]);
 						spriteBatch.Draw(textures[0], new Vector2(190f, 268f), new Rectangle(0, 0, 377, 1), colors[20]);
 						spriteBatch.Draw(textures[0], new Vector2(190f, 31f), new Rectangle(0, 0, 377, 27), colors[21]);
-						DrawText(context.GameWorld.a(StringTable.td()), 235f, 36f, colors[0], regularFont, 0.9f);
+						DrawText(context.GameWorld.Translate(StringTable.td()), 235f, 36f, colors[0], regularFont, 0.9f);
 						ushort firstRow = (ushort)(selectedIndex - listCursor);
 						ushort lastRow = (ushort)(selectedIndex + (6 - listCursor));
 						ushort row = 0;
@@ -1486,14 +1486,14 @@ namespace Scenery
 					else if (page == 43)
 					{
 						DrawFrame(7);
-						DrawStepTab(context.GameWorld.a(StringTable.sp()), 0, true);
-						DrawStepTab(context.GameWorld.a(StringTable.tE()), 1, false);
-						DrawMenuTile(context.GameWorld.a(StringTable.te()), 36, 0, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.tF()), 37, 1, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.tf()), 38, 2, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.tG()), 39, 3, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.tg()), 40, 4, 184);
-						DrawMenuTile(context.GameWorld.a(StringTable.tH()), 41, 5, 184);
+						DrawStepTab(context.GameWorld.Translate(StringTable.sp()), 0, true);
+						DrawStepTab(context.GameWorld.Translate(StringTable.tE()), 1, false);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.te()), 36, 0, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.tF()), 37, 1, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.tf()), 38, 2, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.tG()), 39, 3, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.tg()), 40, 4, 184);
+						DrawMenuTile(context.GameWorld.Translate(StringTable.tH()), 41, 5, 184);
 					}
 					else if (page == 44 || page == 46 || page == 47 || page == 48)
 					{
@@ -1523,9 +1523,9 @@ namespace Scenery
 							titleKey = StringTable.tg();
 							bodyKey = StringTable.tJ();
 						}
-						text = context.GameWorld.a(titleKey);
+						text = context.GameWorld.Translate(titleKey);
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 42f, colors[0], largeFont, 0.9f);
-						text = context.GameWorld.a(bodyKey);
+						text = context.GameWorld.Translate(bodyKey);
 						DrawText(text, CenterOffset(text, 2, 641, 0.9f), 150f, colors[0], largeFont, 0.9f);
 					}
 					else if (page == 45)
@@ -1543,11 +1543,11 @@ namespace Scenery
 						DrawStopPanel();
 						spriteBatch.Draw(textures[0], new Vector2(188f, 33f), new Rectangle(0, 0, 381, 260), colors[1]);
 						spriteBatch.Draw(textures[0], new Vector2(190f, 33f), new Rectangle(0, 0, 377, 258), colors[22]);
-						text = context.GameWorld.a(StringTable.tj());
+						text = context.GameWorld.Translate(StringTable.tj());
 						DrawText(text, 205f + CenterOffset(text, 1, 155, 1f), 54f, colors[1], regularFont, 1f);
 						text = GeometryUtil.FormatClockTime(delayTime);
 						DrawText(text, 205f + CenterOffset(text, 2, 155, 1.4f), 80f, (delayTime.X >= 4f) ? colors[11] : colors[1], largeFont, 1.4f);
-						text = context.GameWorld.a(StringTable.tK());
+						text = context.GameWorld.Translate(StringTable.tK());
 						DrawText(text, 390f + CenterOffset(text, 1, 155, 1f), 54f, colors[1], regularFont, 1f);
 						text = GeometryUtil.FormatClockTime(driveTime);
 						DrawText(text, 390f + CenterOffset(text, 2, 155, 1.4f), 80f, colors[1], largeFont, 1.4f);
@@ -1556,7 +1556,7 @@ namespace Scenery
 							text = GeometryUtil.FormatClockTime(standTime);
 							DrawText(text, 390f + CenterOffset(text, 2, 155, 1.4f), 238f, colors[10], largeFont, 1.4f);
 						}
-						text = context.GameWorld.a(StringTable.tk());
+						text = context.GameWorld.Translate(StringTable.tk());
 						DrawText(text, 205f + CenterOffset(text, 1, 155, 1f), 179f, colors[1], regularFont, 1f);
 						text = Math.Round((double)meterReading, 1) + StringTable.tL();
 						DrawText(text, 205f + CenterOffset(text, 2, 155, 1f), 238f, colors[1], largeFont, 1.4f);
@@ -1717,10 +1717,10 @@ namespace Scenery
 			if (toggle)
 			{
 				spriteBatch.Draw(textures[17], new Vector2(x, y + 81), new Rectangle(0, 0, 109, 47), colors[0]);
-				string text = context.GameWorld.a(StringTable.tl());
+				string text = context.GameWorld.Translate(StringTable.tl());
 				DrawText(text, x + CenterOffset(text, 1, 109, 0.7f), y + 95, colors[1], regularFont, 0.7f);
 				spriteBatch.Draw(textures[17], new Vector2(x + 111, y + 81), new Rectangle(0, 0, 109, 47), colors[0]);
-				text = context.GameWorld.a(StringTable.tM());
+				text = context.GameWorld.Translate(StringTable.tM());
 				DrawText(text, x + 111 + CenterOffset(text, 1, 109, 0.7f), y + 95, colors[1], regularFont, 0.7f);
 			}
 		}
@@ -1736,30 +1736,30 @@ namespace Scenery
 				DrawText(context.Clock.VratitCas(StringTable.Text315()), 542f, 8f, colors[0], regularFont, 0.8f);
 				if (driverId == StringTable.Text48())
 				{
-					text = context.GameWorld.a(StringTable.tm());
+					text = context.GameWorld.Translate(StringTable.tm());
 				}
 				else
 				{
-					text = context.GameWorld.a(StringTable.tN()) + StringTable.rO() + driverId;
+					text = context.GameWorld.Translate(StringTable.tN()) + StringTable.rO() + driverId;
 				}
 				DrawText(text, 2f + CenterOffset(text, 1, 249, 0.6f), 346f, colors[0], regularFont, 0.6f);
-				text = context.GameWorld.a(StringTable.tn());
+				text = context.GameWorld.Translate(StringTable.tn());
 				DrawText(text, 254f + CenterOffset(text, 1, 147, 0.6f), 346f, colors[0], regularFont, 0.6f);
 			}
 			else
 			{
-				DrawText(string.Format(context.GameWorld.a(StringTable.sY()), lineCode), 3f, 5f, colors[0], regularFont, 0.8f);
-				DrawText(string.Format(context.GameWorld.a(StringTable.sy()), lineCode, vehicleCode), 143f, 5f, colors[5], regularFont, 0.8f);
-				DrawText(string.Format(context.GameWorld.a(StringTable.tO()), blockCode), 301f, 5f, colors[5], regularFont, 0.8f);
+				DrawText(string.Format(context.GameWorld.Translate(StringTable.sY()), lineCode), 3f, 5f, colors[0], regularFont, 0.8f);
+				DrawText(string.Format(context.GameWorld.Translate(StringTable.sy()), lineCode, vehicleCode), 143f, 5f, colors[5], regularFont, 0.8f);
+				DrawText(string.Format(context.GameWorld.Translate(StringTable.tO()), blockCode), 301f, 5f, colors[5], regularFont, 0.8f);
 				DrawText(countdownText, 451f, 5f, colors[5], regularFont, 0.8f);
 				DrawText(context.Clock.VratitCas(StringTable.Text315()), 562f, 5f, colors[0], regularFont, 0.8f);
 			}
-			text = context.GameWorld.a(StringTable.to());
+			text = context.GameWorld.Translate(StringTable.to());
 			DrawText(text, 2f + CenterOffset(text, 1, 248, 0.65f), 369f, colors[0], regularFont, 0.65f);
 			if (showInfoPanel)
 			{
 				spriteBatch.Draw(textures[0], new Vector2(465f, 365f), new Rectangle(0, 0, 160, 25), colors[10]);
-				text = context.GameWorld.a(StringTable.tP());
+				text = context.GameWorld.Translate(StringTable.tP());
 				DrawText(text, 465f + CenterOffset(text, 1, 160, 0.65f), 369f, colors[0], regularFont, 0.65f);
 			}
 		}
@@ -2497,7 +2497,7 @@ namespace Scenery
 				stop.Status = StringTable.Text48();
 				if (fields[2] == StringTable.Text94())
 				{
-					stop.Note = context.GameWorld.a(StringTable.Uc());
+					stop.Note = context.GameWorld.Translate(StringTable.Uc());
 				}
 				else
 				{

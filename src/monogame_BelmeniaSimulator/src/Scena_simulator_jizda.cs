@@ -433,7 +433,7 @@ namespace Simulation
                             {
                                 delayMinutes = delayLimit;
                             }
-                            this.config.PlayNotice(2, 10, string.Format(this.environment.GameWorld.a(Resources.StringTable.aiC()), this.delayMinutes));
+                            this.config.PlayNotice(2, 10, string.Format(this.environment.GameWorld.Translate(Resources.StringTable.aiC()), this.delayMinutes));
                         }
                         countC = stopIndex;
                         BoardPedestrians(true);

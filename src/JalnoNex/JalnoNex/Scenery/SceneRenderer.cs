@@ -1186,106 +1186,106 @@ namespace Scenery
 				switch (action)
 				{
 				case 0:
-					text = context.GameWorld.a(StringTable.Text274());
+					text = context.GameWorld.Translate(StringTable.Text274());
 					break;
 				case 1:
-					text = context.GameWorld.a(StringTable.Text275());
+					text = context.GameWorld.Translate(StringTable.Text275());
 					break;
 				case 2:
-					text = context.GameWorld.a(StringTable.Text276());
+					text = context.GameWorld.Translate(StringTable.Text276());
 					break;
 				case 3:
-					text = context.GameWorld.a(StringTable.Text277());
+					text = context.GameWorld.Translate(StringTable.Text277());
 					break;
 				case 4:
-					text = context.GameWorld.a(StringTable.Text278());
+					text = context.GameWorld.Translate(StringTable.Text278());
 					break;
 				case 5:
-					text = context.GameWorld.a(StringTable.Text279());
+					text = context.GameWorld.Translate(StringTable.Text279());
 					break;
 				case 6:
-					text = context.GameWorld.a(StringTable.Text280());
+					text = context.GameWorld.Translate(StringTable.Text280());
 					break;
 				case 7:
-					text = context.GameWorld.a(StringTable.Text281());
+					text = context.GameWorld.Translate(StringTable.Text281());
 					break;
 				case 8:
-					text = context.GameWorld.a(StringTable.Text282());
+					text = context.GameWorld.Translate(StringTable.Text282());
 					break;
 				case 9:
-					text = context.GameWorld.a(StringTable.Text283());
+					text = context.GameWorld.Translate(StringTable.Text283());
 					break;
 				case 10:
-					text = context.GameWorld.a(StringTable.Text284());
+					text = context.GameWorld.Translate(StringTable.Text284());
 					break;
 				case 11:
-					text = context.GameWorld.a(StringTable.Text285());
+					text = context.GameWorld.Translate(StringTable.Text285());
 					break;
 				case 13:
-					text = context.GameWorld.a(StringTable.Text286());
+					text = context.GameWorld.Translate(StringTable.Text286());
 					break;
 				case 14:
-					text = context.GameWorld.a(StringTable.Text287());
+					text = context.GameWorld.Translate(StringTable.Text287());
 					break;
 				case 15:
-					text = context.GameWorld.a(StringTable.Text288());
+					text = context.GameWorld.Translate(StringTable.Text288());
 					break;
 				case 18:
-					text = context.GameWorld.a(StringTable.Text289());
+					text = context.GameWorld.Translate(StringTable.Text289());
 					break;
 				case 19:
-					text = context.GameWorld.a(StringTable.Text290());
+					text = context.GameWorld.Translate(StringTable.Text290());
 					break;
 				case 20:
-					text = context.GameWorld.a(StringTable.Text291());
+					text = context.GameWorld.Translate(StringTable.Text291());
 					break;
 				case 21:
-					text = context.GameWorld.a(StringTable.Text292());
+					text = context.GameWorld.Translate(StringTable.Text292());
 					break;
 				case 22:
-					text = context.GameWorld.a(StringTable.Text293());
+					text = context.GameWorld.Translate(StringTable.Text293());
 					break;
 				case 23:
-					text = context.GameWorld.a(StringTable.Text294());
+					text = context.GameWorld.Translate(StringTable.Text294());
 					break;
 				case 24:
-					text = context.GameWorld.a(StringTable.Text295());
+					text = context.GameWorld.Translate(StringTable.Text295());
 					break;
 				case 28:
-					text = context.GameWorld.a(StringTable.Text296());
+					text = context.GameWorld.Translate(StringTable.Text296());
 					break;
 				case 34:
-					text = context.GameWorld.a(StringTable.Text297());
+					text = context.GameWorld.Translate(StringTable.Text297());
 					break;
 				case 37:
-					text = context.GameWorld.a(StringTable.Text298());
+					text = context.GameWorld.Translate(StringTable.Text298());
 					break;
 				case 39:
-					text = context.GameWorld.a(StringTable.Text299());
+					text = context.GameWorld.Translate(StringTable.Text299());
 					break;
 				case 44:
-					text = context.GameWorld.a(StringTable.Text300());
+					text = context.GameWorld.Translate(StringTable.Text300());
 					break;
 				case 45:
-					text = context.GameWorld.a(StringTable.Text301());
+					text = context.GameWorld.Translate(StringTable.Text301());
 					break;
 				case 47:
-					text = context.GameWorld.a(StringTable.Text302());
+					text = context.GameWorld.Translate(StringTable.Text302());
 					break;
 				case 48:
-					text = context.GameWorld.a(StringTable.Text303());
+					text = context.GameWorld.Translate(StringTable.Text303());
 					break;
 				case 50:
-					text = context.GameWorld.a(StringTable.Text304());
+					text = context.GameWorld.Translate(StringTable.Text304());
 					break;
 				case 51:
-					text = context.GameWorld.a(StringTable.Text305());
+					text = context.GameWorld.Translate(StringTable.Text305());
 					break;
 				case 1012:
-					text = context.GameWorld.a(StringTable.Text306());
+					text = context.GameWorld.Translate(StringTable.Text306());
 					break;
 				case 1013:
-					text = context.GameWorld.a(StringTable.Text305());
+					text = context.GameWorld.Translate(StringTable.Text305());
 					break;
 				}
 				if (text != StringTable.Text48())

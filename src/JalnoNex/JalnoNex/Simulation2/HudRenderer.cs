@@ -715,10 +715,10 @@ namespace Simulation2
             spriteBatch.Draw(textures[StringTable.acN()], regions[2].Origin, regions[2].Bounds, palette[2]);
             DrawText(headerText, 35, 31, palette[2], fontSmall);
 
-            var countSuffix = StringTable.rO() + context.GameWorld.a(StringTable.acQ());
+            var countSuffix = StringTable.rO() + context.GameWorld.Translate(StringTable.acQ());
 
             if (displayedCount >= 1 && displayedCount <= 4)
-                countSuffix = StringTable.rO() + context.GameWorld.a(StringTable.acq());
+                countSuffix = StringTable.rO() + context.GameWorld.Translate(StringTable.acq());
 
             spriteBatch.Draw(textures[StringTable.Text182()], new Vector2(0, 52), new Rectangle(0, 0, 150, 25), palette[0]);
             spriteBatch.Draw(textures[StringTable.acN()], regions[0].Origin, regions[0].Bounds, palette[2]);
@@ -734,7 +734,7 @@ namespace Simulation2
             {
                 spriteBatch.Draw(textures[StringTable.Text182()], new Vector2(0, 104), new Rectangle(0, 0, 150, 25), palette[0]);
                 spriteBatch.Draw(textures[StringTable.acN()], regions[5].Origin, regions[5].Bounds, palette[2]);
-                var distanceLabel = useAltLabel ? context.GameWorld.a(StringTable.acS()) : context.GameWorld.a(StringTable.acr());
+                var distanceLabel = useAltLabel ? context.GameWorld.Translate(StringTable.acS()) : context.GameWorld.Translate(StringTable.acr());
                 var labelWidth = (float)fontSmall.MeasureString(distanceLabel).X + 60;
                 DrawText(distanceLabel + StringTable.so() + Math.Round(remainingDistance, 2), 35, 109, palette[2], fontSmall);
                 DrawText(useAltLabel ? StringTable.acs() : StringTable.ZL(), 35 + labelWidth, 109, palette[2], fontSmall);
@@ -779,8 +779,8 @@ namespace Simulation2
             {
                 spriteBatch.Draw(textures[StringTable.Text182()], new Vector2((screenWidth / 2) - 300, 220), new Rectangle(0, 0, 600, 100), palette[0] * flashAlpha);
                 spriteBatch.Draw(textures[StringTable.acN()], regions[55].Origin, regions[55].Bounds, palette[2] * flashAlpha, 0, new Vector2(1, 91), 1, SpriteEffects.None, 0);
-                DrawText(context.GameWorld.a(StringTable.acT()), (screenWidth / 2) - 190, 232, Color.White * flashAlpha, fontTitle, .35f);
-                DrawText(context.GameWorld.a(StringTable.act()), (screenWidth / 2) - 190, 275, Color.White * flashAlpha, fontLarge, .65f);
+                DrawText(context.GameWorld.Translate(StringTable.acT()), (screenWidth / 2) - 190, 232, Color.White * flashAlpha, fontTitle, .35f);
+                DrawText(context.GameWorld.Translate(StringTable.act()), (screenWidth / 2) - 190, 275, Color.White * flashAlpha, fontLarge, .65f);
             }
 
             if (popupProgress > 0)
@@ -1082,41 +1082,41 @@ namespace Simulation2
             float textWidth = 0;
             float x = 0;
             float left = 70;
-            textWidth = fontTitle.MeasureString(context.GameWorld.a(StringTable.acW())).X * .35f;
-            DrawText(context.GameWorld.a(StringTable.acW()), 305 - textWidth / 2, 82, palette[11], fontTitle, .35f);
+            textWidth = fontTitle.MeasureString(context.GameWorld.Translate(StringTable.acW())).X * .35f;
+            DrawText(context.GameWorld.Translate(StringTable.acW()), 305 - textWidth / 2, 82, palette[11], fontTitle, .35f);
 
             if (viewMode < 2)
-                DrawText(context.GameWorld.a(StringTable.acw()), left, 121, palette[11], fontLarge, .64f);
+                DrawText(context.GameWorld.Translate(StringTable.acw()), left, 121, palette[11], fontLarge, .64f);
             else
-                DrawText(context.GameWorld.a(StringTable.acX()), left, 121, palette[11], fontLarge, .64f);
+                DrawText(context.GameWorld.Translate(StringTable.acX()), left, 121, palette[11], fontLarge, .64f);
 
-            textWidth = fontLabel.MeasureString(context.GameWorld.a(StringTable.acx()) + StringTable.Text405()).X;
+            textWidth = fontLabel.MeasureString(context.GameWorld.Translate(StringTable.acx()) + StringTable.Text405()).X;
             x = textWidth + 5 + left;
-            DrawText(context.GameWorld.a(StringTable.acx()) + StringTable.Text405(), left, 183, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.acx()) + StringTable.Text405(), left, 183, palette[11], fontLabel);
             DrawRect(x, 198, 180, 1, 11);
             DrawText(parts[0], x + 12, 178, palette[12], fontForm);
 
             x += 190;
-            DrawText(context.GameWorld.a(StringTable.acY()) + StringTable.Text405(), x, 183, palette[11], fontLabel);
-            textWidth = fontLabel.MeasureString(context.GameWorld.a(StringTable.acY()) + StringTable.Text405()).X;
+            DrawText(context.GameWorld.Translate(StringTable.acY()) + StringTable.Text405(), x, 183, palette[11], fontLabel);
+            textWidth = fontLabel.MeasureString(context.GameWorld.Translate(StringTable.acY()) + StringTable.Text405()).X;
             x += textWidth + 5;
             DrawRect(x, 198, 476 - x + left, 1, 11);
             DrawText(parts[1], x + 15, 178, palette[12], fontForm);
 
-            DrawText(context.GameWorld.a(StringTable.acy()) + StringTable.Text405(), left, 205, palette[11], fontLabel);
-            textWidth = fontLabel.MeasureString(context.GameWorld.a(StringTable.acy()) + StringTable.Text405()).X;
+            DrawText(context.GameWorld.Translate(StringTable.acy()) + StringTable.Text405(), left, 205, palette[11], fontLabel);
+            textWidth = fontLabel.MeasureString(context.GameWorld.Translate(StringTable.acy()) + StringTable.Text405()).X;
             x = left + textWidth + 5;
             DrawRect(x, 218, 180, 1, 11);
             DrawText(parts[2], x + 21, 198, palette[12], fontForm);
 
             x += 190;
-            DrawText(context.GameWorld.a(StringTable.acZ()) + StringTable.Text405(), x, 205, palette[11], fontLabel);
-            textWidth = fontLabel.MeasureString(context.GameWorld.a(StringTable.acZ()) + StringTable.Text405()).X;
+            DrawText(context.GameWorld.Translate(StringTable.acZ()) + StringTable.Text405(), x, 205, palette[11], fontLabel);
+            textWidth = fontLabel.MeasureString(context.GameWorld.Translate(StringTable.acZ()) + StringTable.Text405()).X;
             x += textWidth + 5;
             DrawRect(x, 218, 476 - x + left, 1, 11);
             DrawText(parts[3], x + 6, 198, palette[12], fontForm);
 
-            DrawText(context.GameWorld.a(StringTable.acz()) + StringTable.Text405(), left, 226, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.acz()) + StringTable.Text405(), left, 226, palette[11], fontLabel);
             DrawRect(left, 258, 476, 1, 11);
             DrawRect(left, 278, 476, 1, 11);
             DrawRect(left, 298, 476, 1, 11);
@@ -1126,11 +1126,11 @@ namespace Simulation2
             DrawText(parts[6], left + 10, 278, palette[12], fontForm);
             DrawText(parts[7], left + 25, 298, palette[12], fontForm);
 
-            DrawText(context.GameWorld.a(StringTable.aDA()) + StringTable.Text405(), left, 342, palette[11], fontLabel);
-            DrawText(context.GameWorld.a(StringTable.aDa()), left, 362, palette[11], fontLabel);
-            DrawText(context.GameWorld.a(StringTable.aDB()), 108, 362, palette[11], fontLabel);
-            DrawText(context.GameWorld.a(StringTable.aDb()), 262, 362, palette[11], fontLabel);
-            DrawText(context.GameWorld.a(StringTable.aDC()), 482, 362, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDA()) + StringTable.Text405(), left, 342, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDa()), left, 362, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDB()), 108, 362, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDb()), 262, 362, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDC()), 482, 362, palette[11], fontLabel);
             DrawRect(left, 378, 1, 271, 11);
             DrawRect(99, 378, 1, 271, 11);
             DrawRect(129, 378, 1, 271, 11);
@@ -1147,7 +1147,7 @@ namespace Simulation2
             {
                 if (parts[9] != StringTable.Text48())
                 {
-                    DrawText(context.GameWorld.a(StringTable.aDc()), 95, rowY, palette[12], fontForm);
+                    DrawText(context.GameWorld.Translate(StringTable.aDc()), 95, rowY, palette[12], fontForm);
                     rowY += 20;
                 }
 
@@ -1166,7 +1166,7 @@ namespace Simulation2
                 if (parts[8] != StringTable.Text48())
                 {
                     rowY += 20;
-                    DrawText(context.GameWorld.a(StringTable.aDD()), 77, rowY, palette[12], fontForm);
+                    DrawText(context.GameWorld.Translate(StringTable.aDD()), 77, rowY, palette[12], fontForm);
                     rowY += 20;
                 }
 
@@ -1181,12 +1181,12 @@ namespace Simulation2
                 }
             }
 
-            DrawText(context.GameWorld.a(StringTable.aDd()), 138, 627, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDd()), 138, 627, palette[11], fontLabel);
 
-            DrawText(context.GameWorld.a(StringTable.aDE()), left, 657, palette[11], fontLabel);
-            DrawText(context.GameWorld.a(StringTable.aDe()), left, 705, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDE()), left, 657, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDe()), left, 705, palette[11], fontLabel);
 
-            DrawText(context.GameWorld.a(StringTable.aDF()), 389, 684, palette[11], fontLabel);
+            DrawText(context.GameWorld.Translate(StringTable.aDF()), 389, 684, palette[11], fontLabel);
 
             if (viewMode == 0 || viewMode == 1)
                 spriteBatch.Draw(textures[StringTable.acK()], new Vector2(346, 681), palette[2]);

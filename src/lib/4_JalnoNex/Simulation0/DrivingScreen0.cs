@@ -65,9 +65,9 @@ namespace Simulation
                 int extraPhases = missingPhases * 3;
                 int penalty = missingPhases * Scores [7] + extraPhases * Scores [6];
                 if (Phase < 20)
-                    this.AddLabelEntry (false, penalty, true, missingPhases, resources.GameWorld.a (StringTable.ait ()) + StringTable.aiU () + Scores [7] + StringTable.aiu () + resources.GameWorld.a (StringTable.aiV ()), (ushort)0);
+                    this.AddLabelEntry (false, penalty, true, missingPhases, resources.GameWorld.Translate (StringTable.ait ()) + StringTable.aiU () + Scores [7] + StringTable.aiu () + resources.GameWorld.Translate (StringTable.aiV ()), (ushort)0);
                 else
-                    this.AddLabelEntry (false, penalty, false, missingPhases, resources.GameWorld.a (StringTable.ait ()) + StringTable.aiU () + Scores [7] + StringTable.aiu () + resources.GameWorld.a (StringTable.aiV ()), (ushort)0);
+                    this.AddLabelEntry (false, penalty, false, missingPhases, resources.GameWorld.Translate (StringTable.ait ()) + StringTable.aiU () + Scores [7] + StringTable.aiu () + resources.GameWorld.Translate (StringTable.aiV ()), (ushort)0);
 
             }
             if (Timer < 76f)
@@ -75,13 +75,13 @@ namespace Simulation
                 float deficit = 100f - Timer;
                 int penalty = (int)(deficit / 100f * Scores [8]) + (int)(deficit * Scores [6]);
                 if (Timer < 15f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiv ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiW ()), (ushort)1);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiv ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiW ()), (ushort)1);
                 else
                 {
                     if (Timer < 50f)
-                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiv ()), (ushort)1);
+                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiv ()), (ushort)1);
                     else
-                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aiv ()), (ushort)1);
+                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aiv ()), (ushort)1);
                 }
 
             }
@@ -90,11 +90,11 @@ namespace Simulation
                 float deficit = 100f - hunger;
                 int penalty = (int)(deficit / 50f * Scores [9]) + (int)(deficit * Scores [6]);
                 if (hunger < 15f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiw ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)2);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiw ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)2);
                 if (hunger < 50f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiw ()), (ushort)2);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiw ()), (ushort)2);
                 else
-                    this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aiw ()), (ushort)2);
+                    this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aiw ()), (ushort)2);
 
             }
             if (thirst < 80f)
@@ -102,13 +102,13 @@ namespace Simulation
                 float deficit = 100f - thirst;
                 int penalty = (int)(deficit / 20f * Scores [10]) + (int)(deficit * Scores [6]);
                 if (thirst < 15f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aix ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)3);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aix ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)3);
                 else
                 {
                     if (thirst < 50f)
-                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aix ()), (ushort)3);
+                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aix ()), (ushort)3);
                     else
-                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aix ()), (ushort)3);
+                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aix ()), (ushort)3);
                 }
 
             }
@@ -117,13 +117,13 @@ namespace Simulation
                 float deficit = 100f - fatigue;
                 int penalty = (int)(deficit * Scores [11]) + (int)(deficit * 3f * Scores [6]);
                 if (fatigue < 15f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiY ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiy ()), (ushort)4);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiY ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiy ()), (ushort)4);
                 else
                 {
                     if (fatigue < 45f)
-                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiY ()), (ushort)4);
+                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiY ()), (ushort)4);
                     else
-                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aiY ()), (ushort)4);
+                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aiY ()), (ushort)4);
                 }
 
             }
@@ -132,13 +132,13 @@ namespace Simulation
                 float steps = (int)((100f - stress) / 20f);
                 int penalty = (int)(steps * Scores [12]) + (int)(steps * 8f * Scores [6]);
                 if (stress < 40f)
-                    this.AddLabelEntry (false, penalty, true, (int)steps, resources.GameWorld.a (StringTable.aiZ ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)5);
+                    this.AddLabelEntry (false, penalty, true, (int)steps, resources.GameWorld.Translate (StringTable.aiZ ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)5);
                 else
                 {
                     if (stress < 61f)
-                        this.AddLabelEntry (false, penalty, true, (int)steps, resources.GameWorld.a (StringTable.aiZ ()), (ushort)5);
+                        this.AddLabelEntry (false, penalty, true, (int)steps, resources.GameWorld.Translate (StringTable.aiZ ()), (ushort)5);
                     else
-                        this.AddLabelEntry (false, penalty, false, (int)steps, resources.GameWorld.a (StringTable.aiZ ()), (ushort)5);
+                        this.AddLabelEntry (false, penalty, false, (int)steps, resources.GameWorld.Translate (StringTable.aiZ ()), (ushort)5);
                 }
 
             }
@@ -147,24 +147,24 @@ namespace Simulation
                 float deficit = 100f - cleanliness;
                 int penalty = (int)(deficit * Scores [13]);
                 if (cleanliness < 30f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiz ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aJA ()), (ushort)6);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiz ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aJA ()), (ushort)6);
                 else
                 {
                     if (cleanliness < 50f)
-                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aiz ()), (ushort)6);
+                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aiz ()), (ushort)6);
                     else
-                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aiz ()), (ushort)6);
+                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aiz ()), (ushort)6);
                 }
 
             }
             if (sleep < 30f)
-                this.AddLabelEntry (false, Scores [14], true, 1, resources.GameWorld.a (StringTable.aJa ()), (ushort)7);
+                this.AddLabelEntry (false, Scores [14], true, 1, resources.GameWorld.Translate (StringTable.aJa ()), (ushort)7);
             else
             {
                 if (sleep < 80f)
                 {
                     int penalty = (int)((100f - sleep) * Scores [15]);
-                    this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aJB ()), (ushort)7);
+                    this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aJB ()), (ushort)7);
                 }
 
             }
@@ -173,39 +173,39 @@ namespace Simulation
                 float deficit = (int)(100f - sickness);
                 int penalty = (int)(deficit * deficit * deficit * (Scores [16] / 10));
                 if (sickness < 20f)
-                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aJb ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)8);
+                    this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aJb ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)8);
                 else
                 {
                     if (sickness < 60f)
-                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.a (StringTable.aJb ()), (ushort)8);
+                        this.AddLabelEntry (false, penalty, true, 1, resources.GameWorld.Translate (StringTable.aJb ()), (ushort)8);
                     else
-                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.a (StringTable.aJb ()), (ushort)8);
+                        this.AddLabelEntry (false, penalty, false, 1, resources.GameWorld.Translate (StringTable.aJb ()), (ushort)8);
                 }
 
             }
             if (bruises < 8)
             {
                 if (bruises < 1)
-                    this.AddLabelEntry (false, Scores [17], true, 1, resources.GameWorld.a (StringTable.aJC ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)9);
+                    this.AddLabelEntry (false, Scores [17], true, 1, resources.GameWorld.Translate (StringTable.aJC ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)9);
                 else
                 {
                     if (bruises < 3)
-                        this.AddLabelEntry (false, Scores [17], true, 1, resources.GameWorld.a (StringTable.aJC ()), (ushort)9);
+                        this.AddLabelEntry (false, Scores [17], true, 1, resources.GameWorld.Translate (StringTable.aJC ()), (ushort)9);
                     else
-                        this.AddLabelEntry (false, Scores [17], false, 1, resources.GameWorld.a (StringTable.aJC ()), (ushort)9);
+                        this.AddLabelEntry (false, Scores [17], false, 1, resources.GameWorld.Translate (StringTable.aJC ()), (ushort)9);
                 }
 
             }
             if (wounds < 31)
             {
                 if (wounds < 4)
-                    this.AddLabelEntry (false, Scores [18], true, 1, resources.GameWorld.a (StringTable.aJc ()) + StringTable.Text51 () + resources.GameWorld.a (StringTable.aiX ()), (ushort)10);
+                    this.AddLabelEntry (false, Scores [18], true, 1, resources.GameWorld.Translate (StringTable.aJc ()) + StringTable.Text51 () + resources.GameWorld.Translate (StringTable.aiX ()), (ushort)10);
                 else
                 {
                     if (wounds < 10)
-                        this.AddLabelEntry (false, Scores [18], true, 1, resources.GameWorld.a (StringTable.aJc ()), (ushort)10);
+                        this.AddLabelEntry (false, Scores [18], true, 1, resources.GameWorld.Translate (StringTable.aJc ()), (ushort)10);
                     else
-                        this.AddLabelEntry (false, Scores [18], false, 1, resources.GameWorld.a (StringTable.aJc ()), (ushort)10);
+                        this.AddLabelEntry (false, Scores [18], false, 1, resources.GameWorld.Translate (StringTable.aJc ()), (ushort)10);
                 }
             }
             this.AddLabelEntry (true, 0, false, 0, StringTable.Text48 (), (ushort)0);
@@ -254,33 +254,33 @@ namespace Simulation
             total = lockedCount + openCount;
 
             if (total == 0)
-                reportText = reportText + resources.GameWorld.a (StringTable.aJd ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJE ()) + StringTable.aJe ();
+                reportText = reportText + resources.GameWorld.Translate (StringTable.aJd ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJE ()) + StringTable.aJe ();
             else
             {
                 if (openCount > 0 && lockedCount == 0)
                 {
                     if (openCount > 3)
-                        reportText = reportText + resources.GameWorld.a (StringTable.aJF ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJf ()) + StringTable.aJe ();
+                        reportText = reportText + resources.GameWorld.Translate (StringTable.aJF ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJf ()) + StringTable.aJe ();
                     else
-                        reportText = reportText + resources.GameWorld.a (StringTable.aJG ()) + StringTable.aJg ();
+                        reportText = reportText + resources.GameWorld.Translate (StringTable.aJG ()) + StringTable.aJg ();
                 }
                 else
                 {
                     if (lockedCount > 0 && openCount == 0)
                     {
                         if (lockedCount > 3)
-                            reportText = reportText + resources.GameWorld.a (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJh ()) + StringTable.aJe ();
+                            reportText = reportText + resources.GameWorld.Translate (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJh ()) + StringTable.aJe ();
                         else
-                            reportText = reportText + resources.GameWorld.a (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJG ()) + StringTable.aJe ();
+                            reportText = reportText + resources.GameWorld.Translate (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJG ()) + StringTable.aJe ();
                     }
                     else
                     {
                         if (lockedCount > 0 && openCount > 0)
                         {
                             if (lockedCount > 3)
-                                reportText = reportText + resources.GameWorld.a (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJh ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJf ()) + StringTable.GetString528 ();
+                                reportText = reportText + resources.GameWorld.Translate (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJh ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJf ()) + StringTable.GetString528 ();
                             else
-                                reportText = reportText + resources.GameWorld.a (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.a (StringTable.aJf ()) + StringTable.aJe ();
+                                reportText = reportText + resources.GameWorld.Translate (StringTable.aJH ()) + StringTable.Text342 () + resources.GameWorld.Translate (StringTable.aJf ()) + StringTable.aJe ();
                         }
                     }
                 }

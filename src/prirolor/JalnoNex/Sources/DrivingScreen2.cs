@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using els;
 using Resources;
 using Scenery;
 using Simulation2;
@@ -64,7 +63,7 @@ namespace Simulation
 							{
 								this.sfxTrack = (this.menuIndex);
 							}
-							this.messages.PlayNotice((ushort)2, (short)10, (string.Format(Localizer.a(StringTable.aiC()), this.sfxTrack)));
+							this.messages.PlayNotice((ushort)2, (short)10, (string.Format(this.context.GameWorld.Translate(StringTable.aiC()), this.sfxTrack)));
 						}
 						this.gear = (num2);
 						this.isResetting = (false);
@@ -185,8 +184,8 @@ namespace Simulation
 			{
 				foreach (BasicEffect basicEffect in modelMesh.Effects)
 				{
-					basicEffect.View = (Camera.MaticeView());
-					basicEffect.Projection = (Camera.MaticeProjection());
+					basicEffect.View = (this.context.Camera.MaticeView());
+					basicEffect.Projection = (this.context.Camera.MaticeProjection());
 					basicEffect.World = (array[modelMesh.ParentBone.Index] * world);
 				}
 				modelMesh.Draw();
@@ -218,7 +217,7 @@ namespace Simulation
 			this.messages.speed = ((this.alphaValue));
 			this.messages.gearSelector = (((short)this.crashCount));
 			this.messages.ApplySeatFlags(this.GetActiveFlags(), this.actorController.A(SlotKind.Slot6), this.actorController.A(SlotKind.Slot5), this.expressMode, this.isHornOn, this.brakeApplied, this.bellStarted, this.progressValue != 0f, this.actorController.a(false), this.actorController.A(SlotKind.Slot4), this.alphaValue < 35f, this.hornArmed, this.armedForStop && !this.hasCheckpoint, this.isRightPressed, !this.emergencyBraking && this.isDrifting && this.brakePressure < 100f, this.emergencyBraking, this.doorsOpen);
-			this.messages.SetRunning(FogSettings.jeTma);
+			this.messages.SetRunning(this.context.Light.jeTma);
 		}
 
 		public void Pause2()
@@ -313,64 +312,64 @@ namespace Simulation
 			{
 				if (title == StringTable.tp())
 				{
-					this.messages.headerText = (Localizer.a(StringTable.zo()));
-					this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aic()), Localizer.a(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
+					this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zo()));
+					this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aic()), this.context.GameWorld.Translate(StringTable.aic()), StringTable.ZM(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
 					this.inputState.e(StringTable.aiD() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 				}
 				else
 				{
 					if (title == StringTable.tQ())
 					{
-						this.messages.headerText = (Localizer.a(StringTable.zQ()));
-						this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiE()), Localizer.a(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
+						this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zQ()));
+						this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aiE()), this.context.GameWorld.Translate(StringTable.aiE()), StringTable.ZS(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
 						this.inputState.e(StringTable.aie() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 					}
 					else
 					{
 						if (title == StringTable.tq())
 						{
-							this.messages.headerText = (Localizer.a(StringTable.zr()));
-							this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiF()), Localizer.a(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
+							this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zr()));
+							this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aiF()), this.context.GameWorld.Translate(StringTable.aiF()), StringTable.RK(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.vt());
 							this.inputState.e(StringTable.aif() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 						}
 						else
 						{
 							if (title == StringTable.GetString466())
 							{
-								this.messages.headerText = (Localizer.a(StringTable.zT()));
-								this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiG()), Localizer.a(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+								this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zT()));
+								this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aiG()), this.context.GameWorld.Translate(StringTable.aig()), StringTable.RJ(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 								this.inputState.e(StringTable.aiH() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 							}
 							else
 							{
 								if (title == StringTable.tR())
 								{
-									this.messages.headerText = (Localizer.a(StringTable.zu()));
-									this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aih()), Localizer.a(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
+									this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zu()));
+									this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aih()), this.context.GameWorld.Translate(StringTable.aih()), StringTable.Text48(), true, StringTable.Text48(), StringTable.ZH(), StringTable.Text48(), StringTable.ZH());
 									this.inputState.e(StringTable.aiI() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 								}
 								else
 								{
 									if (title == StringTable.tr())
 									{
-										this.messages.headerText = (Localizer.a(StringTable.zW()));
-										this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aii()), Localizer.a(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+										this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zW()));
+										this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aii()), this.context.GameWorld.Translate(StringTable.aiJ()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 										this.inputState.e(StringTable.aij() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 									}
 									else
 									{
 										if (title == StringTable.tS())
 										{
-											this.messages.headerText = (Localizer.a(StringTable.zx()));
-											this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiK()), Localizer.a(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
+											this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zx()));
+											this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aiK()), this.context.GameWorld.Translate(StringTable.aiK()), StringTable.Text48(), false, StringTable.Text48(), StringTable.vt(), StringTable.Text48(), StringTable.vt());
 											this.inputState.e(StringTable.aik() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 										}
 										else
 										{
 											if (title == StringTable.ts())
 											{
-												this.messages.headerText = (Localizer.a(StringTable.zZ()));
-												this.UpdateLabelTextures(StringTable.Text48(), Localizer.a(StringTable.aiL()), Localizer.a(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
+												this.messages.headerText = (this.context.GameWorld.Translate(StringTable.zZ()));
+												this.UpdateLabelTextures(StringTable.Text48(), this.context.GameWorld.Translate(StringTable.aiL()), this.context.GameWorld.Translate(StringTable.ail()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.vt());
 												this.inputState.e(StringTable.aiM() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.aid() + this.inputState.T());
 											}
 										}
@@ -474,7 +473,7 @@ namespace Simulation
 						}
 						if (array5[0] == StringTable.GetString530())
 						{
-							DateTime cas = DateFormatter.cas;
+							DateTime cas = this.context.Clock.cas;
 							v = ((this.meshRenderer.A((int)System.Convert.ToInt16(array2[0]), (ushort)0, false)));
 							if (want)
 							{
@@ -754,7 +753,7 @@ namespace Simulation
 						{
 							if (value.ModelId <= 1)
 							{
-								if (Camera.typ == CameraType.Kabina || force)
+								if (this.context.Camera.typ == CameraType.Kabina || force)
 								{
 									value.SecondaryTexture = (this.sceneLoader.A(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, true));
 									value.Label = (StringTable.Text48());
@@ -859,44 +858,44 @@ namespace Simulation
 			{
 				TimedRecord record = (this.landmarks[i]);
 				float num2 = 1f;
-				if (DateFormatter.VratitDenVtydnu() == 6 || DateFormatter.cas.Hour < 19)
+				if (this.context.Clock.VratitDenVtydnu() == 6 || this.context.Clock.cas.Hour < 19)
 				{
 					num2 -= 0.6f;
 				}
 				else
 				{
-					if (DateFormatter.VratitDenVtydnu() == 0)
+					if (this.context.Clock.VratitDenVtydnu() == 0)
 					{
 						num2 -= 0.8f;
 					}
 				}
-				if (DateFormatter.VratitDenVtydnu() == 5 || DateFormatter.VratitDenVtydnu() == 6)
+				if (this.context.Clock.VratitDenVtydnu() == 5 || this.context.Clock.VratitDenVtydnu() == 6)
 				{
-					if (DateFormatter.cas.Hour == 19)
+					if (this.context.Clock.cas.Hour == 19)
 					{
 						num2 += 0.3f;
 					}
 					else
 					{
-						if (DateFormatter.cas.Hour == 20)
+						if (this.context.Clock.cas.Hour == 20)
 						{
 							num2 += 0.5f;
 						}
 						else
 						{
-							if (DateFormatter.cas.Hour == 21)
+							if (this.context.Clock.cas.Hour == 21)
 							{
 								num2 += 0.6f;
 							}
 							else
 							{
-								if (DateFormatter.cas.Hour == 22)
+								if (this.context.Clock.cas.Hour == 22)
 								{
 									num2 += 0.5f;
 								}
 								else
 								{
-									if (DateFormatter.cas.Hour == 23)
+									if (this.context.Clock.cas.Hour == 23)
 									{
 										num2 += 0.2f;
 									}
@@ -905,7 +904,7 @@ namespace Simulation
 						}
 					}
 				}
-				int num3 = (int)(DateFormatter.cas.Hour * 2 + (DateFormatter.cas.Minute > 29 ? 1 : 0));
+				int num3 = (int)(this.context.Clock.cas.Hour * 2 + (this.context.Clock.cas.Minute > 29 ? 1 : 0));
 				double num4 = ((double)(100 - 100 / num * (i + 1)) / 100.0);
 				int value = (this.meshRenderer.B(record.Count, 0));
 				int num5 = (Convert.ToInt16(this.random.Next(0, 40 - value) * num4 * this.heightProfile[num3] * num2));

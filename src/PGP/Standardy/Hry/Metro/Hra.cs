@@ -191,7 +191,7 @@ namespace Simulation
             endRequested = true;
             cameraController.isHovering = true;
             brakeLevel = -20f;
-            config.PlayNotice(0, 10, string.Format(environment.GameWorld.a(Resources.StringTable.aLq()), counters[29]));
+            config.PlayNotice(0, 10, string.Format(environment.GameWorld.Translate(Resources.StringTable.aLq()), counters[29]));
             countK -= counters[29];
         }
 
