@@ -565,8 +565,8 @@ namespace Scenery
 		public void RunInSta(string text)
 		{
 			ClipboardCopier copier = new ClipboardCopier();
-			copier.cel = text;
-			Thread thread = new Thread(copier.A);
+			copier.Text = text;
+			Thread thread = new Thread(copier.Copy);
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
 			thread.Join();
