@@ -330,9 +330,9 @@ namespace Simulation2
 				System.Collections.Generic.List<Timetable> list = System.Linq.Enumerable.ToList<Timetable>(System.Linq.Enumerable.Where<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesCategoryRecord)));
 				foreach (Timetable current in list)
 				{
-					ExactOwnerFilter ownerFilter = new ExactOwnerFilter();
+					PairFilter ownerFilter = new PairFilter();
 					ownerFilter.Record = current;
-					int count = System.Linq.Enumerable.Count<EntityRecord>(this.trains, new System.Func<EntityRecord, bool>(ownerFilter.MatchesRecordOwner));
+					int count = System.Linq.Enumerable.Count<EntityRecord>(this.trains, new System.Func<EntityRecord, bool>(ownerFilter.MatchesRecordAndName));
 					double wait = this.GetRouteWaitTime(ownerFilter.Record.Title, ownerFilter.Record.Description);
 					if (count == 0 && wait > 0.0)
 					{
@@ -640,9 +640,9 @@ namespace Simulation2
 
 		private float GetVehicleSpeed(int kind)
 		{
-			IdFilter filter = new IdFilter();
-			filter.TargetKind = kind;
-			this.foundIndex = this.trains.FindIndex(new System.Predicate<EntityRecord>(filter.MatchesTargetKind));
+			KindFilter filter = new KindFilter();
+			filter.Value = kind;
+			this.foundIndex = this.trains.FindIndex(new System.Predicate<EntityRecord>(filter.MatchesValue));
 			if (this.foundIndex > -1)
 			{
 				return this.trains[this.foundIndex].Weight;
@@ -963,9 +963,9 @@ namespace Simulation2
 
 		private string ChooseBestRoute(string label)
 		{
-			RecordKeyFilter filter = new RecordKeyFilter();
-			filter.Label = label;
-			System.Collections.Generic.List<Timetable> list = System.Linq.Enumerable.ToList<Timetable>(System.Linq.Enumerable.Where<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesLabel)));
+			CategoryFilter filter = new CategoryFilter();
+			filter.Category = label;
+			System.Collections.Generic.List<Timetable> list = System.Linq.Enumerable.ToList<Timetable>(System.Linq.Enumerable.Where<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesCategoryOnly)));
 			string best = System.Linq.Enumerable.First<Timetable>(list).Description;
 			double bestRatio = double.MaxValue;
 			foreach (Timetable current in list)
@@ -1004,10 +1004,10 @@ namespace Simulation2
 
 		private int GetRouteStopTime(string category, string key, int hour)
 		{
-			LabelPairFilter filter = new LabelPairFilter();
+			KeyPairFilter filter = new KeyPairFilter();
 			filter.Category = category;
 			filter.Key = key;
-			Timetable timetable = System.Linq.Enumerable.FirstOrDefault<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesCategoryAndKey));
+			Timetable timetable = System.Linq.Enumerable.FirstOrDefault<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesCategoryKey));
 			if (timetable == null)
 			{
 				return -1;
@@ -1029,10 +1029,10 @@ namespace Simulation2
 
 		private int GetStopTimeAtHour(string label, string key, int hour)
 		{
-			GroupPairFilter filter = new GroupPairFilter();
-			filter.Label = label;
+			KeyPairFilter filter = new KeyPairFilter();
+			filter.Category = label;
 			filter.Key = key;
-			Timetable timetable = System.Linq.Enumerable.FirstOrDefault<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesLabelAndKey));
+			Timetable timetable = System.Linq.Enumerable.FirstOrDefault<Timetable>(this.lights2, new System.Func<Timetable, bool>(filter.MatchesCategoryKey));
 			if (timetable == null)
 			{
 				return -1;

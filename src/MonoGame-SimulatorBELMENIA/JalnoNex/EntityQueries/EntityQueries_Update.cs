@@ -13,7 +13,7 @@ namespace Simulation2
          int index = this.trains.Count - 1;
          while (index >= 0)
          {
-            EntityQueries.EntityBox box = new EntityQueries.EntityBox()
+            EntityQueries.EntityHolder box = new EntityQueries.EntityHolder()
             {
                Entity = this.trains[index]
             };
