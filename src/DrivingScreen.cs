@@ -140,7 +140,7 @@ namespace Simulation
                             {
                                 if (modelMesh.Name == sceneData.axe[objectIndex].B)
                                 {
-                                    sceneData.axe[objectIndex].avr = Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index], objectWorld);
+                                    sceneData.axe[objectIndex].avr = JalnoNex.Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index], objectWorld);
                                 }
                             }
                             sceneData.axe[objectIndex].awb = Game2.Camera.JeKolizeFrustum(sceneData.axe[objectIndex].avr);

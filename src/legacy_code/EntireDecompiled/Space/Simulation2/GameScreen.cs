@@ -561,7 +561,7 @@ namespace Simulation2
 									checkpoint.Near = Convert.ToSingle(array[4]);
 									checkpoint.Matrix = Matrix.CreateRotationY(MathHelper.ToRadians(checkpoint.Near)) * Matrix.CreateTranslation(checkpoint.Center);
 									checkpoint.Width = Convert.ToUInt16(array[7]);
-									checkpoint.Bounds = Mesh3D.VytvoritBoundingSphere(this.Assets.LoadModel(StringTable.CheckpointModelPrefix() + checkpoint.Width + StringTable.Text184()), checkpoint.Matrix);
+									checkpoint.Bounds = JalnoNex.Mesh3D.VytvoritBoundingSphere(this.Assets.LoadModel(StringTable.CheckpointModelPrefix() + checkpoint.Width + StringTable.Text184()), checkpoint.Matrix);
 									checkpoint.Height = Convert.ToUInt16(array[5]);
 									checkpoint.Mode = Convert.ToUInt16(array[6]);
 									if (checkpoint.Height == 1)
