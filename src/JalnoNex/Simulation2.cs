@@ -36,7 +36,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
             {
               fieldCount = (ushort)parts.Length;
               position.Y = Terrain.GetHeightAt(position, false) + (modelName[0] == 's' ? 2f : 0f);
-              MeshInstance instance = new MeshInstance();
+              global::Scenery.MeshInstance instance = new global::Scenery.MeshInstance();
               instance.Scale = fieldCount > 4 ? Convert.ToSingle(parts[4]) : 0f;
               position.Y += instance.Scale;
               instance.Position = new Vector3(fieldCount > 5 ? Convert.ToSingle(parts[5]) : 0f, fieldCount > 3 ? Convert.ToSingle(parts[3]) : 0f, fieldCount > 6 ? Convert.ToSingle(parts[6]) : 0f);
@@ -128,7 +128,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
       }
       for (int n = 0; n < Signs.Count; n++)
       {
-        MeshInstance sign = Signs[n];
+        global::Scenery.MeshInstance sign = Signs[n];
         MoveLabel(sign.ModelName, sign.WorldMatrix.Translation, sign.Position.Y);
       }
       Signals.SetProgress((ushort)15);
@@ -158,7 +158,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
       string[] excluded = new string[] { StringTable.LookupString1376(), StringTable.LookupString1542(), StringTable.LookupString1539(), StringTable.LookupString1606(), StringTable.LookupString1563(), StringTable.LookupString1543(), StringTable.LookupString2373() };
       for (int index = Signs.Count - 1; index >= 0; index--)
       {
-        MeshInstance current = Signs[index];
+        global::Scenery.MeshInstance current = Signs[index];
         if (!Assets.HasModel(current.ModelName))
         {
           if (!excluded.Contains(current.ModelName))
@@ -181,7 +181,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
         }
         else if (flaggedNames.Contains(current.ModelName))
         {
-          SceneNode platform = new SceneNode();
+          global::Scenery.SceneNode platform = new global::Scenery.SceneNode();
           platform.Pose = current.WorldMatrix;
           platform.Velocity = current.Position;
           platform.Weight = 50000f;
@@ -198,7 +198,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
       }
       for (int s = deathCount; s < Signs.Count; s++)
       {
-        MeshInstance placed = Signs[s];
+        global::Scenery.MeshInstance placed = Signs[s];
         placed.MaterialId = Assets.FindIndex(placed.ModelName);
         placed.Bounds = JalnoNex.Mesh3D.VytvoritBoundingSphere(Assets.GetModel(placed.MaterialId), placed.WorldMatrix);
         if (placed.Bounds.Radius < 40f || placed.ModelName[0] == 'x' || placed.ModelName[0] == 'a')

@@ -13,9 +13,9 @@ namespace Simulation2
 			HelpText = Resources.StringTable.Text48();
 			foreach (var sign in Signs)
 			{
-				if (sign.csv == Resources.StringTable.wc())
+				if (sign.ModelName == Resources.StringTable.wc())
 				{
-					HelpText = HelpText + sign.A.X + Resources.StringTable.ma() + sign.A.Y + Resources.StringTable.ma() + sign.A.Z + Resources.StringTable.Text343();
+					HelpText = HelpText + sign.Position.X + Resources.StringTable.ma() + sign.Position.Y + Resources.StringTable.ma() + sign.Position.Z + Resources.StringTable.Text343();
 				}
 			}
 			int currentSecond = (int)gameTime.TotalGameTime.TotalSeconds;

@@ -21,8 +21,8 @@ namespace Simulation2 {
 				StringTable.Text1606(), StringTable.Text2373(), StringTable.Text1563(), StringTable.Text1543(), StringTable.Text2285(), StringTable.Text2378(), StringTable.Text2379(),
 				StringTable.Text2287(), StringTable.Text2288(), StringTable.Text2289(), StringTable.Text2290(), StringTable.Text2291(), StringTable.Text2292(), StringTable.Text2380() };
 
-			MeshInstance sign;
-			SceneNode platform;
+			global::Scenery.MeshInstance sign;
+			global::Scenery.SceneNode platform;
 
 			StringBuilder text = new StringBuilder();
 			Vector3 position;
@@ -34,18 +34,18 @@ namespace Simulation2 {
 			string name = StringTable.Text48();
 			string lastName = StringTable.Text48();
 
-			Signs.Sort((first, second) => first.Name.CompareTo(second.Name));
+			Signs.Sort((first, second) => first.ModelName.CompareTo(second.ModelName));
 
 			for (int i = 0; i < Signs.Count; i++) {
 				sign = Signs[i];
 				position = sign.WorldMatrix.Translation;
-				if (!excluded.Contains(sign.Name) && sign.Name[0] != 'k') {
+				if (!excluded.Contains(sign.ModelName) && sign.ModelName[0] != 'k') {
 					rotationY = sign.Position.Y == 0 ? StringTable.Text48() : StringTable.Text138() + sign.Position.Y;
 					scale = sign.Scale == 0 ? StringTable.Text48() : StringTable.Text138() + (float)Math.Round(sign.Scale, 1);
 					rotationX = sign.Position.X == 0 ? StringTable.Text48() : StringTable.Text138() + (float)Math.Round(sign.Position.X, 1);
 					rotationZ = sign.Position.Z == 0 ? StringTable.Text48() : StringTable.Text138() + (float)Math.Round(sign.Position.Z, 1);
-					name = sign.Name == lastName ? StringTable.Text48() : sign.Name;
-					lastName = sign.Name;
+					name = sign.ModelName == lastName ? StringTable.Text48() : sign.ModelName;
+					lastName = sign.ModelName;
 					if (rotationY == StringTable.Text48() && (scale != StringTable.Text48() || rotationX != StringTable.Text48() || rotationZ != StringTable.Text48())) rotationY = StringTable.Text1709();
 					if (scale == StringTable.Text48() && (rotationX != StringTable.Text48() || rotationZ != StringTable.Text48())) scale = StringTable.Text1709();
 					if (rotationX == StringTable.Text48() && rotationZ != StringTable.Text48()) rotationX = StringTable.Text1709();
@@ -151,7 +151,7 @@ namespace Simulation2 {
 		}
 
 		public Vector3 GetPlacedPosition(out Vector3 rotation, out float elevation, int index) {
-			MeshInstance sign = Signs[index];
+			global::Scenery.MeshInstance sign = Signs[index];
 			Vector3 position = sign.WorldMatrix.Translation;
 			position.Y -= sign.Scale;
 			elevation = sign.Scale;
@@ -161,8 +161,8 @@ namespace Simulation2 {
 		}
 
 		public void UpdatePlacedObject(int index, Vector3 position, Vector3 rotation, float elevation) {
-			MeshInstance sign = Signs[index];
-			if (sign.Name[0] == 's') position.Y += 2;
+			global::Scenery.MeshInstance sign = Signs[index];
+			if (sign.ModelName[0] == 's') position.Y += 2;
 			position.Y += elevation;
 			sign.WorldMatrix = GeometryUtil.EulerRotationOrdered(rotation, true) * Matrix.CreateTranslation(position);
 			sign.Scale = elevation;
@@ -180,9 +180,9 @@ namespace Simulation2 {
 			for (int i = 0; i < Signs.Count; i++) {
 
 
-				if (markers.Contains(Signs[i].Name)) {
+				if (markers.Contains(Signs[i].ModelName)) {
 					if (Vector3.Distance(Signs[i].WorldMatrix.Translation, target) < 40) {
-						if (Signs[i].Name == StringTable.Text2388()) {
+						if (Signs[i].ModelName == StringTable.Text2388()) {
 
 							Vector3 lowered = Signs[i].WorldMatrix.Translation;
 							lowered.Y -= 35;
@@ -231,9 +231,9 @@ namespace Simulation2 {
 
 		public float[] FindMarkerAlongPath(Vector3 target, float range) {
 			float maxDistance = range;
-			foreach (MeshInstance sign in Signs) {
+			foreach (global::Scenery.MeshInstance sign in Signs) {
 				Vector3 position = sign.WorldMatrix.Translation;
-				if (sign.Name[0] == 'x') {
+				if (sign.ModelName[0] == 'x') {
 					float distance = Vector3.Distance(position, target);
 					if (distance < maxDistance) return new float[] { position.X, position.Y, position.Z, sign.Position.Y };
 
@@ -514,7 +514,7 @@ namespace Simulation2 {
 
 		public Vector3[] GetStartEndPoints() {
 			Vector3[] points;
-			for (int i = 0; i < Signs.Count; i++) if (Signs[i].Name == StringTable.Text2391()) return new Vector3[] { Signs[i].WorldMatrix.Translation, Signs[i].Position };
+			for (int i = 0; i < Signs.Count; i++) if (Signs[i].ModelName == StringTable.Text2391()) return new Vector3[] { Signs[i].WorldMatrix.Translation, Signs[i].Position };
 
 			points = LoadAnchorPoints(StringTable.Text2391());
 			if (points[0] == Vector3.Zero) points[0].Y = -300;

@@ -398,7 +398,7 @@ namespace Simulation2
 
 		private bool HasNoTrain(int id)
 		{
-			int index = this.Trains.FindIndex((BoneSet obj) => obj.Skeleton == id);
+			int index = this.Trains.FindIndex((global::Scenery.BoneSet obj) => obj.Skeleton == id);
 			if (index == -1)
 			{
 				return true;
@@ -662,7 +662,7 @@ namespace Simulation2
 					{
 						if (body.GroupId == this.SwitchModels[j].Sheet)
 						{
-							SpriteInfo sprite = this.SwitchModels[j];
+							global::Scenery.SpriteInfo sprite = this.SwitchModels[j];
 							switch (body.MaskBits)
 							{
 							case 0:
@@ -718,7 +718,7 @@ namespace Simulation2
 			}
 			for (int k = 0; k < this.Trains.Count; k += 1)
 			{
-				BoneSet train = this.Trains[k];
+				global::Scenery.BoneSet train = this.Trains[k];
 				if (train.Count == 0)
 				{
 					Microsoft.Xna.Framework.Vector3 position = train.Offset;
@@ -773,7 +773,7 @@ namespace Simulation2
 			{
 				this.Platforms[i].Weight = Microsoft.Xna.Framework.Vector3.Distance(this.Platforms[i].Pose.Translation, this.Host.Camera.PoziceKamery());
 			}
-			this.Platforms.Sort(new Comparison<SceneNode>((SceneNode first, SceneNode second) => second.Weight.CompareTo(first.Weight)));
+			this.Platforms.Sort(new Comparison<global::Scenery.SceneNode>((global::Scenery.SceneNode first, global::Scenery.SceneNode second) => second.Weight.CompareTo(first.Weight)));
 		}
 
 		public void AddSign(Microsoft.Xna.Framework.Vector3 position, Microsoft.Xna.Framework.Vector3 rotation, string modelName, float height)
@@ -782,7 +782,7 @@ namespace Simulation2
 			{
 				Microsoft.Xna.Framework.Vector3 placed = position;
 				placed.Y = this.Terrain.GetHeightAt(position, false) + height;
-				MeshInstance sign = new MeshInstance();
+				global::Scenery.MeshInstance sign = new global::Scenery.MeshInstance();
 				sign.MaterialId = this.Assets.FindIndex(modelName);
 				sign.ModelName = modelName;
 				sign.IsVisible = true;
@@ -798,7 +798,7 @@ namespace Simulation2
 		{
 			for (int i = 0; i < this.Signs.Count; i += 1)
 			{
-				MeshInstance sign = this.Signs[i];
+				global::Scenery.MeshInstance sign = this.Signs[i];
 				if (sign.WorldMatrix.Translation == position && sign.Position.Y == rotationY && sign.ModelName == modelName)
 				{
 					this.Signs.RemoveAt(i);
@@ -872,7 +872,7 @@ namespace Simulation2
 				{
 					if (!Enumerable.Contains<int>(excluded, i))
 					{
-						SceneNode platform = this.Platforms[i];
+						global::Scenery.SceneNode platform = this.Platforms[i];
 						if (Microsoft.Xna.Framework.Vector3.Distance(origin, platform.Pose.Translation) < 10000f)
 						{
 							hit = Mesh3D.VratitRay(cursor, this.Host.Camera.MaticeView(), this.Host.Camera.MaticeProjection(), this.Graphics.GraphicsDevice.Viewport).Intersects(platform.Extent);
@@ -893,7 +893,7 @@ namespace Simulation2
 			{
 				if (!Enumerable.Contains<int>(excluded, j))
 				{
-					MeshInstance sign = this.Signs[j];
+					global::Scenery.MeshInstance sign = this.Signs[j];
 					if (Microsoft.Xna.Framework.Vector3.Distance(origin, sign.WorldMatrix.Translation) < 10000f)
 					{
 						hit = Mesh3D.VratitRay(cursor, this.Host.Camera.MaticeView(), this.Host.Camera.MaticeProjection(), this.Graphics.GraphicsDevice.Viewport).Intersects(sign.Bounds);
@@ -928,7 +928,7 @@ namespace Simulation2
 		{
 			if (this.LodIndex > -1)
 			{
-				MeshInstance sign = this.Signs[this.LodIndex];
+				global::Scenery.MeshInstance sign = this.Signs[this.LodIndex];
 				for (int i = this.Labels.Count - 1; i >= 0; i--)
 				{
 					CameraRig label = this.Labels[i];

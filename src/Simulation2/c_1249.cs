@@ -78,10 +78,10 @@ namespace Simulation2
                 {
                     currentTrack = Signs[i];
 
-                    if (!HideExcluded || (HideExcluded && currentTrack.ModelKey != StringTable.VD1Red() && currentTrack.ModelKey != StringTable.VM1Bl()
-                        && currentTrack.ModelKey != StringTable.VMS1() && currentTrack.ModelKey != StringTable.VP1Bl() && currentTrack.ModelKey != StringTable.VR1Bl()
-                        && currentTrack.ModelKey != StringTable.VS1Bl() && currentTrack.ModelKey != StringTable.VU1Bl() && currentTrack.ModelKey != StringTable.VW1Bl()
-                        && currentTrack.ModelKey != StringTable.VX1Bl() && currentTrack.ModelKey != StringTable.VZ1Bl() && currentTrack.ModelKey != StringTable.VST()))
+                    if (!HideExcluded || (HideExcluded && currentTrack.ModelName != StringTable.VD1Red() && currentTrack.ModelName != StringTable.VM1Bl()
+                        && currentTrack.ModelName != StringTable.VMS1() && currentTrack.ModelName != StringTable.VP1Bl() && currentTrack.ModelName != StringTable.VR1Bl()
+                        && currentTrack.ModelName != StringTable.VS1Bl() && currentTrack.ModelName != StringTable.VU1Bl() && currentTrack.ModelName != StringTable.VW1Bl()
+                        && currentTrack.ModelName != StringTable.VX1Bl() && currentTrack.ModelName != StringTable.VZ1Bl() && currentTrack.ModelName != StringTable.VST()))
                     {
                         if (Host.Camera.JeKolizeFrustum(currentTrack.Bounds, (int)Assets.GetPriority(currentTrack.MaterialId)))
                         {

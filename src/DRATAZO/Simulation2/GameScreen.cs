@@ -62,7 +62,7 @@ namespace Simulation2
         Model CabModel;
         GameHost Signals;
         Vector3 gravity = new Vector3(0, -11, 0);
-        MeshInstance currentTrack = new MeshInstance();
+        global::Scenery.MeshInstance currentTrack = new global::Scenery.MeshInstance();
         Vector3 LightPosition = Vector3.Zero;
         Texture2D[] Textures = new Texture2D[4];
         StringBuilder dataBuffer = new StringBuilder();
@@ -100,12 +100,12 @@ namespace Simulation2
         public int Difficulty = 0;
         bool ResetRequested = false;
         ushort modeIndex = 0;
-        List<MeshInstance> Signs = new List<MeshInstance>();
-        List<SceneNode> Platforms = new List<SceneNode>();
+        List<global::Scenery.MeshInstance> Signs = new List<global::Scenery.MeshInstance>();
+        List<global::Scenery.SceneNode> Platforms = new List<global::Scenery.SceneNode>();
         List<ActorState> Stations = new List<ActorState>();
         List<CollisionBody> Switches = new List<CollisionBody>();
-        List<SpriteInfo> SwitchModels = new List<SpriteInfo>();
-        List<BoneSet> Trains = new List<BoneSet>();
+        List<global::Scenery.SpriteInfo> SwitchModels = new List<global::Scenery.SpriteInfo>();
+        List<global::Scenery.BoneSet> Trains = new List<global::Scenery.BoneSet>();
         List<Vector3> Waypoints = new List<Vector3>();
         List<AnimationClip> Doors = new List<AnimationClip>();
         List<Waypoint> PendingRoutes = new List<Waypoint>();

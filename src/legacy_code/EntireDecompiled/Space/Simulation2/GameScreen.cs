@@ -15,7 +15,7 @@ namespace Simulation2
 		public void Build(string keySuffix, GraphicsDevice device, string[] sections, Vector2 screenPos, bool fallback)
 		{
 			this.isFallbackEnabled = fallback;
-			this.Assets.Initialize(device);
+			this.Assets.LoadEnvironmentMaps(device);
 			List<string> list = new List<string>();
 			this.boundingSphere = new BoundingSphere(Vector3.Zero, 10f);
 			this.drawDistance = this.Signals.GetDrawDistance();
@@ -31,9 +31,9 @@ namespace Simulation2
 			this.ModelsById.Add(17, this.content.Load<Model>(StringTable.ModelPath17()));
 			this.ModelsById.Add(18, this.content.Load<Model>(StringTable.GetString661()));
 			this.ModelsById.Add(3, this.content.Load<Model>(StringTable.GetString491()));
-			this.StringIds[22] = this.Assets.Register(StringTable.AssetName22(), StringTable.AssetFile22(), 0, false);
-			this.StringIds[23] = this.Assets.Register(StringTable.AssetName23(), StringTable.AssetFile23(), 0, false);
-			this.StringIds[24] = this.Assets.Register(StringTable.AssetName23(), StringTable.AssetFile24(), 0, false);
+			this.StringIds[22] = this.Assets.AddModel(StringTable.AssetName22(), StringTable.AssetFile22(), 0, false);
+			this.StringIds[23] = this.Assets.AddModel(StringTable.AssetName23(), StringTable.AssetFile23(), 0, false);
+			this.StringIds[24] = this.Assets.AddModel(StringTable.AssetName23(), StringTable.AssetFile24(), 0, false);
 			this.boneTransforms = new Matrix[17];
 			this.boneTransforms[0] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * 39.36f);
 			this.boneTransforms[1] = Matrix.CreateTranslation(new Vector3(-0.299f, -0.471f, 0f) * 39.36f);
@@ -120,32 +120,32 @@ namespace Simulation2
 			this.engineSounds[0] = soundEffect.CreateInstance();
 			soundEffect = SoundEffect.FromStream(TitleContainer.OpenStream(StringTable.EngineSoundPath1()));
 			this.engineSounds[1] = soundEffect.CreateInstance();
-			this.StringIds[1] = this.Assets.Register(StringTable.AssetName1(), StringTable.AssetFile1(), 0, true);
-			this.StringIds[25] = this.Assets.Register(StringTable.AssetName25(), StringTable.AssetFile25(), 0, true);
-			this.StringIds[26] = this.Assets.Register(StringTable.AssetName26(), StringTable.AssetFile26(), 0, true);
-			this.StringIds[27] = this.Assets.Register(StringTable.AssetName27(), StringTable.AssetFile27(), 0, true);
-			this.StringIds[28] = this.Assets.Register(StringTable.AssetName28(), StringTable.AssetFile28(), 0, true);
-			this.StringIds[29] = this.Assets.Register(StringTable.AssetName29(), StringTable.AssetFile29(), 0, true);
-			this.StringIds[30] = this.Assets.Register(StringTable.AssetName30(), StringTable.AssetFile30(), 0, true);
-			this.StringIds[31] = this.Assets.Register(StringTable.AssetName31(), StringTable.AssetFile31(), 0, true);
-			this.StringIds[32] = this.Assets.Register(StringTable.AssetName32(), StringTable.AssetFile32(), 0, true);
-			this.StringIds[33] = this.Assets.Register(StringTable.AssetName33(), StringTable.AssetFile33(), 0, true);
-			this.StringIds[34] = this.Assets.Register(StringTable.AssetName34(), StringTable.AssetFile34(), 0, true);
-			this.StringIds[35] = this.Assets.Register(StringTable.AssetName35(), StringTable.AssetFile35(), 0, true);
-			this.StringIds[36] = this.Assets.Register(StringTable.AssetName36(), StringTable.AssetFile36(), 0, true);
+			this.StringIds[1] = this.Assets.AddModel(StringTable.AssetName1(), StringTable.AssetFile1(), 0, true);
+			this.StringIds[25] = this.Assets.AddModel(StringTable.AssetName25(), StringTable.AssetFile25(), 0, true);
+			this.StringIds[26] = this.Assets.AddModel(StringTable.AssetName26(), StringTable.AssetFile26(), 0, true);
+			this.StringIds[27] = this.Assets.AddModel(StringTable.AssetName27(), StringTable.AssetFile27(), 0, true);
+			this.StringIds[28] = this.Assets.AddModel(StringTable.AssetName28(), StringTable.AssetFile28(), 0, true);
+			this.StringIds[29] = this.Assets.AddModel(StringTable.AssetName29(), StringTable.AssetFile29(), 0, true);
+			this.StringIds[30] = this.Assets.AddModel(StringTable.AssetName30(), StringTable.AssetFile30(), 0, true);
+			this.StringIds[31] = this.Assets.AddModel(StringTable.AssetName31(), StringTable.AssetFile31(), 0, true);
+			this.StringIds[32] = this.Assets.AddModel(StringTable.AssetName32(), StringTable.AssetFile32(), 0, true);
+			this.StringIds[33] = this.Assets.AddModel(StringTable.AssetName33(), StringTable.AssetFile33(), 0, true);
+			this.StringIds[34] = this.Assets.AddModel(StringTable.AssetName34(), StringTable.AssetFile34(), 0, true);
+			this.StringIds[35] = this.Assets.AddModel(StringTable.AssetName35(), StringTable.AssetFile35(), 0, true);
+			this.StringIds[36] = this.Assets.AddModel(StringTable.AssetName36(), StringTable.AssetFile36(), 0, true);
 			this.AddLabel(StringTable.LabelName1(), 134.1f, 12, -48.7f, 23);
 			this.AddLabel(StringTable.LabelName2(), 134.1f, 12, -48.7f, 23);
 			this.AddLabel(StringTable.LabelName3(), 134.1f, 4, -48.7f, 8);
 			this.velocity = new Vector3(2f, 0.1f, 0.1f);
 			this.keyLabel = StringTable.GetString603() + keySuffix;
 			this.debugEffect = new BasicEffect(device);
-			this.StringIds[4] = this.Assets.Register(StringTable.AssetName4(), StringTable.AssetFile4(), 0, false);
-			this.StringIds[44] = this.Assets.Register(StringTable.AssetName44(), StringTable.AssetFile44(), 0, false);
-			this.StringIds[45] = this.Assets.Register(StringTable.AssetName45(), StringTable.AssetFile45(), 0, false);
-			this.StringIds[46] = this.Assets.Register(StringTable.AssetName46(), StringTable.AssetFile46(), 0, false);
-			this.StringIds[47] = this.Assets.Register(StringTable.AssetName47(), StringTable.AssetFile47(), 0, false);
-			this.StringIds[48] = this.Assets.Register(StringTable.AssetName48(), StringTable.AssetFile48(), 0, false);
-			this.StringIds[49] = this.Assets.Register(StringTable.AssetName49(), StringTable.AssetFile49(), 0, false);
+			this.StringIds[4] = this.Assets.AddModel(StringTable.AssetName4(), StringTable.AssetFile4(), 0, false);
+			this.StringIds[44] = this.Assets.AddModel(StringTable.AssetName44(), StringTable.AssetFile44(), 0, false);
+			this.StringIds[45] = this.Assets.AddModel(StringTable.AssetName45(), StringTable.AssetFile45(), 0, false);
+			this.StringIds[46] = this.Assets.AddModel(StringTable.AssetName46(), StringTable.AssetFile46(), 0, false);
+			this.StringIds[47] = this.Assets.AddModel(StringTable.AssetName47(), StringTable.AssetFile47(), 0, false);
+			this.StringIds[48] = this.Assets.AddModel(StringTable.AssetName48(), StringTable.AssetFile48(), 0, false);
+			this.StringIds[49] = this.Assets.AddModel(StringTable.AssetName49(), StringTable.AssetFile49(), 0, false);
 			string[] array;
 			Vector3 textOffset = new Vector3(0f);
 			int fontIndex = 0;
@@ -155,7 +155,7 @@ namespace Simulation2
 			int wrapWidth = 120;
 			if (this.Signals.RouteStyle == 0)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName0(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName0(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0f, 1.964f, -0.053f) * 39.36f;
 				fontIndex = 0;
 				upperCase = false;
@@ -163,7 +163,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 1)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName1(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName1(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0f, 2.81f, -0.053f) * 39.36f;
 				fontIndex = 2;
 				upperCase = true;
@@ -171,7 +171,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 2)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName2(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName2(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(-0.269f, 2.805f, -0.003f) * 39.36f;
 				fontIndex = 1;
 				upperCase = false;
@@ -179,7 +179,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 3)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName3(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName3(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0f, 3.4f, -0.07f) * 39.36f;
 				fontIndex = 3;
 				upperCase = true;
@@ -188,7 +188,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 4)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName4(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName4(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0f, 2.115f, -0.01f) * 39.36f;
 				fontIndex = 4;
 				upperCase = true;
@@ -196,7 +196,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 5)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName5(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName5(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0f, 2.92f, -0.05f) * 39.36f;
 				fontIndex = 3;
 				upperCase = true;
@@ -204,7 +204,7 @@ namespace Simulation2
 			}
 			else if (this.Signals.RouteStyle == 6)
 			{
-				this.StringIds[6] = this.Assets.Register(StringTable.CabAssetName6(), StringTable.StationSignName(), 0, true);
+				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName6(), StringTable.StationSignName(), 0, true);
 				textOffset = new Vector3(0.05f, 2.427f, -0.065f) * 39.36f;
 				fontIndex = 5;
 				upperCase = false;
@@ -274,7 +274,7 @@ namespace Simulation2
 								}
 								else if (parts[0] == StringTable.SwitchModelTag())
 								{
-									SpriteInfo model = new SpriteInfo();
+									global::Scenery.SpriteInfo model = new global::Scenery.SpriteInfo();
 									model.Sheet = Convert.ToUInt16(parts[1]);
 									model.Position = new Vector3((float)Convert.ToInt32(parts[2]), (float)Convert.ToInt16(parts[3]), (float)Convert.ToInt32(parts[4]));
 									model.Position.Y += this.Terrain.GetHeight(model.Position, true);
@@ -561,7 +561,7 @@ namespace Simulation2
 									checkpoint.Near = Convert.ToSingle(array[4]);
 									checkpoint.Matrix = Matrix.CreateRotationY(MathHelper.ToRadians(checkpoint.Near)) * Matrix.CreateTranslation(checkpoint.Center);
 									checkpoint.Width = Convert.ToUInt16(array[7]);
-									checkpoint.Bounds = JalnoNex.Mesh3D.VytvoritBoundingSphere(this.Assets.LoadModel(StringTable.CheckpointModelPrefix() + checkpoint.Width + StringTable.Text184()), checkpoint.Matrix);
+									checkpoint.Bounds = JalnoNex.Mesh3D.VytvoritBoundingSphere(this.content.Load<Model>(StringTable.CheckpointModelPrefix() + checkpoint.Width + StringTable.Text184()), checkpoint.Matrix);
 									checkpoint.Height = Convert.ToUInt16(array[5]);
 									checkpoint.Mode = Convert.ToUInt16(array[6]);
 									if (checkpoint.Height == 1)
@@ -700,7 +700,7 @@ namespace Simulation2
 											limit.Owner = 0;
 										}
 										limit.Transform = Matrix.CreateRotationZ(MathHelper.ToRadians(angles.X)) * Matrix.CreateRotationY(MathHelper.ToRadians(angles.Y)) * Matrix.CreateTranslation(limit.Origin);
-										MeshInstance sign = new MeshInstance();
+										global::Scenery.MeshInstance sign = new global::Scenery.MeshInstance();
 										string buttonSprite = StringTable.Text48();
 										switch (limit.Kind)
 										{
@@ -984,27 +984,27 @@ namespace Simulation2
 			if (this.musicEnabled)
 			{
 				this.Signals.SetProgress(1);
-				this.StringIds[8] = this.Assets.Register(StringTable.AssetName8(), StringTable.AssetFile8(), 0, true);
-				this.StringIds[9] = this.Assets.Register(StringTable.AssetName9(), StringTable.AssetFile9(), 0, false);
-				this.StringIds[10] = this.Assets.Register(StringTable.AssetName10(), StringTable.AssetFile10(), 0, false);
-				this.StringIds[11] = this.Assets.Register(StringTable.AssetName11(), StringTable.AssetFile11(), 0, false);
-				this.StringIds[37] = this.Assets.Register(StringTable.AssetName37(), StringTable.AssetFile37(), 0, true);
-				this.StringIds[38] = this.Assets.Register(StringTable.AssetName38(), StringTable.AssetFile38(), 0, false);
-				this.StringIds[39] = this.Assets.Register(StringTable.AssetName39(), StringTable.AssetFile39(), 0, false);
-				this.StringIds[40] = this.Assets.Register(StringTable.AssetName40(), StringTable.AssetFile40(), 0, false);
-				this.StringIds[50] = this.Assets.Register(StringTable.AssetName50(), StringTable.AssetFile50(), 0, true);
-				this.StringIds[12] = this.Assets.Register(StringTable.AssetName12(), StringTable.AssetFile12(), 0, true);
-				this.StringIds[13] = this.Assets.Register(StringTable.AssetName13(), StringTable.AssetFile13(), 0, true);
-				this.StringIds[14] = this.Assets.Register(StringTable.AssetName14(), StringTable.AssetFile14(), 0, true);
-				this.StringIds[15] = this.Assets.Register(StringTable.AssetName15(), StringTable.AssetFile15(), 0, true);
-				this.StringIds[16] = this.Assets.Register(StringTable.AssetName16(), StringTable.AssetFile16(), 0, true);
-				this.StringIds[17] = this.Assets.Register(StringTable.AssetName17(), StringTable.AssetFile17(), 0, true);
-				this.StringIds[18] = this.Assets.Register(StringTable.AssetName18(), StringTable.AssetFile18(), 0, true);
-				this.StringIds[19] = this.Assets.Register(StringTable.AssetName19(), StringTable.AssetFile19(), 0, true);
-				this.StringIds[20] = this.Assets.Register(StringTable.AssetName20(), StringTable.AssetFile20(), 0, true);
-				this.StringIds[21] = this.Assets.Register(StringTable.AssetName21(), StringTable.AssetFile21(), 0, true);
-				this.StringIds[41] = this.Assets.Register(StringTable.AssetName41(), StringTable.AssetFile41(), 0, true);
-				this.StringIds[42] = this.Assets.Register(StringTable.AssetName42(), StringTable.AssetFile42(), 0, true);
+				this.StringIds[8] = this.Assets.AddModel(StringTable.AssetName8(), StringTable.AssetFile8(), 0, true);
+				this.StringIds[9] = this.Assets.AddModel(StringTable.AssetName9(), StringTable.AssetFile9(), 0, false);
+				this.StringIds[10] = this.Assets.AddModel(StringTable.AssetName10(), StringTable.AssetFile10(), 0, false);
+				this.StringIds[11] = this.Assets.AddModel(StringTable.AssetName11(), StringTable.AssetFile11(), 0, false);
+				this.StringIds[37] = this.Assets.AddModel(StringTable.AssetName37(), StringTable.AssetFile37(), 0, true);
+				this.StringIds[38] = this.Assets.AddModel(StringTable.AssetName38(), StringTable.AssetFile38(), 0, false);
+				this.StringIds[39] = this.Assets.AddModel(StringTable.AssetName39(), StringTable.AssetFile39(), 0, false);
+				this.StringIds[40] = this.Assets.AddModel(StringTable.AssetName40(), StringTable.AssetFile40(), 0, false);
+				this.StringIds[50] = this.Assets.AddModel(StringTable.AssetName50(), StringTable.AssetFile50(), 0, true);
+				this.StringIds[12] = this.Assets.AddModel(StringTable.AssetName12(), StringTable.AssetFile12(), 0, true);
+				this.StringIds[13] = this.Assets.AddModel(StringTable.AssetName13(), StringTable.AssetFile13(), 0, true);
+				this.StringIds[14] = this.Assets.AddModel(StringTable.AssetName14(), StringTable.AssetFile14(), 0, true);
+				this.StringIds[15] = this.Assets.AddModel(StringTable.AssetName15(), StringTable.AssetFile15(), 0, true);
+				this.StringIds[16] = this.Assets.AddModel(StringTable.AssetName16(), StringTable.AssetFile16(), 0, true);
+				this.StringIds[17] = this.Assets.AddModel(StringTable.AssetName17(), StringTable.AssetFile17(), 0, true);
+				this.StringIds[18] = this.Assets.AddModel(StringTable.AssetName18(), StringTable.AssetFile18(), 0, true);
+				this.StringIds[19] = this.Assets.AddModel(StringTable.AssetName19(), StringTable.AssetFile19(), 0, true);
+				this.StringIds[20] = this.Assets.AddModel(StringTable.AssetName20(), StringTable.AssetFile20(), 0, true);
+				this.StringIds[21] = this.Assets.AddModel(StringTable.AssetName21(), StringTable.AssetFile21(), 0, true);
+				this.StringIds[41] = this.Assets.AddModel(StringTable.AssetName41(), StringTable.AssetFile41(), 0, true);
+				this.StringIds[42] = this.Assets.AddModel(StringTable.AssetName42(), StringTable.AssetFile42(), 0, true);
 				this.Durations.Add(this.StringIds[16], 645);
 				this.Durations.Add(this.StringIds[17], 645);
 				this.Durations.Add(this.StringIds[18], 976);
@@ -1022,15 +1022,15 @@ namespace Simulation2
 				soundEffect = SoundEffect.FromStream(TitleContainer.OpenStream(StringTable.ShotSoundPath()));
 				this.shotSound = soundEffect.CreateInstance();
 			}
-			this.StringIds[7] = this.Assets.Register(StringTable.AssetName7(), StringTable.AssetFile7(), 0, true);
+			this.StringIds[7] = this.Assets.AddModel(StringTable.AssetName7(), StringTable.AssetFile7(), 0, true);
 			this.Signals.SetProgress(1);
 			this.Tunnels.Clear();
 			Vector3[] anchors = this.LoadAnchorPoints(StringTable.GetString470());
 			this.ZoneBounds = GeometryUtil.CreateCubeBounds(anchors[0], 140f);
 			this.ZoneBounds.Max.Y += 660f;
-			this.StringIds[5] = this.Assets.Register(StringTable.AssetName5(), StringTable.AssetFile5(), 0, false);
-			this.StringIds[43] = this.Assets.Register(StringTable.AssetName43(), StringTable.AssetFile5(), 0, true);
-			this.Assets.RegisteredIds = this.StringIds;
+			this.StringIds[5] = this.Assets.AddModel(StringTable.AssetName5(), StringTable.AssetFile5(), 0, false);
+			this.StringIds[43] = this.Assets.AddModel(StringTable.AssetName43(), StringTable.AssetFile5(), 0, true);
+			this.Assets.ModelIndices = this.StringIds;
 			this.Particles = new SignDisplay(device, this.content, this.Host, this.Terrain, this.cameraRig, list);
 		}
 	}
