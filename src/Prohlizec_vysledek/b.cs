@@ -317,21 +317,21 @@ namespace Simulation2
 				if (maxRetries <= 0)
 				{
 					maxRetries = 10;
-					Particles.A();
+					Particles.RefreshVisible();
 				}
 				for (ushort sensorIndex = 0; sensorIndex < Sensors.Count; sensorIndex = (ushort)(sensorIndex + 1))
 				{
-					if (Sensors[(int)sensorIndex].b != 1)
+					if (Sensors[(int)sensorIndex].Released != 1)
 					{
 						continue;
 					}
-					if (Host.Clock.cas.Hour + 1 == Sensors[(int)sensorIndex].a && Host.Clock.cas.Minute == 59)
+					if (Host.Clock.cas.Hour + 1 == Sensors[(int)sensorIndex].Axes && Host.Clock.cas.Minute == 59)
 					{
 						if (Host.Clock.cas.Second == 45)
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									Aspects[(int)aspectIndex].Flags = 3;
 									Aspects[(int)aspectIndex].Slot = 1;
@@ -343,7 +343,7 @@ namespace Simulation2
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									Aspects[(int)aspectIndex].Flags = 2;
 									Aspects[(int)aspectIndex].Count = 0;
@@ -355,7 +355,7 @@ namespace Simulation2
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									string part = GetNamePart(Aspects[(int)aspectIndex].Size, Aspects[(int)aspectIndex].Checksum, Aspects[(int)aspectIndex].Count, true);
 									short value = 0;
@@ -386,7 +386,7 @@ namespace Simulation2
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size != Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size != Sensors[(int)sensorIndex].Buttons)
 								{
 									continue;
 								}
@@ -420,7 +420,7 @@ namespace Simulation2
 					}
 					else
 					{
-						if (Host.Clock.cas.Hour + 1 != Sensors[(int)sensorIndex].B || Host.Clock.cas.Minute != 59)
+						if (Host.Clock.cas.Hour + 1 != Sensors[(int)sensorIndex].Pressed || Host.Clock.cas.Minute != 59)
 						{
 							continue;
 						}
@@ -428,7 +428,7 @@ namespace Simulation2
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									Aspects[(int)aspectIndex].Slot = 1;
 									if (Aspects[(int)aspectIndex].Flags == 0 || Aspects[(int)aspectIndex].Flags == 3)
@@ -448,7 +448,7 @@ namespace Simulation2
 						{
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									Aspects[(int)aspectIndex].Flags = 2;
 									ApplyEntityState(Aspects[(int)aspectIndex].Version, 2, -1);
@@ -463,7 +463,7 @@ namespace Simulation2
 							}
 							for (ushort aspectIndex = 0; aspectIndex < Aspects.Count; aspectIndex = (ushort)(aspectIndex + 1))
 							{
-								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].A)
+								if (Aspects[(int)aspectIndex].Size == Sensors[(int)sensorIndex].Buttons)
 								{
 									Aspects[(int)aspectIndex].Slot = 2;
 									ApplyEntityState(Aspects[(int)aspectIndex].Version, 4, -1);
@@ -689,7 +689,7 @@ namespace Simulation2
 						if (body.Order <= 0)
 						{
 							body.Order = 4;
-							float distance = cameraRig.B(body.Offset);
+							float distance = cameraRig.NearestRoadDistance(body.Offset);
 							if (distance < body.Drag * 1.6f)
 							{
 								body.IsHidden = false;
@@ -755,11 +755,11 @@ namespace Simulation2
 								train.IsBlended = true;
 								if (Host.Clock.VratitDenVtydnu() == 0 || Host.Clock.VratitDenVtydnu() == 6)
 								{
-									train.cur = new int[1] { StringIds[41] };
+									train.BoneIndices = new int[1] { StringIds[41] };
 								}
 								else
 								{
-									train.cur = new int[2] { StringIds[41], StringIds[42] };
+									train.BoneIndices = new int[2] { StringIds[41], StringIds[42] };
 								}
 							}
 						}
@@ -779,7 +779,7 @@ namespace Simulation2
 							else if (GeometryUtil.SharedRandom.Next(0, 8) == 1)
 							{
 								train.IsBlended = true;
-								train.cur = new int[2] { StringIds[41], StringIds[42] };
+								train.BoneIndices = new int[2] { StringIds[41], StringIds[42] };
 							}
 							else
 							{
@@ -789,7 +789,7 @@ namespace Simulation2
 							{
 							case 0:
 								carCount = (ushort)GeometryUtil.SharedRandom.Next(4, 10);
-								train.cur = new int[carCount];
+								train.BoneIndices = new int[carCount];
 								{
 									for (ushort carIndex = 0; carIndex < carCount; carIndex = (ushort)(carIndex + 1))
 									{
@@ -797,16 +797,16 @@ namespace Simulation2
 										{
 											if (GeometryUtil.SharedRandom.Next(0, 2) == 1)
 											{
-												train.cur[0] = StringIds[16];
+												train.BoneIndices[0] = StringIds[16];
 											}
 											else
 											{
-												train.cur[0] = StringIds[17];
+												train.BoneIndices[0] = StringIds[17];
 											}
 										}
 										else
 										{
-											train.cur[(int)carIndex] = StringIds[18];
+											train.BoneIndices[(int)carIndex] = StringIds[18];
 										}
 									}
 									break;
@@ -817,11 +817,11 @@ namespace Simulation2
 									carCount = (ushort)GeometryUtil.SharedRandom.Next(6, 42);
 									leadCount = (ushort)((carCount <= 14) ? 1 : 2);
 									train.Weight /= 1.5f;
-									train.cur = new int[carCount];
+									train.BoneIndices = new int[carCount];
 									break;
 								}
 							case 2:
-								train.cur = new int[3]
+								train.BoneIndices = new int[3]
 								{
 									StringIds[21],
 									StringIds[21],
@@ -829,7 +829,7 @@ namespace Simulation2
 								};
 								break;
 							case 3:
-								train.cur = new int[2]
+								train.BoneIndices = new int[2]
 								{
 									(GeometryUtil.SharedRandom.Next(0, 2) != 1) ? StringIds[17] : StringIds[16],
 									(GeometryUtil.SharedRandom.Next(0, 2) != 1) ? StringIds[16] : StringIds[17]
@@ -839,26 +839,26 @@ namespace Simulation2
 						}
 						if (randomCars)
 						{
-							train.cur = new int[carCount];
+							train.BoneIndices = new int[carCount];
 							for (ushort carIndex = 0; carIndex < carCount; carIndex = (ushort)(carIndex + 1))
 							{
 								if (carIndex == 0)
 								{
-									train.cur[0] = StringIds[21];
+									train.BoneIndices[0] = StringIds[21];
 									continue;
 								}
 								if (leadCount == 2 && carIndex == 1)
 								{
-									train.cur[(int)carIndex] = StringIds[21];
+									train.BoneIndices[(int)carIndex] = StringIds[21];
 									continue;
 								}
 								if (GeometryUtil.SharedRandom.Next(0, 3) == 1)
 								{
-									train.cur[(int)carIndex] = StringIds[19];
+									train.BoneIndices[(int)carIndex] = StringIds[19];
 								}
 								else
 								{
-									train.cur[(int)carIndex] = StringIds[20];
+									train.BoneIndices[(int)carIndex] = StringIds[20];
 								}
 							}
 						}

@@ -675,7 +675,7 @@ namespace Simulation2
 								this.Assets.DrawModel(this.StringIds[50], sprite.LocalMatrix, false);
 								break;
 							}
-							if (!body.IsEnabled && body.Mode == 0 && !body.CanRotate && body.HasLamp)
+							if (!body.IsEnabled && body.Mode == 0 && !body.CanRotate && body.IsStatic)
 							{
 								if (body.MaskBits == 0)
 								{
@@ -724,16 +724,16 @@ namespace Simulation2
 					Microsoft.Xna.Framework.Vector3 position = train.Offset;
 					Microsoft.Xna.Framework.Matrix rotation = global::Microsoft.Xna.Framework.Matrix.CreateRotationY(MathHelper.ToRadians(train.Threshold));
 					Microsoft.Xna.Framework.Matrix translation = global::Microsoft.Xna.Framework.Matrix.CreateTranslation(position);
-					for (int l = 0; l < train.PartIds.Length; l += 1)
+					for (int l = 0; l < train.BoneIndices.Length; l += 1)
 					{
-						if (l == 0 && train.PartIds[0] == this.StringIds[21] && train.PartIds[1] == this.StringIds[21])
+						if (l == 0 && train.BoneIndices[0] == this.StringIds[21] && train.BoneIndices[1] == this.StringIds[21])
 						{
-							this.Assets.DrawModel(train.PartIds[l], global::Microsoft.Xna.Framework.Matrix.CreateRotationY(MathHelper.ToRadians(train.Threshold - 180f)) * translation, false);
+							this.Assets.DrawModel(train.BoneIndices[l], global::Microsoft.Xna.Framework.Matrix.CreateRotationY(MathHelper.ToRadians(train.Threshold - 180f)) * translation, false);
 						}
 						else
 						{
-							this.Assets.DrawModel(train.PartIds[l], rotation * translation, false);
-							position = GeometryUtil.MoveAlongHeading(position, train.Threshold - 180f, (float)this.Durations[train.PartIds[l]]);
+							this.Assets.DrawModel(train.BoneIndices[l], rotation * translation, false);
+							position = GeometryUtil.MoveAlongHeading(position, train.Threshold - 180f, (float)this.Durations[train.BoneIndices[l]]);
 							translation = global::Microsoft.Xna.Framework.Matrix.CreateTranslation(position);
 						}
 					}

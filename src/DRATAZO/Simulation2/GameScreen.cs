@@ -99,7 +99,7 @@ namespace Simulation2
         int spawnCount = 0;
         public int Difficulty = 0;
         bool ResetRequested = false;
-        ushort modeIndex = 0;
+        ushort doorHeading = 0;
         List<global::Scenery.MeshInstance> Signs = new List<global::Scenery.MeshInstance>();
         List<global::Scenery.SceneNode> Platforms = new List<global::Scenery.SceneNode>();
         List<ActorState> Stations = new List<ActorState>();

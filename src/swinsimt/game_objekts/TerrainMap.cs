@@ -397,6 +397,15 @@ namespace Scenery {
 			}
 		}
 
+		public void DrawEditorOverlay() {
+			if ( tiles != null ) {
+				for ( uint x = 0; x < tiles.Length; x++ ) {
+					if ( tiles[ x ].HasMesh && context.Camera.JeKolizeFrustum( tiles[ x ].Bounds, 0 ) ) DrawTileMesh( tiles[ x ].Vertices, tiles[ x ].Indices, tiles[ x ].TextureIndices, Matrix.Identity );
+				}
+			}
+			DrawFillerTiles();
+		}
+
 		public void SetWaterTextures( Texture2D first, Texture2D second ) {
 			waterTexture = first;
 			waterReflection = second;

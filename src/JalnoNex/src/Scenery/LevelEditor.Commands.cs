@@ -103,7 +103,7 @@ string[] fields=record.Split(new char[]{'/'});
 if(fields.Count()>1){
 Beacon beacon=new Beacon();beacon.Position=new Vector3((float)Convert.ToInt32(fields[0]),0,(float)Convert.ToInt32(fields[1]));
 beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.LinkId=-1;
-Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.AlignToGround(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
+Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.GetSlope(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
 if(!(fields.Count()<4))
 {
 if(fields[3]!=Resources.StringTable.Text48())
@@ -183,7 +183,7 @@ Block block=new Block();block.AnchorId=Convert.ToUInt16(fields[1]);
 block.ClusterId=Convert.ToInt16(fields[2]);
 block.Kind=Convert.ToUInt16(fields[3]);
 block.Position=new Vector3(Convert.ToSingle(fields[4]),0,Convert.ToSingle(fields[6]));
-block.Position.Y=cameraController.GetGroundHeight(block.Position,true);
+block.Position.Y=cameraController.GetHeightAt(block.Position,true);
 block.Heading=Convert.ToSingle(fields[5]);
 block.Rotation=new Vector3(Convert.ToSingle(fields[7]),Convert.ToSingle(fields[8]),0);
 block.Style=Convert.ToUInt16(fields[9]);
@@ -210,7 +210,7 @@ if(annotation.Kind==4)
 if(fields.Length==13)
 {
 annotation.Position=new Vector3((float)Convert.ToInt32(fields[10]),0,(float)Convert.ToInt32(fields[11]));
-annotation.Position.Y=cameraController.GetGroundHeight(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
+annotation.Position.Y=cameraController.GetHeightAt(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
 else
 annotation.Kind=0;
 }
@@ -740,7 +740,7 @@ if(annotation.Kind==4){currentSort=Option.Finished;
 this.AddTextEntry(Resources.StringTable.LookupString1649());
 }else
 if(annotation.Kind==5){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,2);
-annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetGroundHeight(selectedPosition,true);currentSort=Option.Idle;
+annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetHeightAt(selectedPosition,true);currentSort=Option.Idle;
 this.ProcessCommand(Resources.StringTable.LookupString1334());
 }
 if(annotation.Kind<4)

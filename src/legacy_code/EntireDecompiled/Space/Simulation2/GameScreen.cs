@@ -244,7 +244,7 @@ namespace Simulation2
 									body.GroupId = Convert.ToUInt16(parts[1]);
 									body.MaskBits = Convert.ToUInt16(parts[2]);
 									body.Flags = Convert.ToUInt16(parts[3]);
-									body.IsMovable = (parts[4] == StringTable.Text94());
+									body.IsStatic = (parts[4] == StringTable.Text94());
 									body.IsTrigger = (parts[5] == StringTable.Text94());
 									body.Priority = Convert.ToUInt16(parts[6]);
 									body.Material = Convert.ToUInt16(parts[7]);
@@ -254,7 +254,7 @@ namespace Simulation2
 									body.Mode = 0;
 									body.LayerMask = (ushort)(Convert.ToInt16(parts[9]) * 11.179f);
 									body.Offset = new Vector3((float)Convert.ToInt32(parts[10]), (float)Convert.ToInt32(parts[11]), (float)Convert.ToInt32(parts[12]));
-									body.Offset.Y += this.Terrain.GetHeight(body.Offset, true);
+									body.Offset.Y += this.Terrain.GetHeightAt(body.Offset, true);
 									body.Offset.Y += 5.9f;
 									body.Friction = Convert.ToSingle(parts[13]);
 									body.CanRotate = false;
@@ -277,7 +277,7 @@ namespace Simulation2
 									global::Scenery.SpriteInfo model = new global::Scenery.SpriteInfo();
 									model.Sheet = Convert.ToUInt16(parts[1]);
 									model.Position = new Vector3((float)Convert.ToInt32(parts[2]), (float)Convert.ToInt16(parts[3]), (float)Convert.ToInt32(parts[4]));
-									model.Position.Y += this.Terrain.GetHeight(model.Position, true);
+									model.Position.Y += this.Terrain.GetHeightAt(model.Position, true);
 									float rotation = Convert.ToSingle(parts[5]);
 									model.LocalMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(rotation)) * Matrix.CreateTranslation(model.Position);
 									if (parts[6] != StringTable.Text249())
@@ -285,7 +285,7 @@ namespace Simulation2
 										model.Path = StringTable.SwitchModelPathPrefix() + parts[6];
 										Vector3 leverPosition = new Vector3((float)Convert.ToInt32(parts[7]), (float)Convert.ToInt16(parts[8]), (float)Convert.ToInt32(parts[9]));
 										leverPosition.Y += 41f;
-										leverPosition.Y += this.Terrain.GetHeight(leverPosition, true);
+										leverPosition.Y += this.Terrain.GetHeightAt(leverPosition, true);
 										float leverRotation = Convert.ToSingle(parts[10]);
 										model.WorldMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(leverRotation)) * Matrix.CreateTranslation(leverPosition);
 									}
@@ -335,8 +335,8 @@ namespace Simulation2
 									stop.Gravity = new Vector3((float)Convert.ToInt32(array[7]), (float)Convert.ToInt16(array[11]), (float)Convert.ToInt32(array[8]));
 									stop.Spread = new Vector3((float)Convert.ToInt32(array[9]), (float)Convert.ToInt16(array[11]), (float)Convert.ToInt32(array[10]));
 									stop.Speed = Convert.ToInt16(array[11]);
-									stop.Gravity.Y += this.Terrain.GetHeight(stop.Gravity, true);
-									stop.Spread.Y += this.Terrain.GetHeight(stop.Spread, true);
+									stop.Gravity.Y += this.Terrain.GetHeightAt(stop.Gravity, true);
+									stop.Spread.Y += this.Terrain.GetHeightAt(stop.Spread, true);
 									stop.Fade = GeometryUtil.ComputeBearing(stop.Spread, stop.Gravity);
 									stop.IsActive = false;
 									if (array[12] != StringTable.Text404())
@@ -365,8 +365,8 @@ namespace Simulation2
 									station.Target = new Vector3((float)Convert.ToDouble(array[3]), 0f, (float)Convert.ToDouble(array[4]));
 									station.Destination = new Vector3((float)Convert.ToDouble(array[7]), 0f, (float)Convert.ToDouble(array[8]));
 									station.Facing = new Vector3((float)Convert.ToDouble(array[9]), 0f, (float)Convert.ToDouble(array[10]));
-									station.Destination.Y += this.Terrain.GetHeight(station.Destination, true);
-									station.Facing.Y += this.Terrain.GetHeight(station.Facing, true);
+									station.Destination.Y += this.Terrain.GetHeightAt(station.Destination, true);
+									station.Facing.Y += this.Terrain.GetHeightAt(station.Facing, true);
 									station.Health = Convert.ToUInt16(array[11]);
 									station.Animation = array[6];
 									station.Team = Convert.ToInt16(array[13]);
@@ -599,7 +599,7 @@ namespace Simulation2
 								else if (array[0] == StringTable.DecalTag())
 								{
 									Vector3 decalCenter = new Vector3((float)Convert.ToInt32(array[2]), 0f, (float)Convert.ToInt32(array[3]));
-									decalCenter.Y = this.Terrain.GetHeight(decalCenter, true);
+									decalCenter.Y = this.Terrain.GetHeightAt(decalCenter, true);
 									ColliderShape decal = new ColliderShape();
 									decal.Id = Convert.ToUInt16(array[1]);
 									decal.Bounds = new BoundingSphere(decalCenter, Convert.ToSingle(array[4]));
@@ -619,15 +619,15 @@ namespace Simulation2
 								else if (array[0] == StringTable.ShieldTag())
 								{
 									Vector3 shieldCenter = new Vector3(Convert.ToSingle(array[1]), 0f, Convert.ToSingle(array[2]));
-									shieldCenter.Y = this.Terrain.GetHeight(shieldCenter, true);
+									shieldCenter.Y = this.Terrain.GetHeightAt(shieldCenter, true);
 									shieldList.Add(new BoundingSphere(shieldCenter, Convert.ToSingle(array[3])));
 								}
 								else if (array[0] == StringTable.ZoneTag())
 								{
 									Vector3 zoneMin = new Vector3(Convert.ToSingle(array[1]), 0f, Convert.ToSingle(array[2]));
 									Vector3 zoneMax = new Vector3(Convert.ToSingle(array[3]), 0f, Convert.ToSingle(array[4]));
-									zoneMin.Y = this.Terrain.GetHeight(zoneMin, true);
-									zoneMax.Y = this.Terrain.GetHeight(zoneMax, true);
+									zoneMin.Y = this.Terrain.GetHeightAt(zoneMin, true);
+									zoneMax.Y = this.Terrain.GetHeightAt(zoneMax, true);
 									if (zoneMin.Y > zoneMax.Y)
 									{
 										float y = zoneMin.Y;
@@ -687,7 +687,7 @@ namespace Simulation2
 										limit.Offset = Convert.ToInt16(fields[2]);
 										limit.Kind = Convert.ToUInt16(fields[3]);
 										limit.Origin = new Vector3(Convert.ToSingle(fields[4]), Convert.ToSingle(fields[5]), Convert.ToSingle(fields[6]));
-										limit.Origin.Y += this.Terrain.GetHeight(limit.Origin, true);
+										limit.Origin.Y += this.Terrain.GetHeightAt(limit.Origin, true);
 										Vector3 angles = new Vector3(Convert.ToSingle(fields[7]), Convert.ToSingle(fields[8]), 0f);
 										limit.Mass = angles.Y;
 										limit.Count = Convert.ToUInt16(fields[9]);
@@ -791,7 +791,7 @@ namespace Simulation2
 											if (fields.Length == 13)
 											{
 												note.Bounds = new BoundingSphere(new Vector3((float)Convert.ToInt32(fields[10]), 0f, (float)Convert.ToInt32(fields[11])), Convert.ToSingle(fields[12]));
-												note.Bounds.Center.Y = this.Terrain.GetHeight(note.Bounds.Center, true);
+												note.Bounds.Center.Y = this.Terrain.GetHeightAt(note.Bounds.Center, true);
 											}
 											else
 											{
