@@ -29,7 +29,7 @@ namespace Simulation {
             CameraState2.dve = fileSize;
             CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Clock.cas.Hour, (float)fileSize);
             CameraState2.dwx = false;
-            transforms.A();
+            transforms.LoadTextures();
 
             Locomotive.A( 0 );
 

@@ -496,7 +496,7 @@ namespace Simulation
         {
             SoundCache[StringTable.LoopSoundKey()].Stop();
             isStarted = false; isStarting = false;
-            transforms.Clear();
+            transforms.ReleaseResources();
             stepCounter = 0;
             SoundCache[StringTable.AmbientSoundKey()].Stop();
             Indices = null; BoneTransforms = null; Models = null;
