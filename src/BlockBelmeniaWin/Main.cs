@@ -1083,7 +1083,7 @@ namespace Scenery
                         current.ControlA.Y += current.Orientation.X * (distance / 100f);
                         current.ControlB = GeometryUtil.MoveAlongHeading(linked.Position, linked.Orientation.Y - 180f, distance);
                         current.ControlB.Y -= linked.Orientation.X * (distance / 100f);
-                        current.Curve = gameTimer.BuildCurve(OffsetHeight(current.Position, current.Elevation, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Elevation, (ushort)0));
+                        current.Curve = gameTimer.MeasureCurveLength(OffsetHeight(current.Position, current.Elevation, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Elevation, (ushort)0));
                         anchors2[hq] = current;
                         RefreshNode(hq, false);
                     }
