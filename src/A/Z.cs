@@ -176,7 +176,7 @@ namespace Simulation2
                         else if (defaultStates[2] == 0) defaultStates[2] = 5;
                     }
                     else if (phase >= 9 && phase < 25) SetPhase(phase++);
-                    int zoneIndex = zones.FindIndex(SharedDelegates.Instance.IsUnassigned);
+                    int zoneIndex = zones.FindIndex(zone => zone.Index == -1 && zone.Parent == -1);
                     if (zoneIndex > -1)
                     {
                         float zoneDistance = Vector3.Distance(zones[zoneIndex].Origin, GetNodePosition(lanes[activeStateCode].Category, lanes[activeStateCode].Threshold));

@@ -102,11 +102,11 @@ namespace Simulation2
 								Vector3 endPosition = zone.Extent;
 								endPosition.Y += zone.Uv.Y;
 								Matrix endWorld = GeometryUtil.RotationXDegrees(holder.Entity.Range) * GeometryUtil.RotationZDegrees(-zone.Tangent.Z) * GeometryUtil.RotationYDegrees(zone.Tangent.Y) * Matrix.CreateTranslation(endPosition);
-								this.DrawLitModel(zone.EndModel, endWorld, holder.Entity.Index);
+								this.DrawLitModel(zone.Texture, endWorld, holder.Entity.Index);
 								endPosition = zone.Normal;
 								endPosition.Y += zone.Uv.Y;
 								endWorld = GeometryUtil.RotationXDegrees(holder.Entity.Range) * GeometryUtil.RotationZDegrees(-zone.Tangent.Z) * GeometryUtil.RotationYDegrees(zone.Tangent.Y) * Matrix.CreateTranslation(endPosition);
-								this.DrawLitModel(zone.EndModel, endWorld, holder.Entity.Index);
+								this.DrawLitModel(zone.Texture, endWorld, holder.Entity.Index);
 							}
 						}
 						for (ushort signIndex = 0; signIndex < this.bogies.Count; signIndex++)
@@ -748,9 +748,9 @@ namespace Simulation2
 			}
 			for (ushort platformIndex = 0; platformIndex < this.platforms.Count; platformIndex++)
 			{
-				if (this.platforms[platformIndex].ShowModel && this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].ModelBounds, 0))
+				if (this.platforms[platformIndex].CastsShadow && this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].LocalBounds, 0))
 				{
-					foreach (ModelMesh platformMesh in this.loadedModels[this.platforms[platformIndex].ModelKey].Model.Meshes)
+					foreach (ModelMesh platformMesh in this.loadedModels[this.platforms[platformIndex].Name].Model.Meshes)
 					{
 						foreach (BasicEffect platformEffect in platformMesh.Effects)
 						{
@@ -767,23 +767,23 @@ namespace Simulation2
 							platformEffect.Projection = this.context.Camera.MaticeProjection();
 							if (platformMesh.Name == StringTable.PlatformMovingMesh1() || platformMesh.Name == StringTable.PlatformMovingMesh2())
 							{
-								platformEffect.World = this.platforms[platformIndex].MovingTransform * this.loadedModels[this.platforms[platformIndex].ModelKey].bones[platformMesh.ParentBone.Index] * this.platforms[platformIndex].Transform;
+								platformEffect.World = this.platforms[platformIndex].LocalMatrix * this.loadedModels[this.platforms[platformIndex].Name].bones[platformMesh.ParentBone.Index] * this.platforms[platformIndex].ViewMatrix;
 							}
 							else
 							{
-								platformEffect.World = this.loadedModels[this.platforms[platformIndex].ModelKey].bones[platformMesh.ParentBone.Index] * this.platforms[platformIndex].Transform;
+								platformEffect.World = this.loadedModels[this.platforms[platformIndex].Name].bones[platformMesh.ParentBone.Index] * this.platforms[platformIndex].ViewMatrix;
 							}
 						}
 						platformMesh.Draw();
 					}
 				}
-				if (this.platforms[platformIndex].ShowDisplay)
+				if (this.platforms[platformIndex].IsCulled)
 				{
 					bool drawMesh = false;
-					if (this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].DisplayBounds, 1))
+					if (this.context.Camera.JeKolizeFrustum(this.platforms[platformIndex].WorldBounds, 1))
 					{
-						textureKey = StringTable.DisplayTexturePrefix() + this.platforms[platformIndex].DisplayType.ToString() + this.ChooseStatusLabel(this.platforms[platformIndex].ModelKey, this.platforms[platformIndex].IsOpen, this.platforms[platformIndex].Level, this.platforms[platformIndex].DisplayType);
-						foreach (ModelMesh displayMesh in this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].DisplayType.ToString()].Model.Meshes)
+						textureKey = StringTable.DisplayTexturePrefix() + this.platforms[platformIndex].Level.ToString() + this.ChooseStatusLabel(this.platforms[platformIndex].Name, this.platforms[platformIndex].IsVisible, this.platforms[platformIndex].Level, this.platforms[platformIndex].Level);
+						foreach (ModelMesh displayMesh in this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].Level.ToString()].Model.Meshes)
 						{
 							drawMesh = true;
 							foreach (BasicEffect displayEffect in displayMesh.Effects)
@@ -808,9 +808,9 @@ namespace Simulation2
 								}
 								displayEffect.View = this.context.Camera.MaticeView();
 								displayEffect.Projection = this.context.Camera.MaticeProjection();
-								displayEffect.World = this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].DisplayType.ToString()].bones[displayMesh.ParentBone.Index] * this.platforms[platformIndex].DisplayTransform;
+								displayEffect.World = this.loadedModels[StringTable.DisplayModelPrefix() + this.platforms[platformIndex].Level.ToString()].bones[displayMesh.ParentBone.Index] * this.platforms[platformIndex].WorldMatrix;
 							}
-							if (displayMesh.Name == StringTable.DisplayScreenMesh() && !this.platforms[platformIndex].ShowDisplay && this.platforms[platformIndex].DisplayType == 1)
+							if (displayMesh.Name == StringTable.DisplayScreenMesh() && !this.platforms[platformIndex].IsCulled && this.platforms[platformIndex].Level == 1)
 							{
 								drawMesh = false;
 							}

@@ -881,7 +881,7 @@ namespace Simulation2
 					timetable.Starts = line.Counts;
 					timetable.Ends = line.Widths;
 					timetable.Stops = line.Labels;
-					timetable.Routes = line.StartMinutes;
+					timetable.Routes = line.Options;
 					timetable.Interval = System.Linq.Enumerable.Sum(timetable.Ends);
 					timetable.Schedule = line.Category;
 					timetable.Weekdays = line.Rewards;

@@ -1112,7 +1112,7 @@ namespace Simulation2
                                         {
                                             EntityQueries.Tree light = this.lights[(int)lightIndex];
                                             lightMode = 0;
-                                            if (light.LightName == Resources.StringTable.LookupString3202())
+                                            if (light.ModelName == Resources.StringTable.LookupString3202())
                                             {
                                                 if (entityContext.Entity.IsActive && entityContext.Entity.Scale > 0f)
                                                 {
@@ -1132,7 +1132,7 @@ namespace Simulation2
                                             }
                                             else
                                             {
-                                                if (light.LightName == Resources.StringTable.LookupString3205())
+                                                if (light.ModelName == Resources.StringTable.LookupString3205())
                                                 {
                                                     if (entityContext.Entity.IsVisible && entityContext.Entity.Scale > 0f)
                                                     {
@@ -1152,7 +1152,7 @@ namespace Simulation2
                                                 }
                                                 else
                                                 {
-                                                    if (light.LightName == Resources.StringTable.LookupString3225())
+                                                    if (light.ModelName == Resources.StringTable.LookupString3225())
                                                     {
                                                         if (entityContext.Entity.Stage == 1 && entityContext.Entity.Health < -3f)
                                                         {
@@ -1182,7 +1182,7 @@ namespace Simulation2
                                                     }
                                                     else
                                                     {
-                                                        if (light.LightName == Resources.StringTable.LookupString3223() && this.bogies[(int)bogieIndex].IsActive)
+                                                        if (light.ModelName == Resources.StringTable.LookupString3223() && this.bogies[(int)bogieIndex].IsActive)
                                                         {
                                                             if (entityContext.Entity.Height > 0f)
                                                             {
@@ -1216,7 +1216,7 @@ namespace Simulation2
                                                         }
                                                         else
                                                         {
-                                                            if (light.LightName == Resources.StringTable.LookupString3218())
+                                                            if (light.ModelName == Resources.StringTable.LookupString3218())
                                                             {
                                                                 if (entityContext.Entity.Health < -3f && entityContext.Entity.Stage == 0)
                                                                 {
@@ -1236,7 +1236,7 @@ namespace Simulation2
                                                             }
                                                             else
                                                             {
-                                                                if (light.LightName == Resources.StringTable.LookupString3226())
+                                                                if (light.ModelName == Resources.StringTable.LookupString3226())
                                                                 {
                                                                     if (entityContext.Entity.Tier == 1 && entityContext.Entity.Stage == 1)
                                                                     {

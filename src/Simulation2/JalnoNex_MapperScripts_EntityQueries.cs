@@ -297,10 +297,10 @@ namespace Simulation2
                             {
                                 _vectorP = new Vector3(Convert.ToSingle(parsedLine[13]), Convert.ToInt32(parsedLine[14]), Convert.ToSingle(parsedLine[15]));
                                 _vectorP.Y += heightMap.GetHeightAt(_vectorP, true);
-                                _usek.fix = Matrix.CreateRotationY(MathHelper.ToRadians(Convert.ToSingle(parsedLine[16])));
-                                _usek.fix *= Matrix.CreateTranslation(_vectorP);
+                                _usek.WorldMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(Convert.ToSingle(parsedLine[16])));
+                                _usek.WorldMatrix *= Matrix.CreateTranslation(_vectorP);
                                 _usek.IsCulled = true;
-                                _usek.WorldBounds = Mesh3D.VytvoritBoundingSphere(loadedModels[StringTable.Zm() + _usek.Level].Model, _usek.fix);
+                                _usek.WorldBounds = Mesh3D.VytvoritBoundingSphere(loadedModels[StringTable.Zm() + _usek.Level].Model, _usek.WorldMatrix);
                             }
                             else _usek.IsCulled = false;
                         }
@@ -563,7 +563,7 @@ namespace Simulation2
             for (int i = 0; i < routeDefinitions.Length; i++)
             {
                 for (int i1 = 0; i1 < routeDefinitions[i].Waypoints.Length; i1++) routeDefinitions[i].Waypoints[i1] = indexMap.IndexOf(routeDefinitions[i].Waypoints[i1]);
-                routeDefinitions[i].arr = GetNodePosition(routeDefinitions[i].Waypoints[0], 0.0f);
+                routeDefinitions[i].PointA = GetNodePosition(routeDefinitions[i].Waypoints[0], 0.0f);
                 routeDefinitions[i].PointB = GetNodePosition(routeDefinitions[i].Waypoints[1], 0.0f);
                 routeDefinitions[i].PointC = GetNodePosition(routeDefinitions[i].Waypoints[routeDefinitions[i].Waypoints.Length - 2], 0.0f);
                 routeDefinitions[i].PointD = GetNodePosition(routeDefinitions[i].Waypoints[routeDefinitions[i].Waypoints.Length - 1], 0.0f);

@@ -398,7 +398,7 @@ namespace Simulation2
 						}
 					}
 				}
-				int[] values = this.clock.GetLineInfo(line, route).dee;
+				int[] values = this.clock.GetLineInfo(line, route).Counts;
 				bool flag5 = index < values.Length;
 				if (flag5)
 				{

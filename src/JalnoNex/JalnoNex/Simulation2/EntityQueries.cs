@@ -118,7 +118,7 @@ namespace Simulation2
 
                         zone.Radius = Convert.ToSingle(line_split[5]) * 39.36f; // convert metres to inches
 
-                        zone.AltMaterial = line_split[2] + link;
+                        zone.Texture = line_split[2] + link;
                         zone.Material = line_split[1] + link;
                         zone.Uv.X = Convert.ToSingle(line_split[4]) * 39.36f;
                         zone.Uv.Y = Convert.ToSingle(line_split[3]) * 39.36f;
@@ -347,7 +347,7 @@ namespace Simulation2
                             Tree tree = new Tree();
                             tree.Color = (uint)Convert.ToUInt16(line_split[0]) + (uint)file_index;
                             tree.Transform = Matrix.CreateTranslation(new Vector3(Convert.ToSingle(line_split[2]) * 39.36f, Convert.ToSingle(line_split[3]) * 39.36f, Convert.ToSingle(line_split[4]) * 39.36f));
-                            tree.Caption = line_split[1];
+                            tree.ModelName = line_split[1];
                             tree.Rotation = Convert.ToInt16(line_split[5]);
                             tree.Scale1 = 1f;
                             tree.Tag = group_id;

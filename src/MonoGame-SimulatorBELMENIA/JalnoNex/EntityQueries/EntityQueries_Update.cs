@@ -420,7 +420,7 @@ namespace Simulation2
                                  EntityQueries.OwnerEntityFilter filter = new EntityQueries.OwnerEntityFilter();
                                  filter.Box = box;
                                  bool dispatched = false;
-                                 Tuple<DateTime, string> next = this.FindNextDeparture(filter.Box.Entity.Owner, this.NormalizeCode(filter.Box.Entity.Name), default(DateTime));
+                                 Tuple<DateTime, string> next = this.FindNextDeparture(filter.Box.Entity.Owner, EntityQueries.NormalizeCode(filter.Box.Entity.Name), default(DateTime));
                                  filter.Key = next.Item2.Split(new char[] { '-' })[1];
                                  if (!filter.Box.Entity.IsDeleted)
                                  {
