@@ -13,9 +13,9 @@ namespace Simulation
         {
             if (!effectsOnly)
             {
-                if (!((Game2.Camera.typ == CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko)) || Game2.Camera.pohledSberace)
+                if (!((resources.Camera.typ == CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
                 {
-                    if (Game2.Camera.rezimZrcatka && edl)
+                    if (resources.Camera.rezimZrcatka && edl)
                     {
                         DrawModel(Transforms[0], StringTable.aGX());
                     }
@@ -30,9 +30,9 @@ namespace Simulation
                             ushort effectSlot = 5;
                             if (eee && i == (int)(Weights[1] / 2f))
                                 effectSlot = 6;
-                            effectSets[(int)effectSlot].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), BindPoses[(int)i]);
+                            effectSets[(int)effectSlot].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), BindPoses[(int)i]);
                         }
-                        if (Game2.Camera.rezimZrcatka && edl)
+                        if (resources.Camera.rezimZrcatka && edl)
                         {
                             DrawModel(Transforms[1], StringTable.aGY());
                         }
@@ -44,18 +44,18 @@ namespace Simulation
 
                     for (ushort partIndex = 0; partIndex < Effects.Length; partIndex++)
                     {
-                        if (Game2.Camera.indexAktivniKamery == 0 || Game2.Camera.indexAktivniKamery == 2)
-                            effectSets[(int)Effects[(int)partIndex].dqk].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
-                        if (Game2.Camera.indexAktivniKamery <= 1)
-                            effectSets[(int)Effects[(int)partIndex].dqk].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
+                        if (resources.Camera.indexAktivniKamery == 0 || resources.Camera.indexAktivniKamery == 2)
+                            effectSets[(int)Effects[(int)partIndex].dqk].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
+                        if (resources.Camera.indexAktivniKamery <= 1)
+                            effectSets[(int)Effects[(int)partIndex].dqk].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
                     }
                     inputHandler.A(Transforms, basePath, false);
-                    if (!Game2.Camera.rezimZrcatka)
+                    if (!resources.Camera.rezimZrcatka)
                     {
                         if (effectSets[2].a)
-                            effectSets[2].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), ProjectionBuffer * Transforms[0]);
+                            effectSets[2].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), ProjectionBuffer * Transforms[0]);
                         if (effectSets[3].a)
-                            effectSets[3].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), CameraMatrix * Transforms[0]);
+                            effectSets[3].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), CameraMatrix * Transforms[0]);
 
                         for (int nodeIndex = 0; nodeIndex < boneNodes.Count; nodeIndex++)
                         {
@@ -67,8 +67,8 @@ namespace Simulation
                                     foreach (BasicEffect basicEffect in modelMesh.Effects)
                                     {
                                         basicEffect.Texture = Textures[nodeIndex];
-                                        basicEffect.View = Game2.Camera.MaticeView();
-                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.View = resources.Camera.MaticeView();
+                                        basicEffect.Projection = resources.Camera.MaticeProjection();
                                         basicEffect.LightingEnabled = false;
                                         basicEffect.DirectionalLight0.Enabled = false;
                                         if (item.Group == 0)
@@ -86,8 +86,8 @@ namespace Simulation
                                     foreach (BasicEffect basicEffect in modelMesh.Effects)
                                     {
                                         basicEffect.Texture = DiffuseTextures[(int)egd];
-                                        basicEffect.View = Game2.Camera.MaticeView();
-                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.View = resources.Camera.MaticeView();
+                                        basicEffect.Projection = resources.Camera.MaticeProjection();
                                         basicEffect.LightingEnabled = false;
                                         basicEffect.DirectionalLight0.Enabled = false;
                                         if (item.Group == 0)
@@ -105,8 +105,8 @@ namespace Simulation
                                     foreach (BasicEffect basicEffect in modelMesh.Effects)
                                     {
                                         basicEffect.Texture = NormalTextures[(int)egd];
-                                        basicEffect.View = Game2.Camera.MaticeView();
-                                        basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                        basicEffect.View = resources.Camera.MaticeView();
+                                        basicEffect.Projection = resources.Camera.MaticeProjection();
                                         basicEffect.LightingEnabled = false;
                                         basicEffect.DirectionalLight0.Enabled = false;
                                         if (item.Group == 0)
@@ -119,9 +119,9 @@ namespace Simulation
                             }
                         }
 
-                        if (Game2.Camera.typ == CameraType.Kabina || (Game2.Camera.typ != CameraType.Kabina && !sceneData.axn))
+                        if (resources.Camera.typ == CameraType.Kabina || (resources.Camera.typ != CameraType.Kabina && !sceneData.axn))
                         {
-                            effectSets[8].A(Game2.Camera.MaticeView(), Game2.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
+                            effectSets[8].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
                         }
                     }
                 }
@@ -129,9 +129,9 @@ namespace Simulation
                 {
                     RenderHelpers.A(eil + StringTable.Text249() + eim, Level, ecj, ecp[1], Throttle, eci);
                 }
-                if (!Game2.Camera.rezimZrcatka)
+                if (!resources.Camera.rezimZrcatka)
                 {
-                    if (!sceneData.axn || (sceneData.axn && Game2.Camera.typ == CameraType.Kabina))
+                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == CameraType.Kabina))
                     {
                         for (int objectIndex = 0; objectIndex < sceneData.axe.Count; objectIndex++)
                         {
@@ -143,26 +143,26 @@ namespace Simulation
                                     sceneData.axe[objectIndex].avr = Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index], objectWorld);
                                 }
                             }
-                            sceneData.axe[objectIndex].awb = Game2.Camera.JeKolizeFrustum(sceneData.axe[objectIndex].avr);
+                            sceneData.axe[objectIndex].awb = resources.Camera.JeKolizeFrustum(sceneData.axe[objectIndex].avr);
                             foreach (ModelMesh modelMesh in ModelCache[sceneData.axe[objectIndex].avt].Meshes)
                             {
                                 foreach (BasicEffect basicEffect in modelMesh.Effects)
                                 {
-                                    basicEffect.FogEnabled = Game2.Light.jeMlha;
-                                    basicEffect.FogColor = Game2.Light.mlhaBarva;
+                                    basicEffect.FogEnabled = resources.Light.jeMlha;
+                                    basicEffect.FogColor = resources.Light.mlhaBarva;
                                     basicEffect.FogStart = 100f;
-                                    basicEffect.FogEnd = Game2.Light.mlhaKonec;
+                                    basicEffect.FogEnd = resources.Light.mlhaKonec;
                                     basicEffect.LightingEnabled = true;
                                     basicEffect.DirectionalLight0.Enabled = true;
-                                    basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
-                                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                    basicEffect.AmbientLightColor = Game2.Light.barvaV1;
-                                    basicEffect.View = Game2.Camera.MaticeView();
-                                    basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                    basicEffect.DirectionalLight0.Direction = resources.Light.smer;
+                                    basicEffect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                    basicEffect.AmbientLightColor = resources.Light.barvaV1;
+                                    basicEffect.View = resources.Camera.MaticeView();
+                                    basicEffect.Projection = resources.Camera.MaticeProjection();
                                     basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
                                     if (modelMesh.Name == sceneData.axe[objectIndex].B)
                                     {
-                                        if (Game2.Camera.typ == CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && Game2.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (resources.Camera.typ == CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
                                             basicEffect.Texture = sceneData.axe[objectIndex].A;
                                             basicEffect.LightingEnabled = false;
@@ -184,17 +184,17 @@ namespace Simulation
                         {
                             foreach (BasicEffect basicEffect in modelMesh.Effects)
                             {
-                                basicEffect.FogEnabled = Game2.Light.jeMlha;
-                                basicEffect.FogColor = Game2.Light.mlhaBarva;
+                                basicEffect.FogEnabled = resources.Light.jeMlha;
+                                basicEffect.FogColor = resources.Light.mlhaBarva;
                                 basicEffect.FogStart = 100f;
-                                basicEffect.FogEnd = Game2.Light.mlhaKonec;
+                                basicEffect.FogEnd = resources.Light.mlhaKonec;
                                 basicEffect.LightingEnabled = true;
                                 basicEffect.DirectionalLight0.Enabled = true;
-                                basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
-                                basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                basicEffect.AmbientLightColor = Game2.Light.barvaV1;
-                                basicEffect.View = Game2.Camera.MaticeView();
-                                basicEffect.Projection = Game2.Camera.MaticeProjection();
+                                basicEffect.DirectionalLight0.Direction = resources.Light.smer;
+                                basicEffect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                basicEffect.AmbientLightColor = resources.Light.barvaV1;
+                                basicEffect.View = resources.Camera.MaticeView();
+                                basicEffect.Projection = resources.Camera.MaticeProjection();
                                 basicEffect.World = BoneCache[sceneData.axf[propIndex].awc][modelMesh.ParentBone.Index] * sceneData.axf[propIndex].A * Transforms[0];
                             }
                             modelMesh.Draw();
@@ -210,7 +210,7 @@ namespace Simulation
                 if (!EffectList[stateIndex].IsVisible || EffectList[stateIndex].WasLit) continue;
                 Bounds.Center = EffectList[stateIndex].LastPosition;
                 Bounds.Center.Y += 36f;
-                if (Game2.Camera.JeKolizeFrustum(Bounds, 0))
+                if (resources.Camera.JeKolizeFrustum(Bounds, 0))
                 {
                     SimulationState state = EffectList[stateIndex];
                     foreach (ModelMesh modelMesh in ModelCache[StringTable.afc() + state.ColumnCount].Meshes)
@@ -232,17 +232,17 @@ namespace Simulation
 
                         foreach (BasicEffect basicEffect in modelMesh.Effects)
                         {
-                            basicEffect.FogEnabled = Game2.Light.jeMlha;
-                            basicEffect.FogColor = Game2.Light.mlhaBarva;
+                            basicEffect.FogEnabled = resources.Light.jeMlha;
+                            basicEffect.FogColor = resources.Light.mlhaBarva;
                             basicEffect.FogStart = 100f;
-                            basicEffect.FogEnd = Game2.Light.mlhaKonec;
+                            basicEffect.FogEnd = resources.Light.mlhaKonec;
                             basicEffect.LightingEnabled = true;
                             basicEffect.DirectionalLight0.Enabled = true;
-                            basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
-                            basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                            basicEffect.AmbientLightColor = Game2.Light.barvaV1;
-                            basicEffect.View = Game2.Camera.MaticeView();
-                            basicEffect.Projection = Game2.Camera.MaticeProjection();
+                            basicEffect.DirectionalLight0.Direction = resources.Light.smer;
+                            basicEffect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                            basicEffect.AmbientLightColor = resources.Light.barvaV1;
+                            basicEffect.View = resources.Camera.MaticeView();
+                            basicEffect.Projection = resources.Camera.MaticeProjection();
                             basicEffect.Texture = SpecularTextures[state.RowCount];
                             basicEffect.World = partMatrix * BoneCache[StringTable.afc() + state.ColumnCount][modelMesh.ParentBone.Index] * Matrix.CreateTranslation(state.LastPosition) * lift;
                         }
@@ -443,7 +443,7 @@ namespace Simulation
             inputHandler.A(Transforms, basePath, true);
             DrawVehicleModels();
             sceneData.A(Transforms[0], 1f);
-            effectSets[8].A(Game2.Camera.PohledKabina.maticeView, Game2.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-Game2.Camera.poziceRidice));
+            effectSets[8].A(resources.Camera.PohledKabina.maticeView, resources.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-resources.Camera.poziceRidice));
         }
 
         public void Configure(int index, float value, bool flag = false)
@@ -456,17 +456,17 @@ namespace Simulation
             {
                 foreach (BasicEffect basicEffect in modelMesh.Effects)
                 {
-                    basicEffect.FogEnabled = Game2.Light.jeMlha;
-                    basicEffect.FogColor = Game2.Light.mlhaBarva;
+                    basicEffect.FogEnabled = resources.Light.jeMlha;
+                    basicEffect.FogColor = resources.Light.mlhaBarva;
                     basicEffect.FogStart = 100f;
-                    basicEffect.FogEnd = Game2.Light.mlhaKonec;
+                    basicEffect.FogEnd = resources.Light.mlhaKonec;
                     basicEffect.LightingEnabled = true;
                     basicEffect.DirectionalLight0.Enabled = true;
-                    basicEffect.DirectionalLight0.Direction = Game2.Light.smer;
-                    basicEffect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                    basicEffect.AmbientLightColor = Game2.Light.barvaV1;
-                    basicEffect.View = Game2.Camera.MaticeView();
-                    basicEffect.Projection = Game2.Camera.MaticeProjection();
+                    basicEffect.DirectionalLight0.Direction = resources.Light.smer;
+                    basicEffect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                    basicEffect.AmbientLightColor = resources.Light.barvaV1;
+                    basicEffect.View = resources.Camera.MaticeView();
+                    basicEffect.Projection = resources.Camera.MaticeProjection();
                     basicEffect.World = BoneCache[modelKey][modelMesh.ParentBone.Index] * world;
                 }
                 modelMesh.Draw();

@@ -26,9 +26,9 @@ namespace Simulation {
 
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
-            CameraState2.dve = fileSize;
-            CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Clock.cas.Hour, (float)fileSize);
-            CameraState2.dwx = false;
+            hud.dve = fileSize;
+            hud.dvv = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
+            hud.dwx = false;
             transforms.A();
 
             Locomotive.A( 0 );
@@ -112,7 +112,7 @@ namespace Simulation {
                     case 68963164U:
                         if (!(string0 == StringTable.aGT())) { break; }
                         IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
-                        CameraState2.dwj = IsPaused2;
+                        hud.dwj = IsPaused2;
                         break;
                     case 126493673U:
                         if (!(string0 == StringTable.Uo())) { break; }
@@ -141,7 +141,7 @@ namespace Simulation {
                     case 740338321U:
                         if (!(string0 == StringTable.aGu())) { break; }
                         eeg = (variables[1] == StringTable.Text94() ? true : false);
-                        CameraState2.dwz = eeg;
+                        hud.dwz = eeg;
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }
@@ -170,7 +170,7 @@ namespace Simulation {
                     case 2112188875U:
                         if (!(string0 == StringTable.aGt())) { break; }
                         ejj = Convert.ToInt16(variables[1]);
-                        CameraState2.dwa = ejj;
+                        hud.dwa = ejj;
                         break;
                     case 2321964895U:
                         if (!(string0 == StringTable.Text143())) { break; }
@@ -190,7 +190,7 @@ namespace Simulation {
                         break;
                     case 3586403607U:
                         if (!(string0 == StringTable.aGU())) { break; }
-                        CameraState2.a(variables[1]);
+                        hud.a(variables[1]);
                         break;
                     case 3862992595U:
                         if (!(string0 == StringTable.Ul())) { break; }
@@ -568,7 +568,7 @@ namespace Simulation {
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
                     var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
-                    if (entryName != StringTable.Text48()) CameraState2.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
@@ -591,10 +591,10 @@ namespace Simulation {
                 inputHandler = new Signal2(resources, Content, reader, basePath, s);
             }
             if (aJ > 0f) {
-                CameraState2.dxa = true;
+                hud.dxa = true;
                 SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
             }
-            else CameraState2.dxa = false;
+            else hud.dxa = false;
 
             string string2;
             if (iniDataSecUser != StringTable.Text48()) {
@@ -785,7 +785,7 @@ namespace Simulation {
             Textures = new Texture2D[boneNodes.Count()];
             host.SetProgress(3);
 
-            CameraState2.dxc = eja;
+            hud.dxc = eja;
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
             eay = SoundEffect.FromStream(SoundStream);
@@ -827,9 +827,9 @@ namespace Simulation {
             host.SetProgress(1);
             UpdateSteeringRotation();
             host.SetProgress(1);
-            Game2.Camera.maxPosunVenkovniKamery = ejb[0];
+            resources.Camera.maxPosunVenkovniKamery = ejb[0];
 
-            CameraState2.dvd = new ushort[ProjectileList.Count()];
+            hud.dvd = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );
             ScreenSize = host.GetResolution() / 2f;
             ScreenSize.X /= 40;

@@ -56,38 +56,38 @@ namespace Simulation
                 {
                     CueState cue = ActorList[stop];
                     float dayFactor = 1f;
-                    if ( Game2.Clock.VratitDenVtydnu() == 6 || Game2.Clock.cas.Hour < 19 )
+                    if ( resources.Clock.VratitDenVtydnu() == 6 || resources.Clock.cas.Hour < 19 )
                         {
                             dayFactor -= 0.6f;
                         }
-                    else if ( Game2.Clock.VratitDenVtydnu() == 0 )
+                    else if ( resources.Clock.VratitDenVtydnu() == 0 )
                         {
                             dayFactor -= 0.8f;
                         };
-                    if ( Game2.Clock.VratitDenVtydnu() == 5 || Game2.Clock.VratitDenVtydnu() == 6 )
+                    if ( resources.Clock.VratitDenVtydnu() == 5 || resources.Clock.VratitDenVtydnu() == 6 )
                         {
-                            if ( Game2.Clock.cas.Hour == 19 )
+                            if ( resources.Clock.cas.Hour == 19 )
                                 {
                                     dayFactor += 0.3f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 20 )
+                            else if ( resources.Clock.cas.Hour == 20 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 21 )
+                            else if ( resources.Clock.cas.Hour == 21 )
                                 {
                                     dayFactor += 0.6f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 22 )
+                            else if ( resources.Clock.cas.Hour == 22 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 23 )
+                            else if ( resources.Clock.cas.Hour == 23 )
                                 {
                                     dayFactor += 0.2f;
                                 };
                         }
-                    int halfHour = Game2.Clock.cas.Hour*2 + (Game2.Clock.cas.Minute > 29 ? 1 : 0);
+                    int halfHour = resources.Clock.cas.Hour*2 + (resources.Clock.cas.Minute > 29 ? 1 : 0);
                     double positionFactor = (100-100/stopCount*(stop+1))/100d;
                     int rating = RenderHelpers.GetStopRating ( cue.Count, 0 );
                     int count = Convert.ToInt16 ( Rng.Next ( 0, 40-rating )*positionFactor*Curve[halfHour]*dayFactor );
@@ -223,7 +223,7 @@ namespace Simulation
                                                         {
                                                             if ( !capacityMessageShown)
                                                                 {
-                                                                    CameraState2.ShowMessage ( 2, 6, Game2.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
+                                                                    hud.ShowMessage ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
                                                                     capacityMessageShown = true;
                                                                 };
                                                         };
@@ -527,10 +527,10 @@ namespace Simulation
         {
             if ( !hidden )
                 {
-                    float angle = GeometryUtil.WrapAngleDifference ( Game2.Camera.RotaceKamery(), vehicleRotation.Y, false );
+                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
-                            if ( Game2.Camera.typ != CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                            if ( resources.Camera.typ != CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                 {
                                     for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                         {
@@ -540,17 +540,17 @@ namespace Simulation
                                                 {
                                                     foreach ( BasicEffect effect in mesh.Effects )
                                                         {
-                                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                                            effect.FogEnabled = resources.Light.jeMlha;
+                                                            effect.FogColor = resources.Light.mlhaBarva;
                                                             effect.FogStart = 100f;
-                                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                                            effect.FogEnd = resources.Light.mlhaKonec;
                                                             effect.LightingEnabled = true;
                                                             effect.DirectionalLight0.Enabled = true;
-                                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                            effect.View = Game2.Camera.MaticeView();
-                                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                                            effect.View = resources.Camera.MaticeView();
+                                                            effect.Projection = resources.Camera.MaticeProjection();
                                                             if ( Indices[(int)index] == 0 )
                                                                 {
                                                                     effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(Game2.Camera.typ == CameraType.Kabina && (sceneData.CabinHidden || Game2.Camera.typ != CameraType.Kabina) && !Game2.Camera.pohledPraveZrcatko) || Game2.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )
@@ -576,17 +576,17 @@ namespace Simulation
                                         {
                                             foreach ( BasicEffect effect in driverMesh.Effects )
                                                 {
-                                                    effect.FogEnabled = Game2.Light.jeMlha;
-                                                    effect.FogColor = Game2.Light.mlhaBarva;
+                                                    effect.FogEnabled = resources.Light.jeMlha;
+                                                    effect.FogColor = resources.Light.mlhaBarva;
                                                     effect.FogStart = 100f;
-                                                    effect.FogEnd = Game2.Light.mlhaKonec;
+                                                    effect.FogEnd = resources.Light.mlhaKonec;
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                    effect.View = Game2.Camera.MaticeView();
-                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                    effect.View = resources.Camera.MaticeView();
+                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                     effect.World = driverBones[driverMesh.ParentBone.Index]*Transforms[0]*Matrix.CreateTranslation ( new Vector3 ( 0f, -driverOffset.Y+1.12f, 0f ) );
                                                 };
                                             driverMesh.Draw();
@@ -594,7 +594,7 @@ namespace Simulation
                                 };
                             if ( angle < 0f || angle >= 167f )
                                 {
-                                    if ( Game2.Camera.typ != CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                                    if ( resources.Camera.typ != CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                         {
                                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                                 {
@@ -604,17 +604,17 @@ namespace Simulation
                                                         {
                                                             foreach ( BasicEffect effect in mesh.Effects )
                                                                 {
-                                                                    effect.FogEnabled = Game2.Light.jeMlha;
-                                                                    effect.FogColor = Game2.Light.mlhaBarva;
+                                                                    effect.FogEnabled = resources.Light.jeMlha;
+                                                                    effect.FogColor = resources.Light.mlhaBarva;
                                                                     effect.FogStart = 100f;
-                                                                    effect.FogEnd = Game2.Light.mlhaKonec;
+                                                                    effect.FogEnd = resources.Light.mlhaKonec;
                                                                     effect.LightingEnabled = true;
                                                                     effect.DirectionalLight0.Enabled = true;
-                                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                                    effect.View = Game2.Camera.MaticeView();
-                                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                                    effect.View = resources.Camera.MaticeView();
+                                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                                     if ( Indices[(int)index] == 0 )
                                                                         {
                                                                             effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -635,7 +635,7 @@ namespace Simulation
                                     if ( isArticulated ) RenderHelpers.DrawModel ( overlayRear, Transforms[1], overlayParam, 1f );
                                 };
                         };
-                    if ( Game2.Camera.typ == CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                    if ( resources.Camera.typ == CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                         {
                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                 {
@@ -647,11 +647,11 @@ namespace Simulation
                                                 {
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                    effect.View = Game2.Camera.MaticeView();
-                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                    effect.View = resources.Camera.MaticeView();
+                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                     if ( Indices[(int)index] == 0 )
                                                         {
                                                             effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -684,17 +684,17 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                            effect.FogEnabled = resources.Light.jeMlha;
+                                            effect.FogColor = resources.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                            effect.FogEnd = resources.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                            effect.View = Game2.Camera.MaticeView();
-                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                            effect.View = resources.Camera.MaticeView();
+                                            effect.Projection = resources.Camera.MaticeProjection();
                                             effect.World = rotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].MainSlide )*Matrix.CreateTranslation ( ProjectileList[i].MainStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];
                                         };
                                     mesh.Draw();
@@ -711,17 +711,17 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                            effect.FogEnabled = resources.Light.jeMlha;
+                                            effect.FogColor = resources.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                            effect.FogEnd = resources.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                            effect.View = Game2.Camera.MaticeView();
-                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                            effect.View = resources.Camera.MaticeView();
+                                            effect.Projection = resources.Camera.MaticeProjection();
                                             effect.World = secondaryRotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].SecondarySlide )*Matrix.CreateTranslation ( ProjectileList[i].SecondaryStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];
                                         };
                                     mesh.Draw();
@@ -802,7 +802,7 @@ namespace Simulation
                             total += entry.Kind; text += entry.Group;
                         };
                 };
-            CameraState2.SummaryText = text+StringTable.Text342()+total;
+            hud.SummaryText = text+StringTable.Text342()+total;
         }
 
         // Metoda

@@ -228,7 +228,7 @@ namespace Simulation
             else return slotIndices[1];
         }
 
-        public string GetSessionKey()
+        public string GetLabel()
         {
             return StringTable.Text48();
         }

@@ -35,9 +35,9 @@ namespace Simulation {
 					sceneData.PressureGauge = -20f;
 					sceneData.FuelGauge = -10f;
 				}
-				CameraState2.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
-				CameraState2.SetGaugeText(Math.Round(cabin.meterReading,1).ToString(), 2008);
-				CameraState2.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
+				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
+				hud.SetGaugeText(Math.Round(cabin.meterReading,1).ToString(), 2008);
+				hud.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
 				if (displaysInitialized == false) {
 					Clear();
 					displaysInitialized = true;
@@ -98,7 +98,7 @@ namespace Simulation {
 							fine = 2500;
 						else
 							fine = 10000;
-						CameraState2.ShowMessage(2, 20, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
+						hud.ShowMessage(2, 20, string.Format(resources.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
 						lapCount -= fine;
 					}
 					break;
@@ -107,7 +107,7 @@ namespace Simulation {
 			}
 			if (deliveryPending)
 				if (scene.GetSignalValue(deliverySignal) == 9) {
-					CameraState2.ShowMessage(0, 8, Game2.GameWorld.Translate(StringTable.LookupString3458()));
+					hud.ShowMessage(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
 					energy = 100f;
 					deliveryPending = false;
 				}
@@ -115,14 +115,14 @@ namespace Simulation {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					bool changed = false;
 					if (MouseInput.LeftButton == ButtonState.Pressed && mouse.LeftButton == ButtonState.Released) {
-						var origin = CameraState2.PanelPosition;
-						origin.X += (69f * CameraState2.UiScale);
-						origin.Y += (378f * CameraState2.UiScale);
-						var width = 475f * CameraState2.UiScale;
-						var height = 20f * CameraState2.UiScale;
+						var origin = hud.PanelPosition;
+						origin.X += (69f * hud.UiScale);
+						origin.Y += (378f * hud.UiScale);
+						var width = 475f * hud.UiScale;
+						var height = 20f * hud.UiScale;
 						for (int i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
-							var offset = 20f * CameraState2.UiScale * entry.Group;
+							var offset = 20f * hud.UiScale * entry.Group;
 							if (origin.X < mouse.X && origin.X + width > mouse.X && origin.Y + offset < mouse.Y && origin.Y + offset + height > mouse.Y) {
 								entry.IsHidden = !entry.IsHidden;
 								reportEntries[i] = entry;
@@ -139,7 +139,7 @@ namespace Simulation {
 				}
 				else if (isReportReady && liftOffset.Y >= 47f && reportText == StringTable.Text48()) {
 					BuildReport();
-					CameraState2.ShowReport(reportText);
+					hud.ShowReport(reportText);
 				}
 				else if (!isReportReady && liftOffset.Y > 0f) {
 					scene.ControlSound(liftOffset.Y);
@@ -154,7 +154,7 @@ namespace Simulation {
 				isVisible2 = !isVisible2;
 				if (isVisible2) {
 					tutorialStep = -1;
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3459()));
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3459()));
 				}
 			}
 			if (isVisible2) {
@@ -180,117 +180,117 @@ namespace Simulation {
 					handbrakeOn = true;
 				}
 				else if (tutorialStep == 0) {
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3460()));
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3461()));
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3460()));
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3461()));
 					tutorialStep = 1;
 				}
 				else if (tutorialStep == 1 && cabin.isRunning == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3462()));
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3463()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3462()));
+					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3463()));
 					tutorialStep = 2;
 				}
 				else if (tutorialStep == 2 && ignitionStage == 1) {
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3464()));
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3465()));
+					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3464()));
+					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3465()));
 					tutorialStep = 3;
 				}
 				else if (tutorialStep == 3 && engineRunning) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3466()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3466()));
 					tutorialStep = 4;
 				}
 				else if (tutorialStep == 4 && direction == 1) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3467()));
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3468()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3467()));
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
 				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3469()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
 				}
 				else if (tutorialStep == 6 && rightActive) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3470()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3470()));
 					tutorialStep = 7;
 				}
 				else if (tutorialStep == 7 && leftActive) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3471()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3471()));
 					tutorialStep = 8;
 				}
 				else if (tutorialStep == 8 && leftActive == false && rightActive == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3472()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3472()));
 					tutorialStep = 9;
 				}
 				else if (tutorialStep == 9 && handbrakeOn == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3473()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3473()));
 					tutorialStep = 10;
 				}
 				else if (tutorialStep == 10 && absSpeed > 5f) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3474()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3474()));
 					tutorialStep = 11;
 				}
 				else if (tutorialStep == 11 && absSpeed == 0f) {
-					CameraState2.ClearMessages();
+					hud.ClearMessages();
 					if (hasStopBrake) {
 						tutorialStep = 12;
-						CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3475()));
+						hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3475()));
 					}
 					else {
 						tutorialStep = 13;
-						CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
+						hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					}
 				}
 				else if (tutorialStep == 12 & stopBrakeOn) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					tutorialStep = 13;
 				}
 				else if (tutorialStep == 13 && tutorialGoalReached) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3477()));
+					hud.ClearMessages();
+					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3477()));
 					tutorialStep = 0;
 					isVisible2 = false;
 				}
 			}
 			if (second != Lives) {
-				CameraState2.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, CameraState2.Temperature, CameraState2.TargetTemperature, openDoorCount);
-				if (heaterOn && CameraState2.Temperature > 19.5f) {
+				hud.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.Temperature, hud.TargetTemperature, openDoorCount);
+				if (heaterOn && hud.Temperature > 19.5f) {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
-						CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3478()), 20));
+						hud.ShowMessage(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3478()), 20));
 						heaterNoticeShown = true;
 					}
 				}
-				else if (heaterHolding && CameraState2.Temperature < 16.5f) {
+				else if (heaterHolding && hud.Temperature < 16.5f) {
 					heaterHolding = false;
 					heaterOn = true;
 				}
 				if (coldWarningDelay == 0) {
 					if (passengerCount > 3)
-						if (CameraState2.Temperature < 10f) {
+						if (hud.Temperature < 10f) {
 							if (heaterOn)
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3479()));
+								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
 							else
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3480()));
+								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3480()));
 							coldWarningDelay = 200;
 						}
 				}
 				else coldWarningDelay--;
 				if (lineName != StringTable.Text404() && resources.IsDirty == false) {
 					var cue = ActorList[currentStop];
-					delaySeconds = Game2.Clock.VratitRozdilSekund(cue.Timestamp);
+					delaySeconds = resources.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
-					CameraState2.StatusText = scene.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
+					hud.StatusText = scene.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
 					cabin.UpdateSpeed(delayText, delaySeconds, absSpeed);
-					CameraState2.PassengerCount = passengerCount;
+					hud.PassengerCount = passengerCount;
 				}
 			}
 			if (indicatorCooldown > 0f) indicatorCooldown -= 2f * deltaTime;
@@ -352,18 +352,18 @@ namespace Simulation {
 					switch (host.ControlMode) {
 						case 0:
 							cabin.hideOverlay = false;
-							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3481()));
+							hud.CursorHidden = false;
+							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
 							cabin.hideOverlay = false;
-							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3482()));
+							hud.CursorHidden = false;
+							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
 							cabin.hideOverlay = true;
-							CameraState2.CursorHidden = true;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3483()));
+							hud.CursorHidden = true;
+							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
 					ScreenOffset = Vector2.Zero;
@@ -373,7 +373,7 @@ namespace Simulation {
 					brakeInput = 0f;
 				}
 				if (host.ControlMode >= 2) {
-					if (!(mouse.RightButton != ButtonState.Pressed && Game2.Camera.typ != CameraType.NasazovaniSberacu) || (cabin.isRunning && !cabin.isLowered)) {
+					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != CameraType.NasazovaniSberacu) || (cabin.isRunning && !cabin.isLowered)) {
 						mouseThrottle = 0f;
 						throttleInput = 0f;
 						brakeInput = 0f;
@@ -381,14 +381,14 @@ namespace Simulation {
 						if (steering > 0.2f || steering < -0.2f) steering -= steering * 2f * deltaTime;
 						else steering = 0f;
 						cabin.hideOverlay = false;
-						CameraState2.CursorHidden = false;
+						hud.CursorHidden = false;
 					}
 					else {
 						if (keyboard.IsKeyDown(Keys.F9) && KeyboardInput.IsKeyUp(Keys.F9))
-							CameraState2.ShowGuides = !CameraState2.ShowGuides;
+							hud.ShowGuides = !hud.ShowGuides;
 						if (ScreenOffset == Vector2.Zero) {
 							cabin.hideOverlay = true;
-							CameraState2.CursorHidden = true;
+							hud.CursorHidden = true;
 							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
 						}
@@ -453,7 +453,7 @@ namespace Simulation {
 			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
 			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
-			if (Game2.Camera.typ == CameraType.Kabina) {
+			if (resources.Camera.typ == CameraType.Kabina) {
 				if (sceneData.FanRunning) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
@@ -612,8 +612,8 @@ namespace Simulation {
 						}
 					}
 				}
-				if (absSpeed == 0) Game2.Camera.NastavitVraceniKameryDoDefaultu(true);
-				else if (absSpeed > 20) Game2.Camera.NastavitVraceniKameryDoDefaultu(false);
+				if (absSpeed == 0) resources.Camera.NastavitVraceniKameryDoDefaultu(true);
+				else if (absSpeed > 20) resources.Camera.NastavitVraceniKameryDoDefaultu(false);
 				if (kneelAngle != 0f) {
 					if (keyboard.IsKeyDown(Keys.K) && KeyboardInput.IsKeyUp(Keys.K) && absSpeed < 10) {
 						sceneData.SetState(StateKind.State11, 1);
@@ -726,12 +726,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[30] < lapCount)
 								refuelAmount += 1f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -740,16 +740,16 @@ namespace Simulation {
 							if (refuelAmount * Scores[4] < lapCount)
 								refuelAmount += 2f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
-					CameraState2.RefuelAmount = refuelAmount;
+					hud.RefuelAmount = refuelAmount;
 				}
 				else {
 					if (refuelAmount > 0) {
@@ -757,13 +757,13 @@ namespace Simulation {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[30], 0);
 							scrollY += refuelAmount;
 							refuelAmount = 0f;
-							CameraState2.RefuelAmount = 0f;
+							hud.RefuelAmount = 0f;
 						}
 						else {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[4], 0);
 							scrollX += refuelAmount;
 							refuelAmount = 0f;
-							CameraState2.RefuelAmount = 0f;
+							hud.RefuelAmount = 0f;
 						}
 					}
 				}
@@ -773,45 +773,45 @@ namespace Simulation {
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3492()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
 						else
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3493()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
 					}
 					else if (promptKind == 2)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3494()), Game2.GameWorld.Translate(StringTable.LookupString3495()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
 					else if (promptKind == 3)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3496()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 4)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3498()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 5)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3499()), Game2.GameWorld.Translate(StringTable.LookupString3500()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
 					else if (promptKind == 6) {
 						if (isElectric)
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3502()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
 						else
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3503()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
 					}
 					else if (promptKind == 999)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3504()), Game2.GameWorld.Translate(StringTable.LookupString3505()), 4);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
 					else if (promptKind == 998)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString2527()), Game2.GameWorld.Translate(StringTable.LookupString3506()), 4);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
 				}
-				else CameraState2.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+				else hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 			}
 			if (keyboard.IsKeyUp(Keys.Back) && KeyboardInput.IsKeyDown(Keys.Back)) {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					reportEntries.Clear();
 					isReportReady = false;
 					reportText = StringTable.Text48();
-					CameraState2.HideReport();
-					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3507()));
+					hud.HideReport();
+					hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
-				else if (CameraState2.MessageCount > 1) {
+				else if (hud.MessageCount > 1) {
 					sceneData.SetState(StateKind.State8, 1);
 					SoundCache[StringTable.LookupString3400()].Play();
-					CameraState2.DismissMessage(true, -1);
+					hud.DismissMessage(true, -1);
 				}
 				promptKind = 0;
 			}
@@ -823,10 +823,10 @@ namespace Simulation {
 						if (entry.IsHidden) total += entry.Kind;
 					}
 					if (lapCount - total < 100) {
-						CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3508()));
+						hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3508()));
 					}
 					else {
-						CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3509()));
+						hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3509()));
 						lapCount -= total;
 						for (ushort i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
@@ -867,7 +867,7 @@ namespace Simulation {
 						reportEntries.Clear();
 						isReportReady = false;
 						reportText = StringTable.Text48();
-						CameraState2.HideReport();
+						hud.HideReport();
 					}
 				}
 				else if (promptKind > 0 && promptKind < 900) {
@@ -877,16 +877,16 @@ namespace Simulation {
 						if (!cabin.isLowered)
 							cabin.isRunning = false;
 						scene.AdvanceBlock();
-						CameraState2.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+						hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
-								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3512()));
+								hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3512()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3513()));
+								hud.ShowMessage(1, 10, resources.GameWorld.Translate(StringTable.LookupString3513()));
 							}
 						}
 						else if (promptKind == 2) {
@@ -908,7 +908,7 @@ namespace Simulation {
 							if (scene.GetSignalValue(deliverySignal) == 0) {
 								var dropPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 								scene.SetOrigin(dropPosition, markerValue);
-								CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
+								hud.ShowMessage(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
 								scene.SetSignal(1, deliverySignal);
 								deliveryPending = true;
 							}
@@ -916,16 +916,16 @@ namespace Simulation {
 						else if (promptKind == 6 && isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollY)
-								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3515()));
+								hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3515()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3516()));
+								hud.ShowMessage(1, 10, resources.GameWorld.Translate(StringTable.LookupString3516()));
 							}
 						}
 					}
-					else CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3517()));
+					else hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3517()));
 				}
 			}
 			deceleration = 0f;
@@ -971,7 +971,7 @@ namespace Simulation {
 			if (engineRunning) brakeInput = MathHelper.Clamp(brakeInput, 0f, 50f);
 			else brakeInput = MathHelper.Clamp(brakeInput, 0f, 3f);
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
-			CameraState2.BrakeLightOn = brakeInput > 1f ? true : false;
+			hud.BrakeLightOn = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
 			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (Controller.IsConnected && Controller.IsButtonDown(7, true))) {
 				if (liftOffset.Y == 0f) {
@@ -979,7 +979,7 @@ namespace Simulation {
 						var signalState = scene.GetSignalValue(deliverySignal);
 						if (signalState > 0 && signalState < 9) {
 							deliveryPending = false;
-							CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3518()));
+							hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3518()));
 							scene.SetSignal(0, deliverySignal);
 						}
 						if (isMuted == false) {
@@ -1194,7 +1194,7 @@ namespace Simulation {
 							SoundCache[ProjectileList[0].MainLabel].Play();
 						}
 					}
-					CameraState2.VariantDisplay = ProjectileList[0].VariantIndex;
+					hud.VariantDisplay = ProjectileList[0].VariantIndex;
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.OemComma) && KeyboardInput.IsKeyDown(Keys.OemComma)) {
@@ -1204,7 +1204,7 @@ namespace Simulation {
 						if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
 							ProjectileList[i].RequestClose(false);
 					doorsRequested = false;
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 				}
 				else
 					if (absSpeed < 1) {
@@ -1231,7 +1231,7 @@ namespace Simulation {
 			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (Controller.IsConnected && Controller.IsButtonDown(11, true))) && ignitionStage > 0) {
 				if (rearDoorsActive) {
 					doorsRequested = false;
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ProjectileList[i].StartMode != 1)
 							ProjectileList[i].RequestClose(false);
@@ -1257,7 +1257,7 @@ namespace Simulation {
 				if (frontDoorActive) {
 					if (!rearDoorsActive) {
 						doorsRequested = false;
-						Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+						resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					}
 					for (int i = 0; i < ProjectileList.Count(); i++)
 						if (ProjectileList[i].StartMode == 1)
@@ -1308,7 +1308,7 @@ namespace Simulation {
 				}
 				else {
 					sceneData.SetState(StateKind.State16, 0);
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					if (rearDoorsActive || frontDoorActive) {
 						doorsRequested = false;
 						for (int i = 0; i < ProjectileList.Count(); i++)
@@ -1368,28 +1368,28 @@ namespace Simulation {
 								phase += count;
 								if (host.IsCareerMode()) cleanliness -= count * 0.002f;
 								if (rating <= 0)
-									CameraState2.ShowMessage(2, 15, Game2.GameWorld.Translate(StringTable.LookupString3521()));
+									hud.ShowMessage(2, 15, resources.GameWorld.Translate(StringTable.LookupString3521()));
 								else {
 									if (fareOverride == -1) lapCount += count * Scores[5];
 									else lapCount += fareOverride;
-									string countText = Game2.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2996());
-									string ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3523()), rating);
-									if (count == 1) countText = Game2.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + Game2.GameWorld.Translate(StringTable.LookupString2997());
-									else if (count >= 2 && count <= 4) countText = Game2.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2997());
-									if (rating == 1) ratingText = Game2.GameWorld.Translate(StringTable.LookupString3527());
-									else if (rating >= 2 && rating <= 4) ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3528()), rating);
+									string countText = resources.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2996());
+									string ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3523()), rating);
+									if (count == 1) countText = resources.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + resources.GameWorld.Translate(StringTable.LookupString2997());
+									else if (count >= 2 && count <= 4) countText = resources.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2997());
+									if (rating == 1) ratingText = resources.GameWorld.Translate(StringTable.LookupString3527());
+									else if (rating >= 2 && rating <= 4) ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3528()), rating);
 									int fare = 0;
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
-									CameraState2.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString3530()));
+									hud.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
 									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
 						else
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
+							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
 						PlaceVehiclesOnNodes();
-						if (host.AutoMirrorView) Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
+						if (host.AutoMirrorView) resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
 						atStop = true;
 						isVisible = false;
 					}
@@ -1512,15 +1512,15 @@ namespace Simulation {
 			float delta = leanTarget - lean;
 			lean += delta * 4f * deltaTime;
 			if (keyboard.IsKeyUp(Keys.F2) && KeyboardInput.IsKeyDown(Keys.F2)) {
-				if (lineName == StringTable.Text404()) CameraState2.ShowMessage(1, 5, Game2.GameWorld.Translate(StringTable.LookupString3533()));
+				if (lineName == StringTable.Text404()) hud.ShowMessage(1, 5, resources.GameWorld.Translate(StringTable.LookupString3533()));
 				else {
 					if (announcementsOn) {
 						announcementsOn = false;
-						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3534()));
+						hud.ShowMessage(0, 5, resources.GameWorld.Translate(StringTable.LookupString3534()));
 					}
 					else {
 						announcementsOn = true;
-						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3535()));
+						hud.ShowMessage(0, 5, resources.GameWorld.Translate(StringTable.LookupString3535()));
 					}
 				}
 			}
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + Game2.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
@@ -1904,7 +1904,7 @@ namespace Simulation {
 			}
 			if (isElectric) {
 				if (scrollY < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.ShowMessage(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollY = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
@@ -1912,7 +1912,7 @@ namespace Simulation {
 			}
 			else {
 				if (scrollX < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.ShowMessage(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollX = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
