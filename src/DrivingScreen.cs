@@ -13,7 +13,7 @@ namespace Simulation
         {
             if (!effectsOnly)
             {
-                if (!((resources.Camera.typ == CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
+                if (!((resources.Camera.typ == Kamera.CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
                 {
                     if (resources.Camera.rezimZrcatka && edl)
                     {
@@ -119,7 +119,7 @@ namespace Simulation
                             }
                         }
 
-                        if (resources.Camera.typ == CameraType.Kabina || (resources.Camera.typ != CameraType.Kabina && !sceneData.axn))
+                        if (resources.Camera.typ == Kamera.CameraType.Kabina || (resources.Camera.typ != Kamera.CameraType.Kabina && !sceneData.axn))
                         {
                             effectSets[8].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
                         }
@@ -127,11 +127,11 @@ namespace Simulation
                 }
                 if (ad)
                 {
-                    RenderHelpers.A(eil + StringTable.Text249() + eim, Level, ecj, ecp[1], Throttle, eci);
+                    gameScreen.UpdateAndDraw(lineName + StringTable.Text249() + lineVariant, Level, position, positionPair[1], Throttle, rotation);
                 }
                 if (!resources.Camera.rezimZrcatka)
                 {
-                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == CameraType.Kabina))
+                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == Kamera.CameraType.Kabina))
                     {
                         for (int objectIndex = 0; objectIndex < sceneData.axe.Count; objectIndex++)
                         {
@@ -162,7 +162,7 @@ namespace Simulation
                                     basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
                                     if (modelMesh.Name == sceneData.axe[objectIndex].B)
                                     {
-                                        if (resources.Camera.typ == CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (resources.Camera.typ == Kamera.CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
                                             basicEffect.Texture = sceneData.axe[objectIndex].A;
                                             basicEffect.LightingEnabled = false;
@@ -486,12 +486,12 @@ namespace Simulation
 
         public Vector3 GetPosition()
         {
-            return ecj;
+            return position;
         }
 
         public float GetHeading()
         {
-            return eci.Y;
+            return rotation.Y;
         }
 
         private void PlaySound(string key, string fileName, string folder = "", float volume = 1f, float pitch = 0f, bool looped = false, bool fromContentRoot = false)

@@ -15,10 +15,10 @@ namespace Simulation {
     internal partial class DrivingScreen : IGameScreen {
         public void LoadLevel(string user, string vehicle, string[] position, string defPosition, float[] pos, string brzdy, string velMax, string rezim, string usedModule, string soundSize, short fileSize)
         {
-            dzm = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
+            vehicleSounds = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
 
-            dzt = new ModelInstance[50];
-            for (ushort ushort0 = 0; ushort0 < dzt.Count(); ushort0++) dzt[ushort0] = default(ModelInstance);
+            modelInstances = new ModelInstance[50];
+            for (ushort ushort0 = 0; ushort0 < modelInstances.Count(); ushort0++) modelInstances[ushort0] = default(ModelInstance);
 
             Indices = new ushort[0];
             Models = new Model[0];
@@ -31,7 +31,7 @@ namespace Simulation {
             hud.dwx = false;
             transforms.A();
 
-            Locomotive.A( 0 );
+            cabinScreen.LoadScreen( 0 );
 
             string iniDataSecUser = StringTable.Text48();
 
@@ -43,12 +43,12 @@ namespace Simulation {
             Effect.VertexColorEnabled = true;
 
             eio = brzdy;
-            eil = user;
-            eim = vehicle;
-            eex = host.ResolveRoute(eil, eim);
+            lineName = user;
+            lineVariant = vehicle;
+            eex = host.ResolveRoute(lineName, lineVariant);
 
-            ecj = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
-            eci.Y = Convert.ToSingle(position[1]);
+            position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
+            rotation.Y = Convert.ToSingle(position[1]);
 
             if (position.Count() == 4) {
                 ejc.Y = Convert.ToInt16(position[3]);
@@ -60,7 +60,7 @@ namespace Simulation {
             float[] retardation = new float[2];
 
             basePath = StringTable.GetString603() + defPosition;
-            BoundingVolume = new BoundingSphere(ecj, 50);
+            BoundingVolume = new BoundingSphere(position, 50);
 
             zoom = pos[0];
             scrollX = pos[3];
@@ -305,7 +305,7 @@ namespace Simulation {
                         str06 = StringTable.aGZ() + str05[0] + StringTable.aGz();
                     }
 
-                    dzt[8] = new ModelInstance(Content, str06, true);
+                    modelInstances[8] = new ModelInstance(Content, str06, true);
 
                     float num05 = 20f;
                     Vector3 vector007 = GeometryUtil.ParseVector3Scaled(str05[1], str05[2], str05[3], true);
@@ -318,14 +318,14 @@ namespace Simulation {
                     CurrentMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(num05)) * Matrix.CreateTranslation(vector007);
                 }
                 if (variables[0] == StringTable.UR()) {
-                    dzt[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
-                    dzt[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
+                    modelInstances[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
+                    modelInstances[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
                 }
                 if (variables[0] == StringTable.UT()) {
                     string[] _var08 = variables[1].Split('/');
                     int int2 = 0;
                     foreach (string string09 in _var08) {
-                        dzt[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
+                        modelInstances[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
                         int2++;
                         if (int2 > 1) int2 = 1;
                     }
@@ -340,8 +340,8 @@ namespace Simulation {
                 if (variables[0] == StringTable.UU()) {
                     string[] var0b = variables[1].Split('/');
                     string[] var0c = var0b[1].Split(':');
-                    dzt[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
-                    dzt[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
+                    modelInstances[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
+                    modelInstances[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
                     LoadModel(StringTable.agA(), StringTable.Text139() + basePath + StringTable.Text138() + var0b[2]);
                     for (int os1 = 0; os1 < Slots.Count(); os1++) Slots[os1] = Rng.Next(5, 7);
                     Weights[0] = GeometryUtil.ParseMetersToInches(var0b[3]);
@@ -572,14 +572,14 @@ namespace Simulation {
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
-                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
                         ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
                     }
                     else if (_var16[0] == StringTable.uA())
                     {
-                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
                         ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
-                        dzt[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
+                        modelInstances[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
                         CameraMatrix = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[4], _var16[5], _var16[6], true));
                     }
                 }

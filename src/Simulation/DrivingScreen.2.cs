@@ -26,7 +26,7 @@ namespace Simulation
                                     passenger.WasVisible = true;
                                     passenger.IsVisible = false;
                                     passengersOnBoard++;
-                                    Vector3[] points = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                    Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );
                                     passenger.OffsetZ = bearing + 90f;
                                 }
@@ -34,7 +34,7 @@ namespace Simulation
                                 {
                                     passenger.WasLit = true;
                                     passenger.IsVisible = false;
-                                    Vector3[] endPoints = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                    Vector3[] endPoints = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                     float bearing = GeometryUtil.ComputeBearing ( endPoints[1], endPoints[0] );
                                     passenger.OffsetZ = bearing + 90f;
                                 };
@@ -89,7 +89,7 @@ namespace Simulation
                         }
                     int halfHour = resources.Clock.cas.Hour*2 + (resources.Clock.cas.Minute > 29 ? 1 : 0);
                     double positionFactor = (100-100/stopCount*(stop+1))/100d;
-                    int rating = RenderHelpers.GetStopRating ( cue.Count, 0 );
+                    int rating = gameScreen.GetTimetableLimit( cue.Count, 0 );
                     int count = Convert.ToInt16 ( Rng.Next ( 0, 40-rating )*positionFactor*Curve[halfHour]*dayFactor );
                     float moodFactor = (mood+sickness+cleanliness+fatigue)/400f;
                     float scale = rate*moodFactor;
@@ -113,7 +113,7 @@ namespace Simulation
                                             while ( searching )
                                                 {
                                                     target = ActorList[Rng.Next ( stop+1, stopCount )].Count;
-                                                    weight = RenderHelpers.GetStopRating ( target, 1 );
+                                                    weight = gameScreen.GetTimetableLimit( target, 1 );
                                                     if ( weight > 4 && weight < 8 )
                                                         {
                                                             weight = weight*Rng.Next ( 1, 3 );
@@ -333,7 +333,7 @@ namespace Simulation
                                                 {
                                                     passenger.IsVisible = false; passenger.WasVisible = true; passengersOnBoard++; waitingPassengers--;
                                                     passenger.Pitch = 80f;
-                                                    Vector3[] points = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                                    Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );
                                                     passenger.OffsetZ = bearing+90f;
                                                 };
@@ -419,7 +419,7 @@ namespace Simulation
         // Metoda
         public void Refresh (  )
         {
-            stopPoints = RenderHelpers.GetStopPoints ( Level );
+            stopPoints = gameScreen.GetTimetableBounds( Level );
             float length = Vector3.Distance ( stopPoints[0], stopPoints[1] );
             float heading = GeometryUtil.ComputeBearing ( stopPoints[1], stopPoints[0] );
             waitingPassengers = 0;
@@ -508,7 +508,7 @@ namespace Simulation
             if ( extraSound1 != null ) extraSound1.Stop();
             if ( extraSound2 != null ) extraSound2.Stop();
             if ( extraSound3 != null ) extraSound3.Stop();
-            Locomotive.Running = true;
+            cabinScreen.isRunning = true;
             autoDoors = false;
             for ( int i = 0; i < ProjectileList.Count; i++ ) ProjectileList[i].SetOpen ( false, false );
             rightActive = false; leftActive = false; bellPlayed = false; needsReset = true;
@@ -530,7 +530,7 @@ namespace Simulation
                     float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
-                            if ( resources.Camera.typ != CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                            if ( resources.Camera.typ != Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                 {
                                     for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                         {
@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(resources.Camera.typ == CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )
@@ -594,7 +594,7 @@ namespace Simulation
                                 };
                             if ( angle < 0f || angle >= 167f )
                                 {
-                                    if ( resources.Camera.typ != CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                                    if ( resources.Camera.typ != Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                         {
                                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                                 {
@@ -631,11 +631,11 @@ namespace Simulation
                                 };
                             if ( showOverlay )
                                 {
-                                    RenderHelpers.DrawModel ( overlayFront, Transforms[0], overlayParam, 1f );
-                                    if ( isArticulated ) RenderHelpers.DrawModel ( overlayRear, Transforms[1], overlayParam, 1f );
+                                    gameScreen.DrawModelInstance( overlayFront, Transforms[0], overlayParam, 1f );
+                                    if ( isArticulated ) gameScreen.DrawModelInstance( overlayRear, Transforms[1], overlayParam, 1f );
                                 };
                         };
-                    if ( resources.Camera.typ == CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                    if ( resources.Camera.typ == Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                         {
                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                 {
@@ -676,7 +676,7 @@ namespace Simulation
                     Matrix translation;
                     if ( ProjectileList[i].AnimationMode == 3 ) translation = Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].MainPivot*-1f : ProjectileList[i].MainPivot );
                     else translation = Matrix.CreateTranslation ( ProjectileList[i].MainStartPos )*Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].MainPivot*-1f : ProjectileList[i].MainPivot );
-                    RenderHelpers.DrawModel ( ProjectileList[i].MainModel, ProjectileList[i].MainBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].MainSlide : ProjectileList[i].MainSlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
+                    gameScreen.DrawModel( ProjectileList[i].MainModel, ProjectileList[i].MainBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].MainSlide : ProjectileList[i].MainSlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
                     if ( ProjectileList[i].FrontModel != null )
                         {
                             Matrix rotation = GeometryUtil.RotationYDegrees ( ProjectileList[i].MainAngle+90f );
@@ -702,7 +702,7 @@ namespace Simulation
                         };
                     if ( ProjectileList[i].AnimationMode == 3 ) translation = Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].SecondaryPivot*-1f : ProjectileList[i].SecondaryPivot );
                     else translation = Matrix.CreateTranslation ( ProjectileList[i].SecondaryStartPos )*Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].SecondaryPivot*-1f : ProjectileList[i].SecondaryPivot );
-                    RenderHelpers.DrawModel ( ProjectileList[i].SecondaryModel, ProjectileList[i].SecondaryBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].SecondarySlide : ProjectileList[i].SecondarySlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
+                    gameScreen.DrawModel( ProjectileList[i].SecondaryModel, ProjectileList[i].SecondaryBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].SecondarySlide : ProjectileList[i].SecondarySlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
                     if ( ProjectileList[i].FrontBaseModel != null )
                         {
                             float secondaryRadians = MathHelper.ToRadians ( ProjectileList[i].SecondaryAngle-270f );
@@ -733,13 +733,13 @@ namespace Simulation
         // Get
         public bool IsRunning (  )
         {
-            return Locomotive.Running;
+            return cabinScreen.isRunning;
         }
 
         // Set
         public void SetActive ( bool running )
         {
-            Locomotive.Running = running;
+            cabinScreen.isRunning = running;
         }
 
         // Metoda
@@ -749,7 +749,7 @@ namespace Simulation
             if ( vehicleType == 0 )
                 {
                     if ( boneNodes[0].ModelId == 1 ) waitTime = 900;
-                    Locomotive.SetDisplay ( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
+                    cabinScreen.StartSession( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
                     isAnnounced = false;
                 }
             else if ( vehicleType == 1 ) inputHandler.SetSlotState ( SlotKind.Slot0, false, false );

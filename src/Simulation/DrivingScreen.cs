@@ -18,7 +18,7 @@ namespace Simulation
             if (checkStop)
                 if (ActorList.Count() > 0)
                 {
-                    distanceToStop = Vector3.Distance(position, track.GetStopPosition(ActorList[currentStopIndex].Count, 0, false));
+                    distanceToStop = Vector3.Distance(position, gameScreen.GetStationPosition(ActorList[currentStopIndex].Count, 0, false));
                     distanceFactor = distanceToStop - 100;
                 }
             for (int i = 0; i < ProjectileList.Count; i++)
@@ -56,8 +56,8 @@ namespace Simulation
 
         public void Initialize()
         {
-            string command = dispatcher.PendingCommand;
-            dispatcher.PendingCommand = StringTable.Text48();
+            string command = cabinScreen.statusMessage;
+            cabinScreen.statusMessage = StringTable.Text48();
             if (command != StringTable.Text48())
             {
                 string[] args = command.Split('/');
@@ -75,10 +75,10 @@ namespace Simulation
                     ClearSchedule();
                     this.FormatText(lineName, false, lineVariant);
                     Refresh();
-                    track.LoadRoute(lineName, lineVariant);
+                    gameScreen.LoadPathData(lineName, lineVariant);
 
                     resources.IsDirty = false;
-                    dispatcher.CommandActive = false;
+                    cabinScreen.showDialog = false;
 
                     delayMinutes = 0;
                     hasLoaded = false;
@@ -88,7 +88,7 @@ namespace Simulation
                 }
                 else if (args[0] == StringTable.Text94() && !isDriving)
                 {
-                    dispatcher.ShowMessage(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+                    cabinScreen.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 }
                 else if (args[0] == StringTable.GetString529())
                 {
@@ -116,9 +116,9 @@ namespace Simulation
 
                             ActorList[i] = stop;
                         }
-                        dispatcher.UpdateSchedule();
-                        isPlaying = track.IsRequestStop(Level);
-                        currentStopInfo = track.GetStopInfo(Level);
+                        cabinScreen.ResetSelection();
+                        isPlaying = gameScreen.IsZoneActive(Level);
+                        stopHeading = gameScreen.GetZoneGroup(Level);
                         stopTimer = 0;
                         Refresh();
 
@@ -189,7 +189,7 @@ namespace Simulation
 
         public void Pause2()
         {
-            dispatcher.Pause();
+            cabinScreen.Draw();
         }
 
         public void PushHudState()
@@ -285,7 +285,7 @@ namespace Simulation
             else if (resources.Camera.pohledPraveZrcatko)
                 resources.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
 
-            if (resources.Camera.typ == CameraType.Kabina)
+            if (resources.Camera.typ == Kamera.CameraType.Kabina)
                 resources.Camera.poziceRidice = (Matrix.CreateTranslation(driverOffset) * Transforms[0]).Translation;
         }
 
@@ -394,7 +394,7 @@ namespace Simulation
                     this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText8()), resources.GameWorld.Translate(StringTable.ServiceText8Alt()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.SecondaryStyle());
                     host.SendStatus(StringTable.ServiceLog8() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
                 }
-                dispatcher.SetSchedule(hud.headerText + StringTable.HeaderSuffix(), new Vector3(1));
+                cabinScreen.LoadStopList(hud.headerText + StringTable.HeaderSuffix(), new Vector3(1));
             }
             else
             {
@@ -445,7 +445,7 @@ namespace Simulation
                                 stops = GeometryUtil.InsertStringAt(stops, detour[1], detourIndex);
                             }
 
-                            stopNames = track.JoinStopNames(stops, false).Split('|');
+                            stopNames = gameScreen.JoinNames(stops, false).Split('|');
                             if (stopNames.Count() > 3)
                             {
                                 ushort counter = 0;
@@ -469,7 +469,7 @@ namespace Simulation
                         if (parts[0] == StringTable.GetString530())
                         {
                             DateTime time = resources.Clock.cas;
-                            firstStopPosition = track.GetStopPosition(Convert.ToInt16(stops[0]), 0, false);
+                            firstStopPosition = gameScreen.GetStationPosition(Convert.ToInt16(stops[0]), 0, false);
                             if (randomizeStart)
                             {
                                 if (host.UseFixedTime) time = host.FixedTime;
@@ -482,7 +482,7 @@ namespace Simulation
                                 }
                             }
                             else
-                                time = dispatcher.CurrentTime;
+                                time = cabinScreen.currentTime;
                             time = time.AddSeconds(-time.Second);
                             int period = 2;
                             if (time.Hour < 6 || time.Hour > 19) period = 3;
@@ -504,7 +504,7 @@ namespace Simulation
                                 if (i == 0) { stop.IsActive = true; Level = Convert.ToInt16(stops[i]); } else stop.IsActive = false;
                                 stop.IsLoaded = false;
                                 stop.Timestamp = time;
-                                stop.Position = track.GetStopPosition(Convert.ToInt16(stops[i]), 0, false);
+                                stop.Position = gameScreen.GetStationPosition(Convert.ToInt16(stops[i]), 0, false);
                                 stop.Label = stopNames[i];
                                 stop.Count = Convert.ToInt16(stops[i]);
                                 ActorList.Add(stop);
@@ -539,7 +539,7 @@ namespace Simulation
                 displayText = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 currentStopIndex = 0;
                 this.SpawnVehicles(speedFactor);
-                currentStopInfo = track.GetStopInfo(Level);
+                stopHeading = gameScreen.GetZoneGroup(Level);
                 object[] entry = new object[14];
                 entry[0] = StringTable.LineLogPrefix();
                 entry[1] = lineId;
@@ -563,13 +563,13 @@ namespace Simulation
                 for (int i = 0; i < ActorList.Count(); i++)
                 {
                     CueState stop = ActorList[i];
-                    stopPositions[i] = track.GetStopPosition(stop.Count, 0, true);
-                    stopLabels[i] = track.GetStopName(stop.Count);
-                    requestStops[i] = track.IsRequestStop(stop.Count);
+                    stopPositions[i] = gameScreen.GetStationPosition(stop.Count, 0, true);
+                    stopLabels[i] = gameScreen.GetStationName(stop.Count);
+                    requestStops[i] = gameScreen.IsZoneActive(stop.Count);
                     if (schedule != StringTable.Text48()) schedule += StringTable.Text342();
-                    schedule = schedule + stop.Label + StringTable.Text138() + stop.Timestamp.ToString(StringTable.TimeFormat()) + StringTable.Text138() + (track.IsRequestStop(stop.Count) ? StringTable.Text94() : StringTable.Text404());
+                    schedule = schedule + stop.Label + StringTable.Text138() + stop.Timestamp.ToString(StringTable.TimeFormat()) + StringTable.Text138() + (gameScreen.IsZoneActive(stop.Count) ? StringTable.Text94() : StringTable.Text404());
                 }
-                dispatcher.SetSchedule(schedule, track.GetStopPosition(Level, 0, false));
+                cabinScreen.LoadStopList(schedule, gameScreen.GetStationPosition(Level, 0, false));
                 routeDisplay.SetStops(stopPositions, stopLabels, requestStops, stopTags);
             }
             return result;

@@ -14,7 +14,7 @@ namespace Simulation {
 			sceneData.Update(mouse, deltaTime);
 			int second = (int)gameTime.TotalGameTime.TotalSeconds;
 			CameraPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
-			stopDistance = Vector3.Distance(scene.GetStationPosition(Level, 0, true), CameraPosition);
+			stopDistance = Vector3.Distance(gameScreen.GetStationPosition(Level, 0, true), CameraPosition);
 			if (absSpeed < 70f) {
 				if (Math.Abs(olderSpeed) > absSpeed && brakeInput > 5f) if (absSpeed > 60f) SoundCache[StringTable.LookupString3456()].Play();
 				if (absSpeed < 11f && hasStopBrake && brakeInput > 35f) stopBrakeOn = true;
@@ -36,7 +36,7 @@ namespace Simulation {
 					sceneData.FuelGauge = -10f;
 				}
 				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
-				hud.SetGaugeText(Math.Round(cabin.meterReading,1).ToString(), 2008);
+				hud.SetGaugeText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
 				hud.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
 				if (displaysInitialized == false) {
 					Clear();
@@ -60,7 +60,7 @@ namespace Simulation {
 						}
 					}
 				}
-				if (cabin.IsSessionActive() != sessionActive) {
+				if (cabinScreen.IsSessionActive() != sessionActive) {
 					if (sessionActive) {
 						sessionActive = false;
 						displayResetDelay = 540;
@@ -82,11 +82,11 @@ namespace Simulation {
 					pendingDisplayTexts = StringTable.Text48();
 				}
 				BoundingVolume.Center = position;
-				if (!bothActive && leftActive) zoneIndex = scene.FindIntersectingZone(BoundingVolume, rotation.Y);
+				if (!bothActive && leftActive) zoneIndex = gameScreen.FindIntersectingZone(BoundingVolume, rotation.Y);
 				else zoneIndex = -1;
 			}
 			ushort fine;
-			switch (scene.TryActivateSignal(BoundingVolume, second != Lives, out short signalValue)) {
+			switch (gameScreen.TryActivateSignal(BoundingVolume, second != Lives, out short signalValue)) {
 				case 1:
 					if (signalValue > 0) {
 						fine = 0;
@@ -106,7 +106,7 @@ namespace Simulation {
 					break;
 			}
 			if (deliveryPending)
-				if (scene.GetSignalValue(deliverySignal) == 9) {
+				if (gameScreen.GetSignalValue(deliverySignal) == 9) {
 					hud.ShowMessage(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
 					energy = 100f;
 					deliveryPending = false;
@@ -134,7 +134,7 @@ namespace Simulation {
 						BuildSummaryText();
 				}
 				else if (isReportReady && liftOffset.Y < 50f) {
-					scene.ControlSound(liftOffset.Y);
+					gameScreen.ControlSound(liftOffset.Y);
 					liftOffset.Y += 3.5f * deltaTime;
 				}
 				else if (isReportReady && liftOffset.Y >= 47f && reportText == StringTable.Text48()) {
@@ -142,12 +142,12 @@ namespace Simulation {
 					hud.ShowReport(reportText);
 				}
 				else if (!isReportReady && liftOffset.Y > 0f) {
-					scene.ControlSound(liftOffset.Y);
+					gameScreen.ControlSound(liftOffset.Y);
 					liftOffset.Y -= 3.5f * deltaTime;
 				}
 				else if (!isReportReady && liftOffset.Y < 0f) {
 					liftOffset.Y = 0f;
-					scene.ControlSound(-10f);
+					gameScreen.ControlSound(-10f);
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.F1) && KeyboardInput.IsKeyDown(Keys.F1)) {
@@ -170,7 +170,7 @@ namespace Simulation {
 					idleSound.Stop();
 					if (isInMirrorSection)
 						coastSound.Stop();
-					cabin.isRunning = true;
+					cabinScreen.isRunning = true;
 					doorsRequested = false;
 					for (int i = 0; i < ProjectileList.Count(); i++) ProjectileList[i].SetOpen(false, false);
 					rightActive = false;
@@ -184,7 +184,7 @@ namespace Simulation {
 					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3461()));
 					tutorialStep = 1;
 				}
-				else if (tutorialStep == 1 && cabin.isRunning == false) {
+				else if (tutorialStep == 1 && cabinScreen.isRunning == false) {
 					hud.ClearMessages();
 					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3462()));
 					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3463()));
@@ -288,8 +288,8 @@ namespace Simulation {
 					var cue = ActorList[currentStop];
 					delaySeconds = resources.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
-					hud.StatusText = scene.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
-					cabin.UpdateSpeed(delayText, delaySeconds, absSpeed);
+					hud.StatusText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
+					cabinScreen.UpdateSpeed(delayText, delaySeconds, absSpeed);
 					hud.PassengerCount = passengerCount;
 				}
 			}
@@ -303,7 +303,7 @@ namespace Simulation {
 					var door = ProjectileList[i];
 					door.PivotOffset = GeometryUtil.MoveAlongHeading(position, rotation.Y - 180f, door.MainStartPos.Z + (door.StartMode == 2 ? Weights[0] : 0f));
 					door.PivotOffset = GeometryUtil.MoveAlongHeading(door.PivotOffset, rotation.Y - 90f, door.MainStartPos.X);
-					door.PivotOffset.Y = Terrain.GetHeight(door.PivotOffset, true);
+					door.PivotOffset.Y = terrain.GetHeightAt(door.PivotOffset, true);
 					ProjectileList[i] = door;
 				}
 			}
@@ -326,19 +326,19 @@ namespace Simulation {
 				}
 			}
 			AdvanceDisplayTimers(deltaTime, false);
-			if (keyboard.IsKeyDown(Keys.H) || (Controller.IsConnected && Controller.IsButtonDown(14, false))) {
+			if (keyboard.IsKeyDown(Keys.H) || (joystick.IsConnected && joystick.IsButtonDown(14, false))) {
 				ActiveSound.Play();
 				hornOn = true;
 			}
 			else if (hornOn)
-				if (keyboard.IsKeyUp(Keys.H) || (Controller.IsConnected && !Controller.IsButtonDown(14, false))) {
+				if (keyboard.IsKeyUp(Keys.H) || (joystick.IsConnected && !joystick.IsButtonDown(14, false))) {
 					ActiveSound.Stop();
 					hornEndSound.Play();
 					hornOn = false;
 				}
-			if (Controller.IsConnected) {
-				steering = Controller.GetSteering() * -1f;
-				steering = 40f / Controller.AxisRange * steering;
+			if (joystick.IsConnected) {
+				steering = joystick.GetSteering() * -1f;
+				steering = 40f / joystick.AxisRange * steering;
 			}
 			else {
 				float steerRate = 0.01f;
@@ -351,17 +351,17 @@ namespace Simulation {
 					host.ControlMode = host.ControlMode == 3 ? host.DefaultControlMode : 3;
 					switch (host.ControlMode) {
 						case 0:
-							cabin.hideOverlay = false;
+							cabinScreen.hideOverlay = false;
 							hud.CursorHidden = false;
 							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
-							cabin.hideOverlay = false;
+							cabinScreen.hideOverlay = false;
 							hud.CursorHidden = false;
 							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
-							cabin.hideOverlay = true;
+							cabinScreen.hideOverlay = true;
 							hud.CursorHidden = true;
 							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
@@ -373,21 +373,21 @@ namespace Simulation {
 					brakeInput = 0f;
 				}
 				if (host.ControlMode >= 2) {
-					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != CameraType.NasazovaniSberacu) || (cabin.isRunning && !cabin.isLowered)) {
+					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != Kamera.CameraType.NasazovaniSberacu) || (cabinScreen.isRunning && !cabinScreen.isLowered)) {
 						mouseThrottle = 0f;
 						throttleInput = 0f;
 						brakeInput = 0f;
 						ScreenOffset = Vector2.Zero;
 						if (steering > 0.2f || steering < -0.2f) steering -= steering * 2f * deltaTime;
 						else steering = 0f;
-						cabin.hideOverlay = false;
+						cabinScreen.hideOverlay = false;
 						hud.CursorHidden = false;
 					}
 					else {
 						if (keyboard.IsKeyDown(Keys.F9) && KeyboardInput.IsKeyUp(Keys.F9))
 							hud.ShowGuides = !hud.ShowGuides;
 						if (ScreenOffset == Vector2.Zero) {
-							cabin.hideOverlay = true;
+							cabinScreen.hideOverlay = true;
 							hud.CursorHidden = true;
 							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
@@ -453,7 +453,7 @@ namespace Simulation {
 			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
 			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
-			if (resources.Camera.typ == CameraType.Kabina) {
+			if (resources.Camera.typ == Kamera.CameraType.Kabina) {
 				if (sceneData.FanRunning) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
@@ -521,10 +521,10 @@ namespace Simulation {
 					if (reverseBeepSound.State == SoundState.Stopped) reverseBeepSound.Play();
 				}
 				else if (reverseBeepSound.State == SoundState.Playing) reverseBeepSound.Stop();
-				if (Controller.IsConnected) {
-					throttleInput = Controller.GetThrottle();
+				if (joystick.IsConnected) {
+					throttleInput = joystick.GetThrottle();
 					if (throttleInput < 0f) {
-						throttleInput = 50f / Controller.AxisRange * throttleInput;
+						throttleInput = 50f / joystick.AxisRange * throttleInput;
 						throttleInput = Math.Abs(throttleInput);
 					}
 					else throttleInput = 0f;
@@ -769,7 +769,7 @@ namespace Simulation {
 				}
 			}
 			if (second != Lives) {
-				promptKind = scene.FindBlockedSignal(position, rotation.Y, absSpeed, axleOffsets[0]);
+				promptKind = gameScreen.FindBlockedSignal(position, rotation.Y, absSpeed, axleOffsets[0]);
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
@@ -874,9 +874,9 @@ namespace Simulation {
 					bool needsParking = true;
 					if (promptKind == 3 || promptKind == 4) needsParking = false;
 					if ((needsParking && ignitionStage < 2 && handbrakeOn) || !needsParking) {
-						if (!cabin.isLowered)
-							cabin.isRunning = false;
-						scene.AdvanceBlock();
+						if (!cabinScreen.isLowered)
+							cabinScreen.isRunning = false;
+						gameScreen.AdvanceBlock();
 						hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
@@ -898,18 +898,18 @@ namespace Simulation {
 							int headingOffset = 0;
 							if (isPaused == false) headingOffset = 180;
 							for (ushort i = 0; i < Effects.Count(); i++) {
-								scene.AddSoundEvent(Effects[i].Size, (int)rotation.Y + headingOffset);
-								scene.AddSoundEvent(Effects[i].SizeOffset, (int)(rotation.Y + 180f) + headingOffset);
+								gameScreen.AddSoundEvent(Effects[i].Size, (int)rotation.Y + headingOffset);
+								gameScreen.AddSoundEvent(Effects[i].SizeOffset, (int)(rotation.Y + 180f) + headingOffset);
 							}
 						}
 						else if (promptKind == 5) {
 							ignitionStage = 0;
-							deliverySignal = scene.GetDefaultSignal();
-							if (scene.GetSignalValue(deliverySignal) == 0) {
+							deliverySignal = gameScreen.GetDefaultSignal();
+							if (gameScreen.GetSignalValue(deliverySignal) == 0) {
 								var dropPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
-								scene.SetOrigin(dropPosition, markerValue);
+								gameScreen.SetOrigin(dropPosition, markerValue);
 								hud.ShowMessage(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
-								scene.SetSignal(1, deliverySignal);
+								gameScreen.SetSignal(1, deliverySignal);
 								deliveryPending = true;
 							}
 						}
@@ -929,9 +929,9 @@ namespace Simulation {
 				}
 			}
 			deceleration = 0f;
-			if (Controller.IsConnected) {
-				brakeInput = Controller.GetBrake();
-				if (brakeInput > 0f) brakeInput = 50f / Controller.AxisRange * brakeInput;
+			if (joystick.IsConnected) {
+				brakeInput = joystick.GetBrake();
+				if (brakeInput > 0f) brakeInput = 50f / joystick.AxisRange * brakeInput;
 				else brakeInput = 0f;
 			}
 			else if (host.ControlMode == 3) {
@@ -973,14 +973,14 @@ namespace Simulation {
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
 			hud.BrakeLightOn = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
-			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (Controller.IsConnected && Controller.IsButtonDown(7, true))) {
+			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.IsConnected && joystick.IsButtonDown(7, true))) {
 				if (liftOffset.Y == 0f) {
 					if (handbrakeOn == true) {
-						var signalState = scene.GetSignalValue(deliverySignal);
+						var signalState = gameScreen.GetSignalValue(deliverySignal);
 						if (signalState > 0 && signalState < 9) {
 							deliveryPending = false;
 							hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3518()));
-							scene.SetSignal(0, deliverySignal);
+							gameScreen.SetSignal(0, deliverySignal);
 						}
 						if (isMuted == false) {
 							handbrakeOn = false;
@@ -1002,7 +1002,7 @@ namespace Simulation {
 				displayedWheelAngle = Elapsed;
 			}
 			if (hasStopBrake) {
-				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (Controller.IsConnected && Controller.IsButtonDown(6, true))) {
+				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.IsConnected && joystick.IsButtonDown(6, true))) {
 					if (stopBrakeOn == true) {
 						if (!doorsMoving && !doorsOpen) {
 							stopBrakeOn = false;
@@ -1044,22 +1044,22 @@ namespace Simulation {
 				speed = 0f;
 				absSpeed = 0f;
 			}
-			if (Controller.IsConnected) {
-				if (Controller.IsButtonDown(0, false) && Controller.IsButtonDown(1, false)) {
+			if (joystick.IsConnected) {
+				if (joystick.IsButtonDown(0, false) && joystick.IsButtonDown(1, false)) {
 					if (indicatorCooldown <= 0f) {
 						if (leftActive && rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, true);
 					}
 					indicatorCooldown = 1;
 				}
-				else if (Controller.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (rightActive || leftActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, false);
 					}
 					else if (bothActive) UpdateSoundState(false, false);
 				}
-				else if (Controller.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (leftActive || rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(false, true);
@@ -1221,14 +1221,14 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyDown(Keys.M) || (Controller.IsConnected && Controller.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
+			if ((keyboard.IsKeyDown(Keys.M) || (joystick.IsConnected && joystick.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
 				sceneData.SetState(StateKind.State5, 1);
 				sceneData.SetState(StateKind.State7, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].StartMode != 1 && ProjectileList[i].IsAnimating())
 						ProjectileList[i].PendingDelay = ProjectileList[i].ActivationRange;
 			}
-			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (Controller.IsConnected && Controller.IsButtonDown(11, true))) && ignitionStage > 0) {
+			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.IsConnected && joystick.IsButtonDown(11, true))) && ignitionStage > 0) {
 				if (rearDoorsActive) {
 					doorsRequested = false;
 					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
@@ -1251,7 +1251,7 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (Controller.IsConnected && Controller.IsButtonDown(10, true))) {
+			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.IsConnected && joystick.IsButtonDown(10, true))) {
 				sceneData.SetState(StateKind.State4, 1);
 				sceneData.SetState(StateKind.State6, 1);
 				if (frontDoorActive) {
@@ -1290,7 +1290,7 @@ namespace Simulation {
 					}
 				}
 			}
-			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (Controller.IsConnected && Controller.IsButtonDown(9, true))) {
+			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.IsConnected && joystick.IsButtonDown(9, true))) {
 				stopMode = !stopMode;
 				SoundCache[StringTable.LookupString3400()].Play();
 				if (stopMode) {
@@ -1354,9 +1354,9 @@ namespace Simulation {
 			if (isDoorOverride == false && doorsRequested) doorsHeld = true;
 			if (lineName != StringTable.Text404() && hasLoaded == false) {
 				if (doorsHeld && speed < 1f && atStop == false) {
-					string stationName = scene.FindStationName(position, Level, rotation.Y);
+					string stationName = gameScreen.FindStationName(position, Level, rotation.Y);
 					if (stationName != StringTable.Text48()) {
-						bool accepted = cabin.HandleStopEvent(true, new Vector3(1f));
+						bool accepted = cabinScreen.HandleStopEvent(true, new Vector3(1f));
 						if (accepted) {
 							if (lastPaidLine != lineName && lastPaidRoute != routeName) {
 								lastPaidLine = lineName;
@@ -1409,10 +1409,10 @@ namespace Simulation {
 							if (lastDelay > 0) totalLate += lastDelay;
 							else totalEarly += lastDelay * -1;
 							delayLog += StringTable.Text405() + lastDelay;
-							stopHeading = scene.GetZoneGroup(Level);
+							stopHeading = gameScreen.GetZoneGroup(Level);
 							doorsRequested = false;
 							isDoorOverride = false;
-							cabin.HandleStopEvent(false, scene.GetStationPosition(Level, 0, false));
+							cabinScreen.HandleStopEvent(false, gameScreen.GetStationPosition(Level, 0, false));
 							break;
 						}
 						if (cue.IsActive) {
@@ -1432,7 +1432,7 @@ namespace Simulation {
 							ActorList[i] = cue;
 						}
 					}
-					isPlaying = scene.IsZoneActive(Level);
+					isPlaying = gameScreen.IsZoneActive(Level);
 					Refresh();
 					atStop = false;
 					closestStopDistance = 0f;
@@ -1460,11 +1460,11 @@ namespace Simulation {
 										for (int j = 0; j < EffectList.Count(); j++)
 											if (EffectList[j].ZoneId == Level)
 												ProjectileList[EffectList[j].PropIndex].Latched = true;
-										stopHeading = scene.GetZoneGroup(Level);
-										isPlaying = scene.IsZoneActive(Level);
+										stopHeading = gameScreen.GetZoneGroup(Level);
+										isPlaying = gameScreen.IsZoneActive(Level);
 										Refresh();
 										closestStopDistance = 0f;
-										cabin.HandleStopEvent(false, scene.GetStationPosition(Level, 0, false));
+										cabinScreen.HandleStopEvent(false, gameScreen.GetStationPosition(Level, 0, false));
 										break;
 									}
 								}
@@ -1476,26 +1476,26 @@ namespace Simulation {
 									ActorList[i] = cue;
 								}
 							}
-							Signals.SyncStop(currentStop);
+							vehicleSounds.RequestTarget(currentStop);
 						}
 					}
 				}
 			}
 			if (lineName != StringTable.Text404() && resources.IsDirty == false)
-				Signals.Update(currentStop, CameraPosition, cabin.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
+				vehicleSounds.Update(currentStop, CameraPosition, cabinScreen.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
 			if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift)) {
 				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.IsDirty == false && currentStop < ActorList.Count - 1) {
 					sceneData.SetState(StateKind.State12, 1);
 					sceneData.SetState(StateKind.State13, 1);
-					cabin.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
+					cabinScreen.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
 					SoundCache[StringTable.LookupString3400()].Play();
 				}
 			}
-			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || Controller.IsButtonDown(8, true)) {
-				Signals.Announce(currentStop);
+			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsButtonDown(8, true)) {
+				vehicleSounds.Trigger(currentStop);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if (cabin.showInfoPanel == false) cabin.showInfoPanel = Signals.HasNewInfo();
+			if (cabinScreen.showInfoPanel == false) cabinScreen.showInfoPanel = vehicleSounds.TakeHornRequest();
 			if (swayTarget < 0.01f && swayTarget > -0.01f && speed > 100) {
 				if (Rng.Next(1, 40) == 1) {
 					if (isArticulated) swayTarget = speed / Rng.Next(1400, 1800);
@@ -1525,10 +1525,10 @@ namespace Simulation {
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.F3) && KeyboardInput.IsKeyDown(Keys.F3)) {
-				if (cabin.isRunning) cabin.isRunning = false;
+				if (cabinScreen.isRunning) cabinScreen.isRunning = false;
 				else {
 					if (lineName == StringTable.Text404()) routeCompleted = true;
-					cabin.isRunning = true; cabin.isLowered = false;
+					cabinScreen.isRunning = true; cabinScreen.isLowered = false;
 				}
 			}
 			if (curbHits > 0) {
@@ -1561,7 +1561,7 @@ namespace Simulation {
 					var probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 					if (probeStep == 0) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 						Corners[0] = probe;
 						probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, -axleOffsets[1]);
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
@@ -1572,10 +1572,10 @@ namespace Simulation {
 					else if (probeStep == 1) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y + 90f, 40.3f);
 						Corners[1] = probe;
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 					}
 					else if (probeStep == 2) {
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 					}
 				}
 			}
@@ -1586,7 +1586,7 @@ namespace Simulation {
 					var probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, -axleOffsets[1]);
 					if (probeStep == 0) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 						Corners[2] = probe;
 						probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
@@ -1597,10 +1597,10 @@ namespace Simulation {
 					else if (probeStep == 1) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y + 90f, 40.3f);
 						Corners[3] = probe;
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 					}
 					else if (probeStep == 2) {
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 					}
 				}
 			}
@@ -1674,12 +1674,12 @@ namespace Simulation {
 					axle.Size = axle.Scale + Vector3.Transform(axle.OriginOffset, GeometryUtil.RotationXDegrees(axle.ThresholdScale) * GeometryUtil.RotationYDegrees(rotation.Y));
 					axle.SizeOffset = axle.Scale + Vector3.Transform(-axle.OriginOffset, GeometryUtil.RotationXDegrees(axle.ThresholdScale) * GeometryUtil.RotationYDegrees(rotation.Y));
 				}
-				axle.Size.Y = Terrain.GetHeight(axle.Size, true) + 3f;
-				axle.SizeOffset.Y = Terrain.GetHeight(axle.SizeOffset, true) + 3f;
+				axle.Size.Y = terrain.GetHeightAt(axle.Size, true) + 3f;
+				axle.SizeOffset.Y = terrain.GetHeightAt(axle.SizeOffset, true) + 3f;
 				if (curbCheckTimer <= 0f)
 					if (absSpeed > 0f && (i == 0 || i == Effects.Length - 1)) {
-						if (scene.IsPointVisible(axle.Size)) curbHits++;
-						if (scene.IsPointVisible(axle.SizeOffset)) curbHits++;
+						if (gameScreen.IsPointVisible(axle.Size)) curbHits++;
+						if (gameScreen.IsPointVisible(axle.SizeOffset)) curbHits++;
 					}
 				axle.ThresholdScale = GeometryUtil.ComputeSpeedCorrection(axle.Size.Y, axle.SizeOffset.Y, Math.Abs(axle.OriginOffset.X * 2f), 0.003f);
 				axle.Scale.Y = (axle.Size.Y + axle.SizeOffset.Y) / 2f;
@@ -1806,7 +1806,7 @@ namespace Simulation {
 			if (Elapsed > 360f) {
 				Elapsed -= 360f;
 				zoom += Remaining / 39.36f / 1000f;
-				cabin.meterReading += Remaining / 39.36f / 1000f;
+				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					fatigue -= 0.000005f;
@@ -1822,7 +1822,7 @@ namespace Simulation {
 			else if (Elapsed < 0f) {
 				Elapsed += 360f;
 				zoom += Remaining / 39.36f / 1000f;
-				cabin.meterReading += Remaining / 39.36f / 1000f;
+				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					thirst -= 0.00005f;
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
@@ -1921,7 +1921,7 @@ namespace Simulation {
 			if (speed == 0f && lastSpeed != 0f)
 				SoundCache[StringTable.LookupString3540()].Play();
 			PushHudState();
-			cabin.Update(mouse, second, deltaTime, position, rotation.Y);
+			cabinScreen.Update(mouse, second, deltaTime, position, rotation.Y);
 			KeyboardInput = keyboard;
 			MouseInput = mouse;
 			Lives = second;
