@@ -13,7 +13,7 @@ namespace Simulation
         {
             if (!effectsOnly)
             {
-                if (!((resources.Camera.typ == Kamera.CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
+                if (!((resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
                 {
                     if (resources.Camera.rezimZrcatka && edl)
                     {
@@ -119,7 +119,7 @@ namespace Simulation
                             }
                         }
 
-                        if (resources.Camera.typ == Kamera.CameraType.Kabina || (resources.Camera.typ != Kamera.CameraType.Kabina && !sceneData.axn))
+                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || (resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !sceneData.axn))
                         {
                             effectSets[8].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
                         }
@@ -131,7 +131,7 @@ namespace Simulation
                 }
                 if (!resources.Camera.rezimZrcatka)
                 {
-                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == Kamera.CameraType.Kabina))
+                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
                     {
                         for (int objectIndex = 0; objectIndex < sceneData.axe.Count; objectIndex++)
                         {
@@ -162,7 +162,7 @@ namespace Simulation
                                     basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
                                     if (modelMesh.Name == sceneData.axe[objectIndex].B)
                                     {
-                                        if (resources.Camera.typ == Kamera.CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
                                             basicEffect.Texture = sceneData.axe[objectIndex].A;
                                             basicEffect.LightingEnabled = false;
@@ -502,33 +502,33 @@ namespace Simulation
             if (key == StringTable.aIG())
             {
                 key = StringTable.aIT();
-                volume = eic;
+                volume = soundVolume;
             }
             else if (key == StringTable.aIg())
             {
                 key = StringTable.aIt();
-                volume = eic;
+                volume = soundVolume;
             }
             else if (key == StringTable.aIH())
             {
                 key = StringTable.aIU();
-                volume = eic;
+                volume = soundVolume;
                 looped = true;
             }
             else if (key == StringTable.aIh())
             {
                 key = StringTable.aIu();
-                volume = eic;
+                volume = soundVolume;
             }
             else if (key == StringTable.aII())
             {
                 key = StringTable.aIV();
-                volume = eic;
+                volume = soundVolume;
             }
             else if (key == StringTable.aIi())
             {
                 key = StringTable.aIv();
-                volume = eic;
+                volume = soundVolume;
                 looped = true;
             }
             else if (key == StringTable.aIJ())
@@ -542,7 +542,7 @@ namespace Simulation
             else if (key == StringTable.aIj())
             {
                 key = StringTable.aIw();
-                volume = eic;
+                volume = soundVolume;
                 looped = true;
             }
             else if (key == StringTable.aIK())

@@ -425,7 +425,7 @@ namespace Simulation {
                     if (variables[0] == StringTable.aga()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebe = MainSound.CreateInstance();
+                        accelSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agB()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -445,42 +445,42 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agF()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebi = MainSound.CreateInstance();
+                        startJerkSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agf() && isInMirrorSection) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebg = MainSound.CreateInstance();
-                        ebg.Volume = 0;
-                        ebg.IsLooped = true;
+                        coastSound = MainSound.CreateInstance();
+                        coastSound.Volume = 0;
+                        coastSound.IsLooped = true;
                     } else if (variables[0] == StringTable.agG()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebh = MainSound.CreateInstance();
-                        ebh.Volume = 0;
-                        ebh.IsLooped = true;
+                        brakeHissSound = MainSound.CreateInstance();
+                        brakeHissSound.Volume = 0;
+                        brakeHissSound.IsLooped = true;
                     } else if (variables[0] == StringTable.agg()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         ebc = MainSound.CreateInstance();
-                        ebc.Volume = eic;
+                        ebc.Volume = soundVolume;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         ebd = MainSound.CreateInstance();
-                        ebd.Volume = eic;
+                        ebd.Volume = soundVolume;
                     } else if (variables[0] == StringTable.agh()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebl = SoundEffect.FromStream(SoundStream);
+                        handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
                     } else if (variables[0] == StringTable.agI()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebm = SoundEffect.FromStream(SoundStream);
-                    } else if (variables[0] == StringTable.agi() && ebj == null) {
+                        handbrakeApplySound = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebj = SoundEffect.FromStream(SoundStream);
-                    } else if (variables[0] == StringTable.agJ() && ebk == null) {
+                        stopBrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agJ() && stopBrakeApplySound == null) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebk = SoundEffect.FromStream(SoundStream);
+                        stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
                     } else if (variables[0] == StringTable.agj()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
@@ -502,7 +502,7 @@ namespace Simulation {
                         ActiveSound = MainSound.CreateInstance();
                         variables[1] = variables[1].Replace(StringTable.Text87(), StringTable.agN());
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        eax = SoundEffect.FromStream(SoundStream);
+                        hornEndSound = SoundEffect.FromStream(SoundStream);
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agn()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -519,28 +519,28 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agP()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebb = MainSound.CreateInstance();
+                        reverseBeepSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agp()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         eba = MainSound.CreateInstance();
-                        eba.Volume = eic;
+                        eba.Volume = soundVolume;
                         eba.IsLooped = true;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agQ()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebf = MainSound.CreateInstance();
-                        ebf.Volume = eic;
-                        ebf.IsLooped = true;
-                        eeh = true;
+                        turboSound = MainSound.CreateInstance();
+                        turboSound.Volume = soundVolume;
+                        turboSound.IsLooped = true;
+                        hasTurboSounds = true;
                     } else if (variables[0] == StringTable.agf()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebg = MainSound.CreateInstance();
-                        ebg.Volume = eic;
-                        ebg.IsLooped = true;
-                        eeh = true;
+                        coastSound = MainSound.CreateInstance();
+                        coastSound.Volume = soundVolume;
+                        coastSound.IsLooped = true;
+                        hasTurboSounds = true;
                     } else if (variables[0] == StringTable.agq()) {
                         for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                             PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
@@ -608,10 +608,10 @@ namespace Simulation {
                         array18[1] = array18[1].Replace(StringTable.Text141(), StringTable.Text48());
                         array18[1] = array18[1].Replace(StringTable.Text142(), StringTable.Text48());
                         if (array18[0] == StringTable.UN()) isInMirrorSection = (array18[1] == StringTable.Text94() ? true : false);
-                        if (array18[0] == StringTable.aga() && ebe == null) {
+                        if (array18[0] == StringTable.aga() && accelSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebe = MainSound.CreateInstance();
+                            accelSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agB() && !SoundCache.ContainsKey(StringTable.agb()) )
                         {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -635,42 +635,42 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agF()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebi = MainSound.CreateInstance();
+                            startJerkSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agf() && isInMirrorSection) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebg = MainSound.CreateInstance();
-                            ebg.Volume = 0;
-                            ebg.IsLooped = true;
+                            coastSound = MainSound.CreateInstance();
+                            coastSound.Volume = 0;
+                            coastSound.IsLooped = true;
                         } else if (array18[0] == StringTable.agG()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebh = MainSound.CreateInstance();
-                            ebh.Volume = 0;
-                            ebh.IsLooped = true;
+                            brakeHissSound = MainSound.CreateInstance();
+                            brakeHissSound.Volume = 0;
+                            brakeHissSound.IsLooped = true;
                         } else if (array18[0] == StringTable.agg()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ebc = MainSound.CreateInstance();
-                            ebc.Volume = eic;
+                            ebc.Volume = soundVolume;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ebd = MainSound.CreateInstance();
-                            ebd.Volume = eic;
-                        } else if (array18[0] == StringTable.agh() && ebl == null) {
+                            ebd.Volume = soundVolume;
+                        } else if (array18[0] == StringTable.agh() && handbrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebl = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agI() && ebm == null) {
+                            handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agI() && handbrakeApplySound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebm = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agi() && ebj == null) {
+                            handbrakeApplySound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebj = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agJ() && ebk == null) {
+                            stopBrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agJ() && stopBrakeApplySound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebk = SoundEffect.FromStream(SoundStream);
+                            stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
                         } else if (array18[0] == StringTable.agj()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
@@ -692,7 +692,7 @@ namespace Simulation {
                             ActiveSound = MainSound.CreateInstance();
                             array18[1] = array18[1].Replace(StringTable.Text87(), StringTable.agN());
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            eax = SoundEffect.FromStream(SoundStream);
+                            hornEndSound = SoundEffect.FromStream(SoundStream);
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -709,28 +709,28 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agP()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebb = MainSound.CreateInstance();
+                            reverseBeepSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agp() && eba == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             eba = MainSound.CreateInstance();
-                            eba.Volume = eic;
+                            eba.Volume = soundVolume;
                             eba.IsLooped = true;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agQ()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebf = MainSound.CreateInstance();
-                            ebf.Volume = eic;
-                            ebf.IsLooped = true;
-                            eeh = true;
-                        } else if (array18[0] == StringTable.agf() && ebg == null) {
+                            turboSound = MainSound.CreateInstance();
+                            turboSound.Volume = soundVolume;
+                            turboSound.IsLooped = true;
+                            hasTurboSounds = true;
+                        } else if (array18[0] == StringTable.agf() && coastSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebg = MainSound.CreateInstance();
-                            ebg.Volume = eic;
-                            ebg.IsLooped = true;
-                            eeh = true;
+                            coastSound = MainSound.CreateInstance();
+                            coastSound.Volume = soundVolume;
+                            coastSound.IsLooped = true;
+                            hasTurboSounds = true;
                         } else if (array18[0] == StringTable.agq()) {
                             for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                                 if (ProjectileList[os2].TertiaryLabel == StringTable.Text48())

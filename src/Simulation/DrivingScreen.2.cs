@@ -530,7 +530,7 @@ namespace Simulation
                     float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
-                            if ( resources.Camera.typ != Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                            if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                 {
                                     for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                         {
@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(resources.Camera.typ == Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )
@@ -594,7 +594,7 @@ namespace Simulation
                                 };
                             if ( angle < 0f || angle >= 167f )
                                 {
-                                    if ( resources.Camera.typ != Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                                    if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                         {
                                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                                 {
@@ -635,7 +635,7 @@ namespace Simulation
                                     if ( isArticulated ) gameScreen.DrawModelInstance( overlayRear, Transforms[1], overlayParam, 1f );
                                 };
                         };
-                    if ( resources.Camera.typ == Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
+                    if ( resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                         {
                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                 {

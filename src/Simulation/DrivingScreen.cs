@@ -285,7 +285,7 @@ namespace Simulation
             else if (resources.Camera.pohledPraveZrcatko)
                 resources.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
 
-            if (resources.Camera.typ == Kamera.CameraType.Kabina)
+            if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
                 resources.Camera.poziceRidice = (Matrix.CreateTranslation(driverOffset) * Transforms[0]).Translation;
         }
 

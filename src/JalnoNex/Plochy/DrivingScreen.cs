@@ -373,7 +373,7 @@ namespace Simulation {
 					brakeInput = 0f;
 				}
 				if (host.ControlMode >= 2) {
-					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != Kamera.CameraType.NasazovaniSberacu) || (cabinScreen.isRunning && !cabinScreen.isLowered)) {
+					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != JalnoNex.Kamera.CameraType.NasazovaniSberacu) || (cabinScreen.isRunning && !cabinScreen.isLowered)) {
 						mouseThrottle = 0f;
 						throttleInput = 0f;
 						brakeInput = 0f;
@@ -453,7 +453,7 @@ namespace Simulation {
 			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
 			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
-			if (resources.Camera.typ == Kamera.CameraType.Kabina) {
+			if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina) {
 				if (sceneData.FanRunning) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
