@@ -642,6 +642,664 @@ namespace Simulation
 			0.25f
 		};
 
+		private Vector3 rotation;
+
+		private float speed;
+
+		private float throttleInput;
+
+		private float absSpeed;
+
+		private float steering;
+
+		private int tutorialStep;
+
+		private Vector3 position;
+
+		private int ignitionStage;
+
+		private float brakeInput;
+
+		private float soundVolume = 1f;
+
+		private SoundEffectInstance coastSound;
+
+		private string lineName = StringTable.Text404();
+
+		private bool doorsRequested;
+
+		private SoundEffectInstance turboSound;
+
+		private ushort promptKind;
+
+		private bool stopBrakeOn;
+
+		private int direction;
+
+		private int gear;
+
+		private float egg;
+
+		private Vector3 liftOffset;
+
+		private float mouseThrottle;
+
+		private float refuelAmount;
+
+		private bool doorsOpen;
+
+		private bool engineRunning;
+
+		private SoundEffectInstance brakeHissSound;
+
+		private Vector3 trailerAngles;
+
+		private float rpm;
+
+		private float deceleration;
+
+		private int probeStep;
+
+		private float brakeDip;
+
+		private bool isElectric;
+
+		private bool heaterOn;
+
+		private ushort textureCount;
+
+		private ModelRenderer[] effectSets;
+
+		private SoundEffectInstance accelSound;
+
+		private bool hasStopBrake;
+
+		private float indicatorCooldown;
+
+		private int currentStop;
+
+		private float curbVolume;
+
+		private bool handbrakeOn = true;
+
+		private ushort currentStopIndex;
+
+		private string lineVariant = StringTable.Text48();
+
+		private int lastDelay;
+
+		private float collisionPush;
+
+		private float lastSpeed;
+
+		private float idleRpm = 700f;
+
+		private int eet;
+
+		private SoundEffectInstance eba;
+
+		private bool doorsMoving;
+
+		private float[] axleOffsets = new float[2];
+
+		private string pendingDisplayTexts = StringTable.Text48();
+
+		private SoundEffect stopBrakeReleaseSound;
+
+		private SoundEffect stopBrakeApplySound;
+
+		private bool hasTurboSounds;
+
+		private int deliverySignal;
+
+		private bool displaysLit;
+
+		private bool rearDoorsActive;
+
+		private int fareOverride = -1;
+
+		private int rating;
+
+		private int stopHeading;
+
+		private int passengerCount;
+
+		private float swayTarget;
+
+		private bool isArticulated;
+
+		private int curbHits;
+
+		private bool engineStarting;
+
+		private float articulation;
+
+		private float kneelRoll;
+
+		private float compressorTimer;
+
+		private bool kneeling;
+
+		private int alightingPassengers;
+
+		private Vector3 vehicleRotation;
+
+		private int efi;
+
+		private int[] ejb = new int[2];
+
+		private float slopeAngle;
+
+		private bool isDoorOverride;
+
+		private bool frontDoorActive;
+
+		private bool atStop;
+
+		private string routeName = StringTable.Text48();
+
+		private bool routeCompleted;
+
+		private int delaySeconds;
+
+		private float sway;
+
+		private float lean;
+
+		private float curbCheckTimer;
+
+		private float trailerSway;
+
+		private SoundEffectInstance idleSound;
+
+		private float airPressure;
+
+		private bool heaterHolding;
+
+		private float tankCapacity = 250f;
+
+		private int stopLabelIndex;
+
+		private int displayResetDelay;
+
+		private bool sessionActive;
+
+		private int passengersOnBoard;
+
+		private SoundEffectInstance extraSound2;
+
+		private float absoluteSpeed;
+
+		private bool eee;
+
+		private float ehl;
+
+		private SoundEffectInstance startJerkSound;
+
+		private SoundEffectInstance ebc;
+
+		private SoundEffectInstance ebd;
+
+		private SoundEffect handbrakeReleaseSound;
+
+		private SoundEffect handbrakeApplySound;
+
+		private SoundEffectInstance reverseBeepSound;
+
+		private bool deliveryPending;
+
+		private float indicatorTimer;
+
+		private bool stopMode;
+
+		private float closestStopDistance;
+
+		private float stopDistance;
+
+		private float lastSteering;
+
+		private int gearCount = 1;
+
+		private float rpmRange = 1500f;
+
+		private int waitingPassengers;
+
+		private Vector3[] stopPoints = new Vector3[2];
+
+		private float impactForce;
+
+		private float mood = 100f;
+
+		private ushort delayMinutes;
+
+		private bool customTexts;
+
+		private bool edl;
+
+		private bool s;
+
+		private bool eek;
+
+		private int ejh;
+
+		private Vector3 eck;
+
+		private Vector3 ejc;
+
+		private bool stopBrakeManual;
+
+		private float brakeHeat;
+
+		private float energy = 100f;
+
+		private int openDoorCount;
+
+		private bool brakeTestActive;
+
+		private bool stopModePending;
+
+		private int totalEarly;
+
+		private int totalLate;
+
+		private bool swayRising;
+
+		private float leanTarget;
+
+		private bool announcementsOn;
+
+		private SoundEffectInstance starterSound;
+
+		private float trailerSwayTarget;
+
+		private float olderSpeed;
+
+		private int coldWarningDelay;
+
+		private int stopLabelCount;
+
+		private float stopLabelTimer;
+
+		private bool hornOn;
+
+		private bool rightCancelArmed;
+
+		private bool leftCancelArmed;
+
+		private bool capacityMessageShown;
+
+		private int vehicleType;
+
+		private bool bellPlayed;
+
+		private SoundEffectInstance humSound;
+
+		private SoundEffectInstance extraSound1;
+
+		private SoundEffectInstance extraSound3;
+
+		private Model driverModel;
+
+		private ushort textureIndex;
+
+		private bool isDriving;
+
+		private float throttle;
+
+		private float distanceToStop;
+
+		private float egd;
+
+		private bool eer;
+
+		private bool edn;
+
+		private bool edm;
+
+		private bool een;
+
+		private float ehc;
+
+		private bool aa;
+
+		private bool edz;
+
+		private bool eja;
+
+		private float egk;
+
+		private float aK;
+
+		private float egj;
+
+		private bool eeg;
+
+		private float aj;
+
+		private short eji;
+
+		private short ejj;
+
+		private bool eed;
+
+		private float aJ;
+
+		private bool S;
+
+		private bool v;
+
+		private float ehd;
+
+		private float lockedWheelAngle;
+
+		private float displayedWheelAngle;
+
+		private float lastIndicatorTimer;
+
+		private bool doorAlarmOn;
+
+		private bool doorsMovingBefore;
+
+		private string lastPaidLine = StringTable.Text48();
+
+		private string lastPaidRoute = StringTable.Text48();
+
+		private int previousLevel;
+
+		private string delayLog = StringTable.Text48();
+
+		private float leanScale = 1f;
+
+		private float trailerSwayVelocity;
+
+		private Vector3 trailerPosition;
+
+		private int axleLayout;
+
+		private bool hasMiddleJoint;
+
+		private float starterDrain;
+
+		private bool heaterMode;
+
+		private bool heaterNoticeShown;
+
+		private int secondCounter;
+
+		private bool displaysInitialized;
+
+		private float kneelAngle;
+
+		private short zoneIndex = -1;
+
+		private bool autoDoors;
+
+		private bool bellEnabled;
+
+		private bool isHumming;
+
+		private float humVolume;
+
+		private SoundEffectInstance stopSound;
+
+		private bool hasExtraSounds;
+
+		private Vector3 driverOffset;
+
+		private float overlayParam;
+
+		private ushort maxDelay = 20;
+
+		private ushort doorSide;
+
+		private float tiltAngle;
+
+		private float steeringAngle;
+
+		private List<ModelRenderer> models = new List<ModelRenderer>();
+
+		private string displayText = StringTable.Text48();
+
+		private bool displaysEnabled;
+
+		private bool ad;
+
+		private bool eem;
+
+		private float ehf;
+
+		private bool eel;
+
+		private int ege;
+
+		private float ai;
+
+		private bool edq;
+
+		private short ejl;
+
+		private bool eea;
+
+		private Model ebu;
+
+		private Model ebx;
+
+		private Model ecb;
+
+		private Model ebq;
+
+		private Model ebt;
+
+		private Model eby;
+
+		private Model eca;
+
+		private Model ebz;
+
+		private Model ebr;
+
+		private Model ebs;
+
+		private Model ebv;
+
+		private Model ebw;
+
+		private bool r;
+
+		private Model ecc;
+
+		private bool V;
+
+		private Model ecd;
+
+		private Model ece;
+
+		private int aI;
+
+		private short ejk;
+
+		private float eio;
+
+		private int eex;
+
+		private float ehz;
+
+		private float eib;
+
+		private int efw;
+
+		private float ehv;
+
+		private SoundEffect eay;
+
+		private float ehs;
+
+		private float efh;
+
+		private float ah;
+
+		private float rollingResistance;
+
+		private int ratingPenalty;
+
+		private Vector3[] stopMarkers = new Vector3[2];
+
+		private int boardingPending;
+
+		private int alightingPending;
+
+		private float swayVelocity;
+
+		private bool trailerSwayRising;
+
+		private float previousPitch;
+
+		private bool tutorialGoalReached;
+
+		private int startCounter;
+
+		private float powerFactor = 1f;
+
+		private bool heaterModeAvailable;
+
+		private float markerValue;
+
+		private float brakeFactor = 1f;
+
+		private Vector3 vehiclePosition;
+
+		private float capacityFactor = 1f;
+
+		private bool passengersHurry;
+
+		private float departDelay;
+
+		private float damageLevel;
+
+		private SoundEffectInstance crashSound;
+
+		private bool isStarted;
+
+		private bool isStarting;
+
+		private int stepCounter;
+
+		private int tickCounter;
+
+		private bool hasArrived;
+
+		private bool hasDeparted;
+
+		private bool isBoarding;
+
+		private int stopCounter;
+
+		private int lapCounter;
+
+		private bool needsReset;
+
+		private SoundEffectInstance auxSound1;
+
+		private SoundEffectInstance auxSound2;
+
+		private SoundEffectInstance auxSound3;
+
+		private SoundEffectInstance auxSound4;
+
+		private SoundEffectInstance auxSound5;
+
+		private SoundEffectInstance auxSound6;
+
+		private Signal2 signals;
+
+		private bool showDriver;
+
+		private bool showOverlay;
+
+		private Model overlayFront;
+
+		private Model overlayRear;
+
+		private bool isStopping;
+
+		private int waitTime;
+
+		private bool isAnnounced;
+
+		private float closeTimer;
+
+		private bool isClosing;
+
+		private float stopTimer;
+
+		private float brakeLevel;
+
+		private float powerLevel;
+
+		private int gearPosition;
+
+		private int selectorPosition;
+
+		private bool useSecondaryGauge;
+
+		private bool hornActive;
+
+		private bool leftIndicator;
+
+		private bool rightIndicator;
+
+		private bool lightsOn;
+
+		private bool lightsFault;
+
+		private bool emergencyBrake;
+
+		private bool cabinLights;
+
+		private ushort currentSlot;
+
+		private int[] slotIndices = new int[2];
+
+		private string routeCode = StringTable.Text48();
+
+		private float rollOffset;
+
+		private Vector3 pivotOffset;
+
+		private int stepOffset;
+
+		private int stopNode;
+
+		private string lineFolder = StringTable.Text48();
+
+		private int boardedCount;
+
+		private int alightedCount;
+
+		private int penaltyCount;
+
+		private int bonusCount;
+
+		private string statusText = StringTable.Text48();
+
+		private bool isEditor;
+
+		private int routeInfo;
+
+		private string lastLineName = StringTable.Text48();
+
+		private string lastVariant = StringTable.Text48();
+
+		private bool hasRoute;
+
+		private bool hasSchedule;
+
+		private bool stopReached;
+
+		private bool stopAnnounced;
+
+		private bool departureReady;
+
 		public DrivingScreen(ContentManager content, GraphicsDeviceManager graphics, GameScreen gameScreen, GameHost host, SimulationContext context, HudRenderer hud, JoystickInput joystick, TerrainMap terrain)
 		{
 			this.terrain = terrain;
