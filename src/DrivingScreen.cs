@@ -30,7 +30,7 @@ namespace Simulation
                             ushort effectSlot = 5;
                             if (eee && i == (int)(Weights[1] / 2f))
                                 effectSlot = 6;
-                            effectSets[(int)effectSlot].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), BindPoses[(int)i]);
+                            modelInstances[(int)effectSlot].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), BindPoses[(int)i]);
                         }
                         if (resources.Camera.rezimZrcatka && edl)
                         {
@@ -45,17 +45,17 @@ namespace Simulation
                     for (ushort partIndex = 0; partIndex < Effects.Length; partIndex++)
                     {
                         if (resources.Camera.indexAktivniKamery == 0 || resources.Camera.indexAktivniKamery == 2)
-                            effectSets[(int)Effects[(int)partIndex].dqk].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
+                            modelInstances[(int)Effects[(int)partIndex].dqk].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
                         if (resources.Camera.indexAktivniKamery <= 1)
-                            effectSets[(int)Effects[(int)partIndex].dqk].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
+                            modelInstances[(int)Effects[(int)partIndex].dqk].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
                     }
                     inputHandler.A(Transforms, basePath, false);
                     if (!resources.Camera.rezimZrcatka)
                     {
-                        if (effectSets[2].a)
-                            effectSets[2].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), ProjectionBuffer * Transforms[0]);
-                        if (effectSets[3].a)
-                            effectSets[3].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), CameraMatrix * Transforms[0]);
+                        if (modelInstances[2].IsLoaded)
+                            modelInstances[2].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), ProjectionBuffer * Transforms[0]);
+                        if (modelInstances[3].IsLoaded)
+                            modelInstances[3].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), CameraMatrix * Transforms[0]);
 
                         for (int nodeIndex = 0; nodeIndex < boneNodes.Count; nodeIndex++)
                         {
@@ -121,7 +121,7 @@ namespace Simulation
 
                         if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || (resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !sceneData.axn))
                         {
-                            effectSets[8].A(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
+                            modelInstances[8].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
                         }
                     }
                 }
@@ -443,7 +443,7 @@ namespace Simulation
             inputHandler.A(Transforms, basePath, true);
             DrawVehicleModels();
             sceneData.A(Transforms[0], 1f);
-            effectSets[8].A(resources.Camera.PohledKabina.maticeView, resources.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-resources.Camera.poziceRidice));
+            modelInstances[8].Draw(resources.Camera.PohledKabina.maticeView, resources.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-resources.Camera.poziceRidice));
         }
 
         public void Configure(int index, float value, bool flag = false)

@@ -42,12 +42,12 @@ namespace Simulation {
             Effect = new BasicEffect(Graphics.GraphicsDevice);
             Effect.VertexColorEnabled = true;
 
-            eio = brzdy;
+            routeCode = brzdy;
             lineName = user;
             lineVariant = vehicle;
             eex = host.ResolveRoute(lineName, lineVariant);
 
-            position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
+            this.position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
             rotation.Y = Convert.ToSingle(position[1]);
 
             if (position.Count() == 4) {
@@ -60,7 +60,7 @@ namespace Simulation {
             float[] retardation = new float[2];
 
             basePath = StringTable.GetString603() + defPosition;
-            BoundingVolume = new BoundingSphere(position, 50);
+            BoundingVolume = new BoundingSphere(this.position, 50);
 
             zoom = pos[0];
             scrollX = pos[3];

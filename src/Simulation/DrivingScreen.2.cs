@@ -315,7 +315,7 @@ namespace Simulation
                                                                     if ( passenger.Volume < -step*0.6f) passenger.IsLooping = true;
                                                                 };
                                                             passenger.LastPosition = GeometryUtil.MoveAlongHeading ( passenger.LastPosition, passenger.OffsetZ, step*elapsed );
-                                                            passenger.LastPosition.Y = Terrain.GetHeight ( passenger.LastPosition, true );
+                                                            passenger.LastPosition.Y = terrain.GetHeightAt( passenger.LastPosition, true );
                                                             passenger.Pitch -= step*elapsed;
                                                         };
                                                 };
@@ -430,7 +430,7 @@ namespace Simulation
                     if ( passenger.StartIndex == Level && !passenger.WasVisible )
                         {
                             passenger.LastPosition = FindSpawnPosition ( stopPoints[1].X, stopPoints[1].Z, (int)length, heading );
-                            passenger.LastPosition.Y = Terrain.GetHeight ( passenger.LastPosition, true );
+                            passenger.LastPosition.Y = terrain.GetHeightAt( passenger.LastPosition, true );
                             passenger.OffsetZ = heading-Rng.Next ( 70, 90 );
                             passenger.IsVisible = true;
                             passenger.ColorIndex = Rng.Next ( 30, 45 );

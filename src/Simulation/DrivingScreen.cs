@@ -43,9 +43,9 @@ namespace Simulation
 
         public void Stop2()
         {
-            for (ushort i = 0; i < models.Count(); i++)
+            for (ushort i = 0; i < modelInstances.Count(); i++)
             {
-                if (models[i].IsLoaded) models[i].ApplyLighting(true, resources.Light);
+                if (modelInstances[i].IsLoaded) modelInstances[i].ApplyLighting(true, resources.Light);
             }
         }
 

@@ -708,8 +708,6 @@ namespace Simulation
 
 		private ushort textureCount;
 
-		private ModelRenderer[] effectSets;
-
 		private SoundEffectInstance accelSound;
 
 		private bool hasStopBrake;
@@ -1056,8 +1054,6 @@ namespace Simulation
 
 		private float steeringAngle;
 
-		private List<ModelRenderer> models = new List<ModelRenderer>();
-
 		private string displayText = StringTable.Text48();
 
 		private bool displaysEnabled;
@@ -1118,8 +1114,6 @@ namespace Simulation
 
 		private short ejk;
 
-		private float eio;
-
 		private int eex;
 
 		private float ehz;
@@ -1131,6 +1125,8 @@ namespace Simulation
 		private float ehv;
 
 		private SoundEffect eay;
+
+		private SoundEffect hornEndSound;
 
 		private float ehs;
 
