@@ -98,7 +98,7 @@ namespace Simulation {
 							fine = 2500;
 						else
 							fine = 10000;
-						hud.ShowMessage(2, 20, string.Format(resources.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
+						hud.PlayNotice(2, 20, string.Format(resources.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
 						lapCount -= fine;
 					}
 					break;
@@ -107,7 +107,7 @@ namespace Simulation {
 			}
 			if (deliveryPending)
 				if (gameScreen.GetSignalValue(deliverySignal) == 9) {
-					hud.ShowMessage(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
+					hud.PlayNotice(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
 					energy = 100f;
 					deliveryPending = false;
 				}
@@ -154,7 +154,7 @@ namespace Simulation {
 				isVisible2 = !isVisible2;
 				if (isVisible2) {
 					tutorialStep = -1;
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3459()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3459()));
 				}
 			}
 			if (isVisible2) {
@@ -180,81 +180,81 @@ namespace Simulation {
 					handbrakeOn = true;
 				}
 				else if (tutorialStep == 0) {
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3460()));
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3461()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3460()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3461()));
 					tutorialStep = 1;
 				}
 				else if (tutorialStep == 1 && cabinScreen.isRunning == false) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3462()));
-					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3463()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3462()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3463()));
 					tutorialStep = 2;
 				}
 				else if (tutorialStep == 2 && ignitionStage == 1) {
-					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3464()));
-					hud.ShowMessage(0, 12, resources.GameWorld.Translate(StringTable.LookupString3465()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3464()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3465()));
 					tutorialStep = 3;
 				}
 				else if (tutorialStep == 3 && engineRunning) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3466()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3466()));
 					tutorialStep = 4;
 				}
 				else if (tutorialStep == 4 && direction == 1) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3467()));
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3467()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
 				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
 				}
 				else if (tutorialStep == 6 && rightActive) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3470()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3470()));
 					tutorialStep = 7;
 				}
 				else if (tutorialStep == 7 && leftActive) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3471()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3471()));
 					tutorialStep = 8;
 				}
 				else if (tutorialStep == 8 && leftActive == false && rightActive == false) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3472()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3472()));
 					tutorialStep = 9;
 				}
 				else if (tutorialStep == 9 && handbrakeOn == false) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3473()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3473()));
 					tutorialStep = 10;
 				}
 				else if (tutorialStep == 10 && absSpeed > 5f) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3474()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3474()));
 					tutorialStep = 11;
 				}
 				else if (tutorialStep == 11 && absSpeed == 0f) {
-					hud.ClearMessages();
+					hud.ClearNotices();
 					if (hasStopBrake) {
 						tutorialStep = 12;
-						hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3475()));
+						hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3475()));
 					}
 					else {
 						tutorialStep = 13;
-						hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
+						hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					}
 				}
 				else if (tutorialStep == 12 & stopBrakeOn) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					tutorialStep = 13;
 				}
 				else if (tutorialStep == 13 && tutorialGoalReached) {
-					hud.ClearMessages();
-					hud.ShowMessage(0, 15, resources.GameWorld.Translate(StringTable.LookupString3477()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3477()));
 					tutorialStep = 0;
 					isVisible2 = false;
 				}
@@ -265,7 +265,7 @@ namespace Simulation {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
-						hud.ShowMessage(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3478()), 20));
+						hud.PlayNotice(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3478()), 20));
 						heaterNoticeShown = true;
 					}
 				}
@@ -277,9 +277,9 @@ namespace Simulation {
 					if (passengerCount > 3)
 						if (hud.Temperature < 10f) {
 							if (heaterOn)
-								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
 							else
-								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3480()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3480()));
 							coldWarningDelay = 200;
 						}
 				}
@@ -353,17 +353,17 @@ namespace Simulation {
 						case 0:
 							cabinScreen.hideOverlay = false;
 							hud.CursorHidden = false;
-							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
 							cabinScreen.hideOverlay = false;
 							hud.CursorHidden = false;
-							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
 							cabinScreen.hideOverlay = true;
 							hud.CursorHidden = true;
-							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
 					ScreenOffset = Vector2.Zero;
@@ -726,12 +726,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[30] < lapCount)
 								refuelAmount += 1f * deltaTime;
 							else {
-								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -740,12 +740,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[4] < lapCount)
 								refuelAmount += 2f * deltaTime;
 							else {
-								hud.ShowMessage(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -804,7 +804,7 @@ namespace Simulation {
 					isReportReady = false;
 					reportText = StringTable.Text48();
 					hud.HideReport();
-					hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
+					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
@@ -823,10 +823,10 @@ namespace Simulation {
 						if (entry.IsHidden) total += entry.Kind;
 					}
 					if (lapCount - total < 100) {
-						hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3508()));
+						hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3508()));
 					}
 					else {
-						hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3509()));
+						hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3509()));
 						lapCount -= total;
 						for (ushort i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
@@ -881,12 +881,12 @@ namespace Simulation {
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
-								hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3512()));
+								hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3512()));
 							else {
 								isMuted = true;
-								hud.ShowMessage(1, 10, resources.GameWorld.Translate(StringTable.LookupString3513()));
+								hud.PlayNotice(1, 10, resources.GameWorld.Translate(StringTable.LookupString3513()));
 							}
 						}
 						else if (promptKind == 2) {
@@ -908,7 +908,7 @@ namespace Simulation {
 							if (gameScreen.GetSignalValue(deliverySignal) == 0) {
 								var dropPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 								gameScreen.SetOrigin(dropPosition, markerValue);
-								hud.ShowMessage(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
+								hud.PlayNotice(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
 								gameScreen.SetSignal(1, deliverySignal);
 								deliveryPending = true;
 							}
@@ -916,16 +916,16 @@ namespace Simulation {
 						else if (promptKind == 6 && isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollY)
-								hud.ShowMessage(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3515()));
+								hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3515()));
 							else {
 								isMuted = true;
-								hud.ShowMessage(1, 10, resources.GameWorld.Translate(StringTable.LookupString3516()));
+								hud.PlayNotice(1, 10, resources.GameWorld.Translate(StringTable.LookupString3516()));
 							}
 						}
 					}
-					else hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3517()));
+					else hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3517()));
 				}
 			}
 			deceleration = 0f;
@@ -979,7 +979,7 @@ namespace Simulation {
 						var signalState = gameScreen.GetSignalValue(deliverySignal);
 						if (signalState > 0 && signalState < 9) {
 							deliveryPending = false;
-							hud.ShowMessage(2, 10, resources.GameWorld.Translate(StringTable.LookupString3518()));
+							hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3518()));
 							gameScreen.SetSignal(0, deliverySignal);
 						}
 						if (isMuted == false) {
@@ -1368,7 +1368,7 @@ namespace Simulation {
 								phase += count;
 								if (host.IsCareerMode()) cleanliness -= count * 0.002f;
 								if (rating <= 0)
-									hud.ShowMessage(2, 15, resources.GameWorld.Translate(StringTable.LookupString3521()));
+									hud.PlayNotice(2, 15, resources.GameWorld.Translate(StringTable.LookupString3521()));
 								else {
 									if (fareOverride == -1) lapCount += count * Scores[5];
 									else lapCount += fareOverride;
@@ -1381,13 +1381,13 @@ namespace Simulation {
 									int fare = 0;
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
-									hud.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
+									hud.PlayNotice(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
 									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
 						else
-							hud.ShowMessage(0, 10, resources.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
 						PlaceVehiclesOnNodes();
 						if (host.AutoMirrorView) resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
 						atStop = true;
@@ -1512,15 +1512,15 @@ namespace Simulation {
 			float delta = leanTarget - lean;
 			lean += delta * 4f * deltaTime;
 			if (keyboard.IsKeyUp(Keys.F2) && KeyboardInput.IsKeyDown(Keys.F2)) {
-				if (lineName == StringTable.Text404()) hud.ShowMessage(1, 5, resources.GameWorld.Translate(StringTable.LookupString3533()));
+				if (lineName == StringTable.Text404()) hud.PlayNotice(1, 5, resources.GameWorld.Translate(StringTable.LookupString3533()));
 				else {
 					if (announcementsOn) {
 						announcementsOn = false;
-						hud.ShowMessage(0, 5, resources.GameWorld.Translate(StringTable.LookupString3534()));
+						hud.PlayNotice(0, 5, resources.GameWorld.Translate(StringTable.LookupString3534()));
 					}
 					else {
 						announcementsOn = true;
-						hud.ShowMessage(0, 5, resources.GameWorld.Translate(StringTable.LookupString3535()));
+						hud.PlayNotice(0, 5, resources.GameWorld.Translate(StringTable.LookupString3535()));
 					}
 				}
 			}
@@ -1904,7 +1904,7 @@ namespace Simulation {
 			}
 			if (isElectric) {
 				if (scrollY < 0f && engineRunning) {
-					hud.ShowMessage(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.PlayNotice(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollY = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
@@ -1912,7 +1912,7 @@ namespace Simulation {
 			}
 			else {
 				if (scrollX < 0f && engineRunning) {
-					hud.ShowMessage(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.PlayNotice(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollX = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
