@@ -15,10 +15,10 @@ namespace Simulation {
     internal partial class DrivingScreen : IGameScreen {
         public void LoadLevel(string user, string vehicle, string[] position, string defPosition, float[] pos, string brzdy, string velMax, string rezim, string usedModule, string soundSize, short fileSize)
         {
-            dzm = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
+            vehicleSounds = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
 
-            dzt = new ModelInstance[50];
-            for (ushort ushort0 = 0; ushort0 < dzt.Count(); ushort0++) dzt[ushort0] = default(ModelInstance);
+            modelInstances = new ModelInstance[50];
+            for (ushort ushort0 = 0; ushort0 < modelInstances.Count(); ushort0++) modelInstances[ushort0] = default(ModelInstance);
 
             Indices = new ushort[0];
             Models = new Model[0];
@@ -26,12 +26,12 @@ namespace Simulation {
 
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
-            CameraState2.dve = fileSize;
-            CameraState2.dvv = GeometryUtil.AdjustByRange((float)Game2.Clock.cas.Hour, (float)fileSize);
-            CameraState2.dwx = false;
+            hud.dve = fileSize;
+            hud.dvv = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
+            hud.dwx = false;
             transforms.A();
 
-            Locomotive.A( 0 );
+            cabinScreen.LoadScreen( 0 );
 
             string iniDataSecUser = StringTable.Text48();
 
@@ -42,13 +42,13 @@ namespace Simulation {
             Effect = new BasicEffect(Graphics.GraphicsDevice);
             Effect.VertexColorEnabled = true;
 
-            eio = brzdy;
-            eil = user;
-            eim = vehicle;
-            eex = host.ResolveRoute(eil, eim);
+            routeCode = brzdy;
+            lineName = user;
+            lineVariant = vehicle;
+            eex = host.ResolveRoute(lineName, lineVariant);
 
-            ecj = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
-            eci.Y = Convert.ToSingle(position[1]);
+            this.position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
+            rotation.Y = Convert.ToSingle(position[1]);
 
             if (position.Count() == 4) {
                 ejc.Y = Convert.ToInt16(position[3]);
@@ -60,7 +60,7 @@ namespace Simulation {
             float[] retardation = new float[2];
 
             basePath = StringTable.GetString603() + defPosition;
-            BoundingVolume = new BoundingSphere(ecj, 50);
+            BoundingVolume = new BoundingSphere(this.position, 50);
 
             zoom = pos[0];
             scrollX = pos[3];
@@ -112,7 +112,7 @@ namespace Simulation {
                     case 68963164U:
                         if (!(string0 == StringTable.aGT())) { break; }
                         IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
-                        CameraState2.dwj = IsPaused2;
+                        hud.dwj = IsPaused2;
                         break;
                     case 126493673U:
                         if (!(string0 == StringTable.Uo())) { break; }
@@ -141,7 +141,7 @@ namespace Simulation {
                     case 740338321U:
                         if (!(string0 == StringTable.aGu())) { break; }
                         eeg = (variables[1] == StringTable.Text94() ? true : false);
-                        CameraState2.dwz = eeg;
+                        hud.dwz = eeg;
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }
@@ -170,7 +170,7 @@ namespace Simulation {
                     case 2112188875U:
                         if (!(string0 == StringTable.aGt())) { break; }
                         ejj = Convert.ToInt16(variables[1]);
-                        CameraState2.dwa = ejj;
+                        hud.dwa = ejj;
                         break;
                     case 2321964895U:
                         if (!(string0 == StringTable.Text143())) { break; }
@@ -190,7 +190,7 @@ namespace Simulation {
                         break;
                     case 3586403607U:
                         if (!(string0 == StringTable.aGU())) { break; }
-                        CameraState2.a(variables[1]);
+                        hud.a(variables[1]);
                         break;
                     case 3862992595U:
                         if (!(string0 == StringTable.Ul())) { break; }
@@ -305,7 +305,7 @@ namespace Simulation {
                         str06 = StringTable.aGZ() + str05[0] + StringTable.aGz();
                     }
 
-                    dzt[8] = new ModelInstance(Content, str06, true);
+                    modelInstances[8] = new ModelInstance(Content, str06, true);
 
                     float num05 = 20f;
                     Vector3 vector007 = GeometryUtil.ParseVector3Scaled(str05[1], str05[2], str05[3], true);
@@ -318,14 +318,14 @@ namespace Simulation {
                     CurrentMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(num05)) * Matrix.CreateTranslation(vector007);
                 }
                 if (variables[0] == StringTable.UR()) {
-                    dzt[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
-                    dzt[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
+                    modelInstances[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
+                    modelInstances[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
                 }
                 if (variables[0] == StringTable.UT()) {
                     string[] _var08 = variables[1].Split('/');
                     int int2 = 0;
                     foreach (string string09 in _var08) {
-                        dzt[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
+                        modelInstances[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
                         int2++;
                         if (int2 > 1) int2 = 1;
                     }
@@ -340,8 +340,8 @@ namespace Simulation {
                 if (variables[0] == StringTable.UU()) {
                     string[] var0b = variables[1].Split('/');
                     string[] var0c = var0b[1].Split(':');
-                    dzt[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
-                    dzt[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
+                    modelInstances[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
+                    modelInstances[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
                     LoadModel(StringTable.agA(), StringTable.Text139() + basePath + StringTable.Text138() + var0b[2]);
                     for (int os1 = 0; os1 < Slots.Count(); os1++) Slots[os1] = Rng.Next(5, 7);
                     Weights[0] = GeometryUtil.ParseMetersToInches(var0b[3]);
@@ -425,7 +425,7 @@ namespace Simulation {
                     if (variables[0] == StringTable.aga()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebe = MainSound.CreateInstance();
+                        accelSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agB()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
@@ -445,42 +445,42 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agF()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebi = MainSound.CreateInstance();
+                        startJerkSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agf() && isInMirrorSection) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebg = MainSound.CreateInstance();
-                        ebg.Volume = 0;
-                        ebg.IsLooped = true;
+                        coastSound = MainSound.CreateInstance();
+                        coastSound.Volume = 0;
+                        coastSound.IsLooped = true;
                     } else if (variables[0] == StringTable.agG()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebh = MainSound.CreateInstance();
-                        ebh.Volume = 0;
-                        ebh.IsLooped = true;
+                        brakeHissSound = MainSound.CreateInstance();
+                        brakeHissSound.Volume = 0;
+                        brakeHissSound.IsLooped = true;
                     } else if (variables[0] == StringTable.agg()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         ebc = MainSound.CreateInstance();
-                        ebc.Volume = eic;
+                        ebc.Volume = soundVolume;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         ebd = MainSound.CreateInstance();
-                        ebd.Volume = eic;
+                        ebd.Volume = soundVolume;
                     } else if (variables[0] == StringTable.agh()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebl = SoundEffect.FromStream(SoundStream);
+                        handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
                     } else if (variables[0] == StringTable.agI()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebm = SoundEffect.FromStream(SoundStream);
-                    } else if (variables[0] == StringTable.agi() && ebj == null) {
+                        handbrakeApplySound = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebj = SoundEffect.FromStream(SoundStream);
-                    } else if (variables[0] == StringTable.agJ() && ebk == null) {
+                        stopBrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                    } else if (variables[0] == StringTable.agJ() && stopBrakeApplySound == null) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        ebk = SoundEffect.FromStream(SoundStream);
+                        stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
                     } else if (variables[0] == StringTable.agj()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
@@ -502,7 +502,7 @@ namespace Simulation {
                         ActiveSound = MainSound.CreateInstance();
                         variables[1] = variables[1].Replace(StringTable.Text87(), StringTable.agN());
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        eax = SoundEffect.FromStream(SoundStream);
+                        hornEndSound = SoundEffect.FromStream(SoundStream);
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agn()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -519,28 +519,28 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agP()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebb = MainSound.CreateInstance();
+                        reverseBeepSound = MainSound.CreateInstance();
                     } else if (variables[0] == StringTable.agp()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
                         eba = MainSound.CreateInstance();
-                        eba.Volume = eic;
+                        eba.Volume = soundVolume;
                         eba.IsLooped = true;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agQ()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebf = MainSound.CreateInstance();
-                        ebf.Volume = eic;
-                        ebf.IsLooped = true;
-                        eeh = true;
+                        turboSound = MainSound.CreateInstance();
+                        turboSound.Volume = soundVolume;
+                        turboSound.IsLooped = true;
+                        hasTurboSounds = true;
                     } else if (variables[0] == StringTable.agf()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebg = MainSound.CreateInstance();
-                        ebg.Volume = eic;
-                        ebg.IsLooped = true;
-                        eeh = true;
+                        coastSound = MainSound.CreateInstance();
+                        coastSound.Volume = soundVolume;
+                        coastSound.IsLooped = true;
+                        hasTurboSounds = true;
                     } else if (variables[0] == StringTable.agq()) {
                         for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                             PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
@@ -568,18 +568,18 @@ namespace Simulation {
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
                     var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
-                    if (entryName != StringTable.Text48()) CameraState2.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
-                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
                         ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
                     }
                     else if (_var16[0] == StringTable.uA())
                     {
-                        dzt[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
                         ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
-                        dzt[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
+                        modelInstances[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
                         CameraMatrix = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[4], _var16[5], _var16[6], true));
                     }
                 }
@@ -591,10 +591,10 @@ namespace Simulation {
                 inputHandler = new Signal2(resources, Content, reader, basePath, s);
             }
             if (aJ > 0f) {
-                CameraState2.dxa = true;
+                hud.dxa = true;
                 SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
             }
-            else CameraState2.dxa = false;
+            else hud.dxa = false;
 
             string string2;
             if (iniDataSecUser != StringTable.Text48()) {
@@ -608,10 +608,10 @@ namespace Simulation {
                         array18[1] = array18[1].Replace(StringTable.Text141(), StringTable.Text48());
                         array18[1] = array18[1].Replace(StringTable.Text142(), StringTable.Text48());
                         if (array18[0] == StringTable.UN()) isInMirrorSection = (array18[1] == StringTable.Text94() ? true : false);
-                        if (array18[0] == StringTable.aga() && ebe == null) {
+                        if (array18[0] == StringTable.aga() && accelSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebe = MainSound.CreateInstance();
+                            accelSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agB() && !SoundCache.ContainsKey(StringTable.agb()) )
                         {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -635,42 +635,42 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agF()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebi = MainSound.CreateInstance();
+                            startJerkSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agf() && isInMirrorSection) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebg = MainSound.CreateInstance();
-                            ebg.Volume = 0;
-                            ebg.IsLooped = true;
+                            coastSound = MainSound.CreateInstance();
+                            coastSound.Volume = 0;
+                            coastSound.IsLooped = true;
                         } else if (array18[0] == StringTable.agG()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebh = MainSound.CreateInstance();
-                            ebh.Volume = 0;
-                            ebh.IsLooped = true;
+                            brakeHissSound = MainSound.CreateInstance();
+                            brakeHissSound.Volume = 0;
+                            brakeHissSound.IsLooped = true;
                         } else if (array18[0] == StringTable.agg()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ebc = MainSound.CreateInstance();
-                            ebc.Volume = eic;
+                            ebc.Volume = soundVolume;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ebd = MainSound.CreateInstance();
-                            ebd.Volume = eic;
-                        } else if (array18[0] == StringTable.agh() && ebl == null) {
+                            ebd.Volume = soundVolume;
+                        } else if (array18[0] == StringTable.agh() && handbrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebl = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agI() && ebm == null) {
+                            handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agI() && handbrakeApplySound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebm = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agi() && ebj == null) {
+                            handbrakeApplySound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebj = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agJ() && ebk == null) {
+                            stopBrakeReleaseSound = SoundEffect.FromStream(SoundStream);
+                        } else if (array18[0] == StringTable.agJ() && stopBrakeApplySound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            ebk = SoundEffect.FromStream(SoundStream);
+                            stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
                         } else if (array18[0] == StringTable.agj()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
@@ -692,7 +692,7 @@ namespace Simulation {
                             ActiveSound = MainSound.CreateInstance();
                             array18[1] = array18[1].Replace(StringTable.Text87(), StringTable.agN());
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            eax = SoundEffect.FromStream(SoundStream);
+                            hornEndSound = SoundEffect.FromStream(SoundStream);
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -709,28 +709,28 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agP()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebb = MainSound.CreateInstance();
+                            reverseBeepSound = MainSound.CreateInstance();
                         } else if (array18[0] == StringTable.agp() && eba == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             eba = MainSound.CreateInstance();
-                            eba.Volume = eic;
+                            eba.Volume = soundVolume;
                             eba.IsLooped = true;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agQ()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebf = MainSound.CreateInstance();
-                            ebf.Volume = eic;
-                            ebf.IsLooped = true;
-                            eeh = true;
-                        } else if (array18[0] == StringTable.agf() && ebg == null) {
+                            turboSound = MainSound.CreateInstance();
+                            turboSound.Volume = soundVolume;
+                            turboSound.IsLooped = true;
+                            hasTurboSounds = true;
+                        } else if (array18[0] == StringTable.agf() && coastSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebg = MainSound.CreateInstance();
-                            ebg.Volume = eic;
-                            ebg.IsLooped = true;
-                            eeh = true;
+                            coastSound = MainSound.CreateInstance();
+                            coastSound.Volume = soundVolume;
+                            coastSound.IsLooped = true;
+                            hasTurboSounds = true;
                         } else if (array18[0] == StringTable.agq()) {
                             for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
                                 if (ProjectileList[os2].TertiaryLabel == StringTable.Text48())
@@ -785,7 +785,7 @@ namespace Simulation {
             Textures = new Texture2D[boneNodes.Count()];
             host.SetProgress(3);
 
-            CameraState2.dxc = eja;
+            hud.dxc = eja;
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
             eay = SoundEffect.FromStream(SoundStream);
@@ -827,9 +827,9 @@ namespace Simulation {
             host.SetProgress(1);
             UpdateSteeringRotation();
             host.SetProgress(1);
-            Game2.Camera.maxPosunVenkovniKamery = ejb[0];
+            resources.Camera.maxPosunVenkovniKamery = ejb[0];
 
-            CameraState2.dvd = new ushort[ProjectileList.Count()];
+            hud.dvd = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );
             ScreenSize = host.GetResolution() / 2f;
             ScreenSize.X /= 40;
