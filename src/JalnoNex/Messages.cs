@@ -8,6 +8,19 @@ namespace Resources
 		internal static byte[] EncodedData;
 		internal static string[] Cache;
 
+		static StringTable()
+		{
+			string[] lines = new System.IO.StreamReader(typeof(StringTable).Assembly.GetManifestResourceStream("StringTable.txt"), System.Text.Encoding.UTF8).ReadToEnd().Split('\n');
+			System.IO.MemoryStream data = new System.IO.MemoryStream();
+			for (int i = 0; i < lines.Length - 1; i++)
+			{
+				byte[] bytes = System.Text.Encoding.UTF8.GetBytes(System.Text.RegularExpressions.Regex.Unescape(lines[i]));
+				data.Write(bytes, 0, bytes.Length);
+			}
+			EncodedData = data.ToArray();
+			Cache = new string[lines.Length - 1];
+		}
+
 		private static string Decode(int index, int offset, int length)
 		{
 			string text = System.Text.Encoding.UTF8.GetString(EncodedData, offset, length);
@@ -2128,6 +2141,1111 @@ namespace Resources
 		public static string Text422()
 		{
 			return Cache[422] ?? Decode(422, 5870, 11);
+		}
+
+		public static string Text1259()
+		{
+			return Cache[3162] ?? Decode(3162, 46897, 2);
+		}
+
+		public static string Text1261()
+		{
+			return Cache[3163] ?? Decode(3163, 46899, 3);
+		}
+
+		public static string Text1262()
+		{
+			return Cache[3164] ?? Decode(3164, 46902, 3);
+		}
+
+		public static string Text1265()
+		{
+			return Cache[3165] ?? Decode(3165, 46905, 4);
+		}
+
+		public static string Text1283()
+		{
+			return Cache[3166] ?? Decode(3166, 46909, 1);
+		}
+
+		public static string Text1376()
+		{
+			return Cache[3167] ?? Decode(3167, 46910, 2);
+		}
+
+		public static string Text1537()
+		{
+			return Cache[3168] ?? Decode(3168, 46912, 1);
+		}
+
+		public static string Text1538()
+		{
+			return Cache[3169] ?? Decode(3169, 46913, 1);
+		}
+
+		public static string Text1539()
+		{
+			return Cache[3170] ?? Decode(3170, 46914, 2);
+		}
+
+		public static string Text1542()
+		{
+			return Cache[3171] ?? Decode(3171, 46916, 2);
+		}
+
+		public static string Text1543()
+		{
+			return Cache[3172] ?? Decode(3172, 46918, 2);
+		}
+
+		public static string Text1563()
+		{
+			return Cache[3173] ?? Decode(3173, 46920, 2);
+		}
+
+		public static string Text1606()
+		{
+			return Cache[3174] ?? Decode(3174, 46922, 2);
+		}
+
+		public static string Text1660()
+		{
+			return Cache[3175] ?? Decode(3175, 46924, 9);
+		}
+
+		public static string Text1709()
+		{
+			return Cache[3176] ?? Decode(3176, 46933, 2);
+		}
+
+		public static string Text1785()
+		{
+			return Cache[3177] ?? Decode(3177, 46935, 1);
+		}
+
+		public static string Text1848()
+		{
+			return Cache[3178] ?? Decode(3178, 46936, 1);
+		}
+
+		public static string Text2059()
+		{
+			return Cache[3179] ?? Decode(3179, 46937, 1);
+		}
+
+		public static string Text2060()
+		{
+			return Cache[3180] ?? Decode(3180, 46938, 2);
+		}
+
+		public static string Text2061()
+		{
+			return Cache[3181] ?? Decode(3181, 46940, 2);
+		}
+
+		public static string Text2062()
+		{
+			return Cache[3182] ?? Decode(3182, 46942, 2);
+		}
+
+		public static string Text2063()
+		{
+			return Cache[3183] ?? Decode(3183, 46944, 3);
+		}
+
+		public static string Text2064()
+		{
+			return Cache[3184] ?? Decode(3184, 46947, 1);
+		}
+
+		public static string Text2065()
+		{
+			return Cache[3185] ?? Decode(3185, 46948, 2);
+		}
+
+		public static string Text2066()
+		{
+			return Cache[3186] ?? Decode(3186, 46950, 2);
+		}
+
+		public static string Text2067()
+		{
+			return Cache[3187] ?? Decode(3187, 46952, 3);
+		}
+
+		public static string Text2068()
+		{
+			return Cache[3188] ?? Decode(3188, 46955, 3);
+		}
+
+		public static string Text2069()
+		{
+			return Cache[3189] ?? Decode(3189, 46958, 2);
+		}
+
+		public static string Text2070()
+		{
+			return Cache[3190] ?? Decode(3190, 46960, 3);
+		}
+
+		public static string Text2071()
+		{
+			return Cache[3191] ?? Decode(3191, 46963, 4);
+		}
+
+		public static string Text2072()
+		{
+			return Cache[3192] ?? Decode(3192, 46967, 2);
+		}
+
+		public static string Text2073()
+		{
+			return Cache[3193] ?? Decode(3193, 46969, 3);
+		}
+
+		public static string Text2087()
+		{
+			return Cache[3194] ?? Decode(3194, 46972, 11);
+		}
+
+		public static string Text2088()
+		{
+			return Cache[3195] ?? Decode(3195, 46983, 7);
+		}
+
+		public static string Text2091()
+		{
+			return Cache[3196] ?? Decode(3196, 46990, 23);
+		}
+
+		public static string Text2092()
+		{
+			return Cache[3197] ?? Decode(3197, 47013, 1);
+		}
+
+		public static string Text2098()
+		{
+			return Cache[3198] ?? Decode(3198, 47014, 4);
+		}
+
+		public static string Text2106()
+		{
+			return Cache[3199] ?? Decode(3199, 47018, 5);
+		}
+
+		public static string Text2115()
+		{
+			return Cache[3200] ?? Decode(3200, 47023, 4);
+		}
+
+		public static string Text2119()
+		{
+			return Cache[3201] ?? Decode(3201, 47027, 6);
+		}
+
+		public static string Text2126()
+		{
+			return Cache[3202] ?? Decode(3202, 47033, 4);
+		}
+
+		public static string Text2155()
+		{
+			return Cache[3203] ?? Decode(3203, 47037, 17);
+		}
+
+		public static string Text2156()
+		{
+			return Cache[3204] ?? Decode(3204, 47054, 5);
+		}
+
+		public static string Text2157()
+		{
+			return Cache[3205] ?? Decode(3205, 47059, 4);
+		}
+
+		public static string Text2158()
+		{
+			return Cache[3206] ?? Decode(3206, 47063, 10);
+		}
+
+		public static string Text2159()
+		{
+			return Cache[3207] ?? Decode(3207, 47073, 9);
+		}
+
+		public static string Text2160()
+		{
+			return Cache[3208] ?? Decode(3208, 47082, 5);
+		}
+
+		public static string Text2161()
+		{
+			return Cache[3209] ?? Decode(3209, 47087, 5);
+		}
+
+		public static string Text2162()
+		{
+			return Cache[3210] ?? Decode(3210, 47092, 11);
+		}
+
+		public static string Text2163()
+		{
+			return Cache[3211] ?? Decode(3211, 47103, 11);
+		}
+
+		public static string Text2164()
+		{
+			return Cache[3212] ?? Decode(3212, 47114, 5);
+		}
+
+		public static string Text2165()
+		{
+			return Cache[3213] ?? Decode(3213, 47119, 6);
+		}
+
+		public static string Text2166()
+		{
+			return Cache[3214] ?? Decode(3214, 47125, 10);
+		}
+
+		public static string Text2167()
+		{
+			return Cache[3215] ?? Decode(3215, 47135, 12);
+		}
+
+		public static string Text2168()
+		{
+			return Cache[3216] ?? Decode(3216, 47147, 10);
+		}
+
+		public static string Text2277()
+		{
+			return Cache[3217] ?? Decode(3217, 47157, 3);
+		}
+
+		public static string Text2278()
+		{
+			return Cache[3218] ?? Decode(3218, 47160, 3);
+		}
+
+		public static string Text2279()
+		{
+			return Cache[3219] ?? Decode(3219, 47163, 3);
+		}
+
+		public static string Text2280()
+		{
+			return Cache[3220] ?? Decode(3220, 47166, 3);
+		}
+
+		public static string Text2281()
+		{
+			return Cache[3221] ?? Decode(3221, 47169, 3);
+		}
+
+		public static string Text2282()
+		{
+			return Cache[3222] ?? Decode(3222, 47172, 3);
+		}
+
+		public static string Text2283()
+		{
+			return Cache[3223] ?? Decode(3223, 47175, 3);
+		}
+
+		public static string Text2284()
+		{
+			return Cache[3224] ?? Decode(3224, 47178, 3);
+		}
+
+		public static string Text2285()
+		{
+			return Cache[3225] ?? Decode(3225, 47181, 3);
+		}
+
+		public static string Text2286()
+		{
+			return Cache[3226] ?? Decode(3226, 47184, 3);
+		}
+
+		public static string Text2287()
+		{
+			return Cache[3227] ?? Decode(3227, 47187, 3);
+		}
+
+		public static string Text2288()
+		{
+			return Cache[3228] ?? Decode(3228, 47190, 3);
+		}
+
+		public static string Text2289()
+		{
+			return Cache[3229] ?? Decode(3229, 47193, 3);
+		}
+
+		public static string Text2290()
+		{
+			return Cache[3230] ?? Decode(3230, 47196, 3);
+		}
+
+		public static string Text2291()
+		{
+			return Cache[3231] ?? Decode(3231, 47199, 3);
+		}
+
+		public static string Text2292()
+		{
+			return Cache[3232] ?? Decode(3232, 47202, 3);
+		}
+
+		public static string Text2293()
+		{
+			return Cache[3233] ?? Decode(3233, 47205, 3);
+		}
+
+		public static string Text2373()
+		{
+			return Cache[3234] ?? Decode(3234, 47208, 2);
+		}
+
+		public static string Text2374()
+		{
+			return Cache[3235] ?? Decode(3235, 47210, 24);
+		}
+
+		public static string Text2378()
+		{
+			return Cache[3236] ?? Decode(3236, 47234, 3);
+		}
+
+		public static string Text2379()
+		{
+			return Cache[3237] ?? Decode(3237, 47237, 3);
+		}
+
+		public static string Text2380()
+		{
+			return Cache[3238] ?? Decode(3238, 47240, 3);
+		}
+
+		public static string Text2381()
+		{
+			return Cache[3239] ?? Decode(3239, 47243, 13);
+		}
+
+		public static string Text2382()
+		{
+			return Cache[3240] ?? Decode(3240, 47256, 3);
+		}
+
+		public static string Text2383()
+		{
+			return Cache[3241] ?? Decode(3241, 47259, 3);
+		}
+
+		public static string Text2384()
+		{
+			return Cache[3242] ?? Decode(3242, 47262, 3);
+		}
+
+		public static string Text2385()
+		{
+			return Cache[3243] ?? Decode(3243, 47265, 3);
+		}
+
+		public static string Text2386()
+		{
+			return Cache[3244] ?? Decode(3244, 47268, 3);
+		}
+
+		public static string Text2387()
+		{
+			return Cache[3245] ?? Decode(3245, 47271, 3);
+		}
+
+		public static string Text2388()
+		{
+			return Cache[3246] ?? Decode(3246, 47274, 3);
+		}
+
+		public static string Text2389()
+		{
+			return Cache[3247] ?? Decode(3247, 47277, 3);
+		}
+
+		public static string Text2390()
+		{
+			return Cache[3248] ?? Decode(3248, 47280, 3);
+		}
+
+		public static string Text2391()
+		{
+			return Cache[3249] ?? Decode(3249, 47283, 3);
+		}
+
+		public static string Text2392()
+		{
+			return Cache[3250] ?? Decode(3250, 47286, 15);
+		}
+
+		public static string Text2393()
+		{
+			return Cache[3251] ?? Decode(3251, 47301, 3);
+		}
+
+		public static string Text2394()
+		{
+			return Cache[3252] ?? Decode(3252, 47304, 3);
+		}
+
+		public static string Text2622()
+		{
+			return Cache[3253] ?? Decode(3253, 47307, 2);
+		}
+
+		public static string Text2631()
+		{
+			return Cache[3254] ?? Decode(3254, 47309, 1);
+		}
+
+		public static string Text2768()
+		{
+			return Cache[3255] ?? Decode(3255, 47310, 11);
+		}
+
+		public static string Text3032()
+		{
+			return Cache[3256] ?? Decode(3256, 47321, 12);
+		}
+
+		public static string Text3109()
+		{
+			return Cache[3257] ?? Decode(3257, 47333, 7);
+		}
+
+		public static string Text3117()
+		{
+			return Cache[3258] ?? Decode(3258, 47340, 9);
+		}
+
+		public static string Text3119()
+		{
+			return Cache[3259] ?? Decode(3259, 47349, 9);
+		}
+
+		public static string Text3121()
+		{
+			return Cache[3260] ?? Decode(3260, 47358, 9);
+		}
+
+		public static string Text3123()
+		{
+			return Cache[3261] ?? Decode(3261, 47367, 9);
+		}
+
+		public static string Text3125()
+		{
+			return Cache[3262] ?? Decode(3262, 47376, 9);
+		}
+
+		public static string Text3127()
+		{
+			return Cache[3263] ?? Decode(3263, 47385, 8);
+		}
+
+		public static string Text3129()
+		{
+			return Cache[3264] ?? Decode(3264, 47393, 8);
+		}
+
+		public static string Text3131()
+		{
+			return Cache[3265] ?? Decode(3265, 47401, 8);
+		}
+
+		public static string Text3133()
+		{
+			return Cache[3266] ?? Decode(3266, 47409, 8);
+		}
+
+		public static string Text3135()
+		{
+			return Cache[3267] ?? Decode(3267, 47417, 8);
+		}
+
+		public static string Text3138()
+		{
+			return Cache[3268] ?? Decode(3268, 47425, 4);
+		}
+
+		public static string Text3179()
+		{
+			return Cache[3269] ?? Decode(3269, 47429, 3);
+		}
+
+		public static string Text3181()
+		{
+			return Cache[3270] ?? Decode(3270, 47432, 3);
+		}
+
+		public static string Text3198()
+		{
+			return Cache[3271] ?? Decode(3271, 47435, 13);
+		}
+
+		public static string Text3199()
+		{
+			return Cache[3272] ?? Decode(3272, 47448, 12);
+		}
+
+		public static string Text3200()
+		{
+			return Cache[3273] ?? Decode(3273, 47460, 20);
+		}
+
+		public static string Text3208()
+		{
+			return Cache[3274] ?? Decode(3274, 47480, 7);
+		}
+
+		public static string Text3223()
+		{
+			return Cache[3275] ?? Decode(3275, 47487, 7);
+		}
+
+		public static string Text3249()
+		{
+			return Cache[3276] ?? Decode(3276, 47494, 7);
+		}
+
+		public static string Text3250()
+		{
+			return Cache[3277] ?? Decode(3277, 47501, 17);
+		}
+
+		public static string Text3251()
+		{
+			return Cache[3278] ?? Decode(3278, 47518, 9);
+		}
+
+		public static string Text3252()
+		{
+			return Cache[3279] ?? Decode(3279, 47527, 8);
+		}
+
+		public static string Text3253()
+		{
+			return Cache[3280] ?? Decode(3280, 47535, 5);
+		}
+
+		public static string Text3254()
+		{
+			return Cache[3281] ?? Decode(3281, 47540, 31);
+		}
+
+		public static string Text3255()
+		{
+			return Cache[3282] ?? Decode(3282, 47571, 59);
+		}
+
+		public static string Text3256()
+		{
+			return Cache[3283] ?? Decode(3283, 47630, 17);
+		}
+
+		public static string Text3276()
+		{
+			return Cache[3284] ?? Decode(3284, 47647, 17);
+		}
+
+		public static string Text3277()
+		{
+			return Cache[3285] ?? Decode(3285, 47664, 22);
+		}
+
+		public static string Text3278()
+		{
+			return Cache[3286] ?? Decode(3286, 47686, 15);
+		}
+
+		public static string Text3279()
+		{
+			return Cache[3287] ?? Decode(3287, 47701, 11);
+		}
+
+		public static string Text3280()
+		{
+			return Cache[3288] ?? Decode(3288, 47712, 5);
+		}
+
+		public static string Text3281()
+		{
+			return Cache[3289] ?? Decode(3289, 47717, 1);
+		}
+
+		public static string Text3282()
+		{
+			return Cache[3290] ?? Decode(3290, 47718, 7);
+		}
+
+		public static string Text3283()
+		{
+			return Cache[3291] ?? Decode(3291, 47725, 10);
+		}
+
+		public static string Text3284()
+		{
+			return Cache[3292] ?? Decode(3292, 47735, 12);
+		}
+
+		public static string Text3285()
+		{
+			return Cache[3293] ?? Decode(3293, 47747, 13);
+		}
+
+		public static string Text3286()
+		{
+			return Cache[3294] ?? Decode(3294, 47760, 1);
+		}
+
+		public static string Text3287()
+		{
+			return Cache[3295] ?? Decode(3295, 47761, 4);
+		}
+
+		public static string Text3288()
+		{
+			return Cache[3296] ?? Decode(3296, 47765, 5);
+		}
+
+		public static string Text3289()
+		{
+			return Cache[3297] ?? Decode(3297, 47770, 5);
+		}
+
+		public static string Text3290()
+		{
+			return Cache[3298] ?? Decode(3298, 47775, 7);
+		}
+
+		public static string Text3291()
+		{
+			return Cache[3299] ?? Decode(3299, 47782, 9);
+		}
+
+		public static string Text3292()
+		{
+			return Cache[3300] ?? Decode(3300, 47791, 13);
+		}
+
+		public static string Text3293()
+		{
+			return Cache[3301] ?? Decode(3301, 47804, 5);
+		}
+
+		public static string Text3294()
+		{
+			return Cache[3302] ?? Decode(3302, 47809, 9);
+		}
+
+		public static string Text3295()
+		{
+			return Cache[3303] ?? Decode(3303, 47818, 6);
+		}
+
+		public static string Text3296()
+		{
+			return Cache[3304] ?? Decode(3304, 47824, 11);
+		}
+
+		public static string Text3297()
+		{
+			return Cache[3305] ?? Decode(3305, 47835, 4);
+		}
+
+		public static string Text3298()
+		{
+			return Cache[3306] ?? Decode(3306, 47839, 54);
+		}
+
+		public static string Text3324()
+		{
+			return Cache[3307] ?? Decode(3307, 47893, 5);
+		}
+
+		public static string Text3325()
+		{
+			return Cache[3308] ?? Decode(3308, 47898, 4);
+		}
+
+		public static string Text3326()
+		{
+			return Cache[3309] ?? Decode(3309, 47902, 4);
+		}
+
+		public static string Text3327()
+		{
+			return Cache[3310] ?? Decode(3310, 47906, 11);
+		}
+
+		public static string Text3328()
+		{
+			return Cache[3311] ?? Decode(3311, 47917, 11);
+		}
+
+		public static string Text3329()
+		{
+			return Cache[3312] ?? Decode(3312, 47928, 11);
+		}
+
+		public static string Text3330()
+		{
+			return Cache[3313] ?? Decode(3313, 47939, 6);
+		}
+
+		public static string Text3331()
+		{
+			return Cache[3314] ?? Decode(3314, 47945, 21);
+		}
+
+		public static string Text3332()
+		{
+			return Cache[3315] ?? Decode(3315, 47966, 13);
+		}
+
+		public static string Text3333()
+		{
+			return Cache[3316] ?? Decode(3316, 47979, 5);
+		}
+
+		public static string Text3334()
+		{
+			return Cache[3317] ?? Decode(3317, 47984, 7);
+		}
+
+		public static string Text3335()
+		{
+			return Cache[3318] ?? Decode(3318, 47991, 22);
+		}
+
+		public static string Text3336()
+		{
+			return Cache[3319] ?? Decode(3319, 48013, 4);
+		}
+
+		public static string Text3337()
+		{
+			return Cache[3320] ?? Decode(3320, 48017, 14);
+		}
+
+		public static string Text3370()
+		{
+			return Cache[3321] ?? Decode(3321, 48031, 20);
+		}
+
+		public static string Text3400()
+		{
+			return Cache[3322] ?? Decode(3322, 48051, 10);
+		}
+
+		public static string Text3402()
+		{
+			return Cache[3323] ?? Decode(3323, 48061, 10);
+		}
+
+		public static string Text3404()
+		{
+			return Cache[3324] ?? Decode(3324, 48071, 9);
+		}
+
+		public static string Text3408()
+		{
+			return Cache[3325] ?? Decode(3325, 48080, 13);
+		}
+
+		public static string Text3409()
+		{
+			return Cache[3326] ?? Decode(3326, 48093, 17);
+		}
+
+		public static string Text3537()
+		{
+			return Cache[3327] ?? Decode(3327, 48110, 8);
+		}
+
+		public static string Text3627()
+		{
+			return Cache[3328] ?? Decode(3328, 48118, 25);
+		}
+
+		public static string Text3628()
+		{
+			return Cache[3329] ?? Decode(3329, 48143, 2);
+		}
+
+		public static string Text3629()
+		{
+			return Cache[3330] ?? Decode(3330, 48145, 13);
+		}
+
+		public static string Text3630()
+		{
+			return Cache[3331] ?? Decode(3331, 48158, 28);
+		}
+
+		public static string Text3634()
+		{
+			return Cache[3332] ?? Decode(3332, 48186, 24);
+		}
+
+		public static string Text3636()
+		{
+			return Cache[3333] ?? Decode(3333, 48210, 31);
+		}
+
+		public static string Text3637()
+		{
+			return Cache[3334] ?? Decode(3334, 48241, 22);
+		}
+
+		public static string Text3639()
+		{
+			return Cache[3335] ?? Decode(3335, 48263, 36);
+		}
+
+		public static string Text3640()
+		{
+			return Cache[3336] ?? Decode(3336, 48299, 23);
+		}
+
+		public static string Text3641()
+		{
+			return Cache[3337] ?? Decode(3337, 48322, 36);
+		}
+
+		public static string Text3642()
+		{
+			return Cache[3338] ?? Decode(3338, 48358, 29);
+		}
+
+		public static string Text3646()
+		{
+			return Cache[3339] ?? Decode(3339, 48387, 1);
+		}
+
+		public static string Text3647()
+		{
+			return Cache[3340] ?? Decode(3340, 48388, 35);
+		}
+
+		public static string Text3648()
+		{
+			return Cache[3341] ?? Decode(3341, 48423, 28);
+		}
+
+		public static string Text3649()
+		{
+			return Cache[3342] ?? Decode(3342, 48451, 1);
+		}
+
+		public static string Text3650()
+		{
+			return Cache[3343] ?? Decode(3343, 48452, 40);
+		}
+
+		public static string Text3651()
+		{
+			return Cache[3344] ?? Decode(3344, 48492, 34);
+		}
+
+		public static string Text3652()
+		{
+			return Cache[3345] ?? Decode(3345, 48526, 32);
+		}
+
+		public static string Text3653()
+		{
+			return Cache[3346] ?? Decode(3346, 48558, 1);
+		}
+
+		public static string Text3654()
+		{
+			return Cache[3347] ?? Decode(3347, 48559, 33);
+		}
+
+		public static string Text3655()
+		{
+			return Cache[3348] ?? Decode(3348, 48592, 34);
+		}
+
+		public static string Text3656()
+		{
+			return Cache[3349] ?? Decode(3349, 48626, 6);
+		}
+
+		public static string Text3657()
+		{
+			return Cache[3350] ?? Decode(3350, 48632, 10);
+		}
+
+		public static string Text3658()
+		{
+			return Cache[3351] ?? Decode(3351, 48642, 7);
+		}
+
+		public static string Text3659()
+		{
+			return Cache[3352] ?? Decode(3352, 48649, 7);
+		}
+
+		public static string Text3660()
+		{
+			return Cache[3353] ?? Decode(3353, 48656, 7);
+		}
+
+		public static string Text3661()
+		{
+			return Cache[3354] ?? Decode(3354, 48663, 13);
+		}
+
+		public static string Text3662()
+		{
+			return Cache[3355] ?? Decode(3355, 48676, 9);
+		}
+
+		public static string Text3663()
+		{
+			return Cache[3356] ?? Decode(3356, 48685, 7);
+		}
+
+		public static string Text3717()
+		{
+			return Cache[3357] ?? Decode(3357, 48692, 3);
+		}
+
+		public static string Text3718()
+		{
+			return Cache[3358] ?? Decode(3358, 48695, 4);
+		}
+
+		public static string Text3719()
+		{
+			return Cache[3359] ?? Decode(3359, 48699, 9);
+		}
+
+		public static string Text3720()
+		{
+			return Cache[3360] ?? Decode(3360, 48708, 10);
+		}
+
+		public static string Text3721()
+		{
+			return Cache[3361] ?? Decode(3361, 48718, 13);
+		}
+
+		public static string Text3722()
+		{
+			return Cache[3362] ?? Decode(3362, 48731, 13);
+		}
+
+		public static string Text3723()
+		{
+			return Cache[3363] ?? Decode(3363, 48744, 13);
+		}
+
+		public static string Text3724()
+		{
+			return Cache[3364] ?? Decode(3364, 48757, 13);
+		}
+
+		public static string Text3725()
+		{
+			return Cache[3365] ?? Decode(3365, 48770, 13);
+		}
+
+		public static string Text3726()
+		{
+			return Cache[3366] ?? Decode(3366, 48783, 13);
+		}
+
+		public static string Text3727()
+		{
+			return Cache[3367] ?? Decode(3367, 48796, 9);
+		}
+
+		public static string Text3728()
+		{
+			return Cache[3368] ?? Decode(3368, 48805, 9);
+		}
+
+		public static string Text3729()
+		{
+			return Cache[3369] ?? Decode(3369, 48814, 9);
+		}
+
+		public static string Text3730()
+		{
+			return Cache[3370] ?? Decode(3370, 48823, 7);
+		}
+
+		public static string Text3731()
+		{
+			return Cache[3371] ?? Decode(3371, 48830, 6);
+		}
+
+		public static string Text3883()
+		{
+			return Cache[3372] ?? Decode(3372, 48836, 24);
+		}
+
+		public static string Text3884()
+		{
+			return Cache[3373] ?? Decode(3373, 48860, 32);
+		}
+
+		public static string Text3885()
+		{
+			return Cache[3374] ?? Decode(3374, 48892, 25);
+		}
+
+		public static string Text3886()
+		{
+			return Cache[3375] ?? Decode(3375, 48917, 26);
+		}
+
+		public static string Text3887()
+		{
+			return Cache[3376] ?? Decode(3376, 48943, 29);
+		}
+
+		public static string Text3888()
+		{
+			return Cache[3377] ?? Decode(3377, 48972, 32);
+		}
+
+		public static string Text3889()
+		{
+			return Cache[3378] ?? Decode(3378, 49004, 34);
+		}
+
+		public static string Text3890()
+		{
+			return Cache[3379] ?? Decode(3379, 49038, 19);
+		}
+
+		public static string Text3891()
+		{
+			return Cache[3380] ?? Decode(3380, 49057, 25);
+		}
+
+		public static string Text3892()
+		{
+			return Cache[3381] ?? Decode(3381, 49082, 15);
+		}
+
+		public static string Text3893()
+		{
+			return Cache[3382] ?? Decode(3382, 49097, 18);
 		}
 	}
 }
