@@ -26,7 +26,7 @@ namespace Simulation
                                     passenger.WasVisible = true;
                                     passenger.IsVisible = false;
                                     passengersOnBoard++;
-                                    Vector3[] points = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                    Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );
                                     passenger.OffsetZ = bearing + 90f;
                                 }
@@ -34,7 +34,7 @@ namespace Simulation
                                 {
                                     passenger.WasLit = true;
                                     passenger.IsVisible = false;
-                                    Vector3[] endPoints = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                    Vector3[] endPoints = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                     float bearing = GeometryUtil.ComputeBearing ( endPoints[1], endPoints[0] );
                                     passenger.OffsetZ = bearing + 90f;
                                 };
@@ -56,40 +56,40 @@ namespace Simulation
                 {
                     CueState cue = ActorList[stop];
                     float dayFactor = 1f;
-                    if ( Game2.Clock.VratitDenVtydnu() == 6 || Game2.Clock.cas.Hour < 19 )
+                    if ( resources.Clock.VratitDenVtydnu() == 6 || resources.Clock.cas.Hour < 19 )
                         {
                             dayFactor -= 0.6f;
                         }
-                    else if ( Game2.Clock.VratitDenVtydnu() == 0 )
+                    else if ( resources.Clock.VratitDenVtydnu() == 0 )
                         {
                             dayFactor -= 0.8f;
                         };
-                    if ( Game2.Clock.VratitDenVtydnu() == 5 || Game2.Clock.VratitDenVtydnu() == 6 )
+                    if ( resources.Clock.VratitDenVtydnu() == 5 || resources.Clock.VratitDenVtydnu() == 6 )
                         {
-                            if ( Game2.Clock.cas.Hour == 19 )
+                            if ( resources.Clock.cas.Hour == 19 )
                                 {
                                     dayFactor += 0.3f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 20 )
+                            else if ( resources.Clock.cas.Hour == 20 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 21 )
+                            else if ( resources.Clock.cas.Hour == 21 )
                                 {
                                     dayFactor += 0.6f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 22 )
+                            else if ( resources.Clock.cas.Hour == 22 )
                                 {
                                     dayFactor += 0.5f;
                                 }
-                            else if ( Game2.Clock.cas.Hour == 23 )
+                            else if ( resources.Clock.cas.Hour == 23 )
                                 {
                                     dayFactor += 0.2f;
                                 };
                         }
-                    int halfHour = Game2.Clock.cas.Hour*2 + (Game2.Clock.cas.Minute > 29 ? 1 : 0);
+                    int halfHour = resources.Clock.cas.Hour*2 + (resources.Clock.cas.Minute > 29 ? 1 : 0);
                     double positionFactor = (100-100/stopCount*(stop+1))/100d;
-                    int rating = RenderHelpers.GetStopRating ( cue.Count, 0 );
+                    int rating = gameScreen.GetTimetableLimit( cue.Count, 0 );
                     int count = Convert.ToInt16 ( Rng.Next ( 0, 40-rating )*positionFactor*Curve[halfHour]*dayFactor );
                     float moodFactor = (mood+sickness+cleanliness+fatigue)/400f;
                     float scale = rate*moodFactor;
@@ -113,7 +113,7 @@ namespace Simulation
                                             while ( searching )
                                                 {
                                                     target = ActorList[Rng.Next ( stop+1, stopCount )].Count;
-                                                    weight = RenderHelpers.GetStopRating ( target, 1 );
+                                                    weight = gameScreen.GetTimetableLimit( target, 1 );
                                                     if ( weight > 4 && weight < 8 )
                                                         {
                                                             weight = weight*Rng.Next ( 1, 3 );
@@ -223,7 +223,7 @@ namespace Simulation
                                                         {
                                                             if ( !capacityMessageShown)
                                                                 {
-                                                                    CameraState2.ShowMessage ( 2, 6, Game2.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
+                                                                    hud.ShowMessage ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
                                                                     capacityMessageShown = true;
                                                                 };
                                                         };
@@ -315,7 +315,7 @@ namespace Simulation
                                                                     if ( passenger.Volume < -step*0.6f) passenger.IsLooping = true;
                                                                 };
                                                             passenger.LastPosition = GeometryUtil.MoveAlongHeading ( passenger.LastPosition, passenger.OffsetZ, step*elapsed );
-                                                            passenger.LastPosition.Y = Terrain.GetHeight ( passenger.LastPosition, true );
+                                                            passenger.LastPosition.Y = terrain.GetHeightAt( passenger.LastPosition, true );
                                                             passenger.Pitch -= step*elapsed;
                                                         };
                                                 };
@@ -333,7 +333,7 @@ namespace Simulation
                                                 {
                                                     passenger.IsVisible = false; passenger.WasVisible = true; passengersOnBoard++; waitingPassengers--;
                                                     passenger.Pitch = 80f;
-                                                    Vector3[] points = RenderHelpers.GetStopPoints ( passenger.EndIndex );
+                                                    Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );
                                                     passenger.OffsetZ = bearing+90f;
                                                 };
@@ -419,7 +419,7 @@ namespace Simulation
         // Metoda
         public void Refresh (  )
         {
-            stopPoints = RenderHelpers.GetStopPoints ( Level );
+            stopPoints = gameScreen.GetTimetableBounds( Level );
             float length = Vector3.Distance ( stopPoints[0], stopPoints[1] );
             float heading = GeometryUtil.ComputeBearing ( stopPoints[1], stopPoints[0] );
             waitingPassengers = 0;
@@ -430,7 +430,7 @@ namespace Simulation
                     if ( passenger.StartIndex == Level && !passenger.WasVisible )
                         {
                             passenger.LastPosition = FindSpawnPosition ( stopPoints[1].X, stopPoints[1].Z, (int)length, heading );
-                            passenger.LastPosition.Y = Terrain.GetHeight ( passenger.LastPosition, true );
+                            passenger.LastPosition.Y = terrain.GetHeightAt( passenger.LastPosition, true );
                             passenger.OffsetZ = heading-Rng.Next ( 70, 90 );
                             passenger.IsVisible = true;
                             passenger.ColorIndex = Rng.Next ( 30, 45 );
@@ -508,7 +508,7 @@ namespace Simulation
             if ( extraSound1 != null ) extraSound1.Stop();
             if ( extraSound2 != null ) extraSound2.Stop();
             if ( extraSound3 != null ) extraSound3.Stop();
-            Locomotive.Running = true;
+            cabinScreen.isRunning = true;
             autoDoors = false;
             for ( int i = 0; i < ProjectileList.Count; i++ ) ProjectileList[i].SetOpen ( false, false );
             rightActive = false; leftActive = false; bellPlayed = false; needsReset = true;
@@ -527,10 +527,10 @@ namespace Simulation
         {
             if ( !hidden )
                 {
-                    float angle = GeometryUtil.WrapAngleDifference ( Game2.Camera.RotaceKamery(), vehicleRotation.Y, false );
+                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
-                            if ( Game2.Camera.typ != CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                            if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                 {
                                     for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                         {
@@ -540,17 +540,17 @@ namespace Simulation
                                                 {
                                                     foreach ( BasicEffect effect in mesh.Effects )
                                                         {
-                                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                                            effect.FogEnabled = resources.Light.jeMlha;
+                                                            effect.FogColor = resources.Light.mlhaBarva;
                                                             effect.FogStart = 100f;
-                                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                                            effect.FogEnd = resources.Light.mlhaKonec;
                                                             effect.LightingEnabled = true;
                                                             effect.DirectionalLight0.Enabled = true;
-                                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                            effect.View = Game2.Camera.MaticeView();
-                                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                                            effect.View = resources.Camera.MaticeView();
+                                                            effect.Projection = resources.Camera.MaticeProjection();
                                                             if ( Indices[(int)index] == 0 )
                                                                 {
                                                                     effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(Game2.Camera.typ == CameraType.Kabina && (sceneData.CabinHidden || Game2.Camera.typ != CameraType.Kabina) && !Game2.Camera.pohledPraveZrcatko) || Game2.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )
@@ -576,17 +576,17 @@ namespace Simulation
                                         {
                                             foreach ( BasicEffect effect in driverMesh.Effects )
                                                 {
-                                                    effect.FogEnabled = Game2.Light.jeMlha;
-                                                    effect.FogColor = Game2.Light.mlhaBarva;
+                                                    effect.FogEnabled = resources.Light.jeMlha;
+                                                    effect.FogColor = resources.Light.mlhaBarva;
                                                     effect.FogStart = 100f;
-                                                    effect.FogEnd = Game2.Light.mlhaKonec;
+                                                    effect.FogEnd = resources.Light.mlhaKonec;
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                    effect.View = Game2.Camera.MaticeView();
-                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                    effect.View = resources.Camera.MaticeView();
+                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                     effect.World = driverBones[driverMesh.ParentBone.Index]*Transforms[0]*Matrix.CreateTranslation ( new Vector3 ( 0f, -driverOffset.Y+1.12f, 0f ) );
                                                 };
                                             driverMesh.Draw();
@@ -594,7 +594,7 @@ namespace Simulation
                                 };
                             if ( angle < 0f || angle >= 167f )
                                 {
-                                    if ( Game2.Camera.typ != CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                                    if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                                         {
                                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                                 {
@@ -604,17 +604,17 @@ namespace Simulation
                                                         {
                                                             foreach ( BasicEffect effect in mesh.Effects )
                                                                 {
-                                                                    effect.FogEnabled = Game2.Light.jeMlha;
-                                                                    effect.FogColor = Game2.Light.mlhaBarva;
+                                                                    effect.FogEnabled = resources.Light.jeMlha;
+                                                                    effect.FogColor = resources.Light.mlhaBarva;
                                                                     effect.FogStart = 100f;
-                                                                    effect.FogEnd = Game2.Light.mlhaKonec;
+                                                                    effect.FogEnd = resources.Light.mlhaKonec;
                                                                     effect.LightingEnabled = true;
                                                                     effect.DirectionalLight0.Enabled = true;
-                                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                                    effect.View = Game2.Camera.MaticeView();
-                                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                                    effect.View = resources.Camera.MaticeView();
+                                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                                     if ( Indices[(int)index] == 0 )
                                                                         {
                                                                             effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -631,11 +631,11 @@ namespace Simulation
                                 };
                             if ( showOverlay )
                                 {
-                                    RenderHelpers.DrawModel ( overlayFront, Transforms[0], overlayParam, 1f );
-                                    if ( isArticulated ) RenderHelpers.DrawModel ( overlayRear, Transforms[1], overlayParam, 1f );
+                                    gameScreen.DrawModelInstance( overlayFront, Transforms[0], overlayParam, 1f );
+                                    if ( isArticulated ) gameScreen.DrawModelInstance( overlayRear, Transforms[1], overlayParam, 1f );
                                 };
                         };
-                    if ( Game2.Camera.typ == CameraType.Kabina && !Game2.Camera.pohledLeveZrcatko && !Game2.Camera.pohledPraveZrcatko )
+                    if ( resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
                         {
                             for ( UInt16 index = 0; index < Models.Count() ; index++ )
                                 {
@@ -647,11 +647,11 @@ namespace Simulation
                                                 {
                                                     effect.LightingEnabled = true;
                                                     effect.DirectionalLight0.Enabled = true;
-                                                    effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                                    effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                                    effect.AmbientLightColor = Game2.Light.barvaV1;
-                                                    effect.View = Game2.Camera.MaticeView();
-                                                    effect.Projection = Game2.Camera.MaticeProjection();
+                                                    effect.DirectionalLight0.Direction = resources.Light.smer;
+                                                    effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                                    effect.AmbientLightColor = resources.Light.barvaV1;
+                                                    effect.View = resources.Camera.MaticeView();
+                                                    effect.Projection = resources.Camera.MaticeProjection();
                                                     if ( Indices[(int)index] == 0 )
                                                         {
                                                             effect.World = bones[mesh.ParentBone.Index]*BoneTransforms[(int)index]*Transforms[0];
@@ -676,7 +676,7 @@ namespace Simulation
                     Matrix translation;
                     if ( ProjectileList[i].AnimationMode == 3 ) translation = Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].MainPivot*-1f : ProjectileList[i].MainPivot );
                     else translation = Matrix.CreateTranslation ( ProjectileList[i].MainStartPos )*Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].MainPivot*-1f : ProjectileList[i].MainPivot );
-                    RenderHelpers.DrawModel ( ProjectileList[i].MainModel, ProjectileList[i].MainBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].MainSlide : ProjectileList[i].MainSlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
+                    gameScreen.DrawModel( ProjectileList[i].MainModel, ProjectileList[i].MainBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].MainSlide : ProjectileList[i].MainSlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
                     if ( ProjectileList[i].FrontModel != null )
                         {
                             Matrix rotation = GeometryUtil.RotationYDegrees ( ProjectileList[i].MainAngle+90f );
@@ -684,17 +684,17 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                            effect.FogEnabled = resources.Light.jeMlha;
+                                            effect.FogColor = resources.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                            effect.FogEnd = resources.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                            effect.View = Game2.Camera.MaticeView();
-                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                            effect.View = resources.Camera.MaticeView();
+                                            effect.Projection = resources.Camera.MaticeProjection();
                                             effect.World = rotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].MainSlide )*Matrix.CreateTranslation ( ProjectileList[i].MainStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];
                                         };
                                     mesh.Draw();
@@ -702,7 +702,7 @@ namespace Simulation
                         };
                     if ( ProjectileList[i].AnimationMode == 3 ) translation = Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].SecondaryPivot*-1f : ProjectileList[i].SecondaryPivot );
                     else translation = Matrix.CreateTranslation ( ProjectileList[i].SecondaryStartPos )*Matrix.CreateTranslation ( ProjectileList[i].Initialized ? ProjectileList[i].SecondaryPivot*-1f : ProjectileList[i].SecondaryPivot );
-                    RenderHelpers.DrawModel ( ProjectileList[i].SecondaryModel, ProjectileList[i].SecondaryBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].SecondarySlide : ProjectileList[i].SecondarySlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
+                    gameScreen.DrawModel( ProjectileList[i].SecondaryModel, ProjectileList[i].SecondaryBoneTransforms, GeometryUtil.RotationYDegrees ( ProjectileList[i].Initialized ? -ProjectileList[i].SecondarySlide : ProjectileList[i].SecondarySlide )*translation*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0] );
                     if ( ProjectileList[i].FrontBaseModel != null )
                         {
                             float secondaryRadians = MathHelper.ToRadians ( ProjectileList[i].SecondaryAngle-270f );
@@ -711,17 +711,17 @@ namespace Simulation
                                 {
                                     foreach ( BasicEffect effect in mesh.Effects )
                                         {
-                                            effect.FogEnabled = Game2.Light.jeMlha;
-                                            effect.FogColor = Game2.Light.mlhaBarva;
+                                            effect.FogEnabled = resources.Light.jeMlha;
+                                            effect.FogColor = resources.Light.mlhaBarva;
                                             effect.FogStart = 100f;
-                                            effect.FogEnd = Game2.Light.mlhaKonec;
+                                            effect.FogEnd = resources.Light.mlhaKonec;
                                             effect.LightingEnabled = true;
                                             effect.DirectionalLight0.Enabled = true;
-                                            effect.DirectionalLight0.Direction = Game2.Light.smer;
-                                            effect.DirectionalLight0.DiffuseColor = Game2.Light.difuseV1;
-                                            effect.AmbientLightColor = Game2.Light.barvaV1;
-                                            effect.View = Game2.Camera.MaticeView();
-                                            effect.Projection = Game2.Camera.MaticeProjection();
+                                            effect.DirectionalLight0.Direction = resources.Light.smer;
+                                            effect.DirectionalLight0.DiffuseColor = resources.Light.difuseV1;
+                                            effect.AmbientLightColor = resources.Light.barvaV1;
+                                            effect.View = resources.Camera.MaticeView();
+                                            effect.Projection = resources.Camera.MaticeProjection();
                                             effect.World = secondaryRotation*GeometryUtil.RotationYDegrees ( ProjectileList[i].SecondarySlide )*Matrix.CreateTranslation ( ProjectileList[i].SecondaryStartPos )*Transforms[ProjectileList[i].StartMode == 2 ? 1 : 0];
                                         };
                                     mesh.Draw();
@@ -733,13 +733,13 @@ namespace Simulation
         // Get
         public bool IsRunning (  )
         {
-            return Locomotive.Running;
+            return cabinScreen.isRunning;
         }
 
         // Set
         public void SetActive ( bool running )
         {
-            Locomotive.Running = running;
+            cabinScreen.isRunning = running;
         }
 
         // Metoda
@@ -749,7 +749,7 @@ namespace Simulation
             if ( vehicleType == 0 )
                 {
                     if ( boneNodes[0].ModelId == 1 ) waitTime = 900;
-                    Locomotive.SetDisplay ( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
+                    cabinScreen.StartSession( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
                     isAnnounced = false;
                 }
             else if ( vehicleType == 1 ) inputHandler.SetSlotState ( SlotKind.Slot0, false, false );
@@ -802,7 +802,7 @@ namespace Simulation
                             total += entry.Kind; text += entry.Group;
                         };
                 };
-            CameraState2.SummaryText = text+StringTable.Text342()+total;
+            hud.SummaryText = text+StringTable.Text342()+total;
         }
 
         // Metoda

@@ -14,7 +14,7 @@ namespace Simulation {
 			sceneData.Update(mouse, deltaTime);
 			int second = (int)gameTime.TotalGameTime.TotalSeconds;
 			CameraPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
-			stopDistance = Vector3.Distance(scene.GetStationPosition(Level, 0, true), CameraPosition);
+			stopDistance = Vector3.Distance(gameScreen.GetStationPosition(Level, 0, true), CameraPosition);
 			if (absSpeed < 70f) {
 				if (Math.Abs(olderSpeed) > absSpeed && brakeInput > 5f) if (absSpeed > 60f) SoundCache[StringTable.LookupString3456()].Play();
 				if (absSpeed < 11f && hasStopBrake && brakeInput > 35f) stopBrakeOn = true;
@@ -35,9 +35,9 @@ namespace Simulation {
 					sceneData.PressureGauge = -20f;
 					sceneData.FuelGauge = -10f;
 				}
-				CameraState2.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
-				CameraState2.SetGaugeText(Math.Round(cabin.meterReading,1).ToString(), 2008);
-				CameraState2.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
+				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
+				hud.SetGaugeText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
+				hud.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
 				if (displaysInitialized == false) {
 					Clear();
 					displaysInitialized = true;
@@ -60,7 +60,7 @@ namespace Simulation {
 						}
 					}
 				}
-				if (cabin.IsSessionActive() != sessionActive) {
+				if (cabinScreen.IsSessionActive() != sessionActive) {
 					if (sessionActive) {
 						sessionActive = false;
 						displayResetDelay = 540;
@@ -82,11 +82,11 @@ namespace Simulation {
 					pendingDisplayTexts = StringTable.Text48();
 				}
 				BoundingVolume.Center = position;
-				if (!bothActive && leftActive) zoneIndex = scene.FindIntersectingZone(BoundingVolume, rotation.Y);
+				if (!bothActive && leftActive) zoneIndex = gameScreen.FindIntersectingZone(BoundingVolume, rotation.Y);
 				else zoneIndex = -1;
 			}
 			ushort fine;
-			switch (scene.TryActivateSignal(BoundingVolume, second != Lives, out short signalValue)) {
+			switch (gameScreen.TryActivateSignal(BoundingVolume, second != Lives, out short signalValue)) {
 				case 1:
 					if (signalValue > 0) {
 						fine = 0;
@@ -98,7 +98,7 @@ namespace Simulation {
 							fine = 2500;
 						else
 							fine = 10000;
-						CameraState2.ShowMessage(2, 20, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
+						hud.PlayNotice(2, 20, string.Format(resources.GameWorld.Translate(StringTable.LookupString3457()), fine, signalValue));
 						lapCount -= fine;
 					}
 					break;
@@ -106,8 +106,8 @@ namespace Simulation {
 					break;
 			}
 			if (deliveryPending)
-				if (scene.GetSignalValue(deliverySignal) == 9) {
-					CameraState2.ShowMessage(0, 8, Game2.GameWorld.Translate(StringTable.LookupString3458()));
+				if (gameScreen.GetSignalValue(deliverySignal) == 9) {
+					hud.PlayNotice(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
 					energy = 100f;
 					deliveryPending = false;
 				}
@@ -115,14 +115,14 @@ namespace Simulation {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					bool changed = false;
 					if (MouseInput.LeftButton == ButtonState.Pressed && mouse.LeftButton == ButtonState.Released) {
-						var origin = CameraState2.PanelPosition;
-						origin.X += (69f * CameraState2.UiScale);
-						origin.Y += (378f * CameraState2.UiScale);
-						var width = 475f * CameraState2.UiScale;
-						var height = 20f * CameraState2.UiScale;
+						var origin = hud.PanelPosition;
+						origin.X += (69f * hud.UiScale);
+						origin.Y += (378f * hud.UiScale);
+						var width = 475f * hud.UiScale;
+						var height = 20f * hud.UiScale;
 						for (int i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
-							var offset = 20f * CameraState2.UiScale * entry.Group;
+							var offset = 20f * hud.UiScale * entry.Group;
 							if (origin.X < mouse.X && origin.X + width > mouse.X && origin.Y + offset < mouse.Y && origin.Y + offset + height > mouse.Y) {
 								entry.IsHidden = !entry.IsHidden;
 								reportEntries[i] = entry;
@@ -134,27 +134,27 @@ namespace Simulation {
 						BuildSummaryText();
 				}
 				else if (isReportReady && liftOffset.Y < 50f) {
-					scene.ControlSound(liftOffset.Y);
+					gameScreen.ControlSound(liftOffset.Y);
 					liftOffset.Y += 3.5f * deltaTime;
 				}
 				else if (isReportReady && liftOffset.Y >= 47f && reportText == StringTable.Text48()) {
 					BuildReport();
-					CameraState2.ShowReport(reportText);
+					hud.ShowReport(reportText);
 				}
 				else if (!isReportReady && liftOffset.Y > 0f) {
-					scene.ControlSound(liftOffset.Y);
+					gameScreen.ControlSound(liftOffset.Y);
 					liftOffset.Y -= 3.5f * deltaTime;
 				}
 				else if (!isReportReady && liftOffset.Y < 0f) {
 					liftOffset.Y = 0f;
-					scene.ControlSound(-10f);
+					gameScreen.ControlSound(-10f);
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.F1) && KeyboardInput.IsKeyDown(Keys.F1)) {
 				isVisible2 = !isVisible2;
 				if (isVisible2) {
 					tutorialStep = -1;
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3459()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3459()));
 				}
 			}
 			if (isVisible2) {
@@ -170,7 +170,7 @@ namespace Simulation {
 					idleSound.Stop();
 					if (isInMirrorSection)
 						coastSound.Stop();
-					cabin.isRunning = true;
+					cabinScreen.isRunning = true;
 					doorsRequested = false;
 					for (int i = 0; i < ProjectileList.Count(); i++) ProjectileList[i].SetOpen(false, false);
 					rightActive = false;
@@ -180,117 +180,117 @@ namespace Simulation {
 					handbrakeOn = true;
 				}
 				else if (tutorialStep == 0) {
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3460()));
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3461()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3460()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3461()));
 					tutorialStep = 1;
 				}
-				else if (tutorialStep == 1 && cabin.isRunning == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3462()));
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3463()));
+				else if (tutorialStep == 1 && cabinScreen.isRunning == false) {
+					hud.ClearNotices();
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3462()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3463()));
 					tutorialStep = 2;
 				}
 				else if (tutorialStep == 2 && ignitionStage == 1) {
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3464()));
-					CameraState2.ShowMessage(0, 12, Game2.GameWorld.Translate(StringTable.LookupString3465()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3464()));
+					hud.PlayNotice(0, 12, resources.GameWorld.Translate(StringTable.LookupString3465()));
 					tutorialStep = 3;
 				}
 				else if (tutorialStep == 3 && engineRunning) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3466()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3466()));
 					tutorialStep = 4;
 				}
 				else if (tutorialStep == 4 && direction == 1) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3467()));
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3468()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3467()));
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
 				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3469()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
 				}
 				else if (tutorialStep == 6 && rightActive) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3470()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3470()));
 					tutorialStep = 7;
 				}
 				else if (tutorialStep == 7 && leftActive) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3471()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3471()));
 					tutorialStep = 8;
 				}
 				else if (tutorialStep == 8 && leftActive == false && rightActive == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3472()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3472()));
 					tutorialStep = 9;
 				}
 				else if (tutorialStep == 9 && handbrakeOn == false) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3473()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3473()));
 					tutorialStep = 10;
 				}
 				else if (tutorialStep == 10 && absSpeed > 5f) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3474()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3474()));
 					tutorialStep = 11;
 				}
 				else if (tutorialStep == 11 && absSpeed == 0f) {
-					CameraState2.ClearMessages();
+					hud.ClearNotices();
 					if (hasStopBrake) {
 						tutorialStep = 12;
-						CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3475()));
+						hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3475()));
 					}
 					else {
 						tutorialStep = 13;
-						CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
+						hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					}
 				}
 				else if (tutorialStep == 12 & stopBrakeOn) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3476()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3476()));
 					tutorialStep = 13;
 				}
 				else if (tutorialStep == 13 && tutorialGoalReached) {
-					CameraState2.ClearMessages();
-					CameraState2.ShowMessage(0, 15, Game2.GameWorld.Translate(StringTable.LookupString3477()));
+					hud.ClearNotices();
+					hud.PlayNotice(0, 15, resources.GameWorld.Translate(StringTable.LookupString3477()));
 					tutorialStep = 0;
 					isVisible2 = false;
 				}
 			}
 			if (second != Lives) {
-				CameraState2.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, CameraState2.Temperature, CameraState2.TargetTemperature, openDoorCount);
-				if (heaterOn && CameraState2.Temperature > 19.5f) {
+				hud.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.Temperature, hud.TargetTemperature, openDoorCount);
+				if (heaterOn && hud.Temperature > 19.5f) {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
-						CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3478()), 20));
+						hud.PlayNotice(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3478()), 20));
 						heaterNoticeShown = true;
 					}
 				}
-				else if (heaterHolding && CameraState2.Temperature < 16.5f) {
+				else if (heaterHolding && hud.Temperature < 16.5f) {
 					heaterHolding = false;
 					heaterOn = true;
 				}
 				if (coldWarningDelay == 0) {
 					if (passengerCount > 3)
-						if (CameraState2.Temperature < 10f) {
+						if (hud.Temperature < 10f) {
 							if (heaterOn)
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3479()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
 							else
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3480()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3480()));
 							coldWarningDelay = 200;
 						}
 				}
 				else coldWarningDelay--;
 				if (lineName != StringTable.Text404() && resources.IsDirty == false) {
 					var cue = ActorList[currentStop];
-					delaySeconds = Game2.Clock.VratitRozdilSekund(cue.Timestamp);
+					delaySeconds = resources.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
-					CameraState2.StatusText = scene.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
-					cabin.UpdateSpeed(delayText, delaySeconds, absSpeed);
-					CameraState2.PassengerCount = passengerCount;
+					hud.StatusText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
+					cabinScreen.UpdateSpeed(delayText, delaySeconds, absSpeed);
+					hud.PassengerCount = passengerCount;
 				}
 			}
 			if (indicatorCooldown > 0f) indicatorCooldown -= 2f * deltaTime;
@@ -303,7 +303,7 @@ namespace Simulation {
 					var door = ProjectileList[i];
 					door.PivotOffset = GeometryUtil.MoveAlongHeading(position, rotation.Y - 180f, door.MainStartPos.Z + (door.StartMode == 2 ? Weights[0] : 0f));
 					door.PivotOffset = GeometryUtil.MoveAlongHeading(door.PivotOffset, rotation.Y - 90f, door.MainStartPos.X);
-					door.PivotOffset.Y = Terrain.GetHeight(door.PivotOffset, true);
+					door.PivotOffset.Y = terrain.GetHeightAt(door.PivotOffset, true);
 					ProjectileList[i] = door;
 				}
 			}
@@ -326,19 +326,19 @@ namespace Simulation {
 				}
 			}
 			AdvanceDisplayTimers(deltaTime, false);
-			if (keyboard.IsKeyDown(Keys.H) || (Controller.IsConnected && Controller.IsButtonDown(14, false))) {
+			if (keyboard.IsKeyDown(Keys.H) || (joystick.IsConnected && joystick.IsButtonDown(14, false))) {
 				ActiveSound.Play();
 				hornOn = true;
 			}
 			else if (hornOn)
-				if (keyboard.IsKeyUp(Keys.H) || (Controller.IsConnected && !Controller.IsButtonDown(14, false))) {
+				if (keyboard.IsKeyUp(Keys.H) || (joystick.IsConnected && !joystick.IsButtonDown(14, false))) {
 					ActiveSound.Stop();
 					hornEndSound.Play();
 					hornOn = false;
 				}
-			if (Controller.IsConnected) {
-				steering = Controller.GetSteering() * -1f;
-				steering = 40f / Controller.AxisRange * steering;
+			if (joystick.IsConnected) {
+				steering = joystick.GetSteering() * -1f;
+				steering = 40f / joystick.AxisRange * steering;
 			}
 			else {
 				float steerRate = 0.01f;
@@ -351,19 +351,19 @@ namespace Simulation {
 					host.ControlMode = host.ControlMode == 3 ? host.DefaultControlMode : 3;
 					switch (host.ControlMode) {
 						case 0:
-							cabin.hideOverlay = false;
-							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3481()));
+							cabinScreen.hideOverlay = false;
+							hud.CursorHidden = false;
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
-							cabin.hideOverlay = false;
-							CameraState2.CursorHidden = false;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3482()));
+							cabinScreen.hideOverlay = false;
+							hud.CursorHidden = false;
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
-							cabin.hideOverlay = true;
-							CameraState2.CursorHidden = true;
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3483()));
+							cabinScreen.hideOverlay = true;
+							hud.CursorHidden = true;
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
 					ScreenOffset = Vector2.Zero;
@@ -373,22 +373,22 @@ namespace Simulation {
 					brakeInput = 0f;
 				}
 				if (host.ControlMode >= 2) {
-					if (!(mouse.RightButton != ButtonState.Pressed && Game2.Camera.typ != CameraType.NasazovaniSberacu) || (cabin.isRunning && !cabin.isLowered)) {
+					if (!(mouse.RightButton != ButtonState.Pressed && resources.Camera.typ != JalnoNex.Kamera.CameraType.NasazovaniSberacu) || (cabinScreen.isRunning && !cabinScreen.isLowered)) {
 						mouseThrottle = 0f;
 						throttleInput = 0f;
 						brakeInput = 0f;
 						ScreenOffset = Vector2.Zero;
 						if (steering > 0.2f || steering < -0.2f) steering -= steering * 2f * deltaTime;
 						else steering = 0f;
-						cabin.hideOverlay = false;
-						CameraState2.CursorHidden = false;
+						cabinScreen.hideOverlay = false;
+						hud.CursorHidden = false;
 					}
 					else {
 						if (keyboard.IsKeyDown(Keys.F9) && KeyboardInput.IsKeyUp(Keys.F9))
-							CameraState2.ShowGuides = !CameraState2.ShowGuides;
+							hud.ShowGuides = !hud.ShowGuides;
 						if (ScreenOffset == Vector2.Zero) {
-							cabin.hideOverlay = true;
-							CameraState2.CursorHidden = true;
+							cabinScreen.hideOverlay = true;
+							hud.CursorHidden = true;
 							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
 						}
@@ -453,7 +453,7 @@ namespace Simulation {
 			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
 			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
-			if (Game2.Camera.typ == CameraType.Kabina) {
+			if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina) {
 				if (sceneData.FanRunning) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
@@ -521,10 +521,10 @@ namespace Simulation {
 					if (reverseBeepSound.State == SoundState.Stopped) reverseBeepSound.Play();
 				}
 				else if (reverseBeepSound.State == SoundState.Playing) reverseBeepSound.Stop();
-				if (Controller.IsConnected) {
-					throttleInput = Controller.GetThrottle();
+				if (joystick.IsConnected) {
+					throttleInput = joystick.GetThrottle();
 					if (throttleInput < 0f) {
-						throttleInput = 50f / Controller.AxisRange * throttleInput;
+						throttleInput = 50f / joystick.AxisRange * throttleInput;
 						throttleInput = Math.Abs(throttleInput);
 					}
 					else throttleInput = 0f;
@@ -612,8 +612,8 @@ namespace Simulation {
 						}
 					}
 				}
-				if (absSpeed == 0) Game2.Camera.NastavitVraceniKameryDoDefaultu(true);
-				else if (absSpeed > 20) Game2.Camera.NastavitVraceniKameryDoDefaultu(false);
+				if (absSpeed == 0) resources.Camera.NastavitVraceniKameryDoDefaultu(true);
+				else if (absSpeed > 20) resources.Camera.NastavitVraceniKameryDoDefaultu(false);
 				if (kneelAngle != 0f) {
 					if (keyboard.IsKeyDown(Keys.K) && KeyboardInput.IsKeyUp(Keys.K) && absSpeed < 10) {
 						sceneData.SetState(StateKind.State11, 1);
@@ -726,12 +726,12 @@ namespace Simulation {
 							if (refuelAmount * Scores[30] < lapCount)
 								refuelAmount += 1f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
@@ -740,16 +740,16 @@ namespace Simulation {
 							if (refuelAmount * Scores[4] < lapCount)
 								refuelAmount += 2f * deltaTime;
 							else {
-								CameraState2.ShowMessage(2, 6, Game2.GameWorld.Translate(StringTable.LookupString3489()));
+								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3489()));
 								isMuted = false;
 							}
 						}
 						else {
-							CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+							hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							isMuted = false;
 						}
 					}
-					CameraState2.RefuelAmount = refuelAmount;
+					hud.RefuelAmount = refuelAmount;
 				}
 				else {
 					if (refuelAmount > 0) {
@@ -757,61 +757,61 @@ namespace Simulation {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[30], 0);
 							scrollY += refuelAmount;
 							refuelAmount = 0f;
-							CameraState2.RefuelAmount = 0f;
+							hud.RefuelAmount = 0f;
 						}
 						else {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[4], 0);
 							scrollX += refuelAmount;
 							refuelAmount = 0f;
-							CameraState2.RefuelAmount = 0f;
+							hud.RefuelAmount = 0f;
 						}
 					}
 				}
 			}
 			if (second != Lives) {
-				promptKind = scene.FindBlockedSignal(position, rotation.Y, absSpeed, axleOffsets[0]);
+				promptKind = gameScreen.FindBlockedSignal(position, rotation.Y, absSpeed, axleOffsets[0]);
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3492()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
 						else
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3491()), Game2.GameWorld.Translate(StringTable.LookupString3493()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
 					}
 					else if (promptKind == 2)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3494()), Game2.GameWorld.Translate(StringTable.LookupString3495()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
 					else if (promptKind == 3)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3496()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 4)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3498()), Game2.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 5)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3499()), Game2.GameWorld.Translate(StringTable.LookupString3500()), 0);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
 					else if (promptKind == 6) {
 						if (isElectric)
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3502()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
 						else
-							CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3501()), Game2.GameWorld.Translate(StringTable.LookupString3503()), 0);
+							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
 					}
 					else if (promptKind == 999)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString3504()), Game2.GameWorld.Translate(StringTable.LookupString3505()), 4);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
 					else if (promptKind == 998)
-						CameraState2.SetPrompt(Game2.GameWorld.Translate(StringTable.LookupString2527()), Game2.GameWorld.Translate(StringTable.LookupString3506()), 4);
+						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
 				}
-				else CameraState2.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+				else hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 			}
 			if (keyboard.IsKeyUp(Keys.Back) && KeyboardInput.IsKeyDown(Keys.Back)) {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					reportEntries.Clear();
 					isReportReady = false;
 					reportText = StringTable.Text48();
-					CameraState2.HideReport();
-					CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3507()));
+					hud.HideReport();
+					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
-				else if (CameraState2.MessageCount > 1) {
+				else if (hud.MessageCount > 1) {
 					sceneData.SetState(StateKind.State8, 1);
 					SoundCache[StringTable.LookupString3400()].Play();
-					CameraState2.DismissMessage(true, -1);
+					hud.DismissMessage(true, -1);
 				}
 				promptKind = 0;
 			}
@@ -823,10 +823,10 @@ namespace Simulation {
 						if (entry.IsHidden) total += entry.Kind;
 					}
 					if (lapCount - total < 100) {
-						CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3508()));
+						hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3508()));
 					}
 					else {
-						CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3509()));
+						hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3509()));
 						lapCount -= total;
 						for (ushort i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
@@ -867,26 +867,26 @@ namespace Simulation {
 						reportEntries.Clear();
 						isReportReady = false;
 						reportText = StringTable.Text48();
-						CameraState2.HideReport();
+						hud.HideReport();
 					}
 				}
 				else if (promptKind > 0 && promptKind < 900) {
 					bool needsParking = true;
 					if (promptKind == 3 || promptKind == 4) needsParking = false;
 					if ((needsParking && ignitionStage < 2 && handbrakeOn) || !needsParking) {
-						if (!cabin.isLowered)
-							cabin.isRunning = false;
-						scene.AdvanceBlock();
-						CameraState2.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+						if (!cabinScreen.isLowered)
+							cabinScreen.isRunning = false;
+						gameScreen.AdvanceBlock();
+						hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
-								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3512()));
+								hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3512()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3513()));
+								hud.PlayNotice(1, 10, resources.GameWorld.Translate(StringTable.LookupString3513()));
 							}
 						}
 						else if (promptKind == 2) {
@@ -898,40 +898,40 @@ namespace Simulation {
 							int headingOffset = 0;
 							if (isPaused == false) headingOffset = 180;
 							for (ushort i = 0; i < Effects.Count(); i++) {
-								scene.AddSoundEvent(Effects[i].Size, (int)rotation.Y + headingOffset);
-								scene.AddSoundEvent(Effects[i].SizeOffset, (int)(rotation.Y + 180f) + headingOffset);
+								gameScreen.AddSoundEvent(Effects[i].Size, (int)rotation.Y + headingOffset);
+								gameScreen.AddSoundEvent(Effects[i].SizeOffset, (int)(rotation.Y + 180f) + headingOffset);
 							}
 						}
 						else if (promptKind == 5) {
 							ignitionStage = 0;
-							deliverySignal = scene.GetDefaultSignal();
-							if (scene.GetSignalValue(deliverySignal) == 0) {
+							deliverySignal = gameScreen.GetDefaultSignal();
+							if (gameScreen.GetSignalValue(deliverySignal) == 0) {
 								var dropPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
-								scene.SetOrigin(dropPosition, markerValue);
-								CameraState2.ShowMessage(0, 8, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
-								scene.SetSignal(1, deliverySignal);
+								gameScreen.SetOrigin(dropPosition, markerValue);
+								hud.PlayNotice(0, 8, string.Format(resources.GameWorld.Translate(StringTable.LookupString3514()), Scores[22]));
+								gameScreen.SetSignal(1, deliverySignal);
 								deliveryPending = true;
 							}
 						}
 						else if (promptKind == 6 && isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollY)
-								CameraState2.ShowMessage(0, 6, Game2.GameWorld.Translate(StringTable.LookupString3490()));
+								hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3490()));
 							else if (lapCount < 100)
-								CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3515()));
+								hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3515()));
 							else {
 								isMuted = true;
-								CameraState2.ShowMessage(1, 10, Game2.GameWorld.Translate(StringTable.LookupString3516()));
+								hud.PlayNotice(1, 10, resources.GameWorld.Translate(StringTable.LookupString3516()));
 							}
 						}
 					}
-					else CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3517()));
+					else hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3517()));
 				}
 			}
 			deceleration = 0f;
-			if (Controller.IsConnected) {
-				brakeInput = Controller.GetBrake();
-				if (brakeInput > 0f) brakeInput = 50f / Controller.AxisRange * brakeInput;
+			if (joystick.IsConnected) {
+				brakeInput = joystick.GetBrake();
+				if (brakeInput > 0f) brakeInput = 50f / joystick.AxisRange * brakeInput;
 				else brakeInput = 0f;
 			}
 			else if (host.ControlMode == 3) {
@@ -971,16 +971,16 @@ namespace Simulation {
 			if (engineRunning) brakeInput = MathHelper.Clamp(brakeInput, 0f, 50f);
 			else brakeInput = MathHelper.Clamp(brakeInput, 0f, 3f);
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
-			CameraState2.BrakeLightOn = brakeInput > 1f ? true : false;
+			hud.BrakeLightOn = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
-			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (Controller.IsConnected && Controller.IsButtonDown(7, true))) {
+			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.IsConnected && joystick.IsButtonDown(7, true))) {
 				if (liftOffset.Y == 0f) {
 					if (handbrakeOn == true) {
-						var signalState = scene.GetSignalValue(deliverySignal);
+						var signalState = gameScreen.GetSignalValue(deliverySignal);
 						if (signalState > 0 && signalState < 9) {
 							deliveryPending = false;
-							CameraState2.ShowMessage(2, 10, Game2.GameWorld.Translate(StringTable.LookupString3518()));
-							scene.SetSignal(0, deliverySignal);
+							hud.PlayNotice(2, 10, resources.GameWorld.Translate(StringTable.LookupString3518()));
+							gameScreen.SetSignal(0, deliverySignal);
 						}
 						if (isMuted == false) {
 							handbrakeOn = false;
@@ -1002,7 +1002,7 @@ namespace Simulation {
 				displayedWheelAngle = Elapsed;
 			}
 			if (hasStopBrake) {
-				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (Controller.IsConnected && Controller.IsButtonDown(6, true))) {
+				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.IsConnected && joystick.IsButtonDown(6, true))) {
 					if (stopBrakeOn == true) {
 						if (!doorsMoving && !doorsOpen) {
 							stopBrakeOn = false;
@@ -1044,22 +1044,22 @@ namespace Simulation {
 				speed = 0f;
 				absSpeed = 0f;
 			}
-			if (Controller.IsConnected) {
-				if (Controller.IsButtonDown(0, false) && Controller.IsButtonDown(1, false)) {
+			if (joystick.IsConnected) {
+				if (joystick.IsButtonDown(0, false) && joystick.IsButtonDown(1, false)) {
 					if (indicatorCooldown <= 0f) {
 						if (leftActive && rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, true);
 					}
 					indicatorCooldown = 1;
 				}
-				else if (Controller.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (rightActive || leftActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, false);
 					}
 					else if (bothActive) UpdateSoundState(false, false);
 				}
-				else if (Controller.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (leftActive || rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(false, true);
@@ -1194,7 +1194,7 @@ namespace Simulation {
 							SoundCache[ProjectileList[0].MainLabel].Play();
 						}
 					}
-					CameraState2.VariantDisplay = ProjectileList[0].VariantIndex;
+					hud.VariantDisplay = ProjectileList[0].VariantIndex;
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.OemComma) && KeyboardInput.IsKeyDown(Keys.OemComma)) {
@@ -1204,7 +1204,7 @@ namespace Simulation {
 						if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
 							ProjectileList[i].RequestClose(false);
 					doorsRequested = false;
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 				}
 				else
 					if (absSpeed < 1) {
@@ -1221,17 +1221,17 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyDown(Keys.M) || (Controller.IsConnected && Controller.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
+			if ((keyboard.IsKeyDown(Keys.M) || (joystick.IsConnected && joystick.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
 				sceneData.SetState(StateKind.State5, 1);
 				sceneData.SetState(StateKind.State7, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].StartMode != 1 && ProjectileList[i].IsAnimating())
 						ProjectileList[i].PendingDelay = ProjectileList[i].ActivationRange;
 			}
-			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (Controller.IsConnected && Controller.IsButtonDown(11, true))) && ignitionStage > 0) {
+			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.IsConnected && joystick.IsButtonDown(11, true))) && ignitionStage > 0) {
 				if (rearDoorsActive) {
 					doorsRequested = false;
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ProjectileList[i].StartMode != 1)
 							ProjectileList[i].RequestClose(false);
@@ -1251,13 +1251,13 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (Controller.IsConnected && Controller.IsButtonDown(10, true))) {
+			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.IsConnected && joystick.IsButtonDown(10, true))) {
 				sceneData.SetState(StateKind.State4, 1);
 				sceneData.SetState(StateKind.State6, 1);
 				if (frontDoorActive) {
 					if (!rearDoorsActive) {
 						doorsRequested = false;
-						Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+						resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					}
 					for (int i = 0; i < ProjectileList.Count(); i++)
 						if (ProjectileList[i].StartMode == 1)
@@ -1290,7 +1290,7 @@ namespace Simulation {
 					}
 				}
 			}
-			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (Controller.IsConnected && Controller.IsButtonDown(9, true))) {
+			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.IsConnected && joystick.IsButtonDown(9, true))) {
 				stopMode = !stopMode;
 				SoundCache[StringTable.LookupString3400()].Play();
 				if (stopMode) {
@@ -1308,7 +1308,7 @@ namespace Simulation {
 				}
 				else {
 					sceneData.SetState(StateKind.State16, 0);
-					Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
+					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					if (rearDoorsActive || frontDoorActive) {
 						doorsRequested = false;
 						for (int i = 0; i < ProjectileList.Count(); i++)
@@ -1354,9 +1354,9 @@ namespace Simulation {
 			if (isDoorOverride == false && doorsRequested) doorsHeld = true;
 			if (lineName != StringTable.Text404() && hasLoaded == false) {
 				if (doorsHeld && speed < 1f && atStop == false) {
-					string stationName = scene.FindStationName(position, Level, rotation.Y);
+					string stationName = gameScreen.FindStationName(position, Level, rotation.Y);
 					if (stationName != StringTable.Text48()) {
-						bool accepted = cabin.HandleStopEvent(true, new Vector3(1f));
+						bool accepted = cabinScreen.HandleStopEvent(true, new Vector3(1f));
 						if (accepted) {
 							if (lastPaidLine != lineName && lastPaidRoute != routeName) {
 								lastPaidLine = lineName;
@@ -1368,28 +1368,28 @@ namespace Simulation {
 								phase += count;
 								if (host.IsCareerMode()) cleanliness -= count * 0.002f;
 								if (rating <= 0)
-									CameraState2.ShowMessage(2, 15, Game2.GameWorld.Translate(StringTable.LookupString3521()));
+									hud.PlayNotice(2, 15, resources.GameWorld.Translate(StringTable.LookupString3521()));
 								else {
 									if (fareOverride == -1) lapCount += count * Scores[5];
 									else lapCount += fareOverride;
-									string countText = Game2.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2996());
-									string ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3523()), rating);
-									if (count == 1) countText = Game2.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + Game2.GameWorld.Translate(StringTable.LookupString2997());
-									else if (count >= 2 && count <= 4) countText = Game2.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString2997());
-									if (rating == 1) ratingText = Game2.GameWorld.Translate(StringTable.LookupString3527());
-									else if (rating >= 2 && rating <= 4) ratingText = string.Format(Game2.GameWorld.Translate(StringTable.LookupString3528()), rating);
+									string countText = resources.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2996());
+									string ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3523()), rating);
+									if (count == 1) countText = resources.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + resources.GameWorld.Translate(StringTable.LookupString2997());
+									else if (count >= 2 && count <= 4) countText = resources.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2997());
+									if (rating == 1) ratingText = resources.GameWorld.Translate(StringTable.LookupString3527());
+									else if (rating >= 2 && rating <= 4) ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3528()), rating);
 									int fare = 0;
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
-									CameraState2.ShowMessage(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + Game2.GameWorld.Translate(StringTable.LookupString3530()));
+									hud.PlayNotice(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
 									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
 						else
-							CameraState2.ShowMessage(0, 10, Game2.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
+							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3532()) + StringTable.LookupString1953() + stationName);
 						PlaceVehiclesOnNodes();
-						if (host.AutoMirrorView) Game2.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
+						if (host.AutoMirrorView) resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = true;
 						atStop = true;
 						isVisible = false;
 					}
@@ -1409,10 +1409,10 @@ namespace Simulation {
 							if (lastDelay > 0) totalLate += lastDelay;
 							else totalEarly += lastDelay * -1;
 							delayLog += StringTable.Text405() + lastDelay;
-							stopHeading = scene.GetZoneGroup(Level);
+							stopHeading = gameScreen.GetZoneGroup(Level);
 							doorsRequested = false;
 							isDoorOverride = false;
-							cabin.HandleStopEvent(false, scene.GetStationPosition(Level, 0, false));
+							cabinScreen.HandleStopEvent(false, gameScreen.GetStationPosition(Level, 0, false));
 							break;
 						}
 						if (cue.IsActive) {
@@ -1432,7 +1432,7 @@ namespace Simulation {
 							ActorList[i] = cue;
 						}
 					}
-					isPlaying = scene.IsZoneActive(Level);
+					isPlaying = gameScreen.IsZoneActive(Level);
 					Refresh();
 					atStop = false;
 					closestStopDistance = 0f;
@@ -1460,11 +1460,11 @@ namespace Simulation {
 										for (int j = 0; j < EffectList.Count(); j++)
 											if (EffectList[j].ZoneId == Level)
 												ProjectileList[EffectList[j].PropIndex].Latched = true;
-										stopHeading = scene.GetZoneGroup(Level);
-										isPlaying = scene.IsZoneActive(Level);
+										stopHeading = gameScreen.GetZoneGroup(Level);
+										isPlaying = gameScreen.IsZoneActive(Level);
 										Refresh();
 										closestStopDistance = 0f;
-										cabin.HandleStopEvent(false, scene.GetStationPosition(Level, 0, false));
+										cabinScreen.HandleStopEvent(false, gameScreen.GetStationPosition(Level, 0, false));
 										break;
 									}
 								}
@@ -1476,26 +1476,26 @@ namespace Simulation {
 									ActorList[i] = cue;
 								}
 							}
-							Signals.SyncStop(currentStop);
+							vehicleSounds.RequestTarget(currentStop);
 						}
 					}
 				}
 			}
 			if (lineName != StringTable.Text404() && resources.IsDirty == false)
-				Signals.Update(currentStop, CameraPosition, cabin.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
+				vehicleSounds.Update(currentStop, CameraPosition, cabinScreen.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
 			if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift)) {
 				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.IsDirty == false && currentStop < ActorList.Count - 1) {
 					sceneData.SetState(StateKind.State12, 1);
 					sceneData.SetState(StateKind.State13, 1);
-					cabin.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
+					cabinScreen.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
 					SoundCache[StringTable.LookupString3400()].Play();
 				}
 			}
-			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || Controller.IsButtonDown(8, true)) {
-				Signals.Announce(currentStop);
+			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsButtonDown(8, true)) {
+				vehicleSounds.Trigger(currentStop);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if (cabin.showInfoPanel == false) cabin.showInfoPanel = Signals.HasNewInfo();
+			if (cabinScreen.showInfoPanel == false) cabinScreen.showInfoPanel = vehicleSounds.TakeHornRequest();
 			if (swayTarget < 0.01f && swayTarget > -0.01f && speed > 100) {
 				if (Rng.Next(1, 40) == 1) {
 					if (isArticulated) swayTarget = speed / Rng.Next(1400, 1800);
@@ -1512,23 +1512,23 @@ namespace Simulation {
 			float delta = leanTarget - lean;
 			lean += delta * 4f * deltaTime;
 			if (keyboard.IsKeyUp(Keys.F2) && KeyboardInput.IsKeyDown(Keys.F2)) {
-				if (lineName == StringTable.Text404()) CameraState2.ShowMessage(1, 5, Game2.GameWorld.Translate(StringTable.LookupString3533()));
+				if (lineName == StringTable.Text404()) hud.PlayNotice(1, 5, resources.GameWorld.Translate(StringTable.LookupString3533()));
 				else {
 					if (announcementsOn) {
 						announcementsOn = false;
-						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3534()));
+						hud.PlayNotice(0, 5, resources.GameWorld.Translate(StringTable.LookupString3534()));
 					}
 					else {
 						announcementsOn = true;
-						CameraState2.ShowMessage(0, 5, Game2.GameWorld.Translate(StringTable.LookupString3535()));
+						hud.PlayNotice(0, 5, resources.GameWorld.Translate(StringTable.LookupString3535()));
 					}
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.F3) && KeyboardInput.IsKeyDown(Keys.F3)) {
-				if (cabin.isRunning) cabin.isRunning = false;
+				if (cabinScreen.isRunning) cabinScreen.isRunning = false;
 				else {
 					if (lineName == StringTable.Text404()) routeCompleted = true;
-					cabin.isRunning = true; cabin.isLowered = false;
+					cabinScreen.isRunning = true; cabinScreen.isLowered = false;
 				}
 			}
 			if (curbHits > 0) {
@@ -1561,7 +1561,7 @@ namespace Simulation {
 					var probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 					if (probeStep == 0) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 						Corners[0] = probe;
 						probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, -axleOffsets[1]);
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
@@ -1572,10 +1572,10 @@ namespace Simulation {
 					else if (probeStep == 1) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y + 90f, 40.3f);
 						Corners[1] = probe;
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 					}
 					else if (probeStep == 2) {
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(20);
 					}
 				}
 			}
@@ -1586,7 +1586,7 @@ namespace Simulation {
 					var probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, -axleOffsets[1]);
 					if (probeStep == 0) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 						Corners[2] = probe;
 						probe = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y - 90f, 40.3f);
@@ -1597,10 +1597,10 @@ namespace Simulation {
 					else if (probeStep == 1) {
 						probe = GeometryUtil.MoveAlongHeading(probe, rotation.Y + 90f, 40.3f);
 						Corners[3] = probe;
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 					}
 					else if (probeStep == 2) {
-						if (scene.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
+						if (gameScreen.IsPointShielded(probe, rotation.Y)) ApplyDamage(-20);
 					}
 				}
 			}
@@ -1674,12 +1674,12 @@ namespace Simulation {
 					axle.Size = axle.Scale + Vector3.Transform(axle.OriginOffset, GeometryUtil.RotationXDegrees(axle.ThresholdScale) * GeometryUtil.RotationYDegrees(rotation.Y));
 					axle.SizeOffset = axle.Scale + Vector3.Transform(-axle.OriginOffset, GeometryUtil.RotationXDegrees(axle.ThresholdScale) * GeometryUtil.RotationYDegrees(rotation.Y));
 				}
-				axle.Size.Y = Terrain.GetHeight(axle.Size, true) + 3f;
-				axle.SizeOffset.Y = Terrain.GetHeight(axle.SizeOffset, true) + 3f;
+				axle.Size.Y = terrain.GetHeightAt(axle.Size, true) + 3f;
+				axle.SizeOffset.Y = terrain.GetHeightAt(axle.SizeOffset, true) + 3f;
 				if (curbCheckTimer <= 0f)
 					if (absSpeed > 0f && (i == 0 || i == Effects.Length - 1)) {
-						if (scene.IsPointVisible(axle.Size)) curbHits++;
-						if (scene.IsPointVisible(axle.SizeOffset)) curbHits++;
+						if (gameScreen.IsPointVisible(axle.Size)) curbHits++;
+						if (gameScreen.IsPointVisible(axle.SizeOffset)) curbHits++;
 					}
 				axle.ThresholdScale = GeometryUtil.ComputeSpeedCorrection(axle.Size.Y, axle.SizeOffset.Y, Math.Abs(axle.OriginOffset.X * 2f), 0.003f);
 				axle.Scale.Y = (axle.Size.Y + axle.SizeOffset.Y) / 2f;
@@ -1806,7 +1806,7 @@ namespace Simulation {
 			if (Elapsed > 360f) {
 				Elapsed -= 360f;
 				zoom += Remaining / 39.36f / 1000f;
-				cabin.meterReading += Remaining / 39.36f / 1000f;
+				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					fatigue -= 0.000005f;
@@ -1822,7 +1822,7 @@ namespace Simulation {
 			else if (Elapsed < 0f) {
 				Elapsed += 360f;
 				zoom += Remaining / 39.36f / 1000f;
-				cabin.meterReading += Remaining / 39.36f / 1000f;
+				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					thirst -= 0.00005f;
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabin.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + Game2.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
@@ -1904,7 +1904,7 @@ namespace Simulation {
 			}
 			if (isElectric) {
 				if (scrollY < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.PlayNotice(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollY = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
@@ -1912,7 +1912,7 @@ namespace Simulation {
 			}
 			else {
 				if (scrollX < 0f && engineRunning) {
-					CameraState2.ShowMessage(2, 10, string.Format(Game2.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
+					hud.PlayNotice(2, 10, string.Format(resources.GameWorld.Translate(StringTable.LookupString3539()), Scores[23]));
 					scrollX = 50f;
 					lapCount -= Scores[23];
 					OnStopped();
@@ -1921,7 +1921,7 @@ namespace Simulation {
 			if (speed == 0f && lastSpeed != 0f)
 				SoundCache[StringTable.LookupString3540()].Play();
 			PushHudState();
-			cabin.Update(mouse, second, deltaTime, position, rotation.Y);
+			cabinScreen.Update(mouse, second, deltaTime, position, rotation.Y);
 			KeyboardInput = keyboard;
 			MouseInput = mouse;
 			Lives = second;
