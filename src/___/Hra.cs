@@ -915,7 +915,7 @@ namespace JalnoNex
                         simulace.FormatText(trasa[1], true, trasa[2]);
                         simulace.Refresh();
                         zatizeni.SetLoadingText(kontext.GameWorld.Translate(StringTable.LookupString1782()));
-                        entity.RebuildSchedules(simulace.GetSessionKey());
+                        entity.RebuildSchedules(simulace.GetLabel());
                         if (entity.channelLevels[0] != 0f)
                         {
                             simulace.Configure((int)entity.channelLevels[0], entity.channelLevels[1], false);

@@ -337,7 +337,7 @@ namespace Scenery
             {
                 if (currentLineIndex < 0) currentLineIndex = 0;
                 ContentRef entry = portals[currentLineIndex];
-                if (terrain.TryRegisterModel(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.GetModel(entry.bzr);
+                if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
                 else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
                 logLimit = entry.A;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
@@ -353,7 +353,7 @@ namespace Scenery
                     {
                         logLimit = entry.A;
                         currentLineIndex = index;
-                        if (terrain.TryRegisterModel(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.GetModel(entry.bzr);
+                        if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
                         else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
                         fieldValues[3] = Resources.StringTable.ns() + entry.a + Resources.StringTable.mx() + entry.bzr;
@@ -378,7 +378,7 @@ namespace Scenery
             {
                 SoundRef entry = waypoints[channelIndex];
                 string[] parts = entry.bzt.Split('_');
-                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
                 else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
                 channelStep = entry.A;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
@@ -395,7 +395,7 @@ namespace Scenery
                         channelStep = entry.A;
                         channelIndex = index;
                         string[] parts = entry.bzt.Split('_');
-                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                        if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
                         else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
                         fieldValues[3] = Resources.StringTable.nT() + entry.bzt;

@@ -15,8 +15,8 @@ caretVisible=false;
 string[] parts=command.Split(new char[]{'='});
 EditMode mode;
 if(parts[0]==Resources.StringTable.Text404()){
-terrain.LodIndex=-1;
-terrain.HoveredSlot=-1;
+terrain.hoverRow=-1;
+terrain.hoverColumn=-1;
 mode=currentMode;
 Enum.TryParse<EditMode>(parts[1],true,out mode);
 if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Browse;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
@@ -103,7 +103,7 @@ string[] fields=record.Split(new char[]{'/'});
 if(fields.Count()>1){
 Beacon beacon=new Beacon();beacon.Position=new Vector3((float)Convert.ToInt32(fields[0]),0,(float)Convert.ToInt32(fields[1]));
 beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.LinkId=-1;
-Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.GetSlope(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
+Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.AlignToGround(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
 if(!(fields.Count()<4))
 {
 if(fields[3]!=Resources.StringTable.Text48())
@@ -183,7 +183,7 @@ Block block=new Block();block.AnchorId=Convert.ToUInt16(fields[1]);
 block.ClusterId=Convert.ToInt16(fields[2]);
 block.Kind=Convert.ToUInt16(fields[3]);
 block.Position=new Vector3(Convert.ToSingle(fields[4]),0,Convert.ToSingle(fields[6]));
-block.Position.Y=cameraController.GetHeightAt(block.Position,true);
+block.Position.Y=cameraController.GetGroundHeight(block.Position,true);
 block.Heading=Convert.ToSingle(fields[5]);
 block.Rotation=new Vector3(Convert.ToSingle(fields[7]),Convert.ToSingle(fields[8]),0);
 block.Style=Convert.ToUInt16(fields[9]);
@@ -210,7 +210,7 @@ if(annotation.Kind==4)
 if(fields.Length==13)
 {
 annotation.Position=new Vector3((float)Convert.ToInt32(fields[10]),0,(float)Convert.ToInt32(fields[11]));
-annotation.Position.Y=cameraController.GetHeightAt(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
+annotation.Position.Y=cameraController.GetGroundHeight(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
 else
 annotation.Kind=0;
 }
@@ -340,7 +340,7 @@ if(parts[1]==Resources.StringTable.Text404()&&node.SpeedLimit>10){Obstacle targe
 }else
 if(parts[1]==Resources.StringTable.Text94()&&node.SpeedLimit<160){Obstacle target=node;target.SpeedLimit=target.SpeedLimit+5;
 }else
-if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.GetString530()){selectedPosition=Vector3.Zero;node.StopId=-1;node.StopIndex=-1;}else
 if(parts[1]==Resources.StringTable.GetString531()&&node.Level>0){Obstacle target=node;target.Level-=1;}else
 if(parts[1]==Resources.StringTable.GetString532()&&node.Level<3){Obstacle target=node;target.Level+=1;}else
@@ -351,9 +351,9 @@ if(parts[1]==Resources.StringTable.GetString536())node.Interval=0;else
 if(parts[1]==Resources.StringTable.GetString537()&&node.LinkedCount>1){Obstacle target=node;target.LinkedCount-=1;}else
 if(parts[1]==Resources.StringTable.LookupString1540()&&node.LinkedCount<20){Obstacle target=node;target.LinkedCount+=1;}else
 if(parts[1]==Resources.StringTable.LookupString1541()){node.LinkedCount=0;node.LinkedId=0;}else
-if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestBeacon(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestSignal(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1423()){selectedPosition=Vector3.Zero;node.SignalId=-1;}else
-if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearestZoneCenter(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1346()){selectedPosition=Vector3.Zero;node.CrossingId=-1;}railNodes[i]=node;
 break;}}
 
@@ -739,8 +739,8 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 if(annotation.Kind==4){currentSort=Option.Finished;
 this.AddTextEntry(Resources.StringTable.LookupString1649());
 }else
-if(annotation.Kind==5){selectedPosition=terrain.FindNearestZoneCenter(scene.Camera.editor_poziceKurzoru,2);
-annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetHeightAt(selectedPosition,true);currentSort=Option.Idle;
+if(annotation.Kind==5){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,2);
+annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetGroundHeight(selectedPosition,true);currentSort=Option.Idle;
 this.ProcessCommand(Resources.StringTable.LookupString1334());
 }
 if(annotation.Kind<4)
