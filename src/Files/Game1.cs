@@ -19,7 +19,7 @@ namespace Simulation {
             config.dve = timeOffset;
             config.dvv = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
             cameraController.A((ushort)2);
-            backgroundRenderer.LoadTextures();
+            backgroundRenderer.A();
             string secondFile = StringTable.Text48();
             string block = StringTable.Text48();
             float secondLifetime = 0.0f;
@@ -700,7 +700,7 @@ namespace Simulation {
             Configure(startIndex, startOffset, true);
             environment.Camera.maxPosunVenkovniKamery = pairCounts[0];
 
-            positionsD = indexer.ParseTrackPoints();
+            positionsD = indexer.L();
         }
     }
 

@@ -29,7 +29,7 @@ namespace Simulation
             this.messages.dve = hour;
             this.messages.dvv = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
             this.interaction.A(1);
-            this.sceneLoader.LoadTextures();
+            this.sceneLoader.A();
             string[] lapParts = lapValues.Split(new char[]
             {
                 '_'

@@ -34,7 +34,7 @@ namespace Simulation
                     {
                         ParticleEmitter p = landmarks[i];
 
-                        Matrix a6 = X.RotationXDegrees(distanceScaler.ComputeGradientFactor(p.Extent, p.Pivot)) * X.RotationZDegrees(-p.Normal.Z) * X.RotationYDegrees(p.Normal.Y) * Matrix.CreateTranslation(p.Origin);
+                        Matrix a6 = X.RotationXDegrees(distanceScaler.GetPitch(p.Extent, p.Pivot)) * X.RotationZDegrees(-p.Normal.Z) * X.RotationYDegrees(p.Normal.Y) * Matrix.CreateTranslation(p.Origin);
 
                         DrawModel(a6, p.Texture);
 
@@ -99,7 +99,7 @@ namespace Simulation
 
                                                         if (k.Direction.Y != listK[l].Direction.Y)
                                                         {
-                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
+                                                            k.Frequency = distanceScaler.GetPitch(k.Direction, listK[l].Direction);
                                                             listK[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
@@ -140,7 +140,7 @@ namespace Simulation
                                                         listK[l].Amplitude = k.Amplitude - 180;
 
                                                         if (k.Direction.Y != listK[l].Direction.Y)                                                        {
-                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
+                                                            k.Frequency = distanceScaler.GetPitch(k.Direction, listK[l].Direction);
                                                             listK[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
@@ -544,7 +544,7 @@ namespace Simulation
 
                                     Matrix kr = kp[mesh.ParentBone.Index] * k.World * X.RotationYDegrees(p.Drag) * Matrix.CreateTranslation(p.Position) * carriages[(int)p.Elevation].Transform;
 
-                                    if (activeSignalIndex > -1) ko = distanceScaler.SampleSection(kr.Translation, activeSignalIndex);
+                                    if (activeSignalIndex > -1) ko = distanceScaler.GetLightFactor(kr.Translation, activeSignalIndex);
 
                                     foreach (BasicEffect effect in mesh.Effects)
                                     {
@@ -610,7 +610,7 @@ namespace Simulation
                             {
                                 ku = boneTransformsByName[actorManager.Mirrors[i].ModelName][mesh.ParentBone.Index] * kt;
 
-                                if (activeSignalIndex > -1) ks = distanceScaler.SampleSection(ku.Translation, activeSignalIndex);
+                                if (activeSignalIndex > -1) ks = distanceScaler.GetLightFactor(ku.Translation, activeSignalIndex);
 
                                 foreach (BasicEffect effect in mesh.Effects)
                                 {
@@ -756,7 +756,7 @@ namespace Simulation
                     {
                         Matrix a6 = boneTransformsByName[actorManager.AttachedMeshes[i].ModelName][mesh.ParentBone.Index] * actorManager.AttachedMeshes[i].Transform * carriages[actorManager.AttachedMeshes[i].CarriageIndex].Transform;
 
-                        if (activeSignalIndex > -1) af = distanceScaler.SampleSection(a6.Translation, activeSignalIndex);
+                        if (activeSignalIndex > -1) af = distanceScaler.GetLightFactor(a6.Translation, activeSignalIndex);
 
                         foreach (BasicEffect effect in mesh.Effects)
                         {
@@ -781,7 +781,7 @@ namespace Simulation
 
                 //VYKRESLENI TABULE CASU
 
-                if (areDoorsOpen) indexer.UpdateAndDraw(lineId + StringTable.Text249() + fontPath, currentStopId, positionF, pairVelocities[1], elapsedSeconds, headPosition);
+                if (areDoorsOpen) indexer.DrawTimeBoard(lineId + StringTable.Text249() + fontPath, currentStopId, positionF, pairVelocities[1], elapsedSeconds, headPosition);
                 //KONEC SYSTEM DAT
 
 
