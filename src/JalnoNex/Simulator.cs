@@ -257,7 +257,7 @@ namespace Simulation
 					soundInstances2[StringTable.agK()].Play(); cameraRig.SetInputCode(StateKind.State21, 1); for (int i = 0; i < actorDefinitions.Count; i++) { MirrorSetup mirror = actorDefinitions[i]; mirror.IsLeftSide = isBraking; mirror.IsRightSide = false; actorDefinitions[i] = mirror; }
 				} else messages.A(1, 10, string.Format(context.GameWorld.Translate(StringTable.ajF()), StringTable.ajf()));
 			}
-			else if (keys.IsKeyDown(Keys.U) && keyboardState.IsKeyUp(Keys.U)) { distanceGauge.A(1, cabPosition); cameraRig.SetInputCode(StateKind.State9, -1); } else if (keys.IsKeyDown(Keys.I) && keyboardState.IsKeyUp(Keys.I)) { distanceGauge.A(2, cabPosition); cameraRig.SetInputCode(StateKind.State9, 1); } else if (keys.IsKeyDown(Keys.O) && keyboardState.IsKeyUp(Keys.O)) { distanceGauge.A(0, cabPosition); cameraRig.SetInputCode(StateKind.State10, -1); }
+			else if (keys.IsKeyDown(Keys.U) && keyboardState.IsKeyUp(Keys.U)) { distanceGauge.SetSwitch(1, cabPosition); cameraRig.SetInputCode(StateKind.State9, -1); } else if (keys.IsKeyDown(Keys.I) && keyboardState.IsKeyUp(Keys.I)) { distanceGauge.SetSwitch(2, cabPosition); cameraRig.SetInputCode(StateKind.State9, 1); } else if (keys.IsKeyDown(Keys.O) && keyboardState.IsKeyUp(Keys.O)) { distanceGauge.SetSwitch(0, cabPosition); cameraRig.SetInputCode(StateKind.State10, -1); }
 			else if (isHeadlampAuto && isDrifting) { if (keys.IsKeyDown(Keys.P) && isIntro) { cameraRig.SetInputCode(StateKind.State2, 1); useShadows = true; soundInstances2[StringTable.aiB()].Play(); } else if (keyboardState.IsKeyDown(Keys.P) && keys.IsKeyUp(Keys.P) && isIntro) { cameraRig.SetInputCode(StateKind.State2, 1); selectedSkin = 6; } }
 			if (selectedSkin > 0) { soundInstances2[StringTable.aiB()].Play(); if (currentLap != second) selectedSkin--; if (selectedSkin == 1) { selectedSkin = 0; useShadows = false; soundInstances2[StringTable.aiB()].Stop(); } }
 			float poleHeading = GeometryUtil.NormalizeAngle360(couplingAttached ? cabRotation.Y - couplerOffset.Y : cabRotation.Y); float polePitch = couplingAttached ? cabRotation.X - couplerOffset.X : cabRotation.X; isBoosting = isDrifting; isDrifting = true;
@@ -298,19 +298,19 @@ namespace Simulation
 						}
 						else
 						{
-							pole.Pivot = distanceGauge.A(out pole.Layer, out pole.Far, i != 0 ? false : true, pole.Rotation, pole.Layer, pole.Aspect, poleHeading, false, Vector3.Zero, isDrifting ? delayTime : 0);
-							if (pole.Layer == -1) pole.Pivot = distanceGauge.A(out pole.Layer, out pole.Far, i != 0 ? false : true, pole.Rotation, -1, pole.Aspect, poleHeading, true, pole.Scale, isDrifting ? delayTime : 0);
-							if (pole.Layer > -1 && brightness < 1) { pole.Target = distanceGauge.A(out int altLayer, out float altFar, i != 0 ? false : true, pole.Rotation, pole.Layer, pole.Aspect, poleHeading, true, pole.Scale, 0); if (pole.Target != Vector3.Zero) { float altDistance = Vector3.Distance(pole.Target, pole.Scale), curDistance = Vector3.Distance(pole.Pivot, pole.Scale); if (altDistance < curDistance) { pole.Pivot = pole.Target; pole.Layer = altLayer; pole.Far = altFar; } } }
+							pole.Pivot = distanceGauge.FindContact(out pole.Layer, out pole.Far, i != 0 ? false : true, pole.Rotation, pole.Layer, pole.Aspect, poleHeading, false, Vector3.Zero, isDrifting ? delayTime : 0);
+							if (pole.Layer == -1) pole.Pivot = distanceGauge.FindContact(out pole.Layer, out pole.Far, i != 0 ? false : true, pole.Rotation, -1, pole.Aspect, poleHeading, true, pole.Scale, isDrifting ? delayTime : 0);
+							if (pole.Layer > -1 && brightness < 1) { pole.Target = distanceGauge.FindContact(out int altLayer, out float altFar, i != 0 ? false : true, pole.Rotation, pole.Layer, pole.Aspect, poleHeading, true, pole.Scale, 0); if (pole.Target != Vector3.Zero) { float altDistance = Vector3.Distance(pole.Target, pole.Scale), curDistance = Vector3.Distance(pole.Pivot, pole.Scale); if (altDistance < curDistance) { pole.Pivot = pole.Target; pole.Layer = altLayer; pole.Far = altFar; } } }
 							if (Vector3.Distance(pole.Pivot, pole.Scale) < (brightness / 50) + 5 || (pole.Scale == Vector3.Zero && pole.Pivot != Vector3.Zero))
 							{
 								if (pole.Scale == Vector3.Zero && pole.Pivot == Vector3.Zero)
 								{ if (!pole.IsEnabled) { pole.IsLeftSide = true; pole.TextureOffset.X = pole.Fov + polePitch; pole.TextureOffset.Y = poleHeading + 180; pole.IsEnabled = true; } }
 								else
 								{
-									if (brightness > 25) { distanceGauge.A(ref pole.Scale); if (i == 0 && delayTime > 0) distanceGauge.A(ref pole.Scale, brakeBias, armedForStop, useShadows, isIntro); }
+									if (brightness > 25) { distanceGauge.EmitSpark(ref pole.Scale); if (i == 0 && delayTime > 0) distanceGauge.EmitArc(ref pole.Scale, brakeBias, armedForStop, useShadows, isIntro); }
 									if (!pole.IsVisible) soundInstances[i].Play();
 									pole.IsRightSide = false; pole.IsVisible = true; pole.Scale = pole.Pivot; pole.Near = pole.Far; pole.TextureOffset.Y = GeometryUtil.ComputeBearing(pole.Rotation, pole.Scale);
-									pole.TextureOffset.X = GeometryUtil.ComputeSpeedCorrection(pole.Scale.Y, pole.Rotation.Y, pole.Aspect, 0.0003f); pole.IsMirror = distanceGauge.A(out bool detached, pole.Layer, pole.Scale, brightness, i != 0 ? false : true); if (detached) { pole.IsRightSide = true; pole.IsLeftSide = true; }
+									pole.TextureOffset.X = GeometryUtil.ComputeSpeedCorrection(pole.Scale.Y, pole.Rotation.Y, pole.Aspect, 0.0003f); pole.IsMirror = distanceGauge.CheckDewirement(out bool detached, pole.Layer, pole.Scale, brightness, i != 0 ? false : true); if (detached) { pole.IsRightSide = true; pole.IsLeftSide = true; }
 								}
 							}
 							else
@@ -327,7 +327,7 @@ namespace Simulation
 								pole.TextureOffset.Y += (poleHeading - brakePedal);
 								if (brightness < 1)
 								{
-									bool attached = distanceGauge.A(pole.Scale, i != 0 ? false : true);
+									bool attached = distanceGauge.IsNearWire(pole.Scale, i != 0 ? false : true);
 									if (attached)
 									{
 										pole.IsRightSide = false; pole.IsVisible = true; pole.Scale = pole.Pivot; pole.Near = pole.Far; pole.TextureOffset.Y = GeometryUtil.ComputeBearing(pole.Rotation, pole.Scale);

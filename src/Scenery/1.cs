@@ -592,5 +592,16 @@ namespace Scenery {
 		private string saveFileName = Resources.StringTable.GetString563();
 
 		private string logFileName = Resources.StringTable.GetString563();
+
+		private sealed class IdFilter
+		{
+			public string[] Parts;
+
+			public bool Matches(EditorLink link)
+			{
+				ushort id;
+				return Parts != null && Parts.Length > 0 && ushort.TryParse(Parts[0], System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out id) && link.Id == id;
+			}
+		}
 	}
 }

@@ -210,7 +210,7 @@ namespace Scenery
         }
         private void DrawModelPart(ushort itemIndex, string textureName, Matrix world)
         {
-            meshBuilder.A(items[itemIndex].A, items[itemIndex].bwx, textures2[textureName], world);
+            meshBuilder.DrawMesh(items[itemIndex].A, items[itemIndex].bwx, textures2[textureName], world);
         }
         private void DrawQuad(Vector3 corner1, Vector3 corner2, Vector3 corner3, Vector3 corner4, string textureName)
         {
@@ -222,7 +222,7 @@ namespace Scenery
             vertices[1].Position.Y += 6;
             vertices[2].Position.Y += 6;
             vertices[3].Position.Y += 6;
-            meshBuilder.A(vertices, indices, textures2[textureName], Matrix.Identity);
+            meshBuilder.DrawMesh(vertices, indices, textures2[textureName], Matrix.Identity);
         }
         /// <summary>
         /// zarizuje vzdalenost kamery

@@ -164,11 +164,11 @@ namespace Scenery
           VertexPositionNormalTexture[] vertexData;
           int[] indices;
           BoundingBox boundingBox;
-          vertexData = this.meshBuilder2.A(out indices, out boundingBox, vector3_1, vector3_2, vector3_3, vector3_4, num1);
+          vertexData = this.meshBuilder2.BuildQuad(out indices, out boundingBox, vector3_1, vector3_2, vector3_3, vector3_4, num1);
           Matrix matrix = GeometryUtil.RotationYDegrees(num1) * Matrix.CreateTranslation(this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1));
-          k k = this.meshBuilder2.A((ushort) 8);
-          this.meshBuilder.A(vertexData, indices, this.textures2[StringTable.GetString744()], Matrix.Identity, false);
-          this.meshBuilder.A(k.A, k.bbo, this.textures2[StringTable.GetString747()], matrix, false);
+          DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) 8);
+          this.meshBuilder.DrawMesh(vertexData, indices, this.textures2[StringTable.GetString744()], Matrix.Identity, false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.textures2[StringTable.GetString747()], matrix, false);
         }
       }
       bool cableLayerActive = false;
@@ -183,16 +183,16 @@ namespace Scenery
             Vector3[] vectorArray = new Vector3[2]{ cable.A[cable.A.Count<Vector3>() - 1], this.selectedPosition };
             vectorArray[0].Y += cable.byg[cable.byg.Count<float>() - 1];
             int[] indices;
-            VertexPositionNormalTexture[] vertexData = this.meshBuilder2.A(out indices, vectorArray, 4.5f);
+            VertexPositionNormalTexture[] vertexData = this.meshBuilder2.CreateRibbon(out indices, vectorArray, 4.5f);
             cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
-            this.meshBuilder.A(vertexData, indices, this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+            this.meshBuilder.DrawMesh(vertexData, indices, this.textures2[StringTable.GetString747()], Matrix.Identity, false);
           }
         }
       }
       for (ushort index = 0; (int) index < this.buy.Count; ++index)
       {
         LevelEditor.Cable cable = this.buy[(int) index];
-        this.meshBuilder.A(cable.byi, cable.byj, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.a((ushort) 0), Matrix.Identity, false);
+        this.meshBuilder.DrawMesh(cable.byi, cable.byj, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.GetTexture((ushort) 0), Matrix.Identity, false);
       }
       bool isFocused = false;
       this.boundingSphere.Radius = 120f;
@@ -204,7 +204,7 @@ namespace Scenery
         {
           isFocused = false;
           ushort partId = 30;
-          k k = this.meshBuilder2.A((ushort) 29);
+          DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) 29);
           if ((double) entry.byf <= 35.0)
             partId = (ushort) 35;
           else if ((double) entry.byf <= 40.0)
@@ -215,16 +215,16 @@ namespace Scenery
             partId = (ushort) 32;
           if (this.currentLayer == LevelEditor.EditState.J && this.focusedIndex == (int) index)
             isFocused = true;
-          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[0], false);
-          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[1], false);
-          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[2], false);
-          this.meshBuilder.A(k.A, k.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(k.bbp)), entry.byc[3], false);
-          k armPart = this.meshBuilder2.A(partId);
-          this.meshBuilder.A(armPart.A, armPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(armPart.bbp)), entry.byc[4], false);
-          this.meshBuilder.A(armPart.A, armPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(armPart.bbp)), entry.byc[5], false);
-          k capPart = this.meshBuilder2.A((ushort) 31);
-          this.meshBuilder.A(capPart.A, capPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(capPart.bbp)), entry.byc[6], false);
-          this.meshBuilder.A(capPart.A, capPart.bbo, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.a(capPart.bbp)), entry.byc[7], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[0], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[1], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[2], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[3], false);
+          DistanceGauge.Piece armPart = this.meshBuilder2.GetMesh(partId);
+          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.byc[4], false);
+          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.byc[5], false);
+          DistanceGauge.Piece capPart = this.meshBuilder2.GetMesh((ushort) 31);
+          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.byc[6], false);
+          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.byc[7], false);
         }
       }
       for (int index = 0; index < this.nodes.Count; ++index)
@@ -235,66 +235,66 @@ namespace Scenery
           if (this.currentLayer == LevelEditor.EditState.m)
           {
             if (node.bxe != null)
-              this.meshBuilder.A(node.bxe, node.bxf, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+              this.meshBuilder.DrawMesh(node.bxe, node.bxf, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
             if (node.bxg != null)
             {
               this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(node.bwy.X, node.bwy.Y + 220f, node.bwy.Z), false, node.bxj ? StringTable.GetString745() : StringTable.GetString747(), false, false, 1f);
-              this.meshBuilder.A(node.bxg, node.bxh, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+              this.meshBuilder.DrawMesh(node.bxg, node.bxh, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
             }
           }
           else
           {
             if (node.bxe != null)
-              this.meshBuilder.A(node.bxe, node.bxf, cableLayerActive ? this.meshBuilder2.a((ushort) 0) : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+              this.meshBuilder.DrawMesh(node.bxe, node.bxf, cableLayerActive ? this.meshBuilder2.GetTexture((ushort) 0) : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
             if (node.bxg != null)
-              this.meshBuilder.A(node.bxg, node.bxh, (double) node.b > 30.0 ? this.textures2[StringTable.GetString747()] : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+              this.meshBuilder.DrawMesh(node.bxg, node.bxh, (double) node.b > 30.0 ? this.textures2[StringTable.GetString747()] : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
           }
           if (node.bxd > -1 && node.bxc != (ushort) 7)
           {
             float num = 30f;
             if ((int) node.bxc == 2 || (int) node.bxc == 3)
               num = 5f;
-            k k = this.meshBuilder2.A((ushort) node.bxd);
+            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.bxd);
             Matrix matrix = GeometryUtil.RotationXDegrees(node.bxb) * GeometryUtil.RotationYDegrees(node.bxa) * Matrix.CreateTranslation(this.OffsetHeight(node.bwy, node.bwz, (ushort) 1));
             if (this.currentMode == LevelEditor.EditMode.Select)
             {
               if (this.selectedIndex == index || this.selectedIndices[0] == index)
               {
-                k marker = this.meshBuilder2.A((ushort) 8);
-                Vector3 offset = new Vector3(0.0f, k.B, 0.0f);
-                if ((int) k.a == 2 || (int) k.a == 3)
+                DistanceGauge.Piece marker = this.meshBuilder2.GetMesh((ushort) 8);
+                Vector3 offset = new Vector3(0.0f, k.height, 0.0f);
+                if ((int) k.kind == 2 || (int) k.kind == 3)
                   offset = GeometryUtil.MoveAlongHeading(offset, node.bxa, 57f);
-                this.meshBuilder.A(marker.A, marker.bbo, this.textures2[StringTable.GetString747()], matrix * Matrix.CreateTranslation(offset), false);
+                this.meshBuilder.DrawMesh(marker.vertices, marker.primitiveCount, this.textures2[StringTable.GetString747()], matrix * Matrix.CreateTranslation(offset), false);
               }
             }
-            this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), matrix, false);
+            this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), matrix, false);
             if ((int) node.bxc == 4)
             {
-              k = this.meshBuilder2.A((ushort) 21);
+              k = this.meshBuilder2.GetMesh((ushort) 21);
               int fittingIndex = this.FindFittingIndex(node.A);
               if (fittingIndex > -1)
               {
                 LevelEditor.ActorState state = this.links[fittingIndex];
                 if ((int) state.bxo == 0)
                 {
-                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxy, false);
-                  k = this.meshBuilder2.A((ushort) 22);
-                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxz, false);
-                  k = this.meshBuilder2.A((ushort) 23);
-                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bya, false);
-                  k = this.meshBuilder2.A((ushort) ((uint) state.D + 25U));
-                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(k.bbp), state.bxs, false);
-                  k = this.meshBuilder2.A((ushort) 28);
-                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(state.bxm), state.bxs, false);
-                  k = this.meshBuilder2.A((ushort) 24);
-                  this.meshBuilder.A(k.A, k.bbo, this.meshBuilder2.a(k.bbp), state.bxv, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxy, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 22);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxz, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 23);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bya, false);
+                  k = this.meshBuilder2.GetMesh((ushort) ((uint) state.D + 25U));
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.bxs, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 28);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(state.bxm), state.bxs, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 24);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.bxv, false);
                 }
                 else if ((int) state.bxo == 1)
                 {
-                  k = this.meshBuilder2.A((ushort) 46);
-                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bya, false);
-                  k = this.meshBuilder2.A((ushort) 45);
-                  this.meshBuilder.A(k.A, k.bbo, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.a(k.bbp), state.bxz, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 46);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bya, false);
+                  k = this.meshBuilder2.GetMesh((ushort) 45);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxz, false);
                 }
               }
             }
@@ -316,8 +316,8 @@ namespace Scenery
           this.elapsedTime = node.bwz + 216.48f;
           if (node.bxd > -1)
           {
-            k k = this.meshBuilder2.A((ushort) node.bxd);
-            this.elapsedTime += k.B;
+            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.bxd);
+            this.elapsedTime += k.height;
             break;
           }
           break;
@@ -423,7 +423,7 @@ namespace Scenery
           vectorArray[(int) index] = cable.A[(int) index];
           vectorArray[(int) index].Y += cable.byg[(int) index];
         }
-        cable.byi = this.meshBuilder2.A(out cable.byj, vectorArray, 3f);
+        cable.byi = this.meshBuilder2.CreateRibbon(out cable.byj, vectorArray, 3f);
         cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
       }
       else
@@ -483,7 +483,7 @@ namespace Scenery
         Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
         Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
         Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
-        node.bxe = this.meshBuilder2.A(out node.bxf, out node.bxk, corner1, corner2, corner3, corner4, num1);
+        node.bxe = this.meshBuilder2.BuildQuad(out node.bxf, out node.bxk, corner1, corner2, corner3, corner4, num1);
         this.nodes[nodeIndex] = node;
         this.UpdateNodeGeometry(nodeIndex, rebuildCurbs);
         if (rebuildCurbs)

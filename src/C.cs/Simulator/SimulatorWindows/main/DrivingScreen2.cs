@@ -327,7 +327,7 @@ namespace Simulation
 							OVN = GeometryUtil.QuaternionFromDirection(cubemapnout ? this.cabPivot : this.cameraPosition, akt.Velocity);
 							this.scratchTransform = Matrix.CreateFromQuaternion(OVN) *
 								Matrix.CreateTranslation(akt.Velocity);
-							this.distanceGauge.A(akt.Velocity, this.scratchTransform);
+							this.distanceGauge.RegisterContact(akt.Velocity, this.scratchTransform);
 
 							OVN = GeometryUtil.QuaternionFromDirection(akt.Velocity, cubemapnout ? this.cabPivot : this.cameraPosition);
 							this.scratchTransform = Matrix.CreateScale(1, 1, delka / 39.36f) * Matrix.CreateFromQuaternion(OVN) * Matrix.CreateTranslation(cubemapnout ? this.cabPivot : this.cameraPosition);

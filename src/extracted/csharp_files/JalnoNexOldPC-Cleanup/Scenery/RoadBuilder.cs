@@ -139,11 +139,11 @@ namespace Scenery
                 {
                     if (nodes[index].Vertices != null)
                     {
-                        surfaceRenderer.A(nodes[index].Vertices, nodes[index].Indices, textures[0], Microsoft.Xna.Framework.Matrix.Identity, false);
+                        surfaceRenderer.DrawMesh(nodes[index].Vertices, nodes[index].Indices, textures[0], Microsoft.Xna.Framework.Matrix.Identity, false);
                     }
                     if (nodes[index].Kind < 50)
                     {
-                        surfaceRenderer.A(waypoints[nodes[index].Kind].Vertices, waypoints[nodes[index].Kind].bar, textures[0], nodes[index].Transform, false);
+                        surfaceRenderer.DrawMesh(waypoints[nodes[index].Kind].Vertices, waypoints[nodes[index].Kind].bar, textures[0], nodes[index].Transform, false);
                     }
                 }
                 index += 1;
