@@ -79,16 +79,6 @@ namespace Scenery
             LoadPieces();
         }
 
-        public int SpanCount
-        {
-            get { return spans.Count; }
-        }
-
-        public int SparkCount
-        {
-            get { return sparks.Count; }
-        }
-
         public void Load(string gaugeData)
         {
             nodes.Clear();
@@ -142,7 +132,7 @@ namespace Scenery
                         cables.Add(cable);
                     }
                 }
-                else if (fields.Length >= 6 && (char.IsDigit(fields[0][0]) || fields[0][0] == '-'))
+                else if (fields.Length >= 6 && fields[0].Length > 0 && (char.IsDigit(fields[0][0]) || fields[0][0] == '-'))
                 {
                     WireNode node = new WireNode();
                     node.Id = Convert.ToInt32(fields[0], CultureInfo.InvariantCulture);
@@ -519,7 +509,7 @@ namespace Scenery
             float limit = 0.4f * InchesPerMeter;
             foreach (WireSpan span in spans)
             {
-                if (span.Positive != positive || span.Bounds.Contains(contact) == ContainmentType.Disjoint && DistanceToBox(span.Bounds, contact) > limit)
+                if (span.Positive != positive || DistanceToBox(span.Bounds, contact) > limit)
                     continue;
                 for (int point = 0; point < span.Points.Length - 1; point++)
                     if (DistanceToSegment(contact, span.Points[point], span.Points[point + 1]) < limit)

@@ -49,16 +49,6 @@ namespace Scenery
             blankTexture.SetData(new Color[] { Color.Gray });
         }
 
-        public int SurfaceCount
-        {
-            get { return surfaces.Count; }
-        }
-
-        public int VisibleCount
-        {
-            get { return visibleSurfaces.Count; }
-        }
-
         public void Load(string surfaceData, string root, ushort detail)
         {
             contentRoot = root;
