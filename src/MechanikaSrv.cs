@@ -115,9 +115,9 @@ namespace Scenery
             }
             for (ushort i = 0; i < anchors2.Count; i++)
             {
-                if (anchors2[i].Id == anchors2[nodeIndex].ParentId) { parentIndex = i; break; }
+                if (anchors2[i].Id == anchors2[nodeIndex].LinkedId) { parentIndex = i; break; }
             }
-            return GeometryUtil.EvaluateBezier(t, anchors2[nodeIndex].Position, anchors2[nodeIndex].ControlPoint1, anchors2[nodeIndex].ControlPoint2, anchors2[parentIndex].Position);
+            return GeometryUtil.EvaluateBezier(t, anchors2[nodeIndex].Position, anchors2[nodeIndex].ControlA, anchors2[nodeIndex].ControlB, anchors2[parentIndex].Position);
         }
 
         private short FindSegmentIndex(int id)
@@ -159,12 +159,12 @@ namespace Scenery
                     segment.Angle = GeometryUtil.NormalizeAngle360(segment.Angle);
                 }
                 else segment.Angle = GeometryUtil.ComputeBearing(segment.Position, target.Position);
-                segment.Vertices = audioManager.BuildSegmentMesh(out segment.Indices, out segment.Bounds, this.OffsetHeight(segment.Position, segment.HeightOffset, 1), this.OffsetHeight(target.Position, target.HeightOffset, 1));
-                segment.Transform = GeometryUtil.RotationYDegrees(segment.Angle) * Matrix.CreateTranslation(this.OffsetHeight(segment.Position, segment.HeightOffset, 1));
+                segment.Vertices = audioManager.BuildSegmentMesh(out segment.Indices, out segment.Bounds, this.OffsetHeight(segment.Position, segment.Height, 1), this.OffsetHeight(target.Position, target.Height, 1));
+                segment.Transform = GeometryUtil.RotationYDegrees(segment.Angle) * Matrix.CreateTranslation(this.OffsetHeight(segment.Position, segment.Height, 1));
                 segment.WaypointIndex = audioManager.FindWaypointIndex(segment.Kind, false);
                 if (segment.Kind == 3 || segment.Kind == 4)
                 {
-                    if (Vector3.Distance(segment.Vertices[0].Position, this.OffsetHeight(segment.Position, segment.HeightOffset, 1)) < 5f)
+                    if (Vector3.Distance(segment.Vertices[0].Position, this.OffsetHeight(segment.Position, segment.Height, 1)) < 5f)
                     {
                         for (ushort v = 0; v < 5; v++)
                             segment.Vertices[v].Position = GeometryUtil.MoveAlongHeading(segment.Vertices[v].Position, segment.Angle, signedTurn > 0f ? 9.28f : -9.28f);
@@ -182,7 +182,7 @@ namespace Scenery
                 }
                 if (segment.Kind == 5 || segment.Kind == 6)
                 {
-                    if (Vector3.Distance(segment.Vertices[0].Position, this.OffsetHeight(segment.Position, segment.HeightOffset, 1)) < 5f)
+                    if (Vector3.Distance(segment.Vertices[0].Position, this.OffsetHeight(segment.Position, segment.Height, 1)) < 5f)
                     {
                         for (ushort v = 0; v < 5; v++)
                             segment.Vertices[v].Position = GeometryUtil.MoveAlongHeading(segment.Vertices[v].Position, segment.Angle, signedTurn > 0f ? 59f : -59f);
@@ -202,10 +202,10 @@ namespace Scenery
             else if (previous > -1)
             {
                 Building before = landmarks[previous]; segment.Angle = GeometryUtil.ComputeBearing(before.Position, segment.Position);
-                segment.Bounds.Center = this.OffsetHeight(segment.Position, segment.HeightOffset, 1);
+                segment.Bounds.Center = this.OffsetHeight(segment.Position, segment.Height, 1);
                 segment.Bounds.Radius = 20f;
             }
-            else { segment.Bounds.Center = this.OffsetHeight(segment.Position, segment.HeightOffset, 1); segment.Bounds.Radius = 20f; }
+            else { segment.Bounds.Center = this.OffsetHeight(segment.Position, segment.Height, 1); segment.Bounds.Radius = 20f; }
             landmarks[index] = segment;
             if (next > -1 & updateNext) this.UpdateSegment(next, false, false);
         }
@@ -229,8 +229,8 @@ namespace Scenery
         public ushort AddNode(Vector3 position, Vector3 rotation, ushort kind = 1, int parentId = -1, float heightOffset = 0f)
         {
             ushort id = (ushort)(this.GetMaxPointId() + 1); Anchor node = new Anchor();
-            node.Rotation = rotation; node.Id = id; node.ParentId = parentId; node.Position = position;
-            node.Kind = kind; node.Selected = false; node.HeightOffset = heightOffset;
+            node.Rotation = rotation; node.Id = id; node.LinkedId = parentId; node.Position = position;
+            node.Kind = kind; node.IsSelected = false; node.Height = heightOffset;
             anchors2.Add(node);
             return id;
         }
@@ -241,7 +241,7 @@ namespace Scenery
             for (ushort i = 0; i < anchors2.Count; i++)
             {
                 Anchor node = anchors2[i];
-                if (node.ParentId == parentId) { result = node.Position; result.Y += node.HeightOffset; return result; }
+                if (node.LinkedId == parentId) { result = node.Position; result.Y += node.Height; return result; }
             }
             return result;
         }
@@ -252,7 +252,7 @@ namespace Scenery
             for (ushort i = 0; i < anchors2.Count; i++)
             {
                 Anchor node = anchors2[i];
-                if (node.Id == id) { result = node.Position; result.Y += node.HeightOffset; return result; }
+                if (node.Id == id) { result = node.Position; result.Y += node.Height; return result; }
             }
             return result;
         }
@@ -272,13 +272,13 @@ namespace Scenery
             if (index > -1)
             {
                 Anchor node = anchors2[index];
-                if (node.ParentId > -1)
+                if (node.LinkedId > -1)
                 {
-                    Anchor parent = anchors2[this.FindNodeIndex(node.ParentId)];
+                    Anchor parent = anchors2[this.FindNodeIndex(node.LinkedId)];
                     int code = gameTimer.MapIndexToCode(node.Kind);
                     if (code > -1)
                     {
-                        string line = gameTimer.BuildRecordLine(code, this.OffsetHeight(node.Position, node.HeightOffset - node.Position.Y, 0), node.Rotation, this.OffsetHeight(parent.Position, parent.HeightOffset - parent.Position.Y, 0), parent.Rotation);
+                        string line = gameTimer.BuildRecordLine(code, this.OffsetHeight(node.Position, node.Height - node.Position.Y, 0), node.Rotation, this.OffsetHeight(parent.Position, parent.Height - parent.Position.Y, 0), parent.Rotation);
                         int vertexCount;
                         ushort textureId;
                         uint flags;
@@ -293,7 +293,7 @@ namespace Scenery
                     for (ushort i = 0; i < anchors2.Count; i++)
                     {
                         Anchor child = anchors2[i];
-                        if (child.ParentId == node.Id) { this.RefreshNode(i, false); break; }
+                        if (child.LinkedId == node.Id) { this.RefreshNode(i, false); break; }
                     }
                 }
             }

@@ -186,10 +186,10 @@ namespace Scenery
                         {
                             ActorState tempELEV = new ActorState
                             {
-                                IsDeep = includingElevators1[1] == StringTable.Text94(),
-                                NodeId = Convert.ToInt16(includingElevators1[2]),
-                                TargetId = Convert.ToInt16(includingElevators1[3]),
-                                MoveType = Convert.ToUInt16(includingElevators1[4]),
+                                IsMerge = includingElevators1[1] == StringTable.Text94(),
+                                FromId = Convert.ToInt16(includingElevators1[2]),
+                                ToId = Convert.ToInt16(includingElevators1[3]),
+                                Variant = Convert.ToUInt16(includingElevators1[4]),
                                 Param1 = Convert.ToUInt16(includingElevators1[5]),
                                 Param2 = Convert.ToUInt16(includingElevators1[6]),
                                 Param3 = Convert.ToUInt16(includingElevators1[7]),
@@ -199,9 +199,9 @@ namespace Scenery
                                 Loops = includingElevators1[11] == StringTable.Text94(),
                                 Kind = 17
                             };
-                            if (tempELEV.IsDeep == false)
+                            if (tempELEV.IsMerge == false)
                             {
-                                if (tempELEV.MoveType == 0)
+                                if (tempELEV.Variant == 0)
                                 {
                                     Vector3 initPositionElevator0 = new Vector3(Convert.ToInt32(includingElevators1[12]), 0, Convert.ToInt32(includingElevators1[14]));
                                     Vector3 finalPositionElevator0 = new Vector3(Convert.ToInt32(includingElevators1[16]), 0, Convert.ToInt32(includingElevators1[18]));
@@ -216,10 +216,10 @@ namespace Scenery
                                     tempELEV.StartMatrix = GeometryUtil.RotationYDegrees(tempELEV.Heading) * Matrix.CreateTranslation(new Vector3(initPositionElevator0.X, initPositionElevator0.Y + tempELEV.StartOffset, initPositionElevator0.Z));
                                     tempELEV.EndMatrix = GeometryUtil.RotationXDegrees(tempELEV.IdleRotation.X * -90f) * GeometryUtil.RotationYDegrees(tempELEV.IdleRotation.Y) * Matrix.CreateTranslation(new Vector3(finalPositionElevator0.X, finalPositionElevator0.Y + tempELEV.EndOffset, finalPositionElevator0.Z));
                                 }
-                                else if (tempELEV.MoveType == 1)
+                                else if (tempELEV.Variant == 1)
                                     tempELEV.CalmAnimate = true;
                             }
-                            else if (tempELEV.IsDeep == true && tempELEV.MoveType == 1)
+                            else if (tempELEV.IsMerge == true && tempELEV.Variant == 1)
                                 tempELEV.CalmAnimate = true;
                             links.Add(tempELEV);
 
@@ -232,10 +232,10 @@ namespace Scenery
                                 {
                                     string[] anySplit111 = includingElevators1[anyUShort1].Split('-');
                                     ActorEntry tempZorp = new ActorEntry();
-                                    tempZorp.IsTweening = false;
-                                    tempZorp.ActorId = Convert.ToInt16(anySplit111[0]);
-                                    tempZorp.ColumnId = Convert.ToInt16(anySplit111[1]);
-                                    tempZorp.FrameCounter = Convert.ToUInt16(anySplit111[2]);
+                                    tempZorp.IsShallow = false;
+                                    tempZorp.FirstId = Convert.ToInt16(anySplit111[0]);
+                                    tempZorp.SecondId = Convert.ToInt16(anySplit111[1]);
+                                    tempZorp.Size = Convert.ToUInt16(anySplit111[2]);
                                     constraints.Add(tempZorp);
                                 }
                             }
@@ -268,7 +268,7 @@ namespace Scenery
                                 CastsShadow = castsShadow,
                                 Id = Convert.ToInt16(includingElevators1[0]),
                                 ParentId = Convert.ToInt16(includingElevators1[1]),
-                                TargetId = -1,
+                                NextId = -1,
                                 Kind = Convert.ToUInt16(includingElevators1[2]),
                                 Position = new Vector3(Convert.ToInt32(includingElevators1[3]), 0, Convert.ToInt32(includingElevators1[5])),
                                 HeightOffset = Convert.ToInt16(includingElevators1[4])
@@ -284,9 +284,9 @@ namespace Scenery
                     for (int anyInt1 = 0; anyInt1 < nodes.Count; ++anyInt1)
                     {
                         Node tempSE2 = nodes[anyInt1];
-                        if (tempSE2.Id == tempSE1.NodeId)
+                        if (tempSE2.Id == tempSE1.FromId)
                         {
-                            tempSE2.TargetId = tempSE1.TargetId;
+                            tempSE2.NextId = tempSE1.ToId;
                             nodes[anyInt1] = tempSE2;
                             break;
                         }
@@ -829,10 +829,10 @@ namespace Scenery
                             {
                                 string[] threeSplit112 = threeSplit[5].Split('_');
                                 Region tempZone = new Region();
-                                tempZone.Position = tempPosition;
-                                tempZone.Indices = new int[threeSplit112.Length];
+                                tempZone.Location = tempPosition;
+                                tempZone.Groups = new int[threeSplit112.Length];
                                 for (int rc = 0; rc < threeSplit112.Length; ++rc)
-                                    tempZone.Indices[rc] = Convert.ToInt16(threeSplit112[rc]);
+                                    tempZone.Groups[rc] = Convert.ToInt16(threeSplit112[rc]);
                                 levers.Add(tempZone);
                             }
                             cells.Add(new EditorLine(cameraController, tempRotation, vertexApply, tempPosition, threeSplit[4], FindSpawnGroups(tempPosition)));
@@ -988,24 +988,24 @@ namespace Scenery
                             tempSubject.Id = Convert.ToUInt16(fs89[0]);
                             tempSubject.LinkedId = Convert.ToInt16(fs89[1]);
                             tempSubject.Position = new Vector3(Convert.ToSingle(fs89[2]), 0, Convert.ToSingle(fs89[4]));
-                            tempSubject.Elevation = Convert.ToSingle(fs89[3]);
-                            tempSubject.Orientation.X = Convert.ToSingle(fs89[5]);
-                            tempSubject.Orientation.Y = Convert.ToSingle(fs89[6]);
-                            tempSubject.Orientation.Y = (float)Math.Round(tempSubject.Orientation.Y, 2);
+                            tempSubject.Height = Convert.ToSingle(fs89[3]);
+                            tempSubject.Rotation.X = Convert.ToSingle(fs89[5]);
+                            tempSubject.Rotation.Y = Convert.ToSingle(fs89[6]);
+                            tempSubject.Rotation.Y = (float)Math.Round(tempSubject.Rotation.Y, 2);
                             
                             tempSubject.Position.Y = GetHeightAt(tempSubject.Position, true);
-                            tempSubject.Param1 = -1;
-                            tempSubject.Param2 = -1;
+                            tempSubject.LinkA = -1;
+                            tempSubject.LinkB = -1;
 
-                            while (tempSubject.Orientation.Y> 360) tempSubject.Orientation.Y -= 360;
-                            while (tempSubject.Orientation.Y <0) tempSubject.Orientation.Y += 360;
+                            while (tempSubject.Rotation.Y> 360) tempSubject.Rotation.Y -= 360;
+                            while (tempSubject.Rotation.Y <0) tempSubject.Rotation.Y += 360;
 
-                            tempSubject.Orientation.Z = Convert.ToSingle(fs89[7]);
-                            tempSubject.Style = Convert.ToUInt16(fs89[8]);
-                            tempSubject.UseRiver = false;
-                            if (fs89.Length >= 10) tempSubject.UseRiver =( fs89[9]==StringTable.Text94());
-                            if (fs89.Length >= 11) tempSubject.Param1 = Convert.ToInt16(fs89[10]);
-                            if (fs89.Length >= 12) tempSubject.Param2 = Convert.ToInt16(fs89[11]);
+                            tempSubject.Rotation.Z = Convert.ToSingle(fs89[7]);
+                            tempSubject.Kind = Convert.ToUInt16(fs89[8]);
+                            tempSubject.IsFixed = false;
+                            if (fs89.Length >= 10) tempSubject.IsFixed =( fs89[9]==StringTable.Text94());
+                            if (fs89.Length >= 11) tempSubject.LinkA = Convert.ToInt16(fs89[10]);
+                            if (fs89.Length >= 12) tempSubject.LinkB = Convert.ToInt16(fs89[11]);
                             anchors2.Add(tempSubject);
                         }
                         else if (fs89[0][0] == 'k')
@@ -1020,14 +1020,14 @@ namespace Scenery
                         {
                             Link tempRoomText = new Link();
                             tempRoomText.Id = Convert.ToUInt16(fs89[1]);
-                            tempRoomText.Target = Convert.ToInt16(fs89[2]);
+                            tempRoomText.TargetId = Convert.ToInt16(fs89[2]);
                             tempRoomText.NodeIndex = Convert.ToUInt16(fs89[3]);
                             tempRoomText.Offset = Convert.ToSingle(fs89[4]);
 
-                            if (Enumerable.Count(fs89) >= 6) tempRoomText.PathAddon = fs89[5];
-                            else tempRoomText.PathAddon = StringTable.Text48();
-                            if (Enumerable.Count(fs89) >= 7) tempRoomText.SpaceAddon = fs89[6];
-                            else tempRoomText.SpaceAddon = StringTable.Text48();
+                            if (Enumerable.Count(fs89) >= 6) tempRoomText.Name = fs89[5];
+                            else tempRoomText.Name = StringTable.Text48();
+                            if (Enumerable.Count(fs89) >= 7) tempRoomText.Extra = fs89[6];
+                            else tempRoomText.Extra = StringTable.Text48();
 
                             links2.Add(tempRoomText);
                         }
@@ -1036,10 +1036,10 @@ namespace Scenery
                             Building tempBuilding = new Building
                             {
                                 Id = Convert.ToInt16(fs89[1]),
-                                ParentId = Convert.ToInt16(fs89[2]),
+                                NextId = Convert.ToInt16(fs89[2]),
                                 Kind = Convert.ToUInt16(fs89[3]),
                                 Position = new Vector3(Convert.ToInt32(fs89[4]), 0, Convert.ToInt32(fs89[6])),
-                                HeightOffset = Convert.ToInt16(fs89[5])
+                                Height = Convert.ToInt16(fs89[5])
                             };
                             tempBuilding.Position.Y = cameraController.GetHighestBlock(tempBuilding.Position, true);
                             landmarks.Add(tempBuilding);
@@ -1079,11 +1079,11 @@ namespace Scenery
                             }
                         }
                         distance = Vector3.Distance(linked.Position, current.Position) / 2.93f;
-                        current.ControlA = GeometryUtil.MoveAlongHeading(current.Position, current.Orientation.Y, distance);
-                        current.ControlA.Y += current.Orientation.X * (distance / 100f);
-                        current.ControlB = GeometryUtil.MoveAlongHeading(linked.Position, linked.Orientation.Y - 180f, distance);
-                        current.ControlB.Y -= linked.Orientation.X * (distance / 100f);
-                        current.Curve = gameTimer.BuildCurve(OffsetHeight(current.Position, current.Elevation, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Elevation, (ushort)0));
+                        current.ControlA = GeometryUtil.MoveAlongHeading(current.Position, current.Rotation.Y, distance);
+                        current.ControlA.Y += current.Rotation.X * (distance / 100f);
+                        current.ControlB = GeometryUtil.MoveAlongHeading(linked.Position, linked.Rotation.Y - 180f, distance);
+                        current.ControlB.Y -= linked.Rotation.X * (distance / 100f);
+                        current.Curve = gameTimer.BuildCurve(OffsetHeight(current.Position, current.Height, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Height, (ushort)0));
                         anchors2[hq] = current;
                         RefreshNode(hq, false);
                     }
@@ -1124,7 +1124,7 @@ namespace Scenery
                         else
                         {
                             Entity tempEntity = new Entity();
-                            tempEntity.Line = entityLines[id];
+                            tempEntity.Data = entityLines[id];
                             tempEntity.Kind = kind;
                             if (tempEntity.Kind == 12) tempEntity.Position = new Vector3(Convert.ToSingle(entitySplit[2]), Convert.ToSingle(entitySplit[3]), Convert.ToSingle(entitySplit[4]));
                             animations.Add(tempEntity);

@@ -31,7 +31,7 @@ namespace Scenery
 				{
 					for(float t = 0; t < 1.0f; t += 0.05f)
 					{
-						Vector3 sample = GeometryUtil.EvaluateBezier(t, point.Position, point.ControlPoint1, point.ControlPoint2, GetNodePosition(point.NextId));
+						Vector3 sample = GeometryUtil.EvaluateBezier(t, point.Position, point.ControlA, point.ControlB, GetNodePosition(point.LinkedId));
 						
 						total += GetSegmentCost(previous, sample);
 						previous = sample;
@@ -139,21 +139,21 @@ namespace Scenery
 			if(mode == 0) 
 			{ 
 				int parentId = GetParentId(nodeId);
-				for(int i = 0; i < railNodes.Count; i++) if(railNodes[i].Id == parentId || railNodes[i].Id == nodeId) railNodes[i].Length = (int)MeasureCurveLength(railNodes[i].Position, railNodes[i].Angle, target, targetAngle, 2); 
+				for(int i = 0; i < railNodes.Count; i++) if(railNodes[i].Id == parentId || railNodes[i].Id == nodeId) railNodes[i].Length = (int)MeasureCurveLength(railNodes[i].Position, railNodes[i].Heading, target, targetAngle, 2); 
 			}
 			else if(mode == 1) 
 			{
 				for(int i = 0; i < railNodes.Count(); i++)
 				{
 					Obstacle node = railNodes[i];
-					if(node.Kind > -1 && Vector3.Distance(node.Position, target) < 1000)
+					if(node.Interval > -1 && Vector3.Distance(node.Position, target) < 1000)
 					{
 						for(int j = 0; j < railNodes.Count(); j++)
 						{
 							Obstacle next = railNodes[j];
 							if(next.Id == node.NextId)
 							{
-								node.Length = (int)MeasureCurveLength(node.Position, node.Angle, next.Position, next.Angle, 2);
+								node.Length = (int)MeasureCurveLength(node.Position, node.Heading, next.Position, next.Heading, 2);
 								break;
 							}
 						}
@@ -166,14 +166,14 @@ namespace Scenery
 				for(int i = 0; i < railNodes.Count(); i++)
 				{
 					Obstacle node = railNodes[i];
-					if(node.Kind > -1)
+					if(node.Interval > -1)
 					{
 						for(int j = 0; j < railNodes.Count(); j++)
 						{
 							Obstacle next = railNodes[j];
 							if(next.Id == node.NextId)
 							{
-								node.Length = (int)MeasureCurveLength(node.Position, node.Angle, next.Position, next.Angle, 2);
+								node.Length = (int)MeasureCurveLength(node.Position, node.Heading, next.Position, next.Heading, 2);
 								break;
 							}
 						}
@@ -231,7 +231,7 @@ namespace Scenery
 			for(int i = 0; i < anchors2.Count(); i++) 
 			{
 				Anchor point = anchors2[i];
-				if(point.NextId == nextId)  return point.Id;
+				if(point.LinkedId == nextId)  return point.Id;
 			}
 			return 0;
 		}
@@ -275,31 +275,31 @@ namespace Scenery
 			int id = FindFreeId2();
 			node.Id = id;
 			node.NextId = -1;
-			node.Link1 = -1;
-			node.State = 0;
-			node.Kind = 0;
-			node.Link2 = -1;
-			node.Link3 = -1;
-			node.Link4 = -1;
-			node.Link5 = -1;
-			node.Value = 0;
+			node.LinkedId = -1;
+			node.LinkedCount = 0;
+			node.Interval = 0;
+			node.StopId = -1;
+			node.StopIndex = -1;
+			node.SignalId = -1;
+			node.CrossingId = -1;
+			node.Level = 0;
 			node.Tag = Resources.StringTable.Text48();
-			node.Flag = false;
+			node.IsTerminal = false;
 			
 			if(selectedIndices[1] > -1)
 			{
 				Obstacle previous = railNodes[selectedIndices[1]];
 				previous.NextId = id;
-				node.Kind = 0;
+				node.Interval = 0;
 				node.Position = scene.Camera.editor_poziceKurzoru;
 				node.Position.Y += scene.Camera.editor_vyskaKurzorupevna;
-				node.Angle = brushScale.Y;
+				node.Heading = brushScale.Y;
 				node.Width = previous.Width;
 				railNodes[selectedIndices[1]] = previous;
 			}
             else
 			{
-				node.Kind = 5;
+				node.Interval = 5;
 				node.Width = 40; 
 			}
 			railNodes.Add(node);
@@ -314,7 +314,7 @@ namespace Scenery
 			id++;
 			point.Id = id;
 			int nextId = id+1;
-			point.NextId = nextId;
+			point.LinkedId = nextId;
 			point.Kind = 1;
 			point.IsSelected = false;
 			
@@ -431,7 +431,7 @@ namespace Scenery
 				
 				if(Vector3.Distance(billboard.Position, scene.Camera.editor_poziceKurzoru) < 2000)
 				{
-					basicEffect.World = billboard.Scale * Matrix.CreateRotationY(MathHelper.ToRadians(GeometryUtil.ComputeBearing(billboard.Position, scene.Camera.PoziceKamery()))) * Matrix.CreateTranslation(billboard.Position);
+					basicEffect.World = billboard.Transform * Matrix.CreateRotationY(MathHelper.ToRadians(GeometryUtil.ComputeBearing(billboard.Position, scene.Camera.PoziceKamery()))) * Matrix.CreateTranslation(billboard.Position);
 					spriteBatch.Begin(SpriteSortMode.Deferred, null, null, DepthStencilState.DepthRead, RasterizerState.CullNone, basicEffect);
 					spriteBatch.DrawString(font, billboard.Text, Vector2.Zero,  Color.White, 0, billboard.Origin, 1, SpriteEffects.None, 0);
 					spriteBatch.End();
@@ -538,28 +538,28 @@ namespace Scenery
 										}
 										else if(parts[1] == Resources.StringTable.Text94() && editMode == 1)
 										{
-											string firstLine = annotations[activeItem].Line1;
+											string firstLine = annotations[activeItem].FirstText;
 											firstLine = firstLine.Remove(caretIndex, firstLine.Length - caretIndex);
 											float firstX = font.MeasureString(firstLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+firstX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString529() && editMode == 2)
 										{
-											string secondLine = annotations[activeItem].Line2;
+											string secondLine = annotations[activeItem].SecondText;
 											secondLine = secondLine.Remove(caretIndex, secondLine.Length - caretIndex);
 											float secondX = font.MeasureString(secondLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+secondX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString530() && editMode == 3)
 										{
-											string thirdLine = annotations[activeItem].Line3;
+											string thirdLine = annotations[activeItem].ThirdText;
 											thirdLine = thirdLine.Remove(caretIndex, thirdLine.Length - caretIndex);
 											float thirdX = font.MeasureString(thirdLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+thirdX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString531() && editMode == 4)
 										{
-											string fourthLine = annotations[activeItem].Line4;
+											string fourthLine = annotations[activeItem].FourthText;
 											fourthLine = fourthLine.Remove(caretIndex, fourthLine.Length - caretIndex);
 											float fourthX = font.MeasureString(fourthLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+fourthX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);

@@ -32,6 +32,11 @@ namespace Scenery
 			Undo,
 			LoadWaypoints,
 			Redo,
+			Volumes,
+			Panel,
+			Attachments,
+			Browse,
+			Regions,
 		}
 
 		private enum BrushMode
@@ -60,6 +65,33 @@ namespace Scenery
 			Mode21,
 			Mode22,
 			Mode23,
+			CellText,
+			CellCreate,
+			BoundsSelected,
+			DragPoint,
+			Flatten,
+			ItemMoving,
+			Paint,
+			RaiseLower,
+			Slope,
+			Smooth,
+			Adjusting,
+			BoundsAdding,
+			Creating,
+			Editing,
+			EditingParams,
+			Erasing,
+			Flattening,
+			Help1,
+			Help2,
+			Help3,
+			Help4,
+			Help5,
+			Measuring,
+			Painting,
+			Sampling,
+			Smoothing,
+			Waiting,
 		}
 
 		private enum HighlightMode
@@ -67,6 +99,9 @@ namespace Scenery
 			None,
 			Hover,
 			Selected,
+			Brush,
+			Choosing,
+			Dragging,
 		}
 
 		private enum EditState
@@ -97,6 +132,32 @@ namespace Scenery
 			State23,
 			State24,
 			State25,
+			CableSelected,
+			Circle,
+			Adding,
+			CablePointSelected,
+			Connect,
+			NodeSelected,
+			Stops,
+			Bridge,
+			CableMoving,
+			Cables,
+			Crossings,
+			Distance,
+			EditingId,
+			EditingParams,
+			Interval,
+			Lamps,
+			Linking,
+			Poles,
+			Ramp,
+			Shelter,
+			Sign,
+			Signals,
+			Spacing,
+			Switches,
+			Wires,
+			Zones,
 		}
 
 		private enum Option
@@ -110,6 +171,15 @@ namespace Scenery
 			Step6,
 			Step7,
 			Finished,
+			Focused,
+			Linking,
+			Selected,
+			Dragging,
+			EditingId,
+			EditingValue,
+			Hint,
+			Selection,
+			ShowNodes,
 		}
 
 		private static int[] emptyIndices = new int[0];
@@ -227,7 +297,7 @@ namespace Scenery
 			for (ushort anchorIndex = 0; anchorIndex < anchors2.Count; anchorIndex++)
 				data.Append(string.Format(Resources.StringTable.qd(),
 					anchors2[anchorIndex].Id,
-					anchors2[anchorIndex].ModelId,
+					anchors2[anchorIndex].LinkedId,
 					Math.Round(anchors2[anchorIndex].Position.X, 1),
 					Math.Round(anchors2[anchorIndex].Height, 1),
 					Math.Round(anchors2[anchorIndex].Position.Z, 1),
@@ -243,8 +313,8 @@ namespace Scenery
 				data.Append(string.Format(Resources.StringTable.qe(),
 					links2[linkIndex].Id,
 					links2[linkIndex].TargetId,
-					links2[linkIndex].Kind,
-					Math.Round(links2[linkIndex].Value, 3),
+					links2[linkIndex].NodeIndex,
+					Math.Round(links2[linkIndex].Offset, 3),
 					links2[linkIndex].Name,
 					links2[linkIndex].Extra != Resources.StringTable.Text48() ? Resources.StringTable.Text138() + links2[linkIndex].Extra : Resources.StringTable.Text48()));
 
@@ -258,7 +328,7 @@ namespace Scenery
 			for (ushort landmarkIndex = 0; landmarkIndex < landmarks.Count; landmarkIndex++)
 				data.Append(string.Format(Resources.StringTable.qf(),
 					landmarks[landmarkIndex].Id,
-					landmarks[landmarkIndex].GroupId,
+					landmarks[landmarkIndex].NextId,
 					landmarks[landmarkIndex].Kind,
 					Math.Round(landmarks[landmarkIndex].Position.X, 0),
 					Math.Round(landmarks[landmarkIndex].Height, 0),
@@ -481,28 +551,28 @@ namespace Scenery
 
 		private bool MatchesSelected(Building building)
 		{
-			return building.Id == landmarks[focusedIndex].GroupId;
+			return building.Id == landmarks[focusedIndex].NextId;
 		}
 
 		private class Node
 		{
 			public int Id;
 			public int ParentId;
-			public int ChildId;
+			public int NextId;
+			public int LinkIndex;
 			public Vector3 Position;
-			public float Angle;
+			public float HeightOffset;
+			public float Rotation;
 			public float Pitch;
-			public float Length;
-			public float Width;
+			public float TurnAngle;
 			public ushort Kind;
-			public short Variant;
+			public int Piece;
 			public VertexPositionNormalTexture[] Vertices;
 			public int[] Indices;
-			public VertexPositionNormalTexture[] RangeVertices;
-			public int[] RangeIndices;
-			public uint Color;
-			public bool IsSelected;
-			public BoundingBox Box;
+			public VertexPositionNormalTexture[] CurbVertices;
+			public int[] CurbIndices;
+			public bool CastsShadow;
+			public BoundingBox Bounds;
 		}
 
 		private struct MeshChunk
@@ -513,110 +583,125 @@ namespace Scenery
 
 		private struct ActorState
 		{
-			public Vector3 Position;
-			public int Id;
-			public int TargetId;
-			public ushort Kind;
-			public bool IsActive;
-			public ushort Model;
+			public int FromId;
+			public ushort Texture;
+			public int ToId;
+			public ushort Variant;
+			public bool IsMerge;
 			public ushort Param1;
 			public ushort Param2;
 			public ushort Param3;
 			public ushort Param4;
-			public bool Flag1;
-			public bool Flag2;
-			public bool Flag3;
 			public ushort Param5;
-			public Matrix Transform;
+			public bool CalmAnimate;
+			public bool Loops;
+			public Matrix StartMatrix;
+			public float StartOffset;
 			public float Heading;
-			public float Distance;
-			public Matrix BaseTransform;
-			public Vector2 ScreenPosition;
-			public float Scale;
-
-			public Matrix RotationMatrix;
-			public Matrix RangeMatrix;
-			public Matrix WorldMatrix;
+			public Matrix EndMatrix;
+			public Vector2 IdleRotation;
+			public float EndOffset;
+			public Matrix MainTransform;
+			public Matrix LeftTransform;
+			public Matrix RightTransform;
+			public ushort Kind;
+			public bool TurnsLeft;
+			public bool Flipped;
+			public MeshData Mesh;
 		}
 
 		private class Anchor
 		{
-			public ushort Id;
-			public int ModelId;
-			public float Angle;
+			public int Id;
+			public int LinkedId;
 			public Vector3 Position;
-			public Vector3 Start;
-			public Vector3 End;
-			public Vector3 Rotation;
 			public float Height;
+			public Vector3 Rotation;
 			public ushort Kind;
-			public VertexBuffer VertexData;
-			public IndexBuffer IndexData;
-			public BoundingBox Box;
-			public int PrimitiveCount;
 			public bool IsFixed;
 			public int LinkA;
 			public int LinkB;
+			public float Length;
+			public Vector3 ControlA;
+			public Vector3 ControlB;
+			public Vector3[] Curve;
+			public BoundingBox Bounds;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public MeshData MeshInfo;
+			public VertexBuffer VertexData;
+			public IndexBuffer IndexData;
+			public int IndexCount;
+			public int TextureId;
+			public bool Enabled;
+			public bool IsSelected;
+			public int Level;
+			public Vector3 Target;
 		}
 
 		private struct ActorEntry
 		{
-			public int Id;
-			public int Kind;
-			public Vector3 Position;
+			public int FirstId;
+			public int SecondId;
+			public ushort Size;
+			public Vector3 Center;
 			public Matrix[] Transforms;
-			public ushort Variant;
-			public bool IsVisible;
-			public float Angle;
+			public bool IsShallow;
+			public float CrossAngle;
 		}
 
 		private class Building
 		{
 			public int Id;
-			public int GroupId;
+			public int NextId;
+			public ushort Kind;
 			public Vector3 Position;
 			public float Height;
 			public float Angle;
-			public ushort Kind;
-			public ushort Variant;
-			public VertexPositionNormalTexture[] BoundingVertices;
-			public int[] BoundingIndices;
-			public BoundingSphere Sphere;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public BoundingSphere Bounds;
 			public Matrix Transform;
+			public ushort WaypointIndex;
+
+			public int PrimitiveCount
+			{
+				get { return Indices == null ? 0 : Indices.Length / 3; }
+			}
 		}
 
 		private struct Cable
 		{
 			public Vector3[] Points;
-			public float[] Heights;
-			public BoundingBox Box;
-			public VertexPositionNormalTexture[] BoundingVertices;
-			public int[] BoundingIndices;
+			public float[] AdditionalHeights;
+			public BoundingBox Bounds;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
 		}
 
 		private struct Crossing
 		{
-			public string NameA;
-			public string NameB;
-			public string NameC;
-			public string NameD;
-			public ushort Id1;
-			public ushort Id2;
-			public ushort Id3;
-			public ushort Id4;
-			public ushort Kind;
-			public Vector3 Corner1;
-			public Vector3 Corner2;
-			public Vector3 Corner3;
-			public Vector3 Corner4;
-			public bool IsActive;
+			public int Kind;
+			public int Number;
+			public int Width;
+			public int Length;
+			public Vector3 Start;
+			public Vector3 End;
+			public Vector3 Handle;
+			public Vector3 Corner;
+			public bool Enabled;
+			public string Name;
+			public string Model;
+			public int Variant;
+			public string Note;
+			public string SearchName;
 		}
 
 		private class BoundsEntry
 		{
 			public Matrix Transform;
 			public string Name;
-			public BoundingBox Box;
+			public BoundingBox Bounds;
 		}
 
 		private struct Beacon
@@ -624,115 +709,118 @@ namespace Scenery
 			public Matrix Transform;
 			public Vector3 Position;
 			public float Angle;
-			public short Kind;
-			public bool IsActive;
+			public int ModelIndex;
+			public bool IsFlagged;
+			public bool IsSelected;
 		}
 
 		private struct BoundsItem
 		{
-			public int Value1;
-			public int Value2;
-			public int Value3;
-			public int Value4;
-			public int Value5;
-			public int Value6;
-			public Vector3 Center;
+			public int Id;
+			public int Group;
+			public int StartX;
+			public int StartZ;
+			public int EndX;
+			public int EndZ;
+			public Vector3 Position;
 		}
 
 		private class Link
 		{
-			public ushort Id;
-			public short TargetId;
-			public ushort Kind;
-			public float Value;
+			public int Id;
+			public int TargetId;
+			public int NodeIndex;
+			public float Offset;
 			public string Name;
 			public Vector3 Position;
-			public float Angle;
+			public float Bearing;
 			public string Extra;
 		}
 
 		private struct Probe
 		{
-			public float ValueA;
-			public float ValueB;
-			public float ValueC;
-			public float ValueD;
 			public Vector3 Position;
+			public float Distance;
+			public float Angle;
+			public float Length;
+			public float Turn;
 		}
 
 		private struct Button
 		{
-			public int X;
-			public int Y;
+			public int Id;
+			public int GroupIndex;
+			public string Command;
 			public string Text;
+			public string Icon;
 			public Vector2 Position;
+			public Vector2 TextOffset;
 			public int Width;
 			public int Height;
-			public float Scale;
-			public string Action;
-			public float Alpha;
-			public string Tooltip;
-			public int Group;
-			public bool IsEnabled;
+			public float Expansion;
+			public float HoverTimer;
+			public int Kind;
 			public bool IsHovered;
-			public Vector2 TextOffset;
+			public bool IsVisible;
 		}
 
 		private class Obstacle
 		{
 			public int Id;
+			public int NextId;
 			public Vector3 Position;
-			public float Angle;
-			public int Param1;
-			public int Param2;
-			public int Param3;
-			public int Param4;
-			public int Param5;
-			public int Param6;
-			public int Param7;
-			public int Param8;
-			public int Param9;
-			public string Name;
-			public int Param10;
-			public ushort Kind;
-			public bool IsActive;
+			public float Heading;
+			public int SpeedLimit;
+			public int LinkedId;
+			public int LinkedCount;
+			public int Interval;
+			public int StopId;
+			public int StopIndex;
+			public int SignalId;
+			public int CrossingId;
+			public int Level;
+			public string Tag;
+			public bool IsTerminal;
+			public int Length;
+			public int Width;
 		}
 
 		private struct Panel
 		{
 			public int Id;
+			public bool IsCollapsed;
 			public bool IsVisible;
-			public bool IsExpanded;
 			public int Width;
 			public int Height;
 			public string Title;
+			public int Kind;
 			public Vector2 Position;
-			public ushort Kind;
-			public string Tooltip;
+			public string Layout;
 		}
 
 		private struct PointMarker
 		{
+			public int Id;
 			public Vector3 Position;
 			public float Angle;
 			public int Kind;
-			public int Id;
 			public bool IsFlagged;
+			public bool IsSelected;
 		}
 
 		private struct ContentRef
 		{
 			public ushort Id;
 			public string Name;
-			public string Path;
-			public string Category;
-			public bool IsLoaded;
+			public string Description;
+			public string Folder;
+			public bool IsExtra;
 		}
 
 		private struct SoundRef
 		{
 			public ushort Id;
-			public string Name;
+			public string Path;
 		}
 
 		private struct Label
@@ -743,15 +831,15 @@ namespace Scenery
 
 		private struct ItemEntry
 		{
-			public string Name;
-			public ushort Id;
-			public ushort Kind;
-			public bool IsActive;
-			public float MinValue;
-			public float MaxValue;
-			public float Step;
-			public float Value;
-			public string Unit;
+			public string Path;
+			public string Label;
+			public bool IsTransparent;
+			public float LowerBound;
+			public float UpperBound;
+			public float Scale;
+			public float InnerRadius;
+			public float OuterRadius;
+			public float Offset;
 		}
 
 		private class Anchor2
@@ -759,58 +847,57 @@ namespace Scenery
 			public ushort Id;
 			public Vector3 Position;
 			public string Name;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public ushort Param4;
+			public ushort Level;
+			public ushort StartHour;
+			public ushort EndHour;
+			public int RouteCost;
 			public bool IsActive;
-			public int Value1;
-			public int Value2;
-			public int Value3;
-			public int Value4;
+			public int LinkA;
+			public int LinkB;
+			public int LinkC;
+			public int LinkD;
 		}
 
 		private class Block
 		{
-			public ushort Id;
-			public short TargetId;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public ushort Param4;
-			public float Angle;
+			public ushort AnchorId;
+			public short ClusterId;
+			public ushort Kind;
 			public Vector3 Position;
-			public Vector3 Target;
+			public float Height;
+			public Vector3 Rotation;
+			public ushort Style;
+			public ushort State;
+			public ushort Variant;
 		}
 
 		private class Annotation
 		{
-			public ushort Id;
+			public ushort AnchorId;
 			public ushort Kind;
-			public ushort Variant;
-			public short Value1;
-			public short Value2;
-			public string Name;
-			public string Text;
-			public string Model;
-			public string Tag;
+			public int TargetId;
+			public int TargetSubId;
+			public ushort Number;
+			public string FirstText;
+			public string SecondText;
+			public string ThirdText;
+			public string FourthText;
 			public Vector3 Position;
-			public float Angle;
+			public float Radius;
 		}
 
 		private class Cluster
 		{
 			public ushort Id;
-			public ushort Kind;
-			public string Name;
-			public string Model;
+			public ushort AnchorId;
+			public string Pattern;
+			public string Title;
 			public Vector3 Position;
-			public float Angle;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public short Value1;
-			public short Value2;
+			public float Heading;
+			public ushort Phase;
+			public ushort Progress;
+			public ushort Steps;
+			public int Value;
 		}
 
 		private struct AreaEntry
@@ -820,23 +907,24 @@ namespace Scenery
 			public Vector3 Start;
 			public Vector3 End;
 			public bool IsActive;
-			public float Angle;
+			public float Width;
+			public ushort Kind;
 		}
 
 		private struct EditorLink
 		{
 			public ushort Id;
-			public ushort Default2;
-			public Vector2 Position;
-			public string Name;
-			public Vector3[] Points;
-			public ushort Kind;
-			public ushort Variant;
+			public ushort Format;
+			public ushort Skin;
+			public ushort Group;
+			public ushort Layer;
+			public ushort Size;
+			public Vector3[] Vertices;
 			public int[] Indices;
-			public ushort Mode;
-			public float Length;
-			public Vector2[] ScreenPoints;
-			public ushort Flags;
+			public Vector2[] TexCoords;
+			public Vector2 UVs;
+			public string AtlasName;
+			public float BaseScaling;
 		}
 
 		private class EditorLine
@@ -995,15 +1083,14 @@ namespace Scenery
 
 		private struct ArrowGroup
 		{
-			public BoundingBox Box;
-			public ushort Order;
+			public ushort Id;
+			public int Order;
 			public Vector3[] Points;
-			public Vector3[] Normals;
-			public VertexBuffer VertexData;
-			public IndexBuffer IndexData;
-			public int PrimitiveCount;
-			public uint Color;
-			public bool IsVisible;
+			public Vector3[] Rotations;
+			public int LinkId;
+			public bool FollowsTerrain;
+			public bool IsCopy;
+			public bool IsLocked;
 		}
 
 		private class Region
@@ -1020,16 +1107,14 @@ namespace Scenery
 
 		private struct BrushSetting
 		{
+			public ushort Id;
+			public ushort Category;
+			public Texture2D Texture;
+			public bool FollowTerrain;
+			public ushort Width;
+			public ushort Depth;
 			public VertexPositionNormalTexture[] Vertices;
 			public int[] Indices;
-			public Texture2D Texture;
-			public ushort Size;
-			public ushort Strength;
-			public string Name;
-			public ushort Kind;
-			public ushort Mode;
-			public bool IsActive;
-			public uint Color;
 		}
 
 		private class Beacon2

@@ -18,46 +18,46 @@ namespace Scenery
 				Block block = blocks[index];
 				if (variant > -1)
 				{
-					block.b = (ushort)variant;
+					block.Variant = (ushort)variant;
 				}
-				if (block.cbq == groupId)
+				if (block.ClusterId == groupId)
 				{
-					if (block.B == 8)
+					if (block.Style == 8)
 					{
 						if (state == 0)
 						{
-							block.C = 0;
+							block.State = 0;
 						}
 						else if (state >= 1)
 						{
-							block.C = 2;
+							block.State = 2;
 						}
 					}
 					else if (state == 1)
 					{
-						if (block.B < 5)
+						if (block.Style < 5)
 						{
-							block.C = 1;
+							block.State = 1;
 						}
 						else
 						{
-							block.C = 2;
+							block.State = 2;
 						}
 					}
 					else if (state == 3)
 					{
-						if (block.B < 5)
+						if (block.Style < 5)
 						{
-							block.C = 3;
+							block.State = 3;
 						}
 						else
 						{
-							block.C = 0;
+							block.State = 0;
 						}
 					}
 					else
 					{
-						block.C = state;
+						block.State = state;
 					}
 					blocks[index] = block;
 				}
@@ -70,27 +70,27 @@ namespace Scenery
 			for (int index = 0; index < clusters.Count; index++)
 			{
 				Cluster cluster = clusters[index];
-				if (cluster.a == clusterId)
+				if (cluster.AnchorId == clusterId)
 				{
-					if (cluster.ccb != Resources.StringTable.Text48())
+					if (cluster.Pattern != Resources.StringTable.Text48())
 					{
 						ushort cost = 0;
-						string[] parts = cluster.ccb.Split(':');
-						cluster.ccb = Resources.StringTable.Text48();
+						string[] parts = cluster.Pattern.Split(':');
+						cluster.Pattern = Resources.StringTable.Text48();
 						string[] originalParts = parts;
 						foreach (string part in originalParts)
 						{
 							if (part != Resources.StringTable.Text48() && part != Resources.StringTable.Text249())
 							{
-								if (cluster.ccb != Resources.StringTable.Text48())
+								if (cluster.Pattern != Resources.StringTable.Text48())
 								{
-									cluster.ccb += Resources.StringTable.Text405();
+									cluster.Pattern += Resources.StringTable.Text405();
 								}
-								cluster.ccb += part;
+								cluster.Pattern += part;
 							}
 						}
 						clusters[index] = cluster;
-						parts = cluster.ccb.Split(':');
+						parts = cluster.Pattern.Split(':');
 						string[] cleanedParts = parts;
 						foreach (string entry in cleanedParts)
 						{
@@ -146,13 +146,13 @@ namespace Scenery
 			for (int index = 0; index < panels.Count(); index++)
 			{
 				Panel panel = panels[index];
-				if (panel.A == panelId)
+				if (panel.Id == panelId)
 				{
 					if (enabled)
 					{
-						panel.a = false;
+						panel.IsCollapsed = false;
 					}
-					panel.bzi = enabled;
+					panel.IsVisible = enabled;
 					panels[index] = panel;
 					break;
 				}
@@ -167,14 +167,14 @@ namespace Scenery
 			{
 				for (int index = 0; index < buttons.Count; index++)
 				{
-					if (buttons[index].A == buttonId)
+					if (buttons[index].Id == buttonId)
 					{
 						Button button = buttons[index];
-						button.bzd = 15f;
+						button.HoverTimer = 15f;
 						buttons[index] = button;
-						if (buttons[index].a > -1)
+						if (buttons[index].GroupIndex > -1)
 						{
-							buttonId = buttons[index].a;
+							buttonId = buttons[index].GroupIndex;
 						}
 						else
 						{
@@ -189,37 +189,37 @@ namespace Scenery
 		{
 			width += 25;
 			Panel panel = default(Panel);
-			panel.bzi = enabled;
+			panel.IsVisible = enabled;
 			if (id == -1)
 			{
-				panel.A = panels.Count();
+				panel.Id = panels.Count();
 			}
 			else
 			{
-				panel.A = id;
+				panel.Id = id;
 			}
-			panel.a = false;
-			panel.bzj = width;
-			panel.B = height;
-			panel.bzk = title;
-			panel.bzm = 0;
+			panel.IsCollapsed = false;
+			panel.Width = width;
+			panel.Height = height;
+			panel.Title = title;
+			panel.Kind = 0;
 			if (left == -1)
 			{
-				panel.bzl.X = screenWidth / 2 - width / 2;
+				panel.Position.X = screenWidth / 2 - width / 2;
 			}
 			else
 			{
-				panel.bzl.X = left;
+				panel.Position.X = left;
 			}
 			if (top == -1)
 			{
-				panel.bzl.Y = screenHeight / 2 - height / 2;
+				panel.Position.Y = screenHeight / 2 - height / 2;
 			}
 			else
 			{
-				panel.bzl.Y = top;
+				panel.Position.Y = top;
 			}
-			panel.bzn = layout;
+			panel.Layout = layout;
 			string[] entries = layout.Split('_');
 			string[] array = entries;
 			foreach (string entry in array)
@@ -227,23 +227,23 @@ namespace Scenery
 				string[] fields = entry.Split('|');
 				if (fields[0] == Resources.StringTable.Text404())
 				{
-					AddLabel(Convert.ToInt16(fields[1]), Convert.ToInt16(fields[2]), fields[3], (int)panel.bzl.X + Convert.ToInt16(fields[7]), (int)panel.bzl.Y + Convert.ToInt16(fields[8]) + 25, Convert.ToInt16(fields[9]), Convert.ToInt16(fields[10]), fields[5], fields[4], Convert.ToInt16(fields[6]), enabled);
+					AddLabel(Convert.ToInt16(fields[1]), Convert.ToInt16(fields[2]), fields[3], (int)panel.Position.X + Convert.ToInt16(fields[7]), (int)panel.Position.Y + Convert.ToInt16(fields[8]) + 25, Convert.ToInt16(fields[9]), Convert.ToInt16(fields[10]), fields[5], fields[4], Convert.ToInt16(fields[6]), enabled);
 				}
 				else if (fields[0] == Resources.StringTable.Text94())
 				{
-					if (panel.bzn != Resources.StringTable.Text48())
+					if (panel.Layout != Resources.StringTable.Text48())
 					{
-						panel.bzn += Resources.StringTable.Mr();
+						panel.Layout += Resources.StringTable.Mr();
 					}
-					panel.bzn += entry;
+					panel.Layout += entry;
 				}
 				else if (fields[0] == Resources.StringTable.GetString529())
 				{
-					if (panel.bzn != Resources.StringTable.Text48())
+					if (panel.Layout != Resources.StringTable.Text48())
 					{
-						panel.bzn += Resources.StringTable.Mr();
+						panel.Layout += Resources.StringTable.Mr();
 					}
-					panel.bzn += entry;
+					panel.Layout += entry;
 				}
 			}
 			panels.Add(panel);
@@ -255,9 +255,9 @@ namespace Scenery
 			for (int index = panels.Count() - 1; index >= 0; index--)
 			{
 				Panel panel = panels[index];
-				if (panel.A == panelId)
+				if (panel.Id == panelId)
 				{
-					position = panel.bzl;
+					position = panel.Position;
 					panels.RemoveAt(index);
 					break;
 				}
@@ -265,7 +265,7 @@ namespace Scenery
 			panelId = -2 - panelId;
 			for (int buttonIndex = buttons.Count - 1; buttonIndex >= 0; buttonIndex--)
 			{
-				if (buttons[buttonIndex].a == panelId)
+				if (buttons[buttonIndex].GroupIndex == panelId)
 				{
 					buttons.RemoveAt(buttonIndex);
 				}
@@ -277,16 +277,16 @@ namespace Scenery
 		{
 			for (int index = 0; index < buttons.Count(); index++)
 			{
-				if (buttons[index].a == id || buttons[index].A == id)
+				if (buttons[index].GroupIndex == id || buttons[index].Id == id)
 				{
 					Button button = buttons[index];
 					if (setEnabled)
 					{
-						button.bzg = value;
+						button.IsVisible = value;
 					}
 					else
 					{
-						button.bzd = 15f;
+						button.HoverTimer = 15f;
 					}
 					buttons[index] = button;
 				}
@@ -296,20 +296,20 @@ namespace Scenery
 		public void AddLabel(int id, int parentId, string text, int x, int y, int width, int height, string action, string tooltip, int kind, bool enabled)
 		{
 			Button button = default(Button);
-			button.bzg = enabled;
-			button.A = id;
-			button.a = parentId;
-			button.byz = text;
-			button.bza = new Microsoft.Xna.Framework.Vector2(x, y);
-			button.bzh = new Microsoft.Xna.Framework.Vector2(10f, 5f);
-			button.B = width;
-			button.b = height;
-			button.bzc = action;
-			button.bze = tooltip;
-			button.bzb = 0f;
-			button.bzd = 0f;
-			button.C = kind;
-			button.bzf = false;
+			button.IsVisible = enabled;
+			button.Id = id;
+			button.GroupIndex = parentId;
+			button.Command = text;
+			button.Position = new Microsoft.Xna.Framework.Vector2(x, y);
+			button.TextOffset = new Microsoft.Xna.Framework.Vector2(10f, 5f);
+			button.Width = width;
+			button.Height = height;
+			button.Text = action;
+			button.Icon = tooltip;
+			button.Expansion = 0f;
+			button.HoverTimer = 0f;
+			button.Kind = kind;
+			button.IsHovered = false;
 			buttons.Add(button);
 		}
 
@@ -318,19 +318,19 @@ namespace Scenery
 			int offset = 0;
 			for (int index = 0; index < buttons.Count; index++)
 			{
-				string[] pair = buttons[index].byz.Split('=');
-				if (buttons[index].a == 28 && buttons[index].bza.Y >= 0f && pair[1] != key)
+				string[] pair = buttons[index].Command.Split('=');
+				if (buttons[index].GroupIndex == 28 && buttons[index].Position.Y >= 0f && pair[1] != key)
 				{
 					offset += 26;
 				}
 			}
 			for (int index = 0; index < buttons.Count; index++)
 			{
-				string[] pair = buttons[index].byz.Split('=');
-				if (buttons[index].a == 28 && pair[1] == key && buttons[index].bza.Y < 0f)
+				string[] pair = buttons[index].Command.Split('=');
+				if (buttons[index].GroupIndex == 28 && pair[1] == key && buttons[index].Position.Y < 0f)
 				{
 					Button button = buttons[index];
-					button.bza.Y = offset;
+					button.Position.Y = offset;
 					buttons[index] = button;
 					break;
 				}
@@ -342,21 +342,21 @@ namespace Scenery
 			int removedY = 0;
 			for (int index = 0; index < buttons.Count; index++)
 			{
-				if (buttons[index].a == 28 && buttons[index].byz.Split('=')[1] == key)
+				if (buttons[index].GroupIndex == 28 && buttons[index].Command.Split('=')[1] == key)
 				{
-					removedY = (int)buttons[index].bza.Y;
+					removedY = (int)buttons[index].Position.Y;
 					Button button = buttons[index];
-					button.bza.Y = -30f;
+					button.Position.Y = -30f;
 					buttons[index] = button;
 					break;
 				}
 			}
 			for (int index = 0; index < buttons.Count; index++)
 			{
-				if (buttons[index].a == 28 && buttons[index].bza.Y > (float)removedY)
+				if (buttons[index].GroupIndex == 28 && buttons[index].Position.Y > (float)removedY)
 				{
 					Button button = buttons[index];
-					button.bza.Y -= 26f;
+					button.Position.Y -= 26f;
 					buttons[index] = button;
 				}
 			}
@@ -546,7 +546,7 @@ namespace Scenery
 						{
 							probeText += Resources.StringTable.Mr();
 						}
-						probeText += string.Format(Resources.StringTable.QK(), Math.Round(probe.A, 1), (int)probe.a, Math.Round(probe.B, 1), (int)probe.b);
+						probeText += string.Format(Resources.StringTable.QK(), Math.Round(probe.Distance, 1), (int)probe.Angle, Math.Round(probe.Length, 1), (int)probe.Turn);
 					}
 					if (probeText == Resources.StringTable.Text48())
 					{
@@ -576,14 +576,14 @@ namespace Scenery
 		{
 			Vector2 size = font.MeasureString(text);
 			Billboard item = default(Billboard);
-			item.ccm = 0;
-			item.A = text;
-			item.ccl = position;
-			item.ccl.Y = item.ccl.Y + 100f;
-			item.ccn = size / 2f;
-			item.a = kind;
-			item.cco = Matrix.CreateConstrainedBillboard(new Vector3(0f), Simulation2.GeometryUtil.MoveAlongHeading(new Vector3(0f), 0f, 10f), Vector3.Down, null, null);
-			item.ccp = duration;
+			item.Group = 0;
+			item.Text = text;
+			item.Position = position;
+			item.Position.Y = item.Position.Y + 100f;
+			item.Origin = size / 2f;
+			item.Kind = kind;
+			item.Transform = Matrix.CreateConstrainedBillboard(new Vector3(0f), Simulation2.GeometryUtil.MoveAlongHeading(new Vector3(0f), 0f, 10f), Vector3.Down, null, null);
+			item.Id = duration;
 			billboards.Add(item);
 		}
 
@@ -591,12 +591,12 @@ namespace Scenery
 		{
 			AreaEntry item = new AreaEntry
 			{
-				cch = name,
-				ccj = false,
-				cci = start,
-				a = end,
-				A = kind,
-				cck = width
+				Name = name,
+				IsActive = false,
+				Start = start,
+				End = end,
+				Kind = kind,
+				Width = width
 			};
 			labelsList.Add(item);
 		}
@@ -677,13 +677,13 @@ namespace Scenery
 					output += Resources.StringTable.Text343();
 				}
 				Crossing crossing = cameras[i];
-				if (crossing.byk == 0)
+				if (crossing.Kind == 0)
 				{
-					output += string.Format(Resources.StringTable.QN(), crossing.A, (int)crossing.byo.X, (int)crossing.byo.Z, (int)crossing.byp.X, (int)crossing.byp.Z, crossing.bym, crossing.B, (int)crossing.byr.X, (int)crossing.byr.Z, (int)crossing.byq.X, (int)crossing.byq.Z, crossing.byl, crossing.bys ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.byn, crossing.C, crossing.b);
+					output += string.Format(Resources.StringTable.QN(), crossing.Name, (int)crossing.Start.X, (int)crossing.Start.Z, (int)crossing.End.X, (int)crossing.End.Z, crossing.Width, crossing.Model, (int)crossing.Corner.X, (int)crossing.Corner.Z, (int)crossing.Handle.X, (int)crossing.Handle.Z, crossing.Number, crossing.Enabled ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.Length, crossing.Variant, crossing.Note);
 				}
-				else if (crossing.byk == 2)
+				else if (crossing.Kind == 2)
 				{
-					output += string.Format(Resources.StringTable.Qn(), crossing.byl, crossing.byo.X, crossing.bys ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.bym, crossing.byn, crossing.A, crossing.B, (int)crossing.byr.X, (int)crossing.byr.Z, (int)crossing.byq.X, (int)crossing.byq.Z, (int)crossing.byo.Y, crossing.C, crossing.b);
+					output += string.Format(Resources.StringTable.Qn(), crossing.Number, crossing.Start.X, crossing.Enabled ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.Width, crossing.Length, crossing.Name, crossing.Model, (int)crossing.Corner.X, (int)crossing.Corner.Z, (int)crossing.Handle.X, (int)crossing.Handle.Z, (int)crossing.Start.Y, crossing.Variant, crossing.Note);
 				}
 			}
 			output = contentLocation.Encode(output);
@@ -699,52 +699,52 @@ namespace Scenery
 			string output = Resources.StringTable.Text48();
 			foreach (Obstacle item in railNodes)
 			{
-				output = output + item.A + Resources.StringTable.Text138() + item.B + Resources.StringTable.Text138() + (int)item.cay.X + Resources.StringTable.Text138() + (int)item.cay.Y + Resources.StringTable.Text138() + (int)item.cay.Z + Resources.StringTable.Text138() + Math.Round(item.caz, 1) + Resources.StringTable.Text138() + item.a;
-				if (item.C != -1)
+				output = output + item.Id + Resources.StringTable.Text138() + item.NextId + Resources.StringTable.Text138() + (int)item.Position.X + Resources.StringTable.Text138() + (int)item.Position.Y + Resources.StringTable.Text138() + (int)item.Position.Z + Resources.StringTable.Text138() + Math.Round(item.Heading, 1) + Resources.StringTable.Text138() + item.SpeedLimit;
+				if (item.LinkedId != -1)
 				{
-					output = output + Resources.StringTable.Qo() + item.C + Resources.StringTable.Text405() + item.c;
+					output = output + Resources.StringTable.Qo() + item.LinkedId + Resources.StringTable.Text405() + item.LinkedCount;
 				}
-				if (item.F == -1)
+				if (item.Interval == -1)
 				{
 					output += Resources.StringTable.Mx();
 				}
-				else if (item.F > 0)
+				else if (item.Interval > 0)
 				{
-					output = output + Resources.StringTable.QP() + item.F;
+					output = output + Resources.StringTable.QP() + item.Interval;
 				}
-				if (item.D > -1)
+				if (item.StopId > -1)
 				{
-					output = output + Resources.StringTable.Qp() + item.D;
-					if (item.d > -1)
+					output = output + Resources.StringTable.Qp() + item.StopId;
+					if (item.StopIndex > -1)
 					{
-						output = output + Resources.StringTable.Text405() + item.d;
+						output = output + Resources.StringTable.Text405() + item.StopIndex;
 					}
 				}
-				if (item.E > -1)
+				if (item.SignalId > -1)
 				{
-					output = output + Resources.StringTable.QQ() + item.E;
+					output = output + Resources.StringTable.QQ() + item.SignalId;
 				}
-				if (item.e > -1)
+				if (item.CrossingId > -1)
 				{
-					output = output + Resources.StringTable.Qq() + item.e;
+					output = output + Resources.StringTable.Qq() + item.CrossingId;
 				}
-				if (item.cbb == 1)
+				if (item.Level == 1)
 				{
 					output += Resources.StringTable.QR();
 				}
-				else if (item.cbb == 2)
+				else if (item.Level == 2)
 				{
 					output += Resources.StringTable.Qr();
 				}
-				else if (item.cbb == 3)
+				else if (item.Level == 3)
 				{
 					output += Resources.StringTable.QS();
 				}
-				if (item.cba != Resources.StringTable.Text48())
+				if (item.Tag != Resources.StringTable.Text48())
 				{
-					output = output + Resources.StringTable.Qs() + item.cba;
+					output = output + Resources.StringTable.Qs() + item.Tag;
 				}
-				if (item.cbc)
+				if (item.IsTerminal)
 				{
 					output += Resources.StringTable.QT();
 				}
@@ -766,29 +766,29 @@ namespace Scenery
 			for (int nodeIndex = nodes.Count - 1; nodeIndex >= 0; nodeIndex--)
 			{
 				Node value = nodes[nodeIndex];
-				if (value.a > -1)
+				if (value.ParentId > -1)
 				{
-					int parentIndex = FindIndexById(value.a);
+					int parentIndex = FindIndexById(value.ParentId);
 					if (parentIndex == -1)
 					{
-						value.a = -1;
+						value.ParentId = -1;
 					}
 				}
-				if (value.B > -1)
+				if (value.NextId > -1)
 				{
-					foundIndex = FindIndexById(value.B);
+					foundIndex = FindIndexById(value.NextId);
 					if (foundIndex == -1)
 					{
-						value.B = -1;
+						value.NextId = -1;
 					}
-					else if (value.a == -1)
+					else if (value.ParentId == -1)
 					{
-						value.a = value.B;
-						value.B = -1;
+						value.ParentId = value.NextId;
+						value.NextId = -1;
 					}
 				}
-				foundIndex = FindIndexByParentId(value.A);
-				if (foundIndex == -1 && value.a < 0)
+				foundIndex = FindIndexByParentId(value.Id);
+				if (foundIndex == -1 && value.ParentId < 0)
 				{
 					nodes.RemoveAt(nodeIndex);
 				}
@@ -800,8 +800,8 @@ namespace Scenery
 			for (int linkIndex = links.Count - 1; linkIndex >= 0; linkIndex--)
 			{
 				ActorState link = links[linkIndex];
-				int startIndex = FindIndexById(link.bxl);
-				int endIndex = FindIndexById(link.a);
+				int startIndex = FindIndexById(link.FromId);
+				int endIndex = FindIndexById(link.ToId);
 				if (startIndex == -1 || endIndex == -1)
 				{
 					links.RemoveAt(linkIndex);
@@ -809,14 +809,14 @@ namespace Scenery
 				}
 				Node startNode = nodes[startIndex];
 				Node endNode = nodes[endIndex];
-				if (startNode.B != endNode.A || (endNode.a > -1 && link.bxp))
+				if (startNode.NextId != endNode.Id || (endNode.ParentId > -1 && link.IsMerge))
 				{
 					links.RemoveAt(linkIndex);
 				}
 			}
 			for (int cableIndex = cables.Count - 1; cableIndex >= 0; cableIndex--)
 			{
-				if (cables[cableIndex].A.Count() <= 1)
+				if (cables[cableIndex].Points.Count() <= 1)
 				{
 					cables.RemoveAt(cableIndex);
 				}
@@ -824,13 +824,13 @@ namespace Scenery
 			for (int constraintIndex = constraints.Count - 1; constraintIndex >= 0; constraintIndex--)
 			{
 				ActorEntry constraint = constraints[constraintIndex];
-				int firstIndex = FindIndexById(constraint.A);
-				int secondIndex = FindIndexById(constraint.a);
+				int firstIndex = FindIndexById(constraint.FirstId);
+				int secondIndex = FindIndexById(constraint.SecondId);
 				if (firstIndex > -1 && secondIndex > -1)
 				{
 					Node firstNode = nodes[firstIndex];
 					Node secondNode = nodes[secondIndex];
-					if (firstNode.a == -1 || secondNode.a == -1)
+					if (firstNode.ParentId == -1 || secondNode.ParentId == -1)
 					{
 						constraints.RemoveAt(constraintIndex);
 					}
@@ -847,14 +847,14 @@ namespace Scenery
 				ActorState link = links[i];
 				string startText = Resources.StringTable.Text48();
 				string endText = Resources.StringTable.Text48();
-				if (link.bxo == 0 && !link.bxp)
+				if (link.Variant == 0 && !link.IsMerge)
 				{
-					Vector3 translation = link.bxs.Translation;
-					Vector3 translation2 = link.bxv.Translation;
-					startText = string.Format(Resources.StringTable.Qt(), Math.Round(translation.X, 0), Math.Round(link.bxt, 0), Math.Round(translation.Z, 0), Math.Round(link.bxu, 0));
-					endText = string.Format(Resources.StringTable.QU(), Math.Round(translation2.X, 0), Math.Round(link.bxx, 0), Math.Round(translation2.Z, 0), Math.Round(link.bxw.Y, 0), link.bxw.X);
+					Vector3 translation = link.StartMatrix.Translation;
+					Vector3 translation2 = link.EndMatrix.Translation;
+					startText = string.Format(Resources.StringTable.Qt(), Math.Round(translation.X, 0), Math.Round(link.StartOffset, 0), Math.Round(translation.Z, 0), Math.Round(link.Heading, 0));
+					endText = string.Format(Resources.StringTable.QU(), Math.Round(translation2.X, 0), Math.Round(link.EndOffset, 0), Math.Round(translation2.Z, 0), Math.Round(link.IdleRotation.Y, 0), link.IdleRotation.X);
 				}
-				stringBuilder.Append(string.Format(Resources.StringTable.Text333(), link.bxp ? 1 : 0, link.bxl, link.a, link.bxo, link.B, link.b, link.c, link.C, link.D, link.bxq ? 1 : 0, link.bxr ? 1 : 0, startText, endText));
+				stringBuilder.Append(string.Format(Resources.StringTable.Text333(), link.IsMerge ? 1 : 0, link.FromId, link.ToId, link.Variant, link.Param1, link.Param2, link.Param3, link.Param4, link.Param5, link.CalmAnimate ? 1 : 0, link.Loops ? 1 : 0, startText, endText));
 			}
 			string lineText = Resources.StringTable.Text48();
 			for (int j = 0; j < constraints.Count; j++)
@@ -864,23 +864,23 @@ namespace Scenery
 				{
 					lineText += Resources.StringTable.Text138();
 				}
-				lineText += string.Format(Resources.StringTable.Qu(), constraint.A, constraint.a, constraint.byd);
+				lineText += string.Format(Resources.StringTable.Qu(), constraint.FirstId, constraint.SecondId, constraint.Size);
 			}
 			stringBuilder.Append(Resources.StringTable.QV() + lineText + Resources.StringTable.Text343());
 			for (int k = 0; k < cables.Count; k++)
 			{
 				Cable cable = cables[k];
 				lineText = Resources.StringTable.Text182();
-				for (ushort pointIndex = 0; pointIndex < cable.A.Count(); pointIndex = (ushort)(pointIndex + 1))
+				for (ushort pointIndex = 0; pointIndex < cable.Points.Count(); pointIndex = (ushort)(pointIndex + 1))
 				{
-					lineText += string.Format(Resources.StringTable.Qv(), Math.Round(cable.A[pointIndex].X, 0), Math.Round(cable.byg[pointIndex], 0), Math.Round(cable.A[pointIndex].Z, 0));
+					lineText += string.Format(Resources.StringTable.Qv(), Math.Round(cable.Points[pointIndex].X, 0), Math.Round(cable.AdditionalHeights[pointIndex], 0), Math.Round(cable.Points[pointIndex].Z, 0));
 				}
 				stringBuilder.Append(lineText + Resources.StringTable.Text343());
 			}
 			for (int l = 0; l < nodes.Count; l++)
 			{
 				Node node = nodes[l];
-				stringBuilder.Append(string.Format(Resources.StringTable.QW(), node.A, node.a, node.bxc, Math.Round(node.bwy.X, 0), Math.Round(node.bwz, 0), Math.Round(node.bwy.Z, 0), node.bxj ? Resources.StringTable.Text94() : Resources.StringTable.Text404()));
+				stringBuilder.Append(string.Format(Resources.StringTable.QW(), node.Id, node.ParentId, node.Kind, Math.Round(node.Position.X, 0), Math.Round(node.HeightOffset, 0), Math.Round(node.Position.Z, 0), node.CastsShadow ? Resources.StringTable.Text94() : Resources.StringTable.Text404()));
 			}
 			return stringBuilder.ToString();
 		}
@@ -901,32 +901,32 @@ namespace Scenery
 			for (int j = 0; j < anchors3.Count; j++)
 			{
 				Anchor2 anchor = anchors3[j];
-				output = output + Resources.StringTable.QV() + anchor.A + Resources.StringTable.Text138() + anchor.b + Resources.StringTable.Text138() + anchor.a + Resources.StringTable.Text138() + anchor.B + Resources.StringTable.Text138() + anchor.C + Resources.StringTable.Text138() + anchor.cbk + ((!anchor.cbl) ? Resources.StringTable.Qw() : Resources.StringTable.Mx()) + Resources.StringTable.Text138() + anchor.cbm + Resources.StringTable.Text138() + anchor.cbo + Resources.StringTable.Text138() + anchor.cbn + Resources.StringTable.Text138() + anchor.cbp + Resources.StringTable.Text343();
+				output = output + Resources.StringTable.QV() + anchor.Id + Resources.StringTable.Text138() + anchor.Level + Resources.StringTable.Text138() + anchor.StartHour + Resources.StringTable.Text138() + anchor.EndHour + Resources.StringTable.Text138() + anchor.RouteCost + Resources.StringTable.Text138() + anchor.Name + ((!anchor.IsActive) ? Resources.StringTable.Qw() : Resources.StringTable.Mx()) + Resources.StringTable.Text138() + anchor.LinkA + Resources.StringTable.Text138() + anchor.LinkC + Resources.StringTable.Text138() + anchor.LinkB + Resources.StringTable.Text138() + anchor.LinkD + Resources.StringTable.Text343();
 			}
 			for (int k = 0; k < blocks.Count; k++)
 			{
 				Block block = blocks[k];
-				block.cbs.X = (float)Math.Round(block.cbs.X, 1);
-				block.cbr = (float)Math.Round(block.cbr, 1);
-				block.cbs.Z = (float)Math.Round(block.cbs.Z, 1);
-				block.cbt.X = (float)Math.Round(block.cbt.X, 1);
-				block.cbt.Y = (float)Math.Round(block.cbt.Y, 1);
-				output = output + Resources.StringTable.QX() + block.A + Resources.StringTable.Text138() + block.cbq + Resources.StringTable.Text138() + block.a + Resources.StringTable.Text138() + block.cbs.X + Resources.StringTable.Text138() + block.cbr + Resources.StringTable.Text138() + block.cbs.Z + Resources.StringTable.Text138() + block.cbt.X + Resources.StringTable.Text138() + block.cbt.Y + Resources.StringTable.Text138() + block.B + Resources.StringTable.Text343();
+				block.Position.X = (float)Math.Round(block.Position.X, 1);
+				block.Height = (float)Math.Round(block.Height, 1);
+				block.Position.Z = (float)Math.Round(block.Position.Z, 1);
+				block.Rotation.X = (float)Math.Round(block.Rotation.X, 1);
+				block.Rotation.Y = (float)Math.Round(block.Rotation.Y, 1);
+				output = output + Resources.StringTable.QX() + block.AnchorId + Resources.StringTable.Text138() + block.ClusterId + Resources.StringTable.Text138() + block.Kind + Resources.StringTable.Text138() + block.Position.X + Resources.StringTable.Text138() + block.Height + Resources.StringTable.Text138() + block.Position.Z + Resources.StringTable.Text138() + block.Rotation.X + Resources.StringTable.Text138() + block.Rotation.Y + Resources.StringTable.Text138() + block.Style + Resources.StringTable.Text343();
 			}
 			for (int l = 0; l < clusters.Count; l++)
 			{
 				Cluster cluster = clusters[l];
-				output = output + Resources.StringTable.Qx() + cluster.A + Resources.StringTable.Text138() + cluster.a + Resources.StringTable.Text138() + cluster.ccb + Resources.StringTable.Text138() + cluster.ccc + Resources.StringTable.Text343();
+				output = output + Resources.StringTable.Qx() + cluster.Id + Resources.StringTable.Text138() + cluster.AnchorId + Resources.StringTable.Text138() + cluster.Pattern + Resources.StringTable.Text138() + cluster.Title + Resources.StringTable.Text343();
 			}
 			for (int m = 0; m < annotations.Count; m++)
 			{
 				Annotation annotation = annotations[m];
 				string extraText = Resources.StringTable.Text48();
-				if (annotation.B == 4)
+				if (annotation.Kind == 4)
 				{
-					extraText = Resources.StringTable.Text138() + Math.Round(annotation.cbz.X, 0) + Resources.StringTable.Text138() + Math.Round(annotation.cbz.Z, 0) + Resources.StringTable.Text138() + annotation.cca;
+					extraText = Resources.StringTable.Text138() + Math.Round(annotation.Position.X, 0) + Resources.StringTable.Text138() + Math.Round(annotation.Position.Z, 0) + Resources.StringTable.Text138() + annotation.Radius;
 				}
-				output = output + Resources.StringTable.QY() + annotation.A + Resources.StringTable.Text138() + annotation.B + Resources.StringTable.Text138() + annotation.cbu + Resources.StringTable.Text138() + annotation.cbv + Resources.StringTable.Text138() + annotation.a + Resources.StringTable.Text138() + annotation.cbw + Resources.StringTable.Text138() + annotation.cbx + Resources.StringTable.Text138() + annotation.cby + Resources.StringTable.Text138() + annotation.b + extraText + Resources.StringTable.Text343();
+				output = output + Resources.StringTable.QY() + annotation.AnchorId + Resources.StringTable.Text138() + annotation.Kind + Resources.StringTable.Text138() + annotation.TargetId + Resources.StringTable.Text138() + annotation.TargetSubId + Resources.StringTable.Text138() + annotation.Number + Resources.StringTable.Text138() + annotation.FirstText + Resources.StringTable.Text138() + annotation.SecondText + Resources.StringTable.Text138() + annotation.ThirdText + Resources.StringTable.Text138() + annotation.FourthText + extraText + Resources.StringTable.Text343();
 			}
 			return output;
 		}
@@ -940,23 +940,23 @@ namespace Scenery
 			string offsetZText = Resources.StringTable.Text48();
 			if (sort)
 			{
-				arrowGroups.Sort((first, second) => first.cdy.CompareTo(second.cdy));
+				arrowGroups.Sort((first, second) => first.Order.CompareTo(second.Order));
 			}
 			for (int i = 0; i < arrowGroups.Count; i++)
 			{
 				ArrowGroup group = arrowGroups[i];
-				if (!(group.ccx[0] == group.ccx[1]))
+				if (!(group.Points[0] == group.Points[1]))
 				{
 					if (stringBuilder.ToString() != Resources.StringTable.Text48())
 					{
 						stringBuilder.Append(Resources.StringTable.Text343());
 					}
-					stringBuilder.Append(group.ccw);
-					for (ushort pointIndex = 0; pointIndex < group.ccx.Count(); pointIndex = (ushort)(pointIndex + 1))
+					stringBuilder.Append(group.Id);
+					for (ushort pointIndex = 0; pointIndex < group.Points.Count(); pointIndex = (ushort)(pointIndex + 1))
 					{
-						heightText = ((group.ccx[pointIndex].Y != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.ccx[pointIndex].Y, 1)) : Resources.StringTable.Text48());
-						offsetXText = ((group.a[pointIndex].X != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.a[pointIndex].X, 1)) : Resources.StringTable.Text48());
-						offsetZText = ((group.a[pointIndex].Z != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.a[pointIndex].Z, 1)) : Resources.StringTable.Text48());
+						heightText = ((group.Points[pointIndex].Y != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Points[pointIndex].Y, 1)) : Resources.StringTable.Text48());
+						offsetXText = ((group.Rotations[pointIndex].X != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Rotations[pointIndex].X, 1)) : Resources.StringTable.Text48());
+						offsetZText = ((group.Rotations[pointIndex].Z != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Rotations[pointIndex].Z, 1)) : Resources.StringTable.Text48());
 						if (heightText == Resources.StringTable.Text48() && offsetXText != Resources.StringTable.Text48())
 						{
 							offsetXText = Resources.StringTable.nm() + offsetXText;
@@ -965,8 +965,8 @@ namespace Scenery
 						{
 							offsetZText = Resources.StringTable.Qy() + offsetZText;
 						}
-						group.a[pointIndex].Y = Simulation2.GeometryUtil.NormalizeAngle360(group.a[pointIndex].Y);
-						stringBuilder.Append(string.Format(Resources.StringTable.QZ(), Math.Round(group.ccx[pointIndex].X, 1), Math.Round(group.ccx[pointIndex].Z, 1), Math.Round(group.a[pointIndex].Y, 1), heightText, offsetXText, offsetZText));
+						group.Rotations[pointIndex].Y = Simulation2.GeometryUtil.NormalizeAngle360(group.Rotations[pointIndex].Y);
+						stringBuilder.Append(string.Format(Resources.StringTable.QZ(), Math.Round(group.Points[pointIndex].X, 1), Math.Round(group.Points[pointIndex].Z, 1), Math.Round(group.Rotations[pointIndex].Y, 1), heightText, offsetXText, offsetZText));
 					}
 				}
 			}

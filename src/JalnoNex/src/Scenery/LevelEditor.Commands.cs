@@ -33,7 +33,7 @@ if(!hasQueuedChanges){
 hasQueuedChanges=true;
 railNodes.Clear();
 string data=contentLocation.Query(Resources.StringTable.LookupString1531()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
-node.Group=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
+node.NextId=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
 node.Heading=Convert.ToSingle(fields[5]);node.SpeedLimit=Convert.ToUInt16(fields[6]);node.LinkedId=-1;node.LinkedCount=0;node.Interval=0;node.StopId=-1;
 node.StopIndex=-1;node.SignalId=-1;node.CrossingId=-1;node.Level=0;node.Tag=Resources.StringTable.Text48();node.IsTerminal=false;if(fields.Count()-7>0){int index=7;
 for(;index<fields.Count();index++){string[] option=fields[index].Split(new char[]{':'});if(option[0]==Resources.StringTable.Text404()){
@@ -102,14 +102,14 @@ if(record!=Resources.StringTable.Text48()){
 string[] fields=record.Split(new char[]{'/'});
 if(fields.Count()>1){
 Beacon beacon=new Beacon();beacon.Position=new Vector3((float)Convert.ToInt32(fields[0]),0,(float)Convert.ToInt32(fields[1]));
-beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.LinkId=-1;
+beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.ModelIndex=-1;
 Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.AlignToGround(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
 if(!(fields.Count()<4))
 {
 if(fields[3]!=Resources.StringTable.Text48())
-beacon.LinkId=Convert.ToInt16(fields[3]);
+beacon.ModelIndex=Convert.ToInt16(fields[3]);
 }
-if(fields.Count()==5)beacon.Flagged=true;sensors.Add(beacon);
+if(fields.Count()==5)beacon.IsFlagged=true;sensors.Add(beacon);
 }
 }
 }
@@ -140,8 +140,8 @@ string[] fields=record.Split(new char[]{':'});
 PointMarker marker=new PointMarker();
 marker.Id=Convert.ToInt16(fields[0]);marker.Position=new Vector3((float)Convert.ToInt32(fields[1]),0,(float)Convert.ToInt32(fields[2]));
 marker.Position.Y+=this.GetHeightAt(marker.Position,true)+20f;
-marker.Radius=Convert.ToSingle(fields[3]);marker.Intensity=Convert.ToInt16(fields[4]);if(!(fields.Count()<6))
-marker.Enabled=fields[5]==Resources.StringTable.Text94();lights.Add(marker);
+marker.Angle=Convert.ToSingle(fields[3]);marker.Kind=Convert.ToInt16(fields[4]);if(!(fields.Count()<6))
+marker.IsFlagged=fields[5]==Resources.StringTable.Text94();lights.Add(marker);
 }
 }
 }
@@ -184,7 +184,7 @@ block.ClusterId=Convert.ToInt16(fields[2]);
 block.Kind=Convert.ToUInt16(fields[3]);
 block.Position=new Vector3(Convert.ToSingle(fields[4]),0,Convert.ToSingle(fields[6]));
 block.Position.Y=cameraController.GetGroundHeight(block.Position,true);
-block.Heading=Convert.ToSingle(fields[5]);
+block.Height=Convert.ToSingle(fields[5]);
 block.Rotation=new Vector3(Convert.ToSingle(fields[7]),Convert.ToSingle(fields[8]),0);
 block.Style=Convert.ToUInt16(fields[9]);
 block.State=0;
@@ -245,7 +245,7 @@ if(parts[1]==Resources.StringTable.Text404()){
 Vector2 offset=new Vector2(0f);
 foreach(Panel panel in panels){
 if(panel.Id==0){
-offset=panel.Location;break;}
+offset=panel.Position;break;}
 }
 offset.X+=5f;offset.Y+=30f;offset=anchor-offset;offset*=481f;offset-=new Vector2(122444,94046);
 scene.Camera.editor_nastavitPresunPozice=new Vector3(offset.X,0,offset.Y);
@@ -365,7 +365,7 @@ if(parts[1]==Resources.StringTable.LookupString1545()){if(gravityStrength>118.08
 if(parts[1]==Resources.StringTable.LookupString1546()){if(gravityStrength<236.16f){gravityStrength+=19.68f;}
 }else
 if(parts[1]==Resources.StringTable.LookupString1547()){anchor.Target=this.MoveCursorToNearestPoint();anchor.Position=scene.Camera.editor_poziceKurzoru;anchor.Position.Y+=scene.Camera.editor_vyskaKurzorupevna;brushScale=anchor.Target;}else
-if(parts[1]==Resources.StringTable.LookupString1548())anchor.LinkId=-1;
+if(parts[1]==Resources.StringTable.LookupString1548())anchor.LinkedId=-1;
 anchors2[j]=anchor;}}}
 if(firstRecord==0){
 if(parts[1]==Resources.StringTable.LookupString1547()){
@@ -892,7 +892,7 @@ ushort count=this.CountItemsOfKind(slot,2);
 if(count>0){
 firstSlot=slot;
 if(parts.Count()==2){
-currentLineIndex=0;for(ushort i=0;i<doors.Count;i++){EditorLink link=doors[(int)i];if(link.TypeId==firstSlot){currentLineIndex=i;break;}}
+currentLineIndex=0;for(ushort i=0;i<doors.Count;i++){EditorLink link=doors[(int)i];if(link.Group==firstSlot){currentLineIndex=i;break;}}
 }
 if(!(currentPhase==ChunkState.Stage11)){
 selectedIndex=-1;focusedIndex=-1;this.AddModel();currentPhase=ChunkState.Stage8;}
@@ -908,7 +908,7 @@ if(count>0){firstSlot=slot;currentLineIndex=0;
 currentView=HighlightMode.Brush;
 for(ushort i=0;i<brushSettings.Count;i++){
 BrushSetting setting=brushSettings[(int)i];
-if(setting.TypeId==firstSlot){
+if(setting.Category==firstSlot){
 currentLineIndex=i;this.StoreBrushStroke(true);break;}}
 }
 }

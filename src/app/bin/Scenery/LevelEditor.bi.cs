@@ -164,7 +164,7 @@ namespace Scenery
                         for (ushort i = 0; i < doors.Count; i++)
                         {
                             EditorLink link = doors[(int)i];
-                            if (link.Id == group.LinkId) { currentLineIndex = i; name = "" + link.Default2; break; }
+                            if (link.Id == group.LinkId) { currentLineIndex = i; name = "" + link.Group; break; }
                         }
 
 
@@ -250,7 +250,7 @@ namespace Scenery
 
                                 node = nodes[FindIndexById(state.ToId)];
 
-                                if (state.IsSnapped)
+                                if (state.IsMerge)
                                 {
                                     from.NextId = -1;
                                     from.LinkIndex = -1;
@@ -324,7 +324,7 @@ namespace Scenery
                                 for (int j = constraints.Count - 1; j >= 0; --j)
                                 {
                                     ActorEntry entry = constraints[j];
-                                    if (entry.FromId == item.Id || entry.ToId == item.Id) constraints.RemoveAt(j);
+                                    if (entry.FirstId == item.Id || entry.SecondId == item.Id) constraints.RemoveAt(j);
                                 }
 
                                 nodes.RemoveAt(i);
@@ -351,20 +351,20 @@ namespace Scenery
                         if (cable.Points.Count() > 2)
                         {
                             Vector3[] points = new Vector3[cable.Points.Count() - 1];
-                            float[] widths = new float[cable.Widths.Count() - 1];
+                            float[] widths = new float[cable.AdditionalHeights.Count() - 1];
                             ushort i = 0;
                             for (ushort j = 0; j < cable.Points.Count(); j++)
                             {
                                 if (!(selectedIndices[1] == j))
                                 {
                                     points[i] = cable.Points[j];
-                                    widths[i] = cable.Widths[j];
+                                    widths[i] = cable.AdditionalHeights[j];
                                     i++;
                                 }
                             }
 
                             cable.Points = points;
-                            cable.Widths = widths;
+                            cable.AdditionalHeights = widths;
 
                             selectedIndices[0] = -1;
                             selectedIndices[1] = -1;
@@ -462,7 +462,7 @@ namespace Scenery
                 {
                     if (currentStep == BrushMode.Modified)
                     {
-                        StitchSeams(cells[selectedIndex].Neighbors);
+                        StitchSeams(cells[selectedIndex].Location);
 
                         cells.RemoveAt(selectedIndex);
                         selectedIndex = -1;
@@ -600,8 +600,8 @@ namespace Scenery
 
                         node = nodes[fromIndex];
                         target = nodes[toIndex];
-                        node.Height = 0f;
-                        target.Height = 0f;
+                        node.HeightOffset = 0f;
+                        target.HeightOffset = 0f;
                         nodes[fromIndex] = node;
                         nodes[toIndex] = target;
                         RefreshPlacement(fromIndex, true, true, true);
@@ -609,7 +609,7 @@ namespace Scenery
                     }
                     else
                     {
-                        node.Height = 0f;
+                        node.HeightOffset = 0f;
                         nodes[selectedIndex] = node;
                         RefreshPlacement(selectedIndex, true, true, true);
                     }
@@ -728,7 +728,7 @@ namespace Scenery
 
                     for (int i = 0; i < portals.Count; i++)
                     {
-                        String[] parts = portals[i].Key.Split(new Char[] { '-' });
+                        String[] parts = portals[i].Folder.Split(new Char[] { '-' });
 
                         if (parts.Length < 3) continue;
 
@@ -755,12 +755,12 @@ namespace Scenery
                     {
                         BrushSetting setting = brushSettings[i];
 
-                        if (setting.ModelId == attachment.VertexCount)
+                        if (setting.Id == attachment.VertexCount)
                         {
                             currentView = HighlightMode.Choosing;
                             currentLineIndex = i;
 
-                            firstSlot = setting.Slot;
+                            firstSlot = setting.Category;
 
                             StoreBrushStroke(true);
 
@@ -1096,7 +1096,7 @@ namespace Scenery
 
                     for (int i = 0; i < portals.Count; i++)
                     {
-                        String[] parts = portals[i].Key.Split(new Char[] { '-' });
+                        String[] parts = portals[i].Folder.Split(new Char[] { '-' });
 
                         if (parts.Length < 3) continue;
 
@@ -1143,7 +1143,7 @@ namespace Scenery
                 }
                 if (currentMode == EditMode.LoadLinks)
                 {
-                    pendingIndex = blocks[selectedIndex].Id;
+                    pendingIndex = blocks[selectedIndex].Kind;
                     currentSort = Option.EditingId;
                 }
 
@@ -1157,7 +1157,7 @@ namespace Scenery
                         EditorLink link = FindTile(group.LinkId);
 
 
-                        firstSlot = link.Default2;
+                        firstSlot = link.Group;
 
                         for (ushort i = 0; i < doors.Count; i++)
                         {
@@ -1282,7 +1282,7 @@ namespace Scenery
                         if (selectedIndex > -1)
                         {
                             EditorLine cell = cells[selectedIndex];
-                            cell.Enabled = false;
+                            cell.IsActive = false;
                             cells[selectedIndex] = cell;
                             StitchSeams(new int[1] { selectedIndex });
 
@@ -1304,7 +1304,7 @@ namespace Scenery
                         if (selectedIndex > -1)
                         {
                             EditorLine cell = cells[selectedIndex];
-                            cell.Enabled = true;
+                            cell.IsActive = true;
                             cells[selectedIndex] = cell;
                             StitchSeams(new int[1] { selectedIndex });
 
@@ -1384,7 +1384,7 @@ namespace Scenery
                 }
                 if (currentMode == EditMode.LoadLinks && selectedIndex > -1)
                 {
-                    pendingIndex = blocks[selectedIndex].Parameter;
+                    pendingIndex = blocks[selectedIndex].Style;
                     currentSort = Option.EditingValue;
                 }
                 if (currentMode == EditMode.Bounds && focusedIndex > -1)

@@ -199,12 +199,12 @@ namespace Scenery
                 
                 for (ushort vertex = 0; vertex < 20; vertex++) {
                     if ((vertex >= 5 && vertex <= 9) || (vertex >= 15 && vertex <= 19)) {
-                        node.EdgeVertices[vertex].Position = GeometryUtil.MoveAlongHeading(node.EdgeVertices[vertex].Position, bearing - 180f, parentOffset);
-                        node.EdgeVertices[vertex].Position.Y += heightDelta / (distance / parentOffset);
+                        node.Vertices[vertex].Position = GeometryUtil.MoveAlongHeading(node.Vertices[vertex].Position, bearing - 180f, parentOffset);
+                        node.Vertices[vertex].Position.Y += heightDelta / (distance / parentOffset);
                     }
                     if ((vertex >= 0 && vertex <= 4) || (vertex >= 10 && vertex <= 14)) {
-                        node.EdgeVertices[vertex].Position = GeometryUtil.MoveAlongHeading(node.EdgeVertices[vertex].Position, bearing, nodeOffset);
-                        node.EdgeVertices[vertex].Position.Y -= heightDelta / (distance / nodeOffset);
+                        node.Vertices[vertex].Position = GeometryUtil.MoveAlongHeading(node.Vertices[vertex].Position, bearing, nodeOffset);
+                        node.Vertices[vertex].Position.Y -= heightDelta / (distance / nodeOffset);
                     }
                 }
 
@@ -222,7 +222,7 @@ namespace Scenery
                 int linkIndex = this.FindFittingIndex(node.Id);
 
                 if (linkIndex > -1 & updateLinks) {
-                    if (node.GroupId == -1) {
+                    if (node.NextId == -1) {
                         ActorState link = links[linkIndex];
 
                         if (!link.IsMerge) {
@@ -243,7 +243,7 @@ namespace Scenery
                                 else
                                     link.TurnsLeft = true;
 
-                                link.Mesh = meshBuilder2.BuildLinkMesh(link.Kind, false, link.Style, link.TurnsLeft, 0f);
+                                link.Mesh = meshBuilder2.BuildLinkMesh(link.Kind, false, link.Param4, link.TurnsLeft, 0f);
 
                                 links[linkIndex] = link;
                             }
