@@ -205,8 +205,8 @@ namespace Scenery
                                 {
                                     Vector3 initPositionElevator0 = new Vector3(Convert.ToInt32(includingElevators1[12]), 0, Convert.ToInt32(includingElevators1[14]));
                                     Vector3 finalPositionElevator0 = new Vector3(Convert.ToInt32(includingElevators1[16]), 0, Convert.ToInt32(includingElevators1[18]));
-                                    initPositionElevator0.Y = cameraController.GetHighestBlock(initPositionElevator0, true);
-                                    finalPositionElevator0.Y = cameraController.GetHighestBlock(finalPositionElevator0, true);
+                                    initPositionElevator0.Y = cameraController.GetHeightAt(initPositionElevator0, true);
+                                    finalPositionElevator0.Y = cameraController.GetHeightAt(finalPositionElevator0, true);
                                     tempELEV.StartOffset = Convert.ToInt16(includingElevators1[13]);
                                     tempELEV.Heading = Convert.ToInt16(includingElevators1[15]);
                                     tempELEV.EndOffset = Convert.ToInt16(includingElevators1[17]);
@@ -250,7 +250,7 @@ namespace Scenery
                             {
                                 string[] spinnerSplit = includingElevators1[spinnerFP].Split('_');
                                 spinners.Points[spinnerFP - 1] = new Vector3(Convert.ToInt32(spinnerSplit[0]), 0, Convert.ToInt32(spinnerSplit[2]));
-                                spinners.Points[spinnerFP - 1].Y = cameraController.GetHighestBlock(spinners.Points[spinnerFP - 1], true);
+                                spinners.Points[spinnerFP - 1].Y = cameraController.GetHeightAt(spinners.Points[spinnerFP - 1], true);
                                 spinners.AdditionalHeights[spinnerFP-1]=Convert.ToSingle(spinnerSplit[1]);
                                 spinner_checkList[spinnerFP - 1] = spinners.Points[spinnerFP - 1];
                                 spinner_checkList[spinnerFP - 1].Y += spinners.AdditionalHeights[spinnerFP - 1];
@@ -273,7 +273,7 @@ namespace Scenery
                                 Position = new Vector3(Convert.ToInt32(includingElevators1[3]), 0, Convert.ToInt32(includingElevators1[5])),
                                 HeightOffset = Convert.ToInt16(includingElevators1[4])
                             };
-                            tempNO0.Position.Y = cameraController.GetHighestBlock(tempNO0.Position, true);
+                            tempNO0.Position.Y = cameraController.GetHeightAt(tempNO0.Position, true);
                             nodes.Add(tempNO0);
                         }
                     }
@@ -833,7 +833,7 @@ namespace Scenery
                                 tempZone.Groups = new int[threeSplit112.Length];
                                 for (int rc = 0; rc < threeSplit112.Length; ++rc)
                                     tempZone.Groups[rc] = Convert.ToInt16(threeSplit112[rc]);
-                                levers.Add(tempZone);
+                                regions.Add(tempZone);
                             }
                             cells.Add(new EditorLine(cameraController, tempRotation, vertexApply, tempPosition, threeSplit[4], FindSpawnGroups(tempPosition)));
                         }
@@ -1041,7 +1041,7 @@ namespace Scenery
                                 Position = new Vector3(Convert.ToInt32(fs89[4]), 0, Convert.ToInt32(fs89[6])),
                                 Height = Convert.ToInt16(fs89[5])
                             };
-                            tempBuilding.Position.Y = cameraController.GetHighestBlock(tempBuilding.Position, true);
+                            tempBuilding.Position.Y = cameraController.GetHeightAt(tempBuilding.Position, true);
                             landmarks.Add(tempBuilding);
                         }
                         else

@@ -517,7 +517,7 @@ namespace Scenery
 										if(fieldId == activeField && caretVisible && caretTimer > 0)
 										{
 											string caretText = editTexts[Convert.ToInt16(parts[2])];
-											caretText = caretText.Remove(caretIndex, caretText.Length - caretIndex);
+											caretText = caretText.Remove(caretPosition, caretText.Length - caretPosition);
 											float caretX = font.MeasureString(caretText).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+caretX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
@@ -539,28 +539,28 @@ namespace Scenery
 										else if(parts[1] == Resources.StringTable.Text94() && editMode == 1)
 										{
 											string firstLine = annotations[activeItem].FirstText;
-											firstLine = firstLine.Remove(caretIndex, firstLine.Length - caretIndex);
+											firstLine = firstLine.Remove(caretPosition, firstLine.Length - caretPosition);
 											float firstX = font.MeasureString(firstLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+firstX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString529() && editMode == 2)
 										{
 											string secondLine = annotations[activeItem].SecondText;
-											secondLine = secondLine.Remove(caretIndex, secondLine.Length - caretIndex);
+											secondLine = secondLine.Remove(caretPosition, secondLine.Length - caretPosition);
 											float secondX = font.MeasureString(secondLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+secondX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString530() && editMode == 3)
 										{
 											string thirdLine = annotations[activeItem].ThirdText;
-											thirdLine = thirdLine.Remove(caretIndex, thirdLine.Length - caretIndex);
+											thirdLine = thirdLine.Remove(caretPosition, thirdLine.Length - caretPosition);
 											float thirdX = font.MeasureString(thirdLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+thirdX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}
 										else if(parts[1] == Resources.StringTable.GetString531() && editMode == 4)
 										{
 											string fourthLine = annotations[activeItem].FourthText;
-											fourthLine = fourthLine.Remove(caretIndex, fourthLine.Length - caretIndex);
+											fourthLine = fourthLine.Remove(caretPosition, fourthLine.Length - caretPosition);
 											float fourthX = font.MeasureString(fourthLine).X;
 											spriteBatch.Draw(textures2[Resources.StringTable.GetString746()], panel.Position + new Vector2(Convert.ToInt16(parts[3]) + 10+fourthX, Convert.ToInt16(parts[4])+30), new Rectangle(0, 0, 1, 15), Color.White);
 										}

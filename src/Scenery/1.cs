@@ -413,6 +413,12 @@ namespace Scenery {
 
 		private short activeItem = -1;
 
+		private ushort caretPosition = 0;
+
+		private float storedHeight = 0f;
+
+		private short modelValue = 0;
+
 		private short maxOffset = -1;
 
 		private bool caretVisible = false;

@@ -515,16 +515,16 @@ namespace Scenery
 
 		private void RemoveSpawnAt(Vector2 location)
 		{
-			for (var index = levers.Count() - 1; index >= 0; index--)
-				if (levers[index].Location == location)
-					levers.RemoveAt(index);
+			for (var index = regions.Count() - 1; index >= 0; index--)
+				if (regions[index].Location == location)
+					regions.RemoveAt(index);
 		}
 
 		private int[] FindSpawnGroups(Vector2 location)
 		{
-			for (var index = levers.Count() - 1; index >= 0; index--)
-				if (levers[index].Location == location)
-					return levers[index].Groups;
+			for (var index = regions.Count() - 1; index >= 0; index--)
+				if (regions[index].Location == location)
+					return regions[index].Groups;
 
 			return null;
 		}
@@ -552,6 +552,319 @@ namespace Scenery
 		private bool MatchesSelected(Building building)
 		{
 			return building.Id == landmarks[focusedIndex].NextId;
+		}
+
+		private float GetHeightAt(Vector3 position, bool checkObstacles)
+		{
+			for (int cellIndex = 0; cellIndex < cells.Count; cellIndex++)
+			{
+				EditorLine cell = cells[cellIndex];
+				if (!cell.IsActive || cell.Positions == null) continue;
+				if (position.X < cell.Box.Min.X || position.X > cell.Box.Max.X || position.Z < cell.Box.Min.Z || position.Z > cell.Box.Max.Z) continue;
+
+				int last = cell.Positions.GetLength(0) - 1;
+				float step = cell.Spacing * 39.36f;
+				float column = (position.X - cell.Box.Min.X) / step;
+				float row = (position.Z - cell.Box.Min.Z) / step;
+				int left = (int)MathHelper.Clamp((float)Math.Floor(column), 0, last - 1);
+				int top = (int)MathHelper.Clamp((float)Math.Floor(row), 0, last - 1);
+				float alongX = MathHelper.Clamp(column - left, 0f, 1f);
+
+				float near = MathHelper.Lerp(cell.Positions[left, top].Y, cell.Positions[left + 1, top].Y, alongX);
+				float far = MathHelper.Lerp(cell.Positions[left, top + 1].Y, cell.Positions[left + 1, top + 1].Y, alongX);
+				return MathHelper.Lerp(near, far, MathHelper.Clamp(row - top, 0f, 1f));
+			}
+
+			return cameraController.GetHeightAt(position, checkObstacles);
+		}
+
+		private float SampleCellHeight(int cellIndex, int column, int row)
+		{
+			EditorLine cell = cells[cellIndex];
+			int last = cell.Positions.GetLength(0) - 1;
+			if (column >= 0 && column <= last && row >= 0 && row <= last) return cell.Positions[column, row].Y;
+
+			Vector2 location = cell.Location;
+			int neighbourColumn = column;
+			int neighbourRow = row;
+			if (column < 0) { location.X -= 1; neighbourColumn += last; }
+			else if (column > last) { location.X += 1; neighbourColumn -= last; }
+			if (row < 0) { location.Y -= 1; neighbourRow += last; }
+			else if (row > last) { location.Y += 1; neighbourRow -= last; }
+
+			for (int index = 0; index < cells.Count; index++)
+			{
+				if (index != cellIndex && cells[index].Location == location && cells[index].Spacing == cell.Spacing)
+					return cells[index].Positions[neighbourColumn, neighbourRow].Y;
+			}
+
+			return cell.Positions[(int)MathHelper.Clamp(column, 0, last), (int)MathHelper.Clamp(row, 0, last)].Y;
+		}
+
+		private int[] FindNeighbourCells(int cellIndex)
+		{
+			var neighbours = new List<int>();
+			if (cellIndex < 0 || cellIndex >= cells.Count) return neighbours.ToArray();
+
+			for (int index = 0; index < cells.Count; index++)
+			{
+				if (index == cellIndex || cells[index].Spacing != cells[cellIndex].Spacing) continue;
+				Vector2 offset = cells[index].Location - cells[cellIndex].Location;
+				if (Math.Abs(offset.X) + Math.Abs(offset.Y) == 1f) neighbours.Add(index);
+			}
+
+			return neighbours.ToArray();
+		}
+
+		private void StitchSeams(int[] cellIndices)
+		{
+			foreach (int cellIndex in cellIndices)
+			{
+				if (cellIndex < 0 || cellIndex >= cells.Count) continue;
+				EditorLine cell = cells[cellIndex];
+				int last = cell.Positions.GetLength(0) - 1;
+
+				foreach (int neighbourIndex in FindNeighbourCells(cellIndex))
+				{
+					EditorLine neighbour = cells[neighbourIndex];
+					Vector2 offset = neighbour.Location - cell.Location;
+
+					for (int i = 0; i <= last; i++)
+					{
+						if (offset.X == 1f) neighbour.Positions[0, i].Y = cell.Positions[last, i].Y;
+						else if (offset.X == -1f) neighbour.Positions[last, i].Y = cell.Positions[0, i].Y;
+						else if (offset.Y == 1f) neighbour.Positions[i, 0].Y = cell.Positions[i, last].Y;
+						else if (offset.Y == -1f) neighbour.Positions[i, last].Y = cell.Positions[i, 0].Y;
+					}
+
+					neighbour.Rebuild(cameraController, FindSpawnGroups(neighbour.Location));
+				}
+			}
+		}
+
+		private Vector2 GetCursorCell()
+		{
+			Vector3 cursor = scene.Camera.editor_poziceKurzoru;
+			return new Vector2((float)Math.Round(cursor.X / 3936f, 0), (float)Math.Round(cursor.Z / 3936f, 0));
+		}
+
+		private string SampleCellData(Vector2 location, float spacing, EditorLine source)
+		{
+			var data = new StringBuilder();
+			int size = (int)(100f / spacing) + 1;
+			float step = spacing * 39.36f;
+			var corner = new Vector3(location.X * 3936f - 1968f, 0f, location.Y * 3936f - 1968f);
+			ushort lastTexture = 0;
+
+			for (int row = 0; row < size; row++)
+			for (int column = 0; column < size; column++)
+			{
+				var point = new Vector3(corner.X + column * step, 0f, corner.Z + row * step);
+				if (data.Length > 0) data.Append(Resources.StringTable.Mr());
+				data.Append(Math.Round(GetHeightAt(point, false), 1));
+
+				ushort texture = 0;
+				if (source != null)
+				{
+					int sourceLast = source.TextureIds.GetLength(0) - 1;
+					int sourceColumn = (int)MathHelper.Clamp((float)Math.Round(column * spacing / source.Spacing), 0, sourceLast);
+					int sourceRow = (int)MathHelper.Clamp((float)Math.Round(row * spacing / source.Spacing), 0, sourceLast);
+					texture = source.TextureIds[sourceColumn, sourceRow];
+				}
+
+				if (row + column == 0 || texture != lastTexture) data.Append(Resources.StringTable.Text102() + texture);
+				lastTexture = texture;
+			}
+
+			return data.ToString();
+		}
+
+		private void AddCell(float spacing)
+		{
+			Vector2 location = GetCursorCell();
+			for (int index = 0; index < cells.Count; index++)
+				if (cells[index].Location == location) return;
+
+			bool isActive = spacing > 0f;
+			if (!isActive) spacing = 100f;
+
+			cells.Add(new EditorLine(cameraController, spacing, isActive, location, SampleCellData(location, spacing, null), FindSpawnGroups(location)));
+			StitchSeams(FindNeighbourCells(cells.Count - 1));
+
+			currentStep = BrushMode.Navigate;
+			positionText = Resources.StringTable.Text48();
+		}
+
+		private void CreateCell(float spacing)
+		{
+			if (selectedIndex < 0 || selectedIndex >= cells.Count) return;
+
+			EditorLine source = cells[selectedIndex];
+			string data = SampleCellData(source.Location, spacing, source);
+			cells[selectedIndex] = new EditorLine(cameraController, spacing, source.IsActive, source.Location, data, FindSpawnGroups(source.Location));
+			StitchSeams(new int[] { selectedIndex });
+
+			currentStep = BrushMode.Modified;
+		}
+
+		private static Vector3[,] ToPositionGrid(VertexMultitextured[] vertices, int size)
+		{
+			var positions = new Vector3[size, size];
+			for (int row = 0; row < size; row++)
+			for (int column = 0; column < size; column++)
+				positions[column, row] = vertices[row * size + column].Position;
+
+			return positions;
+		}
+
+		private static float[,] ExtractHeights(Vector3[,] positions)
+		{
+			var heights = new float[positions.GetLength(0), positions.GetLength(1)];
+			for (int row = 0; row < positions.GetLength(1); row++)
+			for (int column = 0; column < positions.GetLength(0); column++)
+				heights[column, row] = positions[column, row].Y;
+
+			return heights;
+		}
+
+		private EditorLink FindTile(int id)
+		{
+			for (int index = 0; index < doors.Count; index++)
+				if (doors[index].Id == id)
+					return doors[index];
+
+			return default(EditorLink);
+		}
+
+		private int GetTileValue(ushort tileId, ushort kind)
+		{
+			EditorLink tile = FindTile(tileId);
+			if (tile.Vertices == null || textures == null || tile.Skin >= textures.Length) return 0;
+			return kind == 0 ? tile.Skin : tile.Group;
+		}
+
+		private BrushSetting FindBrushSetting(ushort id)
+		{
+			for (int index = 0; index < brushSettings.Count; index++)
+				if (brushSettings[index].Id == id)
+					return brushSettings[index];
+
+			return default(BrushSetting);
+		}
+
+		private void StoreBrushStroke(bool resetRotation)
+		{
+			if (currentLineIndex < 0 || currentLineIndex >= brushSettings.Count) return;
+			if (resetRotation) brushScale = Vector3.Zero;
+
+			Vector3 cursor = scene.Camera.editor_poziceKurzoru;
+			vertices = BuildVertices(new Vector3(cursor.X, 0f, cursor.Z), brushScale, brushSettings[currentLineIndex], 10, out indices, out boundingBox);
+		}
+
+		private void AddModel()
+		{
+			if (currentLineIndex < 0 || currentLineIndex >= doors.Count) return;
+
+			gravityDirection = scene.Camera.editor_poziceKurzoru;
+			gravityDirection.Y = 0f;
+			startHeight = brushScale.Y;
+			StartGroup(doors[currentLineIndex].Id, true);
+		}
+
+		private void GenerateShape()
+		{
+			if (selectedIndex < 0 || selectedIndex >= arrowGroups.Count) return;
+
+			StartGroup(arrowGroups[selectedIndex].Id, arrowGroups[selectedIndex].FollowsTerrain);
+			currentPhase = ChunkState.Stage8;
+		}
+
+		private void StartGroup(ushort tileId, bool followsTerrain)
+		{
+			ArrowGroup group = new ArrowGroup();
+			group.Id = tileId;
+			group.FollowsTerrain = followsTerrain;
+			group.Order = arrowGroups.Count;
+			group.Points = new Vector3[] { gravityDirection, gravityDirection };
+			group.Rotations = new Vector3[] { new Vector3(0f, startHeight, 0f), new Vector3(0f, startHeight, 0f) };
+			arrowGroups.Add(group);
+
+			selectedIndex = arrowGroups.Count - 1;
+			focusedIndex = 1;
+			RebuildMesh(selectedIndex);
+		}
+
+		private void RebuildMesh(int groupIndex)
+		{
+			if (groupIndex < 0 || groupIndex >= arrowGroups.Count) return;
+
+			ArrowGroup group = arrowGroups[groupIndex];
+			EditorLink tile = FindTile(group.Id);
+			var meshVertices = new List<VertexPositionNormalTexture>();
+			var meshIndices = new List<int>();
+
+			if (group.Points != null && group.Points.Length > 1 && tile.Vertices != null)
+			{
+				var points = new Vector3[group.Points.Length];
+				var distances = new float[group.Points.Length];
+				for (int p = 0; p < points.Length; p++)
+				{
+					points[p] = group.Points[p];
+					points[p].Y += GetHeightAt(points[p], true);
+					if (p > 0) distances[p] = distances[p - 1] + Vector3.Distance(points[p - 1], points[p]);
+				}
+
+				float repeat = tile.UVs.X > 0f ? tile.UVs.X : (tile.Size > 0 ? tile.Size : 100f);
+
+				if (tile.Format == 0)
+				{
+					for (int v = 0; v < tile.Vertices.Length - 1; v++)
+					{
+						Vector3 first = tile.Vertices[v];
+						Vector3 second = tile.Vertices[v + 1];
+						if (first == -Vector3.One || second == -Vector3.One) continue;
+
+						int start = meshVertices.Count;
+						for (int p = 0; p < points.Length; p++)
+						{
+							Matrix frame = Simulation2.GeometryUtil.EulerRotationOrdered(group.Rotations[p], false) * Matrix.CreateTranslation(points[p]);
+							float u = distances[p] / repeat;
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(new Vector3(first.X, first.Y, 0f), frame), Vector3.Up, new Vector2(u, first.Z)));
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(new Vector3(second.X, second.Y, 0f), frame), Vector3.Up, new Vector2(u, second.Z)));
+							if (p == 0) continue;
+
+							int current = start + p * 2;
+							meshIndices.Add(current - 2);
+							meshIndices.Add(current - 1);
+							meshIndices.Add(current);
+							meshIndices.Add(current);
+							meshIndices.Add(current - 1);
+							meshIndices.Add(current + 1);
+						}
+					}
+				}
+				else if (tile.Indices != null)
+				{
+					for (int p = 0; p < points.Length; p++)
+					{
+						Matrix frame = Simulation2.GeometryUtil.EulerRotationOrdered(group.Rotations[p], false) * Matrix.CreateTranslation(points[p]);
+						int start = meshVertices.Count;
+						for (int v = 0; v < tile.Vertices.Length; v++)
+						{
+							Vector2 uv = tile.TexCoords != null ? tile.TexCoords[v] : new Vector2(tile.Vertices[v].X / repeat, tile.Vertices[v].Y / repeat);
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(tile.Vertices[v], frame), Vector3.Up, uv));
+						}
+
+						foreach (int index in tile.Indices) meshIndices.Add(start + index);
+					}
+				}
+			}
+
+			group.Vertices = meshVertices.ToArray();
+			group.Indices = meshIndices.ToArray();
+			group.Bounds = group.Vertices.Length > 0 ? BoundingBox.CreateFromPoints(group.Vertices.Select(vertex => vertex.Position)) : new BoundingBox();
+			if (group.Vertices.Length > 0) group.Vertices = Simulation2.GeometryUtil.RecalculateNormals(group.Vertices, group.Indices);
+			arrowGroups[groupIndex] = group;
 		}
 
 		private class Node
@@ -1008,7 +1321,7 @@ namespace Scenery
 				UpdateBounds();
 			}
 
-			public void Rebuild(TerrainMap map, int[] groups)
+			public void Rebuild(TerrainMap map, int[] groups = null)
 			{
 				var size = (int)(100f / Spacing + 1f);
 				var count = size * size;
@@ -1018,7 +1331,7 @@ namespace Scenery
 				Vertices = map.BuildGroundVertices(count, size, scale, global::Scenery.LevelEditor.ExtractHeights(Positions), Weights, center);
 				Positions = global::Scenery.LevelEditor.ToPositionGrid(Vertices, size);
 
-				Indices = map.BuildGroundIndices(count * 6, size, groups);
+				if (groups != null || Indices == null) Indices = map.BuildGroundIndices(count * 6, size, groups);
 
 				Vertices = global::Simulation2.GeometryUtil.RecalculateNormalsMultitextured(Vertices, Indices);
 
@@ -1087,10 +1400,12 @@ namespace Scenery
 			public int Order;
 			public Vector3[] Points;
 			public Vector3[] Rotations;
-			public int LinkId;
 			public bool FollowsTerrain;
 			public bool IsCopy;
 			public bool IsLocked;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public BoundingBox Bounds;
 		}
 
 		private class Region

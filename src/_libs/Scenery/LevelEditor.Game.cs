@@ -175,9 +175,9 @@ namespace Scenery
       if (this.currentLayer == LevelEditor.EditState.L || this.currentLayer == LevelEditor.EditState.M || this.currentLayer == LevelEditor.EditState.l)
       {
         cableLayerActive = true;
-        if (this.selectedIndex > -1 && this.selectedIndex < this.buy.Count && this.currentLayer == LevelEditor.EditState.L)
+        if (this.selectedIndex > -1 && this.selectedIndex < this.cables.Count && this.currentLayer == LevelEditor.EditState.L)
         {
-          LevelEditor.Cable cable = this.buy[this.selectedIndex];
+          LevelEditor.Cable cable = this.cables[this.selectedIndex];
           if (cable.A.Count<Vector3>() > 0)
           {
             Vector3[] vectorArray = new Vector3[2]{ cable.A[cable.A.Count<Vector3>() - 1], this.selectedPosition };
@@ -189,9 +189,9 @@ namespace Scenery
           }
         }
       }
-      for (ushort index = 0; (int) index < this.buy.Count; ++index)
+      for (ushort index = 0; (int) index < this.cables.Count; ++index)
       {
-        LevelEditor.Cable cable = this.buy[(int) index];
+        LevelEditor.Cable cable = this.cables[(int) index];
         this.meshBuilder.DrawMesh(cable.byi, cable.byj, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.GetTexture((ushort) 0), Matrix.Identity, false);
       }
       bool isFocused = false;
@@ -352,11 +352,11 @@ namespace Scenery
       }
       if (found)
         return;
-      for (ushort index1 = 0; (int) index1 < this.buy.Count; ++index1)
+      for (ushort index1 = 0; (int) index1 < this.cables.Count; ++index1)
       {
         if ((int) index1 != this.selectedIndex)
         {
-          LevelEditor.Cable cable = this.buy[(int) index1];
+          LevelEditor.Cable cable = this.cables[(int) index1];
           ushort num = 0;
           while ((int) num < cable.A.Count<Vector3>())
           {
@@ -377,9 +377,9 @@ namespace Scenery
 
     private int FindIntersectingCable()
     {
-      for (int index = 0; index < this.buy.Count; ++index)
+      for (int index = 0; index < this.cables.Count; ++index)
       {
-        LevelEditor.Cable cable = this.buy[index];
+        LevelEditor.Cable cable = this.cables[index];
         if (this.pickRay.Intersects(cable.byh).HasValue && cable.A.Count<Vector3>() > 1)
         {
           ushort num1 = 0;
@@ -414,7 +414,7 @@ namespace Scenery
 
     private void RebuildCableMesh(int cableIndex)
     {
-      LevelEditor.Cable cable = this.buy[cableIndex];
+      LevelEditor.Cable cable = this.cables[cableIndex];
       if (cable.A.Count<Vector3>() > 1)
       {
         Vector3[] vectorArray = new Vector3[cable.A.Count<Vector3>()];
@@ -431,7 +431,7 @@ namespace Scenery
         cable.byi = new VertexPositionNormalTexture[0];
         cable.byj = new int[0];
       }
-      this.buy[cableIndex] = cable;
+      this.cables[cableIndex] = cable;
     }
 
     private short FindFittingIndex(int id)

@@ -103,7 +103,7 @@ string[] fields=record.Split(new char[]{'/'});
 if(fields.Count()>1){
 Beacon beacon=new Beacon();beacon.Position=new Vector3((float)Convert.ToInt32(fields[0]),0,(float)Convert.ToInt32(fields[1]));
 beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.ModelIndex=-1;
-Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.AlignToGround(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
+Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.GetSlope(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
 if(!(fields.Count()<4))
 {
 if(fields[3]!=Resources.StringTable.Text48())
@@ -183,7 +183,7 @@ Block block=new Block();block.AnchorId=Convert.ToUInt16(fields[1]);
 block.ClusterId=Convert.ToInt16(fields[2]);
 block.Kind=Convert.ToUInt16(fields[3]);
 block.Position=new Vector3(Convert.ToSingle(fields[4]),0,Convert.ToSingle(fields[6]));
-block.Position.Y=cameraController.GetGroundHeight(block.Position,true);
+block.Position.Y=cameraController.GetHeightAt(block.Position,true);
 block.Height=Convert.ToSingle(fields[5]);
 block.Rotation=new Vector3(Convert.ToSingle(fields[7]),Convert.ToSingle(fields[8]),0);
 block.Style=Convert.ToUInt16(fields[9]);
@@ -210,7 +210,7 @@ if(annotation.Kind==4)
 if(fields.Length==13)
 {
 annotation.Position=new Vector3((float)Convert.ToInt32(fields[10]),0,(float)Convert.ToInt32(fields[11]));
-annotation.Position.Y=cameraController.GetGroundHeight(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
+annotation.Position.Y=cameraController.GetHeightAt(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
 else
 annotation.Kind=0;
 }
@@ -740,7 +740,7 @@ if(annotation.Kind==4){currentSort=Option.Finished;
 this.AddTextEntry(Resources.StringTable.LookupString1649());
 }else
 if(annotation.Kind==5){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,2);
-annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetGroundHeight(selectedPosition,true);currentSort=Option.Idle;
+annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetHeightAt(selectedPosition,true);currentSort=Option.Idle;
 this.ProcessCommand(Resources.StringTable.LookupString1334());
 }
 if(annotation.Kind<4)
@@ -806,20 +806,20 @@ created.Name=Resources.StringTable.LookupString1661();created.SearchName=Resourc
 created.Enabled=false;created.Note=Resources.StringTable.LookupString1663();
 created.Start=scene.Camera.editor_poziceKurzoru;created.End=created.Start;created.End.X+=1000f;created.End.Z-=120f;created.Corner.X=scene.Camera.editor_poziceKurzoru.X+1000f;
 created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;cameras.Add(created);
-selectedCrossing=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
+channelTarget=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
 }else
 if(parts[1]==Resources.StringTable.LookupString1664())lastCell=1;else
 if(parts[1]==Resources.StringTable.LookupString1520()){
-selectedCrossing=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
+channelTarget=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
 }else
 if(parts[1]==Resources.StringTable.LookupString1665()){
-selectedCrossing=Convert.ToInt16(parts[2]);scene.Camera.editor_poziceKurzoru=cameras[selectedCrossing].Handle;selectedIndices[0]=0;
+channelTarget=Convert.ToInt16(parts[2]);scene.Camera.editor_poziceKurzoru=cameras[channelTarget].Handle;selectedIndices[0]=0;
 }else
 if(parts[1]==Resources.StringTable.LookupString1519()){
-selectedCrossing=Convert.ToInt16(parts[2]);cameras.RemoveAt(selectedCrossing);selectedCrossing=-1;this.BuildInfoText();
+channelTarget=Convert.ToInt16(parts[2]);cameras.RemoveAt(channelTarget);channelTarget=-1;this.BuildInfoText();
 }
 else if(parts[1]==Resources.StringTable.LookupString1666())
-{selectedCrossing=-1;
+{channelTarget=-1;
 isHighlighted=false;this.BuildInfoText();
 this.BuildInfoText();
 }
@@ -828,28 +828,28 @@ if(parts[1]==Resources.StringTable.LookupString1667())lastCell=2;else
 if(parts[1]==Resources.StringTable.LookupString1668())lastCell=3;else
 if(parts[1]==Resources.StringTable.LookupString1669())lastCell=4;else
 if(parts[1]==Resources.StringTable.LookupString1670()){
-Crossing crossing=cameras[selectedCrossing];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1671()){
-Crossing crossing=cameras[selectedCrossing];crossing.Width+=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Width+=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1672()){
-Crossing crossing=cameras[selectedCrossing];crossing.Length-=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Length-=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1673()){
-Crossing crossing=cameras[selectedCrossing];crossing.Length+=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Length+=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1674()){
-Crossing crossing=cameras[selectedCrossing];crossing.Enabled=false;cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Enabled=false;cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1675()){
-Crossing crossing=cameras[selectedCrossing];crossing.Enabled=true;cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Enabled=true;cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1676()){
 float bestDistance=1000;int bestIndex=-1;Vector3 position=Vector3.Zero;
 for(int i=0;i<cameras.Count();i++){Crossing crossing=cameras[i];float distance=Vector3.Distance(scene.Camera.editor_poziceKurzoru,crossing.Handle);
 if(distance<bestDistance){bestDistance=distance;bestIndex=i;position=crossing.Handle;}}
-if(bestIndex>-1){selectedCrossing=bestIndex;scene.Camera.editor_poziceKurzoru=position;selectedIndices[0]=0;isHighlighted=true;this.BuildInfoText();}
+if(bestIndex>-1){channelTarget=bestIndex;scene.Camera.editor_poziceKurzoru=position;selectedIndices[0]=0;isHighlighted=true;this.BuildInfoText();}
 }
 else
 if(parts[1]==Resources.StringTable.LookupString1677()){
-Crossing crossing=cameras[selectedCrossing];crossing.Start.Y+=Convert.ToInt16(parts[2]);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Start.Y+=Convert.ToInt16(parts[2]);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1678()){
-Crossing crossing=cameras[selectedCrossing];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[selectedCrossing]=crossing;this.BuildInfoText();
+Crossing crossing=cameras[channelTarget];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[channelTarget]=crossing;this.BuildInfoText();
 }
 else
 if(parts[1]==Resources.StringTable.LookupString1679())lastCell=5;}

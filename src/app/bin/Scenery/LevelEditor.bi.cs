@@ -164,7 +164,7 @@ namespace Scenery
                         for (ushort i = 0; i < doors.Count; i++)
                         {
                             EditorLink link = doors[(int)i];
-                            if (link.Id == group.LinkId) { currentLineIndex = i; name = "" + link.Group; break; }
+                            if (link.Id == group.Id) { currentLineIndex = i; name = "" + link.Group; break; }
                         }
 
 
@@ -462,7 +462,7 @@ namespace Scenery
                 {
                     if (currentStep == BrushMode.Modified)
                     {
-                        StitchSeams(cells[selectedIndex].Location);
+                        StitchSeams(FindNeighbourCells(selectedIndex));
 
                         cells.RemoveAt(selectedIndex);
                         selectedIndex = -1;
@@ -697,7 +697,7 @@ namespace Scenery
                         copy.IsCopy = true;
                         copy.Points = new Vector3[source.Points.Count()];
                         copy.Rotations = new Vector3[source.Rotations.Count()];
-                        copy.LinkId = source.LinkId;
+                        copy.Id = source.Id;
                         for (ushort i = 0; i < source.Points.Count(); i++)
                         {
                             copy.Points[i] = source.Points[i];
@@ -923,7 +923,7 @@ namespace Scenery
                         ArrowGroup other = arrowGroups[otherIndex];
 
 
-                        if (group.LinkId == other.LinkId && ((focusedIndex == 0 && otherPoint > 0) || (focusedIndex > 0 && otherPoint == 0)))
+                        if (group.Id == other.Id && ((focusedIndex == 0 && otherPoint > 0) || (focusedIndex > 0 && otherPoint == 0)))
                         {
                             int length = group.Points.Count() + other.Points.Count() - 1;
                             Vector3[] points = new Vector3[length], rotations = new Vector3[length];
@@ -1154,14 +1154,14 @@ namespace Scenery
                         currentPhase = ChunkState.Stage11;
 
                         ArrowGroup group = arrowGroups[selectedIndex];
-                        EditorLink link = FindTile(group.LinkId);
+                        EditorLink link = FindTile(group.Id);
 
 
                         firstSlot = link.Group;
 
                         for (ushort i = 0; i < doors.Count; i++)
                         {
-                            if (doors[(int)i].Id == group.LinkId)
+                            if (doors[(int)i].Id == group.Id)
                             {
                                 currentLineIndex = i; break;
                             }
