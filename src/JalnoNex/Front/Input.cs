@@ -14,20 +14,20 @@ namespace Scenery
             if (currentMode == EditMode.Select)
             {
                 if (currentLayer == EditState.Gate && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
-                else if (currentLayer == EditState.D && selectedIndex > -1)
+                else if (currentLayer == EditState.State7 && selectedIndex > -1)
                 {
                     Node node = nodes[selectedIndex];
-                    focusedIndex = this.FindFittingIndex(node.A);
+                    focusedIndex = this.FindFittingIndex(node.Id);
                     if (focusedIndex == -1)
                     {
-                        if (node.a > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString706() };
+                        if (node.ParentId > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString706() };
                         else actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString672(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString706() };
                     }
                     else actions = new string[] { Resources.StringTable.GetString694(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString706() };
                 }
-                else if (currentLayer == EditState.B) actions = new string[] { Resources.StringTable.GetString682() };
-                else if (currentLayer == EditState.l && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString672() };
-                else if (currentLayer == EditState.M && selectedIndex > -1 && selectedIndices[1] > -1) actions = new string[] { Resources.StringTable.GetString674() };
+                else if (currentLayer == EditState.State3) actions = new string[] { Resources.StringTable.GetString682() };
+                else if (currentLayer == EditState.State22 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString672() };
+                else if (currentLayer == EditState.State25 && selectedIndex > -1 && selectedIndices[1] > -1) actions = new string[] { Resources.StringTable.GetString674() };
             }
             if (currentMode == EditMode.Reset)
             {
@@ -37,13 +37,13 @@ namespace Scenery
             {
                 if (currentState == BrushState.Step0 && selectedIndex > -1 && anchors2.Count > selectedIndex)
                 {
-                    if (anchors2[selectedIndex].bzu > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString674(), Resources.StringTable.GetString694(), Resources.StringTable.GetString692() };
+                    if (anchors2[selectedIndex].LinkedId > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString674(), Resources.StringTable.GetString694(), Resources.StringTable.GetString692() };
                     else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString674(), Resources.StringTable.GetString694(), Resources.StringTable.GetString690() };
                 }
                 else if (currentState == BrushState.Step4 && focusedIndex > -1)
                 {
                     Building building = landmarks[focusedIndex];
-                    if (building.a > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString674() };
+                    if (building.NextId > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString692(), Resources.StringTable.GetString674() };
                     else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString690(), Resources.StringTable.GetString674() };
                 }
                 else if (currentState == BrushState.Step9 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
@@ -55,7 +55,7 @@ namespace Scenery
             }
             else if (currentMode == EditMode.LoadLinks)
             {
-                if (currentSort == Option.a && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString690(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
+                if (currentSort == Option.Idle && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString690(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
             }
             if (currentMode == EditMode.Reload)
             {
@@ -63,7 +63,7 @@ namespace Scenery
                 else if (currentPhase == ChunkState.Stage13) actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString730(), Resources.StringTable.GetString706() };
                 else if (currentPhase == ChunkState.Stage1 && selectedIndex > -1)
                 {
-                    if (focusedIndex == arrowGroups[selectedIndex].ccx.Count() - 1 || focusedIndex == 0) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString684(), Resources.StringTable.GetString676(), Resources.StringTable.GetString674(), Resources.StringTable.GetString690(), Resources.StringTable.GetString686() };
+                    if (focusedIndex == arrowGroups[selectedIndex].Points.Count() - 1 || focusedIndex == 0) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString684(), Resources.StringTable.GetString676(), Resources.StringTable.GetString674(), Resources.StringTable.GetString690(), Resources.StringTable.GetString686() };
                     else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString678(), Resources.StringTable.GetString684(), Resources.StringTable.GetString676(), Resources.StringTable.GetString674(), Resources.StringTable.GetString692(), Resources.StringTable.GetString686() };
                 }
                 else if (currentPhase == ChunkState.Stage2) actions = new string[] { Resources.StringTable.GetString682(), Resources.StringTable.GetString678() };
@@ -71,37 +71,37 @@ namespace Scenery
                 else if (currentPhase == ChunkState.Stage7)
                 {
                     if (focusedIndex == 0) actions = new string[] { Resources.StringTable.GetString688(), Resources.StringTable.GetString726(), Resources.StringTable.GetString686() };
-                    else if (focusedIndex == arrowGroups[selectedIndex].ccx.Count() - 1) actions = new string[] { Resources.StringTable.GetString726()};
+                    else if (focusedIndex == arrowGroups[selectedIndex].Points.Count() - 1) actions = new string[] { Resources.StringTable.GetString726()};
                     else actions = new string[] { Resources.StringTable.GetString688(), Resources.StringTable.GetString726(), Resources.StringTable.GetString686() };
                 }
                 else if (currentPhase == ChunkState.Stage10) actions = new string[] { Resources.StringTable.GetString682(), Resources.StringTable.GetString684() };
             }
             else if (currentMode == EditMode.Bounds)
             {
-                if (currentStep == BrushMode.g && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString706(), Resources.StringTable.GetString674() };
-                else if (currentStep == BrushMode.a) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString708(), Resources.StringTable.GetString706() };
+                if (currentStep == BrushMode.Mode12 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString706(), Resources.StringTable.GetString674() };
+                else if (currentStep == BrushMode.Navigate) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString708(), Resources.StringTable.GetString706() };
                 else if (currentStep == BrushMode.Modified)
                 {
-                    if (cells[selectedIndex].cdm) actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString708(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706(), Resources.StringTable.GetString712() };
+                    if (cells[selectedIndex].IsActive) actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString708(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706(), Resources.StringTable.GetString712() };
                     else actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString710(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
                 }
-                else if (currentStep == BrushMode.C)
+                else if (currentStep == BrushMode.Mode5)
                 {
-                    if (cells[selectedIndex].cdg == 2.5f) actions = new string[] { Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
-                    else if (cells[selectedIndex].cdg == 5) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
-                    else if (cells[selectedIndex].cdg == 10) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
-                    else if (cells[selectedIndex].cdg == 50) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
-                    else if (cells[selectedIndex].cdg == 100) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString706() };
+                    if (cells[selectedIndex].Spacing == 2.5f) actions = new string[] { Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].Spacing == 5) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].Spacing == 10) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].Spacing == 50) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
+                    else if (cells[selectedIndex].Spacing == 100) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString706() };
                 }
-                else if (currentStep == BrushMode.c) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString714(), Resources.StringTable.GetString716(), Resources.StringTable.GetString718(), Resources.StringTable.GetString720(), Resources.StringTable.GetString732(), Resources.StringTable.GetString706() };
+                else if (currentStep == BrushMode.Mode4) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString714(), Resources.StringTable.GetString716(), Resources.StringTable.GetString718(), Resources.StringTable.GetString720(), Resources.StringTable.GetString732(), Resources.StringTable.GetString706() };
                 else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
-                else if (currentStep == BrushMode.i) actions = new string[] { Resources.StringTable.GetString682() };
+                else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString682() };
             }
-            else if (currentMode == EditMode.b)
+            else if (currentMode == EditMode.Save)
             {
-                if (currentView == HighlightMode.A) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
+                if (currentView == HighlightMode.Hover) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
             }
-            else if (currentMode == EditMode.F)
+            else if (currentMode == EditMode.Bounds)
             {
                 if (currentTheme == ChunkToggle.Toggle0)
                 {
@@ -196,7 +196,7 @@ namespace Scenery
         }
         private int FindIndexByKey(int key)
         {
-            for (int index = 0; index < railNodes.Count; index++) if (railNodes[index].A == key) return index;
+            for (int index = 0; index < railNodes.Count; index++) if (railNodes[index].Id == key) return index;
             return -1;
         }
         /// <summary>
@@ -210,7 +210,7 @@ namespace Scenery
         }
         private void DrawModelPart(ushort itemIndex, string textureName, Matrix world)
         {
-            meshBuilder.DrawMesh(items[itemIndex].A, items[itemIndex].bwx, textures2[textureName], world);
+            meshBuilder.DrawMesh(items[itemIndex].Vertices, items[itemIndex].Indices, textures2[textureName], world);
         }
         private void DrawQuad(Vector3 corner1, Vector3 corner2, Vector3 corner3, Vector3 corner4, string textureName)
         {
@@ -294,28 +294,28 @@ namespace Scenery
             {
                 for (int index = 0; index < portals.Count(); index++)
                 {
-                    if (portals[index].A == id) count++;
+                    if (portals[index].Id == id) count++;
                 }
             }
             else if (kind == 1)
             {
                 for (int index = 0; index < waypoints.Count(); index++)
                 {
-                    if (waypoints[index].A == id) count++;
+                    if (waypoints[index].Id == id) count++;
                 }
             }
             else if (kind == 2)
             {
                 for (int index = 0; index < doors.Count(); index++)
                 {
-                    if (doors[index].a == id) count++;
+                    if (doors[index].Group == id) count++;
                 }
             }
             else if (kind == 3)
             {
                 for (int index = 0; index < brushSettings.Count(); index++)
                 {
-                    if (brushSettings[index].cdr == id) count++;
+                    if (brushSettings[index].Category == id) count++;
                 }
             }
             return count;
@@ -337,11 +337,11 @@ namespace Scenery
             {
                 if (currentLineIndex < 0) currentLineIndex = 0;
                 ContentRef entry = portals[currentLineIndex];
-                if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
-                else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
-                logLimit = entry.A;
+                if (terrain.A(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.a(entry.Name);
+                else model = content.Load<Model>(Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr());
+                logLimit = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
-                fieldValues[3] = Resources.StringTable.ns() + entry.a + Resources.StringTable.mx() + entry.bzr;
+                fieldValues[3] = Resources.StringTable.ns() + entry.Description + Resources.StringTable.mx() + entry.Name;
             }
             else
             {
@@ -349,14 +349,14 @@ namespace Scenery
                 for (int index = 0; index < portals.Count(); index++)
                 {
                     ContentRef entry = portals[index];
-                    if (entry.A == logLimit)
+                    if (entry.Id == logLimit)
                     {
-                        logLimit = entry.A;
+                        logLimit = entry.Id;
                         currentLineIndex = index;
-                        if (terrain.A(entry.bzr, true, Resources.StringTable.nR() + entry.B + Resources.StringTable.nr())) model = terrain.a(entry.bzr);
-                        else model = content.Load<Model>(Resources.StringTable.nR() + entry.B + Resources.StringTable.nr());
+                        if (terrain.A(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.a(entry.Name);
+                        else model = content.Load<Model>(Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr());
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
-                        fieldValues[3] = Resources.StringTable.ns() + entry.a + Resources.StringTable.mx() + entry.bzr;
+                        fieldValues[3] = Resources.StringTable.ns() + entry.Description + Resources.StringTable.mx() + entry.Name;
                         found = true;
                         break;
                     }
@@ -377,12 +377,12 @@ namespace Scenery
             if (!keepCurrent)
             {
                 SoundRef entry = waypoints[channelIndex];
-                string[] parts = entry.bzt.Split('_');
+                string[] parts = entry.Path.Split('_');
                 if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
-                else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
-                channelStep = entry.A;
+                else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
+                channelStep = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
-                fieldValues[3] = Resources.StringTable.nT() + entry.bzt;
+                fieldValues[3] = Resources.StringTable.nT() + entry.Path;
             }
             else
             {
@@ -390,15 +390,15 @@ namespace Scenery
                 for (int index = 0; index < waypoints.Count(); index++)
                 {
                     SoundRef entry = waypoints[index];
-                    if (entry.A == channelStep)
+                    if (entry.Id == channelStep)
                     {
-                        channelStep = entry.A;
+                        channelStep = entry.Id;
                         channelIndex = index;
-                        string[] parts = entry.bzt.Split('_');
+                        string[] parts = entry.Path.Split('_');
                         if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
-                        else model = content.Load<Model>(Resources.StringTable.MS() + entry.bzt);
+                        else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
-                        fieldValues[3] = Resources.StringTable.nT() + entry.bzt;
+                        fieldValues[3] = Resources.StringTable.nT() + entry.Path;
                         found = true;
                     }
                 }
@@ -419,41 +419,41 @@ namespace Scenery
             {
                 Crossing crossing = cameras[channelTarget];
                 text += Resources.StringTable.nt();
-                text += Resources.StringTable.nU() + crossing.byl + Resources.StringTable.nu();
+                text += Resources.StringTable.nU() + crossing.Number + Resources.StringTable.nu();
                 text += Resources.StringTable.nV();
-                text += Resources.StringTable.nU() + (crossing.byk == 0 ? Resources.StringTable.nW() : Resources.StringTable.nv()) + Resources.StringTable.nw();
+                text += Resources.StringTable.nU() + (crossing.Kind == 0 ? Resources.StringTable.nW() : Resources.StringTable.nv()) + Resources.StringTable.nw();
                 text += Resources.StringTable.nX();
                 text += Resources.StringTable.nx();
-                text += Resources.StringTable.nY() + crossing.A + Resources.StringTable.ny();
+                text += Resources.StringTable.nY() + crossing.Name + Resources.StringTable.ny();
                 text += Resources.StringTable.nZ();
-                text += Resources.StringTable.nz() + crossing.B + Resources.StringTable.OA();
+                text += Resources.StringTable.nz() + crossing.Model + Resources.StringTable.OA();
                 text += Resources.StringTable.Oa();
-                text += Resources.StringTable.OB() + crossing.b + Resources.StringTable.Ob();
+                text += Resources.StringTable.OB() + crossing.Note + Resources.StringTable.Ob();
                 text += Resources.StringTable.OC();
-                text += Resources.StringTable.nU() + crossing.bym + Resources.StringTable.Oc();
+                text += Resources.StringTable.nU() + crossing.Width + Resources.StringTable.Oc();
                 text += Resources.StringTable.OD();
                 text += Resources.StringTable.Od();
                 text += Resources.StringTable.OE();
-                text += Resources.StringTable.nU() + crossing.byn + Resources.StringTable.Oe();
+                text += Resources.StringTable.nU() + crossing.Length + Resources.StringTable.Oe();
                 text += Resources.StringTable.OF();
                 text += Resources.StringTable.Of();
                 text += Resources.StringTable.OG();
-                text += Resources.StringTable.nU() + (crossing.bys ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.Oh();
+                text += Resources.StringTable.nU() + (crossing.Enabled ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.Oh();
                 text += Resources.StringTable.OI();
                 text += Resources.StringTable.Oi();
                 text += Resources.StringTable.OJ();
-                text += Resources.StringTable.nU() + crossing.byo.Y + Resources.StringTable.Oj();
+                text += Resources.StringTable.nU() + crossing.Start.Y + Resources.StringTable.Oj();
                 text += Resources.StringTable.OK();
                 text += Resources.StringTable.Ok();
                 text += Resources.StringTable.OL();
                 text += Resources.StringTable.Ol();
-                if (crossing.byk == 2)
+                if (crossing.Kind == 2)
                 {
                     text += Resources.StringTable.OM();
                     text += Resources.StringTable.Om();
-                    text += Resources.StringTable.ON() + crossing.byo.X + Resources.StringTable.On();
+                    text += Resources.StringTable.ON() + crossing.Start.X + Resources.StringTable.On();
                 }
-                if (!System.IO.File.Exists(contentLocation.DataRoot + Resources.StringTable.OO() + crossing.B + Resources.StringTable.Text87())) text += Resources.StringTable.Oo();
+                if (!System.IO.File.Exists(contentLocation.DataRoot + Resources.StringTable.OO() + crossing.Model + Resources.StringTable.Text87())) text += Resources.StringTable.Oo();
             }
             else
             {
@@ -476,14 +476,14 @@ namespace Scenery
                     if (shown < 20)
                     {
                         Crossing entry = cameras[index];
-                        if (entry.A.Contains(footerText) && footerText != Resources.StringTable.Text48() || footerText == Resources.StringTable.Text48())
+                        if (entry.Name.Contains(footerText) && footerText != Resources.StringTable.Text48() || footerText == Resources.StringTable.Text48())
                         {
-                            text += Resources.StringTable.nU() + entry.byl + Resources.StringTable.Ov() + rowOffset;
-                            text += Resources.StringTable.nU() + entry.A + Resources.StringTable.OW() + rowOffset;
-                            text += Resources.StringTable.nU() + entry.b + Resources.StringTable.Ow() + rowOffset;
-                            text += Resources.StringTable.nU() + entry.byn + Resources.StringTable.OX() + rowOffset;
-                            text += Resources.StringTable.nU() + entry.bym + Resources.StringTable.Ox() + rowOffset;
-                            text += Resources.StringTable.nU() + (entry.bys ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.OY() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.Number + Resources.StringTable.Ov() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.Name + Resources.StringTable.OW() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.Note + Resources.StringTable.Ow() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.Length + Resources.StringTable.OX() + rowOffset;
+                            text += Resources.StringTable.nU() + entry.Width + Resources.StringTable.Ox() + rowOffset;
+                            text += Resources.StringTable.nU() + (entry.Enabled ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.OY() + rowOffset;
                             text += Resources.StringTable.Oy() + buttonId + Resources.StringTable.OZ() + index + Resources.StringTable.Oz() + rowOffset + Resources.StringTable.oA();
                             text += Resources.StringTable.Oy() + buttonId + 1 + Resources.StringTable.oa() + index + Resources.StringTable.oB() + rowOffset + Resources.StringTable.oA();
                             text += Resources.StringTable.Oy() + buttonId + 2 + Resources.StringTable.ob() + index + Resources.StringTable.oC() + rowOffset + Resources.StringTable.oA();
@@ -508,21 +508,21 @@ namespace Scenery
         {
             Label entry = new Label
             {
-                A = 20,
-                cbd = text
+                Time = 20,
+                Text = text
             };
             pickups.Add(entry);
         }
         private void PlaceConnectedNode(int entryIndex)
         {
             ItemEntry entry = enemies[entryIndex];
-            AddTextEntry(Resources.StringTable.oD() + entry.A + Resources.StringTable.NZ());
+            AddTextEntry(Resources.StringTable.oD() + entry.Path + Resources.StringTable.NZ());
             Anchor baseAnchor = anchors2[minIndex];
-            float bearing = Simulation2.GeometryUtil.ComputeBearing(baseAnchor.bzw, cameraPosition2);
-            bearing = GetAngleDifference(baseAnchor.b.Y, bearing, false);
-            float firstHeading = bearing > 0 ? baseAnchor.b.Y - entry.cbg : baseAnchor.b.Y + entry.cbg;
-            float secondHeading = bearing > 0 ? baseAnchor.b.Y - entry.cbg * 2 : baseAnchor.b.Y + entry.cbg * 2;
-            if (entry.cbf)
+            float bearing = Simulation2.GeometryUtil.ComputeBearing(baseAnchor.Position, cameraPosition2);
+            bearing = GetAngleDifference(baseAnchor.Rotation.Y, bearing, false);
+            float firstHeading = bearing > 0 ? baseAnchor.Rotation.Y - entry.Scale : baseAnchor.Rotation.Y + entry.Scale;
+            float secondHeading = bearing > 0 ? baseAnchor.Rotation.Y - entry.Scale * 2 : baseAnchor.Rotation.Y + entry.Scale * 2;
+            if (entry.IsTransparent)
             {
                 if (maxIndex > -1)
                 {
@@ -532,12 +532,12 @@ namespace Scenery
                     anchors2.RemoveAt(removedIndex);
                     maxIndex = -1;
                     Anchor last = anchors2[stepLimit];
-                    last.bzu = -1;
+                    last.LinkedId = -1;
                     anchors2[stepLimit] = last;
                 }
                 Anchor current = anchors2[stepIndex];
-                current.bzw = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.bzw, firstHeading, entry.cbh);
-                current.b.Y = secondHeading;
+                current.Position = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.Position, firstHeading, entry.InnerRadius);
+                current.Rotation.Y = secondHeading;
                 anchors2[stepIndex] = current;
                 RefreshNode(stepIndex, true);
             }
@@ -550,16 +550,16 @@ namespace Scenery
                     stepIndex = stepLimit;
                     stepLimit = anchors2.Count() - 1;
                     Anchor linked = anchors2[stepIndex];
-                    linked.bzu = newId;
+                    linked.LinkedId = newId;
                     anchors2[stepIndex] = linked;
                 }
                 Anchor middle = anchors2[maxIndex];
                 Anchor current = anchors2[stepIndex];
-                middle.bzw = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.bzw, firstHeading, entry.cbh);
-                middle.b.Y = secondHeading;
+                middle.Position = Simulation2.GeometryUtil.MoveAlongHeading(baseAnchor.Position, firstHeading, entry.InnerRadius);
+                middle.Rotation.Y = secondHeading;
                 anchors2[maxIndex] = middle;
-                current.bzw = Simulation2.GeometryUtil.MoveAlongHeading(middle.bzw, middle.b.Y, entry.B);
-                current.b.Y = middle.b.Y;
+                current.Position = Simulation2.GeometryUtil.MoveAlongHeading(middle.Position, middle.Rotation.Y, entry.Offset);
+                current.Rotation.Y = middle.Rotation.Y;
                 anchors2[stepIndex] = current;
                 RefreshNode(maxIndex, true);
             }
@@ -568,27 +568,27 @@ namespace Scenery
         {
             Anchor next = anchors2[toIndex];
             Anchor current = anchors2[fromIndex];
-            if (followCamera) next.bzw = cameraPosition2;
-            float bearing = Simulation2.GeometryUtil.ComputeBearing(current.bzw, next.bzw);
-            brushScale.Y = GetAngleDifference(current.b.Y, bearing, false) * -2 + current.b.Y;
-            next.b = brushScale;
-            current.bzv = MeasureCurveLength(current.bzw, current.b.Y, next.bzw, brushScale.Y, borderWidth);
-            if (bearing > 2 || bearing < -2) spinAngle = MeasureTurnDistance(current.bzw, current.b.Y, next.bzw, next.b.Y);
+            if (followCamera) next.Position = cameraPosition2;
+            float bearing = Simulation2.GeometryUtil.ComputeBearing(current.Position, next.Position);
+            brushScale.Y = GetAngleDifference(current.Rotation.Y, bearing, false) * -2 + current.Rotation.Y;
+            next.Rotation = brushScale;
+            current.Length = MeasureCurveLength(current.Position, current.Rotation.Y, next.Position, brushScale.Y, borderWidth);
+            if (bearing > 2 || bearing < -2) spinAngle = MeasureTurnDistance(current.Position, current.Rotation.Y, next.Position, next.Rotation.Y);
             anchors2[toIndex] = next;
             anchors2[fromIndex] = current;
             RefreshNode(fromIndex, false);
             if (minIndex > -1 && !isFinished)
             {
                 Anchor first = anchors2[minIndex];
-                float distance = MeasureTurnDistance(first.bzw, first.b.Y, next.bzw, next.b.Y);
+                float distance = MeasureTurnDistance(first.Position, first.Rotation.Y, next.Position, next.Rotation.Y);
                 ItemEntry currentEntry = enemies[roundNumber];
-                if (distance >= currentEntry.cbe && distance < currentEntry.a && currentEntry.cbf == isReady) { }
+                if (distance >= currentEntry.LowerBound && distance < currentEntry.UpperBound && currentEntry.IsTransparent == isReady) { }
                 else
                 {
                     for (int index = 0; index < enemies.Count(); index++)
                     {
                         ItemEntry entry = enemies[index];
-                        if (distance >= entry.cbe && distance < entry.a && entry.cbf == isReady)
+                        if (distance >= entry.LowerBound && distance < entry.UpperBound && entry.IsTransparent == isReady)
                         {
                             roundNumber = index;
                             PlaceConnectedNode(index);
@@ -603,7 +603,7 @@ namespace Scenery
             for (int index = 0; index < anchors2.Count(); index++)
             {
                 Anchor entry = anchors2[index];
-                if (entry.A == id) return index;
+                if (entry.Id == id) return index;
             }
             return 0;
         }

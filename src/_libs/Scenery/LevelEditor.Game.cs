@@ -18,14 +18,14 @@ namespace Scenery
       for (ushort index = 0; (int) index < this.anchors2.Count; ++index)
       {
         LevelEditor.Anchor anchor = this.anchors2[(int) index];
-        if (this.scene.Camera.JeKolizeFrustum(anchor.cab, (ushort) 1))
+        if (this.scene.Camera.JeKolizeFrustum(anchor.Bounds, (ushort) 1))
         {
-          this.boundingSphere.Center = anchor.bzw;
-          this.boundingSphere.Center.Y += anchor.bzx;
+          this.boundingSphere.Center = anchor.Position;
+          this.boundingSphere.Center.Y += anchor.Height;
           if (this.pickRay.Intersects(this.boundingSphere).HasValue)
           {
             this.focusedIndex = (int) index;
-            this.selectedPosition = anchor.bzw;
+            this.selectedPosition = anchor.Position;
             break;
           }
         }
@@ -53,21 +53,21 @@ namespace Scenery
     {
       for (int index = 0; index < this.anchors2.Count; ++index)
       {
-        if (this.anchors2[index].bzu > -1 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < (double) this.anchors2[index].bzv + 400.0)
+        if (this.anchors2[index].LinkedId > -1 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < (double) this.anchors2[index].Length + 400.0)
         {
           float num1 = 0.0f;
-          float num2 = 1f / ((float) ((double) this.anchors2[index].bzv / ((double) this.anchors2[index].bzv / 25.0)));
+          float num2 = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
           while ((double) num1 < 1.0)
           {
-            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].A, num1);
+            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].Id, num1);
             if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
             {
-              this.links2[this.selectedIndex].cav = vector3;
-              double num3 = (double) this.links2[this.selectedIndex].cat + 0.0500000007450581;
-              vector3 = this.ComputeNodePosition((int) this.links2[this.selectedIndex].a, (float) num3);
-              this.links2[this.selectedIndex].caw = GeometryUtil.ComputeBearing(vector3, this.links2[this.selectedIndex].cav);
-              this.links2[this.selectedIndex].a = this.anchors2[index].A;
-              this.links2[this.selectedIndex].cat = num1;
+              this.links2[this.selectedIndex].Position = vector3;
+              double num3 = (double) this.links2[this.selectedIndex].Offset + 0.0500000007450581;
+              vector3 = this.ComputeNodePosition((int) this.links2[this.selectedIndex].NodeIndex, (float) num3);
+              this.links2[this.selectedIndex].Bearing = GeometryUtil.ComputeBearing(vector3, this.links2[this.selectedIndex].Position);
+              this.links2[this.selectedIndex].NodeIndex = this.anchors2[index].Id;
+              this.links2[this.selectedIndex].Offset = num1;
               this.currentState = LevelEditor.BrushState.Step9;
               this.selectedIndex = -1;
               break;
@@ -82,26 +82,26 @@ namespace Scenery
     {
       for (int index = 0; index < this.anchors2.Count; ++index)
       {
-        if (this.anchors2[index].bzu > -1 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].bzw, this.cameraPosition2) < (double) this.anchors2[index].bzv + 400.0)
+        if (this.anchors2[index].LinkedId > -1 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < (double) this.anchors2[index].Length + 400.0)
         {
           float num1 = 0.0f;
-          float num2 = 1f / ((float) ((double) this.anchors2[index].bzv / ((double) this.anchors2[index].bzv / 25.0)));
+          float num2 = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
           while ((double) num1 < 1.0)
           {
-            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].A, num1);
+            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].Id, num1);
             if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
             {
               LevelEditor.Link link = new LevelEditor.Link();
-              link.a = this.anchors2[index].A;
-              link.cat = num1;
-              link.car = 0;
-              link.A = 0;
-              link.cav = vector3;
-              double num3 = (double) link.cat + 0.0500000007450581;
-              vector3 = this.ComputeNodePosition((int) link.a, (float) num3);
-              link.caw = GeometryUtil.ComputeBearing(vector3, link.cav);
-              link.cau = StringTable.Text48();
-              link.cax = StringTable.Text48();
+              link.NodeIndex = this.anchors2[index].Id;
+              link.Offset = num1;
+              link.TargetId = 0;
+              link.Id = 0;
+              link.Position = vector3;
+              double num3 = (double) link.Offset + 0.0500000007450581;
+              vector3 = this.ComputeNodePosition((int) link.NodeIndex, (float) num3);
+              link.Bearing = GeometryUtil.ComputeBearing(vector3, link.Position);
+              link.Name = StringTable.Text48();
+              link.Extra = StringTable.Text48();
               this.links2.Add(link);
               this.currentState = LevelEditor.BrushState.Step9;
               this.selectedIndex = this.links2.Count - 1;
@@ -116,7 +116,7 @@ namespace Scenery
 
     public void DrawPreviewModel()
     {
-      if (this.currentMode != LevelEditor.EditMode.Select || this.currentLayer != LevelEditor.EditState.m)
+      if (this.currentMode != LevelEditor.EditMode.Select || this.currentLayer != LevelEditor.EditState.State24)
         return;
       if (this.keyboard.IsKeyDown(Keys.RightShift) && this.IsMouseButtonPressed((ushort) 0, true))
         this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(20f) * Matrix.CreateTranslation(this.cameraPosition2), false, StringTable.GetString745(), false, false, 0.2f);
@@ -131,8 +131,8 @@ namespace Scenery
       this.isExporting = true;
       for (int index = 0; index < this.buttons.Count; ++index)
       {
-        string[] strArray = this.buttons[index].byz.Split('=');
-        if (this.buttons[index].a == (short) 28 && (double) this.buttons[index].bza.Y >= 0.0)
+        string[] strArray = this.buttons[index].Command.Split('=');
+        if (this.buttons[index].GroupIndex == (short) 28 && (double) this.buttons[index].Position.Y >= 0.0)
         {
           if (strArray[1] == StringTable.Text94())
             this.contentLocation.WriteFile(this.terrain.BuildDescription(), StringTable.nh() + this.contentLocation.GetRouteName(), StringTable.nI());
@@ -154,7 +154,7 @@ namespace Scenery
         if (this.currentLayer == LevelEditor.EditState.Gate && this.selectedIndex > -1)
         {
           LevelEditor.Node node = this.nodes[this.selectedIndex];
-          Vector3 start = this.OffsetHeight(node.bwy, node.bwz, (ushort) 1);
+          Vector3 start = this.OffsetHeight(node.Position, node.HeightOffset, (ushort) 1);
           Vector3 end = this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1);
           float num1 = GeometryUtil.ComputeBearing(start, end);
           Vector3 vector3_1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
@@ -172,19 +172,19 @@ namespace Scenery
         }
       }
       bool cableLayerActive = false;
-      if (this.currentLayer == LevelEditor.EditState.L || this.currentLayer == LevelEditor.EditState.M || this.currentLayer == LevelEditor.EditState.l)
+      if (this.currentLayer == LevelEditor.EditState.State23 || this.currentLayer == LevelEditor.EditState.State25 || this.currentLayer == LevelEditor.EditState.State22)
       {
         cableLayerActive = true;
-        if (this.selectedIndex > -1 && this.selectedIndex < this.cables.Count && this.currentLayer == LevelEditor.EditState.L)
+        if (this.selectedIndex > -1 && this.selectedIndex < this.cables.Count && this.currentLayer == LevelEditor.EditState.State23)
         {
           LevelEditor.Cable cable = this.cables[this.selectedIndex];
-          if (cable.A.Count<Vector3>() > 0)
+          if (cable.Points.Count<Vector3>() > 0)
           {
-            Vector3[] vectorArray = new Vector3[2]{ cable.A[cable.A.Count<Vector3>() - 1], this.selectedPosition };
-            vectorArray[0].Y += cable.byg[cable.byg.Count<float>() - 1];
+            Vector3[] vectorArray = new Vector3[2]{ cable.Points[cable.Points.Count<Vector3>() - 1], this.selectedPosition };
+            vectorArray[0].Y += cable.AdditionalHeights[cable.AdditionalHeights.Count<float>() - 1];
             int[] indices;
             VertexPositionNormalTexture[] vertexData = this.meshBuilder2.CreateRibbon(out indices, vectorArray, 4.5f);
-            cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
+            cable.Bounds = GeometryUtil.ComputeBounds(ref cable.Vertices);
             this.meshBuilder.DrawMesh(vertexData, indices, this.textures2[StringTable.GetString747()], Matrix.Identity, false);
           }
         }
@@ -192,70 +192,70 @@ namespace Scenery
       for (ushort index = 0; (int) index < this.cables.Count; ++index)
       {
         LevelEditor.Cable cable = this.cables[(int) index];
-        this.meshBuilder.DrawMesh(cable.byi, cable.byj, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.GetTexture((ushort) 0), Matrix.Identity, false);
+        this.meshBuilder.DrawMesh(cable.Vertices, cable.Indices, cableLayerActive ? (this.selectedIndex != (int) index ? this.textures2[StringTable.GetString746()] : this.textures2[StringTable.GetString747()]) : this.meshBuilder2.GetTexture((ushort) 0), Matrix.Identity, false);
       }
       bool isFocused = false;
       this.boundingSphere.Radius = 120f;
       for (ushort index = 0; (int) index < this.constraints.Count; ++index)
       {
         LevelEditor.ActorEntry entry = this.constraints[(int) index];
-        this.boundingSphere.Center = entry.byb;
+        this.boundingSphere.Center = entry.Center;
         if (this.scene.Camera.JeKolizeFrustum(this.boundingSphere, (ushort) 1))
         {
           isFocused = false;
           ushort partId = 30;
           DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) 29);
-          if ((double) entry.byf <= 35.0)
+          if ((double) entry.CrossAngle <= 35.0)
             partId = (ushort) 35;
-          else if ((double) entry.byf <= 40.0)
+          else if ((double) entry.CrossAngle <= 40.0)
             partId = (ushort) 34;
-          else if ((double) entry.byf <= 45.0)
+          else if ((double) entry.CrossAngle <= 45.0)
             partId = (ushort) 33;
-          else if ((double) entry.byf <= 55.0)
+          else if ((double) entry.CrossAngle <= 55.0)
             partId = (ushort) 32;
-          if (this.currentLayer == LevelEditor.EditState.J && this.focusedIndex == (int) index)
+          if (this.currentLayer == LevelEditor.EditState.State19 && this.focusedIndex == (int) index)
             isFocused = true;
-          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[0], false);
-          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[1], false);
-          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[2], false);
-          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.byc[3], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[0], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[1], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[2], false);
+          this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[3], false);
           DistanceGauge.Piece armPart = this.meshBuilder2.GetMesh(partId);
-          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.byc[4], false);
-          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.byc[5], false);
+          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.Transforms[4], false);
+          this.meshBuilder.DrawMesh(armPart.vertices, armPart.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(armPart.textureId)), entry.Transforms[5], false);
           DistanceGauge.Piece capPart = this.meshBuilder2.GetMesh((ushort) 31);
-          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.byc[6], false);
-          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.bye ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.byc[7], false);
+          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.Transforms[6], false);
+          this.meshBuilder.DrawMesh(capPart.vertices, capPart.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(capPart.textureId)), entry.Transforms[7], false);
         }
       }
       for (int index = 0; index < this.nodes.Count; ++index)
       {
         LevelEditor.Node node = this.nodes[index];
-        if (this.scene.Camera.JeKolizeFrustum(node.bxk, (ushort) 1))
+        if (this.scene.Camera.JeKolizeFrustum(node.Bounds, (ushort) 1))
         {
-          if (this.currentLayer == LevelEditor.EditState.m)
+          if (this.currentLayer == LevelEditor.EditState.State24)
           {
-            if (node.bxe != null)
-              this.meshBuilder.DrawMesh(node.bxe, node.bxf, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
-            if (node.bxg != null)
+            if (node.Vertices != null)
+              this.meshBuilder.DrawMesh(node.Vertices, node.Indices, node.CastsShadow ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+            if (node.CurbVertices != null)
             {
-              this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(node.bwy.X, node.bwy.Y + 220f, node.bwy.Z), false, node.bxj ? StringTable.GetString745() : StringTable.GetString747(), false, false, 1f);
-              this.meshBuilder.DrawMesh(node.bxg, node.bxh, node.bxj ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
+              this.DrawModel(this.modelCache[StringTable.GetString606()], Matrix.CreateScale(0.6f) * Matrix.CreateTranslation(node.Position.X, node.Position.Y + 220f, node.Position.Z), false, node.CastsShadow ? StringTable.GetString745() : StringTable.GetString747(), false, false, 1f);
+              this.meshBuilder.DrawMesh(node.CurbVertices, node.CurbIndices, node.CastsShadow ? this.textures2[StringTable.GetString745()] : this.textures2[StringTable.GetString747()], Matrix.Identity, false);
             }
           }
           else
           {
-            if (node.bxe != null)
-              this.meshBuilder.DrawMesh(node.bxe, node.bxf, cableLayerActive ? this.meshBuilder2.GetTexture((ushort) 0) : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
-            if (node.bxg != null)
-              this.meshBuilder.DrawMesh(node.bxg, node.bxh, (double) node.b > 30.0 ? this.textures2[StringTable.GetString747()] : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+            if (node.Vertices != null)
+              this.meshBuilder.DrawMesh(node.Vertices, node.Indices, cableLayerActive ? this.meshBuilder2.GetTexture((ushort) 0) : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
+            if (node.CurbVertices != null)
+              this.meshBuilder.DrawMesh(node.CurbVertices, node.CurbIndices, (double) node.TurnAngle > 30.0 ? this.textures2[StringTable.GetString747()] : this.textures2[StringTable.GetString746()], Matrix.Identity, false);
           }
-          if (node.bxd > -1 && node.bxc != (ushort) 7)
+          if (node.Piece > -1 && node.Kind != (ushort) 7)
           {
             float num = 30f;
-            if ((int) node.bxc == 2 || (int) node.bxc == 3)
+            if ((int) node.Kind == 2 || (int) node.Kind == 3)
               num = 5f;
-            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.bxd);
-            Matrix matrix = GeometryUtil.RotationXDegrees(node.bxb) * GeometryUtil.RotationYDegrees(node.bxa) * Matrix.CreateTranslation(this.OffsetHeight(node.bwy, node.bwz, (ushort) 1));
+            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.Piece);
+            Matrix matrix = GeometryUtil.RotationXDegrees(node.Pitch) * GeometryUtil.RotationYDegrees(node.Rotation) * Matrix.CreateTranslation(this.OffsetHeight(node.Position, node.HeightOffset, (ushort) 1));
             if (this.currentMode == LevelEditor.EditMode.Select)
             {
               if (this.selectedIndex == index || this.selectedIndices[0] == index)
@@ -263,38 +263,38 @@ namespace Scenery
                 DistanceGauge.Piece marker = this.meshBuilder2.GetMesh((ushort) 8);
                 Vector3 offset = new Vector3(0.0f, k.height, 0.0f);
                 if ((int) k.kind == 2 || (int) k.kind == 3)
-                  offset = GeometryUtil.MoveAlongHeading(offset, node.bxa, 57f);
+                  offset = GeometryUtil.MoveAlongHeading(offset, node.Rotation, 57f);
                 this.meshBuilder.DrawMesh(marker.vertices, marker.primitiveCount, this.textures2[StringTable.GetString747()], matrix * Matrix.CreateTranslation(offset), false);
               }
             }
-            this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), matrix, false);
-            if ((int) node.bxc == 4)
+            this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), matrix, false);
+            if ((int) node.Kind == 4)
             {
               k = this.meshBuilder2.GetMesh((ushort) 21);
-              int fittingIndex = this.FindFittingIndex(node.A);
+              int fittingIndex = this.FindFittingIndex(node.Id);
               if (fittingIndex > -1)
               {
                 LevelEditor.ActorState state = this.links[fittingIndex];
-                if ((int) state.bxo == 0)
+                if ((int) state.Variant == 0)
                 {
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxy, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.MainTransform, false);
                   k = this.meshBuilder2.GetMesh((ushort) 22);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxz, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.LeftTransform, false);
                   k = this.meshBuilder2.GetMesh((ushort) 23);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bya, false);
-                  k = this.meshBuilder2.GetMesh((ushort) ((uint) state.D + 25U));
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.bxs, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.RightTransform, false);
+                  k = this.meshBuilder2.GetMesh((ushort) ((uint) state.Param5 + 25U));
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.StartMatrix, false);
                   k = this.meshBuilder2.GetMesh((ushort) 28);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(state.bxm), state.bxs, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(state.Texture), state.StartMatrix, false);
                   k = this.meshBuilder2.GetMesh((ushort) 24);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.bxv, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.meshBuilder2.GetTexture(k.textureId), state.EndMatrix, false);
                 }
-                else if ((int) state.bxo == 1)
+                else if ((int) state.Variant == 1)
                 {
                   k = this.meshBuilder2.GetMesh((ushort) 46);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bya, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.RightTransform, false);
                   k = this.meshBuilder2.GetMesh((ushort) 45);
-                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.b > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.bxz, false);
+                  this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, (double) node.TurnAngle > (double) num ? this.textures2[StringTable.GetString747()] : this.meshBuilder2.GetTexture(k.textureId), state.LeftTransform, false);
                 }
               }
             }
@@ -309,14 +309,14 @@ namespace Scenery
       for (int index = 0; index < this.nodes.Count; ++index)
       {
         LevelEditor.Node node = this.nodes[index];
-        if ((double) Vector3.Distance(node.bwy, this.cameraPosition2) < 15.0)
+        if ((double) Vector3.Distance(node.Position, this.cameraPosition2) < 15.0)
         {
           found = true;
-          this.selectedPosition = node.bwy;
-          this.elapsedTime = node.bwz + 216.48f;
-          if (node.bxd > -1)
+          this.selectedPosition = node.Position;
+          this.elapsedTime = node.HeightOffset + 216.48f;
+          if (node.Piece > -1)
           {
-            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.bxd);
+            DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) node.Piece);
             this.elapsedTime += k.height;
             break;
           }
@@ -326,14 +326,14 @@ namespace Scenery
       for (int index = 0; index < this.landmarks.Count; ++index)
       {
         LevelEditor.Building building = this.landmarks[index];
-        if ((double) Vector3.Distance(building.cag, this.cameraPosition2) < 15.0)
+        if ((double) Vector3.Distance(building.Position, this.cameraPosition2) < 15.0)
         {
           found = true;
-          this.selectedPosition = building.cag;
-          this.elapsedTime = building.cah + 216.48f;
-          if (building.caj > 0)
+          this.selectedPosition = building.Position;
+          this.elapsedTime = building.Height + 216.48f;
+          if (building.Kind > 0)
           {
-            MeshData meshData = this.audioManager.GetWaypoint(building.cak);
+            MeshData meshData = this.audioManager.GetWaypoint(building.WaypointIndex);
             this.elapsedTime += meshData.Weight;
             break;
           }
@@ -358,12 +358,12 @@ namespace Scenery
         {
           LevelEditor.Cable cable = this.cables[(int) index1];
           ushort num = 0;
-          while ((int) num < cable.A.Count<Vector3>())
+          while ((int) num < cable.Points.Count<Vector3>())
           {
-            if ((double) Vector3.Distance(cable.A[(int) num], this.cameraPosition2) < 30.0)
+            if ((double) Vector3.Distance(cable.Points[(int) num], this.cameraPosition2) < 30.0)
             {
-              this.selectedPosition = cable.A[(int) num];
-              this.elapsedTime = cable.byg[(int) num];
+              this.selectedPosition = cable.Points[(int) num];
+              this.elapsedTime = cable.AdditionalHeights[(int) num];
               found = true;
               break;
             }
@@ -380,22 +380,22 @@ namespace Scenery
       for (int index = 0; index < this.cables.Count; ++index)
       {
         LevelEditor.Cable cable = this.cables[index];
-        if (this.pickRay.Intersects(cable.byh).HasValue && cable.A.Count<Vector3>() > 1)
+        if (this.pickRay.Intersects(cable.Bounds).HasValue && cable.Points.Count<Vector3>() > 1)
         {
           ushort num1 = 0;
           float num2 = 0.0f;
           float num3 = 0.0f;
           float num4 = 0.0f;
           float num5 = 0.0f;
-          for (this.boundingSphere.Radius = 15f; (int) num1 < cable.A.Count<Vector3>() - 1; ++num1)
+          for (this.boundingSphere.Radius = 15f; (int) num1 < cable.Points.Count<Vector3>() - 1; ++num1)
           {
-            this.boundingSphere.Center = cable.A[(int) num1];
-            this.boundingSphere.Center.Y += cable.byg[(int) num1];
-            num2 = GeometryUtil.ComputeBearing(cable.A[(int) num1], cable.A[(int) num1 + 1]);
-            num3 = Vector3.Distance(cable.A[(int) num1], cable.A[(int) num1 + 1]);
-            double num6 = (double) cable.A[(int) num1].Y + (double) cable.byg[(int) num1];
-            Vector3 nextPoint = cable.A[(int) num1 + 1];
-            double num7 = (double) cable.byg[(int) num1 + 1];
+            this.boundingSphere.Center = cable.Points[(int) num1];
+            this.boundingSphere.Center.Y += cable.AdditionalHeights[(int) num1];
+            num2 = GeometryUtil.ComputeBearing(cable.Points[(int) num1], cable.Points[(int) num1 + 1]);
+            num3 = Vector3.Distance(cable.Points[(int) num1], cable.Points[(int) num1 + 1]);
+            double num6 = (double) cable.Points[(int) num1].Y + (double) cable.AdditionalHeights[(int) num1];
+            Vector3 nextPoint = cable.Points[(int) num1 + 1];
+            double num7 = (double) cable.AdditionalHeights[(int) num1 + 1];
             double num8 = (double) nextPoint.Y + num7;
             num5 = (float) (num6 - num8);
             num5 /= num3 / 20f;
@@ -415,21 +415,21 @@ namespace Scenery
     private void RebuildCableMesh(int cableIndex)
     {
       LevelEditor.Cable cable = this.cables[cableIndex];
-      if (cable.A.Count<Vector3>() > 1)
+      if (cable.Points.Count<Vector3>() > 1)
       {
-        Vector3[] vectorArray = new Vector3[cable.A.Count<Vector3>()];
+        Vector3[] vectorArray = new Vector3[cable.Points.Count<Vector3>()];
         for (ushort index = 0; (int) index < vectorArray.Count<Vector3>(); ++index)
         {
-          vectorArray[(int) index] = cable.A[(int) index];
-          vectorArray[(int) index].Y += cable.byg[(int) index];
+          vectorArray[(int) index] = cable.Points[(int) index];
+          vectorArray[(int) index].Y += cable.AdditionalHeights[(int) index];
         }
-        cable.byi = this.meshBuilder2.CreateRibbon(out cable.byj, vectorArray, 3f);
-        cable.byh = GeometryUtil.ComputeBounds(ref cable.byi);
+        cable.Vertices = this.meshBuilder2.CreateRibbon(out cable.Indices, vectorArray, 3f);
+        cable.Bounds = GeometryUtil.ComputeBounds(ref cable.Vertices);
       }
       else
       {
-        cable.byi = new VertexPositionNormalTexture[0];
-        cable.byj = new int[0];
+        cable.Vertices = new VertexPositionNormalTexture[0];
+        cable.Indices = new int[0];
       }
       this.cables[cableIndex] = cable;
     }
@@ -439,7 +439,7 @@ namespace Scenery
       for (short index = 0; (int) index < this.links.Count; ++index)
       {
         LevelEditor.ActorState state = this.links[(int) index];
-        if (state.bxl == id || state.a == id)
+        if (state.FromId == id || state.ToId == id)
           return index;
       }
       return -1;
@@ -448,12 +448,12 @@ namespace Scenery
     private void AddPlacement(int id, Vector3 position, int parentId = -1, int groupId = -1, ushort kind = 0, float height = 0.0f)
     {
       LevelEditor.Node node = new LevelEditor.Node();
-      node.A = id;
-      node.a = parentId;
-      node.B = groupId;
-      node.bwy = position;
-      node.bwz = height;
-      node.bxc = kind;
+      node.Id = id;
+      node.ParentId = parentId;
+      node.NextId = groupId;
+      node.Position = position;
+      node.HeightOffset = height;
+      node.Kind = kind;
       this.nodes.Add(node);
     }
 
@@ -462,41 +462,41 @@ namespace Scenery
       if (nodeIndex <= -1)
         return;
       LevelEditor.Node node = this.nodes[nodeIndex];
-      if (node.a > -1)
+      if (node.ParentId > -1)
       {
-        LevelEditor.Node parent = this.nodes[this.FindIndexById(node.a)];
-        Vector3 start = this.OffsetHeight(node.bwy, node.bwz, (ushort) 1);
-        Vector3 end = this.OffsetHeight(parent.bwy, parent.bwz, (ushort) 1);
+        LevelEditor.Node parent = this.nodes[this.FindIndexById(node.ParentId)];
+        Vector3 start = this.OffsetHeight(node.Position, node.HeightOffset, (ushort) 1);
+        Vector3 end = this.OffsetHeight(parent.Position, parent.HeightOffset, (ushort) 1);
         float num1 = GeometryUtil.ComputeBearing(start, end);
-        int childIndex = this.FindIndexByParentId(node.A);
+        int childIndex = this.FindIndexByParentId(node.Id);
         if (childIndex > -1)
         {
           LevelEditor.Node child = this.nodes[childIndex];
-          float childBearing = GeometryUtil.ComputeBearing(child.bwy, node.bwy);
-          node.b = GeometryUtil.WrapAngleDifference(childBearing, num1, true);
+          float childBearing = GeometryUtil.ComputeBearing(child.Position, node.Position);
+          node.TurnAngle = GeometryUtil.WrapAngleDifference(childBearing, num1, true);
           if (refreshChild)
             this.RefreshPlacement(childIndex, false, false, true);
         }
         if (refreshParent)
-          this.RefreshPlacement(this.FindIndexById(node.a), false, false, true);
+          this.RefreshPlacement(this.FindIndexById(node.ParentId), false, false, true);
         Vector3 corner1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
         Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
         Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
         Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
-        node.bxe = this.meshBuilder2.BuildQuad(out node.bxf, out node.bxk, corner1, corner2, corner3, corner4, num1);
+        node.Vertices = this.meshBuilder2.BuildQuad(out node.Indices, out node.Bounds, corner1, corner2, corner3, corner4, num1);
         this.nodes[nodeIndex] = node;
         this.UpdateNodeGeometry(nodeIndex, rebuildCurbs);
         if (rebuildCurbs)
           this.CreateCurbPieces(nodeIndex);
         this.AdjustEdgeHeights(nodeIndex);
       }
-      else if ((int) node.bxc == 10)
+      else if ((int) node.Kind == 10)
         this.UpdateNodeGeometry(nodeIndex, false);
       else
       {
         if (!refreshChild)
           return;
-        this.RefreshPlacement(this.FindIndexByParentId(node.A), false, false, true);
+        this.RefreshPlacement(this.FindIndexByParentId(node.Id), false, false, true);
       }
     }
   }
