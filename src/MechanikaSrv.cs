@@ -282,7 +282,8 @@ namespace Scenery
                         int vertexCount;
                         ushort textureId;
                         uint flags;
-                        meshBuilder.BuildSurface(line, out vertexCount, out textureId, out node.Bounds, out node.Vertices, out node.Indices, out node.MeshInfo, out flags, 2);
+                        meshBuilder.BuildSurface(line, out vertexCount, out textureId, out node.Bounds, out node.VertexData, out node.IndexData, out node.IndexCount, out flags, 2);
+                        node.TextureId = textureId;
                     }
                     else node.Bounds = GeometryUtil.CreateCubeBounds(node.Position, 20f);
                     anchors2[index] = node;

@@ -346,7 +346,7 @@ namespace Scenery
 		}
 
 
-		public string GetRegionName(ushort region)
+		public string GetRegionName(int region)
 		{
 			switch (region)
 			{
@@ -385,7 +385,7 @@ namespace Scenery
 			return Resources.StringTable.Text48();
 		}
 
-		public string GetObjectName(ushort kind, int value)
+		public string GetObjectName(int kind, int value)
 		{
 			if (kind == 0) return value + Resources.StringTable.qO();
 			if (kind == 1) return Resources.StringTable.qo() + value;
@@ -480,7 +480,9 @@ namespace Scenery
 			if (selectedIndex > -1)
 			{
 				var coo = terrain.GetSelectionPoints();
-				AddNode(coo[0], coo[1], terrain.GetSelectedLabel(), 0, coo[2].Y);
+				ushort kind;
+				ushort.TryParse(terrain.GetSelectedLabel(), out kind);
+				AddNode(coo[0], coo[1], kind, 0, coo[2].Y);
 				selectedIds.Clear();
 				selectedIndex = -1;
 				selectedIds.Add(selectedIndex);
@@ -920,12 +922,12 @@ namespace Scenery
 			public ushort Kind;
 			public bool TurnsLeft;
 			public bool Flipped;
-			public MeshData Mesh;
+			public ushort Mesh;
 		}
 
 		private class Anchor
 		{
-			public int Id;
+			public ushort Id;
 			public int LinkedId;
 			public Vector3 Position;
 			public float Height;
@@ -939,9 +941,6 @@ namespace Scenery
 			public Vector3 ControlB;
 			public Vector3[] Curve;
 			public BoundingBox Bounds;
-			public VertexPositionNormalTexture[] Vertices;
-			public int[] Indices;
-			public MeshData MeshInfo;
 			public VertexBuffer VertexData;
 			public IndexBuffer IndexData;
 			public int IndexCount;
@@ -1052,11 +1051,10 @@ namespace Scenery
 
 		private struct Probe
 		{
-			public Vector3 Position;
 			public float Distance;
-			public float Angle;
+			public float Heading;
 			public float Length;
-			public float Turn;
+			public float Angle;
 		}
 
 		private struct Button

@@ -273,7 +273,7 @@ namespace Scenery
 			return position;
 		}
 
-		public void SetLabelHighlight(int id, bool value, bool setEnabled)
+		public void SetLabelHighlight(int id, bool value = true, bool setEnabled = false)
 		{
 			for (int index = 0; index < buttons.Count(); index++)
 			{
@@ -286,7 +286,7 @@ namespace Scenery
 					}
 					else
 					{
-						button.HoverTimer = 15f;
+						button.HoverTimer = value ? 15f : 0f;
 					}
 					buttons[index] = button;
 				}
@@ -546,7 +546,7 @@ namespace Scenery
 						{
 							probeText += Resources.StringTable.Mr();
 						}
-						probeText += string.Format(Resources.StringTable.QK(), Math.Round(probe.Distance, 1), (int)probe.Angle, Math.Round(probe.Length, 1), (int)probe.Turn);
+						probeText += string.Format(Resources.StringTable.QK(), Math.Round(probe.Distance, 1), (int)probe.Heading, Math.Round(probe.Length, 1), (int)probe.Angle);
 					}
 					if (probeText == Resources.StringTable.Text48())
 					{
