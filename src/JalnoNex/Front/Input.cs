@@ -337,7 +337,7 @@ namespace Scenery
             {
                 if (currentLineIndex < 0) currentLineIndex = 0;
                 ContentRef entry = portals[currentLineIndex];
-                if (terrain.A(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.a(entry.Name);
+                if (terrain.TryRegisterModel(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.GetModel(entry.Name);
                 else model = content.Load<Model>(Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr());
                 logLimit = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
@@ -353,7 +353,7 @@ namespace Scenery
                     {
                         logLimit = entry.Id;
                         currentLineIndex = index;
-                        if (terrain.A(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.a(entry.Name);
+                        if (terrain.TryRegisterModel(entry.Name, true, Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr())) model = terrain.GetModel(entry.Name);
                         else model = content.Load<Model>(Resources.StringTable.nR() + entry.Folder + Resources.StringTable.nr());
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(logLimit, 0);
                         fieldValues[3] = Resources.StringTable.ns() + entry.Description + Resources.StringTable.mx() + entry.Name;
@@ -378,7 +378,7 @@ namespace Scenery
             {
                 SoundRef entry = waypoints[channelIndex];
                 string[] parts = entry.Path.Split('_');
-                if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
+                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                 else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                 channelStep = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
@@ -395,7 +395,7 @@ namespace Scenery
                         channelStep = entry.Id;
                         channelIndex = index;
                         string[] parts = entry.Path.Split('_');
-                        if (terrain.A(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.a(Resources.StringTable.GetString446() + parts[2]);
+                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                         else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
                         fieldValues[3] = Resources.StringTable.nT() + entry.Path;

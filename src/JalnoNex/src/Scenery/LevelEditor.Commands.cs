@@ -15,8 +15,8 @@ caretVisible=false;
 string[] parts=command.Split(new char[]{'='});
 EditMode mode;
 if(parts[0]==Resources.StringTable.Text404()){
-terrain.hoverRow=-1;
-terrain.hoverColumn=-1;
+terrain.HoveredSlot=-1;
+terrain.LodIndex=-1;
 mode=currentMode;
 Enum.TryParse<EditMode>(parts[1],true,out mode);
 if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Browse;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
@@ -340,7 +340,7 @@ if(parts[1]==Resources.StringTable.Text404()&&node.SpeedLimit>10){Obstacle targe
 }else
 if(parts[1]==Resources.StringTable.Text94()&&node.SpeedLimit<160){Obstacle target=node;target.SpeedLimit=target.SpeedLimit+5;
 }else
-if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.GetString530()){selectedPosition=Vector3.Zero;node.StopId=-1;node.StopIndex=-1;}else
 if(parts[1]==Resources.StringTable.GetString531()&&node.Level>0){Obstacle target=node;target.Level-=1;}else
 if(parts[1]==Resources.StringTable.GetString532()&&node.Level<3){Obstacle target=node;target.Level+=1;}else
@@ -351,9 +351,9 @@ if(parts[1]==Resources.StringTable.GetString536())node.Interval=0;else
 if(parts[1]==Resources.StringTable.GetString537()&&node.LinkedCount>1){Obstacle target=node;target.LinkedCount-=1;}else
 if(parts[1]==Resources.StringTable.LookupString1540()&&node.LinkedCount<20){Obstacle target=node;target.LinkedCount+=1;}else
 if(parts[1]==Resources.StringTable.LookupString1541()){node.LinkedCount=0;node.LinkedId=0;}else
-if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestSignal(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestBeacon(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1423()){selectedPosition=Vector3.Zero;node.SignalId=-1;}else
-if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1346()){selectedPosition=Vector3.Zero;node.CrossingId=-1;}railNodes[i]=node;
 break;}}
 
@@ -739,7 +739,7 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 if(annotation.Kind==4){currentSort=Option.Finished;
 this.AddTextEntry(Resources.StringTable.LookupString1649());
 }else
-if(annotation.Kind==5){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,2);
+if(annotation.Kind==5){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,2);
 annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetHeightAt(selectedPosition,true);currentSort=Option.Idle;
 this.ProcessCommand(Resources.StringTable.LookupString1334());
 }

@@ -36,7 +36,7 @@ namespace Scenery
                 else if (currentMode == EditMode.Reset && selectedIndex > -1)
                 {
                     currentTool = CameraMode.Mode1;
-                    scene.Camera.editor_poziceKurzoru = terrain.GetPlacement(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
+                    scene.Camera.editor_poziceKurzoru = terrain.GetPlacedPosition(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
                     if (scene.Camera.editor_cilovaRotace.Z > 450f) scene.Camera.editor_cilovaRotace.Z = 450f;
                 }
                 else if (currentMode == EditMode.Cancel)
@@ -622,9 +622,9 @@ namespace Scenery
                 {
                     Vector3 position, rotation; float height;
 
-                    position = terrain.GetPlacement(out rotation, out height, selectedIndex);
+                    position = terrain.GetPlacedPosition(out rotation, out height, selectedIndex);
 
-                    terrain.SetPlacement(selectedIndex, position, rotation, 0f);
+                    terrain.UpdatePlacedObject(selectedIndex, position, rotation, 0f);
                     ClampPanelPosition(true);
                 }
 
@@ -724,7 +724,7 @@ namespace Scenery
                 {
                     String key = terrain.GetSelectedName();
 
-                    terrain.GetPlacement(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
+                    terrain.GetPlacedPosition(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
 
                     for (int i = 0; i < portals.Count; i++)
                     {
@@ -1090,7 +1090,7 @@ namespace Scenery
                 {
                     String key = terrain.GetSelectedName();
 
-                    scene.Camera.editor_poziceKurzoru = terrain.GetPlacement(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
+                    scene.Camera.editor_poziceKurzoru = terrain.GetPlacedPosition(out brushScale, out scene.Camera.editor_vyskaKurzorupevna, selectedIndex);
 
                     ResetPendingRegion();
 
