@@ -419,6 +419,10 @@ namespace Scenery {
 
 		private short modelValue = 0;
 
+		private VertexPositionNormalTexture[] brushVertices;
+
+		private int[] brushIndices;
+
 		private short maxOffset = -1;
 
 		private bool caretVisible = false;

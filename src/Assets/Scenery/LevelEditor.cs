@@ -760,7 +760,8 @@ namespace Scenery
 			if (resetRotation) brushScale = Vector3.Zero;
 
 			Vector3 cursor = scene.Camera.editor_poziceKurzoru;
-			vertices = BuildVertices(new Vector3(cursor.X, 0f, cursor.Z), brushScale, brushSettings[currentLineIndex], 10, out indices, out boundingBox);
+			BoundingBox brushBounds;
+			brushVertices = BuildVertices(new Vector3(cursor.X, 0f, cursor.Z), brushScale, brushSettings[currentLineIndex], 10, out brushIndices, out brushBounds);
 		}
 
 		private void AddModel()

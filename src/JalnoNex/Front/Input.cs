@@ -640,6 +640,83 @@ namespace Scenery
             }
             return false;
         }
+        public void Update(GameTime gameTime, KeyboardState keyboardState, MouseState mouse, float seconds)
+        {
+            KeyboardState previousKeyboard = keyboard;
+            lastMouseState = mouseState;
+            mouseState = mouse;
+            keyboard = keyboardState;
+            if (lastSlot > 0) lastSlot--;
+
+            caretTimer -= seconds;
+            if (caretTimer <= -0.5f) caretTimer = 0.5f;
+
+            Viewport viewport = graphicsDevice.Viewport;
+            Vector3 near = viewport.Unproject(new Vector3(mouse.X, mouse.Y, 0f), scene.Camera.MaticeProjection(), scene.Camera.MaticeView(), Matrix.Identity);
+            Vector3 far = viewport.Unproject(new Vector3(mouse.X, mouse.Y, 1f), scene.Camera.MaticeProjection(), scene.Camera.MaticeView(), Matrix.Identity);
+            pickRay = new Ray(near, Vector3.Normalize(far - near));
+
+            cameraPosition2 = scene.Camera.editor_poziceKurzoru;
+            cameraPosition2.Y = GetHeightAt(cameraPosition2, true);
+
+            if (previousKeyboard.IsKeyUp(Keys.Escape) && keyboard.IsKeyDown(Keys.Escape))
+            {
+                selectedIndex = -1;
+                focusedIndex = -1;
+                selectedIndices[0] = -1;
+                selectedIndices[1] = -1;
+                currentStep = BrushMode.Navigate;
+                ResetSelectionSlots();
+                return;
+            }
+
+            if (currentMode == EditMode.Cancel)
+            {
+                if (selectedIndex == -1)
+                {
+                    FindHoveredAnchor();
+                    if (focusedIndex > -1 && IsMouseButtonPressed(0))
+                    {
+                        selectedIndex = focusedIndex;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (selectedIndex < anchors2.Count && currentState == BrushState.Step1 && IsMouseButtonPressed(0, true))
+                {
+                    MoveNodeTo(selectedIndex, selectedIndex, true);
+                }
+            }
+            else if (currentMode == EditMode.Select)
+            {
+                UpdateSnapPoint();
+                if (currentLayer == EditState.State23 && selectedIndex == -1 && IsMouseButtonPressed(0))
+                {
+                    selectedIndex = FindIntersectingCable();
+                    if (selectedIndex > -1) ClampPanelPosition(true);
+                }
+            }
+            else if (currentMode == EditMode.LoadTrack)
+            {
+                UpdateTrackSelection(false);
+                if (IsMouseButtonPressed(0)) UpdateTrackSelection(true);
+                else if (IsMouseButtonPressed(2)) ResetSelectionSlots();
+            }
+            else if (currentMode == EditMode.LoadWaypoints)
+            {
+                if (currentState == BrushState.Step9 && selectedIndex > -1 && selectedIndex < links2.Count)
+                {
+                    if (IsMouseButtonPressed(0)) AttachLinkToAnchor();
+                }
+                else if (IsMouseButtonPressed(0)) StartLinkAtAnchor();
+            }
+            else if (currentMode == EditMode.Attachments && currentView == HighlightMode.Brush)
+            {
+                StoreBrushStroke(false);
+                pendingIndex = (int)brushScale.Y;
+                if (HandleScrollInput(previousKeyboard, 359) > 0) brushScale.Y = pendingIndex;
+            }
+        }
+
         public void UpdateCameraTarget()
         {
             float[] samples = CreateHeightSamples(scene.Camera.editor_poziceKurzoru, 0);
