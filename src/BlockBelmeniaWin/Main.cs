@@ -173,7 +173,7 @@ namespace Scenery
             font = content.Load<SpriteFont>(StringTable.GetString600());
             hudFont = content.Load<SpriteFont>(StringTable.GetString601());
 
-            string[] largeDatas = contentLocation.Query(StringTable.GetString602() + contentLocation.GetRouteName().Replace(StringTable.GetString603(), StringTable.Text48()), false).Split('|');
+            string[] largeDatas = this.LoadRouteData(StringTable.GetString602()).Split('|');
             if (largeDatas[3] != StringTable.Text48())
             {
                 string[] threeSplit = largeDatas[3].Split('\n');

@@ -189,7 +189,7 @@ namespace Scenery
 			var data = SerializeNodes(true);
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qA() + contentLocation.Encode(data) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qA(), data);
 			IsSaving = false;
 		}
 
@@ -197,8 +197,8 @@ namespace Scenery
 		public void SaveAndReset(bool reset = true)
 		{
 			IsSaving = true;
-			var data = contentLocation.Encode(SerializeSegments(true));
-			contentLocation.SendStatus(Resources.StringTable.qa() + data + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			var data = SerializeSegments(true);
+			this.SaveRouteData(Resources.StringTable.qa(), data);
 
 			if (reset)
 			{
@@ -214,7 +214,7 @@ namespace Scenery
 		public void SaveHeightmap()
 		{
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qB() + contentLocation.Encode(SerializeGroups(true)) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qB(), SerializeGroups(true));
 			IsSaving = false;
 		}
 
@@ -265,7 +265,7 @@ namespace Scenery
 			cameraController.LoadMap(data.ToString());
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qc() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qc(), data.ToString());
 			IsSaving = false;
 		}
 
@@ -281,10 +281,8 @@ namespace Scenery
 				if (marker.IsFlagged) text += Resources.StringTable.Mz();
 			}
 
-			text = contentLocation.Encode(text);
-
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qD() + text + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qD(), text);
 			lights.Clear();
 			IsSaving = false;
 		}
@@ -335,7 +333,7 @@ namespace Scenery
 					Math.Round(landmarks[landmarkIndex].Position.Z, 0)));
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qG() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qG(), data.ToString());
 
 			for (var billboardIndex = billboards.Count() - 1; billboardIndex >= 0; billboardIndex--)
 			{
@@ -501,6 +499,32 @@ namespace Scenery
 					if (cr.Kind == 12 && Vector2.Distance(cr1, cr2) < 25f) animations.RemoveAt(iii);
 				}
 			}
+		}
+
+		private string RouteFolder()
+		{
+			return Resources.StringTable.LookupString1224() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48());
+		}
+
+		private string LoadRouteData(string key)
+		{
+			string stem = key.Split(Resources.StringTable.Text405()[0])[0];
+			return contentLocation.ReadFile(Path.Combine(RouteFolder(), stem + Resources.StringTable.RouteDataFileExtension()));
+		}
+
+		private void SaveRouteData(string tag, string data)
+		{
+			string[] parts = tag.Split(Resources.StringTable.Text405()[0]);
+			if (parts.Length > 3)
+			{
+				string[] sections = LoadRouteData(parts[1]).Split(Resources.StringTable.Text342()[0]);
+				int section = Convert.ToInt32(parts[2]);
+				if (sections.Length <= section) Array.Resize(ref sections, section + 1);
+				sections[section] = data;
+				data = string.Join(Resources.StringTable.Text342(), sections);
+			}
+
+			contentLocation.WriteFile(data, RouteFolder(), parts[1] + Resources.StringTable.RouteDataFileExtension());
 		}
 
 		private Vector3 FlattenToGround(Vector3 position)

@@ -499,7 +499,7 @@ namespace Scenery
 
 		public void LoadModel()
 		{
-			playerName = contentLocation.Query(Resources.StringTable.GetString602() + contentLocation.GetRouteName(), false);
+			playerName = this.LoadRouteData(Resources.StringTable.GetString602());
 			playerName = playerName.Replace(Resources.StringTable.Text342(), Resources.StringTable.Text48());
 			string[] lines = playerName.Split('\n');
 			bool searching = true;
@@ -652,7 +652,7 @@ namespace Scenery
 				stringBuilder.Append(string.Format(Resources.StringTable.QM(), attachment.VertexCount, Math.Round(attachment.Origin.X, 0), Math.Round(attachment.Origin.Z, 0), Math.Round(attachment.Size.Y, 0), countText, heightText, sizeXText, sizeZText));
 			}
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.Qm() + contentLocation.Encode(stringBuilder.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			contentLocation.WriteFile(stringBuilder.ToString(), RouteFolder(), Resources.StringTable.LookupString1225());
 			IsSaving = false;
 		}
 
@@ -686,9 +686,8 @@ namespace Scenery
 					output += string.Format(Resources.StringTable.Qn(), crossing.Number, crossing.Start.X, crossing.Enabled ? Resources.StringTable.Text94() : Resources.StringTable.Text404(), crossing.Width, crossing.Length, crossing.Name, crossing.Model, (int)crossing.Corner.X, (int)crossing.Corner.Z, (int)crossing.Handle.X, (int)crossing.Handle.Z, (int)crossing.Start.Y, crossing.Variant, crossing.Note);
 				}
 			}
-			output = contentLocation.Encode(output);
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.QO() + output + Resources.StringTable.Mr() + contentLocation.GetRouteName());
+			this.SaveRouteData(Resources.StringTable.QO(), output);
 			cameras.Clear();
 			IsSaving = false;
 		}
@@ -976,8 +975,7 @@ namespace Scenery
 		public void SaveWires()
 		{
 			IsSaving = true;
-			string output = contentLocation.Encode(SerializeWires());
-			contentLocation.SendStatus(Resources.StringTable.Qz() + output + Resources.StringTable.Mr() + contentLocation.GetRouteName());
+			this.SaveRouteData(Resources.StringTable.Qz(), SerializeWires());
 			hasQueuedChanges = false;
 			railNodes.Clear();
 			IsSaving = false;

@@ -32,7 +32,7 @@ this.SetToggleState(2,true);
 if(!hasQueuedChanges){
 hasQueuedChanges=true;
 railNodes.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1531()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
 node.NextId=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
 node.Heading=Convert.ToSingle(fields[5]);node.SpeedLimit=Convert.ToUInt16(fields[6]);node.LinkedId=-1;node.LinkedCount=0;node.Interval=0;node.StopId=-1;
 node.StopIndex=-1;node.SignalId=-1;node.CrossingId=-1;node.Level=0;node.Tag=Resources.StringTable.Text48();node.IsTerminal=false;if(fields.Count()-7>0){int index=7;
@@ -70,7 +70,7 @@ columnIndex=0;
 if(applySelection)this.ApplyPropSelection(false);
 }else
 if(mode==EditMode.LoadObjects){
-if(cameras.Count()==0){string data=contentLocation.Query(Resources.StringTable.LookupString1532()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+if(cameras.Count()==0){string data=this.LoadRouteData(Resources.StringTable.LookupString1532());
 data=data.Replace(Resources.StringTable.Text342(),Resources.StringTable.Text48());string[] lines=data.Split(new char[]{'\n'});
 foreach(string line in lines){string[] fields=line.Split(new char[]{'/'});bool numbered=false;if(char.IsNumber(line[0])&&line[1]=='/')numbered=true;else
 if(char.IsNumber(line[0])&&char.IsNumber(line[1])&&line[2]=='/')numbered=true;else
@@ -96,7 +96,7 @@ selectedIndex=-1;focusedIndex=-1;selectedIndices[0]=-1;selectedIndices[1]=-1;cur
 if(mode==EditMode.LoadDecor){
 currentLineIndex=0;columnIndex=0;
 sensors.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1533()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1533());
 data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){
 if(record!=Resources.StringTable.Text48()){
 string[] fields=record.Split(new char[]{'/'});
@@ -118,7 +118,7 @@ if(mode==EditMode.LoadWaypoints){
 springs.Clear();
 
 columnIndex=0;
-string data=contentLocation.Query(Resources.StringTable.LookupString1534()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1534());
 data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});
 BoundsItem item=new BoundsItem();item.Id=Convert.ToInt16(fields[0]);item.Group=Convert.ToInt16(fields[1]);item.StartX=Convert.ToInt16(fields[2]);item.StartZ=Convert.ToInt16(fields[3]);
 item.EndX=Convert.ToInt16(fields[4]);item.EndZ=Convert.ToInt16(fields[5]);item.Position=new Vector3((float)Convert.ToInt32(fields[6]),0,(float)Convert.ToInt32(fields[7]));
@@ -132,7 +132,7 @@ currentLineIndex=0;
 }else
 if(mode==EditMode.LoadZones){
 currentLineIndex=0;lightDirection=Vector3.Zero;
-lights.Clear();string data=contentLocation.Query(Resources.StringTable.LookupString1535()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+lights.Clear();string data=this.LoadRouteData(Resources.StringTable.LookupString1535());
 data=data.Replace(Resources.StringTable.Text342(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'/'});
 foreach(string record in records){
 if(record!=Resources.StringTable.Text48()){
@@ -150,7 +150,7 @@ if(mode==EditMode.Cancel)
 this.ArrangeLabelLine(Resources.StringTable.GetString535());
 else
 if(mode==EditMode.LoadLinks){if(anchors3.Count()==0){
-string data=contentLocation.Query(Resources.StringTable.LookupString1536()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1536());
 string[] lines=data.Split(new char[]{'\n'});
 foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
@@ -678,14 +678,14 @@ if(parts[1]==Resources.StringTable.LookupString1647())activeItem=Convert.ToInt16
 if(parts[1]==Resources.StringTable.LookupString1648()){activeItem=Convert.ToInt16(parts[2]);currentSort=Option.Linking;
 Annotation annotation=annotations[(int)activeItem];
 if(annotation.Kind==0){railNodes.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1531()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});for(int i=0;i<records.Length;i++){
+string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});for(int i=0;i<records.Length;i++){
 string record=records[i];
 if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Vector3 position=new Vector3(Convert.ToInt32(fields[2]),0,Convert.ToInt32(fields[4]));
 if(Vector3.Distance(scene.Camera.editor_poziceKurzoru,position)<12000f){Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
 node.Position=position;node.Position.Y=this.GetHeightAt(node.Position,true)+10f;node.Heading=Convert.ToSingle(fields[5]);railNodes.Add(node);}}}
 }else
 if(annotation.Kind==1){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});string[] lines=sections[0].Split(new char[]{'\n'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});string[] lines=sections[0].Split(new char[]{'\n'});
 foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
@@ -700,7 +700,7 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 }
 }else
 if(annotation.Kind==2){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});
 string[] lines=sections[0].Split(new char[]{'\n'});foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
@@ -717,7 +717,7 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 }
 }else
 if(annotation.Kind==3){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});
 string[] lines=sections[0].Split(new char[]{'\n'});foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
