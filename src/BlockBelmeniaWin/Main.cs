@@ -1083,7 +1083,7 @@ namespace Scenery
                         current.ControlA.Y += current.Rotation.X * (distance / 100f);
                         current.ControlB = GeometryUtil.MoveAlongHeading(linked.Position, linked.Rotation.Y - 180f, distance);
                         current.ControlB.Y -= linked.Rotation.X * (distance / 100f);
-                        current.Curve = gameTimer.BuildCurve(OffsetHeight(current.Position, current.Height, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Height, (ushort)0));
+                        current.Curve = BuildCurve(OffsetHeight(current.Position, current.Height, (ushort)0), current.ControlA, current.ControlB, OffsetHeight(linked.Position, linked.Height, (ushort)0));
                         anchors2[hq] = current;
                         RefreshNode(hq, false);
                     }

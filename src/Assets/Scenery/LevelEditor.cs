@@ -527,6 +527,16 @@ namespace Scenery
 			contentLocation.WriteFile(data, RouteFolder(), parts[1] + Resources.StringTable.RouteDataFileExtension());
 		}
 
+		private Vector3[] BuildCurve(Vector3 start, Vector3 controlA, Vector3 controlB, Vector3 end)
+		{
+			int steps = (int)MathHelper.Clamp(Vector3.Distance(start, end) / 200f, 2f, 100f);
+			var points = new Vector3[steps + 1];
+			for (int step = 0; step <= steps; step++)
+				points[step] = Simulation2.GeometryUtil.EvaluateBezier(step / (float)steps, start, controlA, controlB, end);
+
+			return points;
+		}
+
 		private Vector3 FlattenToGround(Vector3 position)
 		{
 			position.Y = 0f;
