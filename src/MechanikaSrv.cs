@@ -104,7 +104,31 @@ namespace Scenery
             return vertices;
         }
 
-        private float[] CreateHeightSamples(Vector3 position, float radius = 0f) { return new float[1]; }
+        private float[] CreateHeightSamples(Vector3 position, float radius = 0f)
+        {
+            float[] nearest = new float[] { -1f, 0f, position.X, position.Y, position.Z };
+            float bestDistance = float.MaxValue;
+            Vector2 ground = new Vector2(position.X, position.Z);
+            for (ushort i = 0; i < anchors2.Count; i++)
+            {
+                Anchor anchor = anchors2[i];
+                if (anchor.LinkedId < 0) continue;
+                if (radius > 0f && Vector2.Distance(new Vector2(anchor.Position.X, anchor.Position.Z), ground) > anchor.Length + radius) continue;
+                int steps = Math.Max(2, (int)(anchor.Length / 25f));
+                for (int step = 0; step <= steps; step++)
+                {
+                    float t = step / (float)steps;
+                    Vector3 point = this.ComputeNodePosition(anchor.Id, t);
+                    float distance = Vector2.Distance(new Vector2(point.X, point.Z), ground);
+                    if (distance < bestDistance)
+                    {
+                        bestDistance = distance;
+                        nearest = new float[] { anchor.Id, t, point.X, point.Y, point.Z };
+                    }
+                }
+            }
+            return nearest;
+        }
 
         private Vector3 ComputeNodePosition(int id, float t)
         {
