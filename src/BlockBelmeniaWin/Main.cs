@@ -174,6 +174,8 @@ namespace Scenery
             hudFont = content.Load<SpriteFont>(StringTable.GetString601());
 
             string[] largeDatas = this.LoadRouteData(StringTable.GetString602()).Split('|');
+            if (largeDatas.Length < 4)
+                largeDatas = largeDatas.Concat(Enumerable.Repeat(StringTable.Text48(), 4 - largeDatas.Length)).ToArray();
             if (largeDatas[3] != StringTable.Text48())
             {
                 string[] threeSplit = largeDatas[3].Split('\n');
