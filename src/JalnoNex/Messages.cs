@@ -2145,1107 +2145,1107 @@ namespace Resources
 
 		public static string Text1259()
 		{
-			return Cache[3167] ?? Decode(3167, 46987, 2);
+			return Cache[3168] ?? Decode(3168, 46991, 2);
 		}
 
 		public static string Text1261()
 		{
-			return Cache[3168] ?? Decode(3168, 46989, 3);
+			return Cache[3169] ?? Decode(3169, 46993, 3);
 		}
 
 		public static string Text1262()
 		{
-			return Cache[3169] ?? Decode(3169, 46992, 3);
+			return Cache[3170] ?? Decode(3170, 46996, 3);
 		}
 
 		public static string Text1265()
 		{
-			return Cache[3170] ?? Decode(3170, 46995, 4);
+			return Cache[3171] ?? Decode(3171, 46999, 4);
 		}
 
 		public static string Text1283()
 		{
-			return Cache[3171] ?? Decode(3171, 46999, 1);
+			return Cache[3172] ?? Decode(3172, 47003, 1);
 		}
 
 		public static string Text1376()
 		{
-			return Cache[3172] ?? Decode(3172, 47000, 2);
+			return Cache[3173] ?? Decode(3173, 47004, 2);
 		}
 
 		public static string Text1537()
 		{
-			return Cache[3173] ?? Decode(3173, 47002, 1);
+			return Cache[3174] ?? Decode(3174, 47006, 1);
 		}
 
 		public static string Text1538()
 		{
-			return Cache[3174] ?? Decode(3174, 47003, 1);
+			return Cache[3175] ?? Decode(3175, 47007, 1);
 		}
 
 		public static string Text1539()
 		{
-			return Cache[3175] ?? Decode(3175, 47004, 2);
+			return Cache[3176] ?? Decode(3176, 47008, 2);
 		}
 
 		public static string Text1542()
 		{
-			return Cache[3176] ?? Decode(3176, 47006, 2);
+			return Cache[3177] ?? Decode(3177, 47010, 2);
 		}
 
 		public static string Text1543()
 		{
-			return Cache[3177] ?? Decode(3177, 47008, 2);
+			return Cache[3178] ?? Decode(3178, 47012, 2);
 		}
 
 		public static string Text1563()
 		{
-			return Cache[3178] ?? Decode(3178, 47010, 2);
+			return Cache[3179] ?? Decode(3179, 47014, 2);
 		}
 
 		public static string Text1606()
 		{
-			return Cache[3179] ?? Decode(3179, 47012, 2);
+			return Cache[3180] ?? Decode(3180, 47016, 2);
 		}
 
 		public static string Text1660()
 		{
-			return Cache[3180] ?? Decode(3180, 47014, 9);
+			return Cache[3181] ?? Decode(3181, 47018, 9);
 		}
 
 		public static string Text1709()
 		{
-			return Cache[3181] ?? Decode(3181, 47023, 2);
+			return Cache[3182] ?? Decode(3182, 47027, 2);
 		}
 
 		public static string Text1785()
 		{
-			return Cache[3182] ?? Decode(3182, 47025, 1);
+			return Cache[3183] ?? Decode(3183, 47029, 1);
 		}
 
 		public static string Text1848()
 		{
-			return Cache[3183] ?? Decode(3183, 47026, 1);
+			return Cache[3184] ?? Decode(3184, 47030, 1);
 		}
 
 		public static string Text2059()
 		{
-			return Cache[3184] ?? Decode(3184, 47027, 1);
+			return Cache[3185] ?? Decode(3185, 47031, 1);
 		}
 
 		public static string Text2060()
 		{
-			return Cache[3185] ?? Decode(3185, 47028, 2);
+			return Cache[3186] ?? Decode(3186, 47032, 2);
 		}
 
 		public static string Text2061()
 		{
-			return Cache[3186] ?? Decode(3186, 47030, 2);
+			return Cache[3187] ?? Decode(3187, 47034, 2);
 		}
 
 		public static string Text2062()
 		{
-			return Cache[3187] ?? Decode(3187, 47032, 2);
+			return Cache[3188] ?? Decode(3188, 47036, 2);
 		}
 
 		public static string Text2063()
 		{
-			return Cache[3188] ?? Decode(3188, 47034, 3);
+			return Cache[3189] ?? Decode(3189, 47038, 3);
 		}
 
 		public static string Text2064()
 		{
-			return Cache[3189] ?? Decode(3189, 47037, 1);
+			return Cache[3190] ?? Decode(3190, 47041, 1);
 		}
 
 		public static string Text2065()
 		{
-			return Cache[3190] ?? Decode(3190, 47038, 2);
+			return Cache[3191] ?? Decode(3191, 47042, 2);
 		}
 
 		public static string Text2066()
 		{
-			return Cache[3191] ?? Decode(3191, 47040, 2);
+			return Cache[3192] ?? Decode(3192, 47044, 2);
 		}
 
 		public static string Text2067()
 		{
-			return Cache[3192] ?? Decode(3192, 47042, 3);
+			return Cache[3193] ?? Decode(3193, 47046, 3);
 		}
 
 		public static string Text2068()
 		{
-			return Cache[3193] ?? Decode(3193, 47045, 3);
+			return Cache[3194] ?? Decode(3194, 47049, 3);
 		}
 
 		public static string Text2069()
 		{
-			return Cache[3194] ?? Decode(3194, 47048, 2);
+			return Cache[3195] ?? Decode(3195, 47052, 2);
 		}
 
 		public static string Text2070()
 		{
-			return Cache[3195] ?? Decode(3195, 47050, 3);
+			return Cache[3196] ?? Decode(3196, 47054, 3);
 		}
 
 		public static string Text2071()
 		{
-			return Cache[3196] ?? Decode(3196, 47053, 4);
+			return Cache[3197] ?? Decode(3197, 47057, 4);
 		}
 
 		public static string Text2072()
 		{
-			return Cache[3197] ?? Decode(3197, 47057, 2);
+			return Cache[3198] ?? Decode(3198, 47061, 2);
 		}
 
 		public static string Text2073()
 		{
-			return Cache[3198] ?? Decode(3198, 47059, 3);
+			return Cache[3199] ?? Decode(3199, 47063, 3);
 		}
 
 		public static string Text2087()
 		{
-			return Cache[3199] ?? Decode(3199, 47062, 11);
+			return Cache[3200] ?? Decode(3200, 47066, 11);
 		}
 
 		public static string Text2088()
 		{
-			return Cache[3200] ?? Decode(3200, 47073, 7);
+			return Cache[3201] ?? Decode(3201, 47077, 7);
 		}
 
 		public static string Text2091()
 		{
-			return Cache[3201] ?? Decode(3201, 47080, 23);
+			return Cache[3202] ?? Decode(3202, 47084, 23);
 		}
 
 		public static string Text2092()
 		{
-			return Cache[3202] ?? Decode(3202, 47103, 1);
+			return Cache[3203] ?? Decode(3203, 47107, 1);
 		}
 
 		public static string Text2098()
 		{
-			return Cache[3203] ?? Decode(3203, 47104, 4);
+			return Cache[3204] ?? Decode(3204, 47108, 4);
 		}
 
 		public static string Text2106()
 		{
-			return Cache[3204] ?? Decode(3204, 47108, 5);
+			return Cache[3205] ?? Decode(3205, 47112, 5);
 		}
 
 		public static string Text2115()
 		{
-			return Cache[3205] ?? Decode(3205, 47113, 4);
+			return Cache[3206] ?? Decode(3206, 47117, 4);
 		}
 
 		public static string Text2119()
 		{
-			return Cache[3206] ?? Decode(3206, 47117, 6);
+			return Cache[3207] ?? Decode(3207, 47121, 6);
 		}
 
 		public static string Text2126()
 		{
-			return Cache[3207] ?? Decode(3207, 47123, 4);
+			return Cache[3208] ?? Decode(3208, 47127, 4);
 		}
 
 		public static string Text2155()
 		{
-			return Cache[3208] ?? Decode(3208, 47127, 17);
+			return Cache[3209] ?? Decode(3209, 47131, 17);
 		}
 
 		public static string Text2156()
 		{
-			return Cache[3209] ?? Decode(3209, 47144, 5);
+			return Cache[3210] ?? Decode(3210, 47148, 5);
 		}
 
 		public static string Text2157()
 		{
-			return Cache[3210] ?? Decode(3210, 47149, 4);
+			return Cache[3211] ?? Decode(3211, 47153, 4);
 		}
 
 		public static string Text2158()
 		{
-			return Cache[3211] ?? Decode(3211, 47153, 10);
+			return Cache[3212] ?? Decode(3212, 47157, 10);
 		}
 
 		public static string Text2159()
 		{
-			return Cache[3212] ?? Decode(3212, 47163, 9);
+			return Cache[3213] ?? Decode(3213, 47167, 9);
 		}
 
 		public static string Text2160()
 		{
-			return Cache[3213] ?? Decode(3213, 47172, 5);
+			return Cache[3214] ?? Decode(3214, 47176, 5);
 		}
 
 		public static string Text2161()
 		{
-			return Cache[3214] ?? Decode(3214, 47177, 5);
+			return Cache[3215] ?? Decode(3215, 47181, 5);
 		}
 
 		public static string Text2162()
 		{
-			return Cache[3215] ?? Decode(3215, 47182, 11);
+			return Cache[3216] ?? Decode(3216, 47186, 11);
 		}
 
 		public static string Text2163()
 		{
-			return Cache[3216] ?? Decode(3216, 47193, 11);
+			return Cache[3217] ?? Decode(3217, 47197, 11);
 		}
 
 		public static string Text2164()
 		{
-			return Cache[3217] ?? Decode(3217, 47204, 5);
+			return Cache[3218] ?? Decode(3218, 47208, 5);
 		}
 
 		public static string Text2165()
 		{
-			return Cache[3218] ?? Decode(3218, 47209, 6);
+			return Cache[3219] ?? Decode(3219, 47213, 6);
 		}
 
 		public static string Text2166()
 		{
-			return Cache[3219] ?? Decode(3219, 47215, 10);
+			return Cache[3220] ?? Decode(3220, 47219, 10);
 		}
 
 		public static string Text2167()
 		{
-			return Cache[3220] ?? Decode(3220, 47225, 12);
+			return Cache[3221] ?? Decode(3221, 47229, 12);
 		}
 
 		public static string Text2168()
 		{
-			return Cache[3221] ?? Decode(3221, 47237, 10);
+			return Cache[3222] ?? Decode(3222, 47241, 10);
 		}
 
 		public static string Text2277()
 		{
-			return Cache[3222] ?? Decode(3222, 47247, 3);
+			return Cache[3223] ?? Decode(3223, 47251, 3);
 		}
 
 		public static string Text2278()
 		{
-			return Cache[3223] ?? Decode(3223, 47250, 3);
+			return Cache[3224] ?? Decode(3224, 47254, 3);
 		}
 
 		public static string Text2279()
 		{
-			return Cache[3224] ?? Decode(3224, 47253, 3);
+			return Cache[3225] ?? Decode(3225, 47257, 3);
 		}
 
 		public static string Text2280()
 		{
-			return Cache[3225] ?? Decode(3225, 47256, 3);
+			return Cache[3226] ?? Decode(3226, 47260, 3);
 		}
 
 		public static string Text2281()
 		{
-			return Cache[3226] ?? Decode(3226, 47259, 3);
+			return Cache[3227] ?? Decode(3227, 47263, 3);
 		}
 
 		public static string Text2282()
 		{
-			return Cache[3227] ?? Decode(3227, 47262, 3);
+			return Cache[3228] ?? Decode(3228, 47266, 3);
 		}
 
 		public static string Text2283()
 		{
-			return Cache[3228] ?? Decode(3228, 47265, 3);
+			return Cache[3229] ?? Decode(3229, 47269, 3);
 		}
 
 		public static string Text2284()
 		{
-			return Cache[3229] ?? Decode(3229, 47268, 3);
+			return Cache[3230] ?? Decode(3230, 47272, 3);
 		}
 
 		public static string Text2285()
 		{
-			return Cache[3230] ?? Decode(3230, 47271, 3);
+			return Cache[3231] ?? Decode(3231, 47275, 3);
 		}
 
 		public static string Text2286()
 		{
-			return Cache[3231] ?? Decode(3231, 47274, 3);
+			return Cache[3232] ?? Decode(3232, 47278, 3);
 		}
 
 		public static string Text2287()
 		{
-			return Cache[3232] ?? Decode(3232, 47277, 3);
+			return Cache[3233] ?? Decode(3233, 47281, 3);
 		}
 
 		public static string Text2288()
 		{
-			return Cache[3233] ?? Decode(3233, 47280, 3);
+			return Cache[3234] ?? Decode(3234, 47284, 3);
 		}
 
 		public static string Text2289()
 		{
-			return Cache[3234] ?? Decode(3234, 47283, 3);
+			return Cache[3235] ?? Decode(3235, 47287, 3);
 		}
 
 		public static string Text2290()
 		{
-			return Cache[3235] ?? Decode(3235, 47286, 3);
+			return Cache[3236] ?? Decode(3236, 47290, 3);
 		}
 
 		public static string Text2291()
 		{
-			return Cache[3236] ?? Decode(3236, 47289, 3);
+			return Cache[3237] ?? Decode(3237, 47293, 3);
 		}
 
 		public static string Text2292()
 		{
-			return Cache[3237] ?? Decode(3237, 47292, 3);
+			return Cache[3238] ?? Decode(3238, 47296, 3);
 		}
 
 		public static string Text2293()
 		{
-			return Cache[3238] ?? Decode(3238, 47295, 3);
+			return Cache[3239] ?? Decode(3239, 47299, 3);
 		}
 
 		public static string Text2373()
 		{
-			return Cache[3239] ?? Decode(3239, 47298, 2);
+			return Cache[3240] ?? Decode(3240, 47302, 2);
 		}
 
 		public static string Text2374()
 		{
-			return Cache[3240] ?? Decode(3240, 47300, 24);
+			return Cache[3241] ?? Decode(3241, 47304, 24);
 		}
 
 		public static string Text2378()
 		{
-			return Cache[3241] ?? Decode(3241, 47324, 3);
+			return Cache[3242] ?? Decode(3242, 47328, 3);
 		}
 
 		public static string Text2379()
 		{
-			return Cache[3242] ?? Decode(3242, 47327, 3);
+			return Cache[3243] ?? Decode(3243, 47331, 3);
 		}
 
 		public static string Text2380()
 		{
-			return Cache[3243] ?? Decode(3243, 47330, 3);
+			return Cache[3244] ?? Decode(3244, 47334, 3);
 		}
 
 		public static string Text2381()
 		{
-			return Cache[3244] ?? Decode(3244, 47333, 13);
+			return Cache[3245] ?? Decode(3245, 47337, 13);
 		}
 
 		public static string Text2382()
 		{
-			return Cache[3245] ?? Decode(3245, 47346, 3);
+			return Cache[3246] ?? Decode(3246, 47350, 3);
 		}
 
 		public static string Text2383()
 		{
-			return Cache[3246] ?? Decode(3246, 47349, 3);
+			return Cache[3247] ?? Decode(3247, 47353, 3);
 		}
 
 		public static string Text2384()
 		{
-			return Cache[3247] ?? Decode(3247, 47352, 3);
+			return Cache[3248] ?? Decode(3248, 47356, 3);
 		}
 
 		public static string Text2385()
 		{
-			return Cache[3248] ?? Decode(3248, 47355, 3);
+			return Cache[3249] ?? Decode(3249, 47359, 3);
 		}
 
 		public static string Text2386()
 		{
-			return Cache[3249] ?? Decode(3249, 47358, 3);
+			return Cache[3250] ?? Decode(3250, 47362, 3);
 		}
 
 		public static string Text2387()
 		{
-			return Cache[3250] ?? Decode(3250, 47361, 3);
+			return Cache[3251] ?? Decode(3251, 47365, 3);
 		}
 
 		public static string Text2388()
 		{
-			return Cache[3251] ?? Decode(3251, 47364, 3);
+			return Cache[3252] ?? Decode(3252, 47368, 3);
 		}
 
 		public static string Text2389()
 		{
-			return Cache[3252] ?? Decode(3252, 47367, 3);
+			return Cache[3253] ?? Decode(3253, 47371, 3);
 		}
 
 		public static string Text2390()
 		{
-			return Cache[3253] ?? Decode(3253, 47370, 3);
+			return Cache[3254] ?? Decode(3254, 47374, 3);
 		}
 
 		public static string Text2391()
 		{
-			return Cache[3254] ?? Decode(3254, 47373, 3);
+			return Cache[3255] ?? Decode(3255, 47377, 3);
 		}
 
 		public static string Text2392()
 		{
-			return Cache[3255] ?? Decode(3255, 47376, 15);
+			return Cache[3256] ?? Decode(3256, 47380, 15);
 		}
 
 		public static string Text2393()
 		{
-			return Cache[3256] ?? Decode(3256, 47391, 3);
+			return Cache[3257] ?? Decode(3257, 47395, 3);
 		}
 
 		public static string Text2394()
 		{
-			return Cache[3257] ?? Decode(3257, 47394, 3);
+			return Cache[3258] ?? Decode(3258, 47398, 3);
 		}
 
 		public static string Text2622()
 		{
-			return Cache[3258] ?? Decode(3258, 47397, 2);
+			return Cache[3259] ?? Decode(3259, 47401, 2);
 		}
 
 		public static string Text2631()
 		{
-			return Cache[3259] ?? Decode(3259, 47399, 1);
+			return Cache[3260] ?? Decode(3260, 47403, 1);
 		}
 
 		public static string Text2768()
 		{
-			return Cache[3260] ?? Decode(3260, 47400, 11);
+			return Cache[3261] ?? Decode(3261, 47404, 11);
 		}
 
 		public static string Text3032()
 		{
-			return Cache[3261] ?? Decode(3261, 47411, 12);
+			return Cache[3262] ?? Decode(3262, 47415, 12);
 		}
 
 		public static string Text3109()
 		{
-			return Cache[3262] ?? Decode(3262, 47423, 7);
+			return Cache[3263] ?? Decode(3263, 47427, 7);
 		}
 
 		public static string Text3117()
 		{
-			return Cache[3263] ?? Decode(3263, 47430, 9);
+			return Cache[3264] ?? Decode(3264, 47434, 9);
 		}
 
 		public static string Text3119()
 		{
-			return Cache[3264] ?? Decode(3264, 47439, 9);
+			return Cache[3265] ?? Decode(3265, 47443, 9);
 		}
 
 		public static string Text3121()
 		{
-			return Cache[3265] ?? Decode(3265, 47448, 9);
+			return Cache[3266] ?? Decode(3266, 47452, 9);
 		}
 
 		public static string Text3123()
 		{
-			return Cache[3266] ?? Decode(3266, 47457, 9);
+			return Cache[3267] ?? Decode(3267, 47461, 9);
 		}
 
 		public static string Text3125()
 		{
-			return Cache[3267] ?? Decode(3267, 47466, 9);
+			return Cache[3268] ?? Decode(3268, 47470, 9);
 		}
 
 		public static string Text3127()
 		{
-			return Cache[3268] ?? Decode(3268, 47475, 8);
+			return Cache[3269] ?? Decode(3269, 47479, 8);
 		}
 
 		public static string Text3129()
 		{
-			return Cache[3269] ?? Decode(3269, 47483, 8);
+			return Cache[3270] ?? Decode(3270, 47487, 8);
 		}
 
 		public static string Text3131()
 		{
-			return Cache[3270] ?? Decode(3270, 47491, 8);
+			return Cache[3271] ?? Decode(3271, 47495, 8);
 		}
 
 		public static string Text3133()
 		{
-			return Cache[3271] ?? Decode(3271, 47499, 8);
+			return Cache[3272] ?? Decode(3272, 47503, 8);
 		}
 
 		public static string Text3135()
 		{
-			return Cache[3272] ?? Decode(3272, 47507, 8);
+			return Cache[3273] ?? Decode(3273, 47511, 8);
 		}
 
 		public static string Text3138()
 		{
-			return Cache[3273] ?? Decode(3273, 47515, 4);
+			return Cache[3274] ?? Decode(3274, 47519, 4);
 		}
 
 		public static string Text3179()
 		{
-			return Cache[3274] ?? Decode(3274, 47519, 3);
+			return Cache[3275] ?? Decode(3275, 47523, 3);
 		}
 
 		public static string Text3181()
 		{
-			return Cache[3275] ?? Decode(3275, 47522, 3);
+			return Cache[3276] ?? Decode(3276, 47526, 3);
 		}
 
 		public static string Text3198()
 		{
-			return Cache[3276] ?? Decode(3276, 47525, 13);
+			return Cache[3277] ?? Decode(3277, 47529, 13);
 		}
 
 		public static string Text3199()
 		{
-			return Cache[3277] ?? Decode(3277, 47538, 12);
+			return Cache[3278] ?? Decode(3278, 47542, 12);
 		}
 
 		public static string Text3200()
 		{
-			return Cache[3278] ?? Decode(3278, 47550, 20);
+			return Cache[3279] ?? Decode(3279, 47554, 20);
 		}
 
 		public static string Text3208()
 		{
-			return Cache[3279] ?? Decode(3279, 47570, 7);
+			return Cache[3280] ?? Decode(3280, 47574, 7);
 		}
 
 		public static string Text3223()
 		{
-			return Cache[3280] ?? Decode(3280, 47577, 7);
+			return Cache[3281] ?? Decode(3281, 47581, 7);
 		}
 
 		public static string Text3249()
 		{
-			return Cache[3281] ?? Decode(3281, 47584, 7);
+			return Cache[3282] ?? Decode(3282, 47588, 7);
 		}
 
 		public static string Text3250()
 		{
-			return Cache[3282] ?? Decode(3282, 47591, 17);
+			return Cache[3283] ?? Decode(3283, 47595, 17);
 		}
 
 		public static string Text3251()
 		{
-			return Cache[3283] ?? Decode(3283, 47608, 9);
+			return Cache[3284] ?? Decode(3284, 47612, 9);
 		}
 
 		public static string Text3252()
 		{
-			return Cache[3284] ?? Decode(3284, 47617, 8);
+			return Cache[3285] ?? Decode(3285, 47621, 8);
 		}
 
 		public static string Text3253()
 		{
-			return Cache[3285] ?? Decode(3285, 47625, 5);
+			return Cache[3286] ?? Decode(3286, 47629, 5);
 		}
 
 		public static string Text3254()
 		{
-			return Cache[3286] ?? Decode(3286, 47630, 31);
+			return Cache[3287] ?? Decode(3287, 47634, 31);
 		}
 
 		public static string Text3255()
 		{
-			return Cache[3287] ?? Decode(3287, 47661, 59);
+			return Cache[3288] ?? Decode(3288, 47665, 59);
 		}
 
 		public static string Text3256()
 		{
-			return Cache[3288] ?? Decode(3288, 47720, 17);
+			return Cache[3289] ?? Decode(3289, 47724, 17);
 		}
 
 		public static string Text3276()
 		{
-			return Cache[3289] ?? Decode(3289, 47737, 17);
+			return Cache[3290] ?? Decode(3290, 47741, 17);
 		}
 
 		public static string Text3277()
 		{
-			return Cache[3290] ?? Decode(3290, 47754, 22);
+			return Cache[3291] ?? Decode(3291, 47758, 22);
 		}
 
 		public static string Text3278()
 		{
-			return Cache[3291] ?? Decode(3291, 47776, 15);
+			return Cache[3292] ?? Decode(3292, 47780, 15);
 		}
 
 		public static string Text3279()
 		{
-			return Cache[3292] ?? Decode(3292, 47791, 11);
+			return Cache[3293] ?? Decode(3293, 47795, 11);
 		}
 
 		public static string Text3280()
 		{
-			return Cache[3293] ?? Decode(3293, 47802, 5);
+			return Cache[3294] ?? Decode(3294, 47806, 5);
 		}
 
 		public static string Text3281()
 		{
-			return Cache[3294] ?? Decode(3294, 47807, 1);
+			return Cache[3295] ?? Decode(3295, 47811, 1);
 		}
 
 		public static string Text3282()
 		{
-			return Cache[3295] ?? Decode(3295, 47808, 7);
+			return Cache[3296] ?? Decode(3296, 47812, 7);
 		}
 
 		public static string Text3283()
 		{
-			return Cache[3296] ?? Decode(3296, 47815, 10);
+			return Cache[3297] ?? Decode(3297, 47819, 10);
 		}
 
 		public static string Text3284()
 		{
-			return Cache[3297] ?? Decode(3297, 47825, 12);
+			return Cache[3298] ?? Decode(3298, 47829, 12);
 		}
 
 		public static string Text3285()
 		{
-			return Cache[3298] ?? Decode(3298, 47837, 13);
+			return Cache[3299] ?? Decode(3299, 47841, 13);
 		}
 
 		public static string Text3286()
 		{
-			return Cache[3299] ?? Decode(3299, 47850, 1);
+			return Cache[3300] ?? Decode(3300, 47854, 1);
 		}
 
 		public static string Text3287()
 		{
-			return Cache[3300] ?? Decode(3300, 47851, 4);
+			return Cache[3301] ?? Decode(3301, 47855, 4);
 		}
 
 		public static string Text3288()
 		{
-			return Cache[3301] ?? Decode(3301, 47855, 5);
+			return Cache[3302] ?? Decode(3302, 47859, 5);
 		}
 
 		public static string Text3289()
 		{
-			return Cache[3302] ?? Decode(3302, 47860, 5);
+			return Cache[3303] ?? Decode(3303, 47864, 5);
 		}
 
 		public static string Text3290()
 		{
-			return Cache[3303] ?? Decode(3303, 47865, 7);
+			return Cache[3304] ?? Decode(3304, 47869, 7);
 		}
 
 		public static string Text3291()
 		{
-			return Cache[3304] ?? Decode(3304, 47872, 9);
+			return Cache[3305] ?? Decode(3305, 47876, 9);
 		}
 
 		public static string Text3292()
 		{
-			return Cache[3305] ?? Decode(3305, 47881, 13);
+			return Cache[3306] ?? Decode(3306, 47885, 13);
 		}
 
 		public static string Text3293()
 		{
-			return Cache[3306] ?? Decode(3306, 47894, 5);
+			return Cache[3307] ?? Decode(3307, 47898, 5);
 		}
 
 		public static string Text3294()
 		{
-			return Cache[3307] ?? Decode(3307, 47899, 9);
+			return Cache[3308] ?? Decode(3308, 47903, 9);
 		}
 
 		public static string Text3295()
 		{
-			return Cache[3308] ?? Decode(3308, 47908, 6);
+			return Cache[3309] ?? Decode(3309, 47912, 6);
 		}
 
 		public static string Text3296()
 		{
-			return Cache[3309] ?? Decode(3309, 47914, 11);
+			return Cache[3310] ?? Decode(3310, 47918, 11);
 		}
 
 		public static string Text3297()
 		{
-			return Cache[3310] ?? Decode(3310, 47925, 4);
+			return Cache[3311] ?? Decode(3311, 47929, 4);
 		}
 
 		public static string Text3298()
 		{
-			return Cache[3311] ?? Decode(3311, 47929, 54);
+			return Cache[3312] ?? Decode(3312, 47933, 54);
 		}
 
 		public static string Text3324()
 		{
-			return Cache[3312] ?? Decode(3312, 47983, 5);
+			return Cache[3313] ?? Decode(3313, 47987, 5);
 		}
 
 		public static string Text3325()
 		{
-			return Cache[3313] ?? Decode(3313, 47988, 4);
+			return Cache[3314] ?? Decode(3314, 47992, 4);
 		}
 
 		public static string Text3326()
 		{
-			return Cache[3314] ?? Decode(3314, 47992, 4);
+			return Cache[3315] ?? Decode(3315, 47996, 4);
 		}
 
 		public static string Text3327()
 		{
-			return Cache[3315] ?? Decode(3315, 47996, 11);
+			return Cache[3316] ?? Decode(3316, 48000, 11);
 		}
 
 		public static string Text3328()
 		{
-			return Cache[3316] ?? Decode(3316, 48007, 11);
+			return Cache[3317] ?? Decode(3317, 48011, 11);
 		}
 
 		public static string Text3329()
 		{
-			return Cache[3317] ?? Decode(3317, 48018, 11);
+			return Cache[3318] ?? Decode(3318, 48022, 11);
 		}
 
 		public static string Text3330()
 		{
-			return Cache[3318] ?? Decode(3318, 48029, 6);
+			return Cache[3319] ?? Decode(3319, 48033, 6);
 		}
 
 		public static string Text3331()
 		{
-			return Cache[3319] ?? Decode(3319, 48035, 21);
+			return Cache[3320] ?? Decode(3320, 48039, 21);
 		}
 
 		public static string Text3332()
 		{
-			return Cache[3320] ?? Decode(3320, 48056, 13);
+			return Cache[3321] ?? Decode(3321, 48060, 13);
 		}
 
 		public static string Text3333()
 		{
-			return Cache[3321] ?? Decode(3321, 48069, 5);
+			return Cache[3322] ?? Decode(3322, 48073, 5);
 		}
 
 		public static string Text3334()
 		{
-			return Cache[3322] ?? Decode(3322, 48074, 7);
+			return Cache[3323] ?? Decode(3323, 48078, 7);
 		}
 
 		public static string Text3335()
 		{
-			return Cache[3323] ?? Decode(3323, 48081, 22);
+			return Cache[3324] ?? Decode(3324, 48085, 22);
 		}
 
 		public static string Text3336()
 		{
-			return Cache[3324] ?? Decode(3324, 48103, 4);
+			return Cache[3325] ?? Decode(3325, 48107, 4);
 		}
 
 		public static string Text3337()
 		{
-			return Cache[3325] ?? Decode(3325, 48107, 14);
+			return Cache[3326] ?? Decode(3326, 48111, 14);
 		}
 
 		public static string Text3370()
 		{
-			return Cache[3326] ?? Decode(3326, 48121, 20);
+			return Cache[3327] ?? Decode(3327, 48125, 20);
 		}
 
 		public static string Text3400()
 		{
-			return Cache[3327] ?? Decode(3327, 48141, 10);
+			return Cache[3328] ?? Decode(3328, 48145, 10);
 		}
 
 		public static string Text3402()
 		{
-			return Cache[3328] ?? Decode(3328, 48151, 10);
+			return Cache[3329] ?? Decode(3329, 48155, 10);
 		}
 
 		public static string Text3404()
 		{
-			return Cache[3329] ?? Decode(3329, 48161, 9);
+			return Cache[3330] ?? Decode(3330, 48165, 9);
 		}
 
 		public static string Text3408()
 		{
-			return Cache[3330] ?? Decode(3330, 48170, 13);
+			return Cache[3331] ?? Decode(3331, 48174, 13);
 		}
 
 		public static string Text3409()
 		{
-			return Cache[3331] ?? Decode(3331, 48183, 17);
+			return Cache[3332] ?? Decode(3332, 48187, 17);
 		}
 
 		public static string Text3537()
 		{
-			return Cache[3332] ?? Decode(3332, 48200, 8);
+			return Cache[3333] ?? Decode(3333, 48204, 8);
 		}
 
 		public static string Text3627()
 		{
-			return Cache[3333] ?? Decode(3333, 48208, 25);
+			return Cache[3334] ?? Decode(3334, 48212, 25);
 		}
 
 		public static string Text3628()
 		{
-			return Cache[3334] ?? Decode(3334, 48233, 2);
+			return Cache[3335] ?? Decode(3335, 48237, 2);
 		}
 
 		public static string Text3629()
 		{
-			return Cache[3335] ?? Decode(3335, 48235, 13);
+			return Cache[3336] ?? Decode(3336, 48239, 13);
 		}
 
 		public static string Text3630()
 		{
-			return Cache[3336] ?? Decode(3336, 48248, 28);
+			return Cache[3337] ?? Decode(3337, 48252, 28);
 		}
 
 		public static string Text3634()
 		{
-			return Cache[3337] ?? Decode(3337, 48276, 24);
+			return Cache[3338] ?? Decode(3338, 48280, 24);
 		}
 
 		public static string Text3636()
 		{
-			return Cache[3338] ?? Decode(3338, 48300, 31);
+			return Cache[3339] ?? Decode(3339, 48304, 31);
 		}
 
 		public static string Text3637()
 		{
-			return Cache[3339] ?? Decode(3339, 48331, 22);
+			return Cache[3340] ?? Decode(3340, 48335, 22);
 		}
 
 		public static string Text3639()
 		{
-			return Cache[3340] ?? Decode(3340, 48353, 36);
+			return Cache[3341] ?? Decode(3341, 48357, 36);
 		}
 
 		public static string Text3640()
 		{
-			return Cache[3341] ?? Decode(3341, 48389, 23);
+			return Cache[3342] ?? Decode(3342, 48393, 23);
 		}
 
 		public static string Text3641()
 		{
-			return Cache[3342] ?? Decode(3342, 48412, 36);
+			return Cache[3343] ?? Decode(3343, 48416, 36);
 		}
 
 		public static string Text3642()
 		{
-			return Cache[3343] ?? Decode(3343, 48448, 29);
+			return Cache[3344] ?? Decode(3344, 48452, 29);
 		}
 
 		public static string Text3646()
 		{
-			return Cache[3344] ?? Decode(3344, 48477, 1);
+			return Cache[3345] ?? Decode(3345, 48481, 1);
 		}
 
 		public static string Text3647()
 		{
-			return Cache[3345] ?? Decode(3345, 48478, 35);
+			return Cache[3346] ?? Decode(3346, 48482, 35);
 		}
 
 		public static string Text3648()
 		{
-			return Cache[3346] ?? Decode(3346, 48513, 28);
+			return Cache[3347] ?? Decode(3347, 48517, 28);
 		}
 
 		public static string Text3649()
 		{
-			return Cache[3347] ?? Decode(3347, 48541, 1);
+			return Cache[3348] ?? Decode(3348, 48545, 1);
 		}
 
 		public static string Text3650()
 		{
-			return Cache[3348] ?? Decode(3348, 48542, 40);
+			return Cache[3349] ?? Decode(3349, 48546, 40);
 		}
 
 		public static string Text3651()
 		{
-			return Cache[3349] ?? Decode(3349, 48582, 34);
+			return Cache[3350] ?? Decode(3350, 48586, 34);
 		}
 
 		public static string Text3652()
 		{
-			return Cache[3350] ?? Decode(3350, 48616, 32);
+			return Cache[3351] ?? Decode(3351, 48620, 32);
 		}
 
 		public static string Text3653()
 		{
-			return Cache[3351] ?? Decode(3351, 48648, 1);
+			return Cache[3352] ?? Decode(3352, 48652, 1);
 		}
 
 		public static string Text3654()
 		{
-			return Cache[3352] ?? Decode(3352, 48649, 33);
+			return Cache[3353] ?? Decode(3353, 48653, 33);
 		}
 
 		public static string Text3655()
 		{
-			return Cache[3353] ?? Decode(3353, 48682, 34);
+			return Cache[3354] ?? Decode(3354, 48686, 34);
 		}
 
 		public static string Text3656()
 		{
-			return Cache[3354] ?? Decode(3354, 48716, 6);
+			return Cache[3355] ?? Decode(3355, 48720, 6);
 		}
 
 		public static string Text3657()
 		{
-			return Cache[3355] ?? Decode(3355, 48722, 10);
+			return Cache[3356] ?? Decode(3356, 48726, 10);
 		}
 
 		public static string Text3658()
 		{
-			return Cache[3356] ?? Decode(3356, 48732, 7);
+			return Cache[3357] ?? Decode(3357, 48736, 7);
 		}
 
 		public static string Text3659()
 		{
-			return Cache[3357] ?? Decode(3357, 48739, 7);
+			return Cache[3358] ?? Decode(3358, 48743, 7);
 		}
 
 		public static string Text3660()
 		{
-			return Cache[3358] ?? Decode(3358, 48746, 7);
+			return Cache[3359] ?? Decode(3359, 48750, 7);
 		}
 
 		public static string Text3661()
 		{
-			return Cache[3359] ?? Decode(3359, 48753, 13);
+			return Cache[3360] ?? Decode(3360, 48757, 13);
 		}
 
 		public static string Text3662()
 		{
-			return Cache[3360] ?? Decode(3360, 48766, 9);
+			return Cache[3361] ?? Decode(3361, 48770, 9);
 		}
 
 		public static string Text3663()
 		{
-			return Cache[3361] ?? Decode(3361, 48775, 7);
+			return Cache[3362] ?? Decode(3362, 48779, 7);
 		}
 
 		public static string Text3717()
 		{
-			return Cache[3362] ?? Decode(3362, 48782, 3);
+			return Cache[3363] ?? Decode(3363, 48786, 3);
 		}
 
 		public static string Text3718()
 		{
-			return Cache[3363] ?? Decode(3363, 48785, 4);
+			return Cache[3364] ?? Decode(3364, 48789, 4);
 		}
 
 		public static string Text3719()
 		{
-			return Cache[3364] ?? Decode(3364, 48789, 9);
+			return Cache[3365] ?? Decode(3365, 48793, 9);
 		}
 
 		public static string Text3720()
 		{
-			return Cache[3365] ?? Decode(3365, 48798, 10);
+			return Cache[3366] ?? Decode(3366, 48802, 10);
 		}
 
 		public static string Text3721()
 		{
-			return Cache[3366] ?? Decode(3366, 48808, 13);
+			return Cache[3367] ?? Decode(3367, 48812, 13);
 		}
 
 		public static string Text3722()
 		{
-			return Cache[3367] ?? Decode(3367, 48821, 13);
+			return Cache[3368] ?? Decode(3368, 48825, 13);
 		}
 
 		public static string Text3723()
 		{
-			return Cache[3368] ?? Decode(3368, 48834, 13);
+			return Cache[3369] ?? Decode(3369, 48838, 13);
 		}
 
 		public static string Text3724()
 		{
-			return Cache[3369] ?? Decode(3369, 48847, 13);
+			return Cache[3370] ?? Decode(3370, 48851, 13);
 		}
 
 		public static string Text3725()
 		{
-			return Cache[3370] ?? Decode(3370, 48860, 13);
+			return Cache[3371] ?? Decode(3371, 48864, 13);
 		}
 
 		public static string Text3726()
 		{
-			return Cache[3371] ?? Decode(3371, 48873, 13);
+			return Cache[3372] ?? Decode(3372, 48877, 13);
 		}
 
 		public static string Text3727()
 		{
-			return Cache[3372] ?? Decode(3372, 48886, 9);
+			return Cache[3373] ?? Decode(3373, 48890, 9);
 		}
 
 		public static string Text3728()
 		{
-			return Cache[3373] ?? Decode(3373, 48895, 9);
+			return Cache[3374] ?? Decode(3374, 48899, 9);
 		}
 
 		public static string Text3729()
 		{
-			return Cache[3374] ?? Decode(3374, 48904, 9);
+			return Cache[3375] ?? Decode(3375, 48908, 9);
 		}
 
 		public static string Text3730()
 		{
-			return Cache[3375] ?? Decode(3375, 48913, 7);
+			return Cache[3376] ?? Decode(3376, 48917, 7);
 		}
 
 		public static string Text3731()
 		{
-			return Cache[3376] ?? Decode(3376, 48920, 6);
+			return Cache[3377] ?? Decode(3377, 48924, 6);
 		}
 
 		public static string Text3883()
 		{
-			return Cache[3377] ?? Decode(3377, 48926, 24);
+			return Cache[3378] ?? Decode(3378, 48930, 24);
 		}
 
 		public static string Text3884()
 		{
-			return Cache[3378] ?? Decode(3378, 48950, 32);
+			return Cache[3379] ?? Decode(3379, 48954, 32);
 		}
 
 		public static string Text3885()
 		{
-			return Cache[3379] ?? Decode(3379, 48982, 25);
+			return Cache[3380] ?? Decode(3380, 48986, 25);
 		}
 
 		public static string Text3886()
 		{
-			return Cache[3380] ?? Decode(3380, 49007, 26);
+			return Cache[3381] ?? Decode(3381, 49011, 26);
 		}
 
 		public static string Text3887()
 		{
-			return Cache[3381] ?? Decode(3381, 49033, 29);
+			return Cache[3382] ?? Decode(3382, 49037, 29);
 		}
 
 		public static string Text3888()
 		{
-			return Cache[3382] ?? Decode(3382, 49062, 32);
+			return Cache[3383] ?? Decode(3383, 49066, 32);
 		}
 
 		public static string Text3889()
 		{
-			return Cache[3383] ?? Decode(3383, 49094, 34);
+			return Cache[3384] ?? Decode(3384, 49098, 34);
 		}
 
 		public static string Text3890()
 		{
-			return Cache[3384] ?? Decode(3384, 49128, 19);
+			return Cache[3385] ?? Decode(3385, 49132, 19);
 		}
 
 		public static string Text3891()
 		{
-			return Cache[3385] ?? Decode(3385, 49147, 25);
+			return Cache[3386] ?? Decode(3386, 49151, 25);
 		}
 
 		public static string Text3892()
 		{
-			return Cache[3386] ?? Decode(3386, 49172, 15);
+			return Cache[3387] ?? Decode(3387, 49176, 15);
 		}
 
 		public static string Text3893()
 		{
-			return Cache[3387] ?? Decode(3387, 49187, 18);
+			return Cache[3388] ?? Decode(3388, 49191, 18);
 		}
 	}
 }

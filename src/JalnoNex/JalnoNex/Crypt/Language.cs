@@ -1221,1332 +1221,1332 @@ namespace Resources
             Cache[1250] ?? Decode(1250, 20450, 62);
 
         public static string LookupString1251() => 
-            Cache[3388] ?? Decode(3388, 49205, 52);
+            Cache[3389] ?? Decode(3389, 49209, 52);
 
         public static string LookupString1252() => 
-            Cache[3389] ?? Decode(3389, 49257, 3);
+            Cache[3390] ?? Decode(3390, 49261, 3);
 
         public static string LookupString1253() => 
-            Cache[3390] ?? Decode(3390, 49260, 98);
+            Cache[3391] ?? Decode(3391, 49264, 98);
 
         public static string LookupString1254() => 
-            Cache[3391] ?? Decode(3391, 49358, 57);
+            Cache[3392] ?? Decode(3392, 49362, 57);
 
         public static string LookupString1255() => 
-            Cache[3392] ?? Decode(3392, 49415, 52);
+            Cache[3393] ?? Decode(3393, 49419, 52);
 
         public static string LookupString1256() => 
-            Cache[3393] ?? Decode(3393, 49467, 42);
+            Cache[3394] ?? Decode(3394, 49471, 42);
 
         public static string LookupString1257() => 
-            Cache[3394] ?? Decode(3394, 49509, 3);
+            Cache[3395] ?? Decode(3395, 49513, 3);
 
         public static string LookupString1275() => 
-            Cache[3395] ?? Decode(3395, 49512, 2);
+            Cache[3396] ?? Decode(3396, 49516, 2);
 
         public static string LookupString1283() => 
-            Cache[3396] ?? Decode(3396, 49514, 1);
+            Cache[3397] ?? Decode(3397, 49518, 1);
 
         public static string LookupString1284() => 
-            Cache[3397] ?? Decode(3397, 49515, 26);
+            Cache[3398] ?? Decode(3398, 49519, 26);
 
         public static string LookupString1301() => 
-            Cache[3398] ?? Decode(3398, 49541, 2);
+            Cache[3399] ?? Decode(3399, 49545, 2);
 
         public static string LookupString1312() => 
-            Cache[3399] ?? Decode(3399, 49543, 2);
+            Cache[3400] ?? Decode(3400, 49547, 2);
 
         public static string LookupString1319() => 
-            Cache[3400] ?? Decode(3400, 49545, 2);
+            Cache[3401] ?? Decode(3401, 49549, 2);
 
         public static string LookupString1325() => 
-            Cache[3401] ?? Decode(3401, 49547, 2);
+            Cache[3402] ?? Decode(3402, 49551, 2);
 
         public static string LookupString1326() => 
-            Cache[3402] ?? Decode(3402, 49549, 5);
+            Cache[3403] ?? Decode(3403, 49553, 5);
 
         public static string LookupString1327() => 
-            Cache[3403] ?? Decode(3403, 49554, 6);
+            Cache[3404] ?? Decode(3404, 49558, 6);
 
         public static string LookupString1328() => 
-            Cache[3404] ?? Decode(3404, 49560, 8);
+            Cache[3405] ?? Decode(3405, 49564, 8);
 
         public static string LookupString1331() => 
-            Cache[3405] ?? Decode(3405, 49568, 1);
+            Cache[3406] ?? Decode(3406, 49572, 1);
 
         public static string LookupString1332() => 
-            Cache[3406] ?? Decode(3406, 49569, 1);
+            Cache[3407] ?? Decode(3407, 49573, 1);
 
         public static string LookupString1333() => 
-            Cache[3407] ?? Decode(3407, 49570, 4);
-
-        public static string LookupString1334() => 
             Cache[3408] ?? Decode(3408, 49574, 4);
 
+        public static string LookupString1334() => 
+            Cache[3409] ?? Decode(3409, 49578, 4);
+
         public static string LookupString1336() => 
-            Cache[3409] ?? Decode(3409, 49578, 27);
+            Cache[3410] ?? Decode(3410, 49582, 27);
 
         public static string LookupString1346() => 
-            Cache[3410] ?? Decode(3410, 49605, 2);
+            Cache[3411] ?? Decode(3411, 49609, 2);
 
         public static string LookupString1347() => 
-            Cache[3411] ?? Decode(3411, 49607, 3);
+            Cache[3412] ?? Decode(3412, 49611, 3);
 
         public static string LookupString1348() => 
-            Cache[3412] ?? Decode(3412, 49610, 2);
+            Cache[3413] ?? Decode(3413, 49614, 2);
 
         public static string LookupString1349() => 
-            Cache[3413] ?? Decode(3413, 49612, 30);
+            Cache[3414] ?? Decode(3414, 49616, 30);
 
         public static string LookupString1350() => 
-            Cache[3414] ?? Decode(3414, 49642, 27);
+            Cache[3415] ?? Decode(3415, 49646, 27);
 
         public static string LookupString1351() => 
-            Cache[3415] ?? Decode(3415, 49669, 30);
+            Cache[3416] ?? Decode(3416, 49673, 30);
 
         public static string LookupString1352() => 
-            Cache[3416] ?? Decode(3416, 49699, 45);
+            Cache[3417] ?? Decode(3417, 49703, 45);
 
         public static string LookupString1353() => 
-            Cache[3417] ?? Decode(3417, 49744, 3);
+            Cache[3418] ?? Decode(3418, 49748, 3);
 
         public static string LookupString1354() => 
-            Cache[3418] ?? Decode(3418, 49747, 3);
+            Cache[3419] ?? Decode(3419, 49751, 3);
 
         public static string LookupString1355() => 
-            Cache[3419] ?? Decode(3419, 49750, 13);
+            Cache[3420] ?? Decode(3420, 49754, 13);
 
         public static string LookupString1356() => 
-            Cache[3420] ?? Decode(3420, 49763, 8);
+            Cache[3421] ?? Decode(3421, 49767, 8);
 
         public static string LookupString1357() => 
-            Cache[3421] ?? Decode(3421, 49771, 8);
+            Cache[3422] ?? Decode(3422, 49775, 8);
 
         public static string LookupString1358() => 
-            Cache[3422] ?? Decode(3422, 49779, 10);
+            Cache[3423] ?? Decode(3423, 49783, 10);
 
         public static string LookupString1359() => 
-            Cache[3423] ?? Decode(3423, 49789, 8);
+            Cache[3424] ?? Decode(3424, 49793, 8);
 
         public static string LookupString1360() => 
-            Cache[3424] ?? Decode(3424, 49797, 10);
+            Cache[3425] ?? Decode(3425, 49801, 10);
 
         public static string LookupString1361() => 
-            Cache[3425] ?? Decode(3425, 49807, 37);
+            Cache[3426] ?? Decode(3426, 49811, 37);
 
         public static string LookupString1362() => 
-            Cache[3426] ?? Decode(3426, 49844, 1);
+            Cache[3427] ?? Decode(3427, 49848, 1);
 
         public static string LookupString1363() => 
-            Cache[3427] ?? Decode(3427, 49845, 29);
+            Cache[3428] ?? Decode(3428, 49849, 29);
 
         public static string LookupString1364() => 
-            Cache[3428] ?? Decode(3428, 49874, 35);
+            Cache[3429] ?? Decode(3429, 49878, 35);
 
         public static string LookupString1365() => 
-            Cache[3429] ?? Decode(3429, 49909, 17);
+            Cache[3430] ?? Decode(3430, 49913, 17);
 
         public static string LookupString1366() => 
-            Cache[3430] ?? Decode(3430, 49926, 44);
+            Cache[3431] ?? Decode(3431, 49930, 44);
 
         public static string LookupString1367() => 
-            Cache[3431] ?? Decode(3431, 49970, 45);
+            Cache[3432] ?? Decode(3432, 49974, 45);
 
         public static string LookupString1368() => 
-            Cache[3432] ?? Decode(3432, 50015, 39);
+            Cache[3433] ?? Decode(3433, 50019, 39);
 
         public static string LookupString1369() => 
-            Cache[3433] ?? Decode(3433, 50054, 37);
+            Cache[3434] ?? Decode(3434, 50058, 37);
 
         public static string LookupString1370() => 
-            Cache[3434] ?? Decode(3434, 50091, 41);
+            Cache[3435] ?? Decode(3435, 50095, 41);
 
         public static string LookupString1371() => 
-            Cache[3435] ?? Decode(3435, 50132, 29);
+            Cache[3436] ?? Decode(3436, 50136, 29);
 
         public static string LookupString1372() => 
-            Cache[3436] ?? Decode(3436, 50161, 28);
+            Cache[3437] ?? Decode(3437, 50165, 28);
 
         public static string LookupString1373() => 
-            Cache[3437] ?? Decode(3437, 50189, 34);
+            Cache[3438] ?? Decode(3438, 50193, 34);
 
         public static string LookupString1374() => 
-            Cache[3438] ?? Decode(3438, 50223, 30);
+            Cache[3439] ?? Decode(3439, 50227, 30);
 
         public static string LookupString1375() => 
-            Cache[3439] ?? Decode(3439, 50253, 31);
+            Cache[3440] ?? Decode(3440, 50257, 31);
 
         public static string LookupString1376() => 
-            Cache[3440] ?? Decode(3440, 50284, 2);
+            Cache[3441] ?? Decode(3441, 50288, 2);
 
         public static string LookupString1377() => 
-            Cache[3441] ?? Decode(3441, 50286, 33);
+            Cache[3442] ?? Decode(3442, 50290, 33);
 
         public static string LookupString1378() => 
-            Cache[3442] ?? Decode(3442, 50319, 29);
+            Cache[3443] ?? Decode(3443, 50323, 29);
 
         public static string LookupString1379() => 
-            Cache[3443] ?? Decode(3443, 50348, 2);
+            Cache[3444] ?? Decode(3444, 50352, 2);
 
         public static string LookupString1380() => 
-            Cache[3444] ?? Decode(3444, 50350, 33);
+            Cache[3445] ?? Decode(3445, 50354, 33);
 
         public static string LookupString1381() => 
-            Cache[3445] ?? Decode(3445, 50383, 5);
+            Cache[3446] ?? Decode(3446, 50387, 5);
 
         public static string LookupString1382() => 
-            Cache[3446] ?? Decode(3446, 50388, 4);
+            Cache[3447] ?? Decode(3447, 50392, 4);
 
         public static string LookupString1383() => 
-            Cache[3447] ?? Decode(3447, 50392, 8);
+            Cache[3448] ?? Decode(3448, 50396, 8);
 
         public static string LookupString1384() => 
-            Cache[3448] ?? Decode(3448, 50400, 8);
+            Cache[3449] ?? Decode(3449, 50404, 8);
 
         public static string LookupString1385() => 
-            Cache[3449] ?? Decode(3449, 50408, 10);
+            Cache[3450] ?? Decode(3450, 50412, 10);
 
         public static string LookupString1386() => 
-            Cache[3450] ?? Decode(3450, 50418, 4);
+            Cache[3451] ?? Decode(3451, 50422, 4);
 
         public static string LookupString1387() => 
-            Cache[3451] ?? Decode(3451, 50422, 26);
+            Cache[3452] ?? Decode(3452, 50426, 26);
 
         public static string LookupString1388() => 
-            Cache[3452] ?? Decode(3452, 50448, 21);
+            Cache[3453] ?? Decode(3453, 50452, 21);
 
         public static string LookupString1389() => 
-            Cache[3453] ?? Decode(3453, 50469, 23);
+            Cache[3454] ?? Decode(3454, 50473, 23);
 
         public static string LookupString1390() => 
-            Cache[3454] ?? Decode(3454, 50492, 18);
+            Cache[3455] ?? Decode(3455, 50496, 18);
 
         public static string LookupString1391() => 
-            Cache[3455] ?? Decode(3455, 50510, 18);
+            Cache[3456] ?? Decode(3456, 50514, 18);
 
         public static string LookupString1392() => 
-            Cache[3456] ?? Decode(3456, 50528, 33);
+            Cache[3457] ?? Decode(3457, 50532, 33);
 
         public static string LookupString1393() => 
-            Cache[3457] ?? Decode(3457, 50561, 20);
+            Cache[3458] ?? Decode(3458, 50565, 20);
 
         public static string LookupString1394() => 
-            Cache[3458] ?? Decode(3458, 50581, 49);
+            Cache[3459] ?? Decode(3459, 50585, 49);
 
         public static string LookupString1395() => 
-            Cache[3459] ?? Decode(3459, 50630, 5);
+            Cache[3460] ?? Decode(3460, 50634, 5);
 
         public static string LookupString1396() => 
-            Cache[3460] ?? Decode(3460, 50635, 1);
+            Cache[3461] ?? Decode(3461, 50639, 1);
 
         public static string LookupString1397() => 
-            Cache[3461] ?? Decode(3461, 50636, 4);
-
-        public static string LookupString1398() => 
             Cache[3462] ?? Decode(3462, 50640, 4);
 
+        public static string LookupString1398() => 
+            Cache[3463] ?? Decode(3463, 50644, 4);
+
         public static string LookupString1399() => 
-            Cache[3463] ?? Decode(3463, 50644, 3);
+            Cache[3464] ?? Decode(3464, 50648, 3);
 
         public static string LookupString1400() => 
-            Cache[3464] ?? Decode(3464, 50647, 2);
+            Cache[3465] ?? Decode(3465, 50651, 2);
 
         public static string LookupString1401() => 
-            Cache[3465] ?? Decode(3465, 50649, 9);
+            Cache[3466] ?? Decode(3466, 50653, 9);
 
         public static string LookupString1402() => 
-            Cache[3466] ?? Decode(3466, 50658, 1);
+            Cache[3467] ?? Decode(3467, 50662, 1);
 
         public static string LookupString1403() => 
-            Cache[3467] ?? Decode(3467, 50659, 11);
+            Cache[3468] ?? Decode(3468, 50663, 11);
 
         public static string LookupString1404() => 
-            Cache[3468] ?? Decode(3468, 50670, 7);
+            Cache[3469] ?? Decode(3469, 50674, 7);
 
         public static string LookupString1405() => 
-            Cache[3469] ?? Decode(3469, 50677, 24);
+            Cache[3470] ?? Decode(3470, 50681, 24);
 
         public static string LookupString1406() => 
-            Cache[3470] ?? Decode(3470, 50701, 26);
+            Cache[3471] ?? Decode(3471, 50705, 26);
 
         public static string LookupString1407() => 
-            Cache[3471] ?? Decode(3471, 50727, 29);
+            Cache[3472] ?? Decode(3472, 50731, 29);
 
         public static string LookupString1408() => 
-            Cache[3472] ?? Decode(3472, 50756, 28);
+            Cache[3473] ?? Decode(3473, 50760, 28);
 
         public static string LookupString1409() => 
-            Cache[3473] ?? Decode(3473, 50784, 40);
+            Cache[3474] ?? Decode(3474, 50788, 40);
 
         public static string LookupString1410() => 
-            Cache[3474] ?? Decode(3474, 50824, 31);
+            Cache[3475] ?? Decode(3475, 50828, 31);
 
         public static string LookupString1411() => 
-            Cache[3475] ?? Decode(3475, 50855, 32);
+            Cache[3476] ?? Decode(3476, 50859, 32);
 
         public static string LookupString1412() => 
-            Cache[3476] ?? Decode(3476, 50887, 23);
+            Cache[3477] ?? Decode(3477, 50891, 23);
 
         public static string LookupString1413() => 
-            Cache[3477] ?? Decode(3477, 50910, 9);
+            Cache[3478] ?? Decode(3478, 50914, 9);
 
         public static string LookupString1414() => 
-            Cache[3478] ?? Decode(3478, 50919, 23);
+            Cache[3479] ?? Decode(3479, 50923, 23);
 
         public static string LookupString1415() => 
-            Cache[3479] ?? Decode(3479, 50942, 33);
+            Cache[3480] ?? Decode(3480, 50946, 33);
 
         public static string LookupString1416() => 
-            Cache[3480] ?? Decode(3480, 50975, 30);
+            Cache[3481] ?? Decode(3481, 50979, 30);
 
         public static string LookupString1423() => 
-            Cache[3481] ?? Decode(3481, 51005, 2);
+            Cache[3482] ?? Decode(3482, 51009, 2);
 
         public static string LookupString1438() => 
-            Cache[3482] ?? Decode(3482, 51007, 15);
+            Cache[3483] ?? Decode(3483, 51011, 15);
 
         public static string LookupString1439() => 
-            Cache[3483] ?? Decode(3483, 51022, 6);
+            Cache[3484] ?? Decode(3484, 51026, 6);
 
         public static string LookupString1444() => 
-            Cache[3484] ?? Decode(3484, 51028, 3);
+            Cache[3485] ?? Decode(3485, 51032, 3);
 
         public static string LookupString1499() => 
-            Cache[3485] ?? Decode(3485, 51031, 3);
+            Cache[3486] ?? Decode(3486, 51035, 3);
 
         public static string LookupString1505() => 
-            Cache[3486] ?? Decode(3486, 51034, 3);
+            Cache[3487] ?? Decode(3487, 51038, 3);
 
         public static string LookupString1508() => 
-            Cache[3487] ?? Decode(3487, 51037, 6);
+            Cache[3488] ?? Decode(3488, 51041, 6);
 
         public static string LookupString1510() => 
-            Cache[3488] ?? Decode(3488, 51043, 10);
+            Cache[3489] ?? Decode(3489, 51047, 10);
 
         public static string LookupString1512() => 
-            Cache[3489] ?? Decode(3489, 51053, 10);
+            Cache[3490] ?? Decode(3490, 51057, 10);
 
         public static string LookupString1515() => 
-            Cache[3490] ?? Decode(3490, 51063, 2);
+            Cache[3491] ?? Decode(3491, 51067, 2);
 
         public static string LookupString1516() => 
-            Cache[3491] ?? Decode(3491, 51065, 2);
+            Cache[3492] ?? Decode(3492, 51069, 2);
 
         public static string LookupString1517() => 
-            Cache[3492] ?? Decode(3492, 51067, 2);
+            Cache[3493] ?? Decode(3493, 51071, 2);
 
         public static string LookupString1518() => 
-            Cache[3493] ?? Decode(3493, 51069, 2);
+            Cache[3494] ?? Decode(3494, 51073, 2);
 
         public static string LookupString1519() => 
-            Cache[3494] ?? Decode(3494, 51071, 2);
+            Cache[3495] ?? Decode(3495, 51075, 2);
 
         public static string LookupString1520() => 
-            Cache[3495] ?? Decode(3495, 51073, 2);
+            Cache[3496] ?? Decode(3496, 51077, 2);
 
         public static string LookupString1521() => 
-            Cache[3496] ?? Decode(3496, 51075, 2);
+            Cache[3497] ?? Decode(3497, 51079, 2);
 
         public static string LookupString1522() => 
-            Cache[3497] ?? Decode(3497, 51077, 11);
+            Cache[3498] ?? Decode(3498, 51081, 11);
 
         public static string LookupString1523() => 
-            Cache[3498] ?? Decode(3498, 51088, 7);
+            Cache[3499] ?? Decode(3499, 51092, 7);
 
         public static string LookupString1524() => 
-            Cache[3499] ?? Decode(3499, 51095, 7);
+            Cache[3500] ?? Decode(3500, 51099, 7);
 
         public static string LookupString1525() => 
-            Cache[3500] ?? Decode(3500, 51102, 11);
+            Cache[3501] ?? Decode(3501, 51106, 11);
 
         public static string LookupString1526() => 
-            Cache[3501] ?? Decode(3501, 51113, 6);
+            Cache[3502] ?? Decode(3502, 51117, 6);
 
         public static string LookupString1527() => 
-            Cache[3502] ?? Decode(3502, 51119, 6);
+            Cache[3503] ?? Decode(3503, 51123, 6);
 
         public static string LookupString1528() => 
-            Cache[3503] ?? Decode(3503, 51125, 7);
+            Cache[3504] ?? Decode(3504, 51129, 7);
 
         public static string LookupString1529() => 
-            Cache[3504] ?? Decode(3504, 51132, 5);
+            Cache[3505] ?? Decode(3505, 51136, 5);
 
         public static string LookupString1530() => 
-            Cache[3505] ?? Decode(3505, 51137, 5);
+            Cache[3506] ?? Decode(3506, 51141, 5);
 
         public static string LookupString1531() => 
-            Cache[3506] ?? Decode(3506, 51142, 8);
+            Cache[3507] ?? Decode(3507, 51146, 8);
 
         public static string LookupString1532() => 
-            Cache[3507] ?? Decode(3507, 51150, 6);
+            Cache[3508] ?? Decode(3508, 51154, 6);
 
         public static string LookupString1533() => 
-            Cache[3508] ?? Decode(3508, 51156, 8);
+            Cache[3509] ?? Decode(3509, 51160, 8);
 
         public static string LookupString1534() => 
-            Cache[3509] ?? Decode(3509, 51164, 8);
+            Cache[3510] ?? Decode(3510, 51168, 8);
 
         public static string LookupString1535() => 
-            Cache[3510] ?? Decode(3510, 51172, 7);
+            Cache[3511] ?? Decode(3511, 51176, 7);
 
         public static string LookupString1536() => 
-            Cache[3511] ?? Decode(3511, 51179, 11);
+            Cache[3512] ?? Decode(3512, 51183, 11);
 
         public static string LookupString1537() => 
-            Cache[3512] ?? Decode(3512, 51190, 1);
+            Cache[3513] ?? Decode(3513, 51194, 1);
 
         public static string LookupString1538() => 
-            Cache[3513] ?? Decode(3513, 51191, 1);
+            Cache[3514] ?? Decode(3514, 51195, 1);
 
         public static string LookupString1539() => 
-            Cache[3514] ?? Decode(3514, 51192, 2);
+            Cache[3515] ?? Decode(3515, 51196, 2);
 
         public static string LookupString1540() => 
-            Cache[3515] ?? Decode(3515, 51194, 2);
+            Cache[3516] ?? Decode(3516, 51198, 2);
 
         public static string LookupString1541() => 
-            Cache[3516] ?? Decode(3516, 51196, 2);
+            Cache[3517] ?? Decode(3517, 51200, 2);
 
         public static string LookupString1542() => 
-            Cache[3517] ?? Decode(3517, 51198, 2);
+            Cache[3518] ?? Decode(3518, 51202, 2);
 
         public static string LookupString1543() => 
-            Cache[3518] ?? Decode(3518, 51200, 2);
+            Cache[3519] ?? Decode(3519, 51204, 2);
 
         public static string LookupString1544() => 
-            Cache[3519] ?? Decode(3519, 51202, 2);
+            Cache[3520] ?? Decode(3520, 51206, 2);
 
         public static string LookupString1545() => 
-            Cache[3520] ?? Decode(3520, 51204, 2);
+            Cache[3521] ?? Decode(3521, 51208, 2);
 
         public static string LookupString1546() => 
-            Cache[3521] ?? Decode(3521, 51206, 2);
+            Cache[3522] ?? Decode(3522, 51210, 2);
 
         public static string LookupString1547() => 
-            Cache[3522] ?? Decode(3522, 51208, 2);
+            Cache[3523] ?? Decode(3523, 51212, 2);
 
         public static string LookupString1548() => 
-            Cache[3523] ?? Decode(3523, 51210, 2);
+            Cache[3524] ?? Decode(3524, 51214, 2);
 
         public static string LookupString1549() => 
-            Cache[3524] ?? Decode(3524, 51212, 2);
+            Cache[3525] ?? Decode(3525, 51216, 2);
 
         public static string LookupString1550() => 
-            Cache[3525] ?? Decode(3525, 51214, 45);
+            Cache[3526] ?? Decode(3526, 51218, 45);
 
         public static string LookupString1551() => 
-            Cache[3526] ?? Decode(3526, 51259, 2);
+            Cache[3527] ?? Decode(3527, 51263, 2);
 
         public static string LookupString1552() => 
-            Cache[3527] ?? Decode(3527, 51261, 13);
+            Cache[3528] ?? Decode(3528, 51265, 13);
 
         public static string LookupString1553() => 
-            Cache[3528] ?? Decode(3528, 51274, 28);
+            Cache[3529] ?? Decode(3529, 51278, 28);
 
         public static string LookupString1554() => 
-            Cache[3529] ?? Decode(3529, 51302, 1);
+            Cache[3530] ?? Decode(3530, 51306, 1);
 
         public static string LookupString1555() => 
-            Cache[3530] ?? Decode(3530, 51303, 2);
+            Cache[3531] ?? Decode(3531, 51307, 2);
 
         public static string LookupString1556() => 
-            Cache[3531] ?? Decode(3531, 51305, 27);
+            Cache[3532] ?? Decode(3532, 51309, 27);
 
         public static string LookupString1557() => 
-            Cache[3532] ?? Decode(3532, 51332, 37);
+            Cache[3533] ?? Decode(3533, 51336, 37);
 
         public static string LookupString1558() => 
-            Cache[3533] ?? Decode(3533, 51369, 2);
+            Cache[3534] ?? Decode(3534, 51373, 2);
 
         public static string LookupString1559() => 
-            Cache[3534] ?? Decode(3534, 51371, 64);
+            Cache[3535] ?? Decode(3535, 51375, 64);
 
         public static string LookupString1560() => 
-            Cache[3535] ?? Decode(3535, 51435, 54);
+            Cache[3536] ?? Decode(3536, 51439, 54);
 
         public static string LookupString1561() => 
-            Cache[3536] ?? Decode(3536, 51489, 2);
+            Cache[3537] ?? Decode(3537, 51493, 2);
 
         public static string LookupString1562() => 
-            Cache[3537] ?? Decode(3537, 51491, 2);
+            Cache[3538] ?? Decode(3538, 51495, 2);
 
         public static string LookupString1563() => 
-            Cache[3538] ?? Decode(3538, 51493, 2);
+            Cache[3539] ?? Decode(3539, 51497, 2);
 
         public static string LookupString1564() => 
-            Cache[3539] ?? Decode(3539, 51495, 8);
+            Cache[3540] ?? Decode(3540, 51499, 8);
 
         public static string LookupString1565() => 
-            Cache[3540] ?? Decode(3540, 51503, 34);
+            Cache[3541] ?? Decode(3541, 51507, 34);
 
         public static string LookupString1566() => 
-            Cache[3541] ?? Decode(3541, 51537, 1);
+            Cache[3542] ?? Decode(3542, 51541, 1);
 
         public static string LookupString1567() => 
-            Cache[3542] ?? Decode(3542, 51538, 33);
+            Cache[3543] ?? Decode(3543, 51542, 33);
 
         public static string LookupString1568() => 
-            Cache[3543] ?? Decode(3543, 51571, 2);
+            Cache[3544] ?? Decode(3544, 51575, 2);
 
         public static string LookupString1569() => 
-            Cache[3544] ?? Decode(3544, 51573, 9);
+            Cache[3545] ?? Decode(3545, 51577, 9);
 
         public static string LookupString1570() => 
-            Cache[3545] ?? Decode(3545, 51582, 14);
+            Cache[3546] ?? Decode(3546, 51586, 14);
 
         public static string LookupString1571() => 
-            Cache[3546] ?? Decode(3546, 51596, 16);
+            Cache[3547] ?? Decode(3547, 51600, 16);
 
         public static string LookupString1572() => 
-            Cache[3547] ?? Decode(3547, 51612, 12);
+            Cache[3548] ?? Decode(3548, 51616, 12);
 
         public static string LookupString1573() => 
-            Cache[3548] ?? Decode(3548, 51624, 15);
+            Cache[3549] ?? Decode(3549, 51628, 15);
 
         public static string LookupString1574() => 
-            Cache[3549] ?? Decode(3549, 51639, 13);
+            Cache[3550] ?? Decode(3550, 51643, 13);
 
         public static string LookupString1575() => 
-            Cache[3550] ?? Decode(3550, 51652, 1);
+            Cache[3551] ?? Decode(3551, 51656, 1);
 
         public static string LookupString1576() => 
-            Cache[3551] ?? Decode(3551, 51653, 1);
+            Cache[3552] ?? Decode(3552, 51657, 1);
 
         public static string LookupString1577() => 
-            Cache[3552] ?? Decode(3552, 51654, 5);
+            Cache[3553] ?? Decode(3553, 51658, 5);
 
         public static string LookupString1578() => 
-            Cache[3553] ?? Decode(3553, 51659, 5);
+            Cache[3554] ?? Decode(3554, 51663, 5);
 
         public static string LookupString1579() => 
-            Cache[3554] ?? Decode(3554, 51664, 4);
+            Cache[3555] ?? Decode(3555, 51668, 4);
 
         public static string LookupString1580() => 
-            Cache[3555] ?? Decode(3555, 51668, 5);
+            Cache[3556] ?? Decode(3556, 51672, 5);
 
         public static string LookupString1581() => 
-            Cache[3556] ?? Decode(3556, 51673, 5);
+            Cache[3557] ?? Decode(3557, 51677, 5);
 
         public static string LookupString1582() => 
-            Cache[3557] ?? Decode(3557, 51678, 5);
+            Cache[3558] ?? Decode(3558, 51682, 5);
 
         public static string LookupString1583() => 
-            Cache[3558] ?? Decode(3558, 51683, 5);
+            Cache[3559] ?? Decode(3559, 51687, 5);
 
         public static string LookupString1584() => 
-            Cache[3559] ?? Decode(3559, 51688, 5);
+            Cache[3560] ?? Decode(3560, 51692, 5);
 
         public static string LookupString1585() => 
-            Cache[3560] ?? Decode(3560, 51693, 5);
+            Cache[3561] ?? Decode(3561, 51697, 5);
 
         public static string LookupString1586() => 
-            Cache[3561] ?? Decode(3561, 51698, 9);
+            Cache[3562] ?? Decode(3562, 51702, 9);
 
         public static string LookupString1587() => 
-            Cache[3562] ?? Decode(3562, 51707, 10);
+            Cache[3563] ?? Decode(3563, 51711, 10);
 
         public static string LookupString1588() => 
-            Cache[3563] ?? Decode(3563, 51717, 9);
+            Cache[3564] ?? Decode(3564, 51721, 9);
 
         public static string LookupString1589() => 
-            Cache[3564] ?? Decode(3564, 51726, 10);
+            Cache[3565] ?? Decode(3565, 51730, 10);
 
         public static string LookupString1590() => 
-            Cache[3565] ?? Decode(3565, 51736, 9);
+            Cache[3566] ?? Decode(3566, 51740, 9);
 
         public static string LookupString1591() => 
-            Cache[3566] ?? Decode(3566, 51745, 10);
+            Cache[3567] ?? Decode(3567, 51749, 10);
 
         public static string LookupString1592() => 
-            Cache[3567] ?? Decode(3567, 51755, 9);
+            Cache[3568] ?? Decode(3568, 51759, 9);
 
         public static string LookupString1593() => 
-            Cache[3568] ?? Decode(3568, 51764, 10);
+            Cache[3569] ?? Decode(3569, 51768, 10);
 
         public static string LookupString1594() => 
-            Cache[3569] ?? Decode(3569, 51774, 9);
+            Cache[3570] ?? Decode(3570, 51778, 9);
 
         public static string LookupString1595() => 
-            Cache[3570] ?? Decode(3570, 51783, 10);
+            Cache[3571] ?? Decode(3571, 51787, 10);
 
         public static string LookupString1596() => 
-            Cache[3571] ?? Decode(3571, 51793, 3);
+            Cache[3572] ?? Decode(3572, 51797, 3);
 
         public static string LookupString1597() => 
-            Cache[3572] ?? Decode(3572, 51796, 31);
+            Cache[3573] ?? Decode(3573, 51800, 31);
 
         public static string LookupString1598() => 
-            Cache[3573] ?? Decode(3573, 51827, 2);
+            Cache[3574] ?? Decode(3574, 51831, 2);
 
         public static string LookupString1599() => 
-            Cache[3574] ?? Decode(3574, 51829, 2);
+            Cache[3575] ?? Decode(3575, 51833, 2);
 
         public static string LookupString1600() => 
-            Cache[3575] ?? Decode(3575, 51831, 2);
+            Cache[3576] ?? Decode(3576, 51835, 2);
 
         public static string LookupString1601() => 
-            Cache[3576] ?? Decode(3576, 51833, 2);
+            Cache[3577] ?? Decode(3577, 51837, 2);
 
         public static string LookupString1602() => 
-            Cache[3577] ?? Decode(3577, 51835, 2);
+            Cache[3578] ?? Decode(3578, 51839, 2);
 
         public static string LookupString1603() => 
-            Cache[3578] ?? Decode(3578, 51837, 2);
+            Cache[3579] ?? Decode(3579, 51841, 2);
 
         public static string LookupString1604() => 
-            Cache[3579] ?? Decode(3579, 51839, 2);
+            Cache[3580] ?? Decode(3580, 51843, 2);
 
         public static string LookupString1605() => 
-            Cache[3580] ?? Decode(3580, 51841, 33);
+            Cache[3581] ?? Decode(3581, 51845, 33);
 
         public static string LookupString1606() => 
-            Cache[3581] ?? Decode(3581, 51874, 2);
+            Cache[3582] ?? Decode(3582, 51878, 2);
 
         public static string LookupString1607() => 
-            Cache[3582] ?? Decode(3582, 51876, 2);
+            Cache[3583] ?? Decode(3583, 51880, 2);
 
         public static string LookupString1608() => 
-            Cache[3583] ?? Decode(3583, 51878, 2);
+            Cache[3584] ?? Decode(3584, 51882, 2);
 
         public static string LookupString1609() => 
-            Cache[3584] ?? Decode(3584, 51880, 51);
+            Cache[3585] ?? Decode(3585, 51884, 51);
 
         public static string LookupString1610() => 
-            Cache[3585] ?? Decode(3585, 51931, 37);
+            Cache[3586] ?? Decode(3586, 51935, 37);
 
         public static string LookupString1611() => 
-            Cache[3586] ?? Decode(3586, 51968, 2);
+            Cache[3587] ?? Decode(3587, 51972, 2);
 
         public static string LookupString1612() => 
-            Cache[3587] ?? Decode(3587, 51970, 39);
+            Cache[3588] ?? Decode(3588, 51974, 39);
 
         public static string LookupString1613() => 
-            Cache[3588] ?? Decode(3588, 52009, 2);
+            Cache[3589] ?? Decode(3589, 52013, 2);
 
         public static string LookupString1614() => 
-            Cache[3589] ?? Decode(3589, 52011, 2);
+            Cache[3590] ?? Decode(3590, 52015, 2);
 
         public static string LookupString1615() => 
-            Cache[3590] ?? Decode(3590, 52013, 2);
+            Cache[3591] ?? Decode(3591, 52017, 2);
 
         public static string LookupString1616() => 
-            Cache[3591] ?? Decode(3591, 52015, 9);
+            Cache[3592] ?? Decode(3592, 52019, 9);
 
         public static string LookupString1617() => 
-            Cache[3592] ?? Decode(3592, 52024, 11);
+            Cache[3593] ?? Decode(3593, 52028, 11);
 
         public static string LookupString1618() => 
-            Cache[3593] ?? Decode(3593, 52035, 13);
+            Cache[3594] ?? Decode(3594, 52039, 13);
 
         public static string LookupString1619() => 
-            Cache[3594] ?? Decode(3594, 52048, 12);
+            Cache[3595] ?? Decode(3595, 52052, 12);
 
         public static string LookupString1620() => 
-            Cache[3595] ?? Decode(3595, 52060, 15);
+            Cache[3596] ?? Decode(3596, 52064, 15);
 
         public static string LookupString1621() => 
-            Cache[3596] ?? Decode(3596, 52075, 15);
+            Cache[3597] ?? Decode(3597, 52079, 15);
 
         public static string LookupString1622() => 
-            Cache[3597] ?? Decode(3597, 52090, 15);
+            Cache[3598] ?? Decode(3598, 52094, 15);
 
         public static string LookupString1623() => 
-            Cache[3598] ?? Decode(3598, 52105, 15);
+            Cache[3599] ?? Decode(3599, 52109, 15);
 
         public static string LookupString1624() => 
-            Cache[3599] ?? Decode(3599, 52120, 13);
+            Cache[3600] ?? Decode(3600, 52124, 13);
 
         public static string LookupString1625() => 
-            Cache[3600] ?? Decode(3600, 52133, 15);
+            Cache[3601] ?? Decode(3601, 52137, 15);
 
         public static string LookupString1626() => 
-            Cache[3601] ?? Decode(3601, 52148, 6);
+            Cache[3602] ?? Decode(3602, 52152, 6);
 
         public static string LookupString1627() => 
-            Cache[3602] ?? Decode(3602, 52154, 7);
+            Cache[3603] ?? Decode(3603, 52158, 7);
 
         public static string LookupString1628() => 
-            Cache[3603] ?? Decode(3603, 52161, 4);
+            Cache[3604] ?? Decode(3604, 52165, 4);
 
         public static string LookupString1629() => 
-            Cache[3604] ?? Decode(3604, 52165, 5);
+            Cache[3605] ?? Decode(3605, 52169, 5);
 
         public static string LookupString1630() => 
-            Cache[3605] ?? Decode(3605, 52170, 5);
+            Cache[3606] ?? Decode(3606, 52174, 5);
 
         public static string LookupString1631() => 
-            Cache[3606] ?? Decode(3606, 52175, 5);
+            Cache[3607] ?? Decode(3607, 52179, 5);
 
         public static string LookupString1632() => 
-            Cache[3607] ?? Decode(3607, 52180, 5);
+            Cache[3608] ?? Decode(3608, 52184, 5);
 
         public static string LookupString1633() => 
-            Cache[3608] ?? Decode(3608, 52185, 5);
+            Cache[3609] ?? Decode(3609, 52189, 5);
 
         public static string LookupString1634() => 
-            Cache[3609] ?? Decode(3609, 52190, 5);
+            Cache[3610] ?? Decode(3610, 52194, 5);
 
         public static string LookupString1635() => 
-            Cache[3610] ?? Decode(3610, 52195, 5);
+            Cache[3611] ?? Decode(3611, 52199, 5);
 
         public static string LookupString1636() => 
-            Cache[3611] ?? Decode(3611, 52200, 5);
+            Cache[3612] ?? Decode(3612, 52204, 5);
 
         public static string LookupString1637() => 
-            Cache[3612] ?? Decode(3612, 52205, 5);
+            Cache[3613] ?? Decode(3613, 52209, 5);
 
         public static string LookupString1638() => 
-            Cache[3613] ?? Decode(3613, 52210, 5);
+            Cache[3614] ?? Decode(3614, 52214, 5);
 
         public static string LookupString1639() => 
-            Cache[3614] ?? Decode(3614, 52215, 10);
+            Cache[3615] ?? Decode(3615, 52219, 10);
 
         public static string LookupString1640() => 
-            Cache[3615] ?? Decode(3615, 52225, 10);
+            Cache[3616] ?? Decode(3616, 52229, 10);
 
         public static string LookupString1641() => 
-            Cache[3616] ?? Decode(3616, 52235, 10);
+            Cache[3617] ?? Decode(3617, 52239, 10);
 
         public static string LookupString1642() => 
-            Cache[3617] ?? Decode(3617, 52245, 10);
+            Cache[3618] ?? Decode(3618, 52249, 10);
 
         public static string LookupString1643() => 
-            Cache[3618] ?? Decode(3618, 52255, 10);
+            Cache[3619] ?? Decode(3619, 52259, 10);
 
         public static string LookupString1644() => 
-            Cache[3619] ?? Decode(3619, 52265, 10);
+            Cache[3620] ?? Decode(3620, 52269, 10);
 
         public static string LookupString1645() => 
-            Cache[3620] ?? Decode(3620, 52275, 10);
+            Cache[3621] ?? Decode(3621, 52279, 10);
 
         public static string LookupString1646() => 
-            Cache[3621] ?? Decode(3621, 52285, 10);
+            Cache[3622] ?? Decode(3622, 52289, 10);
 
         public static string LookupString1647() => 
-            Cache[3622] ?? Decode(3622, 52295, 2);
+            Cache[3623] ?? Decode(3623, 52299, 2);
 
         public static string LookupString1648() => 
-            Cache[3623] ?? Decode(3623, 52297, 2);
+            Cache[3624] ?? Decode(3624, 52301, 2);
 
         public static string LookupString1649() => 
-            Cache[3624] ?? Decode(3624, 52299, 38);
+            Cache[3625] ?? Decode(3625, 52303, 38);
 
         public static string LookupString1650() => 
-            Cache[3625] ?? Decode(3625, 52337, 33);
+            Cache[3626] ?? Decode(3626, 52341, 33);
 
         public static string LookupString1651() => 
-            Cache[3626] ?? Decode(3626, 52370, 2);
+            Cache[3627] ?? Decode(3627, 52374, 2);
 
         public static string LookupString1652() => 
-            Cache[3627] ?? Decode(3627, 52372, 2);
+            Cache[3628] ?? Decode(3628, 52376, 2);
 
         public static string LookupString1653() => 
-            Cache[3628] ?? Decode(3628, 52374, 2);
+            Cache[3629] ?? Decode(3629, 52378, 2);
 
         public static string LookupString1654() => 
-            Cache[3629] ?? Decode(3629, 52376, 2);
+            Cache[3630] ?? Decode(3630, 52380, 2);
 
         public static string LookupString1655() => 
-            Cache[3630] ?? Decode(3630, 52378, 22);
+            Cache[3631] ?? Decode(3631, 52382, 22);
 
         public static string LookupString1656() => 
-            Cache[3631] ?? Decode(3631, 52400, 2);
+            Cache[3632] ?? Decode(3632, 52404, 2);
 
         public static string LookupString1657() => 
-            Cache[3632] ?? Decode(3632, 52402, 2);
+            Cache[3633] ?? Decode(3633, 52406, 2);
 
         public static string LookupString1658() => 
-            Cache[3633] ?? Decode(3633, 52404, 2);
+            Cache[3634] ?? Decode(3634, 52408, 2);
 
         public static string LookupString1659() => 
-            Cache[3634] ?? Decode(3634, 52406, 2);
+            Cache[3635] ?? Decode(3635, 52410, 2);
 
         public static string LookupString1660() => 
-            Cache[3635] ?? Decode(3635, 52408, 9);
+            Cache[3636] ?? Decode(3636, 52412, 9);
 
         public static string LookupString1661() => 
-            Cache[3636] ?? Decode(3636, 52417, 12);
+            Cache[3637] ?? Decode(3637, 52421, 12);
 
         public static string LookupString1662() => 
-            Cache[3637] ?? Decode(3637, 52429, 11);
+            Cache[3638] ?? Decode(3638, 52433, 11);
 
         public static string LookupString1663() => 
-            Cache[3638] ?? Decode(3638, 52440, 1);
+            Cache[3639] ?? Decode(3639, 52444, 1);
 
         public static string LookupString1664() => 
-            Cache[3639] ?? Decode(3639, 52441, 2);
+            Cache[3640] ?? Decode(3640, 52445, 2);
 
         public static string LookupString1665() => 
-            Cache[3640] ?? Decode(3640, 52443, 2);
+            Cache[3641] ?? Decode(3641, 52447, 2);
 
         public static string LookupString1666() => 
-            Cache[3641] ?? Decode(3641, 52445, 2);
+            Cache[3642] ?? Decode(3642, 52449, 2);
 
         public static string LookupString1667() => 
-            Cache[3642] ?? Decode(3642, 52447, 2);
+            Cache[3643] ?? Decode(3643, 52451, 2);
 
         public static string LookupString1668() => 
-            Cache[3643] ?? Decode(3643, 52449, 2);
+            Cache[3644] ?? Decode(3644, 52453, 2);
 
         public static string LookupString1669() => 
-            Cache[3644] ?? Decode(3644, 52451, 2);
+            Cache[3645] ?? Decode(3645, 52455, 2);
 
         public static string LookupString1670() => 
-            Cache[3645] ?? Decode(3645, 52453, 2);
+            Cache[3646] ?? Decode(3646, 52457, 2);
 
         public static string LookupString1671() => 
-            Cache[3646] ?? Decode(3646, 52455, 2);
+            Cache[3647] ?? Decode(3647, 52459, 2);
 
         public static string LookupString1672() => 
-            Cache[3647] ?? Decode(3647, 52457, 2);
+            Cache[3648] ?? Decode(3648, 52461, 2);
 
         public static string LookupString1673() => 
-            Cache[3648] ?? Decode(3648, 52459, 2);
+            Cache[3649] ?? Decode(3649, 52463, 2);
 
         public static string LookupString1674() => 
-            Cache[3649] ?? Decode(3649, 52461, 2);
+            Cache[3650] ?? Decode(3650, 52465, 2);
 
         public static string LookupString1675() => 
-            Cache[3650] ?? Decode(3650, 52463, 2);
+            Cache[3651] ?? Decode(3651, 52467, 2);
 
         public static string LookupString1676() => 
-            Cache[3651] ?? Decode(3651, 52465, 2);
+            Cache[3652] ?? Decode(3652, 52469, 2);
 
         public static string LookupString1677() => 
-            Cache[3652] ?? Decode(3652, 52467, 2);
+            Cache[3653] ?? Decode(3653, 52471, 2);
 
         public static string LookupString1678() => 
-            Cache[3653] ?? Decode(3653, 52469, 2);
+            Cache[3654] ?? Decode(3654, 52473, 2);
 
         public static string LookupString1679() => 
-            Cache[3654] ?? Decode(3654, 52471, 2);
+            Cache[3655] ?? Decode(3655, 52475, 2);
 
         public static string LookupString1680() => 
-            Cache[3655] ?? Decode(3655, 52473, 44);
+            Cache[3656] ?? Decode(3656, 52477, 44);
 
         public static string LookupString1681() => 
-            Cache[3656] ?? Decode(3656, 52517, 39);
+            Cache[3657] ?? Decode(3657, 52521, 39);
 
         public static string LookupString1682() => 
-            Cache[3657] ?? Decode(3657, 52556, 31);
+            Cache[3658] ?? Decode(3658, 52560, 31);
 
         public static string LookupString1709() => 
-            Cache[3658] ?? Decode(3658, 52587, 2);
+            Cache[3659] ?? Decode(3659, 52591, 2);
 
         public static string LookupString1759() => 
-            Cache[3659] ?? Decode(3659, 52589, 8);
+            Cache[3660] ?? Decode(3660, 52593, 8);
 
         public static string LookupString1760() => 
-            Cache[3660] ?? Decode(3660, 52597, 7);
+            Cache[3661] ?? Decode(3661, 52601, 7);
 
         public static string LookupString1761() => 
-            Cache[3661] ?? Decode(3661, 52604, 5);
+            Cache[3662] ?? Decode(3662, 52608, 5);
 
         public static string LookupString1762() => 
-            Cache[3662] ?? Decode(3662, 52609, 26);
+            Cache[3663] ?? Decode(3663, 52613, 26);
 
         public static string LookupString1763() => 
-            Cache[3663] ?? Decode(3663, 52635, 27);
+            Cache[3664] ?? Decode(3664, 52639, 27);
 
         public static string LookupString1764() => 
-            Cache[3664] ?? Decode(3664, 52662, 14);
+            Cache[3665] ?? Decode(3665, 52666, 14);
 
         public static string LookupString1765() => 
-            Cache[3665] ?? Decode(3665, 52676, 62);
+            Cache[3666] ?? Decode(3666, 52680, 62);
 
         public static string LookupString1766() => 
-            Cache[3666] ?? Decode(3666, 52738, 57);
+            Cache[3667] ?? Decode(3667, 52742, 57);
 
         public static string LookupString1767() => 
-            Cache[3667] ?? Decode(3667, 52795, 6);
+            Cache[3668] ?? Decode(3668, 52799, 6);
 
         public static string LookupString1768() => 
-            Cache[3668] ?? Decode(3668, 52801, 59);
+            Cache[3669] ?? Decode(3669, 52805, 59);
 
         public static string LookupString1769() => 
-            Cache[3669] ?? Decode(3669, 52860, 22);
+            Cache[3670] ?? Decode(3670, 52864, 22);
 
         public static string LookupString1770() => 
-            Cache[3670] ?? Decode(3670, 52882, 9);
+            Cache[3671] ?? Decode(3671, 52886, 9);
 
         public static string LookupString1771() => 
-            Cache[3671] ?? Decode(3671, 52891, 10);
+            Cache[3672] ?? Decode(3672, 52895, 10);
 
         public static string LookupString1772() => 
-            Cache[3672] ?? Decode(3672, 52901, 8);
+            Cache[3673] ?? Decode(3673, 52905, 8);
 
         public static string LookupString1773() => 
-            Cache[3673] ?? Decode(3673, 52909, 4);
+            Cache[3674] ?? Decode(3674, 52913, 4);
 
         public static string LookupString1774() => 
-            Cache[3674] ?? Decode(3674, 52913, 7);
+            Cache[3675] ?? Decode(3675, 52917, 7);
 
         public static string LookupString1775() => 
-            Cache[3675] ?? Decode(3675, 52920, 7);
+            Cache[3676] ?? Decode(3676, 52924, 7);
 
         public static string LookupString1776() => 
-            Cache[3676] ?? Decode(3676, 52927, 7);
+            Cache[3677] ?? Decode(3677, 52931, 7);
 
         public static string LookupString1777() => 
-            Cache[3677] ?? Decode(3677, 52934, 13);
+            Cache[3678] ?? Decode(3678, 52938, 13);
 
         public static string LookupString1778() => 
-            Cache[3678] ?? Decode(3678, 52947, 10);
+            Cache[3679] ?? Decode(3679, 52951, 10);
 
         public static string LookupString1779() => 
-            Cache[3679] ?? Decode(3679, 52957, 10);
+            Cache[3680] ?? Decode(3680, 52961, 10);
 
         public static string LookupString1780() => 
-            Cache[3680] ?? Decode(3680, 52967, 11);
+            Cache[3681] ?? Decode(3681, 52971, 11);
 
         public static string LookupString1781() => 
-            Cache[3681] ?? Decode(3681, 52978, 6);
+            Cache[3682] ?? Decode(3682, 52982, 6);
 
         public static string LookupString1782() => 
-            Cache[3682] ?? Decode(3682, 52984, 30);
+            Cache[3683] ?? Decode(3683, 52988, 30);
 
         public static string LookupString1783() => 
-            Cache[3683] ?? Decode(3683, 53014, 7);
+            Cache[3684] ?? Decode(3684, 53018, 7);
 
         public static string LookupString1784() => 
-            Cache[3684] ?? Decode(3684, 53021, 16);
+            Cache[3685] ?? Decode(3685, 53025, 16);
 
         public static string LookupString1785() => 
-            Cache[3685] ?? Decode(3685, 53037, 1);
+            Cache[3686] ?? Decode(3686, 53041, 1);
 
         public static string LookupString1786() => 
-            Cache[3686] ?? Decode(3686, 53038, 4);
+            Cache[3687] ?? Decode(3687, 53042, 4);
 
         public static string LookupString1787() => 
-            Cache[3687] ?? Decode(3687, 53042, 17);
+            Cache[3688] ?? Decode(3688, 53046, 17);
 
         public static string LookupString1788() => 
-            Cache[3688] ?? Decode(3688, 53059, 2);
+            Cache[3689] ?? Decode(3689, 53063, 2);
 
         public static string LookupString1789() => 
-            Cache[3689] ?? Decode(3689, 53061, 7);
+            Cache[3690] ?? Decode(3690, 53065, 7);
 
         public static string LookupString1790() => 
-            Cache[3690] ?? Decode(3690, 53068, 12);
+            Cache[3691] ?? Decode(3691, 53072, 12);
 
         public static string LookupString1848() => 
-            Cache[3691] ?? Decode(3691, 53080, 1);
+            Cache[3692] ?? Decode(3692, 53084, 1);
 
         public static string LookupString1928() => 
-            Cache[3692] ?? Decode(3692, 53081, 4);
+            Cache[3693] ?? Decode(3693, 53085, 4);
 
         public static string LookupString1953() => 
-            Cache[3693] ?? Decode(3693, 53085, 2);
+            Cache[3694] ?? Decode(3694, 53089, 2);
 
         public static string LookupString2076() => 
-            Cache[3694] ?? Decode(3694, 53087, 8);
+            Cache[3695] ?? Decode(3695, 53091, 8);
 
         public static string LookupString2083() => 
-            Cache[3695] ?? Decode(3695, 53095, 1);
+            Cache[3696] ?? Decode(3696, 53099, 1);
 
         public static string LookupString2086() => 
-            Cache[3696] ?? Decode(3696, 53096, 5);
+            Cache[3697] ?? Decode(3697, 53100, 5);
 
         public static string LookupString2360() => 
-            Cache[3697] ?? Decode(3697, 53101, 4);
+            Cache[3698] ?? Decode(3698, 53105, 4);
 
         public static string LookupString2361() => 
-            Cache[3698] ?? Decode(3698, 53105, 5);
+            Cache[3699] ?? Decode(3699, 53109, 5);
 
         public static string LookupString2362() => 
-            Cache[3699] ?? Decode(3699, 53110, 3);
+            Cache[3700] ?? Decode(3700, 53114, 3);
 
         public static string LookupString2363() => 
-            Cache[3700] ?? Decode(3700, 53113, 5);
+            Cache[3701] ?? Decode(3701, 53117, 5);
 
         public static string LookupString2364() => 
-            Cache[3701] ?? Decode(3701, 53118, 6);
+            Cache[3702] ?? Decode(3702, 53122, 6);
 
         public static string LookupString2365() => 
-            Cache[3702] ?? Decode(3702, 53124, 4);
+            Cache[3703] ?? Decode(3703, 53128, 4);
 
         public static string LookupString2366() => 
-            Cache[3703] ?? Decode(3703, 53128, 8);
+            Cache[3704] ?? Decode(3704, 53132, 8);
 
         public static string LookupString2367() => 
-            Cache[3704] ?? Decode(3704, 53136, 5);
+            Cache[3705] ?? Decode(3705, 53140, 5);
 
         public static string LookupString2368() => 
-            Cache[3705] ?? Decode(3705, 53141, 3);
+            Cache[3706] ?? Decode(3706, 53145, 3);
 
         public static string LookupString2369() => 
-            Cache[3706] ?? Decode(3706, 53144, 9);
+            Cache[3707] ?? Decode(3707, 53148, 9);
 
         public static string LookupString2370() => 
-            Cache[3707] ?? Decode(3707, 53153, 12);
+            Cache[3708] ?? Decode(3708, 53157, 12);
 
         public static string LookupString2371() => 
-            Cache[3708] ?? Decode(3708, 53165, 11);
+            Cache[3709] ?? Decode(3709, 53169, 11);
 
         public static string LookupString2372() => 
-            Cache[3709] ?? Decode(3709, 53176, 4);
+            Cache[3710] ?? Decode(3710, 53180, 4);
 
         public static string LookupString2373() => 
-            Cache[3710] ?? Decode(3710, 53180, 2);
+            Cache[3711] ?? Decode(3711, 53184, 2);
 
         public static string LookupString2374() => 
-            Cache[3711] ?? Decode(3711, 53182, 24);
+            Cache[3712] ?? Decode(3712, 53186, 24);
 
         public static string LookupString2375() => 
-            Cache[3712] ?? Decode(3712, 53206, 29);
+            Cache[3713] ?? Decode(3713, 53210, 29);
 
         public static string LookupString2376() => 
-            Cache[3713] ?? Decode(3713, 53235, 8);
+            Cache[3714] ?? Decode(3714, 53239, 8);
 
         public static string LookupString2377() => 
-            Cache[3714] ?? Decode(3714, 53243, 9);
+            Cache[3715] ?? Decode(3715, 53247, 9);
 
         public static string LookupString2527() => 
-            Cache[3715] ?? Decode(3715, 53252, 9);
+            Cache[3716] ?? Decode(3716, 53256, 9);
 
         public static string LookupString2996() => 
-            Cache[3716] ?? Decode(3716, 53261, 13);
+            Cache[3717] ?? Decode(3717, 53265, 13);
 
         public static string LookupString2997() => 
-            Cache[3717] ?? Decode(3717, 53274, 11);
+            Cache[3718] ?? Decode(3718, 53278, 11);
 
         public static string LookupString3089() => 
-            Cache[3718] ?? Decode(3718, 53285, 8);
+            Cache[3719] ?? Decode(3719, 53289, 8);
 
         public static string LookupString3202() => 
-            Cache[3719] ?? Decode(3719, 53293, 9);
+            Cache[3720] ?? Decode(3720, 53297, 9);
 
         public static string LookupString3205() => 
-            Cache[3720] ?? Decode(3720, 53302, 9);
+            Cache[3721] ?? Decode(3721, 53306, 9);
 
         public static string LookupString3218() => 
-            Cache[3721] ?? Decode(3721, 53311, 10);
+            Cache[3722] ?? Decode(3722, 53315, 10);
 
         public static string LookupString3223() => 
-            Cache[3722] ?? Decode(3722, 53321, 7);
+            Cache[3723] ?? Decode(3723, 53325, 7);
 
         public static string LookupString3225() => 
-            Cache[3723] ?? Decode(3723, 53328, 10);
+            Cache[3724] ?? Decode(3724, 53332, 10);
 
         public static string LookupString3226() => 
-            Cache[3724] ?? Decode(3724, 53338, 11);
+            Cache[3725] ?? Decode(3725, 53342, 11);
 
         public static string LookupString3232() => 
-            Cache[3725] ?? Decode(3725, 53349, 9);
+            Cache[3726] ?? Decode(3726, 53353, 9);
 
         public static string LookupString3248() => 
-            Cache[3726] ?? Decode(3726, 53358, 15);
+            Cache[3727] ?? Decode(3727, 53362, 15);
 
         public static string LookupString3270() => 
-            Cache[3727] ?? Decode(3727, 53373, 7);
+            Cache[3728] ?? Decode(3728, 53377, 7);
 
         public static string LookupString3273() => 
-            Cache[3728] ?? Decode(3728, 53380, 8);
+            Cache[3729] ?? Decode(3729, 53384, 8);
 
         public static string LookupString3316() => 
-            Cache[3729] ?? Decode(3729, 53388, 14);
+            Cache[3730] ?? Decode(3730, 53392, 14);
 
         public static string LookupString3317() => 
-            Cache[3730] ?? Decode(3730, 53402, 14);
+            Cache[3731] ?? Decode(3731, 53406, 14);
 
         public static string LookupString3318() => 
-            Cache[3731] ?? Decode(3731, 53416, 13);
+            Cache[3732] ?? Decode(3732, 53420, 13);
 
         public static string LookupString3319() => 
-            Cache[3732] ?? Decode(3732, 53429, 3);
+            Cache[3733] ?? Decode(3733, 53433, 3);
 
         public static string LookupString3320() => 
-            Cache[3733] ?? Decode(3733, 53432, 16);
+            Cache[3734] ?? Decode(3734, 53436, 16);
 
         public static string LookupString3321() => 
-            Cache[3734] ?? Decode(3734, 53448, 9);
+            Cache[3735] ?? Decode(3735, 53452, 9);
 
         public static string LookupString3322() => 
-            Cache[3735] ?? Decode(3735, 53457, 10);
+            Cache[3736] ?? Decode(3736, 53461, 10);
 
         public static string LookupString3323() => 
-            Cache[3736] ?? Decode(3736, 53467, 13);
+            Cache[3737] ?? Decode(3737, 53471, 13);
 
         public static string LookupString3383() => 
-            Cache[3737] ?? Decode(3737, 53480, 14);
+            Cache[3738] ?? Decode(3738, 53484, 14);
 
         public static string LookupString3385() => 
-            Cache[3738] ?? Decode(3738, 53494, 15);
+            Cache[3739] ?? Decode(3739, 53498, 15);
 
         public static string LookupString3387() => 
-            Cache[3739] ?? Decode(3739, 53509, 17);
+            Cache[3740] ?? Decode(3740, 53513, 17);
 
         public static string LookupString3389() => 
-            Cache[3740] ?? Decode(3740, 53526, 12);
+            Cache[3741] ?? Decode(3741, 53530, 12);
 
         public static string LookupString3400() => 
-            Cache[3741] ?? Decode(3741, 53538, 10);
+            Cache[3742] ?? Decode(3742, 53542, 10);
 
         public static string LookupString3404() => 
-            Cache[3742] ?? Decode(3742, 53548, 9);
+            Cache[3743] ?? Decode(3743, 53552, 9);
 
         public static string LookupString3408() => 
-            Cache[3743] ?? Decode(3743, 53557, 13);
+            Cache[3744] ?? Decode(3744, 53561, 13);
 
         public static string LookupString3409() => 
-            Cache[3744] ?? Decode(3744, 53570, 17);
+            Cache[3745] ?? Decode(3745, 53574, 17);
 
         public static string LookupString3422() => 
-            Cache[3745] ?? Decode(3745, 53587, 12);
+            Cache[3746] ?? Decode(3746, 53591, 12);
 
         public static string LookupString3456() => 
-            Cache[3746] ?? Decode(3746, 53599, 10);
+            Cache[3747] ?? Decode(3747, 53603, 10);
 
         public static string LookupString3457() => 
-            Cache[3747] ?? Decode(3747, 53609, 64);
+            Cache[3748] ?? Decode(3748, 53613, 64);
 
         public static string LookupString3458() => 
-            Cache[3748] ?? Decode(3748, 53673, 55);
+            Cache[3749] ?? Decode(3749, 53677, 55);
 
         public static string LookupString3459() => 
-            Cache[3749] ?? Decode(3749, 53728, 70);
+            Cache[3750] ?? Decode(3750, 53732, 70);
 
         public static string LookupString3460() => 
-            Cache[3750] ?? Decode(3750, 53798, 37);
+            Cache[3751] ?? Decode(3751, 53802, 37);
 
         public static string LookupString3461() => 
-            Cache[3751] ?? Decode(3751, 53835, 65);
+            Cache[3752] ?? Decode(3752, 53839, 65);
 
         public static string LookupString3462() => 
-            Cache[3752] ?? Decode(3752, 53900, 43);
+            Cache[3753] ?? Decode(3753, 53904, 43);
 
         public static string LookupString3463() => 
-            Cache[3753] ?? Decode(3753, 53943, 56);
+            Cache[3754] ?? Decode(3754, 53947, 56);
 
         public static string LookupString3464() => 
-            Cache[3754] ?? Decode(3754, 53999, 48);
+            Cache[3755] ?? Decode(3755, 54003, 48);
 
         public static string LookupString3465() => 
-            Cache[3755] ?? Decode(3755, 54047, 52);
+            Cache[3756] ?? Decode(3756, 54051, 52);
 
         public static string LookupString3466() => 
-            Cache[3756] ?? Decode(3756, 54099, 58);
+            Cache[3757] ?? Decode(3757, 54103, 58);
 
         public static string LookupString3467() => 
-            Cache[3757] ?? Decode(3757, 54157, 23);
+            Cache[3758] ?? Decode(3758, 54161, 23);
 
         public static string LookupString3468() => 
-            Cache[3758] ?? Decode(3758, 54180, 31);
+            Cache[3759] ?? Decode(3759, 54184, 31);
 
         public static string LookupString3469() => 
-            Cache[3759] ?? Decode(3759, 54211, 44);
+            Cache[3760] ?? Decode(3760, 54215, 44);
 
         public static string LookupString3470() => 
-            Cache[3760] ?? Decode(3760, 54255, 49);
+            Cache[3761] ?? Decode(3761, 54259, 49);
 
         public static string LookupString3471() => 
-            Cache[3761] ?? Decode(3761, 54304, 54);
+            Cache[3762] ?? Decode(3762, 54308, 54);
 
         public static string LookupString3472() => 
-            Cache[3762] ?? Decode(3762, 54358, 39);
+            Cache[3763] ?? Decode(3763, 54362, 39);
 
         public static string LookupString3473() => 
-            Cache[3763] ?? Decode(3763, 54397, 52);
+            Cache[3764] ?? Decode(3764, 54401, 52);
 
         public static string LookupString3474() => 
-            Cache[3764] ?? Decode(3764, 54449, 45);
+            Cache[3765] ?? Decode(3765, 54453, 45);
 
         public static string LookupString3475() => 
-            Cache[3765] ?? Decode(3765, 54494, 51);
+            Cache[3766] ?? Decode(3766, 54498, 51);
 
         public static string LookupString3476() => 
-            Cache[3766] ?? Decode(3766, 54545, 48);
+            Cache[3767] ?? Decode(3767, 54549, 48);
 
         public static string LookupString3477() => 
-            Cache[3767] ?? Decode(3767, 54593, 36);
+            Cache[3768] ?? Decode(3768, 54597, 36);
 
         public static string LookupString3478() => 
-            Cache[3768] ?? Decode(3768, 54629, 69);
+            Cache[3769] ?? Decode(3769, 54633, 69);
 
         public static string LookupString3479() => 
-            Cache[3769] ?? Decode(3769, 54698, 59);
+            Cache[3770] ?? Decode(3770, 54702, 59);
 
         public static string LookupString3480() => 
-            Cache[3770] ?? Decode(3770, 54757, 55);
+            Cache[3771] ?? Decode(3771, 54761, 55);
 
         public static string LookupString3481() => 
-            Cache[3771] ?? Decode(3771, 54812, 24);
+            Cache[3772] ?? Decode(3772, 54816, 24);
 
         public static string LookupString3482() => 
-            Cache[3772] ?? Decode(3772, 54836, 39);
+            Cache[3773] ?? Decode(3773, 54840, 39);
 
         public static string LookupString3483() => 
-            Cache[3773] ?? Decode(3773, 54875, 17);
+            Cache[3774] ?? Decode(3774, 54879, 17);
 
         public static string LookupString3484() => 
-            Cache[3774] ?? Decode(3774, 54892, 8);
+            Cache[3775] ?? Decode(3775, 54896, 8);
 
         public static string LookupString3485() => 
-            Cache[3775] ?? Decode(3775, 54900, 9);
+            Cache[3776] ?? Decode(3776, 54904, 9);
 
         public static string LookupString3486() => 
-            Cache[3776] ?? Decode(3776, 54909, 10);
+            Cache[3777] ?? Decode(3777, 54913, 10);
 
         public static string LookupString3487() => 
-            Cache[3777] ?? Decode(3777, 54919, 8);
+            Cache[3778] ?? Decode(3778, 54923, 8);
 
         public static string LookupString3488() => 
-            Cache[3778] ?? Decode(3778, 54927, 7);
+            Cache[3779] ?? Decode(3779, 54931, 7);
 
         public static string LookupString3489() => 
-            Cache[3779] ?? Decode(3779, 54934, 49);
+            Cache[3780] ?? Decode(3780, 54938, 49);
 
         public static string LookupString3490() => 
-            Cache[3780] ?? Decode(3780, 54983, 17);
+            Cache[3781] ?? Decode(3781, 54987, 17);
 
         public static string LookupString3491() => 
-            Cache[3781] ?? Decode(3781, 55000, 17);
+            Cache[3782] ?? Decode(3782, 55004, 17);
 
         public static string LookupString3492() => 
-            Cache[3782] ?? Decode(3782, 55017, 35);
+            Cache[3783] ?? Decode(3783, 55021, 35);
 
         public static string LookupString3493() => 
-            Cache[3783] ?? Decode(3783, 55052, 37);
+            Cache[3784] ?? Decode(3784, 55056, 37);
 
         public static string LookupString3494() => 
-            Cache[3784] ?? Decode(3784, 55089, 6);
+            Cache[3785] ?? Decode(3785, 55093, 6);
 
         public static string LookupString3495() => 
-            Cache[3785] ?? Decode(3785, 55095, 38);
+            Cache[3786] ?? Decode(3786, 55099, 38);
 
         public static string LookupString3496() => 
-            Cache[3786] ?? Decode(3786, 55133, 16);
+            Cache[3787] ?? Decode(3787, 55137, 16);
 
         public static string LookupString3497() => 
-            Cache[3787] ?? Decode(3787, 55149, 36);
+            Cache[3788] ?? Decode(3788, 55153, 36);
 
         public static string LookupString3498() => 
-            Cache[3788] ?? Decode(3788, 55185, 17);
+            Cache[3789] ?? Decode(3789, 55189, 17);
 
         public static string LookupString3499() => 
-            Cache[3789] ?? Decode(3789, 55202, 13);
+            Cache[3790] ?? Decode(3790, 55206, 13);
 
         public static string LookupString3500() => 
-            Cache[3790] ?? Decode(3790, 55215, 47);
+            Cache[3791] ?? Decode(3791, 55219, 47);
 
         public static string LookupString3501() => 
-            Cache[3791] ?? Decode(3791, 55262, 18);
+            Cache[3792] ?? Decode(3792, 55266, 18);
 
         public static string LookupString3502() => 
-            Cache[3792] ?? Decode(3792, 55280, 38);
+            Cache[3793] ?? Decode(3793, 55284, 38);
 
         public static string LookupString3503() => 
-            Cache[3793] ?? Decode(3793, 55318, 36);
+            Cache[3794] ?? Decode(3794, 55322, 36);
 
         public static string LookupString3504() => 
-            Cache[3794] ?? Decode(3794, 55354, 11);
+            Cache[3795] ?? Decode(3795, 55358, 11);
 
         public static string LookupString3505() => 
-            Cache[3795] ?? Decode(3795, 55365, 35);
+            Cache[3796] ?? Decode(3796, 55369, 35);
 
         public static string LookupString3506() => 
-            Cache[3796] ?? Decode(3796, 55400, 44);
+            Cache[3797] ?? Decode(3797, 55404, 44);
 
         public static string LookupString3507() => 
-            Cache[3797] ?? Decode(3797, 55444, 37);
+            Cache[3798] ?? Decode(3798, 55448, 37);
 
         public static string LookupString3508() => 
-            Cache[3798] ?? Decode(3798, 55481, 39);
+            Cache[3799] ?? Decode(3799, 55485, 39);
 
         public static string LookupString3509() => 
-            Cache[3799] ?? Decode(3799, 55520, 31);
+            Cache[3800] ?? Decode(3800, 55524, 31);
 
         public static string LookupString3510() => 
-            Cache[3800] ?? Decode(3800, 55551, 7);
+            Cache[3801] ?? Decode(3801, 55555, 7);
 
         public static string LookupString3511() => 
-            Cache[3801] ?? Decode(3801, 55558, 7);
+            Cache[3802] ?? Decode(3802, 55562, 7);
 
         public static string LookupString3512() => 
-            Cache[3802] ?? Decode(3802, 55565, 35);
+            Cache[3803] ?? Decode(3803, 55569, 35);
 
         public static string LookupString3513() => 
-            Cache[3803] ?? Decode(3803, 55600, 57);
+            Cache[3804] ?? Decode(3804, 55604, 57);
 
         public static string LookupString3514() => 
-            Cache[3804] ?? Decode(3804, 55657, 62);
+            Cache[3805] ?? Decode(3805, 55661, 62);
 
         public static string LookupString3515() => 
-            Cache[3805] ?? Decode(3805, 55719, 34);
+            Cache[3806] ?? Decode(3806, 55723, 34);
 
         public static string LookupString3516() => 
-            Cache[3806] ?? Decode(3806, 55753, 57);
+            Cache[3807] ?? Decode(3807, 55757, 57);
 
         public static string LookupString3517() => 
-            Cache[3807] ?? Decode(3807, 55810, 56);
+            Cache[3808] ?? Decode(3808, 55814, 56);
 
         public static string LookupString3518() => 
-            Cache[3808] ?? Decode(3808, 55866, 61);
+            Cache[3809] ?? Decode(3809, 55870, 61);
 
         public static string LookupString3519() => 
-            Cache[3809] ?? Decode(3809, 55927, 16);
+            Cache[3810] ?? Decode(3810, 55931, 16);
 
         public static string LookupString3520() => 
-            Cache[3810] ?? Decode(3810, 55943, 9);
+            Cache[3811] ?? Decode(3811, 55947, 9);
 
         public static string LookupString3521() => 
-            Cache[3811] ?? Decode(3811, 55952, 54);
+            Cache[3812] ?? Decode(3812, 55956, 54);
 
         public static string LookupString3522() => 
-            Cache[3812] ?? Decode(3812, 56006, 10);
+            Cache[3813] ?? Decode(3813, 56010, 10);
 
         public static string LookupString3523() => 
-            Cache[3813] ?? Decode(3813, 56016, 20);
+            Cache[3814] ?? Decode(3814, 56020, 20);
 
         public static string LookupString3524() => 
-            Cache[3814] ?? Decode(3814, 56036, 9);
+            Cache[3815] ?? Decode(3815, 56040, 9);
 
         public static string LookupString3525() => 
-            Cache[3815] ?? Decode(3815, 56045, 3);
+            Cache[3816] ?? Decode(3816, 56049, 3);
 
         public static string LookupString3526() => 
-            Cache[3816] ?? Decode(3816, 56048, 10);
+            Cache[3817] ?? Decode(3817, 56052, 10);
 
         public static string LookupString3527() => 
-            Cache[3817] ?? Decode(3817, 56058, 16);
+            Cache[3818] ?? Decode(3818, 56062, 16);
 
         public static string LookupString3528() => 
-            Cache[3818] ?? Decode(3818, 56074, 19);
+            Cache[3819] ?? Decode(3819, 56078, 19);
 
         public static string LookupString3529() => 
-            Cache[3819] ?? Decode(3819, 56093, 9);
+            Cache[3820] ?? Decode(3820, 56097, 9);
 
         public static string LookupString3530() => 
-            Cache[3820] ?? Decode(3820, 56102, 3);
+            Cache[3821] ?? Decode(3821, 56106, 3);
 
         public static string LookupString3531() => 
-            Cache[3821] ?? Decode(3821, 56105, 53);
+            Cache[3822] ?? Decode(3822, 56109, 53);
 
         public static string LookupString3532() => 
-            Cache[3822] ?? Decode(3822, 56158, 38);
+            Cache[3823] ?? Decode(3823, 56162, 38);
 
         public static string LookupString3533() => 
-            Cache[3823] ?? Decode(3823, 56196, 58);
+            Cache[3824] ?? Decode(3824, 56200, 58);
 
         public static string LookupString3534() => 
-            Cache[3824] ?? Decode(3824, 56254, 42);
+            Cache[3825] ?? Decode(3825, 56258, 42);
 
         public static string LookupString3535() => 
-            Cache[3825] ?? Decode(3825, 56296, 42);
+            Cache[3826] ?? Decode(3826, 56300, 42);
 
         public static string LookupString3536() => 
-            Cache[3826] ?? Decode(3826, 56338, 10);
+            Cache[3827] ?? Decode(3827, 56342, 10);
 
         public static string LookupString3537() => 
-            Cache[3827] ?? Decode(3827, 56348, 8);
+            Cache[3828] ?? Decode(3828, 56352, 8);
 
         public static string LookupString3538() => 
-            Cache[3828] ?? Decode(3828, 56356, 7);
+            Cache[3829] ?? Decode(3829, 56360, 7);
 
         public static string LookupString3539() => 
-            Cache[3829] ?? Decode(3829, 56363, 43);
+            Cache[3830] ?? Decode(3830, 56367, 43);
 
         public static string LookupString3540() => 
-            Cache[3830] ?? Decode(3830, 56406, 15);
+            Cache[3831] ?? Decode(3831, 56410, 15);
     }
 }
