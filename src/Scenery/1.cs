@@ -413,6 +413,16 @@ namespace Scenery {
 
 		private short activeItem = -1;
 
+		private ushort caretPosition = 0;
+
+		private float storedHeight = 0f;
+
+		private short modelValue = 0;
+
+		private VertexPositionNormalTexture[] brushVertices;
+
+		private int[] brushIndices;
+
 		private short maxOffset = -1;
 
 		private bool caretVisible = false;
@@ -592,5 +602,16 @@ namespace Scenery {
 		private string saveFileName = Resources.StringTable.GetString563();
 
 		private string logFileName = Resources.StringTable.GetString563();
+
+		private sealed class IdFilter
+		{
+			public string[] Parts;
+
+			public bool Matches(EditorLink link)
+			{
+				ushort id;
+				return Parts != null && Parts.Length > 0 && ushort.TryParse(Parts[0], System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out id) && link.Id == id;
+			}
+		}
 	}
 }

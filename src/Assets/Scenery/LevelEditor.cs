@@ -32,6 +32,11 @@ namespace Scenery
 			Undo,
 			LoadWaypoints,
 			Redo,
+			Volumes,
+			Panel,
+			Attachments,
+			Browse,
+			Regions,
 		}
 
 		private enum BrushMode
@@ -60,6 +65,33 @@ namespace Scenery
 			Mode21,
 			Mode22,
 			Mode23,
+			CellText,
+			CellCreate,
+			BoundsSelected,
+			DragPoint,
+			Flatten,
+			ItemMoving,
+			Paint,
+			RaiseLower,
+			Slope,
+			Smooth,
+			Adjusting,
+			BoundsAdding,
+			Creating,
+			Editing,
+			EditingParams,
+			Erasing,
+			Flattening,
+			Help1,
+			Help2,
+			Help3,
+			Help4,
+			Help5,
+			Measuring,
+			Painting,
+			Sampling,
+			Smoothing,
+			Waiting,
 		}
 
 		private enum HighlightMode
@@ -67,6 +99,9 @@ namespace Scenery
 			None,
 			Hover,
 			Selected,
+			Brush,
+			Choosing,
+			Dragging,
 		}
 
 		private enum EditState
@@ -97,6 +132,32 @@ namespace Scenery
 			State23,
 			State24,
 			State25,
+			CableSelected,
+			Circle,
+			Adding,
+			CablePointSelected,
+			Connect,
+			NodeSelected,
+			Stops,
+			Bridge,
+			CableMoving,
+			Cables,
+			Crossings,
+			Distance,
+			EditingId,
+			EditingParams,
+			Interval,
+			Lamps,
+			Linking,
+			Poles,
+			Ramp,
+			Shelter,
+			Sign,
+			Signals,
+			Spacing,
+			Switches,
+			Wires,
+			Zones,
 		}
 
 		private enum Option
@@ -110,6 +171,15 @@ namespace Scenery
 			Step6,
 			Step7,
 			Finished,
+			Focused,
+			Linking,
+			Selected,
+			Dragging,
+			EditingId,
+			EditingValue,
+			Hint,
+			Selection,
+			ShowNodes,
 		}
 
 		private static int[] emptyIndices = new int[0];
@@ -119,7 +189,7 @@ namespace Scenery
 			var data = SerializeNodes(true);
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qA() + contentLocation.Encode(data) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qA(), data);
 			IsSaving = false;
 		}
 
@@ -127,8 +197,8 @@ namespace Scenery
 		public void SaveAndReset(bool reset = true)
 		{
 			IsSaving = true;
-			var data = contentLocation.Encode(SerializeSegments(true));
-			contentLocation.SendStatus(Resources.StringTable.qa() + data + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			var data = SerializeSegments(true);
+			this.SaveRouteData(Resources.StringTable.qa(), data);
 
 			if (reset)
 			{
@@ -144,7 +214,7 @@ namespace Scenery
 		public void SaveHeightmap()
 		{
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qB() + contentLocation.Encode(SerializeGroups(true)) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qB(), SerializeGroups(true));
 			IsSaving = false;
 		}
 
@@ -195,7 +265,7 @@ namespace Scenery
 			cameraController.LoadMap(data.ToString());
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qc() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qc(), data.ToString());
 			IsSaving = false;
 		}
 
@@ -211,10 +281,8 @@ namespace Scenery
 				if (marker.IsFlagged) text += Resources.StringTable.Mz();
 			}
 
-			text = contentLocation.Encode(text);
-
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qD() + text + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qD(), text);
 			lights.Clear();
 			IsSaving = false;
 		}
@@ -227,7 +295,7 @@ namespace Scenery
 			for (ushort anchorIndex = 0; anchorIndex < anchors2.Count; anchorIndex++)
 				data.Append(string.Format(Resources.StringTable.qd(),
 					anchors2[anchorIndex].Id,
-					anchors2[anchorIndex].ModelId,
+					anchors2[anchorIndex].LinkedId,
 					Math.Round(anchors2[anchorIndex].Position.X, 1),
 					Math.Round(anchors2[anchorIndex].Height, 1),
 					Math.Round(anchors2[anchorIndex].Position.Z, 1),
@@ -243,8 +311,8 @@ namespace Scenery
 				data.Append(string.Format(Resources.StringTable.qe(),
 					links2[linkIndex].Id,
 					links2[linkIndex].TargetId,
-					links2[linkIndex].Kind,
-					Math.Round(links2[linkIndex].Value, 3),
+					links2[linkIndex].NodeIndex,
+					Math.Round(links2[linkIndex].Offset, 3),
 					links2[linkIndex].Name,
 					links2[linkIndex].Extra != Resources.StringTable.Text48() ? Resources.StringTable.Text138() + links2[linkIndex].Extra : Resources.StringTable.Text48()));
 
@@ -258,14 +326,14 @@ namespace Scenery
 			for (ushort landmarkIndex = 0; landmarkIndex < landmarks.Count; landmarkIndex++)
 				data.Append(string.Format(Resources.StringTable.qf(),
 					landmarks[landmarkIndex].Id,
-					landmarks[landmarkIndex].GroupId,
+					landmarks[landmarkIndex].NextId,
 					landmarks[landmarkIndex].Kind,
 					Math.Round(landmarks[landmarkIndex].Position.X, 0),
 					Math.Round(landmarks[landmarkIndex].Height, 0),
 					Math.Round(landmarks[landmarkIndex].Position.Z, 0)));
 
 			IsSaving = true;
-			contentLocation.SendStatus(Resources.StringTable.qG() + contentLocation.Encode(data.ToString()) + Resources.StringTable.Mr() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48()));
+			this.SaveRouteData(Resources.StringTable.qG(), data.ToString());
 
 			for (var billboardIndex = billboards.Count() - 1; billboardIndex >= 0; billboardIndex--)
 			{
@@ -276,7 +344,7 @@ namespace Scenery
 		}
 
 
-		public string GetRegionName(ushort region)
+		public string GetRegionName(int region)
 		{
 			switch (region)
 			{
@@ -315,7 +383,7 @@ namespace Scenery
 			return Resources.StringTable.Text48();
 		}
 
-		public string GetObjectName(ushort kind, int value)
+		public string GetObjectName(int kind, int value)
 		{
 			if (kind == 0) return value + Resources.StringTable.qO();
 			if (kind == 1) return Resources.StringTable.qo() + value;
@@ -410,7 +478,9 @@ namespace Scenery
 			if (selectedIndex > -1)
 			{
 				var coo = terrain.GetSelectionPoints();
-				AddNode(coo[0], coo[1], terrain.GetSelectedLabel(), 0, coo[2].Y);
+				ushort kind;
+				ushort.TryParse(terrain.GetSelectedLabel(), out kind);
+				AddNode(coo[0], coo[1], kind, 0, coo[2].Y);
 				selectedIds.Clear();
 				selectedIndex = -1;
 				selectedIds.Add(selectedIndex);
@@ -431,6 +501,42 @@ namespace Scenery
 			}
 		}
 
+		private string RouteFolder()
+		{
+			return Resources.StringTable.LookupString1224() + contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(), Resources.StringTable.Text48());
+		}
+
+		private string LoadRouteData(string key)
+		{
+			string stem = key.Split(Resources.StringTable.Text405()[0])[0];
+			return contentLocation.ReadFile(Path.Combine(RouteFolder(), stem + Resources.StringTable.RouteDataFileExtension()));
+		}
+
+		private void SaveRouteData(string tag, string data)
+		{
+			string[] parts = tag.Split(Resources.StringTable.Text405()[0]);
+			if (parts.Length > 3)
+			{
+				string[] sections = LoadRouteData(parts[1]).Split(Resources.StringTable.Text342()[0]);
+				int section = Convert.ToInt32(parts[2]);
+				if (sections.Length <= section) Array.Resize(ref sections, section + 1);
+				sections[section] = data;
+				data = string.Join(Resources.StringTable.Text342(), sections);
+			}
+
+			contentLocation.WriteFile(data, RouteFolder(), parts[1] + Resources.StringTable.RouteDataFileExtension());
+		}
+
+		private Vector3[] BuildCurve(Vector3 start, Vector3 controlA, Vector3 controlB, Vector3 end)
+		{
+			int steps = (int)MathHelper.Clamp(Vector3.Distance(start, end) / 200f, 2f, 100f);
+			var points = new Vector3[steps + 1];
+			for (int step = 0; step <= steps; step++)
+				points[step] = Simulation2.GeometryUtil.EvaluateBezier(step / (float)steps, start, controlA, controlB, end);
+
+			return points;
+		}
+
 		private Vector3 FlattenToGround(Vector3 position)
 		{
 			position.Y = 0f;
@@ -445,16 +551,16 @@ namespace Scenery
 
 		private void RemoveSpawnAt(Vector2 location)
 		{
-			for (var index = levers.Count() - 1; index >= 0; index--)
-				if (levers[index].Location == location)
-					levers.RemoveAt(index);
+			for (var index = regions.Count() - 1; index >= 0; index--)
+				if (regions[index].Location == location)
+					regions.RemoveAt(index);
 		}
 
 		private int[] FindSpawnGroups(Vector2 location)
 		{
-			for (var index = levers.Count() - 1; index >= 0; index--)
-				if (levers[index].Location == location)
-					return levers[index].Groups;
+			for (var index = regions.Count() - 1; index >= 0; index--)
+				if (regions[index].Location == location)
+					return regions[index].Groups;
 
 			return null;
 		}
@@ -481,28 +587,342 @@ namespace Scenery
 
 		private bool MatchesSelected(Building building)
 		{
-			return building.Id == landmarks[focusedIndex].GroupId;
+			return building.Id == landmarks[focusedIndex].NextId;
+		}
+
+		private float GetHeightAt(Vector3 position, bool checkObstacles)
+		{
+			for (int cellIndex = 0; cellIndex < cells.Count; cellIndex++)
+			{
+				EditorLine cell = cells[cellIndex];
+				if (!cell.IsActive || cell.Positions == null) continue;
+				if (position.X < cell.Box.Min.X || position.X > cell.Box.Max.X || position.Z < cell.Box.Min.Z || position.Z > cell.Box.Max.Z) continue;
+
+				int last = cell.Positions.GetLength(0) - 1;
+				float step = cell.Spacing * 39.36f;
+				float column = (position.X - cell.Box.Min.X) / step;
+				float row = (position.Z - cell.Box.Min.Z) / step;
+				int left = (int)MathHelper.Clamp((float)Math.Floor(column), 0, last - 1);
+				int top = (int)MathHelper.Clamp((float)Math.Floor(row), 0, last - 1);
+				float alongX = MathHelper.Clamp(column - left, 0f, 1f);
+
+				float near = MathHelper.Lerp(cell.Positions[left, top].Y, cell.Positions[left + 1, top].Y, alongX);
+				float far = MathHelper.Lerp(cell.Positions[left, top + 1].Y, cell.Positions[left + 1, top + 1].Y, alongX);
+				return MathHelper.Lerp(near, far, MathHelper.Clamp(row - top, 0f, 1f));
+			}
+
+			return cameraController.GetHeightAt(position, checkObstacles);
+		}
+
+		private float SampleCellHeight(int cellIndex, int column, int row)
+		{
+			EditorLine cell = cells[cellIndex];
+			int last = cell.Positions.GetLength(0) - 1;
+			if (column >= 0 && column <= last && row >= 0 && row <= last) return cell.Positions[column, row].Y;
+
+			Vector2 location = cell.Location;
+			int neighbourColumn = column;
+			int neighbourRow = row;
+			if (column < 0) { location.X -= 1; neighbourColumn += last; }
+			else if (column > last) { location.X += 1; neighbourColumn -= last; }
+			if (row < 0) { location.Y -= 1; neighbourRow += last; }
+			else if (row > last) { location.Y += 1; neighbourRow -= last; }
+
+			for (int index = 0; index < cells.Count; index++)
+			{
+				if (index != cellIndex && cells[index].Location == location && cells[index].Spacing == cell.Spacing)
+					return cells[index].Positions[neighbourColumn, neighbourRow].Y;
+			}
+
+			return cell.Positions[(int)MathHelper.Clamp(column, 0, last), (int)MathHelper.Clamp(row, 0, last)].Y;
+		}
+
+		private int[] FindNeighbourCells(int cellIndex)
+		{
+			var neighbours = new List<int>();
+			if (cellIndex < 0 || cellIndex >= cells.Count) return neighbours.ToArray();
+
+			for (int index = 0; index < cells.Count; index++)
+			{
+				if (index == cellIndex || cells[index].Spacing != cells[cellIndex].Spacing) continue;
+				Vector2 offset = cells[index].Location - cells[cellIndex].Location;
+				if (Math.Abs(offset.X) + Math.Abs(offset.Y) == 1f) neighbours.Add(index);
+			}
+
+			return neighbours.ToArray();
+		}
+
+		private void StitchSeams(int[] cellIndices)
+		{
+			foreach (int cellIndex in cellIndices)
+			{
+				if (cellIndex < 0 || cellIndex >= cells.Count) continue;
+				EditorLine cell = cells[cellIndex];
+				int last = cell.Positions.GetLength(0) - 1;
+
+				foreach (int neighbourIndex in FindNeighbourCells(cellIndex))
+				{
+					EditorLine neighbour = cells[neighbourIndex];
+					Vector2 offset = neighbour.Location - cell.Location;
+
+					for (int i = 0; i <= last; i++)
+					{
+						if (offset.X == 1f) neighbour.Positions[0, i].Y = cell.Positions[last, i].Y;
+						else if (offset.X == -1f) neighbour.Positions[last, i].Y = cell.Positions[0, i].Y;
+						else if (offset.Y == 1f) neighbour.Positions[i, 0].Y = cell.Positions[i, last].Y;
+						else if (offset.Y == -1f) neighbour.Positions[i, last].Y = cell.Positions[i, 0].Y;
+					}
+
+					neighbour.Rebuild(cameraController, FindSpawnGroups(neighbour.Location));
+				}
+			}
+		}
+
+		private Vector2 GetCursorCell()
+		{
+			Vector3 cursor = scene.Camera.editor_poziceKurzoru;
+			return new Vector2((float)Math.Round(cursor.X / 3936f, 0), (float)Math.Round(cursor.Z / 3936f, 0));
+		}
+
+		private string SampleCellData(Vector2 location, float spacing, EditorLine source)
+		{
+			var data = new StringBuilder();
+			int size = (int)(100f / spacing) + 1;
+			float step = spacing * 39.36f;
+			var corner = new Vector3(location.X * 3936f - 1968f, 0f, location.Y * 3936f - 1968f);
+			ushort lastTexture = 0;
+
+			for (int row = 0; row < size; row++)
+			for (int column = 0; column < size; column++)
+			{
+				var point = new Vector3(corner.X + column * step, 0f, corner.Z + row * step);
+				if (data.Length > 0) data.Append(Resources.StringTable.Mr());
+				data.Append(Math.Round(GetHeightAt(point, false), 1));
+
+				ushort texture = 0;
+				if (source != null)
+				{
+					int sourceLast = source.TextureIds.GetLength(0) - 1;
+					int sourceColumn = (int)MathHelper.Clamp((float)Math.Round(column * spacing / source.Spacing), 0, sourceLast);
+					int sourceRow = (int)MathHelper.Clamp((float)Math.Round(row * spacing / source.Spacing), 0, sourceLast);
+					texture = source.TextureIds[sourceColumn, sourceRow];
+				}
+
+				if (row + column == 0 || texture != lastTexture) data.Append(Resources.StringTable.Text102() + texture);
+				lastTexture = texture;
+			}
+
+			return data.ToString();
+		}
+
+		private void AddCell(float spacing)
+		{
+			Vector2 location = GetCursorCell();
+			for (int index = 0; index < cells.Count; index++)
+				if (cells[index].Location == location) return;
+
+			bool isActive = spacing > 0f;
+			if (!isActive) spacing = 100f;
+
+			cells.Add(new EditorLine(cameraController, spacing, isActive, location, SampleCellData(location, spacing, null), FindSpawnGroups(location)));
+			StitchSeams(FindNeighbourCells(cells.Count - 1));
+
+			currentStep = BrushMode.Navigate;
+			positionText = Resources.StringTable.Text48();
+		}
+
+		private void CreateCell(float spacing)
+		{
+			if (selectedIndex < 0 || selectedIndex >= cells.Count) return;
+
+			EditorLine source = cells[selectedIndex];
+			string data = SampleCellData(source.Location, spacing, source);
+			cells[selectedIndex] = new EditorLine(cameraController, spacing, source.IsActive, source.Location, data, FindSpawnGroups(source.Location));
+			StitchSeams(new int[] { selectedIndex });
+
+			currentStep = BrushMode.Modified;
+		}
+
+		private static Vector3[,] ToPositionGrid(VertexMultitextured[] vertices, int size)
+		{
+			var positions = new Vector3[size, size];
+			for (int row = 0; row < size; row++)
+			for (int column = 0; column < size; column++)
+				positions[column, row] = vertices[row * size + column].Position;
+
+			return positions;
+		}
+
+		private static float[,] ExtractHeights(Vector3[,] positions)
+		{
+			var heights = new float[positions.GetLength(0), positions.GetLength(1)];
+			for (int row = 0; row < positions.GetLength(1); row++)
+			for (int column = 0; column < positions.GetLength(0); column++)
+				heights[column, row] = positions[column, row].Y;
+
+			return heights;
+		}
+
+		private EditorLink FindTile(int id)
+		{
+			for (int index = 0; index < doors.Count; index++)
+				if (doors[index].Id == id)
+					return doors[index];
+
+			return default(EditorLink);
+		}
+
+		private int GetTileValue(ushort tileId, ushort kind)
+		{
+			EditorLink tile = FindTile(tileId);
+			if (tile.Vertices == null || textures == null || tile.Skin >= textures.Length) return 0;
+			return kind == 0 ? tile.Skin : tile.Group;
+		}
+
+		private BrushSetting FindBrushSetting(ushort id)
+		{
+			for (int index = 0; index < brushSettings.Count; index++)
+				if (brushSettings[index].Id == id)
+					return brushSettings[index];
+
+			return default(BrushSetting);
+		}
+
+		private void StoreBrushStroke(bool resetRotation)
+		{
+			if (currentLineIndex < 0 || currentLineIndex >= brushSettings.Count) return;
+			if (resetRotation) brushScale = Vector3.Zero;
+
+			Vector3 cursor = scene.Camera.editor_poziceKurzoru;
+			BoundingBox brushBounds;
+			brushVertices = BuildVertices(new Vector3(cursor.X, 0f, cursor.Z), brushScale, brushSettings[currentLineIndex], 10, out brushIndices, out brushBounds);
+		}
+
+		private void AddModel()
+		{
+			if (currentLineIndex < 0 || currentLineIndex >= doors.Count) return;
+
+			gravityDirection = scene.Camera.editor_poziceKurzoru;
+			gravityDirection.Y = 0f;
+			startHeight = brushScale.Y;
+			StartGroup(doors[currentLineIndex].Id, true);
+		}
+
+		private void GenerateShape()
+		{
+			if (selectedIndex < 0 || selectedIndex >= arrowGroups.Count) return;
+
+			StartGroup(arrowGroups[selectedIndex].Id, arrowGroups[selectedIndex].FollowsTerrain);
+			currentPhase = ChunkState.Stage8;
+		}
+
+		private void StartGroup(ushort tileId, bool followsTerrain)
+		{
+			ArrowGroup group = new ArrowGroup();
+			group.Id = tileId;
+			group.FollowsTerrain = followsTerrain;
+			group.Order = arrowGroups.Count;
+			group.Points = new Vector3[] { gravityDirection, gravityDirection };
+			group.Rotations = new Vector3[] { new Vector3(0f, startHeight, 0f), new Vector3(0f, startHeight, 0f) };
+			arrowGroups.Add(group);
+
+			selectedIndex = arrowGroups.Count - 1;
+			focusedIndex = 1;
+			RebuildMesh(selectedIndex);
+		}
+
+		private void RebuildMesh(int groupIndex)
+		{
+			if (groupIndex < 0 || groupIndex >= arrowGroups.Count) return;
+
+			ArrowGroup group = arrowGroups[groupIndex];
+			EditorLink tile = FindTile(group.Id);
+			var meshVertices = new List<VertexPositionNormalTexture>();
+			var meshIndices = new List<int>();
+
+			if (group.Points != null && group.Points.Length > 1 && tile.Vertices != null)
+			{
+				var points = new Vector3[group.Points.Length];
+				var distances = new float[group.Points.Length];
+				for (int p = 0; p < points.Length; p++)
+				{
+					points[p] = group.Points[p];
+					points[p].Y += GetHeightAt(points[p], true);
+					if (p > 0) distances[p] = distances[p - 1] + Vector3.Distance(points[p - 1], points[p]);
+				}
+
+				float repeat = tile.UVs.X > 0f ? tile.UVs.X : (tile.Size > 0 ? tile.Size : 100f);
+
+				if (tile.Format == 0)
+				{
+					for (int v = 0; v < tile.Vertices.Length - 1; v++)
+					{
+						Vector3 first = tile.Vertices[v];
+						Vector3 second = tile.Vertices[v + 1];
+						if (first == -Vector3.One || second == -Vector3.One) continue;
+
+						int start = meshVertices.Count;
+						for (int p = 0; p < points.Length; p++)
+						{
+							Matrix frame = Simulation2.GeometryUtil.EulerRotationOrdered(group.Rotations[p], false) * Matrix.CreateTranslation(points[p]);
+							float u = distances[p] / repeat;
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(new Vector3(first.X, first.Y, 0f), frame), Vector3.Up, new Vector2(u, first.Z)));
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(new Vector3(second.X, second.Y, 0f), frame), Vector3.Up, new Vector2(u, second.Z)));
+							if (p == 0) continue;
+
+							int current = start + p * 2;
+							meshIndices.Add(current - 2);
+							meshIndices.Add(current - 1);
+							meshIndices.Add(current);
+							meshIndices.Add(current);
+							meshIndices.Add(current - 1);
+							meshIndices.Add(current + 1);
+						}
+					}
+				}
+				else if (tile.Indices != null)
+				{
+					for (int p = 0; p < points.Length; p++)
+					{
+						Matrix frame = Simulation2.GeometryUtil.EulerRotationOrdered(group.Rotations[p], false) * Matrix.CreateTranslation(points[p]);
+						int start = meshVertices.Count;
+						for (int v = 0; v < tile.Vertices.Length; v++)
+						{
+							Vector2 uv = tile.TexCoords != null ? tile.TexCoords[v] : new Vector2(tile.Vertices[v].X / repeat, tile.Vertices[v].Y / repeat);
+							meshVertices.Add(new VertexPositionNormalTexture(Vector3.Transform(tile.Vertices[v], frame), Vector3.Up, uv));
+						}
+
+						foreach (int index in tile.Indices) meshIndices.Add(start + index);
+					}
+				}
+			}
+
+			group.Vertices = meshVertices.ToArray();
+			group.Indices = meshIndices.ToArray();
+			group.Bounds = group.Vertices.Length > 0 ? BoundingBox.CreateFromPoints(group.Vertices.Select(vertex => vertex.Position)) : new BoundingBox();
+			if (group.Vertices.Length > 0) group.Vertices = Simulation2.GeometryUtil.RecalculateNormals(group.Vertices, group.Indices);
+			arrowGroups[groupIndex] = group;
 		}
 
 		private class Node
 		{
 			public int Id;
 			public int ParentId;
-			public int ChildId;
+			public int NextId;
+			public int LinkIndex;
 			public Vector3 Position;
-			public float Angle;
+			public float HeightOffset;
+			public float Rotation;
 			public float Pitch;
-			public float Length;
-			public float Width;
+			public float TurnAngle;
 			public ushort Kind;
-			public short Variant;
+			public int Piece;
 			public VertexPositionNormalTexture[] Vertices;
 			public int[] Indices;
-			public VertexPositionNormalTexture[] RangeVertices;
-			public int[] RangeIndices;
-			public uint Color;
-			public bool IsSelected;
-			public BoundingBox Box;
+			public VertexPositionNormalTexture[] CurbVertices;
+			public int[] CurbIndices;
+			public bool CastsShadow;
+			public BoundingBox Bounds;
 		}
 
 		private struct MeshChunk
@@ -513,110 +933,122 @@ namespace Scenery
 
 		private struct ActorState
 		{
-			public Vector3 Position;
-			public int Id;
-			public int TargetId;
-			public ushort Kind;
-			public bool IsActive;
-			public ushort Model;
+			public int FromId;
+			public ushort Texture;
+			public int ToId;
+			public ushort Variant;
+			public bool IsMerge;
 			public ushort Param1;
 			public ushort Param2;
 			public ushort Param3;
 			public ushort Param4;
-			public bool Flag1;
-			public bool Flag2;
-			public bool Flag3;
 			public ushort Param5;
-			public Matrix Transform;
+			public bool CalmAnimate;
+			public bool Loops;
+			public Matrix StartMatrix;
+			public float StartOffset;
 			public float Heading;
-			public float Distance;
-			public Matrix BaseTransform;
-			public Vector2 ScreenPosition;
-			public float Scale;
-
-			public Matrix RotationMatrix;
-			public Matrix RangeMatrix;
-			public Matrix WorldMatrix;
+			public Matrix EndMatrix;
+			public Vector2 IdleRotation;
+			public float EndOffset;
+			public Matrix MainTransform;
+			public Matrix LeftTransform;
+			public Matrix RightTransform;
+			public ushort Kind;
+			public bool TurnsLeft;
+			public bool Flipped;
+			public ushort Mesh;
 		}
 
 		private class Anchor
 		{
 			public ushort Id;
-			public int ModelId;
-			public float Angle;
+			public int LinkedId;
 			public Vector3 Position;
-			public Vector3 Start;
-			public Vector3 End;
-			public Vector3 Rotation;
 			public float Height;
+			public Vector3 Rotation;
 			public ushort Kind;
-			public VertexBuffer VertexData;
-			public IndexBuffer IndexData;
-			public BoundingBox Box;
-			public int PrimitiveCount;
 			public bool IsFixed;
 			public int LinkA;
 			public int LinkB;
+			public float Length;
+			public Vector3 ControlA;
+			public Vector3 ControlB;
+			public Vector3[] Curve;
+			public BoundingBox Bounds;
+			public VertexBuffer VertexData;
+			public IndexBuffer IndexData;
+			public int IndexCount;
+			public int TextureId;
+			public bool Enabled;
+			public bool IsSelected;
+			public int Level;
+			public Vector3 Target;
 		}
 
 		private struct ActorEntry
 		{
-			public int Id;
-			public int Kind;
-			public Vector3 Position;
+			public int FirstId;
+			public int SecondId;
+			public ushort Size;
+			public Vector3 Center;
 			public Matrix[] Transforms;
-			public ushort Variant;
-			public bool IsVisible;
-			public float Angle;
+			public bool IsShallow;
+			public float CrossAngle;
 		}
 
 		private class Building
 		{
 			public int Id;
-			public int GroupId;
+			public int NextId;
+			public ushort Kind;
 			public Vector3 Position;
 			public float Height;
 			public float Angle;
-			public ushort Kind;
-			public ushort Variant;
-			public VertexPositionNormalTexture[] BoundingVertices;
-			public int[] BoundingIndices;
-			public BoundingSphere Sphere;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public BoundingSphere Bounds;
 			public Matrix Transform;
+			public ushort WaypointIndex;
+
+			public int PrimitiveCount
+			{
+				get { return Indices == null ? 0 : Indices.Length / 3; }
+			}
 		}
 
 		private struct Cable
 		{
 			public Vector3[] Points;
-			public float[] Heights;
-			public BoundingBox Box;
-			public VertexPositionNormalTexture[] BoundingVertices;
-			public int[] BoundingIndices;
+			public float[] AdditionalHeights;
+			public BoundingBox Bounds;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
 		}
 
 		private struct Crossing
 		{
-			public string NameA;
-			public string NameB;
-			public string NameC;
-			public string NameD;
-			public ushort Id1;
-			public ushort Id2;
-			public ushort Id3;
-			public ushort Id4;
-			public ushort Kind;
-			public Vector3 Corner1;
-			public Vector3 Corner2;
-			public Vector3 Corner3;
-			public Vector3 Corner4;
-			public bool IsActive;
+			public int Kind;
+			public int Number;
+			public int Width;
+			public int Length;
+			public Vector3 Start;
+			public Vector3 End;
+			public Vector3 Handle;
+			public Vector3 Corner;
+			public bool Enabled;
+			public string Name;
+			public string Model;
+			public int Variant;
+			public string Note;
+			public string SearchName;
 		}
 
 		private class BoundsEntry
 		{
 			public Matrix Transform;
 			public string Name;
-			public BoundingBox Box;
+			public BoundingBox Bounds;
 		}
 
 		private struct Beacon
@@ -624,115 +1056,117 @@ namespace Scenery
 			public Matrix Transform;
 			public Vector3 Position;
 			public float Angle;
-			public short Kind;
-			public bool IsActive;
+			public int ModelIndex;
+			public bool IsFlagged;
+			public bool IsSelected;
 		}
 
 		private struct BoundsItem
 		{
-			public int Value1;
-			public int Value2;
-			public int Value3;
-			public int Value4;
-			public int Value5;
-			public int Value6;
-			public Vector3 Center;
+			public int Id;
+			public int Group;
+			public int StartX;
+			public int StartZ;
+			public int EndX;
+			public int EndZ;
+			public Vector3 Position;
 		}
 
 		private class Link
 		{
-			public ushort Id;
-			public short TargetId;
-			public ushort Kind;
-			public float Value;
+			public int Id;
+			public int TargetId;
+			public int NodeIndex;
+			public float Offset;
 			public string Name;
 			public Vector3 Position;
-			public float Angle;
+			public float Bearing;
 			public string Extra;
 		}
 
 		private struct Probe
 		{
-			public float ValueA;
-			public float ValueB;
-			public float ValueC;
-			public float ValueD;
-			public Vector3 Position;
+			public float Distance;
+			public float Heading;
+			public float Length;
+			public float Angle;
 		}
 
 		private struct Button
 		{
-			public int X;
-			public int Y;
+			public int Id;
+			public int GroupIndex;
+			public string Command;
 			public string Text;
+			public string Icon;
 			public Vector2 Position;
+			public Vector2 TextOffset;
 			public int Width;
 			public int Height;
-			public float Scale;
-			public string Action;
-			public float Alpha;
-			public string Tooltip;
-			public int Group;
-			public bool IsEnabled;
+			public float Expansion;
+			public float HoverTimer;
+			public int Kind;
 			public bool IsHovered;
-			public Vector2 TextOffset;
+			public bool IsVisible;
 		}
 
 		private class Obstacle
 		{
 			public int Id;
+			public int NextId;
 			public Vector3 Position;
-			public float Angle;
-			public int Param1;
-			public int Param2;
-			public int Param3;
-			public int Param4;
-			public int Param5;
-			public int Param6;
-			public int Param7;
-			public int Param8;
-			public int Param9;
-			public string Name;
-			public int Param10;
-			public ushort Kind;
-			public bool IsActive;
+			public float Heading;
+			public int SpeedLimit;
+			public int LinkedId;
+			public int LinkedCount;
+			public int Interval;
+			public int StopId;
+			public int StopIndex;
+			public int SignalId;
+			public int CrossingId;
+			public int Level;
+			public string Tag;
+			public bool IsTerminal;
+			public int Length;
+			public int Width;
 		}
 
 		private struct Panel
 		{
 			public int Id;
+			public bool IsCollapsed;
 			public bool IsVisible;
-			public bool IsExpanded;
 			public int Width;
 			public int Height;
 			public string Title;
+			public int Kind;
 			public Vector2 Position;
-			public ushort Kind;
-			public string Tooltip;
+			public string Layout;
 		}
 
 		private struct PointMarker
 		{
+			public int Id;
 			public Vector3 Position;
 			public float Angle;
 			public int Kind;
-			public int Id;
 			public bool IsFlagged;
+			public bool IsSelected;
 		}
 
 		private struct ContentRef
 		{
 			public ushort Id;
 			public string Name;
-			public string Path;
-			public string Category;
-			public bool IsLoaded;
+			public string Description;
+			public string Folder;
+			public bool IsExtra;
 		}
 
 		private struct SoundRef
 		{
 			public ushort Id;
-			public string Name;
+			public string Path;
 		}
 
 		private struct Label
@@ -743,15 +1177,15 @@ namespace Scenery
 
 		private struct ItemEntry
 		{
-			public string Name;
-			public ushort Id;
-			public ushort Kind;
-			public bool IsActive;
-			public float MinValue;
-			public float MaxValue;
-			public float Step;
-			public float Value;
-			public string Unit;
+			public string Path;
+			public string Label;
+			public bool IsTransparent;
+			public float LowerBound;
+			public float UpperBound;
+			public float Scale;
+			public float InnerRadius;
+			public float OuterRadius;
+			public float Offset;
 		}
 
 		private class Anchor2
@@ -759,58 +1193,57 @@ namespace Scenery
 			public ushort Id;
 			public Vector3 Position;
 			public string Name;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public ushort Param4;
+			public ushort Level;
+			public ushort StartHour;
+			public ushort EndHour;
+			public int RouteCost;
 			public bool IsActive;
-			public int Value1;
-			public int Value2;
-			public int Value3;
-			public int Value4;
+			public int LinkA;
+			public int LinkB;
+			public int LinkC;
+			public int LinkD;
 		}
 
 		private class Block
 		{
-			public ushort Id;
-			public short TargetId;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public ushort Param4;
-			public float Angle;
+			public ushort AnchorId;
+			public short ClusterId;
+			public ushort Kind;
 			public Vector3 Position;
-			public Vector3 Target;
+			public float Height;
+			public Vector3 Rotation;
+			public ushort Style;
+			public ushort State;
+			public ushort Variant;
 		}
 
 		private class Annotation
 		{
-			public ushort Id;
+			public ushort AnchorId;
 			public ushort Kind;
-			public ushort Variant;
-			public short Value1;
-			public short Value2;
-			public string Name;
-			public string Text;
-			public string Model;
-			public string Tag;
+			public int TargetId;
+			public int TargetSubId;
+			public ushort Number;
+			public string FirstText;
+			public string SecondText;
+			public string ThirdText;
+			public string FourthText;
 			public Vector3 Position;
-			public float Angle;
+			public float Radius;
 		}
 
 		private class Cluster
 		{
 			public ushort Id;
-			public ushort Kind;
-			public string Name;
-			public string Model;
+			public ushort AnchorId;
+			public string Pattern;
+			public string Title;
 			public Vector3 Position;
-			public float Angle;
-			public ushort Param1;
-			public ushort Param2;
-			public ushort Param3;
-			public short Value1;
-			public short Value2;
+			public float Heading;
+			public ushort Phase;
+			public ushort Progress;
+			public ushort Steps;
+			public int Value;
 		}
 
 		private struct AreaEntry
@@ -820,23 +1253,24 @@ namespace Scenery
 			public Vector3 Start;
 			public Vector3 End;
 			public bool IsActive;
-			public float Angle;
+			public float Width;
+			public ushort Kind;
 		}
 
 		private struct EditorLink
 		{
 			public ushort Id;
-			public ushort Default2;
-			public Vector2 Position;
-			public string Name;
-			public Vector3[] Points;
-			public ushort Kind;
-			public ushort Variant;
+			public ushort Format;
+			public ushort Skin;
+			public ushort Group;
+			public ushort Layer;
+			public ushort Size;
+			public Vector3[] Vertices;
 			public int[] Indices;
-			public ushort Mode;
-			public float Length;
-			public Vector2[] ScreenPoints;
-			public ushort Flags;
+			public Vector2[] TexCoords;
+			public Vector2 UVs;
+			public string AtlasName;
+			public float BaseScaling;
 		}
 
 		private class EditorLine
@@ -920,7 +1354,7 @@ namespace Scenery
 				UpdateBounds();
 			}
 
-			public void Rebuild(TerrainMap map, int[] groups)
+			public void Rebuild(TerrainMap map, int[] groups = null)
 			{
 				var size = (int)(100f / Spacing + 1f);
 				var count = size * size;
@@ -930,7 +1364,7 @@ namespace Scenery
 				Vertices = map.BuildGroundVertices(count, size, scale, global::Scenery.LevelEditor.ExtractHeights(Positions), Weights, center);
 				Positions = global::Scenery.LevelEditor.ToPositionGrid(Vertices, size);
 
-				Indices = map.BuildGroundIndices(count * 6, size, groups);
+				if (groups != null || Indices == null) Indices = map.BuildGroundIndices(count * 6, size, groups);
 
 				Vertices = global::Simulation2.GeometryUtil.RecalculateNormalsMultitextured(Vertices, Indices);
 
@@ -995,15 +1429,16 @@ namespace Scenery
 
 		private struct ArrowGroup
 		{
-			public BoundingBox Box;
-			public ushort Order;
+			public ushort Id;
+			public int Order;
 			public Vector3[] Points;
-			public Vector3[] Normals;
-			public VertexBuffer VertexData;
-			public IndexBuffer IndexData;
-			public int PrimitiveCount;
-			public uint Color;
-			public bool IsVisible;
+			public Vector3[] Rotations;
+			public bool FollowsTerrain;
+			public bool IsCopy;
+			public bool IsLocked;
+			public VertexPositionNormalTexture[] Vertices;
+			public int[] Indices;
+			public BoundingBox Bounds;
 		}
 
 		private class Region
@@ -1020,16 +1455,14 @@ namespace Scenery
 
 		private struct BrushSetting
 		{
+			public ushort Id;
+			public ushort Category;
+			public Texture2D Texture;
+			public bool FollowTerrain;
+			public ushort Width;
+			public ushort Depth;
 			public VertexPositionNormalTexture[] Vertices;
 			public int[] Indices;
-			public Texture2D Texture;
-			public ushort Size;
-			public ushort Strength;
-			public string Name;
-			public ushort Kind;
-			public ushort Mode;
-			public bool IsActive;
-			public uint Color;
 		}
 
 		private class Beacon2
