@@ -71,7 +71,7 @@ namespace Scenery
             selectedIds.Add(-1);
             redoIndices.Add(-1);
             basicEffect = new BasicEffect(graphicsDevice){World = Matrix.Identity,TextureEnabled = true,VertexColorEnabled=true };
-            terrain.ShouldMipMap =true;
+            terrain.IsFullscreen =true;
 
             ItemEntry tempFilet = new ItemEntry();
             tempFilet.Path = StringTable.GetString571();
