@@ -1013,6 +1013,10 @@ namespace Simulation2
 				return -1;
 			}
 			hour = Microsoft.Xna.Framework.MathHelper.Clamp(hour, 0, 23);
+			if (timetable.Stops == null || hour >= timetable.Stops.Length)
+			{
+				return -1;
+			}
 			string text = timetable.Stops[hour];
 			int result;
 			if (int.TryParse(text, out result))
@@ -1038,6 +1042,10 @@ namespace Simulation2
 				return -1;
 			}
 			hour = Microsoft.Xna.Framework.MathHelper.Clamp(hour, 0, 23);
+			if (timetable.Routes == null || hour >= timetable.Routes.Length)
+			{
+				return -1;
+			}
 			string text = timetable.Routes[hour];
 			int result;
 			if (int.TryParse(text, out result))
