@@ -835,13 +835,13 @@ namespace JalnoNex
                         if (obsahNacten == false)
                         {
                             teren.LoadMap(komponent[7]);
-                            string dalsiPopisky = entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
+                            string dalsiPopisky = entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
                             entity.LoadTimetable(zatizeni.GetTimetable());
                             if (komponent[5] != StringTable.Text48() && dalsiPopisky != StringTable.Text48())
                                 komponent[5] += StringTable.Text343();
                             komponent[5] += dalsiPopisky;
                             meridlo.Load(komponent[1]);
-                            silnice.LoadRoad(zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())));
+                            silnice.LoadRoad(zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())));
                             povrch.Load(komponent[5], zatizeni.ContentRoot, zatizeni.DetailLevel);
                             scena.Build(trasa[5], graphics.GraphicsDevice, komponent, zatizeni.GetResolution(), jeZima);
                             entity.UpdateBounds();
@@ -849,7 +849,7 @@ namespace JalnoNex
                         }
                         else
                         {
-                            entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
+                            entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
                             entity.LoadTimetable(zatizeni.GetTimetable());
                             entity.UpdateBounds();
                         }
@@ -878,9 +878,9 @@ namespace JalnoNex
                         zatizeni.SetProgress(1);
 
                         string[] parametryTrasy = trasa[6].Split('_');
-                        string cestaDopravy = zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1779()));
+                        string cestaDopravy = zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1779()));
                         zatizeni.SetProgress(3);
-                        string cestaModelu = zatizeni.ResolvePath(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1780()));
+                        string cestaModelu = zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1780()));
                         zatizeni.SetProgress(3);
                         doprava.LoadScene(teren, trasa[5], cestaDopravy, cestaModelu, zatizeni.TrafficDensity, zatizeni.TrafficLimit, trasa[3].Split('.'), Convert.ToSingle(parametryTrasy[36]), zatizeni.ContentRoot);
                         if (obsahNacten == false)
