@@ -7,6 +7,8 @@ using System.Linq;
 using Resources;
 using Scenery;
 using Simulation2;
+using MeshInstance = Simulation2.MeshInstance;
+using SceneNode = Simulation2.SceneNode;
 
 namespace Simulation {
 
@@ -310,7 +312,7 @@ namespace Simulation {
                             else
                             if (meshEntry[0] == StringTable.Text114())
                             {
-                                mesh.exp = meshEntry[1];
+                                mesh.Name = meshEntry[1];
                                 LoadModel(meshEntry[1], StringTable.afG() + subfolder + StringTable.afF() + parts[0] + StringTable.Text138() + meshEntry[1]);
                             }
                             else

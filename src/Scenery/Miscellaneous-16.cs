@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Resources;
 using Scenery;
 using Simulation2;
+using MeshInstance = Simulation2.MeshInstance;
 using JalnoNex;
 
 namespace Simulation
@@ -369,7 +370,7 @@ namespace Simulation
                     doors[doors.Count() - 1 - i].IsSolid = doors[doors.Count() - 1 - i].IsVisible;
                 }
             }
-            display.PlayNotice(0, 20, environment.GameWorld.Translate(StringTable.StatusNoticeKey()));
+            config.PlayNotice(0, 20, environment.GameWorld.Translate(StringTable.StatusNoticeKey()));
             accelerating = false;
             decelerating = false;
             nodeIndex = distanceScaler.GetTrackObjectLink(indexC);

@@ -34,7 +34,7 @@ namespace Simulation
                     {
                         ParticleEmitter p = landmarks[i];
 
-                        Matrix a6 = X.RotationXDegrees(distanceScaler.GetPitch(p.Extent, p.Pivot)) * X.RotationZDegrees(-p.Normal.Z) * X.RotationYDegrees(p.Normal.Y) * Matrix.CreateTranslation(p.Origin);
+                        Matrix a6 = GeometryUtil.RotationXDegrees(distanceScaler.ComputeGradientFactor(p.Extent, p.Pivot)) * GeometryUtil.RotationZDegrees(-p.Normal.Z) * GeometryUtil.RotationYDegrees(p.Normal.Y) * Matrix.CreateTranslation(p.Origin);
 
                         DrawModel(a6, p.Texture);
 
@@ -42,11 +42,11 @@ namespace Simulation
                         {
                             Vector3 a5 = p.Extent;
                             a5.Y += p.Size.Y;
-                            Matrix e6 = Matrix.CreateRotationX(MathHelper.ToRadians(timeScale)) * X.RotationZDegrees(-p.Normal.Z) * Matrix.CreateRotationY(MathHelper.ToRadians(p.Normal.Y)) * Matrix.CreateTranslation(a5);
+                            Matrix e6 = Matrix.CreateRotationX(MathHelper.ToRadians(timeScale)) * GeometryUtil.RotationZDegrees(-p.Normal.Z) * Matrix.CreateRotationY(MathHelper.ToRadians(p.Normal.Y)) * Matrix.CreateTranslation(a5);
                             DrawModel(e6, p.Effect);
                             a5 = p.Pivot;
                             a5.Y += p.Size.Y;
-                            e6 = Matrix.CreateRotationX(MathHelper.ToRadians(timeScale)) * X.RotationZDegrees(-p.Normal.Z) * Matrix.CreateRotationY(MathHelper.ToRadians(p.Normal.Y)) * Matrix.CreateTranslation(a5);
+                            e6 = Matrix.CreateRotationX(MathHelper.ToRadians(timeScale)) * GeometryUtil.RotationZDegrees(-p.Normal.Z) * Matrix.CreateRotationY(MathHelper.ToRadians(p.Normal.Y)) * Matrix.CreateTranslation(a5);
                             DrawModel(e6, p.Effect);
                         }
 
@@ -94,12 +94,12 @@ namespace Simulation
                                                 {
                                                     if (listK[l].Stage == k.Shape)
                                                     {
-                                                        k.Amplitude = X.ComputeBearing(k.Direction, listK[l].Direction);
+                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, listK[l].Direction);
                                                         listK[l].Amplitude = k.Amplitude - 180;
 
                                                         if (k.Direction.Y != listK[l].Direction.Y)
                                                         {
-                                                            k.Frequency = distanceScaler.GetPitch(k.Direction, listK[l].Direction);
+                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
                                                             listK[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
@@ -136,11 +136,11 @@ namespace Simulation
                                                 {
                                                     if (listK[l].Stage == k.Shape)
                                                     {
-                                                        k.Amplitude = X.ComputeBearing(k.Direction, listK[l].Direction);
+                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, listK[l].Direction);
                                                         listK[l].Amplitude = k.Amplitude - 180;
 
                                                         if (k.Direction.Y != listK[l].Direction.Y)                                                        {
-                                                            k.Frequency = distanceScaler.GetPitch(k.Direction, listK[l].Direction);
+                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
                                                             listK[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
@@ -175,7 +175,7 @@ namespace Simulation
                                                     effect.AmbientLightColor = environment.Light.barvaV1;
                                                     effect.View = environment.Camera.MaticeView();
                                                     effect.Projection = environment.Camera.MaticeProjection();
-                                                    effect.World = Matrix.CreateScale(k.Phase, 1, 1) * boneTransformsByName[k.Prefix][mesh.ParentBone.Index] * X.RotationXDegrees(k.Frequency) * X.RotationYDegrees(k.Amplitude) * Matrix.CreateTranslation(k.Direction);
+                                                    effect.World = Matrix.CreateScale(k.Phase, 1, 1) * boneTransformsByName[k.Prefix][mesh.ParentBone.Index] * GeometryUtil.RotationXDegrees(k.Frequency) * GeometryUtil.RotationYDegrees(k.Amplitude) * Matrix.CreateTranslation(k.Direction);
                                                 }
                                                 mesh.Draw();
                                             }
@@ -388,11 +388,11 @@ namespace Simulation
                         {
                             e9 = e8 / (float)e7;
                         }
-                        e8 = X.WrapAngleDifference(a4.MaxBounds.Y, a3.MaxBounds.Y, false) / (float)e7;
+                        e8 = GeometryUtil.WrapAngleDifference(a4.MaxBounds.Y, a3.MaxBounds.Y, false) / (float)e7;
                         int ea = p.Group / 2;
                         float eb = p.Volume / (float)e7;
                         e3.Z = eb;
-                        e6 = X.RotationXDegrees(-e9) * X.RotationYDegrees(-e8) * Matrix.CreateTranslation(e3);
+                        e6 = GeometryUtil.RotationXDegrees(-e9) * GeometryUtil.RotationYDegrees(-e8) * Matrix.CreateTranslation(e3);
                         e5 = e6;
 
                         for (int j = 0; j < e7; j++)
@@ -495,17 +495,17 @@ namespace Simulation
 
                             if (p.TextureIndex == 0)
                             {
-                                Matrix ki = X.RotationYDegrees(p.Drag) * Matrix.CreateTranslation(p.Position) * carriages[(int)p.Elevation].Transform;
+                                Matrix ki = GeometryUtil.RotationYDegrees(p.Drag) * Matrix.CreateTranslation(p.Position) * carriages[(int)p.Elevation].Transform;
                                 if (k.ShapeCount == -1)
                                 {
                                     Vector3 kl = new Vector3(k.Scale.X, 0f, k.Scale.Y);
-                                    k.World = X.RotationYDegrees(p.MaxSpeed * k.Elevation) * Matrix.CreateTranslation(kl) * ki;
+                                    k.World = GeometryUtil.RotationYDegrees(p.MaxSpeed * k.Elevation) * Matrix.CreateTranslation(kl) * ki;
                                     DrawModel(k.World, k.Identifier);
                                 }
                                 else
                                 {
                                     Vector3 km = new Vector3(k.Scale.X, 0f, k.Scale.Y);
-                                    k.World = X.RotationYDegrees(p.MaxSpeed * k.Elevation) * Matrix.CreateTranslation(km);
+                                    k.World = GeometryUtil.RotationYDegrees(p.MaxSpeed * k.Elevation) * Matrix.CreateTranslation(km);
 
                                     int kn = 0;
                                     for (int l = 0; l < linkedParts.Count; l++)
@@ -542,9 +542,9 @@ namespace Simulation
                                         k.World = Matrix.CreateTranslation(new Vector3(-2, 0, mesh.Name == StringTable.MirroredMeshName() ? -p.MaxSpeed + 2 : p.MaxSpeed - 2));
                                     }
 
-                                    Matrix kr = kp[mesh.ParentBone.Index] * k.World * X.RotationYDegrees(p.Drag) * Matrix.CreateTranslation(p.Position) * carriages[(int)p.Elevation].Transform;
+                                    Matrix kr = kp[mesh.ParentBone.Index] * k.World * GeometryUtil.RotationYDegrees(p.Drag) * Matrix.CreateTranslation(p.Position) * carriages[(int)p.Elevation].Transform;
 
-                                    if (activeSignalIndex > -1) ko = distanceScaler.GetLightFactor(kr.Translation, activeSignalIndex);
+                                    if (activeSignalIndex > -1) ko = distanceScaler.SampleSection(kr.Translation, activeSignalIndex);
 
                                     foreach (BasicEffect effect in mesh.Effects)
                                     {
@@ -576,53 +576,53 @@ namespace Simulation
                 ///===================NÁVĚSTIDLA VÁZANÁ NA POHYB VLASRNÍ LOKO
 
                 if (!environment.Camera.rezimZrcatka) {
-                    if (actorManager.MirrorsInCabinOnly == false || (actorManager.MirrorsInCabinOnly == true && environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
+                    if (actorManager.IsDragging == false || (actorManager.IsDragging == true && environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
                     {
                         float ks = 1;
 
                         Matrix kt;
                         Matrix ku;
 
-                        for (int i = 0; i < actorManager.Mirrors.Count; i++)
+                        for (int i = 0; i < actorManager.Sliders.Count; i++)
                         {
-                            kt = X.RotationYDegrees(actorManager.Mirrors[i].Yaw) * actorManager.Mirrors[i].LocalTransform;
+                            kt = GeometryUtil.RotationYDegrees(actorManager.Sliders[i].Scale) * actorManager.Sliders[i].Transform;
 
-                            kt = kt * carriages[actorManager.Mirrors[i].CarriageIndex].Transform;
+                            kt = kt * carriages[actorManager.Sliders[i].Layer].Transform;
 
-                            if (actorManager.Mirrors[i].CarriageIndex == 0)
+                            if (actorManager.Sliders[i].Layer == 0)
                             {
-                                foreach (ModelMesh mesh in modelsByName[actorManager.Mirrors[i].ModelName].Meshes)
+                                foreach (ModelMesh mesh in modelsByName[actorManager.Sliders[i].Name].Meshes)
                                 {                                
 
-                                    if (mesh.Name == actorManager.Mirrors[i].GlassMeshName)
+                                    if (mesh.Name == actorManager.Sliders[i].Tag)
                                     {
-                                        actorManager.Mirrors[i].Bounds = JalnoNex.Mesh3D.VytvoritBoundingBox(mesh, boneTransformsByName[actorManager.Mirrors[i].ModelName][mesh.ParentBone.Index], kt);
-                                        actorManager.Mirrors[i].Center = (actorManager.Mirrors[i].Bounds.Min + actorManager.Mirrors[i].Bounds.Max) / 2;
+                                        actorManager.Sliders[i].Bounds = JalnoNex.Mesh3D.VytvoritBoundingBox(mesh, boneTransformsByName[actorManager.Sliders[i].Name][mesh.ParentBone.Index], kt);
+                                        actorManager.Sliders[i].Center = (actorManager.Sliders[i].Bounds.Min + actorManager.Sliders[i].Bounds.Max) / 2;
                                     }
                                 }
 
                                 //rovněž se hýbe s výhledem strojvedoucího
 
-                                actorManager.Mirrors[i].IsVisible = environment.Camera.JeKolizeFrustum(actorManager.Mirrors[i].Bounds);
+                                actorManager.Sliders[i].Visible = environment.Camera.JeKolizeFrustum(actorManager.Sliders[i].Bounds);
                             }
 
-                            foreach (ModelMesh mesh in modelsByName[actorManager.Mirrors[i].ModelName].Meshes)
+                            foreach (ModelMesh mesh in modelsByName[actorManager.Sliders[i].Name].Meshes)
                             {
-                                ku = boneTransformsByName[actorManager.Mirrors[i].ModelName][mesh.ParentBone.Index] * kt;
+                                ku = boneTransformsByName[actorManager.Sliders[i].Name][mesh.ParentBone.Index] * kt;
 
-                                if (activeSignalIndex > -1) ks = distanceScaler.GetLightFactor(ku.Translation, activeSignalIndex);
+                                if (activeSignalIndex > -1) ks = distanceScaler.SampleSection(ku.Translation, activeSignalIndex);
 
                                 foreach (BasicEffect effect in mesh.Effects)
                                 {
-                                    if (mesh.Name == actorManager.Mirrors[i].GlassMeshName)
+                                    if (mesh.Name == actorManager.Sliders[i].Tag)
                                     {
-                                        if (environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && actorManager.Mirrors[i].CarriageIndex == 0 && environment.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && actorManager.Sliders[i].Layer == 0 && environment.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
-                                            effect.Texture = actorManager.Mirrors[i].RenderTarget;
+                                            effect.Texture = actorManager.Sliders[i].Texture;
                                         }
                                         else {
 
-                                            effect.Texture = texturesByName[actorManager.Mirrors[i].TextureName];
+                                            effect.Texture = texturesByName[actorManager.Sliders[i].Path];
                                         }
 
                                         
@@ -641,11 +641,11 @@ namespace Simulation
                                     effect.Projection = environment.Camera.MaticeProjection();
                                     effect.World = ku;
 
-                                    if (mesh.Name == actorManager.Mirrors[i].GlassMeshName)
+                                    if (mesh.Name == actorManager.Sliders[i].Tag)
                                     {
-                                        if (environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && actorManager.Mirrors[i].CarriageIndex == 0 && environment.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && actorManager.Sliders[i].Layer == 0 && environment.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
-                                            effect.Texture = actorManager.Mirrors[i].RenderTarget;
+                                            effect.Texture = actorManager.Sliders[i].Texture;
 
                                             effect.LightingEnabled = false;
                                             effect.DirectionalLight0.Enabled = false;
@@ -654,7 +654,7 @@ namespace Simulation
                                         else
                                         {
 
-                                            effect.Texture = texturesByName[actorManager.Mirrors[i].TextureName];
+                                            effect.Texture = texturesByName[actorManager.Sliders[i].Path];
                                         }
 
                                     }
@@ -685,10 +685,10 @@ namespace Simulation
 
 
 
-                    listH[i].Placement = X.RotationYDegrees(listH[i].Flags) * Matrix.CreateTranslation(listH[i].Location)
+                    listH[i].Placement = GeometryUtil.RotationYDegrees(listH[i].Flags) * Matrix.CreateTranslation(listH[i].Location)
                         * carriages[listH[i].Zone].Transform;
 
-                    DrawModel(listH[i].Placement, listH[i].ModelName);
+                    DrawModel(listH[i].Placement, listH[i].Name);
 
                     for (int j = 0; j < linkedParts.Count; j++)
                     {
@@ -699,7 +699,7 @@ namespace Simulation
                             switch (p.Slot)
                             {
                                 case 0:
-                                    p.World = X.RotationXDegrees(listH[i].Width * p.Elevation);
+                                    p.World = GeometryUtil.RotationXDegrees(listH[i].Width * p.Elevation);
                                     break;
                                 case 3:
                                     p.World = Matrix.CreateScale(1, 1, listH[i].Width * p.Elevation + 1);
@@ -750,13 +750,13 @@ namespace Simulation
 
                 af = 1;
 
-                for (int i = 0; i < actorManager.AttachedMeshes.Count; i++)
+                for (int i = 0; i < actorManager.Triggers.Count; i++)
                 {
-                    foreach (ModelMesh mesh in modelsByName[actorManager.AttachedMeshes[i].ModelName].Meshes)
+                    foreach (ModelMesh mesh in modelsByName[actorManager.Triggers[i].BoneName].Meshes)
                     {
-                        Matrix a6 = boneTransformsByName[actorManager.AttachedMeshes[i].ModelName][mesh.ParentBone.Index] * actorManager.AttachedMeshes[i].Transform * carriages[actorManager.AttachedMeshes[i].CarriageIndex].Transform;
+                        Matrix a6 = boneTransformsByName[actorManager.Triggers[i].BoneName][mesh.ParentBone.Index] * actorManager.Triggers[i].Bind * carriages[actorManager.Triggers[i].Index].Transform;
 
-                        if (activeSignalIndex > -1) af = distanceScaler.GetLightFactor(a6.Translation, activeSignalIndex);
+                        if (activeSignalIndex > -1) af = distanceScaler.SampleSection(a6.Translation, activeSignalIndex);
 
                         foreach (BasicEffect effect in mesh.Effects)
                         {
@@ -809,29 +809,29 @@ namespace Simulation
                         {
                             if (mesh.Name == StringTable.PedestrianArmLeft())
                             {
-                                kk = X.RotationXDegrees(kx.Volume * 0.65f) * Matrix.CreateTranslation(positionsA[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = GeometryUtil.RotationXDegrees(kx.Volume * 0.65f) * Matrix.CreateTranslation(positionsA[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
                             else if (mesh.Name == StringTable.PedestrianArmRight())
                             {
-                                kk = X.RotationXDegrees(-kx.Volume * 0.65f) * Matrix.CreateTranslation(positionsA[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = GeometryUtil.RotationXDegrees(-kx.Volume * 0.65f) * Matrix.CreateTranslation(positionsA[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
                             else if (mesh.Name == StringTable.PedestrianLegLeft())
                             {
-                                kk = X.RotationXDegrees(-kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = GeometryUtil.RotationXDegrees(-kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
                             else if (mesh.Name == StringTable.PedestrianLegRight())
                             {
-                                kk = X.RotationXDegrees(kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = GeometryUtil.RotationXDegrees(kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
                             else if (mesh.Name == StringTable.PedestrianShinLeft())
                             {
-                                kk = Matrix.CreateTranslation(positionsC[kx.ColumnCount]) * X.RotationXDegrees(kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = Matrix.CreateTranslation(positionsC[kx.ColumnCount]) * GeometryUtil.RotationXDegrees(kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
                             else if (mesh.Name == StringTable.PedestrianShinRight())
                             {
-                                kk = Matrix.CreateTranslation(positionsC[kx.ColumnCount]) * X.RotationXDegrees(-kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * X.RotationYDegrees(kx.OffsetY);
+                                kk = Matrix.CreateTranslation(positionsC[kx.ColumnCount]) * GeometryUtil.RotationXDegrees(-kx.Volume) * Matrix.CreateTranslation(positionsB[kx.ColumnCount]) * GeometryUtil.RotationYDegrees(kx.OffsetY);
                             }
-                            else if (mesh.Name == StringTable.PedestrianBody()) kk = X.RotationYDegrees(kx.OffsetY);
+                            else if (mesh.Name == StringTable.PedestrianBody()) kk = GeometryUtil.RotationYDegrees(kx.OffsetY);
 
                             foreach (BasicEffect effect in mesh.Effects)
                             {
