@@ -18,8 +18,8 @@ namespace Simulation {
             flagAh=false;
             actorManager.axo=false;
             shipModel = contentManager.Load<Model>(StringTable.UF());
-            config.dve = timeOffset;
-            config.dvv = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
+            config.lapCount = timeOffset;
+            config.timeValue = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
             cameraController.A((ushort)2);
             backgroundRenderer.A();
             string secondFile = StringTable.Text48();
@@ -156,7 +156,7 @@ namespace Simulation {
                         }
                         else if (entry[0] == StringTable.ajw())
                         {
-                            config.B(entry[1]);
+                            config.ParseSeatList(entry[1]);
                         }
                         else if (entry[0] == StringTable.ajX())
                         {
@@ -413,7 +413,7 @@ namespace Simulation {
                     {
                         string[] parts = entry[1].Split('/');
                         string actorName = actorManager.A(parts[0],StringTable.Text48());
-                        if (actorName!=StringTable.Text48())config.A(actorName, 2, 0, false, false, entry.Length>2?entry[2]:StringTable.Text48());
+                        if (actorName!=StringTable.Text48())config.LoadLayout(actorName, 2, 0, false, false, entry.Length>2?entry[2]:StringTable.Text48());
                     }
                     if (entry[0] == StringTable.Ut() && pass == 0)
                     {
@@ -570,7 +570,7 @@ namespace Simulation {
                         listK.Add(node);
                     }
                 }
-                config.dvd=new ushort[doors.Count()];
+                config.layerCodes=new ushort[doors.Count()];
                 UpdateDoorStates(false);
                 reader.Close();
             }

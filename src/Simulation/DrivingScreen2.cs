@@ -26,8 +26,8 @@ namespace Simulation
             this.modelOffsets = new Matrix[0];
             string block = StringTable.Text48();
             this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
-            this.messages.dve = hour;
-            this.messages.dvv = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
+            this.messages.lapCount = hour;
+            this.messages.timeValue = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
             this.interaction.A(1);
             this.sceneLoader.A();
             string[] lapParts = lapValues.Split(new char[]
@@ -182,7 +182,7 @@ namespace Simulation
                     else if (key == StringTable.aGt())
                     {
                         this.finishedCount = Convert.ToInt16(parts[1]);
-                        this.messages.dwa = this.finishedCount;
+                        this.messages.fuelCapacity = this.finishedCount;
                     }
                     else if (key == StringTable.UL())
                     {
@@ -202,7 +202,7 @@ namespace Simulation
                     }
                     else if (key == StringTable.aGU())
                     {
-                        this.messages.a(parts[1]);
+                        this.messages.LoadSkin(parts[1]);
                     }
                     else if (key == StringTable.UN())
                     {
@@ -211,12 +211,12 @@ namespace Simulation
                     else if (key == StringTable.aJN())
                     {
                         this.hornReady = (parts[1] == StringTable.Text94());
-                        this.messages.dwx = this.hornReady;
+                        this.messages.showRearDial = this.hornReady;
                     }
                     else if (key == StringTable.aJn())
                     {
                         this.isScoreShown = (parts[1] == StringTable.Text94());
-                        this.messages.dwy = this.isScoreShown;
+                        this.messages.showSideBar = this.isScoreShown;
                     }
                     else if (key == StringTable.aJO())
                     {
@@ -225,7 +225,7 @@ namespace Simulation
                     else if (key == StringTable.aGu())
                     {
                         this.isPaused = (parts[1] == StringTable.Text94());
-                        this.messages.dwz = this.isPaused;
+                        this.messages.showAidLeft = this.isPaused;
                     }
                     else if (key == StringTable.aGV())
                     {
@@ -250,7 +250,7 @@ namespace Simulation
                     else if (key == StringTable.aGv())
                     {
                         this.ignitionOn = (parts[1] == StringTable.Text94());
-                        this.messages.dxb = this.ignitionOn;
+                        this.messages.showExtra = this.ignitionOn;
                     }
                     else if (key == StringTable.aJo())
                     {
@@ -723,7 +723,7 @@ namespace Simulation
                         string viewName = this.cameraRig.A(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         if (viewName != StringTable.Text48())
                         {
-                            this.messages.A(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                            this.messages.LoadLayout(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         }
                     }
                     else if (parts[0] == StringTable.Uy())
@@ -749,7 +749,7 @@ namespace Simulation
             }
             if (this.gauges.Count > 0)
             {
-                this.messages.dur = this.gauges[0].VariantIndex;
+                this.messages.stage = this.gauges[0].VariantIndex;
             }
 
             if (this.actorController == null)
@@ -762,12 +762,12 @@ namespace Simulation
 
             if (this.totalDistance > 0f)
             {
-                this.messages.dxa = true;
+                this.messages.showAidRight = true;
                 this.soundInstances2.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1f));
             }
             else
             {
-                this.messages.dxa = false;
+                this.messages.showAidRight = false;
             }
 
             if (this.carName != StringTable.Text48())
@@ -1114,7 +1114,7 @@ namespace Simulation
                     this.gauges[gaugeIndex].ActivationRange = -1f;
                 }
             }
-            this.messages.dvd = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
+            this.messages.layerCodes = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
 
             this.UpdateGauges(false);
 

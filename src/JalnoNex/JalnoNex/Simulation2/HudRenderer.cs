@@ -80,6 +80,7 @@ namespace Simulation2
         public short lapCount = 0;
         public short gearSelector = 0;
         public short viewMode = 0;
+        public short fuelCapacity = 0;
 
         private ushort[] displaySize;
         private ushort screenWidth;
@@ -526,6 +527,10 @@ namespace Simulation2
                             else if (elements[i].Id == 2010)
                             {
                                 elements[i].Title = lapCount.ToString();
+                            }
+                            else if (elements[i].Id == 2011)
+                            {
+                                elements[i].Title = Math.Round(fuelCapacity * MathHelper.Clamp(fuelLevel, 0, 100) / 100f, 0).ToString();
                             }
                         }
 
