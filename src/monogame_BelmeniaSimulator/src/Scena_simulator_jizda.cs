@@ -588,23 +588,23 @@ namespace Simulation
             {
                 for (int i = 0; i < actorManager.Sliders.Count; i++)
                 {
-                    if (actorManager.Sliders[i].avv == 0)
+                    if (actorManager.Sliders[i].Layer == 0)
                     {
-                        if (actorManager.Sliders[i].awa == 0)
+                        if (actorManager.Sliders[i].Group == 0)
                         {
-                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(leftMirrorOffset) * carriages[0].Transform).Translation;
+                            actorManager.Sliders[i].Position = (Matrix.CreateTranslation(leftMirrorOffset) * carriages[0].Transform).Translation;
                         }
-                        else if (actorManager.Sliders[i].awa == 1)
+                        else if (actorManager.Sliders[i].Group == 1)
                         {
-                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(pivotAxisY) * carriages[0].Transform).Translation;
+                            actorManager.Sliders[i].Position = (Matrix.CreateTranslation(pivotAxisY) * carriages[0].Transform).Translation;
                         }
-                        else if (actorManager.Sliders[i].awa == 2 || actorManager.Sliders[i].awa == 3)
+                        else if (actorManager.Sliders[i].Group == 2 || actorManager.Sliders[i].Group == 3)
                         {
-                            actorManager.Sliders[i].avs = (Matrix.CreateTranslation(cameraOffset) * carriages[0].Transform).Translation;
+                            actorManager.Sliders[i].Position = (Matrix.CreateTranslation(cameraOffset) * carriages[0].Transform).Translation;
                         }
-                        environment.Camera.NastavitPoziciKamery(actorManager.Sliders[i].avs, i + 1);
-                        actorManager.Sliders[i].a = actorManager.GetSliderOffset(actorManager.Sliders[i].avs, actorManager.Sliders[i].awa, actorManager.Sliders[i].avy, carriages[0].MaxBounds.Y, actorManager.Sliders[i].b);
-                        environment.Camera.NastavitCilKamery(actorManager.Sliders[i].a, i + 1);
+                        environment.Camera.NastavitPoziciKamery(actorManager.Sliders[i].Position, i + 1);
+                        actorManager.Sliders[i].Target = actorManager.GetSliderOffset(actorManager.Sliders[i].Position, actorManager.Sliders[i].Group, actorManager.Sliders[i].Scale, carriages[0].MaxBounds.Y, actorManager.Sliders[i].Rotation);
+                        environment.Camera.NastavitCilKamery(actorManager.Sliders[i].Target, i + 1);
                     }
                 }
             }

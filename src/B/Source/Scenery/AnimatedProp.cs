@@ -865,6 +865,8 @@ namespace Scenery
             WasActive = IsOpen();
         }
 
+        public bool IsMoving => IsAnimating();
+
         public bool IsAnimating()
         {
             if (AnimationMode == 0)

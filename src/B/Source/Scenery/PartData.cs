@@ -38,5 +38,9 @@ namespace Scenery
 		public int Group;
 
 		public bool Visible = false;
+
+		public Vector3 Position;
+
+		public Vector3 Target;
 	}
 }

@@ -249,7 +249,7 @@ namespace Simulation
 			bool[] array = ((new bool[this.gauges.Count]));
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
-				if (this.gauges[i].auz || this.gauges[i].A())
+				if (this.gauges[i].IsMoving || this.gauges[i].IsOpen())
 				{
 					array[i] = true;
 				}
@@ -271,29 +271,29 @@ namespace Simulation
 		{
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
-				if (this.bestLap > 0 || (this.bestLap == 0 && this.gauges[i].auu == 1))
+				if (this.bestLap > 0 || (this.bestLap == 0 && this.gauges[i].StartMode == 1))
 				{
-					if (this.gauges[i].avb && !this.gauges[i].A())
+					if (this.gauges[i].WasActive && !this.gauges[i].IsOpen())
 					{
-						this.soundInstances2[this.gauges[i].auj].Stop();
-						if (this.gauges[i].avg != 1 && this.gauges[i].auu == 1 && this.soundInstances2.ContainsKey(StringTable.ajI()))
+						this.soundInstances2[this.gauges[i].MainLabel].Stop();
+						if (this.gauges[i].VariantIndex != 1 && this.gauges[i].StartMode == 1 && this.soundInstances2.ContainsKey(StringTable.ajI()))
 						{
 							this.soundInstances2[StringTable.ajI()].Play();
 						}
 						else
 						{
-							this.soundInstances2[this.gauges[i].auk].Play();
+							this.soundInstances2[this.gauges[i].SecondaryLabel].Play();
 						}
 					}
 					else
 					{
-						if (!this.gauges[i].avb && this.gauges[i].A())
+						if (!this.gauges[i].WasActive && this.gauges[i].IsOpen())
 						{
-							this.soundInstances2[this.gauges[i].auk].Stop();
-							this.soundInstances2[this.gauges[i].auj].Play();
+							this.soundInstances2[this.gauges[i].SecondaryLabel].Stop();
+							this.soundInstances2[this.gauges[i].MainLabel].Play();
 						}
 					}
-					this.gauges[i].A(ana);
+					this.gauges[i].Animate(ana);
 				}
 			}
 		}
@@ -981,9 +981,9 @@ namespace Simulation
 			int num2 = this.inputState.GetDoorSide();
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
-				if (num2 == 0 || (num2 == 1 && this.gauges[i].auu == 1) || (num2 == 2 && (this.gauges[i].auu == 0 || this.gauges[i].auu == 2)))
+				if (num2 == 0 || (num2 == 1 && this.gauges[i].StartMode == 1) || (num2 == 2 && (this.gauges[i].StartMode == 0 || this.gauges[i].StartMode == 2)))
 				{
-					float num3 = (Vector3.Distance(this.gauges[i].auo, position));
+					float num3 = (Vector3.Distance(this.gauges[i].PivotOffset, position));
 					if (num3 < num)
 					{
 						num = (num3);

@@ -116,17 +116,17 @@ namespace Simulation
 						Matrix terenMat;
 						for (int i = 0; i < this.cameraRig.Sliders.Count; i++)
 						{
-							terenMat = GeometryUtil.RotationYDegrees(this.cameraRig.Sliders[i].avy) * this.cameraRig.Sliders[i].avq * this.bones[0];
+							terenMat = GeometryUtil.RotationYDegrees(this.cameraRig.Sliders[i].Scale) * this.cameraRig.Sliders[i].Transform * this.bones[0];
 
-							foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Sliders[i].avt].Meshes)
+							foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Sliders[i].Name].Meshes)
 							{
-								if (mesh.Name == this.cameraRig.Sliders[i].B)
-									this.cameraRig.Sliders[i].avr = JalnoNex.Mesh3D.VytvoritBoundingBox(mesh, this.boneCache[this.cameraRig.Sliders[i].avt][mesh.ParentBone.Index], terenMat);
+								if (mesh.Name == this.cameraRig.Sliders[i].Tag)
+									this.cameraRig.Sliders[i].Bounds = JalnoNex.Mesh3D.VytvoritBoundingBox(mesh, this.boneCache[this.cameraRig.Sliders[i].Name][mesh.ParentBone.Index], terenMat);
 							}
 
-							this.cameraRig.Sliders[i].awb = this.context.Camera.JeKolizeFrustum(this.cameraRig.Sliders[i].avr);
+							this.cameraRig.Sliders[i].Visible = this.context.Camera.JeKolizeFrustum(this.cameraRig.Sliders[i].Bounds);
 
-							foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Sliders[i].avt].Meshes)
+							foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Sliders[i].Name].Meshes)
 							{
 								foreach (BasicEffect efekt in mesh.Effects)
 								{
@@ -145,18 +145,18 @@ namespace Simulation
 
 									efekt.View = this.context.Camera.MaticeView();
 									efekt.Projection = this.context.Camera.MaticeProjection();
-									efekt.World = this.boneCache[this.cameraRig.Sliders[i].avt][mesh.ParentBone.Index] * terenMat;
+									efekt.World = this.boneCache[this.cameraRig.Sliders[i].Name][mesh.ParentBone.Index] * terenMat;
 
-									if (mesh.Name == this.cameraRig.Sliders[i].B)
+									if (mesh.Name == this.cameraRig.Sliders[i].Tag)
 									{
-										if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && this.cameraRig.Sliders[i].avv == 0 && this.context.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+										if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && this.cameraRig.Sliders[i].Layer == 0 && this.context.Camera.pocetSnimkuGenerovaniZrcatka > 0)
 										{
-											efekt.Texture = this.cameraRig.Sliders[i].A;
+											efekt.Texture = this.cameraRig.Sliders[i].Texture;
 											efekt.LightingEnabled = false;
 											efekt.DirectionalLight0.Enabled = false;
 										}
 										else
-											efekt.Texture = this.textureCache[this.cameraRig.Sliders[i].avu];
+											efekt.Texture = this.textureCache[this.cameraRig.Sliders[i].Path];
 									}
 								}
 								mesh.Draw();
@@ -166,7 +166,7 @@ namespace Simulation
 
 					for (int i = 0; i < this.cameraRig.Triggers.Count; i++)
 					{
-						foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Triggers[i].awc].Meshes)
+						foreach (ModelMesh mesh in this.modelCache[this.cameraRig.Triggers[i].BoneName].Meshes)
 						{
 							foreach (BasicEffect efekt in mesh.Effects)
 							{
@@ -185,8 +185,8 @@ namespace Simulation
 
 								efekt.View = this.context.Camera.MaticeView();
 								efekt.Projection = this.context.Camera.MaticeProjection();
-								efekt.World = this.boneCache[this.cameraRig.Triggers[i].awc][mesh.ParentBone.Index] *
-									this.cameraRig.Triggers[i].A * this.bones[0];
+								efekt.World = this.boneCache[this.cameraRig.Triggers[i].BoneName][mesh.ParentBone.Index] *
+									this.cameraRig.Triggers[i].Bind * this.bones[0];
 							}
 
 							mesh.Draw();
