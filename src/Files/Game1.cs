@@ -20,7 +20,7 @@ namespace Simulation {
             shipModel = contentManager.Load<Model>(StringTable.UF());
             config.lapCount = timeOffset;
             config.timeValue = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
-            cameraController.A((ushort)2);
+            cameraController.LoadScreen((ushort)2);
             backgroundRenderer.A();
             string secondFile = StringTable.Text48();
             string block = StringTable.Text48();

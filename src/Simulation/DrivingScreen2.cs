@@ -14,7 +14,7 @@ namespace Simulation
     {
         public void LoadLevel(string music, string effect, string[] placement, string levelFolder, float[] parameters, string icon, string reserved, string statValues, string lapValues, string expectedSizeKb, short hour)
         {
-            this.audioManager = new VehicleSoundPlayer(this.inputState.dnv, this.inputState.dnw, this.inputState.dkx, this.inputState.dkw);
+            this.audioManager = new VehicleSoundPlayer(this.inputState.GongVariant, this.inputState.VoiceFolder, this.inputState.NextStopAnnouncement, this.inputState.CurrentStopAnnouncement);
             this.carName = StringTable.Text48();
             this.checkpoints = new ModelInstance[50];
             for (ushort index = 0; index < Enumerable.Count<ModelInstance>(this.checkpoints); index += 1)
@@ -28,7 +28,7 @@ namespace Simulation
             this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
             this.messages.lapCount = hour;
             this.messages.timeValue = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
-            this.interaction.A(1);
+            this.interaction.LoadScreen((ushort)1);
             this.sceneLoader.A();
             string[] lapParts = lapValues.Split(new char[]
             {
@@ -47,7 +47,7 @@ namespace Simulation
             this.iconName = icon;
             this.musicName = music;
             this.effectName = effect;
-            this.lastCheckpoint = this.inputState.b(this.musicName, this.effectName);
+            this.lastCheckpoint = this.inputState.ResolveRoute(this.musicName, this.effectName);
             this.cabPosition.X = Convert.ToInt32(placement[0]);
             this.cabPosition.Z = Convert.ToInt32(placement[2]);
             this.cabRotation.Y = Convert.ToInt16(placement[1]);
@@ -89,7 +89,7 @@ namespace Simulation
             this.headingAngle = Convert.ToSingle(stats[9]);
             this.hitCount = Convert.ToInt16(stats[10]);
             this.frameCounter = Convert.ToInt16(stats[11]);
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             this.isEndOfRace = false;
             string line = StringTable.Text48();
             bool keepActivationRange = false;
@@ -271,13 +271,13 @@ namespace Simulation
                         long sizeKb = levelStream.Length;
                         sizeKb /= 1024L;
                         long expectedKb = Convert.ToInt16(expectedSizeKb);
-                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.dlr)
+                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.AllowModifiedVehicles)
                         {
                             this.LoadModel(StringTable.aGW(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
                         }
                         else
                         {
-                            this.inputState.aG();
+                            this.inputState.ReportModifiedVehicle();
                         }
                     }
                     else if (parts[0] == StringTable.aGw())
@@ -346,7 +346,7 @@ namespace Simulation
                                 slot = 1;
                             }
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     if (parts[0] == StringTable.Ut())
                     {
@@ -414,7 +414,7 @@ namespace Simulation
                             this.ranking[rankIndex] = (int)GeometryUtil.ParseSpeedConverted(rankParts[rankIndex]);
                             rankIndex++;
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     if (parts[0] == StringTable.UV())
                     {
@@ -488,7 +488,7 @@ namespace Simulation
                                 referenceDepths[1] = Convert.ToSingle(lightFields[3]);
                             }
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.Uw())
                     {
@@ -498,7 +498,7 @@ namespace Simulation
                         });
                         this.junctionLanes[0] = Convert.ToInt16(laneParts[0]);
                         this.junctionLanes[1] = Convert.ToInt16(laneParts[1]);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0].IndexOf(StringTable.UX()) != -1 && parts[0] != StringTable.UX())
                     {
@@ -588,7 +588,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agg())
                     {
                         this.PlaySound(StringTable.aIT(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agH())
                     {
@@ -613,7 +613,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agj())
                     {
                         this.PlaySound(StringTable.agK(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agk())
                     {
@@ -628,7 +628,7 @@ namespace Simulation
                         this.PlaySound(StringTable.aIX(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
                         parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                         this.PlaySound(StringTable.aIx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agn())
                     {
@@ -643,7 +643,7 @@ namespace Simulation
                             this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                             this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agP())
                     {
@@ -652,7 +652,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agp())
                     {
                         this.PlaySound(StringTable.aIU(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agf())
                     {
@@ -669,7 +669,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agr())
                     {
@@ -678,7 +678,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
                             this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.ags())
                     {
@@ -687,7 +687,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.aJW())
                     {
@@ -888,7 +888,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agg())
                         {
                             this.PlaySound(StringTable.aIT(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agH())
                         {
@@ -913,7 +913,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agj())
                         {
                             this.PlaySound(StringTable.agK(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agk())
                         {
@@ -928,7 +928,7 @@ namespace Simulation
                             this.PlaySound(StringTable.aIX(), parts[1], this.carName, 1f, 0f, false, false);
                             parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                             this.PlaySound(StringTable.aIx(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agn() && !this.soundInstances2.ContainsKey(StringTable.agO()))
                         {
@@ -943,7 +943,7 @@ namespace Simulation
                                 this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                                 this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agP())
                         {
@@ -952,7 +952,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agp())
                         {
                             this.PlaySound(StringTable.aIU(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agf())
                         {
@@ -973,7 +973,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agr())
                         {
@@ -985,7 +985,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.ags())
                         {
@@ -997,7 +997,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.aJW())
                         {
@@ -1050,7 +1050,7 @@ namespace Simulation
             this.modelScale = MathHelper.Clamp(this.modelScale, 0f, 1f);
             this.modelScale2 = MathHelper.Clamp(this.modelScale2, 0f, 1f);
             this.carTextures = new Texture2D[Enumerable.Count<PlacedModel>(this.boneBindings)];
-            this.inputState.A(3);
+            this.inputState.SetProgress((ushort)3);
             this.fovScale = referenceDepths[0] / referenceDepths[1];
             this.soundStream = TitleContainer.OpenStream(StringTable.agW());
             this.brakeSound = SoundEffect.FromStream(this.soundStream);
@@ -1076,7 +1076,7 @@ namespace Simulation
             this.lightPositionsC = new Vector3[2];
             this.lightPositionsC[0] = new Vector3(0f, -13.5f, 1.89f);
             this.lightPositionsC[1] = new Vector3(0f, -8.89f, 1.18f);
-            this.inputState.A(2);
+            this.inputState.SetProgress((ushort)2);
             this.LoadModel(StringTable.aja(), StringTable.ajB());
             this.PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0f, 0f, true, true);
             this.PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 1f, 0f, false, true);
@@ -1097,9 +1097,9 @@ namespace Simulation
             this.soundInstances[0].Volume = 0.35f;
             this.soundInstances[1].Volume = 0.35f;
             this.redTint = (this.occupiedSlots * 75 + this.raceStage) / 1000;
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             this.UpdateRotation();
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             if (!this.couplingAttached)
             {
                 this.couplerOffset.Y = 0f;
@@ -1118,7 +1118,7 @@ namespace Simulation
 
             this.UpdateGauges(false);
 
-            this.textureOffset = this.inputState.S() / 2f;
+            this.textureOffset = this.inputState.GetResolution() / 2f;
             this.textureOffset.X /= 40f;
             this.textureOffset.Y /= 50f;
         }

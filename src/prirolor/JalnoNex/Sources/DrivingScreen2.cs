@@ -14,11 +14,11 @@ namespace Simulation
 	{
 		public void Initialize()
 		{
-			this.interaction.cib = true;
-			string text = this.interaction.chk;
+			this.interaction.suppressRender = true;
+			string text = this.interaction.statusMessage;
 			if (!(text == StringTable.Text48()))
 			{
-				this.interaction.chk = StringTable.Text48();
+				this.interaction.statusMessage = StringTable.Text48();
 				string[] array = text.Split(new Char[]
 				{
 					'/'
@@ -40,7 +40,7 @@ namespace Simulation
 					this.Refresh();
 					this.meshRenderer.A(this.musicName, this.effectName);
 					this.context.IsDirty = (false);
-					this.interaction.cic = (false);
+					this.interaction.showDialog = (false);
 					this.sfxTrack = ((System.Convert.ToUInt16(0)));
 					this.isPhotoMode = (false);
 					this.isLeftPressed = (false);
@@ -49,7 +49,7 @@ namespace Simulation
 				}
 				else if (array[0] == StringTable.Text94() && !this.isHeadlampAuto)
 				{
-					this.interaction.A(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+					this.interaction.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 				}
 				else if (array[0] == StringTable.GetString529())
 				{
@@ -91,7 +91,7 @@ namespace Simulation
 								}
 							}
 						}
-						this.interaction.b();
+						this.interaction.ResetSelection();
 						this.isPitStop = ((this.meshRenderer.G(this.currentRoute)));
 						this.playerIndex = ((this.meshRenderer.e(this.currentRoute)));
 						this.emissiveLevel = (0f);
@@ -173,7 +173,7 @@ namespace Simulation
 					}
 				}
 			}
-			this.interaction.cib = (false);
+			this.interaction.suppressRender = (false);
 		}
 
 		private void DrawModel(Model model, Matrix world)
@@ -222,7 +222,7 @@ namespace Simulation
 
 		public void Pause2()
 		{
-			this.interaction.A();
+			this.interaction.Draw();
 		}
 
 		public int GetIndex(bool useMaximum = false)
@@ -379,7 +379,7 @@ namespace Simulation
 						}
 					}
 				}
-				this.interaction.A(this.messages.headerText + StringTable.aim(), new Vector3(1f));
+				this.interaction.LoadStopList(this.messages.headerText + StringTable.aim(), new Vector3(1f));
 			}
 			else
 			{
@@ -491,7 +491,7 @@ namespace Simulation
 							}
 							else
 							{
-								cas = this.interaction.chg;
+								cas = this.interaction.currentTime;
 							}
 							cas = cas.AddSeconds((double)(-(double)cas.Second));
 							int num14 = 2;
@@ -619,7 +619,7 @@ namespace Simulation
 					}
 					a6 = (a6 + record2.Label + StringTable.Text138() + record2.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.G(record2.Count) ? StringTable.Text94() : StringTable.Text404()));
 				}
-				this.interaction.A(a6, this.meshRenderer.A(this.currentRoute, (ushort)0, false));
+				this.interaction.LoadStopList(a6, this.meshRenderer.A(this.currentRoute, (ushort)0, false));
 				this.audioManager.A(v2, s2, b2, array);
 			}
 			return result;
