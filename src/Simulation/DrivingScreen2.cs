@@ -1122,5 +1122,34 @@ namespace Simulation
             this.textureOffset.X /= 40f;
             this.textureOffset.Y /= 50f;
         }
+
+        public bool IsRunning()
+        {
+            return this.interaction.isRunning;
+        }
+
+        public void SetActive(bool running)
+        {
+            this.interaction.isRunning = running;
+        }
+
+        public string GetTitle()
+        {
+            return string.Format(StringTable.StatusFormat(), new object[]
+            {
+                this.dayCounter,
+                Math.Max(this.coolantLevel, 0f),
+                Math.Max(this.brakeForce, 0f),
+                Math.Max(this.airPressure, 0f),
+                Math.Max(this.fuelLevel2, 0f),
+                Math.Max(this.moodLevel, 0f),
+                Math.Max(this.cameraDistance, 0f),
+                Math.Max(this.boilerHeat, 0f),
+                Math.Max(this.boilerPressure, 0f),
+                Math.Max(this.headingAngle, 0f),
+                this.hitCount,
+                this.frameCounter
+            });
+        }
     }
 }

@@ -549,7 +549,7 @@ namespace Simulation
                 return pairCounts[1];
             }
         }
-        public string GetRouteDescription() //HUD - Zjištění času odjezdu
+        public string GetLabel() //HUD - Zjištění času odjezdu
         {
             if (lineId == Resources.StringTable.Text404())
             {

@@ -80,7 +80,7 @@ namespace Simulation2
         public short lapCount = 0;
         public short gearSelector = 0;
         public short viewMode = 0;
-        public short fuelCapacity = 0;
+        public int fuelCapacity = 0;
 
         private ushort[] displaySize;
         private ushort screenWidth;

@@ -96,6 +96,7 @@ namespace Simulation {
         private float totalDistance;
         private Vector2 textureOffset;
         private Matrix cameraView;
+        private Matrix markerTransform;
         private Matrix cameraProjection;
         private float raceTimer = 0f;
         private Matrix[] modelOffsets;

@@ -234,7 +234,7 @@ namespace Simulation
 			return (int)this.checkpointTimes[((int)((ushort)1))];
 		}
 
-		public string GetEmptyValue()
+		public string GetLabel()
 		{
 			return StringTable.Text48();
 		}

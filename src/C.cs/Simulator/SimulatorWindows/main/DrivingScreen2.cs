@@ -63,7 +63,7 @@ namespace Simulation
 					if (!this.context.Camera.rezimZrcatka)
 					{
 						if (this.checkpoints[2].IsLoaded)
-							this.checkpoints[2].Draw(this.context.Camera.MaticeView(), this.context.Camera.MaticeProjection(), this.secondaryView * this.bones[0]);
+							this.checkpoints[2].Draw(this.context.Camera.MaticeView(), this.context.Camera.MaticeProjection(), this.markerTransform * this.bones[0]);
 
 						if (this.checkpoints[3].IsLoaded)
 							this.checkpoints[3].Draw(this.context.Camera.MaticeView(), this.context.Camera.MaticeProjection(), this.cameraView * this.bones[0]);
