@@ -1123,6 +1123,71 @@ namespace Simulation
             this.textureOffset.Y /= 50f;
         }
 
+        private void ArrangeCarriages(bool arrange, int cost, bool mandatory, int count, string text, ushort item)
+        {
+            if (arrange)
+            {
+                ushort row = 0;
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    for (int i = 0; i < this.carriages.Count; i++)
+                    {
+                        MeshTag tag = this.carriages[i];
+                        if (tag.IsLocked == (pass == 0))
+                        {
+                            tag.Group = row;
+                            row += 1;
+                            this.carriages[i] = tag;
+                        }
+                    }
+                }
+                return;
+            }
+            MeshTag entry = new MeshTag();
+            entry.Id = item;
+            entry.Kind = (ushort)MathHelper.Clamp(cost, 0, ushort.MaxValue);
+            entry.IsLocked = mandatory;
+            entry.IsHidden = mandatory;
+            entry.Level = (byte)MathHelper.Clamp(count, 0, byte.MaxValue);
+            entry.Name = text;
+            entry.Group = (ushort)this.carriages.Count;
+            this.carriages.Add(entry);
+        }
+
+        private void BuildCarriageString()
+        {
+            string marks = StringTable.Text48();
+            int total = 0;
+            for (int i = 0; i < this.carriages.Count; i++)
+            {
+                MeshTag tag = this.carriages[i];
+                if (tag.IsHidden)
+                {
+                    marks = marks + tag.Group + '|';
+                    total += tag.Kind;
+                }
+            }
+            this.messages.pendingText = marks + total;
+        }
+
+        private void StartEngine()
+        {
+            this.engineRpm = 3f;
+            this.tiltAngle = this.engineRpm;
+            if (this.soundInstances2.ContainsKey(StringTable.agO()))
+            {
+                this.soundInstances2[StringTable.agO()].Play();
+            }
+            if (this.isNetworkGame)
+            {
+                this.actorController.SetPartState(SlotKind.Slot6, true, false);
+            }
+            if (this.isTrackLoaded)
+            {
+                this.actorController.SetPartState(SlotKind.Slot5, true, false);
+            }
+        }
+
         public bool IsRunning()
         {
             return this.interaction.isRunning;

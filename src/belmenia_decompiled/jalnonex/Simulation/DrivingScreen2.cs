@@ -336,6 +336,8 @@ namespace Simulation {
         private int idleTicks;
         private float maxHealth;
         private int startFrame = 13;
+        private ushort openDoorCount;
+        private Vector3 jointPosition;
         private Vector3 carStartOffset = new Vector3(0f, 0f, 0f);
         private Vector3 cameraOffset2 = new Vector3(0f, 50f, 0f);
 

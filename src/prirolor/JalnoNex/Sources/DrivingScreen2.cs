@@ -216,7 +216,7 @@ namespace Simulation
 			this.messages.currentSpeed = ((this.brightness / 11.1749f));
 			this.messages.speed = ((this.alphaValue));
 			this.messages.gearSelector = (((short)this.crashCount));
-			this.messages.ApplySeatFlags(this.GetActiveFlags(), this.actorController.A(SlotKind.Slot6), this.actorController.A(SlotKind.Slot5), this.expressMode, this.isHornOn, this.brakeApplied, this.bellStarted, this.progressValue != 0f, this.actorController.a(false), this.actorController.A(SlotKind.Slot4), this.alphaValue < 35f, this.hornArmed, this.armedForStop && !this.hasCheckpoint, this.isRightPressed, !this.emergencyBraking && this.isDrifting && this.brakePressure < 100f, this.emergencyBraking, this.doorsOpen);
+			this.messages.ApplySeatFlags(this.GetActiveFlags(), this.actorController.GetPartState(SlotKind.Slot6), this.actorController.GetPartState(SlotKind.Slot5), this.expressMode, this.isHornOn, this.brakeApplied, this.bellStarted, this.progressValue != 0f, this.actorController.GetState(false), this.actorController.GetPartState(SlotKind.Slot4), this.alphaValue < 35f, this.hornArmed, this.armedForStop && !this.hasCheckpoint, this.isRightPressed, !this.emergencyBraking && this.isDrifting && this.brakePressure < 100f, this.emergencyBraking, this.doorsOpen);
 			this.messages.SetRunning(this.context.Light.jeTma);
 		}
 
