@@ -412,7 +412,7 @@ namespace Simulation {
                     if (entry[0] == StringTable.agu() && pass == 0)
                     {
                         string[] parts = entry[1].Split('/');
-                        string actorName = actorManager.A(parts[0],StringTable.Text48());
+                        string actorName = actorManager.LoadScene(parts[0],StringTable.Text48());
                         if (actorName!=StringTable.Text48())config.LoadLayout(actorName, 2, 0, false, false, entry.Length>2?entry[2]:StringTable.Text48());
                     }
                     if (entry[0] == StringTable.Ut() && pass == 0)

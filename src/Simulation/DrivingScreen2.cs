@@ -720,7 +720,7 @@ namespace Simulation
                         {
                             '/'
                         });
-                        string viewName = this.cameraRig.A(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                        string viewName = this.cameraRig.LoadScene(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         if (viewName != StringTable.Text48())
                         {
                             this.messages.LoadLayout(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);

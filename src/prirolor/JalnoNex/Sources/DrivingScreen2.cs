@@ -104,7 +104,7 @@ namespace Simulation
 								this.gauges[(int)this.pickups[j].LayerIndex].ava = (true);
 							}
 						}
-						this.audioManager.A((ushort)this.gear, true);
+						this.audioManager.SetTarget((ushort)this.gear, true);
 					}
 				}
 				else if (array[0] != StringTable.GetString530())
@@ -620,7 +620,7 @@ namespace Simulation
 					a6 = (a6 + record2.Label + StringTable.Text138() + record2.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.G(record2.Count) ? StringTable.Text94() : StringTable.Text404()));
 				}
 				this.interaction.LoadStopList(a6, this.meshRenderer.A(this.currentRoute, (ushort)0, false));
-				this.audioManager.A(v2, s2, b2, array);
+				this.audioManager.Initialize(v2, s2, b2, array);
 			}
 			return result;
 		}
