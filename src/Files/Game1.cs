@@ -21,7 +21,7 @@ namespace Simulation {
             config.lapCount = timeOffset;
             config.timeValue = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
             cameraController.LoadScreen((ushort)2);
-            backgroundRenderer.A();
+            backgroundRenderer.LoadTextures();
             string secondFile = StringTable.Text48();
             string block = StringTable.Text48();
             float secondLifetime = 0.0f;
@@ -702,7 +702,7 @@ namespace Simulation {
             Configure(startIndex, startOffset, true);
             environment.Camera.maxPosunVenkovniKamery = pairCounts[0];
 
-            positionsD = indexer.L();
+            positionsD = indexer.GetStartEndPoints();
         }
     }
 

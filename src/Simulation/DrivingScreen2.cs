@@ -29,7 +29,7 @@ namespace Simulation
             this.messages.lapCount = hour;
             this.messages.timeValue = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
             this.interaction.LoadScreen((ushort)1);
-            this.sceneLoader.A();
+            this.sceneLoader.LoadTextures();
             string[] lapParts = lapValues.Split(new char[]
             {
                 '_'

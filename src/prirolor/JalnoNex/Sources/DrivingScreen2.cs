@@ -38,7 +38,7 @@ namespace Simulation
 					this.ResetRouteState();
 					this.FormatText(this.musicName, false, this.effectName);
 					this.Refresh();
-					this.meshRenderer.A(this.musicName, this.effectName);
+					this.meshRenderer.LoadPathData(this.musicName, this.effectName);
 					this.context.IsDirty = (false);
 					this.interaction.showDialog = (false);
 					this.sfxTrack = ((System.Convert.ToUInt16(0)));
@@ -92,8 +92,8 @@ namespace Simulation
 							}
 						}
 						this.interaction.ResetSelection();
-						this.isPitStop = ((this.meshRenderer.G(this.currentRoute)));
-						this.playerIndex = ((this.meshRenderer.e(this.currentRoute)));
+						this.isPitStop = ((this.meshRenderer.IsRecordEnabled(this.currentRoute)));
+						this.playerIndex = ((this.meshRenderer.GetZoneGroup(this.currentRoute)));
 						this.emissiveLevel = (0f);
 						this.Refresh();
 						this.isHornOn = (false);
@@ -101,7 +101,7 @@ namespace Simulation
 						{
 							if (this.pickups[j].EndIndex == this.currentRoute && this.pickups[j].WasVisible && !this.pickups[j].WasLit)
 							{
-								this.gauges[(int)this.pickups[j].LayerIndex].ava = (true);
+								this.gauges[(int)this.pickups[j].LayerIndex].Latched = (true);
 							}
 						}
 						this.audioManager.SetTarget((ushort)this.gear, true);
@@ -135,7 +135,7 @@ namespace Simulation
 								PlacedModel value = this.boneBindings[i];
 								if (value.MaterialId <= 32 && (ushort)num == 4)
 								{
-									value.Label = (this.sceneLoader.A(labelKey, value.MaterialId, value.MeshId));
+									value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 									value.Priority = (0);
 									this.boneBindings[i] = value;
 								}
@@ -143,7 +143,7 @@ namespace Simulation
 								{
 									if (value.MaterialId <= 90 && (ushort)num == 3)
 									{
-										value.Label = (this.sceneLoader.A(labelKey, value.MaterialId, value.MeshId));
+										value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 										value.Priority = (0);
 										this.boneBindings[i] = value;
 									}
@@ -151,7 +151,7 @@ namespace Simulation
 									{
 										if (value.MaterialId <= 120 && (ushort)num == 2)
 										{
-											value.Label = (this.sceneLoader.A(labelKey, value.MaterialId, value.MeshId));
+											value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 											value.Priority = (0);
 											this.boneBindings[i] = value;
 										}
@@ -159,7 +159,7 @@ namespace Simulation
 										{
 											if (value.MaterialId > 120 && (ushort)num == 1)
 											{
-												value.Label = (this.sceneLoader.A(labelKey, value.MaterialId, value.MeshId));
+												value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 												value.Priority = (0);
 												this.boneBindings[i] = value;
 											}
@@ -447,7 +447,7 @@ namespace Simulation
 								num10++;
 								array2 = GeometryUtil.InsertStringAt(array2, array4[1], num10);
 							}
-							array3 = this.meshRenderer.A(array2, false).Split(new Char[]
+							array3 = this.meshRenderer.JoinNames(array2, false).Split(new Char[]
 							{
 								'|'
 							});
@@ -474,7 +474,7 @@ namespace Simulation
 						if (array5[0] == StringTable.GetString530())
 						{
 							DateTime cas = this.context.Clock.cas;
-							v = ((this.meshRenderer.A((int)System.Convert.ToInt16(array2[0]), (ushort)0, false)));
+							v = ((this.meshRenderer.GetStationPosition((int)System.Convert.ToInt16(array2[0]), (ushort)0, false)));
 							if (want)
 							{
 								if (this.inputState.UseFixedTime)
@@ -543,7 +543,7 @@ namespace Simulation
 								}
 								record.IsLoaded = (false);
 								record.Timestamp = (cas);
-								record.Position = (this.meshRenderer.A((int)System.Convert.ToInt16(s), (ushort)0, false));
+								record.Position = (this.meshRenderer.GetStationPosition((int)System.Convert.ToInt16(s), (ushort)0, false));
 								record.Label = (array3[num16]);
 								record.Count = (System.Convert.ToInt16(s));
 								this.landmarks.Add(record);
@@ -601,7 +601,7 @@ namespace Simulation
 				}));
 				this.gear = (0);
 				this.SpawnPassengers(num);
-				this.playerIndex = ((this.meshRenderer.e(this.currentRoute)));
+				this.playerIndex = ((this.meshRenderer.GetZoneGroup(this.currentRoute)));
 				this.inputState.SendStatus(StringTable.aiO() + text + StringTable.Text249() + title + StringTable.Mr() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Mr() + this.landmarks[0].Timestamp.Hour.ToString() + StringTable.Text405() + this.landmarks[0].Timestamp.Minute.ToString() + StringTable.Mr() + this.landmarks.Count<TimedRecord>().ToString() + StringTable.Mr() + this.inputState.GetClientTag());
 				string a6 = (StringTable.Text48());
 				var v2 = (new Microsoft.Xna.Framework.Vector3[this.landmarks.Count]);
@@ -610,16 +610,16 @@ namespace Simulation
 				for (int num18 = 0; num18 < this.landmarks.Count<TimedRecord>(); num18++)
 				{
 					TimedRecord record2 = this.landmarks[num18];
-					v2[num18] = this.meshRenderer.A(record2.Count, (ushort)0, true);
-					s2[num18] = this.meshRenderer.D(record2.Count);
-					b2[num18] = this.meshRenderer.G(record2.Count);
+					v2[num18] = this.meshRenderer.GetStationPosition(record2.Count, (ushort)0, true);
+					s2[num18] = this.meshRenderer.GetRecordName(record2.Count);
+					b2[num18] = this.meshRenderer.IsRecordEnabled(record2.Count);
 					if (a6 != StringTable.Text48())
 					{
 						a6 += StringTable.Text342().ToString();
 					}
-					a6 = (a6 + record2.Label + StringTable.Text138() + record2.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.G(record2.Count) ? StringTable.Text94() : StringTable.Text404()));
+					a6 = (a6 + record2.Label + StringTable.Text138() + record2.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.IsRecordEnabled(record2.Count) ? StringTable.Text94() : StringTable.Text404()));
 				}
-				this.interaction.LoadStopList(a6, this.meshRenderer.A(this.currentRoute, (ushort)0, false));
+				this.interaction.LoadStopList(a6, this.meshRenderer.GetStationPosition(this.currentRoute, (ushort)0, false));
 				this.audioManager.Initialize(v2, s2, b2, array);
 			}
 			return result;
@@ -661,7 +661,7 @@ namespace Simulation
 				}
 				if (value.MaterialId > 120)
 				{
-					value.Label = (this.sceneLoader.A(dName, oznaceni, value.MaterialId, BUSvyjizd, aCasyCil, retezId));
+					value.Label = (this.sceneLoader.HyphenateText(dName, oznaceni, value.MaterialId, BUSvyjizd, aCasyCil, retezId));
 					value.Priority = (0);
 				}
 				else
@@ -682,17 +682,17 @@ namespace Simulation
 								this.alternateTextures = ((new Texture2D[(int)this.difficultyLevel]));
 								for (ushort num = 0; num < (ushort)array.Count<string>(); num += 1)
 								{
-									this.alternateTextures[(int)num] = (this.sceneLoader.A((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.A(dName, nazev + StringTable.Text342() + array[(int)num], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
-									this.alternateTextures[(int)num] = (this.sceneLoader.A(this.alternateTextures[(int)num], value.MaterialId));
+									this.alternateTextures[(int)num] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + array[(int)num], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
+									this.alternateTextures[(int)num] = (this.sceneLoader.CopyTargetToTexture(this.alternateTextures[(int)num], value.MaterialId));
 								}
-								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.A((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.A(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
-								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.A(this.alternateTextures[(int)this.difficultyLevel - 1], value.MaterialId));
+								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
+								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.CopyTargetToTexture(this.alternateTextures[(int)this.difficultyLevel - 1], value.MaterialId));
 								flag2 = true;
 							}
 						}
 						else
 						{
-							value.Label = (this.sceneLoader.A(dName, nazev, value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()));
+							value.Label = (this.sceneLoader.HyphenateText(dName, nazev, value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()));
 							value.Priority = (0);
 						}
 					}
@@ -712,23 +712,23 @@ namespace Simulation
 									this.wallTextures = ((new Texture2D[(int)this.difficultyLevel]));
 									for (ushort num2 = 0; num2 < (ushort)array2.Count<string>(); num2 += 1)
 									{
-										this.wallTextures[(int)num2] = (this.sceneLoader.A((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.A(dName, nazev + StringTable.Text342() + array2[(int)num2], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
-										this.wallTextures[(int)num2] = (this.sceneLoader.A(this.wallTextures[(int)num2], value.MaterialId));
+										this.wallTextures[(int)num2] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + array2[(int)num2], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
+										this.wallTextures[(int)num2] = (this.sceneLoader.CopyTargetToTexture(this.wallTextures[(int)num2], value.MaterialId));
 									}
-									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.A((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.A(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
-									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.A(this.wallTextures[(int)this.difficultyLevel - 1], value.MaterialId));
+									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
+									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.CopyTargetToTexture(this.wallTextures[(int)this.difficultyLevel - 1], value.MaterialId));
 									flag = true;
 								}
 							}
 							else
 							{
-								value.Label = (this.sceneLoader.A(dName, nazev, value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()));
+								value.Label = (this.sceneLoader.HyphenateText(dName, nazev, value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()));
 								value.Priority = (0);
 							}
 						}
 						else
 						{
-							value.Label = (this.sceneLoader.A(dName, aDruh, value.MaterialId, BUSvyjizd, StringTable.Text48(), StringTable.Text48()));
+							value.Label = (this.sceneLoader.HyphenateText(dName, aDruh, value.MaterialId, BUSvyjizd, StringTable.Text48(), StringTable.Text48()));
 							value.Priority = (0);
 						}
 					}
@@ -755,7 +755,7 @@ namespace Simulation
 							{
 								if (this.context.Camera.typ == CameraType.Kabina || force)
 								{
-									value.SecondaryTexture = (this.sceneLoader.A(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, true));
+									value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, true));
 									value.Label = (StringTable.Text48());
 								}
 								else
@@ -765,7 +765,7 @@ namespace Simulation
 									{
 										'.'
 									});
-									value.SecondaryTexture = (this.sceneLoader.A(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, array[0], true));
+									value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, array[0], true));
 									value.Label = (StringTable.Text48());
 									if (array.Count<string>() > 1)
 									{
@@ -785,10 +785,10 @@ namespace Simulation
 							{
 								bool flag = this.musicName == StringTable.Text404() || this.isVisible;
 								value.Scale = 1f;
-								value.SecondaryTexture = (this.sceneLoader.A(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, flag));
+								value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, flag));
 								value.Label = (StringTable.Text48());
 							}
-							this.carTextures[(int)num] = (this.sceneLoader.A(value.SecondaryTexture, value.MaterialId));
+							this.carTextures[(int)num] = (this.sceneLoader.CopyTargetToTexture(value.SecondaryTexture, value.MaterialId));
 						}
 						this.boneBindings[(int)num] = value;
 					}
@@ -823,7 +823,7 @@ namespace Simulation
 						state.IsVisible = false;
 						this.occupiedSlots++;
 						this.deathCount--;
-						Vector3[] array = this.meshRenderer.E(state.EndIndex);
+						Vector3[] array = this.meshRenderer.GetTimetableBounds(state.EndIndex);
 						float num = (GeometryUtil.ComputeBearing(array[1], array[0]));
 						state.OffsetZ = num + 90f;
 					}
@@ -831,7 +831,7 @@ namespace Simulation
 					{
 						state.WasLit = true;
 						state.IsVisible = false;
-						Vector3[] array2 = this.meshRenderer.E(state.EndIndex);
+						Vector3[] array2 = this.meshRenderer.GetTimetableBounds(state.EndIndex);
 						float num2 = (GeometryUtil.ComputeBearing(array2[1], array2[0]));
 						state.OffsetZ = num2 + 90f;
 					}
@@ -906,7 +906,7 @@ namespace Simulation
 				}
 				int num3 = (int)(this.context.Clock.cas.Hour * 2 + (this.context.Clock.cas.Minute > 29 ? 1 : 0));
 				double num4 = ((double)(100 - 100 / num * (i + 1)) / 100.0);
-				int value = (this.meshRenderer.B(record.Count, 0));
+				int value = (this.meshRenderer.GetTimetableLimit(record.Count, 0));
 				int num5 = (Convert.ToInt16(this.random.Next(0, 40 - value) * num4 * this.heightProfile[num3] * num2));
 				float num6 = (this.headingAngle + this.boilerPressure + this.cameraDistance + this.fuelLevel2) / 400f;
 				float num7 = normalizace * num6;
@@ -930,7 +930,7 @@ namespace Simulation
 							while (flag)
 							{
 								num8 = this.landmarks[this.random.Next(i + 1, num)].Count;
-								num10 = this.meshRenderer.B(num8, 1);
+								num10 = this.meshRenderer.GetTimetableLimit(num8, 1);
 								if (num10 > 4 && num10 < 8)
 								{
 									num10 = (num10 * this.random.Next(1, 3));

@@ -781,7 +781,7 @@ namespace Simulation
 
                 //VYKRESLENI TABULE CASU
 
-                if (areDoorsOpen) indexer.DrawTimeBoard(lineId + StringTable.Text249() + fontPath, currentStopId, positionF, pairVelocities[1], elapsedSeconds, headPosition);
+                if (areDoorsOpen) indexer.UpdateAndDraw(lineId + StringTable.Text249() + fontPath, currentStopId, positionF, pairVelocities[1], elapsedSeconds, headPosition);
                 //KONEC SYSTEM DAT
 
 
