@@ -247,7 +247,7 @@ namespace Simulation
                 //Cvak
                 else if (actorManager.MeshStates[i].Frame == 6)
                 {
-                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.Rotation) ? !false : !true;
+                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.IsActive) ? !false : !true;
                 }
                 //Tón mena FH
                 else if (actorManager.MeshStates[i].Frame == 7)
