@@ -1188,6 +1188,54 @@ namespace Simulation
             }
         }
 
+        private void ApplyImpact(float impulse)
+        {
+            float impactSpeed = Math.Abs(this.delayTime);
+            this.lastImpact = impulse;
+            this.delayTime = 0f;
+            if (this.brakeSound != null)
+            {
+                this.brakeSound.Play(MathHelper.Clamp(impactSpeed / 200f, 0.2f, 1f), 0f, 0f);
+            }
+            if (this.inputState.IsCareerMode() && this.hitCount > 0)
+            {
+                this.hitCount--;
+            }
+        }
+
+        private void StopTrain(bool powerLost)
+        {
+            bool wasRunning = this.isHeadlampAuto || this.isInitialized;
+            this.isHeadlampAuto = false;
+            this.isInitialized = false;
+            this.actorController.SetPartState(SlotKind.Slot0, false, false);
+            if (this.soundInstances2.ContainsKey(StringTable.aIU()))
+            {
+                this.soundInstances2[StringTable.aIU()].Stop();
+            }
+            if (this.soundInstances2.ContainsKey(StringTable.aIT()))
+            {
+                this.soundInstances2[StringTable.aIT()].Stop();
+            }
+            if ((wasRunning || powerLost) && this.soundInstances2.ContainsKey(StringTable.ago()))
+            {
+                this.soundInstances2[StringTable.ago()].Play();
+            }
+        }
+
+        private void AssignVehicleTargets()
+        {
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                if (state.StartIndex == this.currentRoute && !state.WasVisible && !state.WasLit)
+                {
+                    state.LayerIndex = this.FindNearestIndex(state.LastPosition);
+                    this.pickups[i] = state;
+                }
+            }
+        }
+
         public bool IsRunning()
         {
             return this.interaction.isRunning;
