@@ -16,7 +16,7 @@ namespace Simulation {
         public void LoadLevel(string lineName,string fontName,string[]startOptions,string driverName,float[]parameters,string subtitle,string reserved1,string weather,string counterList,string reserved2,short timeOffset) {
             announcer = new VehicleSoundPlayer(feed.GongVariant, feed.VoiceFolder, feed.NextStopAnnouncement, feed.CurrentStopAnnouncement);
             flagAh=false;
-            actorManager.axo=false;
+            actorManager.isLoading=false;
             shipModel = contentManager.Load<Model>(StringTable.UF());
             config.lapCount = timeOffset;
             config.timeValue = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);

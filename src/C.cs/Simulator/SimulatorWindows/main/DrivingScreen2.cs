@@ -675,7 +675,7 @@ namespace Simulation
             }
 
             this.actorController.DrawParts(this.bones, this.defaultFolder, true);
-            DrawSignals();
+            this.actorController.DrawGlows(this.bones, this.defaultFolder);
             this.cameraRig.DrawModel(this.bones[0], 1f);
             this.checkpoints[8].Draw(this.context.Camera.PohledKabina.maticeView, this.context.Camera.PohledKabina.maticeProjection_dalka,
                 this.cameraOffset * this.carTransform * this.bones[0] * Matrix.CreateTranslation(-this.context.Camera.poziceRidice));
