@@ -1236,6 +1236,232 @@ namespace Simulation
             }
         }
 
+        public void Draw()
+        {
+            this.sceneLoader.ReleaseResources();
+            foreach (SoundEffectInstance sound in this.soundInstances2.Values)
+            {
+                if (sound.State == SoundState.Playing)
+                {
+                    sound.Stop();
+                }
+            }
+            if (this.soundInstances != null)
+            {
+                foreach (SoundEffectInstance sound in this.soundInstances)
+                {
+                    sound.Stop();
+                }
+            }
+            this.soundInstances2.Clear();
+            this.landmarks.Clear();
+            this.pickups.Clear();
+            this.gauges.Clear();
+            this.carriages.Clear();
+            this.modelCache.Clear();
+            this.textureCache.Clear();
+            this.boneCache.Clear();
+            this.cameraRig.ClearAll();
+            this.interaction.isRunning = true;
+            this.audioManager = null;
+            this.occupiedSlots = 0;
+            this.deathCount = 0;
+            this.queuedAhead = 0;
+        }
+
+        public void Refresh()
+        {
+            Vector3[] bounds = this.meshRenderer.GetTimetableBounds(this.currentRoute);
+            float heading = GeometryUtil.ComputeBearing(bounds[1], bounds[0]);
+            this.deathCount = 0;
+            this.queuedAhead = 0;
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                if (state.StartIndex == this.currentRoute && !state.WasVisible)
+                {
+                    Vector3 spot = Vector3.Lerp(bounds[0], bounds[1], (float)this.random.NextDouble());
+                    spot = GeometryUtil.MoveAlongHeading(spot, heading + 90f, this.random.Next(-20, 20));
+                    spot.Y = this.inputHandler.GetHeightAt(spot, true);
+                    state.LastPosition = spot;
+                    state.OffsetZ = heading - this.random.Next(70, 90);
+                    state.OffsetY = state.OffsetZ;
+                    state.IsVisible = true;
+                    state.WasLit = false;
+                    state.FrameCount = 0;
+                    state.ColorIndex = this.random.Next(30, 45);
+                    this.pickups[i] = state;
+                    this.deathCount++;
+                }
+                else if (state.EndIndex == this.currentRoute && state.WasVisible)
+                {
+                    this.queuedAhead++;
+                }
+            }
+        }
+
+        public void SetVolume(float elapsed)
+        {
+            if (this.gauges.Count == 0)
+            {
+                return;
+            }
+            bool stopped = Math.Abs(this.brightness) < 1f;
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                int door = MathHelper.Clamp(state.LayerIndex, 0, this.gauges.Count - 1);
+                bool doorOpen = stopped && this.gauges[door].IsOpen();
+                if (state.StartIndex == this.currentRoute && state.IsVisible && !state.WasVisible && !state.WasLit)
+                {
+                    Vector3 entrance = this.gauges[door].PivotOffset;
+                    entrance.Y = state.LastPosition.Y;
+                    state.Pitch = Vector3.Distance(state.LastPosition, entrance);
+                    state.OffsetZ = GeometryUtil.ComputeBearing(state.LastPosition, entrance);
+                    if (state.Pitch < 20f)
+                    {
+                        state.FrameCount = 1;
+                        if (doorOpen)
+                        {
+                            state.WasVisible = true;
+                            state.IsVisible = false;
+                            this.occupiedSlots++;
+                            this.deathCount--;
+                        }
+                    }
+                    else if (stopped)
+                    {
+                        this.WalkPassenger(ref state, elapsed);
+                    }
+                }
+                else if (state.EndIndex == this.currentRoute && state.WasVisible && doorOpen)
+                {
+                    state.WasVisible = false;
+                    state.WasLit = true;
+                    state.IsVisible = true;
+                    state.LastPosition = this.gauges[door].PivotOffset;
+                    state.OffsetZ = this.cabRotation.Y + (this.gauges[door].StartMode == 1 ? 90f : -90f);
+                    state.OffsetY = state.OffsetZ;
+                    state.Pitch = 80f;
+                    this.queuedAhead--;
+                    this.occupiedSlots--;
+                }
+                else if (state.WasLit && state.IsVisible && !state.WasVisible)
+                {
+                    if (state.Pitch > 0f)
+                    {
+                        this.WalkPassenger(ref state, elapsed);
+                    }
+                    else
+                    {
+                        state.IsVisible = false;
+                    }
+                }
+                this.pickups[i] = state;
+            }
+        }
+
+        private void WalkPassenger(ref SimulationState state, float elapsed)
+        {
+            float speed = state.ColorIndex;
+            if (state.IsLooping)
+            {
+                state.Volume += speed * 1.65f * elapsed;
+                if (state.Volume > speed * 0.6f)
+                {
+                    state.IsLooping = false;
+                }
+            }
+            else
+            {
+                state.Volume -= speed * 1.65f * elapsed;
+                if (state.Volume < -speed * 0.6f)
+                {
+                    state.IsLooping = true;
+                }
+            }
+            float turn = GeometryUtil.WrapAngleDifference(state.OffsetY, state.OffsetZ, false);
+            if (Math.Abs(turn) < 0.03f)
+            {
+                state.OffsetY = state.OffsetZ;
+            }
+            else
+            {
+                state.OffsetY -= turn * 2f * elapsed;
+            }
+            state.LastPosition = GeometryUtil.MoveAlongHeading(state.LastPosition, state.OffsetZ, speed * elapsed);
+            state.LastPosition.Y = this.inputHandler.GetHeightAt(state.LastPosition, true);
+            state.Pitch -= speed * elapsed;
+        }
+
+        public void SetEnabled(bool skip)
+        {
+            bool outside = this.context.Camera.typ != JalnoNex.Kamera.CameraType.Kabina || this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledPraveZrcatko;
+            if (skip || !outside)
+            {
+                return;
+            }
+            for (int i = 0; i < this.gauges.Count; i++)
+            {
+                AnimatedProp leafSet = this.gauges[i];
+                Matrix mainLeaf;
+                Matrix secondaryLeaf;
+                if (leafSet.AnimationMode == 1 || leafSet.AnimationMode == 3)
+                {
+                    Vector3 mainPosition = leafSet.AnimationMode == 3 ? leafSet.MainPivot : leafSet.MainStartPos + leafSet.MainPivot;
+                    Vector3 secondaryPosition = leafSet.AnimationMode == 3 ? leafSet.SecondaryPivot : leafSet.SecondaryStartPos + leafSet.SecondaryPivot;
+                    mainLeaf = GeometryUtil.RotationYDegrees(leafSet.MainAngle + 90f) * Matrix.CreateTranslation(mainPosition);
+                    secondaryLeaf = GeometryUtil.RotationYDegrees(leafSet.SecondaryAngle - 270f) * Matrix.CreateTranslation(secondaryPosition);
+                }
+                else
+                {
+                    mainLeaf = Matrix.CreateTranslation(leafSet.MainStartPos + new Vector3(-leafSet.MainSlide, 0f, leafSet.MainPivot.Z));
+                    secondaryLeaf = Matrix.CreateTranslation(leafSet.SecondaryStartPos + new Vector3(leafSet.SecondarySlide, 0f, leafSet.SecondaryPivot.Z));
+                }
+                if (leafSet.MainModel != null)
+                {
+                    this.DrawModel(leafSet.MainModel, mainLeaf * this.bones[0]);
+                }
+                if (leafSet.SecondaryModel != null)
+                {
+                    this.DrawModel(leafSet.SecondaryModel, secondaryLeaf * this.bones[0]);
+                }
+            }
+        }
+
+        public void Unload()
+        {
+            this.context.Camera.rotaceVozidla = this.cabRotation;
+            this.context.Camera.poziceVozidla = this.cabPosition;
+            if (this.context.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+            {
+                for (int i = 0; i < this.cameraRig.Sliders.Count; i++)
+                {
+                    PartData mirror = this.cameraRig.Sliders[i];
+                    if (mirror.Layer == 0)
+                    {
+                        Vector3 offset = mirror.Group == 1 ? this.contactNormal : this.angularVelocity;
+                        mirror.Position = (Matrix.CreateTranslation(offset) * this.bones[0]).Translation;
+                        this.context.Camera.NastavitPoziciKamery(mirror.Position, i + 1);
+                        mirror.Target = this.cameraRig.GetSliderOffset(mirror.Position, mirror.Group, mirror.Scale, this.cabRotation.Y, mirror.Rotation);
+                        this.context.Camera.NastavitCilKamery(mirror.Target, i + 1);
+                    }
+                }
+            }
+            if (this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledSberace)
+            {
+                this.context.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(this.angularVelocity) * this.bones[0]).Translation;
+            }
+            if (this.context.Camera.pohledPraveZrcatko)
+            {
+                this.context.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(this.contactNormal) * this.bones[0]).Translation;
+            }
+            if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
+            {
+                this.context.Camera.poziceRidice = (Matrix.CreateTranslation(this.cameraRig.StartPosition) * this.bones[0]).Translation;
+            }
+        }
+
         public bool IsRunning()
         {
             return this.interaction.isRunning;
