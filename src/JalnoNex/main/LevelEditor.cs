@@ -865,7 +865,7 @@ namespace Scenery
 				}
 				lineText += string.Format(Resources.StringTable.Qu(), constraint.FirstId, constraint.SecondId, constraint.Size);
 			}
-			stringBuilder.Append(Resources.StringTable.QV() + lineText + Resources.StringTable.Text343());
+			stringBuilder.Append(Resources.StringTable.Text392() + Resources.StringTable.Text138() + lineText + Resources.StringTable.Text343());
 			for (int k = 0; k < cables.Count; k++)
 			{
 				Cable cable = cables[k];
@@ -900,7 +900,7 @@ namespace Scenery
 			for (int j = 0; j < anchors3.Count; j++)
 			{
 				Anchor2 anchor = anchors3[j];
-				output = output + Resources.StringTable.QV() + anchor.Id + Resources.StringTable.Text138() + anchor.Level + Resources.StringTable.Text138() + anchor.StartHour + Resources.StringTable.Text138() + anchor.EndHour + Resources.StringTable.Text138() + anchor.RouteCost + Resources.StringTable.Text138() + anchor.Name + ((!anchor.IsActive) ? Resources.StringTable.Qw() : Resources.StringTable.Mx()) + Resources.StringTable.Text138() + anchor.LinkA + Resources.StringTable.Text138() + anchor.LinkC + Resources.StringTable.Text138() + anchor.LinkB + Resources.StringTable.Text138() + anchor.LinkD + Resources.StringTable.Text343();
+				output = output + Resources.StringTable.Text392() + Resources.StringTable.Text138() + anchor.Id + Resources.StringTable.Text138() + anchor.Level + Resources.StringTable.Text138() + anchor.StartHour + Resources.StringTable.Text138() + anchor.EndHour + Resources.StringTable.Text138() + anchor.RouteCost + Resources.StringTable.Text138() + anchor.Name + ((!anchor.IsActive) ? Resources.StringTable.Qw() : Resources.StringTable.Mx()) + Resources.StringTable.Text138() + anchor.LinkA + Resources.StringTable.Text138() + anchor.LinkC + Resources.StringTable.Text138() + anchor.LinkB + Resources.StringTable.Text138() + anchor.LinkD + Resources.StringTable.Text343();
 			}
 			for (int k = 0; k < blocks.Count; k++)
 			{

@@ -72,7 +72,7 @@ if(applySelection)this.ApplyPropSelection(false);
 if(mode==EditMode.LoadObjects){
 if(cameras.Count()==0){string data=this.LoadRouteData(Resources.StringTable.LookupString1532());
 data=data.Replace(Resources.StringTable.Text342(),Resources.StringTable.Text48());string[] lines=data.Split(new char[]{'\n'});
-foreach(string line in lines){string[] fields=line.Split(new char[]{'/'});bool numbered=false;if(char.IsNumber(line[0])&&line[1]=='/')numbered=true;else
+foreach(string line in lines){if(line==Resources.StringTable.Text48())continue;string[] fields=line.Split(new char[]{'/'});bool numbered=false;if(char.IsNumber(line[0])&&line[1]=='/')numbered=true;else
 if(char.IsNumber(line[0])&&char.IsNumber(line[1])&&line[2]=='/')numbered=true;else
 if(char.IsNumber(line[0])&&char.IsNumber(line[1])&&char.IsNumber(line[2])&&line[3]=='/')numbered=true;
 if(numbered){

@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using JalnoNex;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Scenery;
+using Simulation2;
+using Xunit;
+
+namespace JalnoNex.Tests
+{
+    [CollectionDefinition("LevelEditor", DisableParallelization = true)]
+    public class LevelEditorCollection
+    {
+    }
+
+    [Collection("LevelEditor")]
+    public class LevelEditorTests : IDisposable
+    {
+        private readonly string route = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly SimulationContext context = new SimulationContext(16f / 9f, 2000f);
+        private readonly LevelEditor editor;
+
+        public LevelEditorTests()
+        {
+            Directory.CreateDirectory(route);
+            var host = new GameHost(null, null, null, context, null);
+            host.LoadRouteInfo(Path.GetRelativePath(Path.Combine(host.DataRoot, "Routes"), route));
+            var terrain = new TerrainMap(null, null, context);
+            var screen = new GameScreen(null, null, host, context, terrain);
+            var device = (GraphicsDevice)RuntimeHelpers.GetUninitializedObject(typeof(GraphicsDevice));
+            editor = new LevelEditor(null, device, context, screen, host, null, null, null, terrain, null, null, null);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(route, true);
+        }
+
+        private string RouteFile(string name)
+        {
+            return File.ReadAllText(Path.Combine(route, name));
+        }
+
+        private void WriteRouteFile(string name, string text)
+        {
+            File.WriteAllText(Path.Combine(route, name), text);
+        }
+
+        [Fact]
+        public void PointMarkersSaveIsWhatTheEditorLoadsBack()
+        {
+            const string markers = "3:100:200:45:2/4:-50:60:90:1:1";
+            WriteRouteFile("znacky.txt", markers);
+            editor.ProcessCommand("0=LoadZones");
+            editor.SavePointMarkers();
+            Assert.Equal(markers, RouteFile("znacky.txt"));
+        }
+
+        [Fact]
+        public void WiresSaveIsWhatTheEditorLoadsBack()
+        {
+            const string wires = "5/6/100/5/200/90.5/50/0:7:2/2:30/3:4:1/4:9/5:3/6/9:abc|6/-1/300/5/400/180/40/1/7/10:1|7/-1/0/5/0/0/30/3:2/8|";
+            WriteRouteFile("silnice.txt", wires);
+            editor.ProcessCommand("0=LoadTrack");
+            editor.SaveWires();
+            Assert.Equal(wires, RouteFile("silnice.txt"));
+        }
+
+        [Fact]
+        public void SoundZonesSaveIsWhatTheEditorLoadsBack()
+        {
+            const string zones = "Namesti/100/200/300/400/50/ambient01/110/210/310/410/7/1/120/2/poznamka\n12/300/0/40/80/Tunel/wind/10/20/30/40/15/1/x";
+            WriteRouteFile("zvuky.txt", zones);
+            editor.ProcessCommand("0=LoadObjects");
+            editor.ExportPanels();
+            Assert.Equal(zones, RouteFile("zvuky.txt"));
+        }
+
+        [Fact]
+        public void IntersectionsSaveIsWhatTheEditorLoadsBack()
+        {
+            string intersections = string.Join("\n",
+                "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4",
+                "k/3/0/0/24/0/Vedlejsi/0/1/-1/-1/-1",
+                "s/1/2/4/100.5/12.5/200.5/1.5/90/3",
+                "g/2/1/ABBA/Skupina",
+                "c/1/4/2/-1/3/a/b/c/d/150/250/30",
+                "c/3/1/5/6/0/e/f/g/h", "");
+            WriteRouteFile("krizovatky.txt", intersections);
+            editor.ProcessCommand("0=LoadLinks");
+            editor.SaveAndReset(true);
+            Assert.Equal(intersections, RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
+        public void EachRouteFileSaveReplacesOnlyItsOwnSection()
+        {
+            WriteRouteFile("rt.txt", "objects|heights|terrain|wires");
+            editor.SaveScene();
+            Assert.Equal(new[] { "objects", "heights", "terrain", "k/\n" }, RouteFile("rt.txt").Split('|'));
+            editor.SaveHeightmap();
+            Assert.Equal(new[] { "objects", "", "terrain", "k/\n" }, RouteFile("rt.txt").Split('|'));
+        }
+
+        [Fact]
+        public void PlacedObjectsAreSavedUnlinkedToOtherPieces()
+        {
+            ushort first = editor.AddNode(new Vector3(100f, 0f, 200f), new Vector3(0f, 90f, 0f), 3);
+            ushort second = editor.AddNode(new Vector3(300f, 0f, 400f), Vector3.Zero, 2, first, 12.5f);
+            context.Camera.editor_poziceKurzoru = new Vector3(500f, 0f, 600f);
+            editor.AddTrackPoint(false);
+            editor.SaveObjectLayers();
+            string[] lines = RouteFile("rt.txt").Split('|')[0].Split('\n');
+            Assert.Equal(first + "/-1/100/0/200/0/90/0/3", lines[0]);
+            Assert.Equal(second + "/" + first + "/300/12.5/400/0/0/0/2", lines[1]);
+            Assert.Equal(5, lines.Length);
+            Assert.All(lines[2..4], line => Assert.Equal(9, line.Split('/').Length));
+        }
+
+        [Theory]
+        [InlineData("3=1", 0, 1)]
+        [InlineData("3=8", 0, 8)]
+        [InlineData("3=15", 0, 15)]
+        [InlineData("3=17", 0, 17)]
+        [InlineData("3=2", -200, -200)]
+        public void SaveCommandsStartTheirSaveOnlyWhenNoneRuns(string command, int before, int after)
+        {
+            editor.activeIndex = before;
+            editor.ProcessCommand(command);
+            Assert.Equal(after, editor.activeIndex);
+        }
+
+        [Theory]
+        [InlineData("0=Bounds", "Bounds")]
+        [InlineData("0=napajeciSit", "Select")]
+        [InlineData("0=zvuky", "LoadObjects")]
+        [InlineData("0=kolejiste", "Cancel")]
+        public void ModeCommandsPickTheirMode(string command, string mode)
+        {
+            editor.ProcessCommand(command);
+            Assert.Equal(mode, editor.currentMode.ToString());
+        }
+    }
+}
