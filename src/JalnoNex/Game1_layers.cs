@@ -198,6 +198,7 @@ namespace Scenery
 					nearestIndex = i;
 				}
 			}
+			if(nearestIndex == -1) return brushScale;
 			
 			Anchor target = anchors2[nearestIndex];
 			

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using JalnoNex;
 using Microsoft.Xna.Framework;
@@ -141,6 +142,62 @@ namespace JalnoNex.Tests
         {
             editor.ProcessCommand(command);
             Assert.Equal(mode, editor.currentMode.ToString());
+        }
+
+        [Fact]
+        public void SnapPutsTheCursorBesideTheNearestPointAndStaysWithoutOne()
+        {
+            context.Camera.editor_poziceKurzoru = new Vector3(1100f, 0f, 0f);
+            editor.ProcessCommand("8=22");
+            Assert.Equal(new Vector3(1100f, 0f, 0f), context.Camera.editor_poziceKurzoru);
+            editor.AddNode(new Vector3(1000f, 0f, 0f), Vector3.Zero);
+            editor.ProcessCommand("8=22");
+            Assert.Equal(1157.44f, context.Camera.editor_poziceKurzoru.X, 2);
+            Assert.Equal(0f, context.Camera.editor_poziceKurzoru.Z, 2);
+        }
+
+        [Fact]
+        public void SearchNamesLoseTheirDiacritics()
+        {
+            Assert.Equal("namesti na usti u skoly, cerny kruzky", editor.StripDiacritics("náměstí na ústí u školy, černý kružký"));
+        }
+
+        private object Call(string method, params object[] args)
+        {
+            return typeof(LevelEditor).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(editor, args);
+        }
+
+        private object Cell(int index)
+        {
+            var cells = (System.Collections.IList)typeof(LevelEditor).GetField("cells", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            return cells[index];
+        }
+
+        private static Vector3[,] Heights(object cell)
+        {
+            return (Vector3[,])cell.GetType().GetField("Positions").GetValue(cell);
+        }
+
+        [Fact]
+        public void ResampledCellKeepsItsSlopeAndANewNeighbourMeetsItsEdge()
+        {
+            context.Camera.editor_poziceKurzoru = Vector3.Zero;
+            Call("AddCell", 50f);
+            Vector3[,] coarse = Heights(Cell(0));
+            for (int row = 0; row < 3; row++)
+                coarse[2, row].Y = 100f;
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 0);
+            Call("CreateCell", 10f);
+            Vector3[,] fine = Heights(Cell(0));
+            Assert.Equal(11, fine.GetLength(0));
+            Assert.Equal(0f, fine[5, 3].Y, 1);
+            Assert.Equal(40f, fine[7, 3].Y, 1);
+            Assert.Equal(100f, fine[10, 3].Y, 1);
+            context.Camera.editor_poziceKurzoru = new Vector3(3936f, 0f, 0f);
+            Call("AddCell", 10f);
+            Vector3[,] east = Heights(Cell(1));
+            Assert.Equal(100f, east[0, 6].Y, 1);
+            Assert.Equal(0f, east[5, 6].Y, 1);
         }
     }
 }

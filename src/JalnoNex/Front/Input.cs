@@ -499,7 +499,7 @@ namespace Scenery
         }
         public string StripDiacritics(string text)
         {
-            char[] accented = { 'ě', 'š', 'č', 'ř', 'ž', 'ý', 'á', 'í', 'é', 'ů', 'ů' };
+            char[] accented = { 'ě', 'š', 'č', 'ř', 'ž', 'ý', 'á', 'í', 'é', 'ú', 'ů' };
             char[] plain = { 'e', 's', 'c', 'r', 'z', 'y', 'a', 'i', 'e', 'u', 'u' };
             for (ushort index = 0; index < plain.Count(); index++) text = text.Replace(accented[index], plain[index]);
             return text;
