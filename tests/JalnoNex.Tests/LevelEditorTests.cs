@@ -199,5 +199,24 @@ namespace JalnoNex.Tests
             Assert.Equal(100f, east[0, 6].Y, 1);
             Assert.Equal(0f, east[5, 6].Y, 1);
         }
+
+        [Theory]
+        [InlineData("8=1", "5/-1/0/5/0/0/50|", "5/-1/0/5/0/0/55|")]
+        [InlineData("8=1", "5/-1/0/5/0/0/160|", "5/-1/0/5/0/0/160|")]
+        [InlineData("8=0", "5/-1/0/5/0/0/10|", "5/-1/0/5/0/0/10|")]
+        [InlineData("8=5", "5/-1/0/5/0/0/50/6|", "5/-1/0/5/0/0/50/7|")]
+        [InlineData("8=5", "5/-1/0/5/0/0/50/8|", "5/-1/0/5/0/0/50/8|")]
+        [InlineData("8=7", "5/-1/0/5/0/0/50/2:20|", "5/-1/0/5/0/0/50/2:20|")]
+        [InlineData("8=8", "5/-1/0/5/0/0/50/2:4|", "5/-1/0/5/0/0/50/1|")]
+        [InlineData("8=9", "5/-1/0/5/0/0/50/1|", "5/-1/0/5/0/0/50|")]
+        public void WireCommandsEditTheSelectedNodeWithinTheirLimits(string command, string before, string after)
+        {
+            WriteRouteFile("silnice.txt", before);
+            editor.ProcessCommand("0=LoadTrack");
+            ((string[])typeof(LevelEditor).GetField("fieldValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor))[4] = "5";
+            editor.ProcessCommand(command);
+            editor.SaveWires();
+            Assert.Equal(after, RouteFile("silnice.txt"));
+        }
     }
 }
