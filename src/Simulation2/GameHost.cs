@@ -771,11 +771,14 @@ namespace Simulation2
 			string folder = RouteFolder(route);
 			string[] files =
 			{
-				StringTable.RouteInfoFile(), StringTable.RouteGaugeFile(), StringTable.RouteSignalsFile(), StringTable.RouteStopsFile(),
-				StringTable.RouteLabelsFile(), StringTable.RouteSurfacesFile(), StringTable.RouteStationsFile(), StringTable.RouteMapFile(),
-				StringTable.RouteSceneryFile()
+				StringTable.RouteInfoFile(), StringTable.RouteGaugeFile(), StringTable.RouteSignalsFile(), StringTable.LookupString1530() + StringTable.RouteDataFileExtension(),
+				StringTable.RouteLabelsFile(), StringTable.RouteSurfacesFile(), StringTable.nJ(), StringTable.RouteMapFile(),
+				StringTable.LookupString1225()
 			};
 			string[] parts = files.Select(f => ReadFileText(Path.Combine(folder, f))).ToArray();
+			string[] sections = ReadFileText(Path.Combine(folder, StringTable.GetString602().TrimEnd(':') + StringTable.RouteDataFileExtension())).Split('|');
+			parts[1] = sections.Length > 3 ? sections[3] : parts[1];
+			parts[7] = sections.Length > 2 ? sections[2] : parts[7];
 			routeInfo = new Dictionary<string, string>();
 			foreach (string line in parts[0].Split('\n'))
 			{

@@ -21,12 +21,13 @@ namespace JalnoNex.Tests
     {
         private readonly string route = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         private readonly SimulationContext context = new SimulationContext(16f / 9f, 2000f);
+        private readonly GameHost host;
         private readonly LevelEditor editor;
 
         public LevelEditorTests()
         {
             Directory.CreateDirectory(route);
-            var host = new GameHost(null, null, null, context, null);
+            host = new GameHost(null, null, null, context, null);
             host.LoadRouteInfo(Path.GetRelativePath(Path.Combine(host.DataRoot, "Routes"), route));
             var terrain = new TerrainMap(null, null, context);
             var screen = new GameScreen(null, null, host, context, terrain);
@@ -93,6 +94,45 @@ namespace JalnoNex.Tests
             editor.ProcessCommand("0=LoadLinks");
             editor.SaveAndReset(true);
             Assert.Equal(intersections, RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
+        public void TheGameLoadsTheOverheadLinesZonesAndIntersectionsTheEditorSaved()
+        {
+            WriteRouteFile("zvuky.txt", "Namesti/100/200/300/400/50/ambient01/110/210/310/410/7/1/120/2/poznamka");
+            WriteRouteFile("krizovatky.txt", "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4\n");
+            editor.ProcessCommand("0=LoadObjects");
+            editor.ProcessCommand("0=LoadLinks");
+            editor.SaveScene();
+            editor.ExportPanels();
+            editor.SaveAndReset(true);
+            string[] parts = host.LoadRouteInfo(host.GetRouteName());
+            Assert.Equal(RouteFile("rt.txt").Split('|')[3], parts[1]);
+            Assert.Equal(RouteFile("zvuky.txt"), parts[3]);
+            Assert.Equal(RouteFile("krizovatky.txt"), parts[6]);
+        }
+
+        private void AddDecal(ushort template, Vector3 origin, Vector3 rotation, ushort scale)
+        {
+            var attachments = (System.Collections.IList)typeof(LevelEditor).GetField("attachments", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            object decal = Activator.CreateInstance(attachments.GetType().GetGenericArguments()[0]);
+            decal.GetType().GetField("VertexCount").SetValue(decal, template);
+            decal.GetType().GetField("Origin").SetValue(decal, origin);
+            decal.GetType().GetField("Size").SetValue(decal, rotation);
+            decal.GetType().GetField("IndexCount").SetValue(decal, scale);
+            attachments.Add(decal);
+        }
+
+        [Fact]
+        public void DecalsAreSavedGroupedByTemplateWhereTheGameLoadsThem()
+        {
+            AddDecal(7, new Vector3(100f, 0f, 200f), new Vector3(0f, 90f, 0f), 10);
+            AddDecal(7, new Vector3(300f, 5.5f, 400f), new Vector3(0f, 45f, 0f), 1);
+            AddDecal(8, new Vector3(10f, 0f, 20f), new Vector3(0f, 0f, 12f), 10);
+            AddDecal(8, new Vector3(30f, 0f, 40f), new Vector3(3f, 180f, 0f), 20);
+            editor.SaveSpans();
+            Assert.Equal("#d7/100/200/90\n#d7/300/400/45/1/5.5|#d8/10/20/0/1/0/0/12\n#d8/30/40/180/20/0/3", RouteFile("deko.txt"));
+            Assert.Equal(RouteFile("deko.txt"), host.LoadRouteInfo(host.GetRouteName())[8]);
         }
 
         [Fact]

@@ -637,17 +637,17 @@ namespace Scenery
 				heightText = ((attachment.Origin.Y != 0f) ? (Resources.StringTable.Text138() + Math.Round(attachment.Origin.Y, 1)) : Resources.StringTable.Text48());
 				sizeXText = ((attachment.Size.X != 0f) ? (Resources.StringTable.Text138() + Math.Round(attachment.Size.X, 0)) : Resources.StringTable.Text48());
 				sizeZText = ((attachment.Size.Z != 0f) ? (Resources.StringTable.Text138() + Math.Round(attachment.Size.Z, 0)) : Resources.StringTable.Text48());
+				if (sizeXText == Resources.StringTable.Text48() && sizeZText != Resources.StringTable.Text48())
+				{
+					sizeXText = Resources.StringTable.Qw();
+				}
+				if (heightText == Resources.StringTable.Text48() && sizeXText != Resources.StringTable.Text48())
+				{
+					heightText = Resources.StringTable.Qw();
+				}
 				if (countText == Resources.StringTable.Text48() && heightText != Resources.StringTable.Text48())
 				{
-					heightText = Resources.StringTable.Mx() + heightText;
-				}
-				if (heightText == Resources.StringTable.Text48() && countText == Resources.StringTable.Text48() && sizeXText != Resources.StringTable.Text48())
-				{
-					sizeXText = Resources.StringTable.QL() + sizeXText;
-				}
-				if (heightText == Resources.StringTable.Text48() && countText == Resources.StringTable.Text48() && sizeXText == Resources.StringTable.Text48() && sizeZText != Resources.StringTable.Text48())
-				{
-					sizeZText = Resources.StringTable.Ql() + sizeZText;
+					countText = Resources.StringTable.Mx();
 				}
 				stringBuilder.Append(string.Format(Resources.StringTable.QM(), attachment.VertexCount, Math.Round(attachment.Origin.X, 0), Math.Round(attachment.Origin.Z, 0), Math.Round(attachment.Size.Y, 0), countText, heightText, sizeXText, sizeZText));
 			}
