@@ -136,6 +136,19 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void ProfileSaveKeepsEveryValueInItsPlace()
+        {
+            var groups = (System.Collections.IList)typeof(LevelEditor).GetField("arrowGroups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            object group = Activator.CreateInstance(groups.GetType().GetGenericArguments()[0]);
+            group.GetType().GetField("Id").SetValue(group, (ushort)4);
+            group.GetType().GetField("Points").SetValue(group, new[] { new Vector3(100f, 0f, 200f), new Vector3(300f, 5f, 400f), new Vector3(500f, 0f, 600f), new Vector3(700f, 0f, 800f) });
+            group.GetType().GetField("Rotations").SetValue(group, new[] { new Vector3(0f, 90f, 0f), new Vector3(0f, 45f, 3f), new Vector3(2f, 0f, 0f), new Vector3(0f, 0f, 1f) });
+            groups.Add(group);
+            editor.SaveHeightmap();
+            Assert.Equal("4/100;200;90/300;400;45;5;0;3/500;600;0;0;2/700;800;0;0;0;1", RouteFile("rt.txt").Split('|')[1]);
+        }
+
+        [Fact]
         public void EachRouteFileSaveReplacesOnlyItsOwnSection()
         {
             WriteRouteFile("rt.txt", "objects|heights|terrain|wires");

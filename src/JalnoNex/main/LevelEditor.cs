@@ -956,13 +956,13 @@ namespace Scenery
 						heightText = ((group.Points[pointIndex].Y != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Points[pointIndex].Y, 1)) : Resources.StringTable.Text48());
 						offsetXText = ((group.Rotations[pointIndex].X != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Rotations[pointIndex].X, 1)) : Resources.StringTable.Text48());
 						offsetZText = ((group.Rotations[pointIndex].Z != 0f) ? (Resources.StringTable.Text102() + Math.Round(group.Rotations[pointIndex].Z, 1)) : Resources.StringTable.Text48());
+						if (offsetXText == Resources.StringTable.Text48() && offsetZText != Resources.StringTable.Text48())
+						{
+							offsetXText = Resources.StringTable.nm();
+						}
 						if (heightText == Resources.StringTable.Text48() && offsetXText != Resources.StringTable.Text48())
 						{
-							offsetXText = Resources.StringTable.nm() + offsetXText;
-						}
-						if (heightText == Resources.StringTable.Text48() && offsetXText == Resources.StringTable.Text48() && offsetZText != Resources.StringTable.Text48())
-						{
-							offsetZText = Resources.StringTable.Qy() + offsetZText;
+							heightText = Resources.StringTable.nm();
 						}
 						group.Rotations[pointIndex].Y = Simulation2.GeometryUtil.NormalizeAngle360(group.Rotations[pointIndex].Y);
 						stringBuilder.Append(string.Format(Resources.StringTable.QZ(), Math.Round(group.Points[pointIndex].X, 1), Math.Round(group.Points[pointIndex].Z, 1), Math.Round(group.Rotations[pointIndex].Y, 1), heightText, offsetXText, offsetZText));
