@@ -254,7 +254,7 @@ namespace Scenery
         {
             ushort id = (ushort)(this.GetMaxPointId() + 1); Anchor node = new Anchor();
             node.Rotation = rotation; node.Id = id; node.LinkedId = parentId; node.Position = position;
-            node.Kind = kind; node.IsSelected = false; node.Height = heightOffset; node.LinkA = -1; node.LinkB = -1;
+            node.Kind = kind; node.IsSelected = false; node.Height = heightOffset;
             anchors2.Add(node);
             return id;
         }

@@ -318,8 +318,6 @@ namespace Scenery
 			point.LinkedId = nextId;
 			point.Kind = 1;
 			point.IsSelected = false;
-			point.LinkA = -1;
-			point.LinkB = -1;
 			
 			if(continuing) 
 			{

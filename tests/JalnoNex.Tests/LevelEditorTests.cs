@@ -80,20 +80,35 @@ namespace JalnoNex.Tests
             Assert.Equal(zones, RouteFile("zvuky.txt"));
         }
 
+        private static readonly string Intersections = string.Join("\n",
+            "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4",
+            "k/3/0/0/24/0/Vedlejsi/0/1/-1/-1/-1",
+            "s/1/2/4/100.5/12.5/200.5/1.5/90/3",
+            "g/2/1/ABBA/Skupina",
+            "c/1/4/2/-1/3/a/b/c/d/150/250/30",
+            "c/3/1/5/6/0/e/f/g/h", "");
+
         [Fact]
         public void IntersectionsSaveIsWhatTheEditorLoadsBack()
         {
-            string intersections = string.Join("\n",
-                "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4",
-                "k/3/0/0/24/0/Vedlejsi/0/1/-1/-1/-1",
-                "s/1/2/4/100.5/12.5/200.5/1.5/90/3",
-                "g/2/1/ABBA/Skupina",
-                "c/1/4/2/-1/3/a/b/c/d/150/250/30",
-                "c/3/1/5/6/0/e/f/g/h", "");
-            WriteRouteFile("krizovatky.txt", intersections);
+            WriteRouteFile("krizovatky.txt", Intersections);
             editor.ProcessCommand("0=LoadLinks");
             editor.SaveAndReset(true);
-            Assert.Equal(intersections, RouteFile("krizovatky.txt"));
+            Assert.Equal(Intersections, RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
+        public void NewIntersectionIsUnlinkedAndARemovedOneTakesItsPartsAlong()
+        {
+            WriteRouteFile("krizovatky.txt", Intersections);
+            editor.ProcessCommand("0=LoadLinks");
+            context.Camera.editor_poziceKurzoru = new Vector3(5000f, 0f, 5000f);
+            editor.ProcessCommand("8=25");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 200f);
+            editor.ProcessCommand("8=24");
+            editor.ProcessCommand("8=26");
+            editor.SaveAndReset(true);
+            Assert.Equal("k/3/0/0/24/0/Vedlejsi/0/1/-1/-1/-1\nk/4/1/6/22/0/Křižovatka 4/0/-1/-1/-1/-1\nc/3/1/5/6/0/e/f/g/h\n", RouteFile("krizovatky.txt"));
         }
 
         [Fact]

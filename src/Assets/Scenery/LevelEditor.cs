@@ -969,8 +969,8 @@ namespace Scenery
 			public Vector3 Rotation;
 			public ushort Kind;
 			public bool IsFixed;
-			public int LinkA;
-			public int LinkB;
+			public int LinkA = -1;
+			public int LinkB = -1;
 			public float Length;
 			public Vector3 ControlA;
 			public Vector3 ControlB;
@@ -1198,10 +1198,10 @@ namespace Scenery
 			public ushort EndHour;
 			public int RouteCost;
 			public bool IsActive;
-			public int LinkA;
-			public int LinkB;
-			public int LinkC;
-			public int LinkD;
+			public int LinkA = -1;
+			public int LinkB = -1;
+			public int LinkC = -1;
+			public int LinkD = -1;
 		}
 
 		private class Block
