@@ -89,6 +89,23 @@ namespace JalnoNex.Tests
             "c/3/1/5/6/0/e/f/g/h", "");
 
         [Fact]
+        public void PlacedSoundZonesAreNumberedPerKindAndLoadBackAsPlaced()
+        {
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+            editor.ProcessCommand("8=58=0");
+            editor.ProcessCommand("8=58=2");
+            editor.ProcessCommand("8=58=2");
+            editor.ExportPanels();
+            string placed = RouteFile("zvuky.txt");
+            Assert.Equal(new[] { "Nová oblast/1000/2000/2000/1880/10/ambient01/2000/1860/1000/1860/0/0/10/1/-",
+                "0/1000/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-",
+                "1/1000/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-" }, placed.Split('\n'));
+            editor.ProcessCommand("0=LoadObjects");
+            editor.ExportPanels();
+            Assert.Equal(placed, RouteFile("zvuky.txt"));
+        }
+
+        [Fact]
         public void IntersectionsSaveIsWhatTheEditorLoadsBack()
         {
             WriteRouteFile("krizovatky.txt", Intersections);
