@@ -853,7 +853,7 @@ namespace Scenery
                 if (bcush < 10) scrst = StringTable.GetString440();
                 else if (bcush < 100) scrst = StringTable.GetString441();
                 else if (bcush < 1000) scrst = StringTable.Text404();
-                if (System.IO.File.Exists(contentLocation.DataRoot + StringTable.GetString442() + scrst + bcush + StringTable.Text337()))
+                if (System.IO.File.Exists(contentLocation.ContentRoot + StringTable.GetString442() + scrst + bcush + StringTable.Text337()))
                 {
                     EditorLink tempZorp = new EditorLink();
                     tempZorp.Id = Convert.ToUInt16(screwSplit[0]);
@@ -930,7 +930,7 @@ namespace Scenery
                 else if (theSkins[u] < 1000)
                     p2 = StringTable.Text404();
 
-                if (scene.Light.jeZima == true && System.IO.File.Exists(contentLocation.DataRoot + StringTable.GetString442() + p2 + theSkins[u] + StringTable.Text339()))
+                if (scene.Light.jeZima == true && System.IO.File.Exists(contentLocation.ContentRoot + StringTable.GetString442() + p2 + theSkins[u] + StringTable.Text339()))
                     textures[u] = content.Load<Texture2D>(StringTable.GetString444() + p2 + theSkins[u] + StringTable.Text341());
                 else
                     textures[u] = content.Load<Texture2D>(StringTable.GetString444() + p2 + theSkins[u]);

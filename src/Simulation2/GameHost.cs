@@ -22,6 +22,7 @@ namespace Simulation2
 		private readonly SimulationContext context;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
 		private readonly List<string> settingOrder = new List<string>();
+		private readonly HashSet<string> changedSettings = new HashSet<string>();
 		private readonly object stateLock = new object();
 		private HttpClient http;
 
@@ -584,7 +585,7 @@ namespace Simulation2
 
 		public string GetJoystickName()
 		{
-			return GetSetting(StringTable.SettingJoystick());
+			return GetSetting(StringTable.JoystickNameKey());
 		}
 
 		public char GongVariant
@@ -677,11 +678,12 @@ namespace Simulation2
 			if (!settings.ContainsKey(key))
 				settingOrder.Add(key);
 			settings[key] = value;
+			changedSettings.Add(key);
 		}
 
 		private bool ReadSettingsFile()
 		{
-			string path = ResolvePath(StringTable.SettingsFile());
+			string path = Path.Combine(DataRoot, StringTable.SettingsFilePath());
 			if (!File.Exists(path))
 				return false;
 			settings.Clear();
@@ -692,12 +694,17 @@ namespace Simulation2
 				if (split > 0)
 					SetSetting(line.Substring(0, split).Trim(), line.Substring(split + 1).Trim());
 			}
+			changedSettings.Clear();
 			return GetTimeSettings().Split('_').Length == 7;
 		}
 
 		private void SaveSettings()
 		{
-			File.WriteAllLines(ResolvePath(StringTable.SettingsFile()), settingOrder.Select(k => k + StringTable.SettingSeparator() + settings[k]));
+			Dictionary<string, string> changes = changedSettings.ToDictionary(k => k, k => settings[k]);
+			ReadSettingsFile();
+			foreach (KeyValuePair<string, string> change in changes)
+				SetSetting(change.Key, change.Value);
+			File.WriteAllLines(Path.Combine(DataRoot, StringTable.SettingsFilePath()), settingOrder.Select(k => k + '=' + settings[k]));
 		}
 
 		private void ApplyResolution()
@@ -892,7 +899,7 @@ namespace Simulation2
 
 		public string GetServiceList()
 		{
-			return string.Join(StringTable.Text343(), timetable.Select(l => l.Speaker + '/' + l.Body + '/' + l.Speaker + '/' + l.Title));
+			return string.Join(StringTable.Text342(), timetable.Select(l => l.Speaker + '/' + l.Body + '/' + l.Speaker + '/' + l.Title));
 		}
 
 		private DialogLine ParseTimetableLine(string text)
@@ -934,7 +941,7 @@ namespace Simulation2
 
 		public string DataRoot
 		{
-			get { return Path.Combine(AppContext.BaseDirectory, StringTable.DataFolder()); }
+			get { return AppContext.BaseDirectory; }
 		}
 
 		public string ContentRoot
@@ -944,7 +951,7 @@ namespace Simulation2
 
 		public string ResolvePath(string path)
 		{
-			return Path.Combine(DataRoot, path);
+			return Path.Combine(DataRoot, StringTable.DataFolder(), path);
 		}
 
 		public string ReadFile(string path)
