@@ -407,7 +407,7 @@ namespace Simulation
                 string[] stops = new string[30];
                 string[] stopNames = new string[30];
                 Vector3 firstStopPosition = new Vector3(0);
-                string lineData = host.Query(StringTable.LineFilePrefix() + lineFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.PathSeparator() + lineId + StringTable.Text249() + variant, false);
+                string lineData = host.GetLineData(lineId, variant);
                 string[] detour = new String[5];
 
                 detour[0] = StringTable.GetString443();

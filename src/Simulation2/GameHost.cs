@@ -776,15 +776,17 @@ namespace Simulation2
 		public string[] LoadRouteInfo(string route)
 		{
 			string folder = RouteFolder(route);
-			string[] files =
+			string[] sections = EditorFile(folder, StringTable.GetString602()).Split('|');
+			string[] parts =
 			{
-				StringTable.RouteInfoFile(), StringTable.RouteGaugeFile(), StringTable.RouteSignalsFile(), StringTable.RouteStopsFile(),
-				StringTable.RouteLabelsFile(), StringTable.RouteSurfacesFile(), StringTable.RouteStationsFile(), StringTable.RouteMapFile(),
-				StringTable.RouteSceneryFile()
+				ReadFileText(Path.Combine(folder, StringTable.Text2381())), sections.Length > 3 ? sections[3] : StringTable.Text48(),
+				ReadFileText(Path.Combine(folder, StringTable.RouteSignalsFile())), EditorFile(folder, StringTable.LookupString1532()),
+				ReadFileText(Path.Combine(folder, StringTable.LookupString1226())), ReadFileText(Path.Combine(folder, StringTable.RouteSurfacesFile())),
+				EditorFile(folder, StringTable.LookupString1536()), sections.Length > 2 ? sections[2] : StringTable.Text48(),
+				ReadFileText(Path.Combine(folder, StringTable.LookupString1225()))
 			};
-			string[] parts = files.Select(f => ReadFileText(Path.Combine(folder, f))).ToArray();
 			routeInfo = new Dictionary<string, string>();
-			foreach (string line in parts[0].Split('\n'))
+			foreach (string line in ReadFileText(Path.Combine(folder, StringTable.RouteInfoFile())).Split('\n'))
 			{
 				int split = line.IndexOf('=');
 				if (split > 0)
@@ -928,6 +930,11 @@ namespace Simulation2
 		{
 			string value;
 			return routeInfo.TryGetValue(key, out value) ? value : StringTable.Text48();
+		}
+
+		private static string EditorFile(string folder, string key)
+		{
+			return ReadFileText(Path.Combine(folder, key.Split(':')[0] + StringTable.RouteDataFileExtension()));
 		}
 
 		private string RouteFolder(string route)
