@@ -22,6 +22,7 @@ namespace Simulation2
 		private readonly SimulationContext context;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
 		private readonly List<string> settingOrder = new List<string>();
+		private readonly HashSet<string> changedSettings = new HashSet<string>();
 		private readonly object stateLock = new object();
 		private HttpClient http;
 
@@ -584,7 +585,7 @@ namespace Simulation2
 
 		public string GetJoystickName()
 		{
-			return GetSetting(StringTable.SettingJoystick());
+			return GetSetting(StringTable.JoystickNameKey());
 		}
 
 		public char GongVariant
@@ -677,11 +678,12 @@ namespace Simulation2
 			if (!settings.ContainsKey(key))
 				settingOrder.Add(key);
 			settings[key] = value;
+			changedSettings.Add(key);
 		}
 
 		private bool ReadSettingsFile()
 		{
-			string path = ResolvePath(StringTable.SettingsFile());
+			string path = Path.Combine(DataRoot, StringTable.SettingsFilePath());
 			if (!File.Exists(path))
 				return false;
 			settings.Clear();
@@ -692,12 +694,17 @@ namespace Simulation2
 				if (split > 0)
 					SetSetting(line.Substring(0, split).Trim(), line.Substring(split + 1).Trim());
 			}
+			changedSettings.Clear();
 			return GetTimeSettings().Split('_').Length == 7;
 		}
 
 		private void SaveSettings()
 		{
-			File.WriteAllLines(ResolvePath(StringTable.SettingsFile()), settingOrder.Select(k => k + StringTable.SettingSeparator() + settings[k]));
+			Dictionary<string, string> changes = changedSettings.ToDictionary(k => k, k => settings[k]);
+			ReadSettingsFile();
+			foreach (KeyValuePair<string, string> change in changes)
+				SetSetting(change.Key, change.Value);
+			File.WriteAllLines(Path.Combine(DataRoot, StringTable.SettingsFilePath()), settingOrder.Select(k => k + '=' + settings[k]));
 		}
 
 		private void ApplyResolution()
@@ -769,15 +776,17 @@ namespace Simulation2
 		public string[] LoadRouteInfo(string route)
 		{
 			string folder = RouteFolder(route);
-			string[] files =
+			string[] sections = EditorFile(folder, StringTable.GetString602()).Split('|');
+			string[] parts =
 			{
-				StringTable.RouteInfoFile(), StringTable.RouteGaugeFile(), StringTable.RouteSignalsFile(), StringTable.RouteStopsFile(),
-				StringTable.RouteLabelsFile(), StringTable.RouteSurfacesFile(), StringTable.RouteStationsFile(), StringTable.RouteMapFile(),
-				StringTable.RouteSceneryFile()
+				ReadFileText(Path.Combine(folder, StringTable.Text2381())), sections.Length > 3 ? sections[3] : StringTable.Text48(),
+				ReadFileText(Path.Combine(folder, StringTable.RouteSignalsFile())), EditorFile(folder, StringTable.LookupString1532()),
+				ReadFileText(Path.Combine(folder, StringTable.LookupString1226())), ReadFileText(Path.Combine(folder, StringTable.RouteSurfacesFile())),
+				EditorFile(folder, StringTable.LookupString1536()), sections.Length > 2 ? sections[2] : StringTable.Text48(),
+				ReadFileText(Path.Combine(folder, StringTable.LookupString1225()))
 			};
-			string[] parts = files.Select(f => ReadFileText(Path.Combine(folder, f))).ToArray();
 			routeInfo = new Dictionary<string, string>();
-			foreach (string line in parts[0].Split('\n'))
+			foreach (string line in ReadFileText(Path.Combine(folder, StringTable.RouteInfoFile())).Split('\n'))
 			{
 				int split = line.IndexOf('=');
 				if (split > 0)
@@ -892,7 +901,7 @@ namespace Simulation2
 
 		public string GetServiceList()
 		{
-			return string.Join(StringTable.Text343(), timetable.Select(l => l.Speaker + '/' + l.Body + '/' + l.Speaker + '/' + l.Title));
+			return string.Join(StringTable.Text342(), timetable.Select(l => l.Speaker + '/' + l.Body + '/' + l.Speaker + '/' + l.Title));
 		}
 
 		private DialogLine ParseTimetableLine(string text)
@@ -923,6 +932,11 @@ namespace Simulation2
 			return routeInfo.TryGetValue(key, out value) ? value : StringTable.Text48();
 		}
 
+		private static string EditorFile(string folder, string key)
+		{
+			return ReadFileText(Path.Combine(folder, key.Split(':')[0] + StringTable.RouteDataFileExtension()));
+		}
+
 		private string RouteFolder(string route)
 		{
 			return ResolvePath(StringTable.LookupString1224() + route.Replace(StringTable.GetString603(), StringTable.Text48()));
@@ -934,7 +948,7 @@ namespace Simulation2
 
 		public string DataRoot
 		{
-			get { return Path.Combine(AppContext.BaseDirectory, StringTable.DataFolder()); }
+			get { return AppContext.BaseDirectory; }
 		}
 
 		public string ContentRoot
@@ -944,7 +958,7 @@ namespace Simulation2
 
 		public string ResolvePath(string path)
 		{
-			return Path.Combine(DataRoot, path);
+			return Path.Combine(DataRoot, StringTable.DataFolder(), path);
 		}
 
 		public string ReadFile(string path)
