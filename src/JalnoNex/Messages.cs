@@ -2145,1107 +2145,1107 @@ namespace Resources
 
 		public static string Text1259()
 		{
-			return Cache[3168] ?? Decode(3168, 46991, 2);
+			return Cache[3159] ?? Decode(3159, 46906, 2);
 		}
 
 		public static string Text1261()
 		{
-			return Cache[3169] ?? Decode(3169, 46993, 3);
+			return Cache[3160] ?? Decode(3160, 46908, 3);
 		}
 
 		public static string Text1262()
 		{
-			return Cache[3170] ?? Decode(3170, 46996, 3);
+			return Cache[3161] ?? Decode(3161, 46911, 3);
 		}
 
 		public static string Text1265()
 		{
-			return Cache[3171] ?? Decode(3171, 46999, 4);
+			return Cache[3162] ?? Decode(3162, 46914, 4);
 		}
 
 		public static string Text1283()
 		{
-			return Cache[3172] ?? Decode(3172, 47003, 1);
+			return Cache[3163] ?? Decode(3163, 46918, 1);
 		}
 
 		public static string Text1376()
 		{
-			return Cache[3173] ?? Decode(3173, 47004, 2);
+			return Cache[3164] ?? Decode(3164, 46919, 2);
 		}
 
 		public static string Text1537()
 		{
-			return Cache[3174] ?? Decode(3174, 47006, 1);
+			return Cache[3165] ?? Decode(3165, 46921, 1);
 		}
 
 		public static string Text1538()
 		{
-			return Cache[3175] ?? Decode(3175, 47007, 1);
+			return Cache[3166] ?? Decode(3166, 46922, 1);
 		}
 
 		public static string Text1539()
 		{
-			return Cache[3176] ?? Decode(3176, 47008, 2);
+			return Cache[3167] ?? Decode(3167, 46923, 2);
 		}
 
 		public static string Text1542()
 		{
-			return Cache[3177] ?? Decode(3177, 47010, 2);
+			return Cache[3168] ?? Decode(3168, 46925, 2);
 		}
 
 		public static string Text1543()
 		{
-			return Cache[3178] ?? Decode(3178, 47012, 2);
+			return Cache[3169] ?? Decode(3169, 46927, 2);
 		}
 
 		public static string Text1563()
 		{
-			return Cache[3179] ?? Decode(3179, 47014, 2);
+			return Cache[3170] ?? Decode(3170, 46929, 2);
 		}
 
 		public static string Text1606()
 		{
-			return Cache[3180] ?? Decode(3180, 47016, 2);
+			return Cache[3171] ?? Decode(3171, 46931, 2);
 		}
 
 		public static string Text1660()
 		{
-			return Cache[3181] ?? Decode(3181, 47018, 9);
+			return Cache[3172] ?? Decode(3172, 46933, 9);
 		}
 
 		public static string Text1709()
 		{
-			return Cache[3182] ?? Decode(3182, 47027, 2);
+			return Cache[3173] ?? Decode(3173, 46942, 2);
 		}
 
 		public static string Text1785()
 		{
-			return Cache[3183] ?? Decode(3183, 47029, 1);
+			return Cache[3174] ?? Decode(3174, 46944, 1);
 		}
 
 		public static string Text1848()
 		{
-			return Cache[3184] ?? Decode(3184, 47030, 1);
+			return Cache[3175] ?? Decode(3175, 46945, 1);
 		}
 
 		public static string Text2059()
 		{
-			return Cache[3185] ?? Decode(3185, 47031, 1);
+			return Cache[3176] ?? Decode(3176, 46946, 1);
 		}
 
 		public static string Text2060()
 		{
-			return Cache[3186] ?? Decode(3186, 47032, 2);
+			return Cache[3177] ?? Decode(3177, 46947, 2);
 		}
 
 		public static string Text2061()
 		{
-			return Cache[3187] ?? Decode(3187, 47034, 2);
+			return Cache[3178] ?? Decode(3178, 46949, 2);
 		}
 
 		public static string Text2062()
 		{
-			return Cache[3188] ?? Decode(3188, 47036, 2);
+			return Cache[3179] ?? Decode(3179, 46951, 2);
 		}
 
 		public static string Text2063()
 		{
-			return Cache[3189] ?? Decode(3189, 47038, 3);
+			return Cache[3180] ?? Decode(3180, 46953, 3);
 		}
 
 		public static string Text2064()
 		{
-			return Cache[3190] ?? Decode(3190, 47041, 1);
+			return Cache[3181] ?? Decode(3181, 46956, 1);
 		}
 
 		public static string Text2065()
 		{
-			return Cache[3191] ?? Decode(3191, 47042, 2);
+			return Cache[3182] ?? Decode(3182, 46957, 2);
 		}
 
 		public static string Text2066()
 		{
-			return Cache[3192] ?? Decode(3192, 47044, 2);
+			return Cache[3183] ?? Decode(3183, 46959, 2);
 		}
 
 		public static string Text2067()
 		{
-			return Cache[3193] ?? Decode(3193, 47046, 3);
+			return Cache[3184] ?? Decode(3184, 46961, 3);
 		}
 
 		public static string Text2068()
 		{
-			return Cache[3194] ?? Decode(3194, 47049, 3);
+			return Cache[3185] ?? Decode(3185, 46964, 3);
 		}
 
 		public static string Text2069()
 		{
-			return Cache[3195] ?? Decode(3195, 47052, 2);
+			return Cache[3186] ?? Decode(3186, 46967, 2);
 		}
 
 		public static string Text2070()
 		{
-			return Cache[3196] ?? Decode(3196, 47054, 3);
+			return Cache[3187] ?? Decode(3187, 46969, 3);
 		}
 
 		public static string Text2071()
 		{
-			return Cache[3197] ?? Decode(3197, 47057, 4);
+			return Cache[3188] ?? Decode(3188, 46972, 4);
 		}
 
 		public static string Text2072()
 		{
-			return Cache[3198] ?? Decode(3198, 47061, 2);
+			return Cache[3189] ?? Decode(3189, 46976, 2);
 		}
 
 		public static string Text2073()
 		{
-			return Cache[3199] ?? Decode(3199, 47063, 3);
+			return Cache[3190] ?? Decode(3190, 46978, 3);
 		}
 
 		public static string Text2087()
 		{
-			return Cache[3200] ?? Decode(3200, 47066, 11);
+			return Cache[3191] ?? Decode(3191, 46981, 11);
 		}
 
 		public static string Text2088()
 		{
-			return Cache[3201] ?? Decode(3201, 47077, 7);
+			return Cache[3192] ?? Decode(3192, 46992, 7);
 		}
 
 		public static string Text2091()
 		{
-			return Cache[3202] ?? Decode(3202, 47084, 23);
+			return Cache[3193] ?? Decode(3193, 46999, 23);
 		}
 
 		public static string Text2092()
 		{
-			return Cache[3203] ?? Decode(3203, 47107, 1);
+			return Cache[3194] ?? Decode(3194, 47022, 1);
 		}
 
 		public static string Text2098()
 		{
-			return Cache[3204] ?? Decode(3204, 47108, 4);
+			return Cache[3195] ?? Decode(3195, 47023, 4);
 		}
 
 		public static string Text2106()
 		{
-			return Cache[3205] ?? Decode(3205, 47112, 5);
+			return Cache[3196] ?? Decode(3196, 47027, 5);
 		}
 
 		public static string Text2115()
 		{
-			return Cache[3206] ?? Decode(3206, 47117, 4);
+			return Cache[3197] ?? Decode(3197, 47032, 4);
 		}
 
 		public static string Text2119()
 		{
-			return Cache[3207] ?? Decode(3207, 47121, 6);
+			return Cache[3198] ?? Decode(3198, 47036, 6);
 		}
 
 		public static string Text2126()
 		{
-			return Cache[3208] ?? Decode(3208, 47127, 4);
+			return Cache[3199] ?? Decode(3199, 47042, 4);
 		}
 
 		public static string Text2155()
 		{
-			return Cache[3209] ?? Decode(3209, 47131, 17);
+			return Cache[3200] ?? Decode(3200, 47046, 17);
 		}
 
 		public static string Text2156()
 		{
-			return Cache[3210] ?? Decode(3210, 47148, 5);
+			return Cache[3201] ?? Decode(3201, 47063, 5);
 		}
 
 		public static string Text2157()
 		{
-			return Cache[3211] ?? Decode(3211, 47153, 4);
+			return Cache[3202] ?? Decode(3202, 47068, 4);
 		}
 
 		public static string Text2158()
 		{
-			return Cache[3212] ?? Decode(3212, 47157, 10);
+			return Cache[3203] ?? Decode(3203, 47072, 10);
 		}
 
 		public static string Text2159()
 		{
-			return Cache[3213] ?? Decode(3213, 47167, 9);
+			return Cache[3204] ?? Decode(3204, 47082, 9);
 		}
 
 		public static string Text2160()
 		{
-			return Cache[3214] ?? Decode(3214, 47176, 5);
+			return Cache[3205] ?? Decode(3205, 47091, 5);
 		}
 
 		public static string Text2161()
 		{
-			return Cache[3215] ?? Decode(3215, 47181, 5);
+			return Cache[3206] ?? Decode(3206, 47096, 5);
 		}
 
 		public static string Text2162()
 		{
-			return Cache[3216] ?? Decode(3216, 47186, 11);
+			return Cache[3207] ?? Decode(3207, 47101, 11);
 		}
 
 		public static string Text2163()
 		{
-			return Cache[3217] ?? Decode(3217, 47197, 11);
+			return Cache[3208] ?? Decode(3208, 47112, 11);
 		}
 
 		public static string Text2164()
 		{
-			return Cache[3218] ?? Decode(3218, 47208, 5);
+			return Cache[3209] ?? Decode(3209, 47123, 5);
 		}
 
 		public static string Text2165()
 		{
-			return Cache[3219] ?? Decode(3219, 47213, 6);
+			return Cache[3210] ?? Decode(3210, 47128, 6);
 		}
 
 		public static string Text2166()
 		{
-			return Cache[3220] ?? Decode(3220, 47219, 10);
+			return Cache[3211] ?? Decode(3211, 47134, 10);
 		}
 
 		public static string Text2167()
 		{
-			return Cache[3221] ?? Decode(3221, 47229, 12);
+			return Cache[3212] ?? Decode(3212, 47144, 12);
 		}
 
 		public static string Text2168()
 		{
-			return Cache[3222] ?? Decode(3222, 47241, 10);
+			return Cache[3213] ?? Decode(3213, 47156, 10);
 		}
 
 		public static string Text2277()
 		{
-			return Cache[3223] ?? Decode(3223, 47251, 3);
+			return Cache[3214] ?? Decode(3214, 47166, 3);
 		}
 
 		public static string Text2278()
 		{
-			return Cache[3224] ?? Decode(3224, 47254, 3);
+			return Cache[3215] ?? Decode(3215, 47169, 3);
 		}
 
 		public static string Text2279()
 		{
-			return Cache[3225] ?? Decode(3225, 47257, 3);
+			return Cache[3216] ?? Decode(3216, 47172, 3);
 		}
 
 		public static string Text2280()
 		{
-			return Cache[3226] ?? Decode(3226, 47260, 3);
+			return Cache[3217] ?? Decode(3217, 47175, 3);
 		}
 
 		public static string Text2281()
 		{
-			return Cache[3227] ?? Decode(3227, 47263, 3);
+			return Cache[3218] ?? Decode(3218, 47178, 3);
 		}
 
 		public static string Text2282()
 		{
-			return Cache[3228] ?? Decode(3228, 47266, 3);
+			return Cache[3219] ?? Decode(3219, 47181, 3);
 		}
 
 		public static string Text2283()
 		{
-			return Cache[3229] ?? Decode(3229, 47269, 3);
+			return Cache[3220] ?? Decode(3220, 47184, 3);
 		}
 
 		public static string Text2284()
 		{
-			return Cache[3230] ?? Decode(3230, 47272, 3);
+			return Cache[3221] ?? Decode(3221, 47187, 3);
 		}
 
 		public static string Text2285()
 		{
-			return Cache[3231] ?? Decode(3231, 47275, 3);
+			return Cache[3222] ?? Decode(3222, 47190, 3);
 		}
 
 		public static string Text2286()
 		{
-			return Cache[3232] ?? Decode(3232, 47278, 3);
+			return Cache[3223] ?? Decode(3223, 47193, 3);
 		}
 
 		public static string Text2287()
 		{
-			return Cache[3233] ?? Decode(3233, 47281, 3);
+			return Cache[3224] ?? Decode(3224, 47196, 3);
 		}
 
 		public static string Text2288()
 		{
-			return Cache[3234] ?? Decode(3234, 47284, 3);
+			return Cache[3225] ?? Decode(3225, 47199, 3);
 		}
 
 		public static string Text2289()
 		{
-			return Cache[3235] ?? Decode(3235, 47287, 3);
+			return Cache[3226] ?? Decode(3226, 47202, 3);
 		}
 
 		public static string Text2290()
 		{
-			return Cache[3236] ?? Decode(3236, 47290, 3);
+			return Cache[3227] ?? Decode(3227, 47205, 3);
 		}
 
 		public static string Text2291()
 		{
-			return Cache[3237] ?? Decode(3237, 47293, 3);
+			return Cache[3228] ?? Decode(3228, 47208, 3);
 		}
 
 		public static string Text2292()
 		{
-			return Cache[3238] ?? Decode(3238, 47296, 3);
+			return Cache[3229] ?? Decode(3229, 47211, 3);
 		}
 
 		public static string Text2293()
 		{
-			return Cache[3239] ?? Decode(3239, 47299, 3);
+			return Cache[3230] ?? Decode(3230, 47214, 3);
 		}
 
 		public static string Text2373()
 		{
-			return Cache[3240] ?? Decode(3240, 47302, 2);
+			return Cache[3231] ?? Decode(3231, 47217, 2);
 		}
 
 		public static string Text2374()
 		{
-			return Cache[3241] ?? Decode(3241, 47304, 24);
+			return Cache[3232] ?? Decode(3232, 47219, 24);
 		}
 
 		public static string Text2378()
 		{
-			return Cache[3242] ?? Decode(3242, 47328, 3);
+			return Cache[3233] ?? Decode(3233, 47243, 3);
 		}
 
 		public static string Text2379()
 		{
-			return Cache[3243] ?? Decode(3243, 47331, 3);
+			return Cache[3234] ?? Decode(3234, 47246, 3);
 		}
 
 		public static string Text2380()
 		{
-			return Cache[3244] ?? Decode(3244, 47334, 3);
+			return Cache[3235] ?? Decode(3235, 47249, 3);
 		}
 
 		public static string Text2381()
 		{
-			return Cache[3245] ?? Decode(3245, 47337, 13);
+			return Cache[3236] ?? Decode(3236, 47252, 13);
 		}
 
 		public static string Text2382()
 		{
-			return Cache[3246] ?? Decode(3246, 47350, 3);
+			return Cache[3237] ?? Decode(3237, 47265, 3);
 		}
 
 		public static string Text2383()
 		{
-			return Cache[3247] ?? Decode(3247, 47353, 3);
+			return Cache[3238] ?? Decode(3238, 47268, 3);
 		}
 
 		public static string Text2384()
 		{
-			return Cache[3248] ?? Decode(3248, 47356, 3);
+			return Cache[3239] ?? Decode(3239, 47271, 3);
 		}
 
 		public static string Text2385()
 		{
-			return Cache[3249] ?? Decode(3249, 47359, 3);
+			return Cache[3240] ?? Decode(3240, 47274, 3);
 		}
 
 		public static string Text2386()
 		{
-			return Cache[3250] ?? Decode(3250, 47362, 3);
+			return Cache[3241] ?? Decode(3241, 47277, 3);
 		}
 
 		public static string Text2387()
 		{
-			return Cache[3251] ?? Decode(3251, 47365, 3);
+			return Cache[3242] ?? Decode(3242, 47280, 3);
 		}
 
 		public static string Text2388()
 		{
-			return Cache[3252] ?? Decode(3252, 47368, 3);
+			return Cache[3243] ?? Decode(3243, 47283, 3);
 		}
 
 		public static string Text2389()
 		{
-			return Cache[3253] ?? Decode(3253, 47371, 3);
+			return Cache[3244] ?? Decode(3244, 47286, 3);
 		}
 
 		public static string Text2390()
 		{
-			return Cache[3254] ?? Decode(3254, 47374, 3);
+			return Cache[3245] ?? Decode(3245, 47289, 3);
 		}
 
 		public static string Text2391()
 		{
-			return Cache[3255] ?? Decode(3255, 47377, 3);
+			return Cache[3246] ?? Decode(3246, 47292, 3);
 		}
 
 		public static string Text2392()
 		{
-			return Cache[3256] ?? Decode(3256, 47380, 15);
+			return Cache[3247] ?? Decode(3247, 47295, 15);
 		}
 
 		public static string Text2393()
 		{
-			return Cache[3257] ?? Decode(3257, 47395, 3);
+			return Cache[3248] ?? Decode(3248, 47310, 3);
 		}
 
 		public static string Text2394()
 		{
-			return Cache[3258] ?? Decode(3258, 47398, 3);
+			return Cache[3249] ?? Decode(3249, 47313, 3);
 		}
 
 		public static string Text2622()
 		{
-			return Cache[3259] ?? Decode(3259, 47401, 2);
+			return Cache[3250] ?? Decode(3250, 47316, 2);
 		}
 
 		public static string Text2631()
 		{
-			return Cache[3260] ?? Decode(3260, 47403, 1);
+			return Cache[3251] ?? Decode(3251, 47318, 1);
 		}
 
 		public static string Text2768()
 		{
-			return Cache[3261] ?? Decode(3261, 47404, 11);
+			return Cache[3252] ?? Decode(3252, 47319, 11);
 		}
 
 		public static string Text3032()
 		{
-			return Cache[3262] ?? Decode(3262, 47415, 12);
+			return Cache[3253] ?? Decode(3253, 47330, 12);
 		}
 
 		public static string Text3109()
 		{
-			return Cache[3263] ?? Decode(3263, 47427, 7);
+			return Cache[3254] ?? Decode(3254, 47342, 7);
 		}
 
 		public static string Text3117()
 		{
-			return Cache[3264] ?? Decode(3264, 47434, 9);
+			return Cache[3255] ?? Decode(3255, 47349, 9);
 		}
 
 		public static string Text3119()
 		{
-			return Cache[3265] ?? Decode(3265, 47443, 9);
+			return Cache[3256] ?? Decode(3256, 47358, 9);
 		}
 
 		public static string Text3121()
 		{
-			return Cache[3266] ?? Decode(3266, 47452, 9);
+			return Cache[3257] ?? Decode(3257, 47367, 9);
 		}
 
 		public static string Text3123()
 		{
-			return Cache[3267] ?? Decode(3267, 47461, 9);
+			return Cache[3258] ?? Decode(3258, 47376, 9);
 		}
 
 		public static string Text3125()
 		{
-			return Cache[3268] ?? Decode(3268, 47470, 9);
+			return Cache[3259] ?? Decode(3259, 47385, 9);
 		}
 
 		public static string Text3127()
 		{
-			return Cache[3269] ?? Decode(3269, 47479, 8);
+			return Cache[3260] ?? Decode(3260, 47394, 8);
 		}
 
 		public static string Text3129()
 		{
-			return Cache[3270] ?? Decode(3270, 47487, 8);
+			return Cache[3261] ?? Decode(3261, 47402, 8);
 		}
 
 		public static string Text3131()
 		{
-			return Cache[3271] ?? Decode(3271, 47495, 8);
+			return Cache[3262] ?? Decode(3262, 47410, 8);
 		}
 
 		public static string Text3133()
 		{
-			return Cache[3272] ?? Decode(3272, 47503, 8);
+			return Cache[3263] ?? Decode(3263, 47418, 8);
 		}
 
 		public static string Text3135()
 		{
-			return Cache[3273] ?? Decode(3273, 47511, 8);
+			return Cache[3264] ?? Decode(3264, 47426, 8);
 		}
 
 		public static string Text3138()
 		{
-			return Cache[3274] ?? Decode(3274, 47519, 4);
+			return Cache[3265] ?? Decode(3265, 47434, 4);
 		}
 
 		public static string Text3179()
 		{
-			return Cache[3275] ?? Decode(3275, 47523, 3);
+			return Cache[3266] ?? Decode(3266, 47438, 3);
 		}
 
 		public static string Text3181()
 		{
-			return Cache[3276] ?? Decode(3276, 47526, 3);
+			return Cache[3267] ?? Decode(3267, 47441, 3);
 		}
 
 		public static string Text3198()
 		{
-			return Cache[3277] ?? Decode(3277, 47529, 13);
+			return Cache[3268] ?? Decode(3268, 47444, 13);
 		}
 
 		public static string Text3199()
 		{
-			return Cache[3278] ?? Decode(3278, 47542, 12);
+			return Cache[3269] ?? Decode(3269, 47457, 12);
 		}
 
 		public static string Text3200()
 		{
-			return Cache[3279] ?? Decode(3279, 47554, 20);
+			return Cache[3270] ?? Decode(3270, 47469, 20);
 		}
 
 		public static string Text3208()
 		{
-			return Cache[3280] ?? Decode(3280, 47574, 7);
+			return Cache[3271] ?? Decode(3271, 47489, 7);
 		}
 
 		public static string Text3223()
 		{
-			return Cache[3281] ?? Decode(3281, 47581, 7);
+			return Cache[3272] ?? Decode(3272, 47496, 7);
 		}
 
 		public static string Text3249()
 		{
-			return Cache[3282] ?? Decode(3282, 47588, 7);
+			return Cache[3273] ?? Decode(3273, 47503, 7);
 		}
 
 		public static string Text3250()
 		{
-			return Cache[3283] ?? Decode(3283, 47595, 17);
+			return Cache[3274] ?? Decode(3274, 47510, 17);
 		}
 
 		public static string Text3251()
 		{
-			return Cache[3284] ?? Decode(3284, 47612, 9);
+			return Cache[3275] ?? Decode(3275, 47527, 9);
 		}
 
 		public static string Text3252()
 		{
-			return Cache[3285] ?? Decode(3285, 47621, 8);
+			return Cache[3276] ?? Decode(3276, 47536, 8);
 		}
 
 		public static string Text3253()
 		{
-			return Cache[3286] ?? Decode(3286, 47629, 5);
+			return Cache[3277] ?? Decode(3277, 47544, 5);
 		}
 
 		public static string Text3254()
 		{
-			return Cache[3287] ?? Decode(3287, 47634, 31);
+			return Cache[3278] ?? Decode(3278, 47549, 31);
 		}
 
 		public static string Text3255()
 		{
-			return Cache[3288] ?? Decode(3288, 47665, 59);
+			return Cache[3279] ?? Decode(3279, 47580, 59);
 		}
 
 		public static string Text3256()
 		{
-			return Cache[3289] ?? Decode(3289, 47724, 17);
+			return Cache[3280] ?? Decode(3280, 47639, 17);
 		}
 
 		public static string Text3276()
 		{
-			return Cache[3290] ?? Decode(3290, 47741, 17);
+			return Cache[3281] ?? Decode(3281, 47656, 17);
 		}
 
 		public static string Text3277()
 		{
-			return Cache[3291] ?? Decode(3291, 47758, 22);
+			return Cache[3282] ?? Decode(3282, 47673, 22);
 		}
 
 		public static string Text3278()
 		{
-			return Cache[3292] ?? Decode(3292, 47780, 15);
+			return Cache[3283] ?? Decode(3283, 47695, 15);
 		}
 
 		public static string Text3279()
 		{
-			return Cache[3293] ?? Decode(3293, 47795, 11);
+			return Cache[3284] ?? Decode(3284, 47710, 11);
 		}
 
 		public static string Text3280()
 		{
-			return Cache[3294] ?? Decode(3294, 47806, 5);
+			return Cache[3285] ?? Decode(3285, 47721, 5);
 		}
 
 		public static string Text3281()
 		{
-			return Cache[3295] ?? Decode(3295, 47811, 1);
+			return Cache[3286] ?? Decode(3286, 47726, 1);
 		}
 
 		public static string Text3282()
 		{
-			return Cache[3296] ?? Decode(3296, 47812, 7);
+			return Cache[3287] ?? Decode(3287, 47727, 7);
 		}
 
 		public static string Text3283()
 		{
-			return Cache[3297] ?? Decode(3297, 47819, 10);
+			return Cache[3288] ?? Decode(3288, 47734, 10);
 		}
 
 		public static string Text3284()
 		{
-			return Cache[3298] ?? Decode(3298, 47829, 12);
+			return Cache[3289] ?? Decode(3289, 47744, 12);
 		}
 
 		public static string Text3285()
 		{
-			return Cache[3299] ?? Decode(3299, 47841, 13);
+			return Cache[3290] ?? Decode(3290, 47756, 13);
 		}
 
 		public static string Text3286()
 		{
-			return Cache[3300] ?? Decode(3300, 47854, 1);
+			return Cache[3291] ?? Decode(3291, 47769, 1);
 		}
 
 		public static string Text3287()
 		{
-			return Cache[3301] ?? Decode(3301, 47855, 4);
+			return Cache[3292] ?? Decode(3292, 47770, 4);
 		}
 
 		public static string Text3288()
 		{
-			return Cache[3302] ?? Decode(3302, 47859, 5);
+			return Cache[3293] ?? Decode(3293, 47774, 5);
 		}
 
 		public static string Text3289()
 		{
-			return Cache[3303] ?? Decode(3303, 47864, 5);
+			return Cache[3294] ?? Decode(3294, 47779, 5);
 		}
 
 		public static string Text3290()
 		{
-			return Cache[3304] ?? Decode(3304, 47869, 7);
+			return Cache[3295] ?? Decode(3295, 47784, 7);
 		}
 
 		public static string Text3291()
 		{
-			return Cache[3305] ?? Decode(3305, 47876, 9);
+			return Cache[3296] ?? Decode(3296, 47791, 9);
 		}
 
 		public static string Text3292()
 		{
-			return Cache[3306] ?? Decode(3306, 47885, 13);
+			return Cache[3297] ?? Decode(3297, 47800, 13);
 		}
 
 		public static string Text3293()
 		{
-			return Cache[3307] ?? Decode(3307, 47898, 5);
+			return Cache[3298] ?? Decode(3298, 47813, 5);
 		}
 
 		public static string Text3294()
 		{
-			return Cache[3308] ?? Decode(3308, 47903, 9);
+			return Cache[3299] ?? Decode(3299, 47818, 9);
 		}
 
 		public static string Text3295()
 		{
-			return Cache[3309] ?? Decode(3309, 47912, 6);
+			return Cache[3300] ?? Decode(3300, 47827, 6);
 		}
 
 		public static string Text3296()
 		{
-			return Cache[3310] ?? Decode(3310, 47918, 11);
+			return Cache[3301] ?? Decode(3301, 47833, 11);
 		}
 
 		public static string Text3297()
 		{
-			return Cache[3311] ?? Decode(3311, 47929, 4);
+			return Cache[3302] ?? Decode(3302, 47844, 4);
 		}
 
 		public static string Text3298()
 		{
-			return Cache[3312] ?? Decode(3312, 47933, 54);
+			return Cache[3303] ?? Decode(3303, 47848, 54);
 		}
 
 		public static string Text3324()
 		{
-			return Cache[3313] ?? Decode(3313, 47987, 5);
+			return Cache[3304] ?? Decode(3304, 47902, 5);
 		}
 
 		public static string Text3325()
 		{
-			return Cache[3314] ?? Decode(3314, 47992, 4);
+			return Cache[3305] ?? Decode(3305, 47907, 4);
 		}
 
 		public static string Text3326()
 		{
-			return Cache[3315] ?? Decode(3315, 47996, 4);
+			return Cache[3306] ?? Decode(3306, 47911, 4);
 		}
 
 		public static string Text3327()
 		{
-			return Cache[3316] ?? Decode(3316, 48000, 11);
+			return Cache[3307] ?? Decode(3307, 47915, 11);
 		}
 
 		public static string Text3328()
 		{
-			return Cache[3317] ?? Decode(3317, 48011, 11);
+			return Cache[3308] ?? Decode(3308, 47926, 11);
 		}
 
 		public static string Text3329()
 		{
-			return Cache[3318] ?? Decode(3318, 48022, 11);
+			return Cache[3309] ?? Decode(3309, 47937, 11);
 		}
 
 		public static string Text3330()
 		{
-			return Cache[3319] ?? Decode(3319, 48033, 6);
+			return Cache[3310] ?? Decode(3310, 47948, 6);
 		}
 
 		public static string Text3331()
 		{
-			return Cache[3320] ?? Decode(3320, 48039, 21);
+			return Cache[3311] ?? Decode(3311, 47954, 21);
 		}
 
 		public static string Text3332()
 		{
-			return Cache[3321] ?? Decode(3321, 48060, 13);
+			return Cache[3312] ?? Decode(3312, 47975, 13);
 		}
 
 		public static string Text3333()
 		{
-			return Cache[3322] ?? Decode(3322, 48073, 5);
+			return Cache[3313] ?? Decode(3313, 47988, 5);
 		}
 
 		public static string Text3334()
 		{
-			return Cache[3323] ?? Decode(3323, 48078, 7);
+			return Cache[3314] ?? Decode(3314, 47993, 7);
 		}
 
 		public static string Text3335()
 		{
-			return Cache[3324] ?? Decode(3324, 48085, 22);
+			return Cache[3315] ?? Decode(3315, 48000, 22);
 		}
 
 		public static string Text3336()
 		{
-			return Cache[3325] ?? Decode(3325, 48107, 4);
+			return Cache[3316] ?? Decode(3316, 48022, 4);
 		}
 
 		public static string Text3337()
 		{
-			return Cache[3326] ?? Decode(3326, 48111, 14);
+			return Cache[3317] ?? Decode(3317, 48026, 14);
 		}
 
 		public static string Text3370()
 		{
-			return Cache[3327] ?? Decode(3327, 48125, 20);
+			return Cache[3318] ?? Decode(3318, 48040, 20);
 		}
 
 		public static string Text3400()
 		{
-			return Cache[3328] ?? Decode(3328, 48145, 10);
+			return Cache[3319] ?? Decode(3319, 48060, 10);
 		}
 
 		public static string Text3402()
 		{
-			return Cache[3329] ?? Decode(3329, 48155, 10);
+			return Cache[3320] ?? Decode(3320, 48070, 10);
 		}
 
 		public static string Text3404()
 		{
-			return Cache[3330] ?? Decode(3330, 48165, 9);
+			return Cache[3321] ?? Decode(3321, 48080, 9);
 		}
 
 		public static string Text3408()
 		{
-			return Cache[3331] ?? Decode(3331, 48174, 13);
+			return Cache[3322] ?? Decode(3322, 48089, 13);
 		}
 
 		public static string Text3409()
 		{
-			return Cache[3332] ?? Decode(3332, 48187, 17);
+			return Cache[3323] ?? Decode(3323, 48102, 17);
 		}
 
 		public static string Text3537()
 		{
-			return Cache[3333] ?? Decode(3333, 48204, 8);
+			return Cache[3324] ?? Decode(3324, 48119, 8);
 		}
 
 		public static string Text3627()
 		{
-			return Cache[3334] ?? Decode(3334, 48212, 25);
+			return Cache[3325] ?? Decode(3325, 48127, 25);
 		}
 
 		public static string Text3628()
 		{
-			return Cache[3335] ?? Decode(3335, 48237, 2);
+			return Cache[3326] ?? Decode(3326, 48152, 2);
 		}
 
 		public static string Text3629()
 		{
-			return Cache[3336] ?? Decode(3336, 48239, 13);
+			return Cache[3327] ?? Decode(3327, 48154, 13);
 		}
 
 		public static string Text3630()
 		{
-			return Cache[3337] ?? Decode(3337, 48252, 28);
+			return Cache[3328] ?? Decode(3328, 48167, 28);
 		}
 
 		public static string Text3634()
 		{
-			return Cache[3338] ?? Decode(3338, 48280, 24);
+			return Cache[3329] ?? Decode(3329, 48195, 24);
 		}
 
 		public static string Text3636()
 		{
-			return Cache[3339] ?? Decode(3339, 48304, 31);
+			return Cache[3330] ?? Decode(3330, 48219, 31);
 		}
 
 		public static string Text3637()
 		{
-			return Cache[3340] ?? Decode(3340, 48335, 22);
+			return Cache[3331] ?? Decode(3331, 48250, 22);
 		}
 
 		public static string Text3639()
 		{
-			return Cache[3341] ?? Decode(3341, 48357, 36);
+			return Cache[3332] ?? Decode(3332, 48272, 36);
 		}
 
 		public static string Text3640()
 		{
-			return Cache[3342] ?? Decode(3342, 48393, 23);
+			return Cache[3333] ?? Decode(3333, 48308, 23);
 		}
 
 		public static string Text3641()
 		{
-			return Cache[3343] ?? Decode(3343, 48416, 36);
+			return Cache[3334] ?? Decode(3334, 48331, 36);
 		}
 
 		public static string Text3642()
 		{
-			return Cache[3344] ?? Decode(3344, 48452, 29);
+			return Cache[3335] ?? Decode(3335, 48367, 29);
 		}
 
 		public static string Text3646()
 		{
-			return Cache[3345] ?? Decode(3345, 48481, 1);
+			return Cache[3336] ?? Decode(3336, 48396, 1);
 		}
 
 		public static string Text3647()
 		{
-			return Cache[3346] ?? Decode(3346, 48482, 35);
+			return Cache[3337] ?? Decode(3337, 48397, 35);
 		}
 
 		public static string Text3648()
 		{
-			return Cache[3347] ?? Decode(3347, 48517, 28);
+			return Cache[3338] ?? Decode(3338, 48432, 28);
 		}
 
 		public static string Text3649()
 		{
-			return Cache[3348] ?? Decode(3348, 48545, 1);
+			return Cache[3339] ?? Decode(3339, 48460, 1);
 		}
 
 		public static string Text3650()
 		{
-			return Cache[3349] ?? Decode(3349, 48546, 40);
+			return Cache[3340] ?? Decode(3340, 48461, 40);
 		}
 
 		public static string Text3651()
 		{
-			return Cache[3350] ?? Decode(3350, 48586, 34);
+			return Cache[3341] ?? Decode(3341, 48501, 34);
 		}
 
 		public static string Text3652()
 		{
-			return Cache[3351] ?? Decode(3351, 48620, 32);
+			return Cache[3342] ?? Decode(3342, 48535, 32);
 		}
 
 		public static string Text3653()
 		{
-			return Cache[3352] ?? Decode(3352, 48652, 1);
+			return Cache[3343] ?? Decode(3343, 48567, 1);
 		}
 
 		public static string Text3654()
 		{
-			return Cache[3353] ?? Decode(3353, 48653, 33);
+			return Cache[3344] ?? Decode(3344, 48568, 33);
 		}
 
 		public static string Text3655()
 		{
-			return Cache[3354] ?? Decode(3354, 48686, 34);
+			return Cache[3345] ?? Decode(3345, 48601, 34);
 		}
 
 		public static string Text3656()
 		{
-			return Cache[3355] ?? Decode(3355, 48720, 6);
+			return Cache[3346] ?? Decode(3346, 48635, 6);
 		}
 
 		public static string Text3657()
 		{
-			return Cache[3356] ?? Decode(3356, 48726, 10);
+			return Cache[3347] ?? Decode(3347, 48641, 10);
 		}
 
 		public static string Text3658()
 		{
-			return Cache[3357] ?? Decode(3357, 48736, 7);
+			return Cache[3348] ?? Decode(3348, 48651, 7);
 		}
 
 		public static string Text3659()
 		{
-			return Cache[3358] ?? Decode(3358, 48743, 7);
+			return Cache[3349] ?? Decode(3349, 48658, 7);
 		}
 
 		public static string Text3660()
 		{
-			return Cache[3359] ?? Decode(3359, 48750, 7);
+			return Cache[3350] ?? Decode(3350, 48665, 7);
 		}
 
 		public static string Text3661()
 		{
-			return Cache[3360] ?? Decode(3360, 48757, 13);
+			return Cache[3351] ?? Decode(3351, 48672, 13);
 		}
 
 		public static string Text3662()
 		{
-			return Cache[3361] ?? Decode(3361, 48770, 9);
+			return Cache[3352] ?? Decode(3352, 48685, 9);
 		}
 
 		public static string Text3663()
 		{
-			return Cache[3362] ?? Decode(3362, 48779, 7);
+			return Cache[3353] ?? Decode(3353, 48694, 7);
 		}
 
 		public static string Text3717()
 		{
-			return Cache[3363] ?? Decode(3363, 48786, 3);
+			return Cache[3354] ?? Decode(3354, 48701, 3);
 		}
 
 		public static string Text3718()
 		{
-			return Cache[3364] ?? Decode(3364, 48789, 4);
+			return Cache[3355] ?? Decode(3355, 48704, 4);
 		}
 
 		public static string Text3719()
 		{
-			return Cache[3365] ?? Decode(3365, 48793, 9);
+			return Cache[3356] ?? Decode(3356, 48708, 9);
 		}
 
 		public static string Text3720()
 		{
-			return Cache[3366] ?? Decode(3366, 48802, 10);
+			return Cache[3357] ?? Decode(3357, 48717, 10);
 		}
 
 		public static string Text3721()
 		{
-			return Cache[3367] ?? Decode(3367, 48812, 13);
+			return Cache[3358] ?? Decode(3358, 48727, 13);
 		}
 
 		public static string Text3722()
 		{
-			return Cache[3368] ?? Decode(3368, 48825, 13);
+			return Cache[3359] ?? Decode(3359, 48740, 13);
 		}
 
 		public static string Text3723()
 		{
-			return Cache[3369] ?? Decode(3369, 48838, 13);
+			return Cache[3360] ?? Decode(3360, 48753, 13);
 		}
 
 		public static string Text3724()
 		{
-			return Cache[3370] ?? Decode(3370, 48851, 13);
+			return Cache[3361] ?? Decode(3361, 48766, 13);
 		}
 
 		public static string Text3725()
 		{
-			return Cache[3371] ?? Decode(3371, 48864, 13);
+			return Cache[3362] ?? Decode(3362, 48779, 13);
 		}
 
 		public static string Text3726()
 		{
-			return Cache[3372] ?? Decode(3372, 48877, 13);
+			return Cache[3363] ?? Decode(3363, 48792, 13);
 		}
 
 		public static string Text3727()
 		{
-			return Cache[3373] ?? Decode(3373, 48890, 9);
+			return Cache[3364] ?? Decode(3364, 48805, 9);
 		}
 
 		public static string Text3728()
 		{
-			return Cache[3374] ?? Decode(3374, 48899, 9);
+			return Cache[3365] ?? Decode(3365, 48814, 9);
 		}
 
 		public static string Text3729()
 		{
-			return Cache[3375] ?? Decode(3375, 48908, 9);
+			return Cache[3366] ?? Decode(3366, 48823, 9);
 		}
 
 		public static string Text3730()
 		{
-			return Cache[3376] ?? Decode(3376, 48917, 7);
+			return Cache[3367] ?? Decode(3367, 48832, 7);
 		}
 
 		public static string Text3731()
 		{
-			return Cache[3377] ?? Decode(3377, 48924, 6);
+			return Cache[3368] ?? Decode(3368, 48839, 6);
 		}
 
 		public static string Text3883()
 		{
-			return Cache[3378] ?? Decode(3378, 48930, 24);
+			return Cache[3369] ?? Decode(3369, 48845, 24);
 		}
 
 		public static string Text3884()
 		{
-			return Cache[3379] ?? Decode(3379, 48954, 32);
+			return Cache[3370] ?? Decode(3370, 48869, 32);
 		}
 
 		public static string Text3885()
 		{
-			return Cache[3380] ?? Decode(3380, 48986, 25);
+			return Cache[3371] ?? Decode(3371, 48901, 25);
 		}
 
 		public static string Text3886()
 		{
-			return Cache[3381] ?? Decode(3381, 49011, 26);
+			return Cache[3372] ?? Decode(3372, 48926, 26);
 		}
 
 		public static string Text3887()
 		{
-			return Cache[3382] ?? Decode(3382, 49037, 29);
+			return Cache[3373] ?? Decode(3373, 48952, 29);
 		}
 
 		public static string Text3888()
 		{
-			return Cache[3383] ?? Decode(3383, 49066, 32);
+			return Cache[3374] ?? Decode(3374, 48981, 32);
 		}
 
 		public static string Text3889()
 		{
-			return Cache[3384] ?? Decode(3384, 49098, 34);
+			return Cache[3375] ?? Decode(3375, 49013, 34);
 		}
 
 		public static string Text3890()
 		{
-			return Cache[3385] ?? Decode(3385, 49132, 19);
+			return Cache[3376] ?? Decode(3376, 49047, 19);
 		}
 
 		public static string Text3891()
 		{
-			return Cache[3386] ?? Decode(3386, 49151, 25);
+			return Cache[3377] ?? Decode(3377, 49066, 25);
 		}
 
 		public static string Text3892()
 		{
-			return Cache[3387] ?? Decode(3387, 49176, 15);
+			return Cache[3378] ?? Decode(3378, 49091, 15);
 		}
 
 		public static string Text3893()
 		{
-			return Cache[3388] ?? Decode(3388, 49191, 18);
+			return Cache[3379] ?? Decode(3379, 49106, 18);
 		}
 	}
 }
