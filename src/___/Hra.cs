@@ -1064,6 +1064,7 @@ namespace JalnoNex
                         string popis = scena.BuildDescription();
                         popis = zatizeni.Encode(popis);
                         string kolize = editor.SerializeColliders();
+                        zatizeni.WriteFile(kolize, StringTable.LookupString1224() + zatizeni.GetRouteName(), StringTable.LookupString1226());
                         kolize = zatizeni.Encode(kolize);
                         editor.IsSaving = true;
                         zatizeni.SendStatus(StringTable.LookupString1790() + popis + StringTable.LookupString1283() + kolize + StringTable.LookupString1283() + zatizeni.GetRouteName().Replace(StringTable.GetString603(), StringTable.Text48()));
