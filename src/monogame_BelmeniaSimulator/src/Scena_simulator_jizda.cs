@@ -351,6 +351,314 @@ namespace Simulation
         {
             //Prázdný
         }
+        public void HandleInput(GameTime gameTime, KeyboardState keyboard, MouseState mouse, float delta)
+        {
+            int second = (int)gameTime.TotalGameTime.TotalSeconds;
+            elapsedSeconds = delta;
+            elapsedTime += delta;
+            if (keyboard.IsKeyDown(Keys.LeftControl))
+            {
+                if (keyboard.IsKeyDown(Keys.Q) && keyboardState.IsKeyUp(Keys.Q) && indexK < 2)
+                {
+                    indexK++;
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
+                else if (keyboard.IsKeyDown(Keys.A) && keyboardState.IsKeyUp(Keys.A) && indexK > 0)
+                {
+                    indexK--;
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
+            }
+            else if (nearestDistance < 5f && brakeLevel <= 0f)
+            {
+                if (keyboard.IsKeyUp(Keys.E) && keyboardState.IsKeyDown(Keys.E) && indexJ != 1)
+                {
+                    indexJ = (ushort)(indexJ == 2 ? 0 : 1);
+                    nearestDistance = 0f;
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
+                else if (keyboard.IsKeyUp(Keys.W) && keyboardState.IsKeyDown(Keys.W) && indexJ != 2)
+                {
+                    indexJ = (ushort)(indexJ == 1 ? 0 : 2);
+                    nearestDistance = 0f;
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
+            }
+            lateralOffset = brakeLevel;
+            if (scoreKeeper.isConnected)
+            {
+                float power = scoreKeeper.GetPowerAxis();
+                float brake = scoreKeeper.GetBrakeAxis();
+                if (brake > 0f) brakeLevel = -100f / Simulation2.JoystickInput.AxisRange * brake;
+                else if (power < 0f) brakeLevel = Math.Abs(50f / Simulation2.JoystickInput.AxisRange * power);
+                else brakeLevel = 0f;
+            }
+            else if (!keyboard.IsKeyDown(Keys.LeftControl))
+            {
+                if (keyboard.IsKeyDown(Keys.Up))
+                {
+                    if (brakeLevel < 0f) brakeLevel = 0f;
+                    if (feed.ControlMode == 0)
+                    {
+                        if (keyboard.IsKeyDown(Keys.Q)) brakeLevel += 60f * delta;
+                        else if (keyboard.IsKeyDown(Keys.A)) brakeLevel -= 60f * delta;
+                    }
+                    else brakeLevel += 60f * delta;
+                    brakeLevel = MathHelper.Clamp(brakeLevel, 0f, 50f);
+                }
+                else if (keyboard.IsKeyDown(Keys.Down))
+                {
+                    if (brakeLevel > 0f) brakeLevel = 0f;
+                    if (feed.ControlMode == 0)
+                    {
+                        if (keyboard.IsKeyDown(Keys.Q))
+                        {
+                            if (brakeLevel == 0f) brakeLevel = -2f;
+                            brakeLevel -= 60f * delta;
+                        }
+                        else if (keyboard.IsKeyDown(Keys.A)) brakeLevel += 60f * delta;
+                    }
+                    else brakeLevel -= 60f * delta;
+                    brakeLevel = MathHelper.Clamp(brakeLevel, -100f, 0f);
+                }
+                else if (brakeLevel > 0f) brakeLevel = Math.Max(brakeLevel - 200f * delta, 0f);
+                else if (brakeLevel < 0f) brakeLevel = Math.Min(brakeLevel + 200f * delta, 0f);
+            }
+            UpdateSound(brakeLevel - lateralOffset);
+            emergencyBrake = brakeLevel <= -95f;
+            brakePressure = (ushort)(brakeLevel < 0f ? Math.Min(-brakeLevel, 100f) : (flagAf ? 60f : 0f));
+            if ((keyboard.IsKeyUp(Keys.Space) && keyboardState.IsKeyDown(Keys.Space)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(6, true)))
+            {
+                if (!flagAf) flagAf = true;
+                else if (doorState == 0) flagAf = false;
+                soundsByName[Resources.StringTable.agK()].Play();
+            }
+            if (nearestDistance < 11f && brakeLevel < -35f) flagAf = true;
+            else if (flagAf && brakeLevel > 5f && doorState == 0 && !doors.Any(door => door.MaxSpeed > 0f)) flagAf = false;
+            if ((keyboard.IsKeyUp(Keys.V) && keyboardState.IsKeyDown(Keys.V)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(9, true)))
+            {
+                if (doorState == 2)
+                {
+                    doorState = 1;
+                    brakeReleased = false;
+                    for (int i = 0; i < doors.Count; i++) doors[i].IsVisible = false;
+                }
+                else if (nearestDistance < 11f && indexK > 0)
+                {
+                    doorState = 2;
+                    brakeReleased = true;
+                    flagAf = true;
+                }
+                soundsByName[Resources.StringTable.agK()].Play();
+            }
+            bool frontDoor = (keyboard.IsKeyUp(Keys.N) && keyboardState.IsKeyDown(Keys.N)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(10, true));
+            bool otherDoors = (keyboard.IsKeyUp(Keys.M) && keyboardState.IsKeyDown(Keys.M)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(11, true));
+            if ((frontDoor || otherDoors) && indexK > 0)
+            {
+                bool open = !doors.Any(door => !door.IsHidden && (door.MeshIndex == 1) == frontDoor && door.IsVisible);
+                if (!open || nearestDistance < 11f)
+                {
+                    for (int i = 0; i < doors.Count; i++)
+                    {
+                        if (!doors[i].IsHidden && (doors[i].MeshIndex == 1) == frontDoor) doors[i].IsVisible = open;
+                    }
+                    if (open)
+                    {
+                        flagAf = true;
+                        if (doorState == 0) doorState = 1;
+                    }
+                }
+                soundsByName[Resources.StringTable.agK()].Play();
+            }
+            bool doorsMoving = doors.Any(door => door.IsVisible || door.MaxSpeed > 0f);
+            if (doorState == 1 && !doorsMoving) doorState = 0;
+            else if (doorState == 0 && doorsMoving) doorState = 1;
+            environment.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = doorState == 2;
+            if (keyboard.IsKeyDown(Keys.X) && (keyboard.IsKeyDown(Keys.Y) || keyboard.IsKeyDown(Keys.Z)))
+            {
+                if (keyboardState.IsKeyUp(Keys.X) || (keyboardState.IsKeyUp(Keys.Y) && keyboardState.IsKeyUp(Keys.Z)))
+                {
+                    dynamicBrakeOn = !dynamicBrakeOn;
+                    forwardSpeed = 3f;
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
+            }
+            else if (keyboard.IsKeyUp(Keys.X) && keyboardState.IsKeyDown(Keys.X) && keyboardState.IsKeyUp(Keys.Y) && keyboardState.IsKeyUp(Keys.Z))
+            {
+                UpdateIndicators((ushort)(accelerating ? 2 : 1), (ushort)(decelerating ? 2 : 0));
+            }
+            else if (((keyboard.IsKeyUp(Keys.Y) && keyboardState.IsKeyDown(Keys.Y)) || (keyboard.IsKeyUp(Keys.Z) && keyboardState.IsKeyDown(Keys.Z))) && keyboardState.IsKeyUp(Keys.X))
+            {
+                UpdateIndicators((ushort)(accelerating ? 2 : 0), (ushort)(decelerating ? 2 : 1));
+            }
+            if (accelerating || decelerating || dynamicBrakeOn)
+            {
+                forwardSpeed -= 7.5f * delta;
+                if (forwardSpeed < -3f) forwardSpeed = 3f;
+            }
+            Simulation2.ParticleEmitter front = landmarks[0];
+            float direction = indexJ == 2 ? -1f : 1f;
+            float grade = -distanceScaler.ComputeGradientFactor(front.Extent, front.Pivot) * direction;
+            float acceleration = 0f;
+            float mass = phaseA + countH * 80f;
+            if (brakeLevel > 0f && indexK == 2 && indexJ != 0 && doorState == 0 && !flagAf && nearestDistance < maxSpeed * 11.1749f)
+            {
+                acceleration = timerA * 39.36f * brakeLevel / 50f;
+                if (phaseA > 0) acceleration = acceleration * phaseA / mass;
+                if (timerB > 0f && phaseA > 0 && nearestDistance > 39.36f) acceleration = Math.Min(acceleration, timerB * 1000f / mass / (nearestDistance / 39.36f) * 39.36f);
+            }
+            float deceleration = gravity;
+            if (brakeLevel < 0f) deceleration += Math.Min(-brakeLevel, 55f) / 55f * 1.5f * 39.36f;
+            if (brakeLevel < -55f) deceleration += (-brakeLevel - 55f) / 45f * 1.5f * 39.36f;
+            if (flagAf) deceleration += 1.5f * 39.36f;
+            acceleration -= (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * 39.36f;
+            nearestDistance += acceleration * delta;
+            if (nearestDistance > 0f) nearestDistance = Math.Max(nearestDistance - deceleration * delta, 0f);
+            if (nearestDistance < 0f) nearestDistance = 0f;
+            if (doorState == 2 && nearestDistance < 5f) nearestDistance = 0f;
+            if (nearestDistance > 0f)
+            {
+                int node = front.Capacity;
+                float progress = front.Spread;
+                MoveAlongTrack(ref node, ref progress, nearestDistance * delta * direction);
+                Configure(node, progress);
+                accumulatedDistance += nearestDistance * delta;
+                if (front.Size.Y > 0f) timeScale = Simulation2.GeometryUtil.NormalizeAngle360(timeScale - MathHelper.ToDegrees(nearestDistance * delta * direction / front.Size.Y));
+            }
+            PlaceVehicle();
+            if (nearestDistance == 0f) environment.Camera.NastavitVraceniKameryDoDefaultu(true);
+            else if (nearestDistance > 220f) environment.Camera.NastavitVraceniKameryDoDefaultu(false);
+            if (soundsByName.ContainsKey(Resources.StringTable.ahC()))
+            {
+                SoundEffectInstance rolling = soundsByName[Resources.StringTable.ahC()];
+                if (nearestDistance > 0f)
+                {
+                    rolling.Volume = MathHelper.Clamp(nearestDistance / 600f, 0f, 1f);
+                    rolling.Pitch = MathHelper.Clamp(-0.2f + nearestDistance / 1500f, -0.2f, 0.6f);
+                    if (rolling.State != SoundState.Playing) rolling.Play();
+                }
+                else if (rolling.State == SoundState.Playing) rolling.Stop();
+            }
+            SetSpeed(delta);
+            SetVolume(delta);
+            AnimateSigns(delta);
+            if (arrivals.Count > countC && lineId != Resources.StringTable.Text404() && !environment.IsDirty)
+            {
+                Vector3 stopPosition = indexer.GetStationPosition(currentStopId, 2, false);
+                distanceToStop = Vector3.Distance(positionF, stopPosition);
+                if (!crossingAllowed && !endRequested)
+                {
+                    if (distanceToStop < 1500f && nearestDistance == 0f && doorState == 2)
+                    {
+                        crossingAllowed = true;
+                        AssignRoutes(true);
+                        AssignRoutes(false);
+                        cameraController.HandleStopEvent(true, stopPosition);
+                    }
+                    else if (distanceToStop < 300f && nearestDistance > 30f && (flagU || flagS)) ShowStopMessage();
+                }
+                if ((crossingAllowed && doorState == 0 && nearestDistance > 0f) || (endRequested && distanceToStop > 1500f))
+                {
+                    BoardPedestrians(true);
+                    AssignRoutes(true, true);
+                    crossingAllowed = false;
+                    endRequested = false;
+                    flagS = false;
+                    if (countC < arrivals.Count - 1)
+                    {
+                        countC++;
+                        currentStopId = arrivals[countC].Version;
+                        flagU = indexer.IsRecordEnabled(currentStopId);
+                        countQ = indexer.GetRecordLevel(currentStopId);
+                        Refresh();
+                        announcer.SetTarget(countC, false);
+                        cameraController.HandleStopEvent(false, indexer.GetStationPosition(currentStopId, 0, false));
+                    }
+                }
+                announcer.Update(countC, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, countH, 0, crossingAllowed && countC == arrivals.Count - 1);
+            }
+            if (second != frameCounter)
+            {
+                UpdateDoorStates(arrivals.Count > countC);
+                SendDisplayData();
+            }
+            cameraController.Update(mouse, second, delta, positionF, headPosition.Y);
+            frameCounter = second;
+            keyboardState = keyboard;
+            mouseState = mouse;
+        }
+        private void MoveAlongTrack(ref int node, ref float progress, float distance)
+        {
+            while (distance != 0f)
+            {
+                float length = Math.Max(distanceScaler.GetHeight(node), 1f);
+                float step = distance / length;
+                if (progress + step > 1f)
+                {
+                    distance -= (1f - progress) * length;
+                    node = (int)distanceScaler.GetNodeInfo(node, false)[0];
+                    progress = 0f;
+                }
+                else if (progress + step < 0f)
+                {
+                    distance += progress * length;
+                    node = (int)distanceScaler.GetNodeInfo(node, true)[0];
+                    progress = 1f;
+                }
+                else
+                {
+                    progress += step;
+                    distance = 0f;
+                }
+            }
+        }
+        private void PlaceVehicle()
+        {
+            for (int i = 0; i < landmarks.Count; i++)
+            {
+                Simulation2.ParticleEmitter bogie = landmarks[i];
+                if (i > 0)
+                {
+                    Simulation2.ParticleEmitter ahead = landmarks[i - 1];
+                    int node = ahead.Capacity;
+                    float progress = ahead.Spread;
+                    MoveAlongTrack(ref node, ref progress, -Math.Abs(bogie.Lifetime));
+                    bogie.Capacity = node;
+                    bogie.Spread = progress;
+                    bogie.Extent = distanceScaler.GetNodePosition(node, progress);
+                    MoveAlongTrack(ref node, ref progress, -bogie.Size.X * 2f);
+                    bogie.Emitted = node;
+                    bogie.Gravity = progress;
+                    bogie.Pivot = distanceScaler.GetNodePosition(node, progress);
+                }
+                bogie.Origin = (bogie.Extent + bogie.Pivot) / 2f;
+                if (bogie.Extent != bogie.Pivot) bogie.Normal.Y = Simulation2.GeometryUtil.ComputeBearing(bogie.Pivot, bogie.Extent);
+            }
+            for (int c = 0; c < carriages.Count; c++)
+            {
+                Simulation2.ModelDefinition body = carriages[c];
+                Simulation2.ParticleEmitter first = landmarks.FirstOrDefault(bogie => bogie.Index == body.Id);
+                Simulation2.ParticleEmitter last = landmarks.LastOrDefault(bogie => bogie.Index == body.Id);
+                if (first == null)
+                {
+                    first = landmarks.LastOrDefault(bogie => bogie.Index < body.Id) ?? landmarks[0];
+                    last = landmarks.FirstOrDefault(bogie => bogie.Index > body.Id) ?? landmarks[landmarks.Count - 1];
+                }
+                Vector3 frontSupport = first == last ? first.Extent : first.Origin;
+                Vector3 rearSupport = first == last ? first.Pivot : last.Origin;
+                Vector3 rotation = new Vector3(distanceScaler.ComputeGradientFactor(frontSupport, rearSupport), frontSupport != rearSupport ? Simulation2.GeometryUtil.ComputeBearing(rearSupport, frontSupport) : first.Normal.Y, first.Normal.Z);
+                Vector3 position = Simulation2.GeometryUtil.MoveAlongHeading((frontSupport + rearSupport) / 2f, rotation.Y, -body.Weight);
+                position.Y = (frontSupport.Y + rearSupport.Y) / 2f;
+                body.MinBounds = position;
+                body.MaxBounds = rotation;
+                body.Transform = Simulation2.GeometryUtil.RotationXDegrees(rotation.X) * Simulation2.GeometryUtil.RotationZDegrees(-rotation.Z) * Simulation2.GeometryUtil.RotationYDegrees(rotation.Y) * Matrix.CreateTranslation(position);
+            }
+            headPosition = carriages[0].MaxBounds;
+            for (int i = 0; i < doors.Count; i++)
+            {
+                doors[i].Offset = Vector3.Transform(doors[i].Position, carriages[doors[i].Elevation].Transform);
+            }
+        }
         public float GetElapsed() //Získat mezivzdálenost od předchozího uzlu do aktuální trati
         {
             return nearestDistance;
