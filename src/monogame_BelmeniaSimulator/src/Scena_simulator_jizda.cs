@@ -320,7 +320,8 @@ namespace Simulation
                     emitter.Gravity += 1f;
                     float[] info = distanceScaler.GetNodeInfo(emitter.Emitted, true, false);
                     emitter.Emitted = (ushort)info[0];
-                    emitter.Brightness = info[1];
+                    emitter.Brightness = 1f / info[1] / 1.4f;
+                    emitter.Saturation = info[1];
                     cornerAngle = info[2];
                 }
                 emitter.Pivot = distanceScaler.GetNodePosition(emitter.Emitted, emitter.Gravity);
@@ -499,20 +500,24 @@ namespace Simulation
             Simulation2.ParticleEmitter front = landmarks[0];
             float direction = indexJ == 2 ? -1f : 1f;
             float grade = -distanceScaler.ComputeGradientFactor(front.Extent, front.Pivot) * direction;
-            float acceleration = 0f;
+            float adhesionLimit = ratioA * 9.81f * 39.36f;
+            float traction = 0f;
             float mass = phaseA + countH * 80f;
-            if (brakeLevel > 0f && indexK == 2 && indexJ != 0 && doorState == 0 && !flagAf && nearestDistance < maxSpeed * 11.1749f)
+            bool pantographUp = listH.Count == 0 || listH.Any(pantograph => pantograph.Width >= 1f);
+            if (brakeLevel > 0f && indexK == 2 && indexJ != 0 && doorState == 0 && !flagAf && pantographUp && (currentIndex <= 0 || nearestDistance < currentIndex))
             {
-                acceleration = timerA * 39.36f * brakeLevel / 50f;
-                if (phaseA > 0) acceleration = acceleration * phaseA / mass;
-                if (timerB > 0f && phaseA > 0 && nearestDistance > 39.36f) acceleration = Math.Min(acceleration, timerB * 1000f / mass / (nearestDistance / 39.36f) * 39.36f);
+                traction = timerA * 39.36f * brakeLevel / 50f;
+                if (phaseA > 0) traction = traction * phaseA / mass;
+                if (timerB > 0f && phaseA > 0 && nearestDistance > 39.36f) traction = Math.Min(traction, timerB * 1000f / mass / (nearestDistance / 39.36f) * 39.36f);
+                if (ratioA > 0f) traction = Math.Min(traction, adhesionLimit);
             }
-            float deceleration = gravity;
+            float deceleration = 0f;
             if (brakeLevel < 0f) deceleration += Math.Min(-brakeLevel, 55f) / 55f * 1.5f * 39.36f;
             if (brakeLevel < -55f) deceleration += (-brakeLevel - 55f) / 45f * 1.5f * 39.36f;
             if (flagAf) deceleration += 1.5f * 39.36f;
-            acceleration -= (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * 39.36f;
-            nearestDistance += acceleration * delta;
+            if (ratioA > 0f && brakeLevel >= -55f) deceleration = Math.Min(deceleration, adhesionLimit);
+            deceleration += gravity;
+            nearestDistance += (traction - (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * 39.36f) * delta;
             if (nearestDistance > 0f) nearestDistance = Math.Max(nearestDistance - deceleration * delta, 0f);
             if (nearestDistance < 0f) nearestDistance = 0f;
             if (doorState == 2 && nearestDistance < 5f) nearestDistance = 0f;
@@ -525,44 +530,89 @@ namespace Simulation
                 accumulatedDistance += nearestDistance * delta;
                 if (front.Size.Y > 0f) timeScale = Simulation2.GeometryUtil.NormalizeAngle360(timeScale - MathHelper.ToDegrees(nearestDistance * delta * direction / front.Size.Y));
             }
+            for (int i = 0; i < listH.Count; i++)
+            {
+                Simulation2.MeshInstance pantograph = listH[i];
+                float raise = (pantograph.Height > 0f ? pantograph.Height : 1f) * delta;
+                pantograph.IsActive = indexK == 2 ? pantograph.Width < 1f : pantograph.Width > 0f;
+                if (indexK == 2) pantograph.Width = Math.Min(pantograph.Width + raise, 1f);
+                else pantograph.Width = Math.Max(pantograph.Width - raise, 0f);
+            }
             PlaceVehicle();
             if (nearestDistance == 0f) environment.Camera.NastavitVraceniKameryDoDefaultu(true);
             else if (nearestDistance > 220f) environment.Camera.NastavitVraceniKameryDoDefaultu(false);
-            if (soundsByName.ContainsKey(Resources.StringTable.ahC()))
+            int band = currentIndex > 0 ? MathHelper.Clamp((int)(nearestDistance * 6f / currentIndex) + 1, 1, 6) : 1;
+            string mode = traction > 0f ? Resources.StringTable.mQ() : brakeLevel < 0f ? Resources.StringTable.Text187() : Resources.StringTable.Text181();
+            string[] modes = new string[] { Resources.StringTable.mQ(), Resources.StringTable.Text187(), Resources.StringTable.Text181() };
+            for (int i = 1; i < 7; i++)
             {
-                SoundEffectInstance rolling = soundsByName[Resources.StringTable.ahC()];
-                if (nearestDistance > 0f)
+                foreach (string variant in modes)
                 {
-                    rolling.Volume = MathHelper.Clamp(nearestDistance / 600f, 0f, 1f);
-                    rolling.Pitch = MathHelper.Clamp(-0.2f + nearestDistance / 1500f, -0.2f, 0.6f);
-                    if (rolling.State != SoundState.Playing) rolling.Play();
+                    SoundEffectInstance motor = soundsByName[Resources.StringTable.aKy() + i + variant];
+                    if (nearestDistance > 0f && i == band && variant == mode)
+                    {
+                        if (motor.State != SoundState.Playing) motor.Play();
+                    }
+                    else if (motor.State == SoundState.Playing) motor.Stop();
                 }
-                else if (rolling.State == SoundState.Playing) rolling.Stop();
+            }
+            if (targetD >= 0)
+            {
+                if (keyboard.IsKeyDown(Keys.H) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(14, false)))
+                {
+                    if (targetD == 0)
+                    {
+                        soundsByName[Resources.StringTable.aKZ()].Play();
+                        targetD = 1;
+                    }
+                    else if (targetD == 1 && soundsByName[Resources.StringTable.aKZ()].State == SoundState.Stopped)
+                    {
+                        soundsByName[Resources.StringTable.aKz()].Play();
+                        targetD = 2;
+                    }
+                    else if (targetD == 2 && soundsByName[Resources.StringTable.aKz()].State == SoundState.Stopped) soundsByName[Resources.StringTable.aKz()].Play();
+                }
+                else if (targetD > 0)
+                {
+                    soundsByName[Resources.StringTable.aKZ()].Stop();
+                    soundsByName[Resources.StringTable.aKz()].Stop();
+                    soundsByName[Resources.StringTable.akA()].Play();
+                    targetD = 0;
+                }
             }
             SetSpeed(delta);
             SetVolume(delta);
             AnimateSigns(delta);
             if (arrivals.Count > countC && lineId != Resources.StringTable.Text404() && !environment.IsDirty)
             {
+                if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift))
+                {
+                    if (keyboard.IsKeyUp(Keys.C) && keyboardState.IsKeyDown(Keys.C) && countC < arrivals.Count - 1)
+                    {
+                        cameraController.HandleCommand(Resources.StringTable.sC(), countC + 1);
+                        soundsByName[Resources.StringTable.agK()].Play();
+                    }
+                }
+                else if ((keyboard.IsKeyUp(Keys.C) && keyboardState.IsKeyDown(Keys.C)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(8, true)))
+                {
+                    announcer.Trigger(countC);
+                    soundsByName[Resources.StringTable.agK()].Play();
+                }
                 Vector3 stopPosition = indexer.GetStationPosition(currentStopId, 2, false);
                 distanceToStop = Vector3.Distance(positionF, stopPosition);
-                if (!crossingAllowed && !endRequested)
+                if (distanceToStop < closestStopDistance || closestStopDistance == 0f) closestStopDistance = distanceToStop;
+                if (!crossingAllowed && distanceToStop < 2000f && nearestDistance == 0f && doorState != 0)
                 {
-                    if (distanceToStop < 1500f && nearestDistance == 0f && doorState == 2)
-                    {
-                        crossingAllowed = true;
-                        AssignRoutes(true);
-                        AssignRoutes(false);
-                        cameraController.HandleStopEvent(true, stopPosition);
-                    }
-                    else if (distanceToStop < 300f && nearestDistance > 30f && (flagU || flagS)) ShowStopMessage();
+                    crossingAllowed = true;
+                    AssignRoutes(false);
+                    cameraController.HandleStopEvent(true, stopPosition);
                 }
-                if ((crossingAllowed && doorState == 0 && nearestDistance > 0f) || (endRequested && distanceToStop > 1500f))
+                if ((crossingAllowed && doorState == 0 && nearestDistance > 0f) || (!crossingAllowed && distanceToStop - 1000f > closestStopDistance && closestStopDistance < 2000f))
                 {
                     BoardPedestrians(true);
-                    AssignRoutes(true, true);
+                    if (doors.Any(door => !door.IsHidden)) AssignRoutes(true, true);
                     crossingAllowed = false;
-                    endRequested = false;
+                    closestStopDistance = 0f;
                     flagS = false;
                     if (countC < arrivals.Count - 1)
                     {
@@ -571,17 +621,15 @@ namespace Simulation
                         flagU = indexer.IsRecordEnabled(currentStopId);
                         countQ = indexer.GetRecordLevel(currentStopId);
                         Refresh();
+                        if (doors.Any(door => !door.IsHidden)) AssignRoutes(true);
                         announcer.SetTarget(countC, false);
                         cameraController.HandleStopEvent(false, indexer.GetStationPosition(currentStopId, 0, false));
                     }
                 }
                 announcer.Update(countC, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, countH, 0, crossingAllowed && countC == arrivals.Count - 1);
             }
-            if (second != frameCounter)
-            {
-                UpdateDoorStates(arrivals.Count > countC);
-                SendDisplayData();
-            }
+            if (second != frameCounter) UpdateDoorStates(arrivals.Count > countC);
+            SendDisplayData();
             cameraController.Update(mouse, second, delta, positionF, headPosition.Y);
             frameCounter = second;
             keyboardState = keyboard;

@@ -209,6 +209,7 @@ namespace Simulation
         float ratioB = 0.7f;
         float accumulatedDistance = 0.0f;
         float distanceToStop = 0.0f;
+        float closestStopDistance = 0.0f;
         float rangeA = 21f;
         float powerLimit = 0.0f;
         float scaleB = 1f;
