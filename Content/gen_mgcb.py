@@ -52,7 +52,7 @@ SETTINGS = {
              '/processorParam:GenerateMipmaps=False', '/processorParam:PremultiplyAlpha=True',
              '/processorParam:ResizeToPowerOfTwo=False', '/processorParam:MakeSquare=False',
              '/processorParam:TextureFormat=Color'],
-    '.obj': ['/importer:OpenAssetImporter', '/processor:ModelProcessor', '/processorParam:ColorKeyEnabled=True',
+    '.obj': ['/importer:FbxImporter', '/processor:ModelProcessor', '/processorParam:ColorKeyEnabled=True',
              '/processorParam:DefaultEffect=BasicEffect', '/processorParam:GenerateMipmaps=True',
              '/processorParam:GenerateTangentFrames=False', '/processorParam:PremultiplyTextureAlpha=True',
              '/processorParam:PremultiplyVertexColors=True', '/processorParam:ResizeTexturesToPowerOfTwo=False',
