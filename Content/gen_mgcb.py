@@ -74,11 +74,15 @@ def main():
         src = parts[2] if len(parts) > 2 else source_for(kind, name)
         entries.append((src, name))
     out = [HEADER]
+    current = None
     for src, name in sorted(set(entries), key=lambda e: (os.path.splitext(e[0])[1], e[0], e[1])):
         ext = os.path.splitext(src)[1]
-        out.append('#begin Source/%s' % src)
-        out.extend(SETTINGS[ext])
-        out.append('/build:Source/%s;%s%s\n' % (src, name, ext))
+        if src != current:
+            # importer, processor and their parameters hold for every /build line after them
+            out.append('\n#begin Source/%s' % src)
+            out.extend(SETTINGS[ext])
+            current = src
+        out.append('/build:Source/%s;%s%s' % (src, name, ext))
     open(os.path.join(HERE, 'Content.mgcb'), 'w', encoding='utf-8').write('\n'.join(out))
     print('Content.mgcb: %d names' % len(set(entries)))
 
