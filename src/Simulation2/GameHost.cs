@@ -695,7 +695,17 @@ namespace Simulation2
 					SetSetting(line.Substring(0, split).Trim(), line.Substring(split + 1).Trim());
 			}
 			changedSettings.Clear();
-			return GetTimeSettings().Split('_').Length == 7;
+			if (GetTimeSettings().Split('_').Length != 7)
+				return false;
+			try
+			{
+				DateTime start = FixedTime;
+				return true;
+			}
+			catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentOutOfRangeException)
+			{
+				return false;
+			}
 		}
 
 		private void SaveSettings()

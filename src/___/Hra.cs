@@ -662,7 +662,7 @@ namespace JalnoNex
                                 odpocetStavu = 600;
 
                             string[] parametry = zatizeni.GetTimeSettings().Split('_');
-                            if (parametry.Length == 7)
+                            if (parametry.Length == 7 && zatizeni.SettingsError == false)
                             {
                                 int[] parametryNazev = Array.ConvertAll<string, int>(parametry, int.Parse);
                                 kontext.Clock.AktualizovatCas(parametryNazev);
