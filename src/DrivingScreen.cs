@@ -23,12 +23,12 @@ namespace Simulation
                     {
                         DrawModel(Transforms[0], StringTable.aGW());
                     }
-                    if (s)
+                    if (isArticulated)
                     {
                         for (ushort i = 0; i < Weights[1] + 1f; i++)
                         {
                             ushort effectSlot = 5;
-                            if (eee && i == (int)(Weights[1] / 2f))
+                            if (hasMiddleJoint && i == (int)(Weights[1] / 2f))
                                 effectSlot = 6;
                             modelInstances[(int)effectSlot].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), BindPoses[(int)i]);
                         }
@@ -85,7 +85,7 @@ namespace Simulation
                                 {
                                     foreach (BasicEffect basicEffect in modelMesh.Effects)
                                     {
-                                        basicEffect.Texture = DiffuseTextures[(int)egd];
+                                        basicEffect.Texture = DiffuseTextures[(int)textureIndex];
                                         basicEffect.View = resources.Camera.MaticeView();
                                         basicEffect.Projection = resources.Camera.MaticeProjection();
                                         basicEffect.LightingEnabled = false;
@@ -104,7 +104,7 @@ namespace Simulation
                                 {
                                     foreach (BasicEffect basicEffect in modelMesh.Effects)
                                     {
-                                        basicEffect.Texture = NormalTextures[(int)egd];
+                                        basicEffect.Texture = NormalTextures[(int)textureIndex];
                                         basicEffect.View = resources.Camera.MaticeView();
                                         basicEffect.Projection = resources.Camera.MaticeProjection();
                                         basicEffect.LightingEnabled = false;
@@ -260,10 +260,10 @@ namespace Simulation
                 switch (sceneData.axd[i].Frame)
                 {
                     case 16:
-                        sceneData.axd[i].Blend = eet;
+                        sceneData.axd[i].Blend = ignitionStage;
                         break;
                     case 17:
-                        sceneData.axd[i].Blend = eet;
+                        sceneData.axd[i].Blend = ignitionStage;
                         break;
                     case 1000:
                         sceneData.axd[i].Loop = inputHandler.a(false) > 0;
@@ -273,15 +273,15 @@ namespace Simulation
                         sceneData.axd[i].Blend = inputHandler.a(true);
                         break;
                     case 1002:
-                        sceneData.axd[i].Blend = efi == 1 ? 1 : 0;
-                        sceneData.axd[i].Loop = (efi == 1);
+                        sceneData.axd[i].Blend = direction == 1 ? 1 : 0;
+                        sceneData.axd[i].Loop = (direction == 1);
                         break;
                     case 1003:
-                        sceneData.axd[i].Loop = (efi == 0);
+                        sceneData.axd[i].Loop = (direction == 0);
                         break;
                     case 1004:
-                        sceneData.axd[i].Blend = efi == -1 ? 1 : 0;
-                        sceneData.axd[i].Loop = (efi == -1);
+                        sceneData.axd[i].Blend = direction == -1 ? 1 : 0;
+                        sceneData.axd[i].Loop = (direction == -1);
                         break;
                     case 1005:
                         sceneData.axd[i].Blend = eem ? 1 : 0;
@@ -302,7 +302,7 @@ namespace Simulation
                         sceneData.axd[i].Loop = een;
                         break;
                     case 1015:
-                        sceneData.axd[i].Blend = eet;
+                        sceneData.axd[i].Blend = ignitionStage;
                         break;
                     case 1017:
                         sceneData.axd[i].Loop = ProjectileList[1].auz;
@@ -314,7 +314,7 @@ namespace Simulation
                         sceneData.axd[i].Loop = ProjectileList[3].auz;
                         break;
                     case 1100:
-                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || leftActive || rightActive));
+                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive || rightActive));
                         break;
                     case 1101:
                         sceneData.axd[i].Loop = eek;
@@ -344,10 +344,10 @@ namespace Simulation
                         sceneData.axd[i].Loop = inputHandler.a(false) == 2;
                         break;
                     case 1110:
-                        sceneData.axd[i].Loop = (eet == 1 && egg > 0f && egg < 6.77f);
+                        sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
                         break;
                     case 1111:
-                        sceneData.axd[i].Loop = (eet == 1 && egg > 0f && egg < 6.77f);
+                        sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
                         break;
                     case 1112:
                         sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot0);
@@ -356,13 +356,13 @@ namespace Simulation
                         sceneData.axd[i].Loop = false;
                         break;
                     case 1114:
-                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || leftActive));
+                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive));
                         break;
                     case 1115:
-                        sceneData.axd[i].Loop = (ehl > 0f && (bothActive || rightActive));
+                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || rightActive));
                         break;
                     case 1116:
-                        sceneData.axd[i].Loop = (ehf > 20f && ehc > 10f);
+                        sceneData.axd[i].Loop = (ehf > 20f && absSpeed > 10f);
                         break;
                     case 1117:
                         sceneData.axd[i].Loop = aa;
@@ -372,7 +372,7 @@ namespace Simulation
                         break;
                     case 1210:
                         sceneData.axd[i].Blend = bothActive ? 1 : 0;
-                        sceneData.axd[i].Enabled = (bothActive && ehl > 0f && eet > 0);
+                        sceneData.axd[i].Enabled = (bothActive && indicatorTimer > 0f && ignitionStage > 0);
                         break;
                     case 1225:
                         sceneData.axd[i].Enabled = aa;
@@ -396,50 +396,50 @@ namespace Simulation
                         sceneData.axd[i].Enabled = edm;
                         break;
                 }
-                if (egg > 0)
+                if (compressorTimer > 0)
                 {
-                    if (sceneData.axd[i].Frame >= 1100 && sceneData.axd[i].Frame < 1200 && egg < 6.77f)
+                    if (sceneData.axd[i].Frame >= 1100 && sceneData.axd[i].Frame < 1200 && compressorTimer < 6.77f)
                     {
                         switch (sceneData.axd[i].Frame)
                         {
                             case 1100:
-                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1101:
-                                sceneData.axd[i].Loop = ((eek && egg > 0) || egg > 3.10f);
+                                sceneData.axd[i].Loop = ((eek && compressorTimer > 0) || compressorTimer > 3.10f);
                                 break;
                             case 1102:
-                                sceneData.axd[i].Loop = (egg > 3.20f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.20f);
                                 break;
                             case 1103:
-                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1104:
-                                sceneData.axd[i].Loop = (egg > 3.15f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.15f);
                                 break;
                             case 1105:
-                                sceneData.axd[i].Loop = (egg > 3.25f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.25f);
                                 break;
                             case 1106:
-                                sceneData.axd[i].Loop = (egg > 3.00f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1107:
-                                sceneData.axd[i].Loop = (egg > 3.15f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.15f);
                                 break;
                             case 1108:
-                                sceneData.axd[i].Loop = (egg > 9.00f);
+                                sceneData.axd[i].Loop = (compressorTimer > 9.00f);
                                 break;
                             case 1109:
-                                sceneData.axd[i].Loop = (egg > 3.05f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.05f);
                                 break;
                             case 1113:
-                                sceneData.axd[i].Loop = (egg > 3.20f);
+                                sceneData.axd[i].Loop = (compressorTimer > 3.20f);
                                 break;
                         }
                     }
                 }
             }
-            sceneData.A(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), ehc, eer, eet, 1f);
+            sceneData.A(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, eer, ignitionStage, 1f);
             inputHandler.A(Transforms, basePath, true);
             DrawVehicleModels();
             sceneData.A(Transforms[0], 1f);

@@ -45,7 +45,7 @@ namespace Simulation {
             routeCode = brzdy;
             lineName = user;
             lineVariant = vehicle;
-            eex = host.ResolveRoute(lineName, lineVariant);
+            routeInfo = host.ResolveRoute(lineName, lineVariant);
 
             this.position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
             rotation.Y = Convert.ToSingle(position[1]);
@@ -81,7 +81,7 @@ namespace Simulation {
             cleanliness = Convert.ToSingle(set[6]);
             sleep       = Convert.ToSingle(set[7]);
             sickness    = Convert.ToSingle(set[8]);
-            ah          = Convert.ToSingle(set[9]);
+            mood          = Convert.ToSingle(set[9]);
             bruises     = Convert.ToInt16(set[10]);
             wounds      = Convert.ToInt16(set[11]);
 
@@ -153,11 +153,11 @@ namespace Simulation {
                         break;
                     case 1784597119U:
                         if (!(string0 == StringTable.Ui())) { break; }
-                        s = (variables[1] == StringTable.Text404() ? false : true);
+                        isArticulated = (variables[1] == StringTable.Text404() ? false : true);
                         break;
                     case 1804522661U:
                         if (!(string0 == StringTable.aGv())) { break; }
-                        edq = (variables[1] == StringTable.Text94() ? true : false);
+                        heaterModeAvailable = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                     case 1817665653U:
                         if (!(string0 == StringTable.Un())) { break; }
@@ -169,8 +169,8 @@ namespace Simulation {
                         break;
                     case 2112188875U:
                         if (!(string0 == StringTable.aGt())) { break; }
-                        ejj = Convert.ToInt16(variables[1]);
-                        hud.dwa = ejj;
+                        tankCapacity = Convert.ToInt16(variables[1]);
+                        hud.dwa = tankCapacity;
                         break;
                     case 2321964895U:
                         if (!(string0 == StringTable.Text143())) { break; }
@@ -206,7 +206,7 @@ namespace Simulation {
                         break;
                     case 4188739694U:
                         if (!(string0 == StringTable.Uj())) { break; }
-                        aJ = Convert.ToSingle(variables[1]);
+                        kneelAngle = Convert.ToSingle(variables[1]);
                         break;
                     case 4230409629U:
                         if (!(string0 == StringTable.Uh())) { break; }
@@ -333,9 +333,9 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.Ut()) {
                     string[] _var0a = variables[1].Split('/');
-                    ejb[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
-                    ejb[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
-                    aI = ejb[0] + ejb[1];
+                    axleOffsets[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
+                    axleOffsets[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
+                    aI = (int)(axleOffsets[0] + axleOffsets[1]);
                 }
                 if (variables[0] == StringTable.UU()) {
                     string[] var0b = variables[1].Split('/');
@@ -349,9 +349,9 @@ namespace Simulation {
                     Weights[2] = GeometryUtil.ParseMetersToInches(var0b[5]);
                     Weights[3] = GeometryUtil.ParseMetersToInches(var0b[6]);
                     BindPoses = new Matrix[(int)Weights[1] + 1];
-                    eee = false;
-                    if (var0b.Count() == 8) eee = (var0b[7] == StringTable.Text94() ? true : false);
-                    if (eee) Heights = new float[(int)(Weights[1] / 2f) + 1];
+                    hasMiddleJoint = false;
+                    if (var0b.Count() == 8) hasMiddleJoint = (var0b[7] == StringTable.Text94() ? true : false);
+                    if (hasMiddleJoint) Heights = new float[(int)(Weights[1] / 2f) + 1];
                     else Heights = new float[(int)(Weights[1] + 1f)];
                     for (ushort ushort6 = 0; ushort6 < Heights.Count(); ushort6++) Heights[ushort6] = 0;
                 }
@@ -369,9 +369,9 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.UV()) {
                     string[] _var0f = variables[1].Split('/');
-                    eck.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
-                    eck.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
-                    eck.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
+                    driverOffset.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
+                    driverOffset.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
+                    driverOffset.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
                 }
                 if (variables[0] == StringTable.Uv()) {
                     string[] _var10 = variables[1].Split('/');
@@ -461,8 +461,8 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agg()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebc = MainSound.CreateInstance();
-                        ebc.Volume = soundVolume;
+                        starterSound = MainSound.CreateInstance();
+                        starterSound.Volume = soundVolume;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -523,9 +523,9 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agp()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        eba = MainSound.CreateInstance();
-                        eba.Volume = soundVolume;
-                        eba.IsLooped = true;
+                        idleSound = MainSound.CreateInstance();
+                        idleSound.Volume = soundVolume;
+                        idleSound.IsLooped = true;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agQ()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -568,7 +568,7 @@ namespace Simulation {
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
                     var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
-                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, axleOffsets[0] + axleOffsets[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
@@ -588,9 +588,9 @@ namespace Simulation {
             else {
                 reader.DiscardBufferedData();
                 reader.BaseStream.Seek(0, SeekOrigin.Begin);
-                inputHandler = new Signal2(resources, Content, reader, basePath, s);
+                inputHandler = new Signal2(resources, Content, reader, basePath, isArticulated);
             }
-            if (aJ > 0f) {
+            if (kneelAngle > 0f) {
                 hud.dxa = true;
                 SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
             }
@@ -651,8 +651,8 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agg()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebc = MainSound.CreateInstance();
-                            ebc.Volume = soundVolume;
+                            starterSound = MainSound.CreateInstance();
+                            starterSound.Volume = soundVolume;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -710,12 +710,12 @@ namespace Simulation {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             reverseBeepSound = MainSound.CreateInstance();
-                        } else if (array18[0] == StringTable.agp() && eba == null) {
+                        } else if (array18[0] == StringTable.agp() && idleSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            eba = MainSound.CreateInstance();
-                            eba.Volume = soundVolume;
-                            eba.IsLooped = true;
+                            idleSound = MainSound.CreateInstance();
+                            idleSound.Volume = soundVolume;
+                            idleSound.IsLooped = true;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agQ()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -777,7 +777,7 @@ namespace Simulation {
                 }
                 ushort5++;
             }
-            for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { efw = 2; Effects[1].IsBlocked = false; }
+            for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { axleLayout = 2; Effects[1].IsBlocked = false; }
 
             egj = MathHelper.Clamp(egj, 0, 1);
             egk = MathHelper.Clamp(egk, 0, 1);
@@ -788,7 +788,7 @@ namespace Simulation {
             hud.dxc = eja;
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
-            eay = SoundEffect.FromStream(SoundStream);
+            crashSound = SoundEffect.FromStream(SoundStream).CreateInstance();
             aj = MathHelper.Clamp(aj, 0, 3.5f);
             aK = MathHelper.Clamp(aK, 0, 20000);
             Remaining = 2 * Velocity.Y * 3.1415f;
@@ -827,7 +827,7 @@ namespace Simulation {
             host.SetProgress(1);
             UpdateSteeringRotation();
             host.SetProgress(1);
-            resources.Camera.maxPosunVenkovniKamery = ejb[0];
+            resources.Camera.maxPosunVenkovniKamery = axleOffsets[0];
 
             hud.dvd = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );

@@ -471,7 +471,7 @@ namespace Simulation
         // Metoda
         public void PlayStartSounds (  )
         {
-            departDelay = 3f;
+            indicatorTimer = 3f;
             SoundCache[StringTable.DepartSoundKey()].Play();
             if ( SoundCache.ContainsKey ( StringTable.WaitSoundKey() ) ) SoundCache[StringTable.WaitSoundKey()].Stop();
             if ( leftActive ) inputHandler.SetSlotState ( SlotKind.Slot5, true, false );
@@ -504,7 +504,7 @@ namespace Simulation
             tickCounter = 0; hasArrived = false; hasDeparted = false; isBoarding = false; isHumming = false;
             stopCounter = 0; lapCounter = 0;
             humVolume = 0f;
-            humSound.Stop();
+            idleSound.Stop();
             if ( extraSound1 != null ) extraSound1.Stop();
             if ( extraSound2 != null ) extraSound2.Stop();
             if ( extraSound3 != null ) extraSound3.Stop();
@@ -513,7 +513,7 @@ namespace Simulation
             for ( int i = 0; i < ProjectileList.Count; i++ ) ProjectileList[i].SetOpen ( false, false );
             rightActive = false; leftActive = false; bellPlayed = false; needsReset = true;
             auxSound1 = null; extraSound2 = null; auxSound2 = null; auxSound3 = null; auxSound4 = null;
-            auxSound5 = null; ActiveSound = null; humSound = null; stopSound = null;
+            auxSound5 = null; ActiveSound = null; idleSound = null; stopSound = null;
             auxSound6 = null; extraSound3 = null; extraSound2 = null; extraSound1 = null;
             signals = null;
             hasExtraSounds = false;
@@ -755,7 +755,7 @@ namespace Simulation
             else if ( vehicleType == 1 ) inputHandler.SetSlotState ( SlotKind.Slot0, false, false );
             closeTimer = 0f; isClosing = false;
             isHumming = false; humVolume = 0f;
-            humSound.Stop();
+            idleSound.Stop();
             if ( hasExtraSounds )
                 {
                     extraSound1.Stop();

@@ -678,8 +678,6 @@ namespace Simulation
 
 		private int gear;
 
-		private float egg;
-
 		private Vector3 liftOffset;
 
 		private float mouseThrottle;
@@ -732,10 +730,6 @@ namespace Simulation
 
 		private float idleRpm = 700f;
 
-		private int eet;
-
-		private SoundEffectInstance eba;
-
 		private bool doorsMoving;
 
 		private float[] axleOffsets = new float[2];
@@ -782,10 +776,6 @@ namespace Simulation
 
 		private Vector3 vehicleRotation;
 
-		private int efi;
-
-		private int[] ejb = new int[2];
-
 		private float slopeAngle;
 
 		private bool isDoorOverride;
@@ -828,13 +818,7 @@ namespace Simulation
 
 		private float absoluteSpeed;
 
-		private bool eee;
-
-		private float ehl;
-
 		private SoundEffectInstance startJerkSound;
-
-		private SoundEffectInstance ebc;
 
 		private SoundEffectInstance ebd;
 
@@ -874,13 +858,9 @@ namespace Simulation
 
 		private bool edl;
 
-		private bool s;
-
 		private bool eek;
 
 		private int ejh;
-
-		private Vector3 eck;
 
 		private Vector3 ejc;
 
@@ -930,8 +910,6 @@ namespace Simulation
 
 		private bool bellPlayed;
 
-		private SoundEffectInstance humSound;
-
 		private SoundEffectInstance extraSound1;
 
 		private SoundEffectInstance extraSound3;
@@ -946,8 +924,6 @@ namespace Simulation
 
 		private float distanceToStop;
 
-		private float egd;
-
 		private bool eer;
 
 		private bool edn;
@@ -955,8 +931,6 @@ namespace Simulation
 		private bool edm;
 
 		private bool een;
-
-		private float ehc;
 
 		private bool aa;
 
@@ -976,11 +950,7 @@ namespace Simulation
 
 		private short eji;
 
-		private short ejj;
-
 		private bool eed;
-
-		private float aJ;
 
 		private bool S;
 
@@ -1070,8 +1040,6 @@ namespace Simulation
 
 		private float ai;
 
-		private bool edq;
-
 		private short ejl;
 
 		private bool eea;
@@ -1114,25 +1082,17 @@ namespace Simulation
 
 		private short ejk;
 
-		private int eex;
-
 		private float ehz;
 
 		private float eib;
 
-		private int efw;
-
 		private float ehv;
-
-		private SoundEffect eay;
 
 		private SoundEffect hornEndSound;
 
 		private float ehs;
 
 		private float efh;
-
-		private float ah;
 
 		private float rollingResistance;
 
@@ -1167,8 +1127,6 @@ namespace Simulation
 		private float capacityFactor = 1f;
 
 		private bool passengersHurry;
-
-		private float departDelay;
 
 		private float damageLevel;
 
