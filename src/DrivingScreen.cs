@@ -45,11 +45,11 @@ namespace Simulation
                     for (ushort partIndex = 0; partIndex < Effects.Length; partIndex++)
                     {
                         if (resources.Camera.indexAktivniKamery == 0 || resources.Camera.indexAktivniKamery == 2)
-                            modelInstances[(int)Effects[(int)partIndex].dqk].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqa);
+                            modelInstances[(int)Effects[(int)partIndex].SegmentIndex].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].PrimaryMatrix);
                         if (resources.Camera.indexAktivniKamery <= 1)
-                            modelInstances[(int)Effects[(int)partIndex].dqk].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].dqb);
+                            modelInstances[(int)Effects[(int)partIndex].SegmentIndex].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), Effects[(int)partIndex].SecondaryMatrix);
                     }
-                    inputHandler.A(Transforms, basePath, false);
+                    inputHandler.DrawParts(Transforms, basePath, false);
                     if (!resources.Camera.rezimZrcatka)
                     {
                         if (modelInstances[2].IsLoaded)
@@ -254,7 +254,7 @@ namespace Simulation
 
         public void Reset()
         {
-            sceneData.axp = inputHandler.a(false) > 0;
+            sceneData.axp = inputHandler.GetState(false) > 0;
             for (int i = 0; i < sceneData.axd.Length; i++)
             {
                 switch (sceneData.axd[i].Frame)
@@ -266,11 +266,11 @@ namespace Simulation
                         sceneData.axd[i].Blend = ignitionStage;
                         break;
                     case 1000:
-                        sceneData.axd[i].Loop = inputHandler.a(false) > 0;
+                        sceneData.axd[i].Loop = inputHandler.GetState(false) > 0;
                         break;
                     case 1001:
-                        sceneData.axd[i].Loop = eer && (inputHandler.atq <= 0f || inputHandler.a(false) > 0);
-                        sceneData.axd[i].Blend = inputHandler.a(true);
+                        sceneData.axd[i].Loop = eer && (inputHandler.StateTimer <= 0f || inputHandler.GetState(false) > 0);
+                        sceneData.axd[i].Blend = inputHandler.GetState(true);
                         break;
                     case 1002:
                         sceneData.axd[i].Blend = direction == 1 ? 1 : 0;
@@ -320,10 +320,10 @@ namespace Simulation
                         sceneData.axd[i].Loop = eek;
                         break;
                     case 1102:
-                        sceneData.axd[i].Loop = inputHandler.a(false) > 0;
+                        sceneData.axd[i].Loop = inputHandler.GetState(false) > 0;
                         break;
                     case 1103:
-                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot13);
+                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot13);
                         break;
                     case 1104:
                         sceneData.axd[i].Loop = isVisible;
@@ -335,13 +335,13 @@ namespace Simulation
                         sceneData.axd[i].Loop = false;
                         break;
                     case 1107:
-                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot4);
+                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot4);
                         break;
                     case 1108:
-                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot8);
+                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot8);
                         break;
                     case 1109:
-                        sceneData.axd[i].Loop = inputHandler.a(false) == 2;
+                        sceneData.axd[i].Loop = inputHandler.GetState(false) == 2;
                         break;
                     case 1110:
                         sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
@@ -350,7 +350,7 @@ namespace Simulation
                         sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
                         break;
                     case 1112:
-                        sceneData.axd[i].Loop = inputHandler.A(SlotKind.Slot0);
+                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot0);
                         break;
                     case 1113:
                         sceneData.axd[i].Loop = false;
@@ -440,7 +440,7 @@ namespace Simulation
                 }
             }
             sceneData.A(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, eer, ignitionStage, 1f);
-            inputHandler.A(Transforms, basePath, true);
+            inputHandler.DrawParts(Transforms, basePath, true);
             DrawVehicleModels();
             sceneData.A(Transforms[0], 1f);
             modelInstances[8].Draw(resources.Camera.PohledKabina.maticeView, resources.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-resources.Camera.poziceRidice));

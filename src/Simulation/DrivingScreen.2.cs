@@ -474,8 +474,8 @@ namespace Simulation
             indicatorTimer = 3f;
             SoundCache[StringTable.DepartSoundKey()].Play();
             if ( SoundCache.ContainsKey ( StringTable.WaitSoundKey() ) ) SoundCache[StringTable.WaitSoundKey()].Stop();
-            if ( leftActive ) inputHandler.SetSlotState ( SlotKind.Slot5, true, false );
-            if ( rightActive ) inputHandler.SetSlotState ( SlotKind.Slot6, true, false );
+            if ( leftActive ) inputHandler.SetPartState ( SlotKind.Slot5, true, false );
+            if ( rightActive ) inputHandler.SetPartState ( SlotKind.Slot6, true, false );
         }
 
         // Metoda
@@ -752,7 +752,7 @@ namespace Simulation
                     cabinScreen.StartSession( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
                     isAnnounced = false;
                 }
-            else if ( vehicleType == 1 ) inputHandler.SetSlotState ( SlotKind.Slot0, false, false );
+            else if ( vehicleType == 1 ) inputHandler.SetPartState ( SlotKind.Slot0, false, false );
             closeTimer = 0f; isClosing = false;
             isHumming = false; humVolume = 0f;
             idleSound.Stop();

@@ -122,7 +122,7 @@ namespace Simulation
                         stopTimer = 0;
                         Refresh();
 
-                        routeDisplay.SetCurrentStop(currentStopIndex, true);
+                        vehicleSounds.SetTarget(currentStopIndex, true);
                     }
                 }
                 else if (args[0] != StringTable.GetString530() && args[0] == StringTable.GetString531())
@@ -217,7 +217,7 @@ namespace Simulation
                 hud.speed = scrollX;
                 if (scrollX < 35) lowReading = true;
             }
-            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.IsSwitchOn(SlotKind.Slot6), inputHandler.IsSwitchOn(SlotKind.Slot5), hornActive, isVisible, leftIndicator, rightIndicator, tiltAngle != 0f, inputHandler.GetSwitchState(false), inputHandler.IsSwitchOn(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
+            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), hornActive, isVisible, leftIndicator, rightIndicator, tiltAngle != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
 
             hud.SetRunning(resources.Light.jeTma);
         }
@@ -570,7 +570,7 @@ namespace Simulation
                     schedule = schedule + stop.Label + StringTable.Text138() + stop.Timestamp.ToString(StringTable.TimeFormat()) + StringTable.Text138() + (gameScreen.IsZoneActive(stop.Count) ? StringTable.Text94() : StringTable.Text404());
                 }
                 cabinScreen.LoadStopList(schedule, gameScreen.GetStationPosition(Level, 0, false));
-                routeDisplay.SetStops(stopPositions, stopLabels, requestStops, stopTags);
+                vehicleSounds.Initialize(stopPositions, stopLabels, requestStops, stopTags);
             }
             return result;
         }

@@ -175,7 +175,7 @@ namespace Simulation {
 					for (int i = 0; i < ProjectileList.Count(); i++) ProjectileList[i].SetOpen(false, false);
 					rightActive = false;
 					leftActive = false;
-					inputHandler.ResetLamps(false);
+					inputHandler.Reset(false);
 					stopBrakeOn = false;
 					handbrakeOn = true;
 				}
@@ -206,7 +206,7 @@ namespace Simulation {
 					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
-				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
+				else if (tutorialStep == 5 && inputHandler.GetState(false) > 0) {
 					hud.ClearNotices();
 					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
@@ -326,19 +326,19 @@ namespace Simulation {
 				}
 			}
 			AdvanceDisplayTimers(deltaTime, false);
-			if (keyboard.IsKeyDown(Keys.H) || (joystick.IsConnected && joystick.IsButtonDown(14, false))) {
+			if (keyboard.IsKeyDown(Keys.H) || (joystick.isConnected && joystick.IsPressed(14, false))) {
 				ActiveSound.Play();
 				hornOn = true;
 			}
 			else if (hornOn)
-				if (keyboard.IsKeyUp(Keys.H) || (joystick.IsConnected && !joystick.IsButtonDown(14, false))) {
+				if (keyboard.IsKeyUp(Keys.H) || (joystick.isConnected && !joystick.IsPressed(14, false))) {
 					ActiveSound.Stop();
 					hornEndSound.Play();
 					hornOn = false;
 				}
-			if (joystick.IsConnected) {
-				steering = joystick.GetSteering() * -1f;
-				steering = 40f / joystick.AxisRange * steering;
+			if (joystick.isConnected) {
+				steering = joystick.GetLookAxis() * -1f;
+				steering = 40f / JoystickInput.AxisRange * steering;
 			}
 			else {
 				float steerRate = 0.01f;
@@ -429,7 +429,7 @@ namespace Simulation {
 						if (steering > 0f && steering < 6.9f && lastSteering > steering) {
 							SoundCache[StringTable.LookupString3404()].Play();
 							leftActive = false;
-							inputHandler.SetLamp(SlotKind.Slot5, false, false);
+							inputHandler.SetPartState(SlotKind.Slot5, false, false);
 							leftCancelArmed = false;
 							SoundCache[StringTable.LookupString3408()].Stop();
 							if (SoundCache.ContainsKey(StringTable.LookupString3409()))
@@ -443,15 +443,15 @@ namespace Simulation {
 							SoundCache[StringTable.LookupString3404()].Play();
 							rightActive = false;
 							rightCancelArmed = false;
-							inputHandler.SetLamp(SlotKind.Slot6, false, false);
+							inputHandler.SetPartState(SlotKind.Slot6, false, false);
 							SoundCache[StringTable.LookupString3408()].Stop();
 							if (SoundCache.ContainsKey(StringTable.LookupString3409()))
 								SoundCache[StringTable.LookupString3409()].Stop();
 						}
 					}
 			}
-			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
-			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
+			if (brakeInput > 0.15f) inputHandler.SetPartState(SlotKind.Slot9, true, false);
+			else inputHandler.SetPartState(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
 			if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina) {
 				if (sceneData.FanRunning) {
@@ -493,7 +493,7 @@ namespace Simulation {
 						else if (direction == 0) {
 							direction = -1;
 							gear = -1;
-							inputHandler.SetLamp(SlotKind.Slot7, true, false);
+							inputHandler.SetPartState(SlotKind.Slot7, true, false);
 							if (SoundCache.ContainsKey(StringTable.LookupString3383()))
 								SoundCache[StringTable.LookupString3383()].Play();
 						}
@@ -502,7 +502,7 @@ namespace Simulation {
 						if (direction == -1) {
 							direction = 0;
 							gear = 0;
-							inputHandler.SetLamp(SlotKind.Slot7, false, false);
+							inputHandler.SetPartState(SlotKind.Slot7, false, false);
 							sceneData.SetState(StateKind.State3, 1);
 							if (SoundCache.ContainsKey(StringTable.LookupString3385()))
 								SoundCache[StringTable.LookupString3385()].Play();
@@ -521,10 +521,10 @@ namespace Simulation {
 					if (reverseBeepSound.State == SoundState.Stopped) reverseBeepSound.Play();
 				}
 				else if (reverseBeepSound.State == SoundState.Playing) reverseBeepSound.Stop();
-				if (joystick.IsConnected) {
-					throttleInput = joystick.GetThrottle();
+				if (joystick.isConnected) {
+					throttleInput = joystick.GetPowerAxis();
 					if (throttleInput < 0f) {
-						throttleInput = 50f / joystick.AxisRange * throttleInput;
+						throttleInput = 50f / JoystickInput.AxisRange * throttleInput;
 						throttleInput = Math.Abs(throttleInput);
 					}
 					else throttleInput = 0f;
@@ -929,9 +929,9 @@ namespace Simulation {
 				}
 			}
 			deceleration = 0f;
-			if (joystick.IsConnected) {
-				brakeInput = joystick.GetBrake();
-				if (brakeInput > 0f) brakeInput = 50f / joystick.AxisRange * brakeInput;
+			if (joystick.isConnected) {
+				brakeInput = joystick.GetBrakeAxis();
+				if (brakeInput > 0f) brakeInput = 50f / JoystickInput.AxisRange * brakeInput;
 				else brakeInput = 0f;
 			}
 			else if (host.ControlMode == 3) {
@@ -973,7 +973,7 @@ namespace Simulation {
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
 			hud.BrakeLightOn = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
-			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.IsConnected && joystick.IsButtonDown(7, true))) {
+			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.isConnected && joystick.IsPressed(7, true))) {
 				if (liftOffset.Y == 0f) {
 					if (handbrakeOn == true) {
 						var signalState = gameScreen.GetSignalValue(deliverySignal);
@@ -1002,7 +1002,7 @@ namespace Simulation {
 				displayedWheelAngle = Elapsed;
 			}
 			if (hasStopBrake) {
-				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.IsConnected && joystick.IsButtonDown(6, true))) {
+				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.isConnected && joystick.IsPressed(6, true))) {
 					if (stopBrakeOn == true) {
 						if (!doorsMoving && !doorsOpen) {
 							stopBrakeOn = false;
@@ -1044,22 +1044,22 @@ namespace Simulation {
 				speed = 0f;
 				absSpeed = 0f;
 			}
-			if (joystick.IsConnected) {
-				if (joystick.IsButtonDown(0, false) && joystick.IsButtonDown(1, false)) {
+			if (joystick.isConnected) {
+				if (joystick.IsPressed(0, false) && joystick.IsPressed(1, false)) {
 					if (indicatorCooldown <= 0f) {
 						if (leftActive && rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, true);
 					}
 					indicatorCooldown = 1;
 				}
-				else if (joystick.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsPressed(0, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (rightActive || leftActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, false);
 					}
 					else if (bothActive) UpdateSoundState(false, false);
 				}
-				else if (joystick.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsPressed(1, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (leftActive || rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(false, true);
@@ -1090,27 +1090,27 @@ namespace Simulation {
 			}
 			inputHandler.Update(deltaTime, ignitionStage > 0 ? true : false);
 			if (keyboard.IsKeyUp(Keys.L) && KeyboardInput.IsKeyDown(Keys.L)) {
-				int previousMode = inputHandler.GetLightMode(false);
+				int previousMode = inputHandler.GetState(false);
 				if (keyboard.IsKeyDown(Keys.RightShift) || keyboard.IsKeyDown(Keys.LeftShift))
-					inputHandler.CycleLights(true);
+					inputHandler.ChangeState(true);
 				else
-					inputHandler.CycleLights(false);
-				if (SoundCache.ContainsKey(StringTable.LookupString3519()) && previousMode != inputHandler.GetLightMode(true))
+					inputHandler.ChangeState(false);
+				if (SoundCache.ContainsKey(StringTable.LookupString3519()) && previousMode != inputHandler.GetState(true))
 					SoundCache[StringTable.LookupString3519()].Play();
-				if (inputHandler.GetLightMode(false) == 0 && boneNodes[0].ModelId == 0) displaysLit = false;
+				if (inputHandler.GetState(false) == 0 && boneNodes[0].ModelId == 0) displaysLit = false;
 			}
 			if (keyboard.IsKeyUp(Keys.D) && KeyboardInput.IsKeyDown(Keys.D)) {
-				if (inputHandler.IsLampOn(SlotKind.Slot4))
-					inputHandler.SetLamp(SlotKind.Slot4, false, false);
+				if (inputHandler.GetPartState(SlotKind.Slot4))
+					inputHandler.SetPartState(SlotKind.Slot4, false, false);
 				else
-					inputHandler.SetLamp(SlotKind.Slot4, true, false);
+					inputHandler.SetPartState(SlotKind.Slot4, true, false);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if (keyboard.IsKeyUp(Keys.F) && KeyboardInput.IsKeyDown(Keys.F) && inputHandler.GetLightMode(false) == 2) {
-				if (inputHandler.IsLampOn(SlotKind.Slot8))
-					inputHandler.SetLamp(SlotKind.Slot8, false, false);
+			if (keyboard.IsKeyUp(Keys.F) && KeyboardInput.IsKeyDown(Keys.F) && inputHandler.GetState(false) == 2) {
+				if (inputHandler.GetPartState(SlotKind.Slot8))
+					inputHandler.SetPartState(SlotKind.Slot8, false, false);
 				else
-					inputHandler.SetLamp(SlotKind.Slot8, true, false);
+					inputHandler.SetPartState(SlotKind.Slot8, true, false);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
 			if (leftActive || rightActive) {
@@ -1120,8 +1120,8 @@ namespace Simulation {
 					if (SoundCache.ContainsKey(StringTable.LookupString3409()))
 						SoundCache[StringTable.LookupString3409()].Play();
 					SoundCache[StringTable.LookupString3408()].Stop();
-					inputHandler.SetLamp(SlotKind.Slot6, false, false);
-					inputHandler.SetLamp(SlotKind.Slot5, false, false);
+					inputHandler.SetPartState(SlotKind.Slot6, false, false);
+					inputHandler.SetPartState(SlotKind.Slot5, false, false);
 				}
 				lastIndicatorTimer = indicatorTimer;
 			}
@@ -1132,22 +1132,22 @@ namespace Simulation {
 					anyAlarm = true;
 					if (!inputHandler.SharedDoorLamp) {
 						if (!ProjectileList[i].IsReady)
-							inputHandler.SetLamp(SlotKind.Slot10, true, i);
+							inputHandler.SetPartStateByIndex(SlotKind.Slot10, true, i);
 						ProjectileList[i].IsReady = true;
 					}
 				}
 				else if (ProjectileList[i].IsReady && !inputHandler.SharedDoorLamp) {
-					inputHandler.SetLamp(SlotKind.Slot10, false, i);
+					inputHandler.SetPartStateByIndex(SlotKind.Slot10, false, i);
 					ProjectileList[i].IsReady = false;
 				}
 				if (ProjectileList[i].IsAnimating()) anyMoving = true;
 				if (!inputHandler.SharedMotionLamp)
-					inputHandler.SetLamp(SlotKind.Slot11, ProjectileList[i].IsAnimating(), i);
+					inputHandler.SetPartStateByIndex(SlotKind.Slot11, ProjectileList[i].IsAnimating(), i);
 			}
 			if (inputHandler.SharedDoorLamp && anyAlarm != doorAlarmOn)
-				inputHandler.SetLamp(SlotKind.Slot10, anyAlarm, false);
+				inputHandler.SetPartState(SlotKind.Slot10, anyAlarm, false);
 			if (inputHandler.SharedMotionLamp && doorsMovingBefore != anyMoving)
-				inputHandler.SetLamp(SlotKind.Slot11, anyMoving, false);
+				inputHandler.SetPartState(SlotKind.Slot11, anyMoving, false);
 			doorsMovingBefore = anyMoving;
 			doorAlarmOn = anyAlarm;
 			SetSpeed(deltaTime);
@@ -1221,14 +1221,14 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyDown(Keys.M) || (joystick.IsConnected && joystick.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
+			if ((keyboard.IsKeyDown(Keys.M) || (joystick.isConnected && joystick.IsPressed(11, false))) && doorsOpen && ignitionStage > 0) {
 				sceneData.SetState(StateKind.State5, 1);
 				sceneData.SetState(StateKind.State7, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].StartMode != 1 && ProjectileList[i].IsAnimating())
 						ProjectileList[i].PendingDelay = ProjectileList[i].ActivationRange;
 			}
-			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.IsConnected && joystick.IsButtonDown(11, true))) && ignitionStage > 0) {
+			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.isConnected && joystick.IsPressed(11, true))) && ignitionStage > 0) {
 				if (rearDoorsActive) {
 					doorsRequested = false;
 					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
@@ -1251,7 +1251,7 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.IsConnected && joystick.IsButtonDown(10, true))) {
+			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.isConnected && joystick.IsPressed(10, true))) {
 				sceneData.SetState(StateKind.State4, 1);
 				sceneData.SetState(StateKind.State6, 1);
 				if (frontDoorActive) {
@@ -1290,7 +1290,7 @@ namespace Simulation {
 					}
 				}
 			}
-			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.IsConnected && joystick.IsButtonDown(9, true))) {
+			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.isConnected && joystick.IsPressed(9, true))) {
 				stopMode = !stopMode;
 				SoundCache[StringTable.LookupString3400()].Play();
 				if (stopMode) {
@@ -1458,8 +1458,8 @@ namespace Simulation {
 										else totalEarly += lastDelay * -1;
 										delayLog += StringTable.Text405() + lastDelay;
 										for (int j = 0; j < EffectList.Count(); j++)
-											if (EffectList[j].ZoneId == Level)
-												ProjectileList[EffectList[j].PropIndex].Latched = true;
+											if (EffectList[j].EndIndex == Level)
+												ProjectileList[EffectList[j].LayerIndex].Latched = true;
 										stopHeading = gameScreen.GetZoneGroup(Level);
 										isPlaying = gameScreen.IsZoneActive(Level);
 										Refresh();
@@ -1491,7 +1491,7 @@ namespace Simulation {
 					SoundCache[StringTable.LookupString3400()].Play();
 				}
 			}
-			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsButtonDown(8, true)) {
+			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsPressed(8, true)) {
 				vehicleSounds.Trigger(currentStop);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
@@ -1895,7 +1895,7 @@ namespace Simulation {
 					if (boneNodes[0].ModelId == 1) displaysLit = true;
 					rpm = idleRpm;
 					engineRunning = true;
-					inputHandler.SetLamp(SlotKind.Slot0, true, false);
+					inputHandler.SetPartState(SlotKind.Slot0, true, false);
 					engineStarting = false;
 					idleSound.Play();
 					if (isInMirrorSection)
