@@ -13,7 +13,7 @@ namespace Simulation
         {
             if (!effectsOnly)
             {
-                if (!((resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || !sceneData.axq) && (sceneData.axq && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
+                if (!((resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || !sceneData.isLoading) && (sceneData.isLoading && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko)) || resources.Camera.pohledSberace)
                 {
                     if (resources.Camera.rezimZrcatka && edl)
                     {
@@ -119,7 +119,7 @@ namespace Simulation
                             }
                         }
 
-                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || (resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !sceneData.axn))
+                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || (resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !sceneData.IsDragging))
                         {
                             modelInstances[8].Draw(resources.Camera.MaticeView(), resources.Camera.MaticeProjection(), PreviousMatrix * CurrentMatrix * Transforms[0]);
                         }
@@ -131,20 +131,20 @@ namespace Simulation
                 }
                 if (!resources.Camera.rezimZrcatka)
                 {
-                    if (!sceneData.axn || (sceneData.axn && resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
+                    if (!sceneData.IsDragging || (sceneData.IsDragging && resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
                     {
-                        for (int objectIndex = 0; objectIndex < sceneData.axe.Count; objectIndex++)
+                        for (int objectIndex = 0; objectIndex < sceneData.Sliders.Count; objectIndex++)
                         {
-                            Matrix objectWorld = GeometryUtil.RotationYDegrees(sceneData.axe[objectIndex].avy) * sceneData.axe[objectIndex].avq * Transforms[0];
-                            foreach (ModelMesh modelMesh in ModelCache[sceneData.axe[objectIndex].avt].Meshes)
+                            Matrix objectWorld = GeometryUtil.RotationYDegrees(sceneData.Sliders[objectIndex].Scale) * sceneData.Sliders[objectIndex].Transform * Transforms[0];
+                            foreach (ModelMesh modelMesh in ModelCache[sceneData.Sliders[objectIndex].Name].Meshes)
                             {
-                                if (modelMesh.Name == sceneData.axe[objectIndex].B)
+                                if (modelMesh.Name == sceneData.Sliders[objectIndex].Tag)
                                 {
-                                    sceneData.axe[objectIndex].avr = JalnoNex.Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index], objectWorld);
+                                    sceneData.Sliders[objectIndex].Bounds = JalnoNex.Mesh3D.VytvoritBoundingBox(modelMesh, BoneCache[sceneData.Sliders[objectIndex].Name][modelMesh.ParentBone.Index], objectWorld);
                                 }
                             }
-                            sceneData.axe[objectIndex].awb = resources.Camera.JeKolizeFrustum(sceneData.axe[objectIndex].avr);
-                            foreach (ModelMesh modelMesh in ModelCache[sceneData.axe[objectIndex].avt].Meshes)
+                            sceneData.Sliders[objectIndex].Visible = resources.Camera.JeKolizeFrustum(sceneData.Sliders[objectIndex].Bounds);
+                            foreach (ModelMesh modelMesh in ModelCache[sceneData.Sliders[objectIndex].Name].Meshes)
                             {
                                 foreach (BasicEffect basicEffect in modelMesh.Effects)
                                 {
@@ -159,18 +159,18 @@ namespace Simulation
                                     basicEffect.AmbientLightColor = resources.Light.barvaV1;
                                     basicEffect.View = resources.Camera.MaticeView();
                                     basicEffect.Projection = resources.Camera.MaticeProjection();
-                                    basicEffect.World = BoneCache[sceneData.axe[objectIndex].avt][modelMesh.ParentBone.Index] * objectWorld;
-                                    if (modelMesh.Name == sceneData.axe[objectIndex].B)
+                                    basicEffect.World = BoneCache[sceneData.Sliders[objectIndex].Name][modelMesh.ParentBone.Index] * objectWorld;
+                                    if (modelMesh.Name == sceneData.Sliders[objectIndex].Tag)
                                     {
-                                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && sceneData.axe[objectIndex].avv == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+                                        if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && sceneData.Sliders[objectIndex].Layer == 0 && resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
                                         {
-                                            basicEffect.Texture = sceneData.axe[objectIndex].A;
+                                            basicEffect.Texture = sceneData.Sliders[objectIndex].Texture;
                                             basicEffect.LightingEnabled = false;
                                             basicEffect.DirectionalLight0.Enabled = false;
                                         }
                                         else
                                         {
-                                            basicEffect.Texture = TextureCache[sceneData.axe[objectIndex].avu];
+                                            basicEffect.Texture = TextureCache[sceneData.Sliders[objectIndex].Path];
                                         }
                                     }
                                 }
@@ -178,9 +178,9 @@ namespace Simulation
                             }
                         }
                     }
-                    for (int propIndex = 0; propIndex < sceneData.axf.Count; propIndex++)
+                    for (int propIndex = 0; propIndex < sceneData.Triggers.Count; propIndex++)
                     {
-                        foreach (ModelMesh modelMesh in ModelCache[sceneData.axf[propIndex].awc].Meshes)
+                        foreach (ModelMesh modelMesh in ModelCache[sceneData.Triggers[propIndex].BoneName].Meshes)
                         {
                             foreach (BasicEffect basicEffect in modelMesh.Effects)
                             {
@@ -195,7 +195,7 @@ namespace Simulation
                                 basicEffect.AmbientLightColor = resources.Light.barvaV1;
                                 basicEffect.View = resources.Camera.MaticeView();
                                 basicEffect.Projection = resources.Camera.MaticeProjection();
-                                basicEffect.World = BoneCache[sceneData.axf[propIndex].awc][modelMesh.ParentBone.Index] * sceneData.axf[propIndex].A * Transforms[0];
+                                basicEffect.World = BoneCache[sceneData.Triggers[propIndex].BoneName][modelMesh.ParentBone.Index] * sceneData.Triggers[propIndex].Bind * Transforms[0];
                             }
                             modelMesh.Draw();
                         }
@@ -254,195 +254,195 @@ namespace Simulation
 
         public void Reset()
         {
-            sceneData.axp = inputHandler.GetState(false) > 0;
-            for (int i = 0; i < sceneData.axd.Length; i++)
+            sceneData.useAlternateState = inputHandler.GetState(false) > 0;
+            for (int i = 0; i < sceneData.MeshStates.Length; i++)
             {
-                switch (sceneData.axd[i].Frame)
+                switch (sceneData.MeshStates[i].Frame)
                 {
                     case 16:
-                        sceneData.axd[i].Blend = ignitionStage;
+                        sceneData.MeshStates[i].Blend = ignitionStage;
                         break;
                     case 17:
-                        sceneData.axd[i].Blend = ignitionStage;
+                        sceneData.MeshStates[i].Blend = ignitionStage;
                         break;
                     case 1000:
-                        sceneData.axd[i].Loop = inputHandler.GetState(false) > 0;
+                        sceneData.MeshStates[i].Loop = inputHandler.GetState(false) > 0;
                         break;
                     case 1001:
-                        sceneData.axd[i].Loop = eer && (inputHandler.StateTimer <= 0f || inputHandler.GetState(false) > 0);
-                        sceneData.axd[i].Blend = inputHandler.GetState(true);
+                        sceneData.MeshStates[i].Loop = eer && (inputHandler.StateTimer <= 0f || inputHandler.GetState(false) > 0);
+                        sceneData.MeshStates[i].Blend = inputHandler.GetState(true);
                         break;
                     case 1002:
-                        sceneData.axd[i].Blend = direction == 1 ? 1 : 0;
-                        sceneData.axd[i].Loop = (direction == 1);
+                        sceneData.MeshStates[i].Blend = direction == 1 ? 1 : 0;
+                        sceneData.MeshStates[i].Loop = (direction == 1);
                         break;
                     case 1003:
-                        sceneData.axd[i].Loop = (direction == 0);
+                        sceneData.MeshStates[i].Loop = (direction == 0);
                         break;
                     case 1004:
-                        sceneData.axd[i].Blend = direction == -1 ? 1 : 0;
-                        sceneData.axd[i].Loop = (direction == -1);
+                        sceneData.MeshStates[i].Blend = direction == -1 ? 1 : 0;
+                        sceneData.MeshStates[i].Loop = (direction == -1);
                         break;
                     case 1005:
-                        sceneData.axd[i].Blend = eem ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = eem ? 1 : 0;
                         break;
                     case 1006:
-                        sceneData.axd[i].Blend = eek ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = eek ? 1 : 0;
                         break;
                     case 1007:
-                        sceneData.axd[i].Blend = (bothActive ? 0 : (leftActive ? 1 : (rightActive ? -1 : 0)));
+                        sceneData.MeshStates[i].Blend = (bothActive ? 0 : (leftActive ? 1 : (rightActive ? -1 : 0)));
                         break;
                     case 1008:
-                        sceneData.axd[i].Loop = edn;
+                        sceneData.MeshStates[i].Loop = edn;
                         break;
                     case 1009:
-                        sceneData.axd[i].Loop = edm;
+                        sceneData.MeshStates[i].Loop = edm;
                         break;
                     case 1010:
-                        sceneData.axd[i].Loop = een;
+                        sceneData.MeshStates[i].Loop = een;
                         break;
                     case 1015:
-                        sceneData.axd[i].Blend = ignitionStage;
+                        sceneData.MeshStates[i].Blend = ignitionStage;
                         break;
                     case 1017:
-                        sceneData.axd[i].Loop = ProjectileList[1].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[1].auz;
                         break;
                     case 1018:
-                        sceneData.axd[i].Loop = ProjectileList[2].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[2].auz;
                         break;
                     case 1019:
-                        sceneData.axd[i].Loop = ProjectileList[3].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[3].auz;
                         break;
                     case 1100:
-                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive || rightActive));
+                        sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive || rightActive));
                         break;
                     case 1101:
-                        sceneData.axd[i].Loop = eek;
+                        sceneData.MeshStates[i].Loop = eek;
                         break;
                     case 1102:
-                        sceneData.axd[i].Loop = inputHandler.GetState(false) > 0;
+                        sceneData.MeshStates[i].Loop = inputHandler.GetState(false) > 0;
                         break;
                     case 1103:
-                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot13);
+                        sceneData.MeshStates[i].Loop = inputHandler.GetPartState(SlotKind.Slot13);
                         break;
                     case 1104:
-                        sceneData.axd[i].Loop = isVisible;
+                        sceneData.MeshStates[i].Loop = isVisible;
                         break;
                     case 1105:
-                        sceneData.axd[i].Loop = false;
+                        sceneData.MeshStates[i].Loop = false;
                         break;
                     case 1106:
-                        sceneData.axd[i].Loop = false;
+                        sceneData.MeshStates[i].Loop = false;
                         break;
                     case 1107:
-                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot4);
+                        sceneData.MeshStates[i].Loop = inputHandler.GetPartState(SlotKind.Slot4);
                         break;
                     case 1108:
-                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot8);
+                        sceneData.MeshStates[i].Loop = inputHandler.GetPartState(SlotKind.Slot8);
                         break;
                     case 1109:
-                        sceneData.axd[i].Loop = inputHandler.GetState(false) == 2;
+                        sceneData.MeshStates[i].Loop = inputHandler.GetState(false) == 2;
                         break;
                     case 1110:
-                        sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
+                        sceneData.MeshStates[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
                         break;
                     case 1111:
-                        sceneData.axd[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
+                        sceneData.MeshStates[i].Loop = (ignitionStage == 1 && compressorTimer > 0f && compressorTimer < 6.77f);
                         break;
                     case 1112:
-                        sceneData.axd[i].Loop = inputHandler.GetPartState(SlotKind.Slot0);
+                        sceneData.MeshStates[i].Loop = inputHandler.GetPartState(SlotKind.Slot0);
                         break;
                     case 1113:
-                        sceneData.axd[i].Loop = false;
+                        sceneData.MeshStates[i].Loop = false;
                         break;
                     case 1114:
-                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive));
+                        sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive));
                         break;
                     case 1115:
-                        sceneData.axd[i].Loop = (indicatorTimer > 0f && (bothActive || rightActive));
+                        sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || rightActive));
                         break;
                     case 1116:
-                        sceneData.axd[i].Loop = (ehf > 20f && absSpeed > 10f);
+                        sceneData.MeshStates[i].Loop = (ehf > 20f && absSpeed > 10f);
                         break;
                     case 1117:
-                        sceneData.axd[i].Loop = aa;
+                        sceneData.MeshStates[i].Loop = aa;
                         break;
                     case 1118:
-                        sceneData.axd[i].Loop = eel;
+                        sceneData.MeshStates[i].Loop = eel;
                         break;
                     case 1210:
-                        sceneData.axd[i].Blend = bothActive ? 1 : 0;
-                        sceneData.axd[i].Enabled = (bothActive && indicatorTimer > 0f && ignitionStage > 0);
+                        sceneData.MeshStates[i].Blend = bothActive ? 1 : 0;
+                        sceneData.MeshStates[i].Enabled = (bothActive && indicatorTimer > 0f && ignitionStage > 0);
                         break;
                     case 1225:
-                        sceneData.axd[i].Enabled = aa;
+                        sceneData.MeshStates[i].Enabled = aa;
                         break;
                     case 1227:
-                        sceneData.axd[i].Blend = ProjectileList[0].avg - 1;
+                        sceneData.MeshStates[i].Blend = ProjectileList[0].avg - 1;
                         break;
                     case 1228:
-                        sceneData.axd[i].Enabled = edz;
+                        sceneData.MeshStates[i].Enabled = edz;
                         break;
                     case 1229:
-                        sceneData.axd[i].Enabled = edz;
+                        sceneData.MeshStates[i].Enabled = edz;
                         break;
                     case 1244:
-                        sceneData.axd[i].Blend = een ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = een ? 1 : 0;
                         break;
                     case 1247:
-                        sceneData.axd[i].Enabled = edn;
+                        sceneData.MeshStates[i].Enabled = edn;
                         break;
                     case 1248:
-                        sceneData.axd[i].Enabled = edm;
+                        sceneData.MeshStates[i].Enabled = edm;
                         break;
                 }
                 if (compressorTimer > 0)
                 {
-                    if (sceneData.axd[i].Frame >= 1100 && sceneData.axd[i].Frame < 1200 && compressorTimer < 6.77f)
+                    if (sceneData.MeshStates[i].Frame >= 1100 && sceneData.MeshStates[i].Frame < 1200 && compressorTimer < 6.77f)
                     {
-                        switch (sceneData.axd[i].Frame)
+                        switch (sceneData.MeshStates[i].Frame)
                         {
                             case 1100:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1101:
-                                sceneData.axd[i].Loop = ((eek && compressorTimer > 0) || compressorTimer > 3.10f);
+                                sceneData.MeshStates[i].Loop = ((eek && compressorTimer > 0) || compressorTimer > 3.10f);
                                 break;
                             case 1102:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.20f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.20f);
                                 break;
                             case 1103:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1104:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.15f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.15f);
                                 break;
                             case 1105:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.25f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.25f);
                                 break;
                             case 1106:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.00f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1107:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.15f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.15f);
                                 break;
                             case 1108:
-                                sceneData.axd[i].Loop = (compressorTimer > 9.00f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 9.00f);
                                 break;
                             case 1109:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.05f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.05f);
                                 break;
                             case 1113:
-                                sceneData.axd[i].Loop = (compressorTimer > 3.20f);
+                                sceneData.MeshStates[i].Loop = (compressorTimer > 3.20f);
                                 break;
                         }
                     }
                 }
             }
-            sceneData.A(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, eer, ignitionStage, 1f);
+            sceneData.DrawMeshes(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, eer, ignitionStage, 1f);
             inputHandler.DrawParts(Transforms, basePath, true);
             DrawVehicleModels();
-            sceneData.A(Transforms[0], 1f);
+            sceneData.DrawModel(Transforms[0], 1f);
             modelInstances[8].Draw(resources.Camera.PohledKabina.maticeView, resources.Camera.PohledKabina.maticeProjection_dalka, PreviousMatrix * CurrentMatrix * Transforms[0] * Matrix.CreateTranslation(-resources.Camera.poziceRidice));
         }
 

@@ -567,7 +567,7 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
-                    var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
+                    var entryName = sceneData.LoadScene(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
                     if (entryName != StringTable.Text48()) hud.A(entryName, 0, axleOffsets[0] + axleOffsets[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');

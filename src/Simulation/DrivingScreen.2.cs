@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.isLoading || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )

@@ -200,7 +200,7 @@ namespace Simulation
             hud.powerValue = powerLevel;
             hud.needleActive = isDriving;
             hud.rpm = throttle;
-            if (isDriving) sceneData.Throttle = throttle;
+            if (isDriving) sceneData.TargetY = throttle;
 
             hud.displayedCount = passengerCount;
             hud.gear = (short)gearPosition;
@@ -261,18 +261,18 @@ namespace Simulation
         {
             if (resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
             {
-                for (int i = 0; i < sceneData.Mirrors.Count; i++)
+                for (int i = 0; i < sceneData.Sliders.Count; i++)
                 {
                     if (i == 0)
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
                     else if (i == 1)
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
                     else
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
 
-                    resources.Camera.NastavitPoziciKamery(sceneData.Mirrors[i].Position, i + 1);
-                    sceneData.Mirrors[i].Target = sceneData.ComputeMirrorTarget(sceneData.Mirrors[i].Position, sceneData.Mirrors[i].Direction, sceneData.Mirrors[i].Offset, rotation.Y, sceneData.Mirrors[i].Distance);
-                    resources.Camera.NastavitCilKamery(sceneData.Mirrors[i].Target, i + 1);
+                    resources.Camera.NastavitPoziciKamery(sceneData.Sliders[i].Center, i + 1);
+                    sceneData.Sliders[i].Offset = sceneData.GetSliderOffset(sceneData.Sliders[i].Center, sceneData.Sliders[i].Group, sceneData.Sliders[i].Scale, rotation.Y, sceneData.Sliders[i].Rotation);
+                    resources.Camera.NastavitCilKamery(sceneData.Sliders[i].Offset, i + 1);
                 }
             }
 

@@ -11,7 +11,7 @@ namespace Simulation {
 	partial class DrivingScreen : IGameScreen {
 		public void HandleInput(GameTime gameTime, KeyboardState keyboard, MouseState mouse, float deltaTime) {
 			Throttle = deltaTime;
-			sceneData.Update(mouse, deltaTime);
+			sceneData.UpdateInput(mouse, deltaTime);
 			int second = (int)gameTime.TotalGameTime.TotalSeconds;
 			CameraPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 			stopDistance = Vector3.Distance(gameScreen.GetStationPosition(Level, 0, true), CameraPosition);
@@ -24,16 +24,16 @@ namespace Simulation {
 				if (engineRunning) {
 					if (airPressure < 75f) airPressure += 10f * deltaTime;
 					else airPressure = 75f;
-					sceneData.PressureGauge = airPressure;
-					sceneData.FuelGauge = 100f / tankCapacity * scrollX;
-					sceneData.FuelGauge = MathHelper.Clamp(sceneData.FuelGauge, 0f, 100f);
+					sceneData.TargetX = airPressure;
+					sceneData.TargetZ = 100f / tankCapacity * scrollX;
+					sceneData.TargetZ = MathHelper.Clamp(sceneData.TargetZ, 0f, 100f);
 				}
 				else {
 					if (airPressure > 0f) airPressure -= 20f * deltaTime;
 					else airPressure = 0f;
-					sceneData.RpmGauge = -150f;
-					sceneData.PressureGauge = -20f;
-					sceneData.FuelGauge = -10f;
+					sceneData.TargetY = -150f;
+					sceneData.TargetX = -20f;
+					sceneData.TargetZ = -10f;
 				}
 				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
 				hud.SetGaugeText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
@@ -454,7 +454,7 @@ namespace Simulation {
 			else inputHandler.SetPartState(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
 			if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina) {
-				if (sceneData.FanRunning) {
+				if (sceneData.isSwinging) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
 				}
@@ -462,18 +462,18 @@ namespace Simulation {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Stop();
 				}
-				if (sceneData.ClickPending) {
-					sceneData.ClickPending = false;
+				if (sceneData.hitLimit) {
+					sceneData.hitLimit = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3485()))
 						SoundCache[StringTable.LookupString3485()].Play();
 				}
-				if (sceneData.SwitchPending) {
-					sceneData.SwitchPending = false;
+				if (sceneData.ReachedBottom) {
+					sceneData.ReachedBottom = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3486()))
 						SoundCache[StringTable.LookupString3486()].Play();
 				}
-				if (sceneData.ButtonPending) {
-					sceneData.ButtonPending = false;
+				if (sceneData.ReachedTop) {
+					sceneData.ReachedTop = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3487()))
 						SoundCache[StringTable.LookupString3487()].Play();
 				}
@@ -486,7 +486,7 @@ namespace Simulation {
 						if (direction == 1) {
 							direction = 0;
 							gear = 0;
-							sceneData.SetState(StateKind.State3, 1);
+							sceneData.SetInputCode(StateKind.State3, 1);
 							if (SoundCache.ContainsKey(StringTable.LookupString3385()))
 								SoundCache[StringTable.LookupString3385()].Play();
 						}
@@ -503,7 +503,7 @@ namespace Simulation {
 							direction = 0;
 							gear = 0;
 							inputHandler.SetPartState(SlotKind.Slot7, false, false);
-							sceneData.SetState(StateKind.State3, 1);
+							sceneData.SetInputCode(StateKind.State3, 1);
 							if (SoundCache.ContainsKey(StringTable.LookupString3385()))
 								SoundCache[StringTable.LookupString3385()].Play();
 						}
@@ -616,7 +616,7 @@ namespace Simulation {
 				else if (absSpeed > 20) resources.Camera.NastavitVraceniKameryDoDefaultu(false);
 				if (kneelAngle != 0f) {
 					if (keyboard.IsKeyDown(Keys.K) && KeyboardInput.IsKeyUp(Keys.K) && absSpeed < 10) {
-						sceneData.SetState(StateKind.State11, 1);
+						sceneData.SetInputCode(StateKind.State11, 1);
 						if (!kneeling) {
 							kneeling = true;
 							SoundCache[StringTable.LookupString3422()].Stop();
@@ -809,7 +809,7 @@ namespace Simulation {
 				}
 				else if (isMuted) isMuted = false;
 				else if (hud.MessageCount > 1) {
-					sceneData.SetState(StateKind.State8, 1);
+					sceneData.SetInputCode(StateKind.State8, 1);
 					SoundCache[StringTable.LookupString3400()].Play();
 					hud.DismissMessage(true, -1);
 				}
@@ -1198,7 +1198,7 @@ namespace Simulation {
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.OemComma) && KeyboardInput.IsKeyDown(Keys.OemComma)) {
-				sceneData.SetState(StateKind.State15, 1);
+				sceneData.SetInputCode(StateKind.State15, 1);
 				if (frontDoorActive || rearDoorsActive) {
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
@@ -1222,8 +1222,8 @@ namespace Simulation {
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
 			if ((keyboard.IsKeyDown(Keys.M) || (joystick.isConnected && joystick.IsPressed(11, false))) && doorsOpen && ignitionStage > 0) {
-				sceneData.SetState(StateKind.State5, 1);
-				sceneData.SetState(StateKind.State7, 1);
+				sceneData.SetInputCode(StateKind.State5, 1);
+				sceneData.SetInputCode(StateKind.State7, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].StartMode != 1 && ProjectileList[i].IsAnimating())
 						ProjectileList[i].PendingDelay = ProjectileList[i].ActivationRange;
@@ -1252,8 +1252,8 @@ namespace Simulation {
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
 			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.isConnected && joystick.IsPressed(10, true))) {
-				sceneData.SetState(StateKind.State4, 1);
-				sceneData.SetState(StateKind.State6, 1);
+				sceneData.SetInputCode(StateKind.State4, 1);
+				sceneData.SetInputCode(StateKind.State6, 1);
 				if (frontDoorActive) {
 					if (!rearDoorsActive) {
 						doorsRequested = false;
@@ -1294,7 +1294,7 @@ namespace Simulation {
 				stopMode = !stopMode;
 				SoundCache[StringTable.LookupString3400()].Play();
 				if (stopMode) {
-					sceneData.SetState(StateKind.State16, 1);
+					sceneData.SetInputCode(StateKind.State16, 1);
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ProjectileList[i].PendingDelay > 0f)
 							stopModePending = true;
@@ -1307,7 +1307,7 @@ namespace Simulation {
 					}
 				}
 				else {
-					sceneData.SetState(StateKind.State16, 0);
+					sceneData.SetInputCode(StateKind.State16, 0);
 					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					if (rearDoorsActive || frontDoorActive) {
 						doorsRequested = false;
@@ -1337,8 +1337,8 @@ namespace Simulation {
 			}
 			if (keyboard.IsKeyDown(Keys.B) && doorsMoving) {
 				brakeTestActive = true;
-				sceneData.SetState(StateKind.State0, 1);
-				sceneData.SetState(StateKind.State1, 1);
+				sceneData.SetInputCode(StateKind.State0, 1);
+				sceneData.SetInputCode(StateKind.State1, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].IsOpen())
 						SoundCache[ProjectileList[i].TertiaryLabel].Play();
@@ -1485,8 +1485,8 @@ namespace Simulation {
 				vehicleSounds.Update(currentStop, CameraPosition, cabinScreen.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
 			if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift)) {
 				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.IsDirty == false && currentStop < ActorList.Count - 1) {
-					sceneData.SetState(StateKind.State12, 1);
-					sceneData.SetState(StateKind.State13, 1);
+					sceneData.SetInputCode(StateKind.State12, 1);
+					sceneData.SetInputCode(StateKind.State13, 1);
 					cabinScreen.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
 					SoundCache[StringTable.LookupString3400()].Play();
 				}
@@ -1835,7 +1835,7 @@ namespace Simulation {
 			if (compressorTimer > 0f) {
 				compressorTimer -= 1f * deltaTime;
 				if (compressorTimer < 0) {
-					sceneData.SetState(StateKind.State22, 1);
+					sceneData.SetInputCode(StateKind.State22, 1);
 					compressorTimer = 0f;
 				}
 			}
@@ -1860,7 +1860,7 @@ namespace Simulation {
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
 							if (SoundCache[StringTable.LookupString3387()].State == SoundState.Playing) {
 								SoundCache[StringTable.LookupString3387()].Stop();
-								sceneData.SetState(StateKind.State22, 1);
+								sceneData.SetInputCode(StateKind.State22, 1);
 							}
 						if (SoundCache.ContainsKey(StringTable.LookupString3538()))
 							SoundCache[StringTable.LookupString3538()].Play();
