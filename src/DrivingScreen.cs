@@ -305,13 +305,13 @@ namespace Simulation
                         sceneData.MeshStates[i].Blend = ignitionStage;
                         break;
                     case 1017:
-                        sceneData.MeshStates[i].Loop = ProjectileList[1].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[1].Latched;
                         break;
                     case 1018:
-                        sceneData.MeshStates[i].Loop = ProjectileList[2].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[2].Latched;
                         break;
                     case 1019:
-                        sceneData.MeshStates[i].Loop = ProjectileList[3].auz;
+                        sceneData.MeshStates[i].Loop = ProjectileList[3].Latched;
                         break;
                     case 1100:
                         sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive || rightActive));
@@ -378,7 +378,7 @@ namespace Simulation
                         sceneData.MeshStates[i].Enabled = aa;
                         break;
                     case 1227:
-                        sceneData.MeshStates[i].Blend = ProjectileList[0].avg - 1;
+                        sceneData.MeshStates[i].Blend = ProjectileList[0].VariantIndex - 1;
                         break;
                     case 1228:
                         sceneData.MeshStates[i].Enabled = edz;

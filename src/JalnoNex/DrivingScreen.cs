@@ -29,7 +29,7 @@ namespace Simulation {
             hud.dve = fileSize;
             hud.dvv = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
             hud.dwx = false;
-            transforms.A();
+            transforms.LoadTextures();
 
             cabinScreen.LoadScreen( 0 );
 
@@ -170,7 +170,7 @@ namespace Simulation {
                     case 2112188875U:
                         if (!(string0 == StringTable.aGt())) { break; }
                         tankCapacity = Convert.ToInt16(variables[1]);
-                        hud.dwa = tankCapacity;
+                        hud.maxSpeed = tankCapacity;
                         break;
                     case 2321964895U:
                         if (!(string0 == StringTable.Text143())) { break; }
@@ -190,7 +190,7 @@ namespace Simulation {
                         break;
                     case 3586403607U:
                         if (!(string0 == StringTable.aGU())) { break; }
-                        hud.a(variables[1]);
+                        hud.LoadSkin(variables[1]);
                         break;
                     case 3862992595U:
                         if (!(string0 == StringTable.Ul())) { break; }
@@ -568,7 +568,7 @@ namespace Simulation {
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
                     var entryName = sceneData.LoadScene(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
-                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, axleOffsets[0] + axleOffsets[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                    if (entryName != StringTable.Text48()) hud.LoadLayout(entryName, 0, (int)(axleOffsets[0] + axleOffsets[1]), false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
@@ -829,7 +829,7 @@ namespace Simulation {
             host.SetProgress(1);
             resources.Camera.maxPosunVenkovniKamery = axleOffsets[0];
 
-            hud.dvd = new ushort[ProjectileList.Count()];
+            hud.layerCodes = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );
             ScreenSize = host.GetResolution() / 2f;
             ScreenSize.X /= 40;

@@ -223,7 +223,7 @@ namespace Simulation
                                                         {
                                                             if ( !capacityMessageShown)
                                                                 {
-                                                                    hud.ShowMessage ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
+                                                                    hud.PlayNotice ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
                                                                     capacityMessageShown = true;
                                                                 };
                                                         };
@@ -496,7 +496,7 @@ namespace Simulation
         {
             SoundCache[StringTable.LoopSoundKey()].Stop();
             isStarted = false; isStarting = false;
-            transforms.Clear();
+            transforms.ReleaseResources();
             stepCounter = 0;
             SoundCache[StringTable.AmbientSoundKey()].Stop();
             Indices = null; BoneTransforms = null; Models = null;
@@ -802,7 +802,7 @@ namespace Simulation
                             total += entry.Kind; text += entry.Group;
                         };
                 };
-            hud.SummaryText = text+StringTable.Text342()+total;
+            hud.pendingText = text+StringTable.Text342()+total;
         }
 
         // Metoda

@@ -27,7 +27,7 @@ namespace Simulation
                     hud.layerCodes[i] = 2;
                 else
                 {
-                    if (ProjectileList[i].HasRequest && checkStop && (Rng.Next(0, (int)Math.Truncate(distanceFactor / 400)) == 1 || distanceToStop < 3000))
+                    if (ProjectileList[i].Latched && checkStop && (Rng.Next(0, (int)Math.Truncate(distanceFactor / 400)) == 1 || distanceToStop < 3000))
                     {
                         if (SoundCache.ContainsKey(StringTable.WarningSoundName()) && !isVisible)
                             SoundCache[StringTable.WarningSoundName()].Play();
@@ -143,25 +143,25 @@ namespace Simulation
                             BoneNode node = boneNodes[j];
                             if (node.MaterialId <= 32 && i == 4)
                             {
-                                node.Label = transforms.BuildLabel(text, node.MaterialId, node.MeshId);
+                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
                                 node.Priority = 0;
                                 boneNodes[j] = node;
                             }
                             else if (node.MaterialId <= 90 && i == 3)
                             {
-                                node.Label = transforms.BuildLabel(text, node.MaterialId, node.MeshId);
+                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
                                 node.Priority = 0;
                                 boneNodes[j] = node;
                             }
                             else if (node.MaterialId <= 120 && i == 2)
                             {
-                                node.Label = transforms.BuildLabel(text, node.MaterialId, node.MeshId);
+                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
                                 node.Priority = 0;
                                 boneNodes[j] = node;
                             }
                             else if (node.MaterialId > 120 && i == 1)
                             {
-                                node.Label = transforms.BuildLabel(text, node.MaterialId, node.MeshId);
+                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
                                 node.Priority = 0;
                                 boneNodes[j] = node;
                             }
@@ -195,7 +195,7 @@ namespace Simulation
         public void PushHudState()
         {
             bool lowReading = false;
-            hud.stage = doorSide;
+            hud.stage = ignitionStage;
             hud.brakeValue = brakeLevel;
             hud.powerValue = powerLevel;
             hud.needleActive = isDriving;
@@ -244,7 +244,7 @@ namespace Simulation
             bool[] flags = new bool[ProjectileList.Count];
             for (int i = 0; i < ProjectileList.Count; i++)
             {
-                if (ProjectileList[i].IsMoving || ProjectileList[i].IsOpen())
+                if (ProjectileList[i].IsAnimating() || ProjectileList[i].IsOpen())
                     flags[i] = true;
                 else
                     flags[i] = false;
@@ -317,19 +317,19 @@ namespace Simulation
         public void SetSpeed(float elapsed)
         {
             for (int i = 0; i < ProjectileList.Count; i++)
-                if (doorSide > 0 || (doorSide == 0 && ProjectileList[i].Side == 1))
+                if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
                 {
                     if (ProjectileList[i].OpenCommand && !ProjectileList[i].IsOpen())
                     {
-                        SoundCache[ProjectileList[i].CloseSound].Stop();
-                        SoundCache[ProjectileList[i].OpenSound].Play();
+                        SoundCache[ProjectileList[i].SecondaryLabel].Stop();
+                        SoundCache[ProjectileList[i].MainLabel].Play();
                     }
                     else if (!ProjectileList[i].OpenCommand && ProjectileList[i].IsOpen())
                     {
-                        SoundCache[ProjectileList[i].OpenSound].Stop();
-                        SoundCache[ProjectileList[i].CloseSound].Play();
+                        SoundCache[ProjectileList[i].MainLabel].Stop();
+                        SoundCache[ProjectileList[i].SecondaryLabel].Play();
                     }
-                    ProjectileList[i].Update(elapsed);
+                    ProjectileList[i].Animate(elapsed);
                 }
         }
 
@@ -602,7 +602,7 @@ namespace Simulation
 
                 if (node.MaterialId > 120)
                 {
-                    node.Label = transforms.BuildText(lineId, frontText, node.MaterialId, lit, frontStyle, rearStyle);
+                    node.Label = transforms.HyphenateText(lineId, frontText, node.MaterialId, lit, frontStyle, rearStyle);
                     node.Priority = 0;
                 }
 
@@ -620,17 +620,17 @@ namespace Simulation
                             DiffuseTextures = new Texture2D[textureCount];
                             for (ushort j = 0; j < parts.Count(); j++)
                             {
-                                DiffuseTextures[j] = transforms.RenderTexture(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.BuildText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
-                                DiffuseTextures[j] = transforms.FinalizeTexture(DiffuseTextures[j], node.MaterialId);
+                                DiffuseTextures[j] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
+                                DiffuseTextures[j] = transforms.CopyTargetToTexture(DiffuseTextures[j], node.MaterialId);
                             }
-                            DiffuseTextures[textureCount - 1] = transforms.RenderTexture(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.BuildText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
-                            DiffuseTextures[textureCount - 1] = transforms.FinalizeTexture(DiffuseTextures[textureCount - 1], node.MaterialId);
+                            DiffuseTextures[textureCount - 1] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
+                            DiffuseTextures[textureCount - 1] = transforms.CopyTargetToTexture(DiffuseTextures[textureCount - 1], node.MaterialId);
                             diffuseBuilt = true;
                         }
                     }
                     else
                     {
-                        node.Label = transforms.BuildText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
+                        node.Label = transforms.HyphenateText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
                         node.Priority = 0;
                     }
                 }
@@ -646,23 +646,23 @@ namespace Simulation
                             NormalTextures = new Texture2D[textureCount];
                             for (ushort j = 0; j < parts.Count(); j++)
                             {
-                                NormalTextures[j] = transforms.RenderTexture(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.BuildText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
-                                NormalTextures[j] = transforms.FinalizeTexture(NormalTextures[j], node.MaterialId);
+                                NormalTextures[j] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
+                                NormalTextures[j] = transforms.CopyTargetToTexture(NormalTextures[j], node.MaterialId);
                             }
-                            NormalTextures[textureCount - 1] = transforms.RenderTexture(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.BuildText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
-                            NormalTextures[textureCount - 1] = transforms.FinalizeTexture(NormalTextures[textureCount - 1], node.MaterialId);
+                            NormalTextures[textureCount - 1] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
+                            NormalTextures[textureCount - 1] = transforms.CopyTargetToTexture(NormalTextures[textureCount - 1], node.MaterialId);
                             normalsBuilt = true;
                         }
                     }
                     else
                     {
-                        node.Label = transforms.BuildText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
+                        node.Label = transforms.HyphenateText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
                         node.Priority = 0;
                     }
                 }
                 else
                 {
-                    node.Label = transforms.BuildText(lineId, number, node.MaterialId, lit, StringTable.Text48(), StringTable.Text48());
+                    node.Label = transforms.HyphenateText(lineId, number, node.MaterialId, lit, StringTable.Text48(), StringTable.Text48());
                     node.Priority = 0;
                 }
                 boneNodes[i] = node;
@@ -683,7 +683,7 @@ namespace Simulation
                         {
                             if (node.ModelId <= 1)
                             {
-                                node.SecondaryTexture = transforms.RenderTexture(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, true);
+                                node.SecondaryTexture = transforms.RenderGlyphRow(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, true);
                                 node.Label = StringTable.Text48();
                             }
                             else
@@ -691,10 +691,10 @@ namespace Simulation
                                 bool fullRefresh = false;
                                 if (lineName == StringTable.Text404() || customTexts) fullRefresh = true;
                                 node.Scale = 1;
-                                node.SecondaryTexture = transforms.RenderTexture(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, fullRefresh);
+                                node.SecondaryTexture = transforms.RenderGlyphRow(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, fullRefresh);
                                 node.Label = StringTable.Text48();
                             }
-                            Textures[i] = transforms.FinalizeTexture(node.SecondaryTexture, node.MaterialId);
+                            Textures[i] = transforms.CopyTargetToTexture(node.SecondaryTexture, node.MaterialId);
                         }
                         boneNodes[i] = node;
                     }

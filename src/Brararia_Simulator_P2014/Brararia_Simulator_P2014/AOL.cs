@@ -1018,8 +1018,6 @@ namespace Simulation
 
 		private ushort maxDelay = 20;
 
-		private ushort doorSide;
-
 		private float tiltAngle;
 
 		private float steeringAngle;

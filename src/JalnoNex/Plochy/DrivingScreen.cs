@@ -35,9 +35,9 @@ namespace Simulation {
 					sceneData.TargetX = -20f;
 					sceneData.TargetZ = -10f;
 				}
-				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
-				hud.SetGaugeText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
-				hud.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
+				hud.SetElementText(Math.Round(zoom, 0).ToString(), 2005);
+				hud.SetElementText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
+				hud.SetElementText(Math.Round(zoom,1).ToString(), 2009);
 				if (displaysInitialized == false) {
 					Clear();
 					displaysInitialized = true;
@@ -115,14 +115,14 @@ namespace Simulation {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					bool changed = false;
 					if (MouseInput.LeftButton == ButtonState.Pressed && mouse.LeftButton == ButtonState.Released) {
-						var origin = hud.PanelPosition;
-						origin.X += (69f * hud.UiScale);
-						origin.Y += (378f * hud.UiScale);
-						var width = 475f * hud.UiScale;
-						var height = 20f * hud.UiScale;
+						var origin = hud.overlayPos;
+						origin.X += (69f * hud.mapScale);
+						origin.Y += (378f * hud.mapScale);
+						var width = 475f * hud.mapScale;
+						var height = 20f * hud.mapScale;
 						for (int i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
-							var offset = 20f * hud.UiScale * entry.Group;
+							var offset = 20f * hud.mapScale * entry.Group;
 							if (origin.X < mouse.X && origin.X + width > mouse.X && origin.Y + offset < mouse.Y && origin.Y + offset + height > mouse.Y) {
 								entry.IsHidden = !entry.IsHidden;
 								reportEntries[i] = entry;
@@ -139,7 +139,7 @@ namespace Simulation {
 				}
 				else if (isReportReady && liftOffset.Y >= 47f && reportText == StringTable.Text48()) {
 					BuildReport();
-					hud.ShowReport(reportText);
+					hud.RenderMapTarget(reportText);
 				}
 				else if (!isReportReady && liftOffset.Y > 0f) {
 					gameScreen.ControlSound(liftOffset.Y);
@@ -290,7 +290,7 @@ namespace Simulation {
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
 					hud.StatusText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
 					cabinScreen.UpdateSpeed(delayText, delaySeconds, absSpeed);
-					hud.PassengerCount = passengerCount;
+					hud.displayedCount = passengerCount;
 				}
 			}
 			if (indicatorCooldown > 0f) indicatorCooldown -= 2f * deltaTime;
@@ -803,15 +803,15 @@ namespace Simulation {
 					reportEntries.Clear();
 					isReportReady = false;
 					reportText = StringTable.Text48();
-					hud.HideReport();
+					hud.ClearSubtitle();
 					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
-				else if (hud.MessageCount > 1) {
+				else if (hud.modeCount > 1) {
 					sceneData.SetInputCode(StateKind.State8, 1);
 					SoundCache[StringTable.LookupString3400()].Play();
-					hud.DismissMessage(true, -1);
+					hud.SetMode(true, -1);
 				}
 				promptKind = 0;
 			}
@@ -867,7 +867,7 @@ namespace Simulation {
 						reportEntries.Clear();
 						isReportReady = false;
 						reportText = StringTable.Text48();
-						hud.HideReport();
+						hud.ClearSubtitle();
 					}
 				}
 				else if (promptKind > 0 && promptKind < 900) {
