@@ -26,8 +26,8 @@ namespace Simulation {
 
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
-            hud.dve = fileSize;
-            hud.dvv = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
+            hud.TargetTemperature = fileSize;
+            hud.Temperature = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
             hud.dwx = false;
             transforms.LoadTextures();
 

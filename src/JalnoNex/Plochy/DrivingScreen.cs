@@ -773,30 +773,30 @@ namespace Simulation {
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
 						else
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
 					}
 					else if (promptKind == 2)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
 					else if (promptKind == 3)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 4)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 5)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
 					else if (promptKind == 6) {
 						if (isElectric)
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
 						else
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
 					}
 					else if (promptKind == 999)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
 					else if (promptKind == 998)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
 				}
-				else hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+				else hud.ShowPopup(StringTable.Text48(), StringTable.Text48(), 0);
 			}
 			if (keyboard.IsKeyUp(Keys.Back) && KeyboardInput.IsKeyDown(Keys.Back)) {
 				if (isReportReady && reportText != StringTable.Text48()) {
@@ -877,7 +877,7 @@ namespace Simulation {
 						if (!cabinScreen.isLowered)
 							cabinScreen.isRunning = false;
 						gameScreen.AdvanceBlock();
-						hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+						hud.ShowPopup(StringTable.Text48(), StringTable.Text48(), 0);
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
