@@ -357,7 +357,7 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.Uu()) {
                     string[] _var0d = variables[1].Split('/');
-                    ejk = Convert.ToInt16(_var0d[0]);
+                    vehicleType = Convert.ToInt16(_var0d[0]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.qg()) {

@@ -51,7 +51,7 @@ namespace Simulation
 
         public float GetElapsed()
         {
-            return absoluteSpeed;
+            return absSpeed;
         }
 
         public void Initialize()
@@ -86,7 +86,7 @@ namespace Simulation
                     stopAnnounced = false;
                     departureReady = false;
                 }
-                else if (args[0] == StringTable.Text94() && !isDriving)
+                else if (args[0] == StringTable.Text94() && !engineRunning)
                 {
                     cabinScreen.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 }
@@ -196,18 +196,18 @@ namespace Simulation
         {
             bool lowReading = false;
             hud.stage = ignitionStage;
-            hud.brakeValue = brakeLevel;
-            hud.powerValue = powerLevel;
-            hud.needleActive = isDriving;
-            hud.rpm = throttle;
-            if (isDriving) sceneData.TargetY = throttle;
+            hud.brakeValue = brakeInput;
+            hud.powerValue = throttleInput;
+            hud.needleActive = engineRunning;
+            hud.rpm = rpm;
+            if (engineRunning) sceneData.TargetY = rpm;
 
             hud.displayedCount = passengerCount;
-            hud.gear = (short)gearPosition;
-            hud.speedLabel = Convert.ToString(Math.Truncate(absoluteSpeed / 11.1749F));
-            hud.currentSpeed = absoluteSpeed / 11.1749F;
-            hud.gearSelector = (short)selectorPosition;
-            if (useSecondaryGauge)
+            hud.gear = (short)gear;
+            hud.speedLabel = Convert.ToString(Math.Truncate(absSpeed / 11.1749F));
+            hud.currentSpeed = absSpeed / 11.1749F;
+            hud.gearSelector = (short)direction;
+            if (isElectric)
             {
                 hud.speed = scrollY;
                 if (scrollY < 30) lowReading = true;
@@ -217,7 +217,7 @@ namespace Simulation
                 hud.speed = scrollX;
                 if (scrollX < 35) lowReading = true;
             }
-            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), hornActive, isVisible, leftIndicator, rightIndicator, tiltAngle != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
+            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), hornOn, isVisible, leftActive, rightActive, kneelRoll != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
 
             hud.SetRunning(resources.Light.jeTma);
         }
@@ -278,8 +278,8 @@ namespace Simulation
 
             resources.Camera.rotaceVozidla = rotation;
             resources.Camera.poziceVozidla = position;
-            resources.Camera.rychlostVozidlaAbs = absoluteSpeed;
-            resources.Camera.rotaceVolantu = steeringAngle;
+            resources.Camera.rychlostVozidlaAbs = absSpeed;
+            resources.Camera.rotaceVolantu = steering;
             if (resources.Camera.pohledLeveZrcatko)
                 resources.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
             else if (resources.Camera.pohledPraveZrcatko)
@@ -293,19 +293,19 @@ namespace Simulation
         {
             WorldMatrix = GeometryUtil.RotationXDegrees(rotation.X);
             ViewMatrix = GeometryUtil.RotationYDegrees(rotation.Y);
-            ProjectionMatrix = GeometryUtil.RotationZDegrees(tiltAngle - rotation.Z - rollOffset);
-            Transforms[0] = Matrix.CreateTranslation(-Velocity) * ProjectionMatrix * WorldMatrix * ViewMatrix * Matrix.CreateTranslation(new Vector3(CameraTarget.X, CameraTarget.Y + Velocity.Y + pivotOffset.Y, CameraTarget.Z));
+            ProjectionMatrix = GeometryUtil.RotationZDegrees(kneelRoll - rotation.Z - lean);
+            Transforms[0] = Matrix.CreateTranslation(-Velocity) * ProjectionMatrix * WorldMatrix * ViewMatrix * Matrix.CreateTranslation(new Vector3(CameraTarget.X, CameraTarget.Y + Velocity.Y + liftOffset.Y, CameraTarget.Z));
         }
 
         public void UpdateSteeringRotation()
         {
-            PreviousMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(11.25f * steeringAngle));
+            PreviousMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(11.25f * steering));
         }
 
         public float SmoothValue(float input, float current, float rate, float step, float gain, int limit)
         {
             int range = limit - stepOffset;
-            input += (gain * throttle) / range;
+            input += (gain * rpm) / range;
             if (input > 1) input = 1;
             else if (input < -1) input = -1;
             if (input >= current) current += step * rate;
@@ -335,7 +335,7 @@ namespace Simulation
 
         public bool CanAccept(ushort node)
         {
-            if (node == stopNode && absoluteSpeed < 250) return true;
+            if (node == stopNode && absSpeed < 250) return true;
             else return false;
         }
 
@@ -594,7 +594,7 @@ namespace Simulation
             for (ushort i = 0; i < boneNodes.Count; i++)
             {
                 BoneNode node = boneNodes[i];
-                if (!(isEditor || node.ModelId < 2) || (node.ModelId <= 1 && !displaysEnabled))
+                if (!(isEditor || node.ModelId < 2) || (node.ModelId <= 1 && !displaysLit))
                 {
                     displayText = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
                     return;
@@ -671,7 +671,7 @@ namespace Simulation
 
         public void AdvanceDisplayTimers(float elapsed, bool immediate = false)
         {
-            if (displaysEnabled)
+            if (displaysLit)
             {
                 for (ushort i = 0; i < boneNodes.Count(); i++)
                 {

@@ -816,8 +816,6 @@ namespace Simulation
 
 		private SoundEffectInstance extraSound2;
 
-		private float absoluteSpeed;
-
 		private SoundEffectInstance startJerkSound;
 
 		private SoundEffectInstance ebd;
@@ -918,10 +916,6 @@ namespace Simulation
 
 		private ushort textureIndex;
 
-		private bool isDriving;
-
-		private float throttle;
-
 		private float distanceToStop;
 
 		private bool eer;
@@ -1018,13 +1012,7 @@ namespace Simulation
 
 		private ushort maxDelay = 20;
 
-		private float tiltAngle;
-
-		private float steeringAngle;
-
 		private string displayText = StringTable.Text48();
-
-		private bool displaysEnabled;
 
 		private bool ad;
 
@@ -1077,8 +1065,6 @@ namespace Simulation
 		private Model ece;
 
 		private int aI;
-
-		private short ejk;
 
 		private float ehz;
 
@@ -1184,22 +1170,6 @@ namespace Simulation
 
 		private float stopTimer;
 
-		private float brakeLevel;
-
-		private float powerLevel;
-
-		private int gearPosition;
-
-		private int selectorPosition;
-
-		private bool useSecondaryGauge;
-
-		private bool hornActive;
-
-		private bool leftIndicator;
-
-		private bool rightIndicator;
-
 		private bool lightsOn;
 
 		private bool lightsFault;
@@ -1213,10 +1183,6 @@ namespace Simulation
 		private int[] slotIndices = new int[2];
 
 		private string routeCode = StringTable.Text48();
-
-		private float rollOffset;
-
-		private Vector3 pivotOffset;
 
 		private int stepOffset;
 
