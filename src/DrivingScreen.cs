@@ -269,7 +269,7 @@ namespace Simulation
                         sceneData.MeshStates[i].Loop = inputHandler.GetState(false) > 0;
                         break;
                     case 1001:
-                        sceneData.MeshStates[i].Loop = eer && (inputHandler.StateTimer <= 0f || inputHandler.GetState(false) > 0);
+                        sceneData.MeshStates[i].Loop = engineRunning && (inputHandler.StateTimer <= 0f || inputHandler.GetState(false) > 0);
                         sceneData.MeshStates[i].Blend = inputHandler.GetState(true);
                         break;
                     case 1002:
@@ -284,22 +284,22 @@ namespace Simulation
                         sceneData.MeshStates[i].Loop = (direction == -1);
                         break;
                     case 1005:
-                        sceneData.MeshStates[i].Blend = eem ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = stopBrakeManual ? 1 : 0;
                         break;
                     case 1006:
-                        sceneData.MeshStates[i].Blend = eek ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = handbrakeOn ? 1 : 0;
                         break;
                     case 1007:
                         sceneData.MeshStates[i].Blend = (bothActive ? 0 : (leftActive ? 1 : (rightActive ? -1 : 0)));
                         break;
                     case 1008:
-                        sceneData.MeshStates[i].Loop = edn;
+                        sceneData.MeshStates[i].Loop = frontDoorActive;
                         break;
                     case 1009:
-                        sceneData.MeshStates[i].Loop = edm;
+                        sceneData.MeshStates[i].Loop = rearDoorsActive;
                         break;
                     case 1010:
-                        sceneData.MeshStates[i].Loop = een;
+                        sceneData.MeshStates[i].Loop = brakeTestActive;
                         break;
                     case 1015:
                         sceneData.MeshStates[i].Blend = ignitionStage;
@@ -317,7 +317,7 @@ namespace Simulation
                         sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || leftActive || rightActive));
                         break;
                     case 1101:
-                        sceneData.MeshStates[i].Loop = eek;
+                        sceneData.MeshStates[i].Loop = handbrakeOn;
                         break;
                     case 1102:
                         sceneData.MeshStates[i].Loop = inputHandler.GetState(false) > 0;
@@ -362,38 +362,38 @@ namespace Simulation
                         sceneData.MeshStates[i].Loop = (indicatorTimer > 0f && (bothActive || rightActive));
                         break;
                     case 1116:
-                        sceneData.MeshStates[i].Loop = (ehf > 20f && absSpeed > 10f);
+                        sceneData.MeshStates[i].Loop = (brakeInput > 20f && absSpeed > 10f);
                         break;
                     case 1117:
-                        sceneData.MeshStates[i].Loop = aa;
+                        sceneData.MeshStates[i].Loop = doorsMoving;
                         break;
                     case 1118:
-                        sceneData.MeshStates[i].Loop = eel;
+                        sceneData.MeshStates[i].Loop = stopBrakeOn;
                         break;
                     case 1210:
                         sceneData.MeshStates[i].Blend = bothActive ? 1 : 0;
                         sceneData.MeshStates[i].Enabled = (bothActive && indicatorTimer > 0f && ignitionStage > 0);
                         break;
                     case 1225:
-                        sceneData.MeshStates[i].Enabled = aa;
+                        sceneData.MeshStates[i].Enabled = doorsMoving;
                         break;
                     case 1227:
                         sceneData.MeshStates[i].Blend = ProjectileList[0].VariantIndex - 1;
                         break;
                     case 1228:
-                        sceneData.MeshStates[i].Enabled = edz;
+                        sceneData.MeshStates[i].Enabled = heaterOn;
                         break;
                     case 1229:
-                        sceneData.MeshStates[i].Enabled = edz;
+                        sceneData.MeshStates[i].Enabled = heaterOn;
                         break;
                     case 1244:
-                        sceneData.MeshStates[i].Blend = een ? 1 : 0;
+                        sceneData.MeshStates[i].Blend = brakeTestActive ? 1 : 0;
                         break;
                     case 1247:
-                        sceneData.MeshStates[i].Enabled = edn;
+                        sceneData.MeshStates[i].Enabled = frontDoorActive;
                         break;
                     case 1248:
-                        sceneData.MeshStates[i].Enabled = edm;
+                        sceneData.MeshStates[i].Enabled = rearDoorsActive;
                         break;
                 }
                 if (compressorTimer > 0)
@@ -406,7 +406,7 @@ namespace Simulation
                                 sceneData.MeshStates[i].Loop = (compressorTimer > 3.00f);
                                 break;
                             case 1101:
-                                sceneData.MeshStates[i].Loop = ((eek && compressorTimer > 0) || compressorTimer > 3.10f);
+                                sceneData.MeshStates[i].Loop = ((handbrakeOn && compressorTimer > 0) || compressorTimer > 3.10f);
                                 break;
                             case 1102:
                                 sceneData.MeshStates[i].Loop = (compressorTimer > 3.20f);
@@ -439,7 +439,7 @@ namespace Simulation
                     }
                 }
             }
-            sceneData.DrawMeshes(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, eer, ignitionStage, 1f);
+            sceneData.DrawMeshes(Transforms[0], new Vector2(MouseInput.X, MouseInput.Y), absSpeed, engineRunning, ignitionStage, 1f);
             inputHandler.DrawParts(Transforms, basePath, true);
             DrawVehicleModels();
             sceneData.DrawModel(Transforms[0], 1f);

@@ -140,8 +140,8 @@ namespace Simulation {
                         break;
                     case 740338321U:
                         if (!(string0 == StringTable.aGu())) { break; }
-                        eeg = (variables[1] == StringTable.Text94() ? true : false);
-                        hud.dwz = eeg;
+                        hasStopBrake = (variables[1] == StringTable.Text94() ? true : false);
+                        hud.dwz = hasStopBrake;
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }

@@ -856,8 +856,6 @@ namespace Simulation
 
 		private bool edl;
 
-		private bool eek;
-
 		private int ejh;
 
 		private Vector3 ejc;
@@ -918,18 +916,6 @@ namespace Simulation
 
 		private float distanceToStop;
 
-		private bool eer;
-
-		private bool edn;
-
-		private bool edm;
-
-		private bool een;
-
-		private bool aa;
-
-		private bool edz;
-
 		private bool eja;
 
 		private float egk;
@@ -937,8 +923,6 @@ namespace Simulation
 		private float aK;
 
 		private float egj;
-
-		private bool eeg;
 
 		private float aj;
 
@@ -1015,12 +999,6 @@ namespace Simulation
 		private string displayText = StringTable.Text48();
 
 		private bool ad;
-
-		private bool eem;
-
-		private float ehf;
-
-		private bool eel;
 
 		private int ege;
 
