@@ -124,7 +124,7 @@ namespace Simulation {
                         break;
                     case 416797868U:
                         if (!(string0 == StringTable.Uk())) { break; }
-                        aK = Convert.ToSingle(variables[1]) * 1.3f;
+                        powerFactor = Convert.ToSingle(variables[1]) * 1.3f;
                         break;
                     case 477430860U:
                         if (!(string0 == StringTable.afA())) { break; }
@@ -145,7 +145,7 @@ namespace Simulation {
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }
-                        aj = Convert.ToSingle(variables[1]);
+                        brakeFactor = Convert.ToSingle(variables[1]);
                         break;
                     case 1018880643U:
                         if (!(string0 == StringTable.UJ())) { break; }
@@ -789,8 +789,8 @@ namespace Simulation {
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
             crashSound = SoundEffect.FromStream(SoundStream).CreateInstance();
-            aj = MathHelper.Clamp(aj, 0, 3.5f);
-            aK = MathHelper.Clamp(aK, 0, 20000);
+            brakeFactor = MathHelper.Clamp(brakeFactor, 0, 3.5f);
+            powerFactor = MathHelper.Clamp(powerFactor, 0, 20000);
             Remaining = 2 * Velocity.Y * 3.1415f;
             LoadModel(StringTable.agw(), StringTable.agX());
             LoadModel(StringTable.agx(), StringTable.agY());
@@ -823,7 +823,7 @@ namespace Simulation {
             PlaySound(StringTable.aHJ(), StringTable.aHj(), StringTable.Text48(), 1, 0, false, true);
             PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1, 0, false, true);
             PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1, 0, false, true);
-            ehs = (efh * 75 + eji) / 880;
+            rollingResistance = (passengerCount * 75 + eji) / 880f;
             host.SetProgress(1);
             UpdateSteeringRotation();
             host.SetProgress(1);

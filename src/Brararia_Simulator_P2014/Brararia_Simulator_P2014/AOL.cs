@@ -920,11 +920,7 @@ namespace Simulation
 
 		private float egk;
 
-		private float aK;
-
 		private float egj;
-
-		private float aj;
 
 		private short eji;
 
@@ -1051,10 +1047,6 @@ namespace Simulation
 		private float ehv;
 
 		private SoundEffect hornEndSound;
-
-		private float ehs;
-
-		private float efh;
 
 		private float rollingResistance;
 
