@@ -60,7 +60,7 @@ namespace Simulation
                         for (int nodeIndex = 0; nodeIndex < boneNodes.Count; nodeIndex++)
                         {
                             BoneNode item = boneNodes[nodeIndex];
-                            if (!(item.MaterialId >= 80 && item.MaterialId <= 120) || ege == 0)
+                            if (!(item.MaterialId >= 80 && item.MaterialId <= 120) || textureCount == 0)
                             {
                                 foreach (ModelMesh modelMesh in MainModel.Meshes)
                                 {
@@ -125,7 +125,7 @@ namespace Simulation
                         }
                     }
                 }
-                if (ad)
+                if (announcementsOn)
                 {
                     gameScreen.UpdateAndDraw(lineName + StringTable.Text249() + lineVariant, Level, position, positionPair[1], Throttle, rotation);
                 }

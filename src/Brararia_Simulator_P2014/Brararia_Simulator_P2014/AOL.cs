@@ -806,8 +806,6 @@ namespace Simulation
 
 		private float tankCapacity = 250f;
 
-		private int stopLabelIndex;
-
 		private int displayResetDelay;
 
 		private bool sessionActive;
@@ -889,8 +887,6 @@ namespace Simulation
 		private float olderSpeed;
 
 		private int coldWarningDelay;
-
-		private int stopLabelCount;
 
 		private float stopLabelTimer;
 
@@ -993,10 +989,6 @@ namespace Simulation
 		private ushort maxDelay = 20;
 
 		private string displayText = StringTable.Text48();
-
-		private bool ad;
-
-		private int ege;
 
 		private float ai;
 

@@ -308,21 +308,21 @@ namespace Simulation {
 				}
 			}
 			if (GeometryUtil.WrapAngleDifference(stopHeading, rotation.Y, true) < 15f) SetVolume(deltaTime);
-			if (stopLabelCount > 0 && displaysLit) {
+			if (textureCount > 0 && displaysLit) {
 				stopLabelTimer -= 1f * deltaTime;
 				if (stopLabelTimer < 0f) {
 					stopLabelTimer = 2.5f;
-					stopLabelIndex++;
-					if (stopLabelIndex >= stopLabelCount) {
-						stopLabelIndex = 1000;
+					textureIndex++;
+					if (textureIndex >= textureCount) {
+						textureIndex = 1000;
 						for (ushort i = 0; i < Faces.Count(); i++) {
 							if (Faces[i] > currentStop) {
-								stopLabelIndex = i;
+								textureIndex = i;
 								break;
 							}
 						}
 					}
-					stopLabelIndex = (ushort)MathHelper.Clamp(stopLabelIndex, 0, stopLabelCount - 1);
+					textureIndex = (ushort)MathHelper.Clamp(textureIndex, 0, textureCount - 1);
 				}
 			}
 			AdvanceDisplayTimers(deltaTime, false);
