@@ -51,10 +51,10 @@ namespace Simulation {
             rotation.Y = Convert.ToSingle(position[1]);
 
             if (position.Count() == 4) {
-                ejc.Y = Convert.ToInt16(position[3]);
-                ehz = ejc.Y;
-                ehd = ejc.Y * -0.8f;
-                eib = ehd;
+                trailerAngles.Y = Convert.ToInt16(position[3]);
+                articulation = trailerAngles.Y;
+                steering = trailerAngles.Y * -0.8f;
+                lastSteering = steering;
             }
 
             float[] retardation = new float[2];

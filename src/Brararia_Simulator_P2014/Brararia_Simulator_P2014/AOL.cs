@@ -856,8 +856,6 @@ namespace Simulation
 
 		private int ejh;
 
-		private Vector3 ejc;
-
 		private bool stopBrakeManual;
 
 		private float brakeHeat;
@@ -925,8 +923,6 @@ namespace Simulation
 		private bool S;
 
 		private bool v;
-
-		private float ehd;
 
 		private float lockedWheelAngle;
 
@@ -1031,10 +1027,6 @@ namespace Simulation
 		private Model ece;
 
 		private int aI;
-
-		private float ehz;
-
-		private float eib;
 
 		private float ehv;
 
