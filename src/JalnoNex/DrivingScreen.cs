@@ -362,9 +362,9 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.qg()) {
                     string[] _var0e = variables[1].Split('/');
-                    ejh = _var0e.Count();
-                    Counters = new int[ejh];
-                    for (int os1 = 0; os1 < ejh; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
+                    gearCount = _var0e.Count();
+                    Counters = new int[gearCount];
+                    for (int os1 = 0; os1 < gearCount; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.UV()) {

@@ -185,11 +185,11 @@ namespace Simulation
                             if ( !passenger.WasVisible && !passenger.WasLit )
                                 {
                                     float reach = passenger.ColorIndex*15;
-                                    if ( GeometryUtil.WrapAngleDifference ( vehicleRotation.Y, stopHeading, true ) < 15f && Vector3.Distance ( passenger.LastPosition, vehiclePosition ) < reach && speed < 140f && !doorsOpen )
+                                    if ( GeometryUtil.WrapAngleDifference ( rotation.Y, stopHeading, true ) < 15f && Vector3.Distance ( passenger.LastPosition, position ) < reach && speed < 140f && !doorsOpen )
                                         {
                                             passenger.LayerIndex = FindNearestNode ( passenger.LastPosition );
                                             Vector3 doorPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                            doorPoint = GeometryUtil.MoveAlongHeading ( doorPoint, vehicleRotation.Y-90f, 25f );
+                                            doorPoint = GeometryUtil.MoveAlongHeading ( doorPoint, rotation.Y-90f, 25f );
                                             passenger.Pitch = Vector3.Distance ( passenger.LastPosition, doorPoint );
                                             passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, doorPoint );
                                         };
@@ -198,7 +198,7 @@ namespace Simulation
                                             if ( ProjectileList[passenger.LayerIndex].Finished && doorsOpen )
                                                 {
                                                     Vector3 entryPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                                    entryPoint = GeometryUtil.MoveAlongHeading ( entryPoint, vehicleRotation.Y+90f, 25f );
+                                                    entryPoint = GeometryUtil.MoveAlongHeading ( entryPoint, rotation.Y+90f, 25f );
                                                     passenger.Pitch = Vector3.Distance ( passenger.LastPosition, entryPoint );
                                                     passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, entryPoint );
                                                     passenger.FrameCount = 2;
@@ -208,7 +208,7 @@ namespace Simulation
                                         {
                                             passenger.LayerIndex = FindNearestNode ( passenger.LastPosition );
                                             Vector3 waitPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                            waitPoint = GeometryUtil.MoveAlongHeading ( waitPoint, vehicleRotation.Y-90f, 25f );
+                                            waitPoint = GeometryUtil.MoveAlongHeading ( waitPoint, rotation.Y-90f, 25f );
                                             passenger.Pitch = Vector3.Distance ( passenger.LastPosition, waitPoint );
                                             passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, waitPoint );
                                             if ( passenger.Pitch < 10f )
@@ -376,7 +376,7 @@ namespace Simulation
                             ProjectileList[EffectList[j].LayerIndex].Latched = true;
                             ProjectileList[EffectList[j].LayerIndex].SetOpen ( true, false );
                             EffectList[j].IsVisible = true;
-                            EffectList[j].LastPosition = GeometryUtil.MoveAlongHeading ( ProjectileList[EffectList[j].LayerIndex].PivotOffset, vehicleRotation.Y+90f, 15f );
+                            EffectList[j].LastPosition = GeometryUtil.MoveAlongHeading ( ProjectileList[EffectList[j].LayerIndex].PivotOffset, rotation.Y+90f, 15f );
                             EffectList[j].OffsetZ = GeometryUtil.ComputeBearing ( EffectList[j].LastPosition, ProjectileList[EffectList[j].LayerIndex].PivotOffset );
                             EffectList[j].Pitch = 100f;
                         };
@@ -527,7 +527,7 @@ namespace Simulation
         {
             if ( !hidden )
                 {
-                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
+                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), rotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
                             if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )

@@ -68,8 +68,8 @@ namespace Simulation
                     lineName = args[1];
                     lineVariant = args[2];
                     routeInfo = host.ResolveRoute(lineName, lineVariant);
-                    lastLineName = StringTable.Text48();
-                    lastVariant = StringTable.Text48();
+                    lastPaidLine = StringTable.Text48();
+                    lastPaidRoute = StringTable.Text48();
                     hasRoute = false;
                     hasSchedule = false;
                     ClearSchedule();

@@ -774,8 +774,6 @@ namespace Simulation
 
 		private int alightingPassengers;
 
-		private Vector3 vehicleRotation;
-
 		private float slopeAngle;
 
 		private bool isDoorOverride;
@@ -783,8 +781,6 @@ namespace Simulation
 		private bool frontDoorActive;
 
 		private bool atStop;
-
-		private string routeName = StringTable.Text48();
 
 		private bool routeCompleted;
 
@@ -853,8 +849,6 @@ namespace Simulation
 		private bool customTexts;
 
 		private bool edl;
-
-		private int ejh;
 
 		private bool stopBrakeManual;
 
@@ -1060,8 +1054,6 @@ namespace Simulation
 
 		private float brakeFactor = 1f;
 
-		private Vector3 vehiclePosition;
-
 		private float capacityFactor = 1f;
 
 		private bool passengersHurry;
@@ -1157,10 +1149,6 @@ namespace Simulation
 		private bool isEditor;
 
 		private int routeInfo;
-
-		private string lastLineName = StringTable.Text48();
-
-		private string lastVariant = StringTable.Text48();
 
 		private bool hasRoute;
 

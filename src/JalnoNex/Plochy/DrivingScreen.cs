@@ -1358,11 +1358,11 @@ namespace Simulation {
 					if (stationName != StringTable.Text48()) {
 						bool accepted = cabinScreen.HandleStopEvent(true, new Vector3(1f));
 						if (accepted) {
-							if (lastPaidLine != lineName && lastPaidRoute != routeName) {
+							if (lastPaidLine != lineName && lastPaidRoute != lineVariant) {
 								lastPaidLine = lineName;
-								lastPaidRoute = routeName;
+								lastPaidRoute = lineVariant;
 								int count = CountPendingHazards();
-								fareOverride = host.GetFare(lineName, routeName);
+								fareOverride = host.GetFare(lineName, lineVariant);
 								rating -= ratingPenalty;
 								frameIndex += rating;
 								phase += count;
@@ -1382,7 +1382,7 @@ namespace Simulation {
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
 									hud.PlayNotice(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
-									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
+									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, lineVariant, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, lineVariant, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
