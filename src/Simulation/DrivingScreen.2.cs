@@ -495,7 +495,7 @@ namespace Simulation
         public void Draw (  )
         {
             SoundCache[StringTable.LoopSoundKey()].Stop();
-            isStarted = false; isStarting = false;
+            engineRunning = false; engineStarting = false;
             transforms.ReleaseResources();
             stepCounter = 0;
             SoundCache[StringTable.AmbientSoundKey()].Stop();

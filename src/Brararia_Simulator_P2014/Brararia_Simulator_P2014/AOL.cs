@@ -1062,10 +1062,6 @@ namespace Simulation
 
 		private SoundEffectInstance crashSound;
 
-		private bool isStarted;
-
-		private bool isStarting;
-
 		private int stepCounter;
 
 		private int tickCounter;
