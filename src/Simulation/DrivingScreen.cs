@@ -217,7 +217,7 @@ namespace Simulation
                 hud.speed = scrollX;
                 if (scrollX < 35) lowReading = true;
             }
-            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), hornOn, isVisible, leftActive, rightActive, kneelRoll != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
+            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), brakeTestActive, isVisible, handbrakeOn, stopBrakeOn, kneelRoll != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, heaterOn && !heaterHolding, emergencyBrake, false, false, doorsOpen);
 
             hud.SetRunning(resources.Light.jeTma);
         }

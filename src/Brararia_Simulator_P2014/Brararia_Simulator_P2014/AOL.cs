@@ -1112,13 +1112,7 @@ namespace Simulation
 
 		private float stopTimer;
 
-		private bool lightsOn;
-
-		private bool lightsFault;
-
 		private bool emergencyBrake;
-
-		private bool cabinLights;
 
 		private ushort currentSlot;
 
