@@ -120,7 +120,7 @@ namespace Simulation {
                         break;
                     case 392810960U:
                         if (!(string0 == StringTable.afa())) { break; }
-                        egk = Convert.ToSingle(variables[1]);
+                        overlayParam = Convert.ToSingle(variables[1]);
                         break;
                     case 416797868U:
                         if (!(string0 == StringTable.Uk())) { break; }
@@ -289,14 +289,14 @@ namespace Simulation {
                     edl = true;
                 } else if (string0 == StringTable.aGx()) LoadModel(StringTable.aGY(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                 else if (string0 == StringTable.UP()) {
-                    ecc = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    V = true;
+                    driverModel = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showDriver = true;
                 } else if (string0 == StringTable.Up()) {
-                    ecd = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    v = true;
+                    overlayFront = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showOverlay = true;
                 } else if (string0 == StringTable.UQ()) {
-                    ece = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    v = true;
+                    overlayRear = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showOverlay = true;
                 } else if (string0 == StringTable.Uq() || string0 == StringTable.aGy()) {
                     string[] str05 = variables[1].Split('/');
                     string str06 = StringTable.Text139() + basePath + StringTable.Text138() + str05[0];
@@ -780,7 +780,7 @@ namespace Simulation {
             for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { axleLayout = 2; Effects[1].IsBlocked = false; }
 
             egj = MathHelper.Clamp(egj, 0, 1);
-            egk = MathHelper.Clamp(egk, 0, 1);
+            overlayParam = MathHelper.Clamp(overlayParam, 0, 1);
 
             Textures = new Texture2D[boneNodes.Count()];
             host.SetProgress(3);

@@ -906,8 +906,6 @@ namespace Simulation
 
 		private bool eja;
 
-		private float egk;
-
 		private float egj;
 
 		private short eji;
@@ -915,8 +913,6 @@ namespace Simulation
 		private bool eed;
 
 		private bool S;
-
-		private bool v;
 
 		private float lockedWheelAngle;
 
@@ -1011,14 +1007,6 @@ namespace Simulation
 		private Model ebw;
 
 		private bool r;
-
-		private Model ecc;
-
-		private bool V;
-
-		private Model ecd;
-
-		private Model ece;
 
 		private int aI;
 
