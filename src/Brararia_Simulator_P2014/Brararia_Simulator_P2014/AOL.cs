@@ -1020,10 +1020,6 @@ namespace Simulation
 
 		private Vector3[] stopMarkers = new Vector3[2];
 
-		private int boardingPending;
-
-		private int alightingPending;
-
 		private float swayVelocity;
 
 		private bool trailerSwayRising;

@@ -1441,7 +1441,7 @@ namespace Simulation {
 					stopDistance = Vector3.Distance(position, stopMarkers[1]);
 					if (stopDistance < closestStopDistance || closestStopDistance == 0f) closestStopDistance = stopDistance;
 					if (stopDistance - 1000 > closestStopDistance && closestStopDistance < 500 && closestStopDistance > 0) {
-						if (boardingPending == 0 && alightingPending == 0) {
+						if (waitingPassengers == 0 && alightingPassengers == 0) {
 							int count = ActorList.Count;
 							bool advance = false;
 							for (int i = 0; i < count; i++) {
