@@ -7,6 +7,8 @@ using System.Linq;
 using Resources;
 using Scenery;
 using Simulation2;
+using MeshInstance = Simulation2.MeshInstance;
+using SceneNode = Simulation2.SceneNode;
 
 namespace Simulation {
 
@@ -14,12 +16,12 @@ namespace Simulation {
         public void LoadLevel(string lineName,string fontName,string[]startOptions,string driverName,float[]parameters,string subtitle,string reserved1,string weather,string counterList,string reserved2,short timeOffset) {
             announcer = new VehicleSoundPlayer(feed.GongVariant, feed.VoiceFolder, feed.NextStopAnnouncement, feed.CurrentStopAnnouncement);
             flagAh=false;
-            actorManager.axo=false;
+            actorManager.isLoading=false;
             shipModel = contentManager.Load<Model>(StringTable.UF());
-            config.dve = timeOffset;
-            config.dvv = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
-            cameraController.A((ushort)2);
-            backgroundRenderer.A();
+            config.lapCount = timeOffset;
+            config.timeValue = GeometryUtil.AdjustByRange(environment.Clock.cas.Hour, timeOffset);
+            cameraController.LoadScreen((ushort)2);
+            backgroundRenderer.LoadTextures();
             string secondFile = StringTable.Text48();
             string block = StringTable.Text48();
             float secondLifetime = 0.0f;
@@ -154,7 +156,7 @@ namespace Simulation {
                         }
                         else if (entry[0] == StringTable.ajw())
                         {
-                            config.B(entry[1]);
+                            config.ParseSeatList(entry[1]);
                         }
                         else if (entry[0] == StringTable.ajX())
                         {
@@ -310,7 +312,7 @@ namespace Simulation {
                             else
                             if (meshEntry[0] == StringTable.Text114())
                             {
-                                mesh.exp = meshEntry[1];
+                                mesh.Name = meshEntry[1];
                                 LoadModel(meshEntry[1], StringTable.afG() + subfolder + StringTable.afF() + parts[0] + StringTable.Text138() + meshEntry[1]);
                             }
                             else
@@ -410,8 +412,8 @@ namespace Simulation {
                     if (entry[0] == StringTable.agu() && pass == 0)
                     {
                         string[] parts = entry[1].Split('/');
-                        string actorName = actorManager.A(parts[0],StringTable.Text48());
-                        if (actorName!=StringTable.Text48())config.A(actorName, 2, 0, false, false, entry.Length>2?entry[2]:StringTable.Text48());
+                        string actorName = actorManager.LoadScene(parts[0],StringTable.Text48());
+                        if (actorName!=StringTable.Text48())config.LoadLayout(actorName, 2, 0, false, false, entry.Length>2?entry[2]:StringTable.Text48());
                     }
                     if (entry[0] == StringTable.Ut() && pass == 0)
                     {
@@ -568,7 +570,7 @@ namespace Simulation {
                         listK.Add(node);
                     }
                 }
-                config.dvd=new ushort[doors.Count()];
+                config.layerCodes=new ushort[doors.Count()];
                 UpdateDoorStates(false);
                 reader.Close();
             }
@@ -700,7 +702,7 @@ namespace Simulation {
             Configure(startIndex, startOffset, true);
             environment.Camera.maxPosunVenkovniKamery = pairCounts[0];
 
-            positionsD = indexer.L();
+            positionsD = indexer.GetStartEndPoints();
         }
     }
 

@@ -14,7 +14,7 @@ namespace Simulation
     {
         public void LoadLevel(string music, string effect, string[] placement, string levelFolder, float[] parameters, string icon, string reserved, string statValues, string lapValues, string expectedSizeKb, short hour)
         {
-            this.audioManager = new VehicleSoundPlayer(this.inputState.dnv, this.inputState.dnw, this.inputState.dkx, this.inputState.dkw);
+            this.audioManager = new VehicleSoundPlayer(this.inputState.GongVariant, this.inputState.VoiceFolder, this.inputState.NextStopAnnouncement, this.inputState.CurrentStopAnnouncement);
             this.carName = StringTable.Text48();
             this.checkpoints = new ModelInstance[50];
             for (ushort index = 0; index < Enumerable.Count<ModelInstance>(this.checkpoints); index += 1)
@@ -26,10 +26,10 @@ namespace Simulation
             this.modelOffsets = new Matrix[0];
             string block = StringTable.Text48();
             this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
-            this.messages.dve = hour;
-            this.messages.dvv = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
-            this.interaction.A(1);
-            this.sceneLoader.A();
+            this.messages.lapCount = hour;
+            this.messages.timeValue = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
+            this.interaction.LoadScreen((ushort)1);
+            this.sceneLoader.LoadTextures();
             string[] lapParts = lapValues.Split(new char[]
             {
                 '_'
@@ -47,7 +47,7 @@ namespace Simulation
             this.iconName = icon;
             this.musicName = music;
             this.effectName = effect;
-            this.lastCheckpoint = this.inputState.b(this.musicName, this.effectName);
+            this.lastCheckpoint = this.inputState.ResolveRoute(this.musicName, this.effectName);
             this.cabPosition.X = Convert.ToInt32(placement[0]);
             this.cabPosition.Z = Convert.ToInt32(placement[2]);
             this.cabRotation.Y = Convert.ToInt16(placement[1]);
@@ -89,7 +89,7 @@ namespace Simulation
             this.headingAngle = Convert.ToSingle(stats[9]);
             this.hitCount = Convert.ToInt16(stats[10]);
             this.frameCounter = Convert.ToInt16(stats[11]);
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             this.isEndOfRace = false;
             string line = StringTable.Text48();
             bool keepActivationRange = false;
@@ -182,7 +182,7 @@ namespace Simulation
                     else if (key == StringTable.aGt())
                     {
                         this.finishedCount = Convert.ToInt16(parts[1]);
-                        this.messages.dwa = this.finishedCount;
+                        this.messages.fuelCapacity = this.finishedCount;
                     }
                     else if (key == StringTable.UL())
                     {
@@ -202,7 +202,7 @@ namespace Simulation
                     }
                     else if (key == StringTable.aGU())
                     {
-                        this.messages.a(parts[1]);
+                        this.messages.LoadSkin(parts[1]);
                     }
                     else if (key == StringTable.UN())
                     {
@@ -211,12 +211,12 @@ namespace Simulation
                     else if (key == StringTable.aJN())
                     {
                         this.hornReady = (parts[1] == StringTable.Text94());
-                        this.messages.dwx = this.hornReady;
+                        this.messages.showRearDial = this.hornReady;
                     }
                     else if (key == StringTable.aJn())
                     {
                         this.isScoreShown = (parts[1] == StringTable.Text94());
-                        this.messages.dwy = this.isScoreShown;
+                        this.messages.showSideBar = this.isScoreShown;
                     }
                     else if (key == StringTable.aJO())
                     {
@@ -225,7 +225,7 @@ namespace Simulation
                     else if (key == StringTable.aGu())
                     {
                         this.isPaused = (parts[1] == StringTable.Text94());
-                        this.messages.dwz = this.isPaused;
+                        this.messages.showAidLeft = this.isPaused;
                     }
                     else if (key == StringTable.aGV())
                     {
@@ -250,7 +250,7 @@ namespace Simulation
                     else if (key == StringTable.aGv())
                     {
                         this.ignitionOn = (parts[1] == StringTable.Text94());
-                        this.messages.dxb = this.ignitionOn;
+                        this.messages.showExtra = this.ignitionOn;
                     }
                     else if (key == StringTable.aJo())
                     {
@@ -271,13 +271,13 @@ namespace Simulation
                         long sizeKb = levelStream.Length;
                         sizeKb /= 1024L;
                         long expectedKb = Convert.ToInt16(expectedSizeKb);
-                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.dlr)
+                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.AllowModifiedVehicles)
                         {
                             this.LoadModel(StringTable.aGW(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
                         }
                         else
                         {
-                            this.inputState.aG();
+                            this.inputState.ReportModifiedVehicle();
                         }
                     }
                     else if (parts[0] == StringTable.aGw())
@@ -346,7 +346,7 @@ namespace Simulation
                                 slot = 1;
                             }
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     if (parts[0] == StringTable.Ut())
                     {
@@ -414,7 +414,7 @@ namespace Simulation
                             this.ranking[rankIndex] = (int)GeometryUtil.ParseSpeedConverted(rankParts[rankIndex]);
                             rankIndex++;
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     if (parts[0] == StringTable.UV())
                     {
@@ -488,7 +488,7 @@ namespace Simulation
                                 referenceDepths[1] = Convert.ToSingle(lightFields[3]);
                             }
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.Uw())
                     {
@@ -498,7 +498,7 @@ namespace Simulation
                         });
                         this.junctionLanes[0] = Convert.ToInt16(laneParts[0]);
                         this.junctionLanes[1] = Convert.ToInt16(laneParts[1]);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0].IndexOf(StringTable.UX()) != -1 && parts[0] != StringTable.UX())
                     {
@@ -588,7 +588,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agg())
                     {
                         this.PlaySound(StringTable.aIT(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agH())
                     {
@@ -613,7 +613,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agj())
                     {
                         this.PlaySound(StringTable.agK(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agk())
                     {
@@ -628,7 +628,7 @@ namespace Simulation
                         this.PlaySound(StringTable.aIX(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
                         parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                         this.PlaySound(StringTable.aIx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agn())
                     {
@@ -643,7 +643,7 @@ namespace Simulation
                             this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                             this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agP())
                     {
@@ -652,7 +652,7 @@ namespace Simulation
                     else if (parts[0] == StringTable.agp())
                     {
                         this.PlaySound(StringTable.aIU(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agf())
                     {
@@ -669,7 +669,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.agr())
                     {
@@ -678,7 +678,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
                             this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.ags())
                     {
@@ -687,7 +687,7 @@ namespace Simulation
                             this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
                             this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                         }
-                        this.inputState.A(1);
+                        this.inputState.SetProgress((ushort)1);
                     }
                     else if (parts[0] == StringTable.aJW())
                     {
@@ -720,10 +720,10 @@ namespace Simulation
                         {
                             '/'
                         });
-                        string viewName = this.cameraRig.A(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                        string viewName = this.cameraRig.LoadScene(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         if (viewName != StringTable.Text48())
                         {
-                            this.messages.A(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
+                            this.messages.LoadLayout(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
                         }
                     }
                     else if (parts[0] == StringTable.Uy())
@@ -749,7 +749,7 @@ namespace Simulation
             }
             if (this.gauges.Count > 0)
             {
-                this.messages.dur = this.gauges[0].VariantIndex;
+                this.messages.stage = this.gauges[0].VariantIndex;
             }
 
             if (this.actorController == null)
@@ -762,12 +762,12 @@ namespace Simulation
 
             if (this.totalDistance > 0f)
             {
-                this.messages.dxa = true;
+                this.messages.showAidRight = true;
                 this.soundInstances2.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1f));
             }
             else
             {
-                this.messages.dxa = false;
+                this.messages.showAidRight = false;
             }
 
             if (this.carName != StringTable.Text48())
@@ -888,7 +888,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agg())
                         {
                             this.PlaySound(StringTable.aIT(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agH())
                         {
@@ -913,7 +913,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agj())
                         {
                             this.PlaySound(StringTable.agK(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agk())
                         {
@@ -928,7 +928,7 @@ namespace Simulation
                             this.PlaySound(StringTable.aIX(), parts[1], this.carName, 1f, 0f, false, false);
                             parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
                             this.PlaySound(StringTable.aIx(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agn() && !this.soundInstances2.ContainsKey(StringTable.agO()))
                         {
@@ -943,7 +943,7 @@ namespace Simulation
                                 this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
                                 this.soundInstances2[StringTable.ago()].Volume = 0.7f;
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agP())
                         {
@@ -952,7 +952,7 @@ namespace Simulation
                         else if (parts[0] == StringTable.agp())
                         {
                             this.PlaySound(StringTable.aIU(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agf())
                         {
@@ -973,7 +973,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.agr())
                         {
@@ -985,7 +985,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.ags())
                         {
@@ -997,7 +997,7 @@ namespace Simulation
                                     this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
                                 }
                             }
-                            this.inputState.A(1);
+                            this.inputState.SetProgress((ushort)1);
                         }
                         else if (parts[0] == StringTable.aJW())
                         {
@@ -1050,7 +1050,7 @@ namespace Simulation
             this.modelScale = MathHelper.Clamp(this.modelScale, 0f, 1f);
             this.modelScale2 = MathHelper.Clamp(this.modelScale2, 0f, 1f);
             this.carTextures = new Texture2D[Enumerable.Count<PlacedModel>(this.boneBindings)];
-            this.inputState.A(3);
+            this.inputState.SetProgress((ushort)3);
             this.fovScale = referenceDepths[0] / referenceDepths[1];
             this.soundStream = TitleContainer.OpenStream(StringTable.agW());
             this.brakeSound = SoundEffect.FromStream(this.soundStream);
@@ -1076,7 +1076,7 @@ namespace Simulation
             this.lightPositionsC = new Vector3[2];
             this.lightPositionsC[0] = new Vector3(0f, -13.5f, 1.89f);
             this.lightPositionsC[1] = new Vector3(0f, -8.89f, 1.18f);
-            this.inputState.A(2);
+            this.inputState.SetProgress((ushort)2);
             this.LoadModel(StringTable.aja(), StringTable.ajB());
             this.PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0f, 0f, true, true);
             this.PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 1f, 0f, false, true);
@@ -1097,9 +1097,9 @@ namespace Simulation
             this.soundInstances[0].Volume = 0.35f;
             this.soundInstances[1].Volume = 0.35f;
             this.redTint = (this.occupiedSlots * 75 + this.raceStage) / 1000;
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             this.UpdateRotation();
-            this.inputState.A(1);
+            this.inputState.SetProgress((ushort)1);
             if (!this.couplingAttached)
             {
                 this.couplerOffset.Y = 0f;
@@ -1114,13 +1114,381 @@ namespace Simulation
                     this.gauges[gaugeIndex].ActivationRange = -1f;
                 }
             }
-            this.messages.dvd = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
+            this.messages.layerCodes = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
 
             this.UpdateGauges(false);
 
-            this.textureOffset = this.inputState.S() / 2f;
+            this.textureOffset = this.inputState.GetResolution() / 2f;
             this.textureOffset.X /= 40f;
             this.textureOffset.Y /= 50f;
+        }
+
+        private void ArrangeCarriages(bool arrange, int cost, bool mandatory, int count, string text, ushort item)
+        {
+            if (arrange)
+            {
+                ushort row = 0;
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    for (int i = 0; i < this.carriages.Count; i++)
+                    {
+                        MeshTag tag = this.carriages[i];
+                        if (tag.IsLocked == (pass == 0))
+                        {
+                            tag.Group = row;
+                            row += 1;
+                            this.carriages[i] = tag;
+                        }
+                    }
+                }
+                return;
+            }
+            MeshTag entry = new MeshTag();
+            entry.Id = item;
+            entry.Kind = (ushort)MathHelper.Clamp(cost, 0, ushort.MaxValue);
+            entry.IsLocked = mandatory;
+            entry.IsHidden = mandatory;
+            entry.Level = (byte)MathHelper.Clamp(count, 0, byte.MaxValue);
+            entry.Name = text;
+            entry.Group = (ushort)this.carriages.Count;
+            this.carriages.Add(entry);
+        }
+
+        private void BuildCarriageString()
+        {
+            string marks = StringTable.Text48();
+            int total = 0;
+            for (int i = 0; i < this.carriages.Count; i++)
+            {
+                MeshTag tag = this.carriages[i];
+                if (tag.IsHidden)
+                {
+                    marks = marks + tag.Group + '|';
+                    total += tag.Kind;
+                }
+            }
+            this.messages.pendingText = marks + total;
+        }
+
+        private void StartEngine()
+        {
+            this.engineRpm = 3f;
+            this.tiltAngle = this.engineRpm;
+            if (this.soundInstances2.ContainsKey(StringTable.agO()))
+            {
+                this.soundInstances2[StringTable.agO()].Play();
+            }
+            if (this.isNetworkGame)
+            {
+                this.actorController.SetPartState(SlotKind.Slot6, true, false);
+            }
+            if (this.isTrackLoaded)
+            {
+                this.actorController.SetPartState(SlotKind.Slot5, true, false);
+            }
+        }
+
+        private void ApplyImpact(float impulse)
+        {
+            float impactSpeed = Math.Abs(this.delayTime);
+            this.lastImpact = impulse;
+            this.delayTime = 0f;
+            if (this.brakeSound != null)
+            {
+                this.brakeSound.Play(MathHelper.Clamp(impactSpeed / 200f, 0.2f, 1f), 0f, 0f);
+            }
+            if (this.inputState.IsCareerMode() && this.hitCount > 0)
+            {
+                this.hitCount--;
+            }
+        }
+
+        private void StopTrain(bool powerLost)
+        {
+            bool wasRunning = this.isHeadlampAuto || this.isInitialized;
+            this.isHeadlampAuto = false;
+            this.isInitialized = false;
+            this.actorController.SetPartState(SlotKind.Slot0, false, false);
+            if (this.soundInstances2.ContainsKey(StringTable.aIU()))
+            {
+                this.soundInstances2[StringTable.aIU()].Stop();
+            }
+            if (this.soundInstances2.ContainsKey(StringTable.aIT()))
+            {
+                this.soundInstances2[StringTable.aIT()].Stop();
+            }
+            if ((wasRunning || powerLost) && this.soundInstances2.ContainsKey(StringTable.ago()))
+            {
+                this.soundInstances2[StringTable.ago()].Play();
+            }
+        }
+
+        private void AssignVehicleTargets()
+        {
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                if (state.StartIndex == this.currentRoute && !state.WasVisible && !state.WasLit)
+                {
+                    state.LayerIndex = this.FindNearestIndex(state.LastPosition);
+                    this.pickups[i] = state;
+                }
+            }
+        }
+
+        public void Draw()
+        {
+            this.sceneLoader.ReleaseResources();
+            foreach (SoundEffectInstance sound in this.soundInstances2.Values)
+            {
+                if (sound.State == SoundState.Playing)
+                {
+                    sound.Stop();
+                }
+            }
+            if (this.soundInstances != null)
+            {
+                foreach (SoundEffectInstance sound in this.soundInstances)
+                {
+                    sound.Stop();
+                }
+            }
+            this.soundInstances2.Clear();
+            this.landmarks.Clear();
+            this.pickups.Clear();
+            this.gauges.Clear();
+            this.carriages.Clear();
+            this.modelCache.Clear();
+            this.textureCache.Clear();
+            this.boneCache.Clear();
+            this.cameraRig.ClearAll();
+            this.interaction.isRunning = true;
+            this.audioManager = null;
+            this.occupiedSlots = 0;
+            this.deathCount = 0;
+            this.queuedAhead = 0;
+        }
+
+        public void Refresh()
+        {
+            Vector3[] bounds = this.meshRenderer.GetTimetableBounds(this.currentRoute);
+            float heading = GeometryUtil.ComputeBearing(bounds[1], bounds[0]);
+            this.deathCount = 0;
+            this.queuedAhead = 0;
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                if (state.StartIndex == this.currentRoute && !state.WasVisible)
+                {
+                    Vector3 spot = Vector3.Lerp(bounds[0], bounds[1], (float)this.random.NextDouble());
+                    spot = GeometryUtil.MoveAlongHeading(spot, heading + 90f, this.random.Next(-20, 20));
+                    spot.Y = this.inputHandler.GetHeightAt(spot, true);
+                    state.LastPosition = spot;
+                    state.OffsetZ = heading - this.random.Next(70, 90);
+                    state.OffsetY = state.OffsetZ;
+                    state.IsVisible = true;
+                    state.WasLit = false;
+                    state.FrameCount = 0;
+                    state.ColorIndex = this.random.Next(30, 45);
+                    this.pickups[i] = state;
+                    this.deathCount++;
+                }
+                else if (state.EndIndex == this.currentRoute && state.WasVisible)
+                {
+                    this.queuedAhead++;
+                }
+            }
+        }
+
+        public void SetVolume(float elapsed)
+        {
+            if (this.gauges.Count == 0)
+            {
+                return;
+            }
+            bool stopped = Math.Abs(this.brightness) < 1f;
+            for (int i = 0; i < this.pickups.Count; i++)
+            {
+                SimulationState state = this.pickups[i];
+                int door = MathHelper.Clamp(state.LayerIndex, 0, this.gauges.Count - 1);
+                bool doorOpen = stopped && this.gauges[door].IsOpen();
+                if (state.StartIndex == this.currentRoute && state.IsVisible && !state.WasVisible && !state.WasLit)
+                {
+                    Vector3 entrance = this.gauges[door].PivotOffset;
+                    entrance.Y = state.LastPosition.Y;
+                    state.Pitch = Vector3.Distance(state.LastPosition, entrance);
+                    state.OffsetZ = GeometryUtil.ComputeBearing(state.LastPosition, entrance);
+                    if (state.Pitch < 20f)
+                    {
+                        state.FrameCount = 1;
+                        if (doorOpen)
+                        {
+                            state.WasVisible = true;
+                            state.IsVisible = false;
+                            this.occupiedSlots++;
+                            this.deathCount--;
+                        }
+                    }
+                    else if (stopped)
+                    {
+                        this.WalkPassenger(ref state, elapsed);
+                    }
+                }
+                else if (state.EndIndex == this.currentRoute && state.WasVisible && doorOpen)
+                {
+                    state.WasVisible = false;
+                    state.WasLit = true;
+                    state.IsVisible = true;
+                    state.LastPosition = this.gauges[door].PivotOffset;
+                    state.OffsetZ = this.cabRotation.Y + (this.gauges[door].StartMode == 1 ? 90f : -90f);
+                    state.OffsetY = state.OffsetZ;
+                    state.Pitch = 80f;
+                    this.queuedAhead--;
+                    this.occupiedSlots--;
+                }
+                else if (state.WasLit && state.IsVisible && !state.WasVisible)
+                {
+                    if (state.Pitch > 0f)
+                    {
+                        this.WalkPassenger(ref state, elapsed);
+                    }
+                    else
+                    {
+                        state.IsVisible = false;
+                    }
+                }
+                this.pickups[i] = state;
+            }
+        }
+
+        private void WalkPassenger(ref SimulationState state, float elapsed)
+        {
+            float speed = state.ColorIndex;
+            if (state.IsLooping)
+            {
+                state.Volume += speed * 1.65f * elapsed;
+                if (state.Volume > speed * 0.6f)
+                {
+                    state.IsLooping = false;
+                }
+            }
+            else
+            {
+                state.Volume -= speed * 1.65f * elapsed;
+                if (state.Volume < -speed * 0.6f)
+                {
+                    state.IsLooping = true;
+                }
+            }
+            float turn = GeometryUtil.WrapAngleDifference(state.OffsetY, state.OffsetZ, false);
+            if (Math.Abs(turn) < 0.03f)
+            {
+                state.OffsetY = state.OffsetZ;
+            }
+            else
+            {
+                state.OffsetY -= turn * 2f * elapsed;
+            }
+            state.LastPosition = GeometryUtil.MoveAlongHeading(state.LastPosition, state.OffsetZ, speed * elapsed);
+            state.LastPosition.Y = this.inputHandler.GetHeightAt(state.LastPosition, true);
+            state.Pitch -= speed * elapsed;
+        }
+
+        public void SetEnabled(bool skip)
+        {
+            bool outside = this.context.Camera.typ != JalnoNex.Kamera.CameraType.Kabina || this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledPraveZrcatko;
+            if (skip || !outside)
+            {
+                return;
+            }
+            for (int i = 0; i < this.gauges.Count; i++)
+            {
+                AnimatedProp leafSet = this.gauges[i];
+                Matrix mainLeaf;
+                Matrix secondaryLeaf;
+                if (leafSet.AnimationMode == 1 || leafSet.AnimationMode == 3)
+                {
+                    Vector3 mainPosition = leafSet.AnimationMode == 3 ? leafSet.MainPivot : leafSet.MainStartPos + leafSet.MainPivot;
+                    Vector3 secondaryPosition = leafSet.AnimationMode == 3 ? leafSet.SecondaryPivot : leafSet.SecondaryStartPos + leafSet.SecondaryPivot;
+                    mainLeaf = GeometryUtil.RotationYDegrees(leafSet.MainAngle + 90f) * Matrix.CreateTranslation(mainPosition);
+                    secondaryLeaf = GeometryUtil.RotationYDegrees(leafSet.SecondaryAngle - 270f) * Matrix.CreateTranslation(secondaryPosition);
+                }
+                else
+                {
+                    mainLeaf = Matrix.CreateTranslation(leafSet.MainStartPos + new Vector3(-leafSet.MainSlide, 0f, leafSet.MainPivot.Z));
+                    secondaryLeaf = Matrix.CreateTranslation(leafSet.SecondaryStartPos + new Vector3(leafSet.SecondarySlide, 0f, leafSet.SecondaryPivot.Z));
+                }
+                if (leafSet.MainModel != null)
+                {
+                    this.DrawModel(leafSet.MainModel, mainLeaf * this.bones[0]);
+                }
+                if (leafSet.SecondaryModel != null)
+                {
+                    this.DrawModel(leafSet.SecondaryModel, secondaryLeaf * this.bones[0]);
+                }
+            }
+        }
+
+        public void Unload()
+        {
+            this.context.Camera.rotaceVozidla = this.cabRotation;
+            this.context.Camera.poziceVozidla = this.cabPosition;
+            if (this.context.Camera.pocetSnimkuGenerovaniZrcatka > 0)
+            {
+                for (int i = 0; i < this.cameraRig.Sliders.Count; i++)
+                {
+                    PartData mirror = this.cameraRig.Sliders[i];
+                    if (mirror.Layer == 0)
+                    {
+                        Vector3 offset = mirror.Group == 1 ? this.contactNormal : this.angularVelocity;
+                        mirror.Position = (Matrix.CreateTranslation(offset) * this.bones[0]).Translation;
+                        this.context.Camera.NastavitPoziciKamery(mirror.Position, i + 1);
+                        mirror.Target = this.cameraRig.GetSliderOffset(mirror.Position, mirror.Group, mirror.Scale, this.cabRotation.Y, mirror.Rotation);
+                        this.context.Camera.NastavitCilKamery(mirror.Target, i + 1);
+                    }
+                }
+            }
+            if (this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledSberace)
+            {
+                this.context.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(this.angularVelocity) * this.bones[0]).Translation;
+            }
+            if (this.context.Camera.pohledPraveZrcatko)
+            {
+                this.context.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(this.contactNormal) * this.bones[0]).Translation;
+            }
+            if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
+            {
+                this.context.Camera.poziceRidice = (Matrix.CreateTranslation(this.cameraRig.StartPosition) * this.bones[0]).Translation;
+            }
+        }
+
+        public bool IsRunning()
+        {
+            return this.interaction.isRunning;
+        }
+
+        public void SetActive(bool running)
+        {
+            this.interaction.isRunning = running;
+        }
+
+        public string GetTitle()
+        {
+            return string.Format(StringTable.StatusFormat(), new object[]
+            {
+                this.dayCounter,
+                Math.Max(this.coolantLevel, 0f),
+                Math.Max(this.brakeForce, 0f),
+                Math.Max(this.airPressure, 0f),
+                Math.Max(this.fuelLevel2, 0f),
+                Math.Max(this.moodLevel, 0f),
+                Math.Max(this.cameraDistance, 0f),
+                Math.Max(this.boilerHeat, 0f),
+                Math.Max(this.boilerPressure, 0f),
+                Math.Max(this.headingAngle, 0f),
+                this.hitCount,
+                this.frameCounter
+            });
         }
     }
 }

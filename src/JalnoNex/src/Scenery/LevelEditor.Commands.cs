@@ -15,8 +15,8 @@ caretVisible=false;
 string[] parts=command.Split(new char[]{'='});
 EditMode mode;
 if(parts[0]==Resources.StringTable.Text404()){
-terrain.hoverRow=-1;
-terrain.hoverColumn=-1;
+terrain.HoveredSlot=-1;
+terrain.LodIndex=-1;
 mode=currentMode;
 Enum.TryParse<EditMode>(parts[1],true,out mode);
 if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Browse;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
@@ -32,8 +32,8 @@ this.SetToggleState(2,true);
 if(!hasQueuedChanges){
 hasQueuedChanges=true;
 railNodes.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1531()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
-node.Group=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
+string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
+node.NextId=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
 node.Heading=Convert.ToSingle(fields[5]);node.SpeedLimit=Convert.ToUInt16(fields[6]);node.LinkedId=-1;node.LinkedCount=0;node.Interval=0;node.StopId=-1;
 node.StopIndex=-1;node.SignalId=-1;node.CrossingId=-1;node.Level=0;node.Tag=Resources.StringTable.Text48();node.IsTerminal=false;if(fields.Count()-7>0){int index=7;
 for(;index<fields.Count();index++){string[] option=fields[index].Split(new char[]{':'});if(option[0]==Resources.StringTable.Text404()){
@@ -70,7 +70,7 @@ columnIndex=0;
 if(applySelection)this.ApplyPropSelection(false);
 }else
 if(mode==EditMode.LoadObjects){
-if(cameras.Count()==0){string data=contentLocation.Query(Resources.StringTable.LookupString1532()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+if(cameras.Count()==0){string data=this.LoadRouteData(Resources.StringTable.LookupString1532());
 data=data.Replace(Resources.StringTable.Text342(),Resources.StringTable.Text48());string[] lines=data.Split(new char[]{'\n'});
 foreach(string line in lines){string[] fields=line.Split(new char[]{'/'});bool numbered=false;if(char.IsNumber(line[0])&&line[1]=='/')numbered=true;else
 if(char.IsNumber(line[0])&&char.IsNumber(line[1])&&line[2]=='/')numbered=true;else
@@ -96,20 +96,20 @@ selectedIndex=-1;focusedIndex=-1;selectedIndices[0]=-1;selectedIndices[1]=-1;cur
 if(mode==EditMode.LoadDecor){
 currentLineIndex=0;columnIndex=0;
 sensors.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1533()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1533());
 data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){
 if(record!=Resources.StringTable.Text48()){
 string[] fields=record.Split(new char[]{'/'});
 if(fields.Count()>1){
 Beacon beacon=new Beacon();beacon.Position=new Vector3((float)Convert.ToInt32(fields[0]),0,(float)Convert.ToInt32(fields[1]));
-beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.LinkId=-1;
-Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.AlignToGround(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
+beacon.Position.Y=this.GetHeightAt(beacon.Position,true);beacon.Angle=Convert.ToInt32(fields[2]);beacon.ModelIndex=-1;
+Vector3 rotation=new Vector3(0f,beacon.Angle,0f);rotation=cameraController.GetSlope(beacon.Position,rotation);beacon.Transform=global::Simulation2.GeometryUtil.EulerRotationOrdered(rotation,true)*Matrix.CreateTranslation(beacon.Position);
 if(!(fields.Count()<4))
 {
 if(fields[3]!=Resources.StringTable.Text48())
-beacon.LinkId=Convert.ToInt16(fields[3]);
+beacon.ModelIndex=Convert.ToInt16(fields[3]);
 }
-if(fields.Count()==5)beacon.Flagged=true;sensors.Add(beacon);
+if(fields.Count()==5)beacon.IsFlagged=true;sensors.Add(beacon);
 }
 }
 }
@@ -118,7 +118,7 @@ if(mode==EditMode.LoadWaypoints){
 springs.Clear();
 
 columnIndex=0;
-string data=contentLocation.Query(Resources.StringTable.LookupString1534()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1534());
 data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});
 BoundsItem item=new BoundsItem();item.Id=Convert.ToInt16(fields[0]);item.Group=Convert.ToInt16(fields[1]);item.StartX=Convert.ToInt16(fields[2]);item.StartZ=Convert.ToInt16(fields[3]);
 item.EndX=Convert.ToInt16(fields[4]);item.EndZ=Convert.ToInt16(fields[5]);item.Position=new Vector3((float)Convert.ToInt32(fields[6]),0,(float)Convert.ToInt32(fields[7]));
@@ -132,7 +132,7 @@ currentLineIndex=0;
 }else
 if(mode==EditMode.LoadZones){
 currentLineIndex=0;lightDirection=Vector3.Zero;
-lights.Clear();string data=contentLocation.Query(Resources.StringTable.LookupString1535()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+lights.Clear();string data=this.LoadRouteData(Resources.StringTable.LookupString1535());
 data=data.Replace(Resources.StringTable.Text342(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'/'});
 foreach(string record in records){
 if(record!=Resources.StringTable.Text48()){
@@ -140,8 +140,8 @@ string[] fields=record.Split(new char[]{':'});
 PointMarker marker=new PointMarker();
 marker.Id=Convert.ToInt16(fields[0]);marker.Position=new Vector3((float)Convert.ToInt32(fields[1]),0,(float)Convert.ToInt32(fields[2]));
 marker.Position.Y+=this.GetHeightAt(marker.Position,true)+20f;
-marker.Radius=Convert.ToSingle(fields[3]);marker.Intensity=Convert.ToInt16(fields[4]);if(!(fields.Count()<6))
-marker.Enabled=fields[5]==Resources.StringTable.Text94();lights.Add(marker);
+marker.Angle=Convert.ToSingle(fields[3]);marker.Kind=Convert.ToInt16(fields[4]);if(!(fields.Count()<6))
+marker.IsFlagged=fields[5]==Resources.StringTable.Text94();lights.Add(marker);
 }
 }
 }
@@ -150,7 +150,7 @@ if(mode==EditMode.Cancel)
 this.ArrangeLabelLine(Resources.StringTable.GetString535());
 else
 if(mode==EditMode.LoadLinks){if(anchors3.Count()==0){
-string data=contentLocation.Query(Resources.StringTable.LookupString1536()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);
+string data=this.LoadRouteData(Resources.StringTable.LookupString1536());
 string[] lines=data.Split(new char[]{'\n'});
 foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
@@ -183,8 +183,8 @@ Block block=new Block();block.AnchorId=Convert.ToUInt16(fields[1]);
 block.ClusterId=Convert.ToInt16(fields[2]);
 block.Kind=Convert.ToUInt16(fields[3]);
 block.Position=new Vector3(Convert.ToSingle(fields[4]),0,Convert.ToSingle(fields[6]));
-block.Position.Y=cameraController.GetGroundHeight(block.Position,true);
-block.Heading=Convert.ToSingle(fields[5]);
+block.Position.Y=cameraController.GetHeightAt(block.Position,true);
+block.Height=Convert.ToSingle(fields[5]);
 block.Rotation=new Vector3(Convert.ToSingle(fields[7]),Convert.ToSingle(fields[8]),0);
 block.Style=Convert.ToUInt16(fields[9]);
 block.State=0;
@@ -210,7 +210,7 @@ if(annotation.Kind==4)
 if(fields.Length==13)
 {
 annotation.Position=new Vector3((float)Convert.ToInt32(fields[10]),0,(float)Convert.ToInt32(fields[11]));
-annotation.Position.Y=cameraController.GetGroundHeight(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
+annotation.Position.Y=cameraController.GetHeightAt(annotation.Position,true);annotation.Radius=Convert.ToSingle(fields[12]);}
 else
 annotation.Kind=0;
 }
@@ -245,7 +245,7 @@ if(parts[1]==Resources.StringTable.Text404()){
 Vector2 offset=new Vector2(0f);
 foreach(Panel panel in panels){
 if(panel.Id==0){
-offset=panel.Location;break;}
+offset=panel.Position;break;}
 }
 offset.X+=5f;offset.Y+=30f;offset=anchor-offset;offset*=481f;offset-=new Vector2(122444,94046);
 scene.Camera.editor_nastavitPresunPozice=new Vector3(offset.X,0,offset.Y);
@@ -340,7 +340,7 @@ if(parts[1]==Resources.StringTable.Text404()&&node.SpeedLimit>10){Obstacle targe
 }else
 if(parts[1]==Resources.StringTable.Text94()&&node.SpeedLimit<160){Obstacle target=node;target.SpeedLimit=target.SpeedLimit+5;
 }else
-if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.GetString529()){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,(ushort)0);node.StopId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.GetString530()){selectedPosition=Vector3.Zero;node.StopId=-1;node.StopIndex=-1;}else
 if(parts[1]==Resources.StringTable.GetString531()&&node.Level>0){Obstacle target=node;target.Level-=1;}else
 if(parts[1]==Resources.StringTable.GetString532()&&node.Level<3){Obstacle target=node;target.Level+=1;}else
@@ -351,9 +351,9 @@ if(parts[1]==Resources.StringTable.GetString536())node.Interval=0;else
 if(parts[1]==Resources.StringTable.GetString537()&&node.LinkedCount>1){Obstacle target=node;target.LinkedCount-=1;}else
 if(parts[1]==Resources.StringTable.LookupString1540()&&node.LinkedCount<20){Obstacle target=node;target.LinkedCount+=1;}else
 if(parts[1]==Resources.StringTable.LookupString1541()){node.LinkedCount=0;node.LinkedId=0;}else
-if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestSignal(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1544()){selectedPosition=terrain.FindNearestBeacon(scene.Camera.editor_poziceKurzoru);node.SignalId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1423()){selectedPosition=Vector3.Zero;node.SignalId=-1;}else
-if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
+if(parts[1]==Resources.StringTable.LookupString1539()){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,0);node.CrossingId=(int)selectedPosition.Y;selectedPosition.Y=this.GetHeightAt(selectedPosition,true);}else
 if(parts[1]==Resources.StringTable.LookupString1346()){selectedPosition=Vector3.Zero;node.CrossingId=-1;}railNodes[i]=node;
 break;}}
 
@@ -365,7 +365,7 @@ if(parts[1]==Resources.StringTable.LookupString1545()){if(gravityStrength>118.08
 if(parts[1]==Resources.StringTable.LookupString1546()){if(gravityStrength<236.16f){gravityStrength+=19.68f;}
 }else
 if(parts[1]==Resources.StringTable.LookupString1547()){anchor.Target=this.MoveCursorToNearestPoint();anchor.Position=scene.Camera.editor_poziceKurzoru;anchor.Position.Y+=scene.Camera.editor_vyskaKurzorupevna;brushScale=anchor.Target;}else
-if(parts[1]==Resources.StringTable.LookupString1548())anchor.LinkId=-1;
+if(parts[1]==Resources.StringTable.LookupString1548())anchor.LinkedId=-1;
 anchors2[j]=anchor;}}}
 if(firstRecord==0){
 if(parts[1]==Resources.StringTable.LookupString1547()){
@@ -678,14 +678,14 @@ if(parts[1]==Resources.StringTable.LookupString1647())activeItem=Convert.ToInt16
 if(parts[1]==Resources.StringTable.LookupString1648()){activeItem=Convert.ToInt16(parts[2]);currentSort=Option.Linking;
 Annotation annotation=annotations[(int)activeItem];
 if(annotation.Kind==0){railNodes.Clear();
-string data=contentLocation.Query(Resources.StringTable.LookupString1531()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false);data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});for(int i=0;i<records.Length;i++){
+string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});for(int i=0;i<records.Length;i++){
 string record=records[i];
 if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Vector3 position=new Vector3(Convert.ToInt32(fields[2]),0,Convert.ToInt32(fields[4]));
 if(Vector3.Distance(scene.Camera.editor_poziceKurzoru,position)<12000f){Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
 node.Position=position;node.Position.Y=this.GetHeightAt(node.Position,true)+10f;node.Heading=Convert.ToSingle(fields[5]);railNodes.Add(node);}}}
 }else
 if(annotation.Kind==1){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});string[] lines=sections[0].Split(new char[]{'\n'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});string[] lines=sections[0].Split(new char[]{'\n'});
 foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
@@ -700,7 +700,7 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 }
 }else
 if(annotation.Kind==2){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});
 string[] lines=sections[0].Split(new char[]{'\n'});foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
@@ -717,7 +717,7 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 }
 }else
 if(annotation.Kind==3){
-railNodes.Clear();string[] sections=contentLocation.Query(Resources.StringTable.GetString602()+contentLocation.GetRouteName().Replace(Resources.StringTable.GetString603(),Resources.StringTable.Text48()),false).Split(new char[]{'|'});
+railNodes.Clear();string[] sections=this.LoadRouteData(Resources.StringTable.GetString602()).Split(new char[]{'|'});
 string[] lines=sections[0].Split(new char[]{'\n'});foreach(string line in lines){
 if(line!=Resources.StringTable.Text48()){
 string[] fields=line.Split(new char[]{'/'});
@@ -739,8 +739,8 @@ node.Position=position;node.Position.Y+=this.GetHeightAt(node.Position,true)+10f
 if(annotation.Kind==4){currentSort=Option.Finished;
 this.AddTextEntry(Resources.StringTable.LookupString1649());
 }else
-if(annotation.Kind==5){selectedPosition=terrain.FindNearest(scene.Camera.editor_poziceKurzoru,2);
-annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetGroundHeight(selectedPosition,true);currentSort=Option.Idle;
+if(annotation.Kind==5){selectedPosition=terrain.FindNearestSection(scene.Camera.editor_poziceKurzoru,2);
+annotations[(int)activeItem].TargetId=(short)selectedPosition.Y;selectedPosition.Y=cameraController.GetHeightAt(selectedPosition,true);currentSort=Option.Idle;
 this.ProcessCommand(Resources.StringTable.LookupString1334());
 }
 if(annotation.Kind<4)
@@ -806,20 +806,20 @@ created.Name=Resources.StringTable.LookupString1661();created.SearchName=Resourc
 created.Enabled=false;created.Note=Resources.StringTable.LookupString1663();
 created.Start=scene.Camera.editor_poziceKurzoru;created.End=created.Start;created.End.X+=1000f;created.End.Z-=120f;created.Corner.X=scene.Camera.editor_poziceKurzoru.X+1000f;
 created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;cameras.Add(created);
-selectedCrossing=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
+channelTarget=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
 }else
 if(parts[1]==Resources.StringTable.LookupString1664())lastCell=1;else
 if(parts[1]==Resources.StringTable.LookupString1520()){
-selectedCrossing=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
+channelTarget=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
 }else
 if(parts[1]==Resources.StringTable.LookupString1665()){
-selectedCrossing=Convert.ToInt16(parts[2]);scene.Camera.editor_poziceKurzoru=cameras[selectedCrossing].Handle;selectedIndices[0]=0;
+channelTarget=Convert.ToInt16(parts[2]);scene.Camera.editor_poziceKurzoru=cameras[channelTarget].Handle;selectedIndices[0]=0;
 }else
 if(parts[1]==Resources.StringTable.LookupString1519()){
-selectedCrossing=Convert.ToInt16(parts[2]);cameras.RemoveAt(selectedCrossing);selectedCrossing=-1;this.BuildInfoText();
+channelTarget=Convert.ToInt16(parts[2]);cameras.RemoveAt(channelTarget);channelTarget=-1;this.BuildInfoText();
 }
 else if(parts[1]==Resources.StringTable.LookupString1666())
-{selectedCrossing=-1;
+{channelTarget=-1;
 isHighlighted=false;this.BuildInfoText();
 this.BuildInfoText();
 }
@@ -828,28 +828,28 @@ if(parts[1]==Resources.StringTable.LookupString1667())lastCell=2;else
 if(parts[1]==Resources.StringTable.LookupString1668())lastCell=3;else
 if(parts[1]==Resources.StringTable.LookupString1669())lastCell=4;else
 if(parts[1]==Resources.StringTable.LookupString1670()){
-Crossing crossing=cameras[selectedCrossing];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1671()){
-Crossing crossing=cameras[selectedCrossing];crossing.Width+=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Width+=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1672()){
-Crossing crossing=cameras[selectedCrossing];crossing.Length-=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Length-=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1673()){
-Crossing crossing=cameras[selectedCrossing];crossing.Length+=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Length+=1;crossing.Length=(ushort)MathHelper.Clamp((int)crossing.Length,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1674()){
-Crossing crossing=cameras[selectedCrossing];crossing.Enabled=false;cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Enabled=false;cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1675()){
-Crossing crossing=cameras[selectedCrossing];crossing.Enabled=true;cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Enabled=true;cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1676()){
 float bestDistance=1000;int bestIndex=-1;Vector3 position=Vector3.Zero;
 for(int i=0;i<cameras.Count();i++){Crossing crossing=cameras[i];float distance=Vector3.Distance(scene.Camera.editor_poziceKurzoru,crossing.Handle);
 if(distance<bestDistance){bestDistance=distance;bestIndex=i;position=crossing.Handle;}}
-if(bestIndex>-1){selectedCrossing=bestIndex;scene.Camera.editor_poziceKurzoru=position;selectedIndices[0]=0;isHighlighted=true;this.BuildInfoText();}
+if(bestIndex>-1){channelTarget=bestIndex;scene.Camera.editor_poziceKurzoru=position;selectedIndices[0]=0;isHighlighted=true;this.BuildInfoText();}
 }
 else
 if(parts[1]==Resources.StringTable.LookupString1677()){
-Crossing crossing=cameras[selectedCrossing];crossing.Start.Y+=Convert.ToInt16(parts[2]);cameras[selectedCrossing]=crossing;this.BuildInfoText();}else
+Crossing crossing=cameras[channelTarget];crossing.Start.Y+=Convert.ToInt16(parts[2]);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1678()){
-Crossing crossing=cameras[selectedCrossing];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[selectedCrossing]=crossing;this.BuildInfoText();
+Crossing crossing=cameras[channelTarget];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[channelTarget]=crossing;this.BuildInfoText();
 }
 else
 if(parts[1]==Resources.StringTable.LookupString1679())lastCell=5;}
@@ -892,7 +892,7 @@ ushort count=this.CountItemsOfKind(slot,2);
 if(count>0){
 firstSlot=slot;
 if(parts.Count()==2){
-currentLineIndex=0;for(ushort i=0;i<doors.Count;i++){EditorLink link=doors[(int)i];if(link.TypeId==firstSlot){currentLineIndex=i;break;}}
+currentLineIndex=0;for(ushort i=0;i<doors.Count;i++){EditorLink link=doors[(int)i];if(link.Group==firstSlot){currentLineIndex=i;break;}}
 }
 if(!(currentPhase==ChunkState.Stage11)){
 selectedIndex=-1;focusedIndex=-1;this.AddModel();currentPhase=ChunkState.Stage8;}
@@ -908,7 +908,7 @@ if(count>0){firstSlot=slot;currentLineIndex=0;
 currentView=HighlightMode.Brush;
 for(ushort i=0;i<brushSettings.Count;i++){
 BrushSetting setting=brushSettings[(int)i];
-if(setting.TypeId==firstSlot){
+if(setting.Category==firstSlot){
 currentLineIndex=i;this.StoreBrushStroke(true);break;}}
 }
 }

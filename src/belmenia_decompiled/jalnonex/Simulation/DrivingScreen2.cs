@@ -96,6 +96,7 @@ namespace Simulation {
         private float totalDistance;
         private Vector2 textureOffset;
         private Matrix cameraView;
+        private Matrix markerTransform;
         private Matrix cameraProjection;
         private float raceTimer = 0f;
         private Matrix[] modelOffsets;
@@ -335,6 +336,8 @@ namespace Simulation {
         private int idleTicks;
         private float maxHealth;
         private int startFrame = 13;
+        private ushort openDoorCount;
+        private Vector3 jointPosition;
         private Vector3 carStartOffset = new Vector3(0f, 0f, 0f);
         private Vector3 cameraOffset2 = new Vector3(0f, 50f, 0f);
 
