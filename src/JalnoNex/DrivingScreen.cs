@@ -26,8 +26,8 @@ namespace Simulation {
 
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
-            hud.TargetTemperature = fileSize;
-            hud.Temperature = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
+            hud.lapCount = fileSize;
+            hud.timeValue = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
             hud.dwx = false;
             transforms.LoadTextures();
 
@@ -141,7 +141,7 @@ namespace Simulation {
                     case 740338321U:
                         if (!(string0 == StringTable.aGu())) { break; }
                         hasStopBrake = (variables[1] == StringTable.Text94() ? true : false);
-                        hud.dwz = hasStopBrake;
+                        hud.showAidLeft = hasStopBrake;
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }
@@ -591,10 +591,10 @@ namespace Simulation {
                 inputHandler = new Signal2(resources, Content, reader, basePath, isArticulated);
             }
             if (kneelAngle > 0f) {
-                hud.dxa = true;
+                hud.showAidRight = true;
                 SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
             }
-            else hud.dxa = false;
+            else hud.showAidRight = false;
 
             string string2;
             if (iniDataSecUser != StringTable.Text48()) {

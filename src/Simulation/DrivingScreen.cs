@@ -23,7 +23,7 @@ namespace Simulation
                 }
             for (int i = 0; i < ProjectileList.Count; i++)
             {
-                if (ProjectileList[i].IsFaulty())
+                if (ProjectileList[i].IsAnimating())
                     hud.layerCodes[i] = 2;
                 else
                 {
@@ -319,15 +319,15 @@ namespace Simulation
             for (int i = 0; i < ProjectileList.Count; i++)
                 if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
                 {
-                    if (ProjectileList[i].OpenCommand && !ProjectileList[i].IsOpen())
-                    {
-                        SoundCache[ProjectileList[i].SecondaryLabel].Stop();
-                        SoundCache[ProjectileList[i].MainLabel].Play();
-                    }
-                    else if (!ProjectileList[i].OpenCommand && ProjectileList[i].IsOpen())
+                    if (ProjectileList[i].WasActive && !ProjectileList[i].IsOpen())
                     {
                         SoundCache[ProjectileList[i].MainLabel].Stop();
                         SoundCache[ProjectileList[i].SecondaryLabel].Play();
+                    }
+                    else if (!ProjectileList[i].WasActive && ProjectileList[i].IsOpen())
+                    {
+                        SoundCache[ProjectileList[i].SecondaryLabel].Stop();
+                        SoundCache[ProjectileList[i].MainLabel].Play();
                     }
                     ProjectileList[i].Animate(elapsed);
                 }

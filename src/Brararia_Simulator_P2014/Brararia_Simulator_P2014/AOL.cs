@@ -856,7 +856,7 @@ namespace Simulation
 
 		private float energy = 100f;
 
-		private int openDoorCount;
+		private ushort openDoorCount;
 
 		private bool brakeTestActive;
 

@@ -260,8 +260,8 @@ namespace Simulation {
 				}
 			}
 			if (second != Lives) {
-				hud.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.Temperature, hud.TargetTemperature, openDoorCount);
-				if (heaterOn && hud.Temperature > 19.5f) {
+				hud.timeValue = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.timeValue, hud.lapCount, openDoorCount);
+				if (heaterOn && hud.timeValue > 19.5f) {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
@@ -269,13 +269,13 @@ namespace Simulation {
 						heaterNoticeShown = true;
 					}
 				}
-				else if (heaterHolding && hud.Temperature < 16.5f) {
+				else if (heaterHolding && hud.timeValue < 16.5f) {
 					heaterHolding = false;
 					heaterOn = true;
 				}
 				if (coldWarningDelay == 0) {
 					if (passengerCount > 3)
-						if (hud.Temperature < 10f) {
+						if (hud.timeValue < 10f) {
 							if (heaterOn)
 								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
 							else
@@ -288,7 +288,7 @@ namespace Simulation {
 					var cue = ActorList[currentStop];
 					delaySeconds = resources.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
-					hud.StatusText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
+					hud.headerText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
 					cabinScreen.UpdateSpeed(delayText, delaySeconds, absSpeed);
 					hud.displayedCount = passengerCount;
 				}
@@ -352,17 +352,17 @@ namespace Simulation {
 					switch (host.ControlMode) {
 						case 0:
 							cabinScreen.hideOverlay = false;
-							hud.CursorHidden = false;
+							hud.showPanel = false;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
 							cabinScreen.hideOverlay = false;
-							hud.CursorHidden = false;
+							hud.showPanel = false;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
 							cabinScreen.hideOverlay = true;
-							hud.CursorHidden = true;
+							hud.showPanel = true;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
@@ -381,14 +381,14 @@ namespace Simulation {
 						if (steering > 0.2f || steering < -0.2f) steering -= steering * 2f * deltaTime;
 						else steering = 0f;
 						cabinScreen.hideOverlay = false;
-						hud.CursorHidden = false;
+						hud.showPanel = false;
 					}
 					else {
 						if (keyboard.IsKeyDown(Keys.F9) && KeyboardInput.IsKeyUp(Keys.F9))
-							hud.ShowGuides = !hud.ShowGuides;
+							hud.showWheel = !hud.showWheel;
 						if (ScreenOffset == Vector2.Zero) {
 							cabinScreen.hideOverlay = true;
-							hud.CursorHidden = true;
+							hud.showPanel = true;
 							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
 						}
@@ -749,7 +749,7 @@ namespace Simulation {
 							isMuted = false;
 						}
 					}
-					hud.RefuelAmount = refuelAmount;
+					hud.remainingDistance = refuelAmount;
 				}
 				else {
 					if (refuelAmount > 0) {
@@ -757,13 +757,13 @@ namespace Simulation {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[30], 0);
 							scrollY += refuelAmount;
 							refuelAmount = 0f;
-							hud.RefuelAmount = 0f;
+							hud.remainingDistance = 0f;
 						}
 						else {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[4], 0);
 							scrollX += refuelAmount;
 							refuelAmount = 0f;
-							hud.RefuelAmount = 0f;
+							hud.remainingDistance = 0f;
 						}
 					}
 				}
@@ -971,7 +971,7 @@ namespace Simulation {
 			if (engineRunning) brakeInput = MathHelper.Clamp(brakeInput, 0f, 50f);
 			else brakeInput = MathHelper.Clamp(brakeInput, 0f, 3f);
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
-			hud.BrakeLightOn = brakeInput > 1f ? true : false;
+			hud.hornArmed = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
 			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.isConnected && joystick.IsPressed(7, true))) {
 				if (liftOffset.Y == 0f) {
@@ -1130,23 +1130,23 @@ namespace Simulation {
 			for (int i = 0; i < ProjectileList.Count; i++) {
 				if (SoundCache[ProjectileList[i].TertiaryLabel].State == SoundState.Playing) {
 					anyAlarm = true;
-					if (!inputHandler.SharedDoorLamp) {
+					if (!inputHandler.IndicatorOne) {
 						if (!ProjectileList[i].IsReady)
 							inputHandler.SetPartStateByIndex(SlotKind.Slot10, true, i);
 						ProjectileList[i].IsReady = true;
 					}
 				}
-				else if (ProjectileList[i].IsReady && !inputHandler.SharedDoorLamp) {
+				else if (ProjectileList[i].IsReady && !inputHandler.IndicatorOne) {
 					inputHandler.SetPartStateByIndex(SlotKind.Slot10, false, i);
 					ProjectileList[i].IsReady = false;
 				}
 				if (ProjectileList[i].IsAnimating()) anyMoving = true;
-				if (!inputHandler.SharedMotionLamp)
+				if (!inputHandler.IndicatorTwo)
 					inputHandler.SetPartStateByIndex(SlotKind.Slot11, ProjectileList[i].IsAnimating(), i);
 			}
-			if (inputHandler.SharedDoorLamp && anyAlarm != doorAlarmOn)
+			if (inputHandler.IndicatorOne && anyAlarm != doorAlarmOn)
 				inputHandler.SetPartState(SlotKind.Slot10, anyAlarm, false);
-			if (inputHandler.SharedMotionLamp && doorsMovingBefore != anyMoving)
+			if (inputHandler.IndicatorTwo && doorsMovingBefore != anyMoving)
 				inputHandler.SetPartState(SlotKind.Slot11, anyMoving, false);
 			doorsMovingBefore = anyMoving;
 			doorAlarmOn = anyAlarm;
