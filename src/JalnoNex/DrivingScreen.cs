@@ -112,7 +112,7 @@ namespace Simulation {
                     case 68963164U:
                         if (!(string0 == StringTable.aGT())) { break; }
                         IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
-                        hud.dwj = IsPaused2;
+                        hud.isGearVisible = IsPaused2;
                         break;
                     case 126493673U:
                         if (!(string0 == StringTable.Uo())) { break; }
