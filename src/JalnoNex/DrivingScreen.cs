@@ -28,7 +28,7 @@ namespace Simulation {
             MainModel = Content.Load<Model>(StringTable.UF());
             hud.lapCount = fileSize;
             hud.timeValue = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
-            hud.dwx = false;
+            hud.showRearDial = false;
             transforms.LoadTextures();
 
             cabinScreen.LoadScreen( 0 );
@@ -785,7 +785,7 @@ namespace Simulation {
             Textures = new Texture2D[boneNodes.Count()];
             host.SetProgress(3);
 
-            hud.dxc = eja;
+            hud.useAltLabel = eja;
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
             crashSound = SoundEffect.FromStream(SoundStream).CreateInstance();

@@ -1194,7 +1194,7 @@ namespace Simulation {
 							SoundCache[ProjectileList[0].MainLabel].Play();
 						}
 					}
-					hud.VariantDisplay = ProjectileList[0].VariantIndex;
+					hud.seatState = ProjectileList[0].VariantIndex;
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.OemComma) && KeyboardInput.IsKeyDown(Keys.OemComma)) {
