@@ -467,8 +467,8 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebd = MainSound.CreateInstance();
-                        ebd.Volume = soundVolume;
+                        stopSound = MainSound.CreateInstance();
+                        stopSound.Volume = soundVolume;
                     } else if (variables[0] == StringTable.agh()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
@@ -657,8 +657,8 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebd = MainSound.CreateInstance();
-                            ebd.Volume = soundVolume;
+                            stopSound = MainSound.CreateInstance();
+                            stopSound.Volume = soundVolume;
                         } else if (array18[0] == StringTable.agh() && handbrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);

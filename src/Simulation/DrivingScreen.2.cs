@@ -501,22 +501,22 @@ namespace Simulation
             SoundCache[StringTable.AmbientSoundKey()].Stop();
             Indices = null; BoneTransforms = null; Models = null;
             ActorList.Clear(); ProjectileList.Clear(); EffectList.Clear(); boneNodes.Clear(); ModelCache.Clear(); TextureCache.Clear();
-            tickCounter = 0; hasArrived = false; hasDeparted = false; isBoarding = false; isHumming = false;
+            tickCounter = 0; hasArrived = false; hasDeparted = false; isBoarding = false; engineRunning = false;
             stopCounter = 0; lapCounter = 0;
-            humVolume = 0f;
+            rpm = 0f;
             idleSound.Stop();
-            if ( extraSound1 != null ) extraSound1.Stop();
-            if ( extraSound2 != null ) extraSound2.Stop();
-            if ( extraSound3 != null ) extraSound3.Stop();
+            if ( turboSound != null ) turboSound.Stop();
+            if ( coastSound != null ) coastSound.Stop();
+            if ( brakeHissSound != null ) brakeHissSound.Stop();
             cabinScreen.isRunning = true;
             autoDoors = false;
             for ( int i = 0; i < ProjectileList.Count; i++ ) ProjectileList[i].SetOpen ( false, false );
             rightActive = false; leftActive = false; bellPlayed = false; needsReset = true;
-            auxSound1 = null; extraSound2 = null; auxSound2 = null; auxSound3 = null; auxSound4 = null;
+            auxSound1 = null; coastSound = null; auxSound2 = null; auxSound3 = null; auxSound4 = null;
             auxSound5 = null; ActiveSound = null; idleSound = null; stopSound = null;
-            auxSound6 = null; extraSound3 = null; extraSound2 = null; extraSound1 = null;
+            auxSound6 = null; brakeHissSound = null; coastSound = null; turboSound = null;
             signals = null;
-            hasExtraSounds = false;
+            hasTurboSounds = false;
             bellEnabled = false;
             isInMirrorSection = false;
             isArticulated = false;
@@ -745,24 +745,24 @@ namespace Simulation
         // Metoda
         public void OnStopped (  )
         {
-            isStopping = false;
+            engineStarting = false;
             if ( vehicleType == 0 )
                 {
-                    if ( boneNodes[0].ModelId == 1 ) waitTime = 900;
+                    if ( boneNodes[0].ModelId == 1 ) displayResetDelay = 900;
                     cabinScreen.StartSession( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
                     isAnnounced = false;
                 }
             else if ( vehicleType == 1 ) inputHandler.SetPartState ( SlotKind.Slot0, false, false );
-            closeTimer = 0f; isClosing = false;
-            isHumming = false; humVolume = 0f;
+            compressorTimer = 0f; isClosing = false;
+            engineRunning = false; rpm = 0f;
             idleSound.Stop();
-            if ( hasExtraSounds )
+            if ( hasTurboSounds )
                 {
-                    extraSound1.Stop();
-                    extraSound2.Stop();
-                    extraSound3.Stop();
+                    turboSound.Stop();
+                    coastSound.Stop();
+                    brakeHissSound.Stop();
                 };
-            if ( isInMirrorSection ) extraSound2.Stop();
+            if ( isInMirrorSection ) coastSound.Stop();
             stopSound.Play();
         }
 

@@ -808,11 +808,7 @@ namespace Simulation
 
 		private int passengersOnBoard;
 
-		private SoundEffectInstance extraSound2;
-
 		private SoundEffectInstance startJerkSound;
-
-		private SoundEffectInstance ebd;
 
 		private SoundEffect handbrakeReleaseSound;
 
@@ -894,10 +890,6 @@ namespace Simulation
 
 		private bool bellPlayed;
 
-		private SoundEffectInstance extraSound1;
-
-		private SoundEffectInstance extraSound3;
-
 		private Model driverModel;
 
 		private ushort textureIndex;
@@ -960,13 +952,7 @@ namespace Simulation
 
 		private bool bellEnabled;
 
-		private bool isHumming;
-
-		private float humVolume;
-
 		private SoundEffectInstance stopSound;
-
-		private bool hasExtraSounds;
 
 		private Vector3 driverOffset;
 
@@ -1084,13 +1070,7 @@ namespace Simulation
 
 		private Model overlayRear;
 
-		private bool isStopping;
-
-		private int waitTime;
-
 		private bool isAnnounced;
-
-		private float closeTimer;
 
 		private bool isClosing;
 
