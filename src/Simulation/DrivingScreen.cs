@@ -536,7 +536,7 @@ namespace Simulation
                     Faces = new UInt16[indices.Count()];
                     for (ushort i = 0; i < Faces.Count(); i++) Faces[i] = Convert.ToUInt16(indices[i]);
                 }
-                displayText = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+                pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 currentStopIndex = 0;
                 this.SpawnVehicles(speedFactor);
                 stopHeading = gameScreen.GetZoneGroup(Level);
@@ -596,7 +596,7 @@ namespace Simulation
                 BoneNode node = boneNodes[i];
                 if (!(isEditor || node.ModelId < 2) || (node.ModelId <= 1 && !displaysLit))
                 {
-                    displayText = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
+                    pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
                     return;
                 }
 

@@ -850,8 +850,6 @@ namespace Simulation
 
 		private float brakeHeat;
 
-		private float energy = 100f;
-
 		private ushort openDoorCount;
 
 		private bool brakeTestActive;
@@ -959,8 +957,6 @@ namespace Simulation
 		private float overlayParam;
 
 		private ushort maxDelay = 20;
-
-		private string displayText = StringTable.Text48();
 
 		private float ai;
 

@@ -108,7 +108,7 @@ namespace Simulation {
 			if (deliveryPending)
 				if (gameScreen.GetSignalValue(deliverySignal) == 9) {
 					hud.PlayNotice(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
-					energy = 100f;
+					mood = 100f;
 					deliveryPending = false;
 				}
 			if (host.IsCareerMode()) {
@@ -1812,7 +1812,7 @@ namespace Simulation {
 					fatigue -= 0.000005f;
 					stress -= 0.00007f;
 					sleep -= 0.000001f;
-					energy -= 0.00024f;
+					mood -= 0.00024f;
 					int range = (int)speed - 1000;
 					if (range < 0) range = (int)(range * -0.5f);
 					else range = (int)(range * 0.5f);
@@ -1829,7 +1829,7 @@ namespace Simulation {
 					fatigue -= 0.00001f;
 					stress -= 0.00007f;
 					sleep -= 0.000001f;
-					energy -= 0.00024f;
+					mood -= 0.00024f;
 				}
 			}
 			if (compressorTimer > 0f) {
