@@ -127,7 +127,7 @@ namespace Simulation
                 }
                 if (announcementsOn)
                 {
-                    gameScreen.UpdateAndDraw(lineName + StringTable.Text249() + lineVariant, Level, position, positionPair[1], Throttle, rotation);
+                    gameScreen.UpdateAndDraw(lineName + StringTable.Text249() + lineVariant, Level, position, stopPoints[1], Throttle, rotation);
                 }
                 if (!resources.Camera.rezimZrcatka)
                 {

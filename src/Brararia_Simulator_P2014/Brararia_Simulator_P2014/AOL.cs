@@ -1000,8 +1000,6 @@ namespace Simulation
 
 		private int ratingPenalty;
 
-		private Vector3[] stopMarkers = new Vector3[2];
-
 		private float swayVelocity;
 
 		private bool trailerSwayRising;

@@ -1438,7 +1438,7 @@ namespace Simulation {
 					closestStopDistance = 0f;
 				}
 				if (isPlaying) {
-					stopDistance = Vector3.Distance(position, stopMarkers[1]);
+					stopDistance = Vector3.Distance(position, stopPoints[1]);
 					if (stopDistance < closestStopDistance || closestStopDistance == 0f) closestStopDistance = stopDistance;
 					if (stopDistance - 1000 > closestStopDistance && closestStopDistance < 500 && closestStopDistance > 0) {
 						if (waitingPassengers == 0 && alightingPassengers == 0) {
