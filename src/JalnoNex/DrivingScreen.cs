@@ -335,7 +335,7 @@ namespace Simulation {
                     string[] _var0a = variables[1].Split('/');
                     axleOffsets[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
                     axleOffsets[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
-                    aI = (int)(axleOffsets[0] + axleOffsets[1]);
+                    currentSlot = (int)(axleOffsets[0] + axleOffsets[1]);
                 }
                 if (variables[0] == StringTable.UU()) {
                     string[] var0b = variables[1].Split('/');

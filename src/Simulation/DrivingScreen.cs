@@ -225,7 +225,7 @@ namespace Simulation
         public int GetIndex(bool useCurrent = false)
         {
             if (useCurrent) return (int)currentSlot;
-            else return slotIndices[1];
+            else return (int)axleOffsets[1];
         }
 
         public string GetLabel()
@@ -335,7 +335,7 @@ namespace Simulation
 
         public bool CanAccept(ushort node)
         {
-            if (node == stopNode && absSpeed < 250) return true;
+            if (node == zoneIndex && absSpeed < 250) return true;
             else return false;
         }
 

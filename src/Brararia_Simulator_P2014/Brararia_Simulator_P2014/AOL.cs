@@ -990,8 +990,6 @@ namespace Simulation
 
 		private bool r;
 
-		private int aI;
-
 		private float ehv;
 
 		private SoundEffect hornEndSound;
@@ -1072,15 +1070,11 @@ namespace Simulation
 
 		private bool emergencyBrake;
 
-		private ushort currentSlot;
-
-		private int[] slotIndices = new int[2];
+		private int currentSlot;
 
 		private string routeCode = StringTable.Text48();
 
 		private int stepOffset;
-
-		private int stopNode;
 
 		private string lineFolder = StringTable.Text48();
 
