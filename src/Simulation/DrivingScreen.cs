@@ -594,7 +594,7 @@ namespace Simulation
             for (ushort i = 0; i < boneNodes.Count; i++)
             {
                 BoneNode node = boneNodes[i];
-                if (!(isEditor || node.ModelId < 2) || (node.ModelId <= 1 && !displaysLit))
+                if (!(displaysLit || node.ModelId < 2) || (node.ModelId <= 1 && !displaysInitialized))
                 {
                     pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
                     return;
@@ -671,7 +671,7 @@ namespace Simulation
 
         public void AdvanceDisplayTimers(float elapsed, bool immediate = false)
         {
-            if (displaysLit)
+            if (displaysInitialized)
             {
                 for (ushort i = 0; i < boneNodes.Count(); i++)
                 {

@@ -1088,8 +1088,6 @@ namespace Simulation
 
 		private string statusText = StringTable.Text48();
 
-		private bool isEditor;
-
 		private int routeInfo;
 
 		private bool hasRoute;
