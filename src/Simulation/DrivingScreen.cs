@@ -23,11 +23,11 @@ namespace Simulation
                 }
             for (int i = 0; i < ProjectileList.Count; i++)
             {
-                if (ProjectileList[i].IsFaulty())
+                if (ProjectileList[i].IsAnimating())
                     hud.layerCodes[i] = 2;
                 else
                 {
-                    if (ProjectileList[i].HasRequest && checkStop && (Rng.Next(0, (int)Math.Truncate(distanceFactor / 400)) == 1 || distanceToStop < 3000))
+                    if (ProjectileList[i].Latched && checkStop && (Rng.Next(0, (int)Math.Truncate(distanceFactor / 400)) == 1 || distanceToStop < 3000))
                     {
                         if (SoundCache.ContainsKey(StringTable.WarningSoundName()) && !isVisible)
                             SoundCache[StringTable.WarningSoundName()].Play();
@@ -51,7 +51,7 @@ namespace Simulation
 
         public float GetElapsed()
         {
-            return absoluteSpeed;
+            return absSpeed;
         }
 
         public void Initialize()
@@ -68,8 +68,8 @@ namespace Simulation
                     lineName = args[1];
                     lineVariant = args[2];
                     routeInfo = host.ResolveRoute(lineName, lineVariant);
-                    lastLineName = StringTable.Text48();
-                    lastVariant = StringTable.Text48();
+                    lastPaidLine = StringTable.Text48();
+                    lastPaidRoute = StringTable.Text48();
                     hasRoute = false;
                     hasSchedule = false;
                     ClearSchedule();
@@ -86,7 +86,7 @@ namespace Simulation
                     stopAnnounced = false;
                     departureReady = false;
                 }
-                else if (args[0] == StringTable.Text94() && !isDriving)
+                else if (args[0] == StringTable.Text94() && !engineRunning)
                 {
                     cabinScreen.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 }
@@ -122,7 +122,7 @@ namespace Simulation
                         stopTimer = 0;
                         Refresh();
 
-                        routeDisplay.SetCurrentStop(currentStopIndex, true);
+                        vehicleSounds.SetTarget(currentStopIndex, true);
                     }
                 }
                 else if (args[0] != StringTable.GetString530() && args[0] == StringTable.GetString531())
@@ -195,19 +195,19 @@ namespace Simulation
         public void PushHudState()
         {
             bool lowReading = false;
-            hud.stage = doorSide;
-            hud.brakeValue = brakeLevel;
-            hud.powerValue = powerLevel;
-            hud.needleActive = isDriving;
-            hud.rpm = throttle;
-            if (isDriving) sceneData.Throttle = throttle;
+            hud.stage = ignitionStage;
+            hud.brakeValue = brakeInput;
+            hud.powerValue = throttleInput;
+            hud.needleActive = engineRunning;
+            hud.rpm = rpm;
+            if (engineRunning) sceneData.TargetY = rpm;
 
             hud.displayedCount = passengerCount;
-            hud.gear = (short)gearPosition;
-            hud.speedLabel = Convert.ToString(Math.Truncate(absoluteSpeed / 11.1749F));
-            hud.currentSpeed = absoluteSpeed / 11.1749F;
-            hud.gearSelector = (short)selectorPosition;
-            if (useSecondaryGauge)
+            hud.gear = (short)gear;
+            hud.speedLabel = Convert.ToString(Math.Truncate(absSpeed / 11.1749F));
+            hud.currentSpeed = absSpeed / 11.1749F;
+            hud.gearSelector = (short)direction;
+            if (isElectric)
             {
                 hud.speed = scrollY;
                 if (scrollY < 30) lowReading = true;
@@ -217,7 +217,7 @@ namespace Simulation
                 hud.speed = scrollX;
                 if (scrollX < 35) lowReading = true;
             }
-            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.IsSwitchOn(SlotKind.Slot6), inputHandler.IsSwitchOn(SlotKind.Slot5), hornActive, isVisible, leftIndicator, rightIndicator, tiltAngle != 0f, inputHandler.GetSwitchState(false), inputHandler.IsSwitchOn(SlotKind.Slot4), lowReading, false, lightsOn && !lightsFault, emergencyBrake, false, false, cabinLights);
+            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), brakeTestActive, isVisible, handbrakeOn, stopBrakeOn, kneelRoll != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, heaterOn && !heaterHolding, emergencyBrake, false, false, doorsOpen);
 
             hud.SetRunning(resources.Light.jeTma);
         }
@@ -225,7 +225,7 @@ namespace Simulation
         public int GetIndex(bool useCurrent = false)
         {
             if (useCurrent) return (int)currentSlot;
-            else return slotIndices[1];
+            else return (int)axleOffsets[1];
         }
 
         public string GetLabel()
@@ -244,7 +244,7 @@ namespace Simulation
             bool[] flags = new bool[ProjectileList.Count];
             for (int i = 0; i < ProjectileList.Count; i++)
             {
-                if (ProjectileList[i].IsMoving || ProjectileList[i].IsOpen())
+                if (ProjectileList[i].IsAnimating() || ProjectileList[i].IsOpen())
                     flags[i] = true;
                 else
                     flags[i] = false;
@@ -261,25 +261,25 @@ namespace Simulation
         {
             if (resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
             {
-                for (int i = 0; i < sceneData.Mirrors.Count; i++)
+                for (int i = 0; i < sceneData.Sliders.Count; i++)
                 {
                     if (i == 0)
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
                     else if (i == 1)
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
                     else
-                        sceneData.Mirrors[i].Position = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
 
-                    resources.Camera.NastavitPoziciKamery(sceneData.Mirrors[i].Position, i + 1);
-                    sceneData.Mirrors[i].Target = sceneData.ComputeMirrorTarget(sceneData.Mirrors[i].Position, sceneData.Mirrors[i].Direction, sceneData.Mirrors[i].Offset, rotation.Y, sceneData.Mirrors[i].Distance);
-                    resources.Camera.NastavitCilKamery(sceneData.Mirrors[i].Target, i + 1);
+                    resources.Camera.NastavitPoziciKamery(sceneData.Sliders[i].Center, i + 1);
+                    sceneData.Sliders[i].Offset = sceneData.GetSliderOffset(sceneData.Sliders[i].Center, sceneData.Sliders[i].Group, sceneData.Sliders[i].Scale, rotation.Y, sceneData.Sliders[i].Rotation);
+                    resources.Camera.NastavitCilKamery(sceneData.Sliders[i].Offset, i + 1);
                 }
             }
 
             resources.Camera.rotaceVozidla = rotation;
             resources.Camera.poziceVozidla = position;
-            resources.Camera.rychlostVozidlaAbs = absoluteSpeed;
-            resources.Camera.rotaceVolantu = steeringAngle;
+            resources.Camera.rychlostVozidlaAbs = absSpeed;
+            resources.Camera.rotaceVolantu = steering;
             if (resources.Camera.pohledLeveZrcatko)
                 resources.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
             else if (resources.Camera.pohledPraveZrcatko)
@@ -293,19 +293,19 @@ namespace Simulation
         {
             WorldMatrix = GeometryUtil.RotationXDegrees(rotation.X);
             ViewMatrix = GeometryUtil.RotationYDegrees(rotation.Y);
-            ProjectionMatrix = GeometryUtil.RotationZDegrees(tiltAngle - rotation.Z - rollOffset);
-            Transforms[0] = Matrix.CreateTranslation(-Velocity) * ProjectionMatrix * WorldMatrix * ViewMatrix * Matrix.CreateTranslation(new Vector3(CameraTarget.X, CameraTarget.Y + Velocity.Y + pivotOffset.Y, CameraTarget.Z));
+            ProjectionMatrix = GeometryUtil.RotationZDegrees(kneelRoll - rotation.Z - lean);
+            Transforms[0] = Matrix.CreateTranslation(-Velocity) * ProjectionMatrix * WorldMatrix * ViewMatrix * Matrix.CreateTranslation(new Vector3(CameraTarget.X, CameraTarget.Y + Velocity.Y + liftOffset.Y, CameraTarget.Z));
         }
 
         public void UpdateSteeringRotation()
         {
-            PreviousMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(11.25f * steeringAngle));
+            PreviousMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(11.25f * steering));
         }
 
         public float SmoothValue(float input, float current, float rate, float step, float gain, int limit)
         {
             int range = limit - stepOffset;
-            input += (gain * throttle) / range;
+            input += (gain * rpm) / range;
             if (input > 1) input = 1;
             else if (input < -1) input = -1;
             if (input >= current) current += step * rate;
@@ -317,25 +317,25 @@ namespace Simulation
         public void SetSpeed(float elapsed)
         {
             for (int i = 0; i < ProjectileList.Count; i++)
-                if (doorSide > 0 || (doorSide == 0 && ProjectileList[i].Side == 1))
+                if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
                 {
-                    if (ProjectileList[i].OpenCommand && !ProjectileList[i].IsOpen())
+                    if (ProjectileList[i].WasActive && !ProjectileList[i].IsOpen())
                     {
-                        SoundCache[ProjectileList[i].CloseSound].Stop();
-                        SoundCache[ProjectileList[i].OpenSound].Play();
+                        SoundCache[ProjectileList[i].MainLabel].Stop();
+                        SoundCache[ProjectileList[i].SecondaryLabel].Play();
                     }
-                    else if (!ProjectileList[i].OpenCommand && ProjectileList[i].IsOpen())
+                    else if (!ProjectileList[i].WasActive && ProjectileList[i].IsOpen())
                     {
-                        SoundCache[ProjectileList[i].OpenSound].Stop();
-                        SoundCache[ProjectileList[i].CloseSound].Play();
+                        SoundCache[ProjectileList[i].SecondaryLabel].Stop();
+                        SoundCache[ProjectileList[i].MainLabel].Play();
                     }
-                    ProjectileList[i].Update(elapsed);
+                    ProjectileList[i].Animate(elapsed);
                 }
         }
 
         public bool CanAccept(ushort node)
         {
-            if (node == stopNode && absoluteSpeed < 250) return true;
+            if (node == zoneIndex && absSpeed < 250) return true;
             else return false;
         }
 
@@ -536,7 +536,7 @@ namespace Simulation
                     Faces = new UInt16[indices.Count()];
                     for (ushort i = 0; i < Faces.Count(); i++) Faces[i] = Convert.ToUInt16(indices[i]);
                 }
-                displayText = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
+                pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
                 currentStopIndex = 0;
                 this.SpawnVehicles(speedFactor);
                 stopHeading = gameScreen.GetZoneGroup(Level);
@@ -570,7 +570,7 @@ namespace Simulation
                     schedule = schedule + stop.Label + StringTable.Text138() + stop.Timestamp.ToString(StringTable.TimeFormat()) + StringTable.Text138() + (gameScreen.IsZoneActive(stop.Count) ? StringTable.Text94() : StringTable.Text404());
                 }
                 cabinScreen.LoadStopList(schedule, gameScreen.GetStationPosition(Level, 0, false));
-                routeDisplay.SetStops(stopPositions, stopLabels, requestStops, stopTags);
+                vehicleSounds.Initialize(stopPositions, stopLabels, requestStops, stopTags);
             }
             return result;
         }
@@ -594,9 +594,9 @@ namespace Simulation
             for (ushort i = 0; i < boneNodes.Count; i++)
             {
                 BoneNode node = boneNodes[i];
-                if (!(isEditor || node.ModelId < 2) || (node.ModelId <= 1 && !displaysEnabled))
+                if (!(displaysLit || node.ModelId < 2) || (node.ModelId <= 1 && !displaysInitialized))
                 {
-                    displayText = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
+                    pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
                     return;
                 }
 
@@ -671,7 +671,7 @@ namespace Simulation
 
         public void AdvanceDisplayTimers(float elapsed, bool immediate = false)
         {
-            if (displaysEnabled)
+            if (displaysInitialized)
             {
                 for (ushort i = 0; i < boneNodes.Count(); i++)
                 {

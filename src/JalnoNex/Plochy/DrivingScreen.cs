@@ -11,7 +11,7 @@ namespace Simulation {
 	partial class DrivingScreen : IGameScreen {
 		public void HandleInput(GameTime gameTime, KeyboardState keyboard, MouseState mouse, float deltaTime) {
 			Throttle = deltaTime;
-			sceneData.Update(mouse, deltaTime);
+			sceneData.UpdateInput(mouse, deltaTime);
 			int second = (int)gameTime.TotalGameTime.TotalSeconds;
 			CameraPosition = GeometryUtil.MoveAlongHeading(position, rotation.Y, axleOffsets[0]);
 			stopDistance = Vector3.Distance(gameScreen.GetStationPosition(Level, 0, true), CameraPosition);
@@ -24,20 +24,20 @@ namespace Simulation {
 				if (engineRunning) {
 					if (airPressure < 75f) airPressure += 10f * deltaTime;
 					else airPressure = 75f;
-					sceneData.PressureGauge = airPressure;
-					sceneData.FuelGauge = 100f / tankCapacity * scrollX;
-					sceneData.FuelGauge = MathHelper.Clamp(sceneData.FuelGauge, 0f, 100f);
+					sceneData.TargetX = airPressure;
+					sceneData.TargetZ = 100f / tankCapacity * scrollX;
+					sceneData.TargetZ = MathHelper.Clamp(sceneData.TargetZ, 0f, 100f);
 				}
 				else {
 					if (airPressure > 0f) airPressure -= 20f * deltaTime;
 					else airPressure = 0f;
-					sceneData.RpmGauge = -150f;
-					sceneData.PressureGauge = -20f;
-					sceneData.FuelGauge = -10f;
+					sceneData.TargetY = -150f;
+					sceneData.TargetX = -20f;
+					sceneData.TargetZ = -10f;
 				}
-				hud.SetGaugeText(Math.Round(zoom, 0).ToString(), 2005);
-				hud.SetGaugeText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
-				hud.SetGaugeText(Math.Round(zoom,1).ToString(), 2009);
+				hud.SetElementText(Math.Round(zoom, 0).ToString(), 2005);
+				hud.SetElementText(Math.Round(cabinScreen.meterReading,1).ToString(), 2008);
+				hud.SetElementText(Math.Round(zoom,1).ToString(), 2009);
 				if (displaysInitialized == false) {
 					Clear();
 					displaysInitialized = true;
@@ -108,21 +108,21 @@ namespace Simulation {
 			if (deliveryPending)
 				if (gameScreen.GetSignalValue(deliverySignal) == 9) {
 					hud.PlayNotice(0, 8, resources.GameWorld.Translate(StringTable.LookupString3458()));
-					energy = 100f;
+					mood = 100f;
 					deliveryPending = false;
 				}
 			if (host.IsCareerMode()) {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					bool changed = false;
 					if (MouseInput.LeftButton == ButtonState.Pressed && mouse.LeftButton == ButtonState.Released) {
-						var origin = hud.PanelPosition;
-						origin.X += (69f * hud.UiScale);
-						origin.Y += (378f * hud.UiScale);
-						var width = 475f * hud.UiScale;
-						var height = 20f * hud.UiScale;
+						var origin = hud.overlayPos;
+						origin.X += (69f * hud.mapScale);
+						origin.Y += (378f * hud.mapScale);
+						var width = 475f * hud.mapScale;
+						var height = 20f * hud.mapScale;
 						for (int i = 0; i < reportEntries.Count; i++) {
 							var entry = reportEntries[i];
-							var offset = 20f * hud.UiScale * entry.Group;
+							var offset = 20f * hud.mapScale * entry.Group;
 							if (origin.X < mouse.X && origin.X + width > mouse.X && origin.Y + offset < mouse.Y && origin.Y + offset + height > mouse.Y) {
 								entry.IsHidden = !entry.IsHidden;
 								reportEntries[i] = entry;
@@ -139,7 +139,7 @@ namespace Simulation {
 				}
 				else if (isReportReady && liftOffset.Y >= 47f && reportText == StringTable.Text48()) {
 					BuildReport();
-					hud.ShowReport(reportText);
+					hud.RenderMapTarget(reportText);
 				}
 				else if (!isReportReady && liftOffset.Y > 0f) {
 					gameScreen.ControlSound(liftOffset.Y);
@@ -175,7 +175,7 @@ namespace Simulation {
 					for (int i = 0; i < ProjectileList.Count(); i++) ProjectileList[i].SetOpen(false, false);
 					rightActive = false;
 					leftActive = false;
-					inputHandler.ResetLamps(false);
+					inputHandler.Reset(false);
 					stopBrakeOn = false;
 					handbrakeOn = true;
 				}
@@ -206,7 +206,7 @@ namespace Simulation {
 					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3468()));
 					tutorialStep = 5;
 				}
-				else if (tutorialStep == 5 && inputHandler.GetLightMode(false) > 0) {
+				else if (tutorialStep == 5 && inputHandler.GetState(false) > 0) {
 					hud.ClearNotices();
 					hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3469()));
 					tutorialStep = 6;
@@ -260,8 +260,8 @@ namespace Simulation {
 				}
 			}
 			if (second != Lives) {
-				hud.Temperature = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.Temperature, hud.TargetTemperature, openDoorCount);
-				if (heaterOn && hud.Temperature > 19.5f) {
+				hud.timeValue = GeometryUtil.AdjustForSpeedAndAltitude(heaterOn ? 1 : 0, heaterMode, heaterHolding, hud.timeValue, hud.lapCount, openDoorCount);
+				if (heaterOn && hud.timeValue > 19.5f) {
 					heaterHolding = true;
 					heaterOn = false;
 					if (heaterNoticeShown == false) {
@@ -269,13 +269,13 @@ namespace Simulation {
 						heaterNoticeShown = true;
 					}
 				}
-				else if (heaterHolding && hud.Temperature < 16.5f) {
+				else if (heaterHolding && hud.timeValue < 16.5f) {
 					heaterHolding = false;
 					heaterOn = true;
 				}
 				if (coldWarningDelay == 0) {
 					if (passengerCount > 3)
-						if (hud.Temperature < 10f) {
+						if (hud.timeValue < 10f) {
 							if (heaterOn)
 								hud.PlayNotice(2, 6, resources.GameWorld.Translate(StringTable.LookupString3479()));
 							else
@@ -288,9 +288,9 @@ namespace Simulation {
 					var cue = ActorList[currentStop];
 					delaySeconds = resources.Clock.VratitRozdilSekund(cue.Timestamp);
 					string delayText = GeometryUtil.FormatSecondsAsClock(delaySeconds);
-					hud.StatusText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
+					hud.headerText = gameScreen.GetRecordLabel(Level, 0) + StringTable.LookupString1236() + delayText + StringTable.Text142();
 					cabinScreen.UpdateSpeed(delayText, delaySeconds, absSpeed);
-					hud.PassengerCount = passengerCount;
+					hud.displayedCount = passengerCount;
 				}
 			}
 			if (indicatorCooldown > 0f) indicatorCooldown -= 2f * deltaTime;
@@ -308,37 +308,37 @@ namespace Simulation {
 				}
 			}
 			if (GeometryUtil.WrapAngleDifference(stopHeading, rotation.Y, true) < 15f) SetVolume(deltaTime);
-			if (stopLabelCount > 0 && displaysLit) {
+			if (textureCount > 0 && displaysLit) {
 				stopLabelTimer -= 1f * deltaTime;
 				if (stopLabelTimer < 0f) {
 					stopLabelTimer = 2.5f;
-					stopLabelIndex++;
-					if (stopLabelIndex >= stopLabelCount) {
-						stopLabelIndex = 1000;
+					textureIndex++;
+					if (textureIndex >= textureCount) {
+						textureIndex = 1000;
 						for (ushort i = 0; i < Faces.Count(); i++) {
 							if (Faces[i] > currentStop) {
-								stopLabelIndex = i;
+								textureIndex = i;
 								break;
 							}
 						}
 					}
-					stopLabelIndex = (ushort)MathHelper.Clamp(stopLabelIndex, 0, stopLabelCount - 1);
+					textureIndex = (ushort)MathHelper.Clamp(textureIndex, 0, textureCount - 1);
 				}
 			}
 			AdvanceDisplayTimers(deltaTime, false);
-			if (keyboard.IsKeyDown(Keys.H) || (joystick.IsConnected && joystick.IsButtonDown(14, false))) {
+			if (keyboard.IsKeyDown(Keys.H) || (joystick.isConnected && joystick.IsPressed(14, false))) {
 				ActiveSound.Play();
 				hornOn = true;
 			}
 			else if (hornOn)
-				if (keyboard.IsKeyUp(Keys.H) || (joystick.IsConnected && !joystick.IsButtonDown(14, false))) {
+				if (keyboard.IsKeyUp(Keys.H) || (joystick.isConnected && !joystick.IsPressed(14, false))) {
 					ActiveSound.Stop();
 					hornEndSound.Play();
 					hornOn = false;
 				}
-			if (joystick.IsConnected) {
-				steering = joystick.GetSteering() * -1f;
-				steering = 40f / joystick.AxisRange * steering;
+			if (joystick.isConnected) {
+				steering = joystick.GetLookAxis() * -1f;
+				steering = 40f / JoystickInput.AxisRange * steering;
 			}
 			else {
 				float steerRate = 0.01f;
@@ -352,17 +352,17 @@ namespace Simulation {
 					switch (host.ControlMode) {
 						case 0:
 							cabinScreen.hideOverlay = false;
-							hud.CursorHidden = false;
+							hud.showPanel = false;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3481()));
 							break;
 						case 1:
 							cabinScreen.hideOverlay = false;
-							hud.CursorHidden = false;
+							hud.showPanel = false;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3482()));
 							break;
 						case 3:
 							cabinScreen.hideOverlay = true;
-							hud.CursorHidden = true;
+							hud.showPanel = true;
 							hud.PlayNotice(0, 10, resources.GameWorld.Translate(StringTable.LookupString3483()));
 							break;
 					}
@@ -381,14 +381,14 @@ namespace Simulation {
 						if (steering > 0.2f || steering < -0.2f) steering -= steering * 2f * deltaTime;
 						else steering = 0f;
 						cabinScreen.hideOverlay = false;
-						hud.CursorHidden = false;
+						hud.showPanel = false;
 					}
 					else {
 						if (keyboard.IsKeyDown(Keys.F9) && KeyboardInput.IsKeyUp(Keys.F9))
-							hud.ShowGuides = !hud.ShowGuides;
+							hud.showWheel = !hud.showWheel;
 						if (ScreenOffset == Vector2.Zero) {
 							cabinScreen.hideOverlay = true;
-							hud.CursorHidden = true;
+							hud.showPanel = true;
 							ScreenOffset = host.GetResolution() / 2;
 							Mouse.SetPosition((int)ScreenOffset.X, (int)ScreenOffset.Y);
 						}
@@ -429,7 +429,7 @@ namespace Simulation {
 						if (steering > 0f && steering < 6.9f && lastSteering > steering) {
 							SoundCache[StringTable.LookupString3404()].Play();
 							leftActive = false;
-							inputHandler.SetLamp(SlotKind.Slot5, false, false);
+							inputHandler.SetPartState(SlotKind.Slot5, false, false);
 							leftCancelArmed = false;
 							SoundCache[StringTable.LookupString3408()].Stop();
 							if (SoundCache.ContainsKey(StringTable.LookupString3409()))
@@ -443,18 +443,18 @@ namespace Simulation {
 							SoundCache[StringTable.LookupString3404()].Play();
 							rightActive = false;
 							rightCancelArmed = false;
-							inputHandler.SetLamp(SlotKind.Slot6, false, false);
+							inputHandler.SetPartState(SlotKind.Slot6, false, false);
 							SoundCache[StringTable.LookupString3408()].Stop();
 							if (SoundCache.ContainsKey(StringTable.LookupString3409()))
 								SoundCache[StringTable.LookupString3409()].Stop();
 						}
 					}
 			}
-			if (brakeInput > 0.15f) inputHandler.SetLamp(SlotKind.Slot9, true, false);
-			else inputHandler.SetLamp(SlotKind.Slot9, false, false);
+			if (brakeInput > 0.15f) inputHandler.SetPartState(SlotKind.Slot9, true, false);
+			else inputHandler.SetPartState(SlotKind.Slot9, false, false);
 			if (lastSteering != steering) UpdateSteeringRotation();
 			if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina) {
-				if (sceneData.FanRunning) {
+				if (sceneData.isSwinging) {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Play();
 				}
@@ -462,18 +462,18 @@ namespace Simulation {
 					if (SoundCache.ContainsKey(StringTable.LookupString3484()))
 						SoundCache[StringTable.LookupString3484()].Stop();
 				}
-				if (sceneData.ClickPending) {
-					sceneData.ClickPending = false;
+				if (sceneData.hitLimit) {
+					sceneData.hitLimit = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3485()))
 						SoundCache[StringTable.LookupString3485()].Play();
 				}
-				if (sceneData.SwitchPending) {
-					sceneData.SwitchPending = false;
+				if (sceneData.ReachedBottom) {
+					sceneData.ReachedBottom = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3486()))
 						SoundCache[StringTable.LookupString3486()].Play();
 				}
-				if (sceneData.ButtonPending) {
-					sceneData.ButtonPending = false;
+				if (sceneData.ReachedTop) {
+					sceneData.ReachedTop = false;
 					if (SoundCache.ContainsKey(StringTable.LookupString3487()))
 						SoundCache[StringTable.LookupString3487()].Play();
 				}
@@ -486,14 +486,14 @@ namespace Simulation {
 						if (direction == 1) {
 							direction = 0;
 							gear = 0;
-							sceneData.SetState(StateKind.State3, 1);
+							sceneData.SetInputCode(StateKind.State3, 1);
 							if (SoundCache.ContainsKey(StringTable.LookupString3385()))
 								SoundCache[StringTable.LookupString3385()].Play();
 						}
 						else if (direction == 0) {
 							direction = -1;
 							gear = -1;
-							inputHandler.SetLamp(SlotKind.Slot7, true, false);
+							inputHandler.SetPartState(SlotKind.Slot7, true, false);
 							if (SoundCache.ContainsKey(StringTable.LookupString3383()))
 								SoundCache[StringTable.LookupString3383()].Play();
 						}
@@ -502,8 +502,8 @@ namespace Simulation {
 						if (direction == -1) {
 							direction = 0;
 							gear = 0;
-							inputHandler.SetLamp(SlotKind.Slot7, false, false);
-							sceneData.SetState(StateKind.State3, 1);
+							inputHandler.SetPartState(SlotKind.Slot7, false, false);
+							sceneData.SetInputCode(StateKind.State3, 1);
 							if (SoundCache.ContainsKey(StringTable.LookupString3385()))
 								SoundCache[StringTable.LookupString3385()].Play();
 						}
@@ -521,10 +521,10 @@ namespace Simulation {
 					if (reverseBeepSound.State == SoundState.Stopped) reverseBeepSound.Play();
 				}
 				else if (reverseBeepSound.State == SoundState.Playing) reverseBeepSound.Stop();
-				if (joystick.IsConnected) {
-					throttleInput = joystick.GetThrottle();
+				if (joystick.isConnected) {
+					throttleInput = joystick.GetPowerAxis();
 					if (throttleInput < 0f) {
-						throttleInput = 50f / joystick.AxisRange * throttleInput;
+						throttleInput = 50f / JoystickInput.AxisRange * throttleInput;
 						throttleInput = Math.Abs(throttleInput);
 					}
 					else throttleInput = 0f;
@@ -616,7 +616,7 @@ namespace Simulation {
 				else if (absSpeed > 20) resources.Camera.NastavitVraceniKameryDoDefaultu(false);
 				if (kneelAngle != 0f) {
 					if (keyboard.IsKeyDown(Keys.K) && KeyboardInput.IsKeyUp(Keys.K) && absSpeed < 10) {
-						sceneData.SetState(StateKind.State11, 1);
+						sceneData.SetInputCode(StateKind.State11, 1);
 						if (!kneeling) {
 							kneeling = true;
 							SoundCache[StringTable.LookupString3422()].Stop();
@@ -749,7 +749,7 @@ namespace Simulation {
 							isMuted = false;
 						}
 					}
-					hud.RefuelAmount = refuelAmount;
+					hud.remainingDistance = refuelAmount;
 				}
 				else {
 					if (refuelAmount > 0) {
@@ -757,13 +757,13 @@ namespace Simulation {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[30], 0);
 							scrollY += refuelAmount;
 							refuelAmount = 0f;
-							hud.RefuelAmount = 0f;
+							hud.remainingDistance = 0f;
 						}
 						else {
 							lapCount -= (int)Math.Round(refuelAmount * Scores[4], 0);
 							scrollX += refuelAmount;
 							refuelAmount = 0f;
-							hud.RefuelAmount = 0f;
+							hud.remainingDistance = 0f;
 						}
 					}
 				}
@@ -773,45 +773,45 @@ namespace Simulation {
 				if (promptKind > 0) {
 					if (promptKind == 1) {
 						if (!isElectric)
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3492()), 0);
 						else
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3491()), resources.GameWorld.Translate(StringTable.LookupString3493()), 0);
 					}
 					else if (promptKind == 2)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3494()), resources.GameWorld.Translate(StringTable.LookupString3495()), 0);
 					else if (promptKind == 3)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3496()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 4)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3498()), resources.GameWorld.Translate(StringTable.LookupString3497()), 0);
 					else if (promptKind == 5)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3499()), resources.GameWorld.Translate(StringTable.LookupString3500()), 0);
 					else if (promptKind == 6) {
 						if (isElectric)
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3502()), 0);
 						else
-							hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
+							hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3501()), resources.GameWorld.Translate(StringTable.LookupString3503()), 0);
 					}
 					else if (promptKind == 999)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString3504()), resources.GameWorld.Translate(StringTable.LookupString3505()), 4);
 					else if (promptKind == 998)
-						hud.SetPrompt(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
+						hud.ShowPopup(resources.GameWorld.Translate(StringTable.LookupString2527()), resources.GameWorld.Translate(StringTable.LookupString3506()), 4);
 				}
-				else hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+				else hud.ShowPopup(StringTable.Text48(), StringTable.Text48(), 0);
 			}
 			if (keyboard.IsKeyUp(Keys.Back) && KeyboardInput.IsKeyDown(Keys.Back)) {
 				if (isReportReady && reportText != StringTable.Text48()) {
 					reportEntries.Clear();
 					isReportReady = false;
 					reportText = StringTable.Text48();
-					hud.HideReport();
+					hud.ClearSubtitle();
 					hud.PlayNotice(0, 6, resources.GameWorld.Translate(StringTable.LookupString3507()));
 
 				}
 				else if (isMuted) isMuted = false;
-				else if (hud.MessageCount > 1) {
-					sceneData.SetState(StateKind.State8, 1);
+				else if (hud.modeCount > 1) {
+					sceneData.SetInputCode(StateKind.State8, 1);
 					SoundCache[StringTable.LookupString3400()].Play();
-					hud.DismissMessage(true, -1);
+					hud.SetMode(true, -1);
 				}
 				promptKind = 0;
 			}
@@ -867,7 +867,7 @@ namespace Simulation {
 						reportEntries.Clear();
 						isReportReady = false;
 						reportText = StringTable.Text48();
-						hud.HideReport();
+						hud.ClearSubtitle();
 					}
 				}
 				else if (promptKind > 0 && promptKind < 900) {
@@ -877,7 +877,7 @@ namespace Simulation {
 						if (!cabinScreen.isLowered)
 							cabinScreen.isRunning = false;
 						gameScreen.AdvanceBlock();
-						hud.SetPrompt(StringTable.Text48(), StringTable.Text48(), 0);
+						hud.ShowPopup(StringTable.Text48(), StringTable.Text48(), 0);
 						if (promptKind == 1 && !isElectric) {
 							ignitionStage = 0;
 							if (tankCapacity - 1 < scrollX)
@@ -929,9 +929,9 @@ namespace Simulation {
 				}
 			}
 			deceleration = 0f;
-			if (joystick.IsConnected) {
-				brakeInput = joystick.GetBrake();
-				if (brakeInput > 0f) brakeInput = 50f / joystick.AxisRange * brakeInput;
+			if (joystick.isConnected) {
+				brakeInput = joystick.GetBrakeAxis();
+				if (brakeInput > 0f) brakeInput = 50f / JoystickInput.AxisRange * brakeInput;
 				else brakeInput = 0f;
 			}
 			else if (host.ControlMode == 3) {
@@ -971,9 +971,9 @@ namespace Simulation {
 			if (engineRunning) brakeInput = MathHelper.Clamp(brakeInput, 0f, 50f);
 			else brakeInput = MathHelper.Clamp(brakeInput, 0f, 3f);
 			if (speed > 1f && host.IsCareerMode()) Timer -= brakeInput * brakeInput / 400000 * deltaTime;
-			hud.BrakeLightOn = brakeInput > 1f ? true : false;
+			hud.hornArmed = brakeInput > 1f ? true : false;
 			deceleration += brakeInput * (brakeFactor * 1.2f) * (Timer / 100);
-			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.IsConnected && joystick.IsButtonDown(7, true))) {
+			if ((keyboard.IsKeyUp(Keys.R) && KeyboardInput.IsKeyDown(Keys.R)) || (joystick.isConnected && joystick.IsPressed(7, true))) {
 				if (liftOffset.Y == 0f) {
 					if (handbrakeOn == true) {
 						var signalState = gameScreen.GetSignalValue(deliverySignal);
@@ -1002,7 +1002,7 @@ namespace Simulation {
 				displayedWheelAngle = Elapsed;
 			}
 			if (hasStopBrake) {
-				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.IsConnected && joystick.IsButtonDown(6, true))) {
+				if ((keyboard.IsKeyUp(Keys.Space) && KeyboardInput.IsKeyDown(Keys.Space)) || (joystick.isConnected && joystick.IsPressed(6, true))) {
 					if (stopBrakeOn == true) {
 						if (!doorsMoving && !doorsOpen) {
 							stopBrakeOn = false;
@@ -1044,22 +1044,22 @@ namespace Simulation {
 				speed = 0f;
 				absSpeed = 0f;
 			}
-			if (joystick.IsConnected) {
-				if (joystick.IsButtonDown(0, false) && joystick.IsButtonDown(1, false)) {
+			if (joystick.isConnected) {
+				if (joystick.IsPressed(0, false) && joystick.IsPressed(1, false)) {
 					if (indicatorCooldown <= 0f) {
 						if (leftActive && rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, true);
 					}
 					indicatorCooldown = 1;
 				}
-				else if (joystick.IsButtonDown(0, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsPressed(0, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (rightActive || leftActive) UpdateSoundState(false, false);
 						else UpdateSoundState(true, false);
 					}
 					else if (bothActive) UpdateSoundState(false, false);
 				}
-				else if (joystick.IsButtonDown(1, true) && indicatorCooldown <= 0f) {
+				else if (joystick.IsPressed(1, true) && indicatorCooldown <= 0f) {
 					if (!bothActive) {
 						if (leftActive || rightActive) UpdateSoundState(false, false);
 						else UpdateSoundState(false, true);
@@ -1090,27 +1090,27 @@ namespace Simulation {
 			}
 			inputHandler.Update(deltaTime, ignitionStage > 0 ? true : false);
 			if (keyboard.IsKeyUp(Keys.L) && KeyboardInput.IsKeyDown(Keys.L)) {
-				int previousMode = inputHandler.GetLightMode(false);
+				int previousMode = inputHandler.GetState(false);
 				if (keyboard.IsKeyDown(Keys.RightShift) || keyboard.IsKeyDown(Keys.LeftShift))
-					inputHandler.CycleLights(true);
+					inputHandler.ChangeState(true);
 				else
-					inputHandler.CycleLights(false);
-				if (SoundCache.ContainsKey(StringTable.LookupString3519()) && previousMode != inputHandler.GetLightMode(true))
+					inputHandler.ChangeState(false);
+				if (SoundCache.ContainsKey(StringTable.LookupString3519()) && previousMode != inputHandler.GetState(true))
 					SoundCache[StringTable.LookupString3519()].Play();
-				if (inputHandler.GetLightMode(false) == 0 && boneNodes[0].ModelId == 0) displaysLit = false;
+				if (inputHandler.GetState(false) == 0 && boneNodes[0].ModelId == 0) displaysLit = false;
 			}
 			if (keyboard.IsKeyUp(Keys.D) && KeyboardInput.IsKeyDown(Keys.D)) {
-				if (inputHandler.IsLampOn(SlotKind.Slot4))
-					inputHandler.SetLamp(SlotKind.Slot4, false, false);
+				if (inputHandler.GetPartState(SlotKind.Slot4))
+					inputHandler.SetPartState(SlotKind.Slot4, false, false);
 				else
-					inputHandler.SetLamp(SlotKind.Slot4, true, false);
+					inputHandler.SetPartState(SlotKind.Slot4, true, false);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if (keyboard.IsKeyUp(Keys.F) && KeyboardInput.IsKeyDown(Keys.F) && inputHandler.GetLightMode(false) == 2) {
-				if (inputHandler.IsLampOn(SlotKind.Slot8))
-					inputHandler.SetLamp(SlotKind.Slot8, false, false);
+			if (keyboard.IsKeyUp(Keys.F) && KeyboardInput.IsKeyDown(Keys.F) && inputHandler.GetState(false) == 2) {
+				if (inputHandler.GetPartState(SlotKind.Slot8))
+					inputHandler.SetPartState(SlotKind.Slot8, false, false);
 				else
-					inputHandler.SetLamp(SlotKind.Slot8, true, false);
+					inputHandler.SetPartState(SlotKind.Slot8, true, false);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
 			if (leftActive || rightActive) {
@@ -1120,8 +1120,8 @@ namespace Simulation {
 					if (SoundCache.ContainsKey(StringTable.LookupString3409()))
 						SoundCache[StringTable.LookupString3409()].Play();
 					SoundCache[StringTable.LookupString3408()].Stop();
-					inputHandler.SetLamp(SlotKind.Slot6, false, false);
-					inputHandler.SetLamp(SlotKind.Slot5, false, false);
+					inputHandler.SetPartState(SlotKind.Slot6, false, false);
+					inputHandler.SetPartState(SlotKind.Slot5, false, false);
 				}
 				lastIndicatorTimer = indicatorTimer;
 			}
@@ -1130,24 +1130,24 @@ namespace Simulation {
 			for (int i = 0; i < ProjectileList.Count; i++) {
 				if (SoundCache[ProjectileList[i].TertiaryLabel].State == SoundState.Playing) {
 					anyAlarm = true;
-					if (!inputHandler.SharedDoorLamp) {
+					if (!inputHandler.IndicatorOne) {
 						if (!ProjectileList[i].IsReady)
-							inputHandler.SetLamp(SlotKind.Slot10, true, i);
+							inputHandler.SetPartStateByIndex(SlotKind.Slot10, true, i);
 						ProjectileList[i].IsReady = true;
 					}
 				}
-				else if (ProjectileList[i].IsReady && !inputHandler.SharedDoorLamp) {
-					inputHandler.SetLamp(SlotKind.Slot10, false, i);
+				else if (ProjectileList[i].IsReady && !inputHandler.IndicatorOne) {
+					inputHandler.SetPartStateByIndex(SlotKind.Slot10, false, i);
 					ProjectileList[i].IsReady = false;
 				}
 				if (ProjectileList[i].IsAnimating()) anyMoving = true;
-				if (!inputHandler.SharedMotionLamp)
-					inputHandler.SetLamp(SlotKind.Slot11, ProjectileList[i].IsAnimating(), i);
+				if (!inputHandler.IndicatorTwo)
+					inputHandler.SetPartStateByIndex(SlotKind.Slot11, ProjectileList[i].IsAnimating(), i);
 			}
-			if (inputHandler.SharedDoorLamp && anyAlarm != doorAlarmOn)
-				inputHandler.SetLamp(SlotKind.Slot10, anyAlarm, false);
-			if (inputHandler.SharedMotionLamp && doorsMovingBefore != anyMoving)
-				inputHandler.SetLamp(SlotKind.Slot11, anyMoving, false);
+			if (inputHandler.IndicatorOne && anyAlarm != doorAlarmOn)
+				inputHandler.SetPartState(SlotKind.Slot10, anyAlarm, false);
+			if (inputHandler.IndicatorTwo && doorsMovingBefore != anyMoving)
+				inputHandler.SetPartState(SlotKind.Slot11, anyMoving, false);
 			doorsMovingBefore = anyMoving;
 			doorAlarmOn = anyAlarm;
 			SetSpeed(deltaTime);
@@ -1194,11 +1194,11 @@ namespace Simulation {
 							SoundCache[ProjectileList[0].MainLabel].Play();
 						}
 					}
-					hud.VariantDisplay = ProjectileList[0].VariantIndex;
+					hud.seatState = ProjectileList[0].VariantIndex;
 				}
 			}
 			if (keyboard.IsKeyUp(Keys.OemComma) && KeyboardInput.IsKeyDown(Keys.OemComma)) {
-				sceneData.SetState(StateKind.State15, 1);
+				sceneData.SetInputCode(StateKind.State15, 1);
 				if (frontDoorActive || rearDoorsActive) {
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
@@ -1221,14 +1221,14 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyDown(Keys.M) || (joystick.IsConnected && joystick.IsButtonDown(11, false))) && doorsOpen && ignitionStage > 0) {
-				sceneData.SetState(StateKind.State5, 1);
-				sceneData.SetState(StateKind.State7, 1);
+			if ((keyboard.IsKeyDown(Keys.M) || (joystick.isConnected && joystick.IsPressed(11, false))) && doorsOpen && ignitionStage > 0) {
+				sceneData.SetInputCode(StateKind.State5, 1);
+				sceneData.SetInputCode(StateKind.State7, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].StartMode != 1 && ProjectileList[i].IsAnimating())
 						ProjectileList[i].PendingDelay = ProjectileList[i].ActivationRange;
 			}
-			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.IsConnected && joystick.IsButtonDown(11, true))) && ignitionStage > 0) {
+			if (((keyboard.IsKeyUp(Keys.M) && KeyboardInput.IsKeyDown(Keys.M)) || (joystick.isConnected && joystick.IsPressed(11, true))) && ignitionStage > 0) {
 				if (rearDoorsActive) {
 					doorsRequested = false;
 					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
@@ -1251,9 +1251,9 @@ namespace Simulation {
 				}
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
-			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.IsConnected && joystick.IsButtonDown(10, true))) {
-				sceneData.SetState(StateKind.State4, 1);
-				sceneData.SetState(StateKind.State6, 1);
+			if ((keyboard.IsKeyUp(Keys.N) && KeyboardInput.IsKeyDown(Keys.N)) || (joystick.isConnected && joystick.IsPressed(10, true))) {
+				sceneData.SetInputCode(StateKind.State4, 1);
+				sceneData.SetInputCode(StateKind.State6, 1);
 				if (frontDoorActive) {
 					if (!rearDoorsActive) {
 						doorsRequested = false;
@@ -1290,11 +1290,11 @@ namespace Simulation {
 					}
 				}
 			}
-			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.IsConnected && joystick.IsButtonDown(9, true))) {
+			if ((keyboard.IsKeyUp(Keys.V) && KeyboardInput.IsKeyDown(Keys.V)) || (joystick.isConnected && joystick.IsPressed(9, true))) {
 				stopMode = !stopMode;
 				SoundCache[StringTable.LookupString3400()].Play();
 				if (stopMode) {
-					sceneData.SetState(StateKind.State16, 1);
+					sceneData.SetInputCode(StateKind.State16, 1);
 					for (int i = 0; i < ProjectileList.Count; i++)
 						if (ProjectileList[i].PendingDelay > 0f)
 							stopModePending = true;
@@ -1307,7 +1307,7 @@ namespace Simulation {
 					}
 				}
 				else {
-					sceneData.SetState(StateKind.State16, 0);
+					sceneData.SetInputCode(StateKind.State16, 0);
 					resources.Camera.pohledNaPraveZrcatkoZapnutAutomaticky = false;
 					if (rearDoorsActive || frontDoorActive) {
 						doorsRequested = false;
@@ -1337,8 +1337,8 @@ namespace Simulation {
 			}
 			if (keyboard.IsKeyDown(Keys.B) && doorsMoving) {
 				brakeTestActive = true;
-				sceneData.SetState(StateKind.State0, 1);
-				sceneData.SetState(StateKind.State1, 1);
+				sceneData.SetInputCode(StateKind.State0, 1);
+				sceneData.SetInputCode(StateKind.State1, 1);
 				for (int i = 0; i < ProjectileList.Count; i++)
 					if (ProjectileList[i].IsOpen())
 						SoundCache[ProjectileList[i].TertiaryLabel].Play();
@@ -1358,11 +1358,11 @@ namespace Simulation {
 					if (stationName != StringTable.Text48()) {
 						bool accepted = cabinScreen.HandleStopEvent(true, new Vector3(1f));
 						if (accepted) {
-							if (lastPaidLine != lineName && lastPaidRoute != routeName) {
+							if (lastPaidLine != lineName && lastPaidRoute != lineVariant) {
 								lastPaidLine = lineName;
-								lastPaidRoute = routeName;
+								lastPaidRoute = lineVariant;
 								int count = CountPendingHazards();
-								fareOverride = host.GetFare(lineName, routeName);
+								fareOverride = host.GetFare(lineName, lineVariant);
 								rating -= ratingPenalty;
 								frameIndex += rating;
 								phase += count;
@@ -1382,7 +1382,7 @@ namespace Simulation {
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
 									hud.PlayNotice(0, 15, countText + StringTable.LookupString1275() + ratingText + StringTable.LookupString3529() + fare + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString3530()));
-									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, routeName, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
+									PendingCommand = string.Format(StringTable.LookupString3531(), host.GetTimestamp(), phase, frameIndex, lapCount, lineName, lineVariant, totalEarly, totalLate, ActorList.Count(), count, basePath.Replace(StringTable.GetString603(), StringTable.Text48()));
 								}
 							}
 						}
@@ -1438,10 +1438,10 @@ namespace Simulation {
 					closestStopDistance = 0f;
 				}
 				if (isPlaying) {
-					stopDistance = Vector3.Distance(position, stopMarkers[1]);
+					stopDistance = Vector3.Distance(position, stopPoints[1]);
 					if (stopDistance < closestStopDistance || closestStopDistance == 0f) closestStopDistance = stopDistance;
 					if (stopDistance - 1000 > closestStopDistance && closestStopDistance < 500 && closestStopDistance > 0) {
-						if (boardingPending == 0 && alightingPending == 0) {
+						if (waitingPassengers == 0 && alightingPassengers == 0) {
 							int count = ActorList.Count;
 							bool advance = false;
 							for (int i = 0; i < count; i++) {
@@ -1458,8 +1458,8 @@ namespace Simulation {
 										else totalEarly += lastDelay * -1;
 										delayLog += StringTable.Text405() + lastDelay;
 										for (int j = 0; j < EffectList.Count(); j++)
-											if (EffectList[j].ZoneId == Level)
-												ProjectileList[EffectList[j].PropIndex].Latched = true;
+											if (EffectList[j].EndIndex == Level)
+												ProjectileList[EffectList[j].LayerIndex].Latched = true;
 										stopHeading = gameScreen.GetZoneGroup(Level);
 										isPlaying = gameScreen.IsZoneActive(Level);
 										Refresh();
@@ -1485,13 +1485,13 @@ namespace Simulation {
 				vehicleSounds.Update(currentStop, CameraPosition, cabinScreen.trainDeparted, deltaTime, absSpeed, atStop, doorsOpen || doorsRequested, passengerCount, fareOverride, routeCompleted);
 			if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift)) {
 				if (keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C) && lineName != StringTable.Text404() && resources.IsDirty == false && currentStop < ActorList.Count - 1) {
-					sceneData.SetState(StateKind.State12, 1);
-					sceneData.SetState(StateKind.State13, 1);
+					sceneData.SetInputCode(StateKind.State12, 1);
+					sceneData.SetInputCode(StateKind.State13, 1);
 					cabinScreen.HandleCommand(StringTable.LookupString1928(), currentStop + 1);
 					SoundCache[StringTable.LookupString3400()].Play();
 				}
 			}
-			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsButtonDown(8, true)) {
+			else if ((keyboard.IsKeyUp(Keys.C) && KeyboardInput.IsKeyDown(Keys.C)) || joystick.IsPressed(8, true)) {
 				vehicleSounds.Trigger(currentStop);
 				SoundCache[StringTable.LookupString3400()].Play();
 			}
@@ -1812,7 +1812,7 @@ namespace Simulation {
 					fatigue -= 0.000005f;
 					stress -= 0.00007f;
 					sleep -= 0.000001f;
-					energy -= 0.00024f;
+					mood -= 0.00024f;
 					int range = (int)speed - 1000;
 					if (range < 0) range = (int)(range * -0.5f);
 					else range = (int)(range * 0.5f);
@@ -1829,13 +1829,13 @@ namespace Simulation {
 					fatigue -= 0.00001f;
 					stress -= 0.00007f;
 					sleep -= 0.000001f;
-					energy -= 0.00024f;
+					mood -= 0.00024f;
 				}
 			}
 			if (compressorTimer > 0f) {
 				compressorTimer -= 1f * deltaTime;
 				if (compressorTimer < 0) {
-					sceneData.SetState(StateKind.State22, 1);
+					sceneData.SetInputCode(StateKind.State22, 1);
 					compressorTimer = 0f;
 				}
 			}
@@ -1843,7 +1843,7 @@ namespace Simulation {
 				if (keyboard.IsKeyDown(Keys.Q) && KeyboardInput.IsKeyUp(Keys.Q) && engineStarting == false && engineRunning == false && isMuted == false) {
 					if (ignitionStage == 0) {
 						if (host.IsCareerMode()) sleep -= 0.0009f;
-						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, routeName, basePath);
+						cabinScreen.StartSession(true, host.GetDriverName() + StringTable.LookupString1848() + resources.Clock.VratitDatum(StringTable.LookupString3537()), lineName, lineVariant, basePath);
 						ignitionStage = 1;
 						compressorTimer = 10f;
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
@@ -1860,7 +1860,7 @@ namespace Simulation {
 						if (SoundCache.ContainsKey(StringTable.LookupString3387()))
 							if (SoundCache[StringTable.LookupString3387()].State == SoundState.Playing) {
 								SoundCache[StringTable.LookupString3387()].Stop();
-								sceneData.SetState(StateKind.State22, 1);
+								sceneData.SetInputCode(StateKind.State22, 1);
 							}
 						if (SoundCache.ContainsKey(StringTable.LookupString3538()))
 							SoundCache[StringTable.LookupString3538()].Play();
@@ -1895,7 +1895,7 @@ namespace Simulation {
 					if (boneNodes[0].ModelId == 1) displaysLit = true;
 					rpm = idleRpm;
 					engineRunning = true;
-					inputHandler.SetLamp(SlotKind.Slot0, true, false);
+					inputHandler.SetPartState(SlotKind.Slot0, true, false);
 					engineStarting = false;
 					idleSound.Play();
 					if (isInMirrorSection)
