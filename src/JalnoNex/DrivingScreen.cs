@@ -26,9 +26,9 @@ namespace Simulation {
 
             string iniDataMainUser = StringTable.Text48();
             MainModel = Content.Load<Model>(StringTable.UF());
-            hud.dve = fileSize;
-            hud.dvv = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
-            hud.dwx = false;
+            hud.lapCount = fileSize;
+            hud.timeValue = GeometryUtil.AdjustByRange((float)resources.Clock.cas.Hour, (float)fileSize);
+            hud.showRearDial = false;
             transforms.LoadTextures();
 
             cabinScreen.LoadScreen( 0 );
@@ -45,16 +45,16 @@ namespace Simulation {
             routeCode = brzdy;
             lineName = user;
             lineVariant = vehicle;
-            eex = host.ResolveRoute(lineName, lineVariant);
+            routeInfo = host.ResolveRoute(lineName, lineVariant);
 
             this.position = new Vector3((float)Convert.ToInt32(position[0]), 0, (float)Convert.ToInt32(position[2]));
             rotation.Y = Convert.ToSingle(position[1]);
 
             if (position.Count() == 4) {
-                ejc.Y = Convert.ToInt16(position[3]);
-                ehz = ejc.Y;
-                ehd = ejc.Y * -0.8f;
-                eib = ehd;
+                trailerAngles.Y = Convert.ToInt16(position[3]);
+                articulation = trailerAngles.Y;
+                steering = trailerAngles.Y * -0.8f;
+                lastSteering = steering;
             }
 
             float[] retardation = new float[2];
@@ -81,7 +81,7 @@ namespace Simulation {
             cleanliness = Convert.ToSingle(set[6]);
             sleep       = Convert.ToSingle(set[7]);
             sickness    = Convert.ToSingle(set[8]);
-            ah          = Convert.ToSingle(set[9]);
+            mood          = Convert.ToSingle(set[9]);
             bruises     = Convert.ToInt16(set[10]);
             wounds      = Convert.ToInt16(set[11]);
 
@@ -112,7 +112,7 @@ namespace Simulation {
                     case 68963164U:
                         if (!(string0 == StringTable.aGT())) { break; }
                         IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
-                        hud.dwj = IsPaused2;
+                        hud.isGearVisible = IsPaused2;
                         break;
                     case 126493673U:
                         if (!(string0 == StringTable.Uo())) { break; }
@@ -120,11 +120,11 @@ namespace Simulation {
                         break;
                     case 392810960U:
                         if (!(string0 == StringTable.afa())) { break; }
-                        egk = Convert.ToSingle(variables[1]);
+                        overlayParam = Convert.ToSingle(variables[1]);
                         break;
                     case 416797868U:
                         if (!(string0 == StringTable.Uk())) { break; }
-                        aK = Convert.ToSingle(variables[1]) * 1.3f;
+                        powerFactor = Convert.ToSingle(variables[1]) * 1.3f;
                         break;
                     case 477430860U:
                         if (!(string0 == StringTable.afA())) { break; }
@@ -140,12 +140,12 @@ namespace Simulation {
                         break;
                     case 740338321U:
                         if (!(string0 == StringTable.aGu())) { break; }
-                        eeg = (variables[1] == StringTable.Text94() ? true : false);
-                        hud.dwz = eeg;
+                        hasStopBrake = (variables[1] == StringTable.Text94() ? true : false);
+                        hud.showAidLeft = hasStopBrake;
                         break;
                     case 910790543U:
                         if (!(string0 == StringTable.UK())) { break; }
-                        aj = Convert.ToSingle(variables[1]);
+                        brakeFactor = Convert.ToSingle(variables[1]);
                         break;
                     case 1018880643U:
                         if (!(string0 == StringTable.UJ())) { break; }
@@ -153,11 +153,11 @@ namespace Simulation {
                         break;
                     case 1784597119U:
                         if (!(string0 == StringTable.Ui())) { break; }
-                        s = (variables[1] == StringTable.Text404() ? false : true);
+                        isArticulated = (variables[1] == StringTable.Text404() ? false : true);
                         break;
                     case 1804522661U:
                         if (!(string0 == StringTable.aGv())) { break; }
-                        edq = (variables[1] == StringTable.Text94() ? true : false);
+                        heaterModeAvailable = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                     case 1817665653U:
                         if (!(string0 == StringTable.Un())) { break; }
@@ -169,8 +169,8 @@ namespace Simulation {
                         break;
                     case 2112188875U:
                         if (!(string0 == StringTable.aGt())) { break; }
-                        ejj = Convert.ToInt16(variables[1]);
-                        hud.dwa = ejj;
+                        tankCapacity = Convert.ToInt16(variables[1]);
+                        hud.maxSpeed = tankCapacity;
                         break;
                     case 2321964895U:
                         if (!(string0 == StringTable.Text143())) { break; }
@@ -190,7 +190,7 @@ namespace Simulation {
                         break;
                     case 3586403607U:
                         if (!(string0 == StringTable.aGU())) { break; }
-                        hud.a(variables[1]);
+                        hud.LoadSkin(variables[1]);
                         break;
                     case 3862992595U:
                         if (!(string0 == StringTable.Ul())) { break; }
@@ -206,7 +206,7 @@ namespace Simulation {
                         break;
                     case 4188739694U:
                         if (!(string0 == StringTable.Uj())) { break; }
-                        aJ = Convert.ToSingle(variables[1]);
+                        kneelAngle = Convert.ToSingle(variables[1]);
                         break;
                     case 4230409629U:
                         if (!(string0 == StringTable.Uh())) { break; }
@@ -289,14 +289,14 @@ namespace Simulation {
                     edl = true;
                 } else if (string0 == StringTable.aGx()) LoadModel(StringTable.aGY(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                 else if (string0 == StringTable.UP()) {
-                    ecc = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    V = true;
+                    driverModel = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showDriver = true;
                 } else if (string0 == StringTable.Up()) {
-                    ecd = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    v = true;
+                    overlayFront = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showOverlay = true;
                 } else if (string0 == StringTable.UQ()) {
-                    ece = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                    v = true;
+                    overlayRear = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                    showOverlay = true;
                 } else if (string0 == StringTable.Uq() || string0 == StringTable.aGy()) {
                     string[] str05 = variables[1].Split('/');
                     string str06 = StringTable.Text139() + basePath + StringTable.Text138() + str05[0];
@@ -333,9 +333,9 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.Ut()) {
                     string[] _var0a = variables[1].Split('/');
-                    ejb[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
-                    ejb[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
-                    aI = ejb[0] + ejb[1];
+                    axleOffsets[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
+                    axleOffsets[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
+                    currentSlot = (int)(axleOffsets[0] + axleOffsets[1]);
                 }
                 if (variables[0] == StringTable.UU()) {
                     string[] var0b = variables[1].Split('/');
@@ -349,29 +349,29 @@ namespace Simulation {
                     Weights[2] = GeometryUtil.ParseMetersToInches(var0b[5]);
                     Weights[3] = GeometryUtil.ParseMetersToInches(var0b[6]);
                     BindPoses = new Matrix[(int)Weights[1] + 1];
-                    eee = false;
-                    if (var0b.Count() == 8) eee = (var0b[7] == StringTable.Text94() ? true : false);
-                    if (eee) Heights = new float[(int)(Weights[1] / 2f) + 1];
+                    hasMiddleJoint = false;
+                    if (var0b.Count() == 8) hasMiddleJoint = (var0b[7] == StringTable.Text94() ? true : false);
+                    if (hasMiddleJoint) Heights = new float[(int)(Weights[1] / 2f) + 1];
                     else Heights = new float[(int)(Weights[1] + 1f)];
                     for (ushort ushort6 = 0; ushort6 < Heights.Count(); ushort6++) Heights[ushort6] = 0;
                 }
                 if (variables[0] == StringTable.Uu()) {
                     string[] _var0d = variables[1].Split('/');
-                    ejk = Convert.ToInt16(_var0d[0]);
+                    vehicleType = Convert.ToInt16(_var0d[0]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.qg()) {
                     string[] _var0e = variables[1].Split('/');
-                    ejh = _var0e.Count();
-                    Counters = new int[ejh];
-                    for (int os1 = 0; os1 < ejh; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
+                    gearCount = _var0e.Count();
+                    Counters = new int[gearCount];
+                    for (int os1 = 0; os1 < gearCount; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.UV()) {
                     string[] _var0f = variables[1].Split('/');
-                    eck.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
-                    eck.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
-                    eck.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
+                    driverOffset.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
+                    driverOffset.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
+                    driverOffset.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
                 }
                 if (variables[0] == StringTable.Uv()) {
                     string[] _var10 = variables[1].Split('/');
@@ -461,14 +461,14 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agg()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebc = MainSound.CreateInstance();
-                        ebc.Volume = soundVolume;
+                        starterSound = MainSound.CreateInstance();
+                        starterSound.Volume = soundVolume;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agH()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        ebd = MainSound.CreateInstance();
-                        ebd.Volume = soundVolume;
+                        stopSound = MainSound.CreateInstance();
+                        stopSound.Volume = soundVolume;
                     } else if (variables[0] == StringTable.agh()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
@@ -523,9 +523,9 @@ namespace Simulation {
                     } else if (variables[0] == StringTable.agp()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
                         MainSound = SoundEffect.FromStream(SoundStream);
-                        eba = MainSound.CreateInstance();
-                        eba.Volume = soundVolume;
-                        eba.IsLooped = true;
+                        idleSound = MainSound.CreateInstance();
+                        idleSound.Volume = soundVolume;
+                        idleSound.IsLooped = true;
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agQ()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -567,8 +567,8 @@ namespace Simulation {
                 }
                 if (variables[0] == StringTable.agu()) {
                     string[] carvService = variables[1].Split('/');
-                    var entryName = sceneData.A(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
-                    if (entryName != StringTable.Text48()) hud.A(entryName, 0, ejb[0] + ejb[1], false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
+                    var entryName = sceneData.LoadScene(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
+                    if (entryName != StringTable.Text48()) hud.LoadLayout(entryName, 0, (int)(axleOffsets[0] + axleOffsets[1]), false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
                     string[] _var16 = variables[1].Split('/');
                     if (_var16[0] == StringTable.UZ()) {
@@ -588,13 +588,13 @@ namespace Simulation {
             else {
                 reader.DiscardBufferedData();
                 reader.BaseStream.Seek(0, SeekOrigin.Begin);
-                inputHandler = new Signal2(resources, Content, reader, basePath, s);
+                inputHandler = new Signal2(resources, Content, reader, basePath, isArticulated);
             }
-            if (aJ > 0f) {
-                hud.dxa = true;
+            if (kneelAngle > 0f) {
+                hud.showAidRight = true;
                 SoundCache.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1));
             }
-            else hud.dxa = false;
+            else hud.showAidRight = false;
 
             string string2;
             if (iniDataSecUser != StringTable.Text48()) {
@@ -651,14 +651,14 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agg()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebc = MainSound.CreateInstance();
-                            ebc.Volume = soundVolume;
+                            starterSound = MainSound.CreateInstance();
+                            starterSound.Volume = soundVolume;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agH()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            ebd = MainSound.CreateInstance();
-                            ebd.Volume = soundVolume;
+                            stopSound = MainSound.CreateInstance();
+                            stopSound.Volume = soundVolume;
                         } else if (array18[0] == StringTable.agh() && handbrakeReleaseSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
@@ -710,12 +710,12 @@ namespace Simulation {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             reverseBeepSound = MainSound.CreateInstance();
-                        } else if (array18[0] == StringTable.agp() && eba == null) {
+                        } else if (array18[0] == StringTable.agp() && idleSound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
-                            eba = MainSound.CreateInstance();
-                            eba.Volume = soundVolume;
-                            eba.IsLooped = true;
+                            idleSound = MainSound.CreateInstance();
+                            idleSound.Volume = soundVolume;
+                            idleSound.IsLooped = true;
                             host.SetProgress(1);
                         } else if (array18[0] == StringTable.agQ()) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
@@ -777,20 +777,20 @@ namespace Simulation {
                 }
                 ushort5++;
             }
-            for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { efw = 2; Effects[1].IsBlocked = false; }
+            for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { axleLayout = 2; Effects[1].IsBlocked = false; }
 
             egj = MathHelper.Clamp(egj, 0, 1);
-            egk = MathHelper.Clamp(egk, 0, 1);
+            overlayParam = MathHelper.Clamp(overlayParam, 0, 1);
 
             Textures = new Texture2D[boneNodes.Count()];
             host.SetProgress(3);
 
-            hud.dxc = eja;
+            hud.useAltLabel = eja;
             ehv = retardation[0] / retardation[1];
             SoundStream = TitleContainer.OpenStream(StringTable.agW());
-            eay = SoundEffect.FromStream(SoundStream);
-            aj = MathHelper.Clamp(aj, 0, 3.5f);
-            aK = MathHelper.Clamp(aK, 0, 20000);
+            crashSound = SoundEffect.FromStream(SoundStream).CreateInstance();
+            brakeFactor = MathHelper.Clamp(brakeFactor, 0, 3.5f);
+            powerFactor = MathHelper.Clamp(powerFactor, 0, 20000);
             Remaining = 2 * Velocity.Y * 3.1415f;
             LoadModel(StringTable.agw(), StringTable.agX());
             LoadModel(StringTable.agx(), StringTable.agY());
@@ -823,13 +823,13 @@ namespace Simulation {
             PlaySound(StringTable.aHJ(), StringTable.aHj(), StringTable.Text48(), 1, 0, false, true);
             PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1, 0, false, true);
             PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1, 0, false, true);
-            ehs = (efh * 75 + eji) / 880;
+            rollingResistance = (passengerCount * 75 + eji) / 880f;
             host.SetProgress(1);
             UpdateSteeringRotation();
             host.SetProgress(1);
-            resources.Camera.maxPosunVenkovniKamery = ejb[0];
+            resources.Camera.maxPosunVenkovniKamery = axleOffsets[0];
 
-            hud.dvd = new ushort[ProjectileList.Count()];
+            hud.layerCodes = new ushort[ProjectileList.Count()];
             UpdateTrafficStates( false );
             ScreenSize = host.GetResolution() / 2f;
             ScreenSize.X /= 40;

@@ -185,11 +185,11 @@ namespace Simulation
                             if ( !passenger.WasVisible && !passenger.WasLit )
                                 {
                                     float reach = passenger.ColorIndex*15;
-                                    if ( GeometryUtil.WrapAngleDifference ( vehicleRotation.Y, stopHeading, true ) < 15f && Vector3.Distance ( passenger.LastPosition, vehiclePosition ) < reach && speed < 140f && !doorsOpen )
+                                    if ( GeometryUtil.WrapAngleDifference ( rotation.Y, stopHeading, true ) < 15f && Vector3.Distance ( passenger.LastPosition, position ) < reach && speed < 140f && !doorsOpen )
                                         {
                                             passenger.LayerIndex = FindNearestNode ( passenger.LastPosition );
                                             Vector3 doorPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                            doorPoint = GeometryUtil.MoveAlongHeading ( doorPoint, vehicleRotation.Y-90f, 25f );
+                                            doorPoint = GeometryUtil.MoveAlongHeading ( doorPoint, rotation.Y-90f, 25f );
                                             passenger.Pitch = Vector3.Distance ( passenger.LastPosition, doorPoint );
                                             passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, doorPoint );
                                         };
@@ -198,7 +198,7 @@ namespace Simulation
                                             if ( ProjectileList[passenger.LayerIndex].Finished && doorsOpen )
                                                 {
                                                     Vector3 entryPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                                    entryPoint = GeometryUtil.MoveAlongHeading ( entryPoint, vehicleRotation.Y+90f, 25f );
+                                                    entryPoint = GeometryUtil.MoveAlongHeading ( entryPoint, rotation.Y+90f, 25f );
                                                     passenger.Pitch = Vector3.Distance ( passenger.LastPosition, entryPoint );
                                                     passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, entryPoint );
                                                     passenger.FrameCount = 2;
@@ -208,7 +208,7 @@ namespace Simulation
                                         {
                                             passenger.LayerIndex = FindNearestNode ( passenger.LastPosition );
                                             Vector3 waitPoint = ProjectileList[passenger.LayerIndex].PivotOffset;
-                                            waitPoint = GeometryUtil.MoveAlongHeading ( waitPoint, vehicleRotation.Y-90f, 25f );
+                                            waitPoint = GeometryUtil.MoveAlongHeading ( waitPoint, rotation.Y-90f, 25f );
                                             passenger.Pitch = Vector3.Distance ( passenger.LastPosition, waitPoint );
                                             passenger.OffsetZ = GeometryUtil.ComputeBearing ( passenger.LastPosition, waitPoint );
                                             if ( passenger.Pitch < 10f )
@@ -223,7 +223,7 @@ namespace Simulation
                                                         {
                                                             if ( !capacityMessageShown)
                                                                 {
-                                                                    hud.ShowMessage ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
+                                                                    hud.PlayNotice ( 2, 6, resources.GameWorld.Translate ( StringTable.CapacityMessageKey() ) );
                                                                     capacityMessageShown = true;
                                                                 };
                                                         };
@@ -376,7 +376,7 @@ namespace Simulation
                             ProjectileList[EffectList[j].LayerIndex].Latched = true;
                             ProjectileList[EffectList[j].LayerIndex].SetOpen ( true, false );
                             EffectList[j].IsVisible = true;
-                            EffectList[j].LastPosition = GeometryUtil.MoveAlongHeading ( ProjectileList[EffectList[j].LayerIndex].PivotOffset, vehicleRotation.Y+90f, 15f );
+                            EffectList[j].LastPosition = GeometryUtil.MoveAlongHeading ( ProjectileList[EffectList[j].LayerIndex].PivotOffset, rotation.Y+90f, 15f );
                             EffectList[j].OffsetZ = GeometryUtil.ComputeBearing ( EffectList[j].LastPosition, ProjectileList[EffectList[j].LayerIndex].PivotOffset );
                             EffectList[j].Pitch = 100f;
                         };
@@ -471,11 +471,11 @@ namespace Simulation
         // Metoda
         public void PlayStartSounds (  )
         {
-            departDelay = 3f;
+            indicatorTimer = 3f;
             SoundCache[StringTable.DepartSoundKey()].Play();
             if ( SoundCache.ContainsKey ( StringTable.WaitSoundKey() ) ) SoundCache[StringTable.WaitSoundKey()].Stop();
-            if ( leftActive ) inputHandler.SetSlotState ( SlotKind.Slot5, true, false );
-            if ( rightActive ) inputHandler.SetSlotState ( SlotKind.Slot6, true, false );
+            if ( leftActive ) inputHandler.SetPartState ( SlotKind.Slot5, true, false );
+            if ( rightActive ) inputHandler.SetPartState ( SlotKind.Slot6, true, false );
         }
 
         // Metoda
@@ -495,28 +495,28 @@ namespace Simulation
         public void Draw (  )
         {
             SoundCache[StringTable.LoopSoundKey()].Stop();
-            isStarted = false; isStarting = false;
+            engineRunning = false; engineStarting = false;
             transforms.ReleaseResources();
             stepCounter = 0;
             SoundCache[StringTable.AmbientSoundKey()].Stop();
             Indices = null; BoneTransforms = null; Models = null;
             ActorList.Clear(); ProjectileList.Clear(); EffectList.Clear(); boneNodes.Clear(); ModelCache.Clear(); TextureCache.Clear();
-            tickCounter = 0; hasArrived = false; hasDeparted = false; isBoarding = false; isHumming = false;
+            tickCounter = 0; hasArrived = false; hasDeparted = false; isBoarding = false; engineRunning = false;
             stopCounter = 0; lapCounter = 0;
-            humVolume = 0f;
-            humSound.Stop();
-            if ( extraSound1 != null ) extraSound1.Stop();
-            if ( extraSound2 != null ) extraSound2.Stop();
-            if ( extraSound3 != null ) extraSound3.Stop();
+            rpm = 0f;
+            idleSound.Stop();
+            if ( turboSound != null ) turboSound.Stop();
+            if ( coastSound != null ) coastSound.Stop();
+            if ( brakeHissSound != null ) brakeHissSound.Stop();
             cabinScreen.isRunning = true;
             autoDoors = false;
             for ( int i = 0; i < ProjectileList.Count; i++ ) ProjectileList[i].SetOpen ( false, false );
             rightActive = false; leftActive = false; bellPlayed = false; needsReset = true;
-            auxSound1 = null; extraSound2 = null; auxSound2 = null; auxSound3 = null; auxSound4 = null;
-            auxSound5 = null; ActiveSound = null; humSound = null; stopSound = null;
-            auxSound6 = null; extraSound3 = null; extraSound2 = null; extraSound1 = null;
+            auxSound1 = null; coastSound = null; auxSound2 = null; auxSound3 = null; auxSound4 = null;
+            auxSound5 = null; ActiveSound = null; idleSound = null; stopSound = null;
+            auxSound6 = null; brakeHissSound = null; coastSound = null; turboSound = null;
             signals = null;
-            hasExtraSounds = false;
+            hasTurboSounds = false;
             bellEnabled = false;
             isInMirrorSection = false;
             isArticulated = false;
@@ -527,7 +527,7 @@ namespace Simulation
         {
             if ( !hidden )
                 {
-                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), vehicleRotation.Y, false );
+                    float angle = GeometryUtil.WrapAngleDifference ( resources.Camera.RotaceKamery(), rotation.Y, false );
                     if ( angle >= 0f && angle < 167f )
                         {
                             if ( resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina && !resources.Camera.pohledLeveZrcatko && !resources.Camera.pohledPraveZrcatko )
@@ -565,7 +565,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.CabinHidden || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
+                    if ( !(resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina && (sceneData.isLoading || resources.Camera.typ != JalnoNex.Kamera.CameraType.Kabina) && !resources.Camera.pohledPraveZrcatko) || resources.Camera.pohledLeveZrcatko )
                         {
                             DrawVehicleModels();
                             if ( showDriver )
@@ -745,24 +745,24 @@ namespace Simulation
         // Metoda
         public void OnStopped (  )
         {
-            isStopping = false;
+            engineStarting = false;
             if ( vehicleType == 0 )
                 {
-                    if ( boneNodes[0].ModelId == 1 ) waitTime = 900;
+                    if ( boneNodes[0].ModelId == 1 ) displayResetDelay = 900;
                     cabinScreen.StartSession( false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48() );
                     isAnnounced = false;
                 }
-            else if ( vehicleType == 1 ) inputHandler.SetSlotState ( SlotKind.Slot0, false, false );
-            closeTimer = 0f; isClosing = false;
-            isHumming = false; humVolume = 0f;
-            humSound.Stop();
-            if ( hasExtraSounds )
+            else if ( vehicleType == 1 ) inputHandler.SetPartState ( SlotKind.Slot0, false, false );
+            compressorTimer = 0f; isClosing = false;
+            engineRunning = false; rpm = 0f;
+            idleSound.Stop();
+            if ( hasTurboSounds )
                 {
-                    extraSound1.Stop();
-                    extraSound2.Stop();
-                    extraSound3.Stop();
+                    turboSound.Stop();
+                    coastSound.Stop();
+                    brakeHissSound.Stop();
                 };
-            if ( isInMirrorSection ) extraSound2.Stop();
+            if ( isInMirrorSection ) coastSound.Stop();
             stopSound.Play();
         }
 
@@ -802,7 +802,7 @@ namespace Simulation
                             total += entry.Kind; text += entry.Group;
                         };
                 };
-            hud.SummaryText = text+StringTable.Text342()+total;
+            hud.pendingText = text+StringTable.Text342()+total;
         }
 
         // Metoda

@@ -678,8 +678,6 @@ namespace Simulation
 
 		private int gear;
 
-		private float egg;
-
 		private Vector3 liftOffset;
 
 		private float mouseThrottle;
@@ -732,10 +730,6 @@ namespace Simulation
 
 		private float idleRpm = 700f;
 
-		private int eet;
-
-		private SoundEffectInstance eba;
-
 		private bool doorsMoving;
 
 		private float[] axleOffsets = new float[2];
@@ -780,12 +774,6 @@ namespace Simulation
 
 		private int alightingPassengers;
 
-		private Vector3 vehicleRotation;
-
-		private int efi;
-
-		private int[] ejb = new int[2];
-
 		private float slopeAngle;
 
 		private bool isDoorOverride;
@@ -793,8 +781,6 @@ namespace Simulation
 		private bool frontDoorActive;
 
 		private bool atStop;
-
-		private string routeName = StringTable.Text48();
 
 		private bool routeCompleted;
 
@@ -816,27 +802,13 @@ namespace Simulation
 
 		private float tankCapacity = 250f;
 
-		private int stopLabelIndex;
-
 		private int displayResetDelay;
 
 		private bool sessionActive;
 
 		private int passengersOnBoard;
 
-		private SoundEffectInstance extraSound2;
-
-		private float absoluteSpeed;
-
-		private bool eee;
-
-		private float ehl;
-
 		private SoundEffectInstance startJerkSound;
-
-		private SoundEffectInstance ebc;
-
-		private SoundEffectInstance ebd;
 
 		private SoundEffect handbrakeReleaseSound;
 
@@ -874,23 +846,11 @@ namespace Simulation
 
 		private bool edl;
 
-		private bool s;
-
-		private bool eek;
-
-		private int ejh;
-
-		private Vector3 eck;
-
-		private Vector3 ejc;
-
 		private bool stopBrakeManual;
 
 		private float brakeHeat;
 
-		private float energy = 100f;
-
-		private int openDoorCount;
+		private ushort openDoorCount;
 
 		private bool brakeTestActive;
 
@@ -914,8 +874,6 @@ namespace Simulation
 
 		private int coldWarningDelay;
 
-		private int stopLabelCount;
-
 		private float stopLabelTimer;
 
 		private bool hornOn;
@@ -930,63 +888,21 @@ namespace Simulation
 
 		private bool bellPlayed;
 
-		private SoundEffectInstance humSound;
-
-		private SoundEffectInstance extraSound1;
-
-		private SoundEffectInstance extraSound3;
-
 		private Model driverModel;
 
 		private ushort textureIndex;
 
-		private bool isDriving;
-
-		private float throttle;
-
 		private float distanceToStop;
-
-		private float egd;
-
-		private bool eer;
-
-		private bool edn;
-
-		private bool edm;
-
-		private bool een;
-
-		private float ehc;
-
-		private bool aa;
-
-		private bool edz;
 
 		private bool eja;
 
-		private float egk;
-
-		private float aK;
-
 		private float egj;
-
-		private bool eeg;
-
-		private float aj;
 
 		private short eji;
 
-		private short ejj;
-
 		private bool eed;
 
-		private float aJ;
-
 		private bool S;
-
-		private bool v;
-
-		private float ehd;
 
 		private float lockedWheelAngle;
 
@@ -1034,13 +950,7 @@ namespace Simulation
 
 		private bool bellEnabled;
 
-		private bool isHumming;
-
-		private float humVolume;
-
 		private SoundEffectInstance stopSound;
-
-		private bool hasExtraSounds;
 
 		private Vector3 driverOffset;
 
@@ -1048,29 +958,7 @@ namespace Simulation
 
 		private ushort maxDelay = 20;
 
-		private ushort doorSide;
-
-		private float tiltAngle;
-
-		private float steeringAngle;
-
-		private string displayText = StringTable.Text48();
-
-		private bool displaysEnabled;
-
-		private bool ad;
-
-		private bool eem;
-
-		private float ehf;
-
-		private bool eel;
-
-		private int ege;
-
 		private float ai;
-
-		private bool edq;
 
 		private short ejl;
 
@@ -1102,47 +990,13 @@ namespace Simulation
 
 		private bool r;
 
-		private Model ecc;
-
-		private bool V;
-
-		private Model ecd;
-
-		private Model ece;
-
-		private int aI;
-
-		private short ejk;
-
-		private int eex;
-
-		private float ehz;
-
-		private float eib;
-
-		private int efw;
-
 		private float ehv;
 
-		private SoundEffect eay;
-
 		private SoundEffect hornEndSound;
-
-		private float ehs;
-
-		private float efh;
-
-		private float ah;
 
 		private float rollingResistance;
 
 		private int ratingPenalty;
-
-		private Vector3[] stopMarkers = new Vector3[2];
-
-		private int boardingPending;
-
-		private int alightingPending;
 
 		private float swayVelocity;
 
@@ -1162,21 +1016,13 @@ namespace Simulation
 
 		private float brakeFactor = 1f;
 
-		private Vector3 vehiclePosition;
-
 		private float capacityFactor = 1f;
 
 		private bool passengersHurry;
 
-		private float departDelay;
-
 		private float damageLevel;
 
 		private SoundEffectInstance crashSound;
-
-		private bool isStarted;
-
-		private bool isStarting;
 
 		private int stepCounter;
 
@@ -1216,55 +1062,19 @@ namespace Simulation
 
 		private Model overlayRear;
 
-		private bool isStopping;
-
-		private int waitTime;
-
 		private bool isAnnounced;
-
-		private float closeTimer;
 
 		private bool isClosing;
 
 		private float stopTimer;
 
-		private float brakeLevel;
-
-		private float powerLevel;
-
-		private int gearPosition;
-
-		private int selectorPosition;
-
-		private bool useSecondaryGauge;
-
-		private bool hornActive;
-
-		private bool leftIndicator;
-
-		private bool rightIndicator;
-
-		private bool lightsOn;
-
-		private bool lightsFault;
-
 		private bool emergencyBrake;
 
-		private bool cabinLights;
-
-		private ushort currentSlot;
-
-		private int[] slotIndices = new int[2];
+		private int currentSlot;
 
 		private string routeCode = StringTable.Text48();
 
-		private float rollOffset;
-
-		private Vector3 pivotOffset;
-
 		private int stepOffset;
-
-		private int stopNode;
 
 		private string lineFolder = StringTable.Text48();
 
@@ -1278,13 +1088,7 @@ namespace Simulation
 
 		private string statusText = StringTable.Text48();
 
-		private bool isEditor;
-
 		private int routeInfo;
-
-		private string lastLineName = StringTable.Text48();
-
-		private string lastVariant = StringTable.Text48();
 
 		private bool hasRoute;
 
