@@ -28,7 +28,7 @@ namespace JalnoNex.Tests
         {
             Directory.CreateDirectory(route);
             host = new GameHost(null, null, null, context, null);
-            host.LoadRouteInfo(Path.GetRelativePath(Path.Combine(host.DataRoot, "Routes"), route));
+            host.LoadRouteInfo(Path.GetRelativePath(host.ResolvePath("Routes"), route));
             var terrain = new TerrainMap(null, null, context);
             var screen = new GameScreen(null, null, host, context, terrain);
             var device = (GraphicsDevice)RuntimeHelpers.GetUninitializedObject(typeof(GraphicsDevice));
