@@ -9,6 +9,12 @@ using Xunit;
 
 namespace JalnoNex.Tests
 {
+    [CollectionDefinition("string table cache", DisableParallelization = true)]
+    public class StringTableCacheCollection
+    {
+    }
+
+    [Collection("string table cache")]
     public class StringTableTests
     {
         internal static string RepoFile(string path)
