@@ -479,7 +479,7 @@ namespace Scenery {
 			for ( int i = 0; i < tileCount; i++ ) {
 				if ( tiles[ i ].Cell == asi ) {
 					if ( tiles[ i ].CellSize == 100f ) {//všechny body terénu nastaveny na stejnou výšku?
-						if ( tiles[ i ].Heights[ 0, 0 ] == tiles[ i ].Heights[ 0, 1 ] && tiles[ i ].Heights[ 1, 0 ] == tiles[ i ].Heights[ 1, 1 ] ) return tiles[ i ].Heights[ 0, 0 ];
+						if ( tiles[ i ].Heights[ 0, 0 ] == tiles[ i ].Heights[ 0, 1 ] && tiles[ i ].Heights[ 0, 0 ] == tiles[ i ].Heights[ 1, 0 ] && tiles[ i ].Heights[ 1, 0 ] == tiles[ i ].Heights[ 1, 1 ] ) return tiles[ i ].Heights[ 0, 0 ];
 					}
 					Vector3 rozd = Vector3.Zero, st = Vector3.Zero;
 					st.X = asi.X * 3936;
@@ -500,8 +500,8 @@ namespace Scenery {
 						pomr = .5f + pomr;
 						pomq = .5f + pomq;
 					}
-					while ( !( pomX + 1 < tiles[ i ].Heights.GetLength( 1 ) ) ) pomX--;
-					while ( !( pomY + 1 < tiles[ i ].Heights.GetLength( 1 ) ) ) pomY--;
+					while ( !( pomX + 1 < tiles[ i ].Heights.GetLength( 1 ) ) ) { pomX--; pomr++; }
+					while ( !( pomY + 1 < tiles[ i ].Heights.GetLength( 1 ) ) ) { pomY--; pomq++; }
 					float pomz = MathHelper.Lerp( tiles[ i ].Heights[ pomX, pomY ], tiles[ i ].Heights[ pomX + 1, pomY ], pomr );//interpolování v ose X
 					float pomw = MathHelper.Lerp( tiles[ i ].Heights[ pomX, pomY + 1 ], tiles[ i ].Heights[ pomX + 1, pomY + 1 ], pomr );
 					return MathHelper.Lerp( pomz, pomw, pomq );// interpolování v ose Y

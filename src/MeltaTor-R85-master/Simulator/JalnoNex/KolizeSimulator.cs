@@ -1647,7 +1647,8 @@ namespace Scenery
                 if (leaderSpeed < 11)
                 {
 
-                    if (gap > 2000 && gap < 3500)
+                    if (gap >= 3500) target = desiredSpeed;
+                    else if (gap > 2000)
                     {
                         if (speed > 350) target = 220;
                         else target = 350;

@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Scenery;
+using Simulation2;
+using Xunit;
+
+namespace JalnoNex.Tests
+{
+    public class WorldTests
+    {
+        private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        private static TerrainMap Terrain(float cellSize, Func<int, int, float> height)
+        {
+            var terrain = new TerrainMap(null, null, null);
+            Type tileType = typeof(TerrainMap).GetNestedType("TerrainTile", BindingFlags.NonPublic);
+            object tile = Activator.CreateInstance(tileType, true);
+            int side = (int)(100 / cellSize) + 1;
+            var heights = new float[side, side];
+            for (int x = 0; x < side; x++)
+                for (int z = 0; z < side; z++)
+                    heights[x, z] = height(x, z);
+            tileType.GetField("Cell").SetValue(tile, Vector2.Zero);
+            tileType.GetField("CellSize").SetValue(tile, cellSize);
+            tileType.GetField("Heights").SetValue(tile, heights);
+            tileType.GetField("HasMesh").SetValue(tile, true);
+            Array tiles = Array.CreateInstance(tileType, 1);
+            tiles.SetValue(tile, 0);
+            typeof(TerrainMap).GetField("tiles", Hidden).SetValue(terrain, tiles);
+            typeof(TerrainMap).GetField("tileCount", Hidden).SetValue(terrain, (ushort)1);
+            return terrain;
+        }
+
+        [Fact]
+        public void TerrainHeightIsTheGridPointsAndInterpolatesBetweenThemUpToTheFarEdges()
+        {
+            TerrainMap terrain = Terrain(25f, (x, z) => 10 * x + 100 * z);
+            Assert.Equal(210f, terrain.GetHeightAt(new Vector3(-984, 0, 0)));
+            Assert.Equal(265f, terrain.GetHeightAt(new Vector3(-492, 0, 492)));
+            Assert.Equal(200f, terrain.GetHeightAt(new Vector3(-1968, 0, 0)));
+            Assert.Equal(240f, terrain.GetHeightAt(new Vector3(1968, 0, 0)));
+            Assert.Equal(420f, terrain.GetHeightAt(new Vector3(0, 0, 1968)));
+            Assert.Equal(0f, terrain.GetHeightAt(new Vector3(3936 * 3, 0, 0)));
+        }
+
+        [Fact]
+        public void CoarseTileSlopingAlongXIsNotTakenForFlat()
+        {
+            TerrainMap terrain = Terrain(100f, (x, z) => 40 * x);
+            Assert.Equal(20f, terrain.GetHeightAt(new Vector3(0, 0, 0)));
+            Assert.Equal(30f, terrain.GetHeightAt(new Vector3(984, 0, -984)));
+            Assert.Equal(7f, Terrain(100f, (x, z) => 7).GetHeightAt(new Vector3(500, 0, 500)));
+        }
+
+        [Theory]
+        [InlineData(300f, 0f, -1f, 500f, 500f)]
+        [InlineData(300f, 0f, 5000f, 500f, 500f)]
+        [InlineData(300f, 0f, 3000f, 500f, 350f)]
+        [InlineData(300f, 0f, 1500f, 500f, 275f)]
+        [InlineData(100f, 0f, 10f, 500f, 0f)]
+        [InlineData(300f, 200f, 150f, 500f, 90f)]
+        [InlineData(300f, 200f, 400f, 500f, 200f)]
+        [InlineData(0f, 200f, 100f, 500f, 0f)]
+        public void TrafficTargetSpeedFollowsTheGapToWhatIsAhead(float speed, float leaderSpeed, float gap, float desired, float expected)
+        {
+            var traffic = new TrafficRenderer(null, null, null, null, null, null, null);
+            object target = typeof(TrafficRenderer).GetMethod("ComputeTargetSpeed", Hidden).Invoke(traffic, new object[] { speed, leaderSpeed, gap, desired });
+            Assert.Equal(expected, (float)target);
+        }
+
+        [Fact]
+        public void RoadCurveRunsFromStartToEndAndMeasuresItsLength()
+        {
+            Vector3 start = new Vector3(0, 0, 0), end = new Vector3(3000, 0, 0);
+            Vector3 handle1 = new Vector3(1000, 0, 0), handle2 = new Vector3(2000, 0, 0);
+            Assert.Equal(start, GeometryUtil.EvaluateBezier(0f, start, handle1, handle2, end));
+            Assert.Equal(end, GeometryUtil.EvaluateBezier(1f, start, handle1, handle2, end));
+            Assert.Equal(new Vector3(1500, 0, 0), GeometryUtil.EvaluateBezier(0.5f, start, handle1, handle2, end));
+            var traffic = new TrafficRenderer(null, null, null, null, null, null, null);
+            MethodInfo measure = typeof(TrafficRenderer).GetMethod("MeasureCurveLength", Hidden);
+            Assert.InRange((float)measure.Invoke(traffic, new object[] { start, handle1, handle2, end }), 2999f, 3001f);
+            float arc = (float)measure.Invoke(traffic, new object[] { new Vector3(0, 0, 0), new Vector3(552, 0, 0), new Vector3(1000, 0, 448), new Vector3(1000, 0, 1000) });
+            Assert.InRange(arc, 1000f * MathHelper.PiOver2 - 5f, 1000f * MathHelper.PiOver2 + 5f);
+        }
+
+        [Theory]
+        [InlineData(3, 1, 1)]
+        [InlineData(6, 1, 2)]
+        [InlineData(3, 3, 3)]
+        [InlineData(6, 3, 0)]
+        [InlineData(8, 0, 0)]
+        [InlineData(8, 3, 2)]
+        [InlineData(6, 5, 5)]
+        [InlineData(6, 4, 4)]
+        public void SignalStateLightsTheAspectAndItsLamps(int lampKind, int state, int lamp)
+        {
+            var screen = new GameScreen(null, null, null, null, null);
+            var aspect = new ResourceRecord { Version = 12 };
+            var signal = new Entity { Offset = 12, Count = (ushort)lampKind };
+            var other = new Entity { Offset = 13, Count = (ushort)lampKind, Slot = 9 };
+            ((List<ResourceRecord>)typeof(GameScreen).GetField("Aspects", Hidden).GetValue(screen)).Add(aspect);
+            var limits = (List<Entity>)typeof(GameScreen).GetField("SpeedLimits", Hidden).GetValue(screen);
+            limits.Add(signal);
+            limits.Add(other);
+            screen.SetEntityState(12, (ushort)state);
+            Assert.Equal(state, screen.GetAspect(12));
+            Assert.Equal(lamp, signal.Slot);
+            Assert.Equal(9, other.Slot);
+            Assert.Equal(2, screen.GetAspect(99));
+        }
+    }
+}
