@@ -1080,6 +1080,10 @@ namespace Simulation2
 			if (last.Hour != next.Hour && this.GetRouteStopTime(category, key, next.Hour) != -1)
 			{
 				minute = this.GetStopTimeAtHour(category, key, next.Hour);
+				if (minute < 0)
+				{
+					minute = 0;
+				}
 				next = next.AddMinutes((double)(-(double)next.Minute)).AddMinutes((double)minute);
 			}
 			return next;
@@ -1105,6 +1109,10 @@ namespace Simulation2
 			if (time.Hour != next.Hour && this.GetRouteStopTime(category, key, next.Hour) != -1)
 			{
 				minute = this.GetStopTimeAtHour(category, key, next.Hour);
+				if (minute < 0)
+				{
+					minute = 0;
+				}
 				next = next.AddMinutes((double)(-(double)next.Minute)).AddMinutes((double)minute);
 			}
 			return next;

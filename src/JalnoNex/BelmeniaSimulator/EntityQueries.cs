@@ -94,7 +94,7 @@ namespace Simulation2
 			else
 			{
 				hour = MathHelper.Clamp(hour, 0, 23);
-				string text = timetable.Aliases[hour];
+				string text = (hour < timetable.Aliases.Length) ? timetable.Aliases[hour] : null;
 				result = ((string.IsNullOrEmpty(text) || text == StringTable.Text249()) ? new string[]
 				{
 					route

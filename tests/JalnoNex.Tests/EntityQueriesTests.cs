@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Scenery;
+using Simulation2;
+using Xunit;
+
+namespace JalnoNex.Tests
+{
+    public class EntityQueriesTests
+    {
+        private static SimulationContext Context(int hour, int minute)
+        {
+            var context = new SimulationContext(1f, 1000f);
+            context.Clock.AktualizovatCas(new[] { 16, 3, 2022, hour, minute, 0 });
+            return context;
+        }
+
+        private static EntityQueries Queries(SimulationContext context)
+        {
+            var queries = (EntityQueries)RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries));
+            ConstructorInfo build = typeof(EntityQueries).GetConstructors()[0];
+            Assert.Throws<TargetInvocationException>(() => build.Invoke(queries, new object[] { null, context, null, null, null, null, null }));
+            return queries;
+        }
+
+        private static string[] Hourly(params (int hour, string value)[] set)
+        {
+            var values = Enumerable.Repeat("", 24).ToArray();
+            foreach (var (hour, value) in set)
+                values[hour] = value;
+            return values;
+        }
+
+        private static DialogLine Line(string variant, string tag, string[] intervals, string[] firstMinutes)
+        {
+            return new DialogLine("12", variant, "Body")
+            {
+                Tag = tag,
+                Counts = new[] { 1, 2 },
+                Widths = new[] { 4, 6 },
+                Labels = intervals,
+                Options = firstMinutes,
+                Category = "12-" + variant,
+                Rewards = new int[24],
+                Footer = "",
+                Sound = "1:2/2:3"
+            };
+        }
+
+        [Fact]
+        public void NextDepartureFollowsTheHoursIntervalAndFirstMinute()
+        {
+            var context = Context(7, 50);
+            EntityQueries queries = Queries(context);
+            queries.LoadTimetable(new List<DialogLine>
+            {
+                Line("A", "", Hourly((7, "10"), (8, "10")), Hourly((7, "3"), (8, "5"))),
+                Line("B", "", Hourly((7, "10"), (8, "10")), Hourly((7, "3")))
+            });
+            DateTime today = context.Clock.cas.Date;
+            Assert.Equal(today.AddHours(7).AddMinutes(53), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+            Assert.Equal(today.AddHours(8).AddMinutes(5), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(55)));
+            Assert.Equal(today.AddHours(8), queries.GetNextDeparture("12", "B", today.AddHours(7).AddMinutes(55)));
+            Assert.Equal(Tuple.Create(today.AddHours(7).AddMinutes(53), "12-A"), queries.FindNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+            var trains = (List<EntityQueries.EntityRecord>)typeof(EntityQueries).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(53) });
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(43) });
+            Assert.Equal(today.AddHours(8).AddMinutes(5), queries.GetNextDeparture("12", "A", default(DateTime)));
+        }
+
+        [Fact]
+        public void HourlyAliasesNameTheVariantsServedAndJakoBorrowsThem()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            string aliases = string.Join(":", Hourly((7, "A,C")));
+            queries.LoadTimetable(new List<DialogLine>
+            {
+                Line("A", aliases, Hourly((7, "10")), Hourly((7, "0"))),
+                Line("B", "jako A", Hourly((7, "10")), Hourly((7, "0"))),
+                Line("C", "jako C", Hourly((7, "10")), Hourly((7, "0"))),
+                Line("D", "", Hourly((7, "10")), Hourly((7, "0")))
+            });
+            Assert.Equal(new[] { "A", "C" }, queries.GetStopsForHour("12", "A", 7));
+            Assert.Equal(new[] { "A" }, queries.GetStopsForHour("12", "A", 8));
+            Assert.Equal(new[] { "A", "C" }, queries.GetStopsForHour("12", "B", 7));
+            Assert.Equal(new[] { "D" }, queries.GetStopsForHour("12", "D", 7));
+            Assert.Equal(new[] { "X" }, queries.GetStopsForHour("12", "X", 7));
+        }
+    }
+}
