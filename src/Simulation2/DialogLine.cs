@@ -100,5 +100,7 @@ namespace Simulation2
 		public bool IsCompleted;
 
 		public string DisplayName;
+
+		public string[] StopPoints;
 	}
 }

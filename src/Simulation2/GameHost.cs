@@ -868,9 +868,9 @@ namespace Simulation2
 		public float[] GetStopPoint(int node, string line, string variant, short index)
 		{
 			DialogLine info = GetLineInfo(line, variant);
-			if (info == null || info.Labels == null || index >= info.Labels.Length)
+			if (info == null || info.StopPoints == null || index >= info.StopPoints.Length)
 				return new float[] { node, 0f };
-			string[] stop = info.Labels[index].Split(':');
+			string[] stop = info.StopPoints[index].Split(':');
 			return new float[] { float.Parse(stop[0], CultureInfo.InvariantCulture), stop.Length > 1 ? float.Parse(stop[1], CultureInfo.InvariantCulture) : 0f };
 		}
 
@@ -901,14 +901,16 @@ namespace Simulation2
 			DialogLine line = new DialogLine(f[0], f[1], f[2], f[3], StringTable.Text48());
 			line.Counts = Numbers(f[4]);
 			line.Widths = Numbers(f[5]);
-			line.Labels = f[6].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+			line.StopPoints = f[6].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			line.Category = f[7];
 			line.Rewards = Numbers(f[8]);
 			line.Duration = int.Parse(f[9], CultureInfo.InvariantCulture);
 			line.Priority = int.Parse(f[10], CultureInfo.InvariantCulture);
 			line.Tag = f[11];
 			line.Footer = f[12];
-			line.Sound = string.Join(StringTable.Text138(), f.Skip(13));
+			line.Labels = f[13].Split(',');
+			line.Options = f[14].Split(',');
+			line.Sound = string.Join(StringTable.Text138(), f.Skip(15));
 			return line;
 		}
 

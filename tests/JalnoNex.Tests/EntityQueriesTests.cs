@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -69,6 +70,35 @@ namespace JalnoNex.Tests
             trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(53) });
             trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(43) });
             Assert.Equal(today.AddHours(8).AddMinutes(5), queries.GetNextDeparture("12", "A", default(DateTime)));
+        }
+
+        [Fact]
+        public void RouteTimetableFileDrivesTheDeparturesAndStartStops()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "jn_route_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string perHour = string.Join(",", Enumerable.Repeat("0", 24));
+                string intervals = string.Join(",", Hourly((7, "15"), (8, "15")));
+                string firstMinutes = string.Join(",", Hourly((7, "2"), (8, "4")));
+                File.WriteAllText(Path.Combine(folder, "timetable.txt"),
+                    "12/A/Body/Sub/1,2/4,6/120:0.5,130:0.25/12-A/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1:0/2:0\n");
+                var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
+                host.LoadRouteInfo(Path.GetRelativePath(host.ResolvePath("Routes"), folder));
+                var context = Context(7, 40);
+                EntityQueries queries = Queries(context);
+                queries.LoadTimetable(host.GetTimetable());
+                DateTime today = context.Clock.cas.Date;
+                Assert.Equal(today.AddHours(7).AddMinutes(47), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(40)));
+                Assert.Equal(today.AddHours(8).AddMinutes(4), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+                Assert.Equal(new[] { 130f, 0.25f }, host.GetStopPoint(5, "12", "A", 1));
+                Assert.Equal("1:0/2:0", host.GetRoutePoints("12", "A"));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
         }
 
         [Fact]
