@@ -716,7 +716,7 @@ namespace Simulation2
                         }
                     }
                 }
-                if (iaktualni == next)
+                if (iaktualni == next || next < 0)
                 {
                     return 2;
                 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
 using Scenery;
 using Simulation2;
 using Xunit;
@@ -99,6 +100,38 @@ namespace JalnoNex.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void TrainSetsTheSwitchAheadReservesItAndTheRouteFollowsIt()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
+            int[] next = { 1, 2, 3, 4, -1, 6, -1 };
+            Array track = Array.CreateInstance(nodeType, next.Length);
+            for (int i = 0; i < next.Length; i++)
+            {
+                object node = Activator.CreateInstance(nodeType, true);
+                nodeType.GetField("Id").SetValue(node, next[i]);
+                nodeType.GetField("Position").SetValue(node, new Vector3(i < 5 ? i * 500 : (i - 3) * 500, 0, i < 5 ? 0 : 300));
+                track.SetValue(node, i);
+            }
+            typeof(EntityQueries).GetField("heights", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, track);
+            var platforms = (List<ModelInstance2>)typeof(EntityQueries).GetField("platforms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            var turnout = new ModelInstance2 { StartIndex = 2, Id = 5, Parent = ToggleState.On, PrimitiveCount = -2 };
+            platforms.Add(turnout);
+
+            Assert.Equal(3, queries.TrySetSwitch(0, 7, Vector3.Zero, 1));
+            Assert.Equal(6, queries.GetNextNode(2));
+            Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 0));
+            Assert.Equal(6, queries.GetNextNode(2));
+            Assert.Equal(3, queries.TrySetSwitch(1, 7, new Vector3(500, 0, 0), 0));
+            Assert.Equal(3, queries.GetNextNode(2));
+            Assert.Equal(1, queries.TrySetSwitch(0, 7, new Vector3(0, 0, 9000), 1));
+            Assert.Equal(2, queries.TrySetSwitch(3, 7, new Vector3(1500, 0, 0), 1));
+            turnout.IsEnabled = true;
+            Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 1));
+            Assert.Equal(3, queries.GetNextNode(2));
         }
 
         [Fact]
