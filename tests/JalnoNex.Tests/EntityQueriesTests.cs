@@ -132,6 +132,14 @@ namespace JalnoNex.Tests
             turnout.IsEnabled = true;
             Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 1));
             Assert.Equal(3, queries.GetNextNode(2));
+
+            var trains = (List<EntityQueries.EntityRecord>)typeof(EntityQueries).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            trains.Add(new EntityQueries.EntityRecord { Kind = 7 });
+            trains.Add(new EntityQueries.EntityRecord { Kind = 8 });
+            typeof(EntityQueries).GetField("segments", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, Array.CreateInstance(typeof(EntityQueries).GetNestedType("Beacon", BindingFlags.NonPublic), 0));
+            queries.RemoveObjectsById(7);
+            Assert.Equal(new[] { 8 }, trains.Select(t => t.Kind));
+            Assert.Equal(5, queries.TrySetSwitch(0, 8, Vector3.Zero, 1));
         }
 
         [Fact]
@@ -150,6 +158,7 @@ namespace JalnoNex.Tests
             Assert.Equal(new[] { "A" }, queries.GetStopsForHour("12", "A", 8));
             Assert.Equal(new[] { "A", "C" }, queries.GetStopsForHour("12", "B", 7));
             Assert.Equal(new[] { "D" }, queries.GetStopsForHour("12", "D", 7));
+            Assert.Equal(new[] { "C" }, queries.GetStopsForHour("12", "C", 7));
             Assert.Equal(new[] { "X" }, queries.GetStopsForHour("12", "X", 7));
         }
     }
