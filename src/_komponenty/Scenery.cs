@@ -50,7 +50,7 @@ namespace Scenery {
                     if (lastRGB[i] != mRGB[i]) {
                         if (lastRGB[i] > mRGB[i]) 
                             lastRGB[i] -= 3 * aTime;
-                        if (lastRGB[i] < mRGB[i])
+                        else if (lastRGB[i] < mRGB[i])
                             lastRGB[i] += 3 * aTime;
                         lastRGB[i] = MathHelper.Clamp(lastRGB[i], 0, 1);
                     }

@@ -85,6 +85,33 @@ namespace JalnoNex.Tests
             Assert.InRange(arc, 1000f * MathHelper.PiOver2 - 5f, 1000f * MathHelper.PiOver2 + 5f);
         }
 
+        [Fact]
+        public void JunctionSignalLightsItsAspectAndGuardsItsTwoNodes()
+        {
+            GeometryUtil.InitializeRandom();
+            var signal = new Signal(new SimulationContext(1f, 1000f), new TerrainMap(null, null, null), "nav/12/3/-/100/0/200/90/500/14/0".Split('/'));
+            var lamps = (float[])typeof(Signal).GetField("lastRGB", Hidden).GetValue(signal);
+            Assert.Equal(new Vector3(100, 0, 200), signal.GetPosition());
+            Assert.Equal(-1, signal.Variant);
+            Assert.True(signal.IsInRange(12, new Vector3(100, 0, 600)));
+            Assert.True(signal.IsInRange(14, new Vector3(100, 0, 600)));
+            Assert.False(signal.IsInRange(13, new Vector3(100, 0, 600)));
+            Assert.False(signal.IsInRange(12, new Vector3(100, 0, 800)));
+
+            signal.SetMode(0);
+            signal.SetState(Alignment.AlignLeft);
+            signal.Animate(0.5f);
+            Assert.Equal(new[] { 0f, 0f, 1f }, lamps);
+            signal.SetMode(2);
+            signal.SetState(Alignment.AlignRight);
+            signal.Animate(0.35f);
+            Assert.Equal(new[] { 0f, 0f, 0f }, lamps);
+            signal.Animate(0.35f);
+            signal.Animate(0.35f);
+            Assert.Equal(new[] { 1f, 0f, 0f }, lamps);
+            Assert.Equal(Alignment.AlignRight, signal.GetState());
+        }
+
         [Theory]
         [InlineData(3, 1, 1)]
         [InlineData(6, 1, 2)]
