@@ -538,7 +538,7 @@ namespace Simulation2
 				TriggerVolume block = this.Blocks[(int)i];
 				if (((block.Priority > 0 && speed < block.Priority) || speed == 0f) && i != this.ActiveIndex)
 				{
-					if (Microsoft.Xna.Framework.Vector3.Distance(position, block.Center) < (float)block.Group * block.ExitEvent && GeometryUtil.WrapAngleDifference((float)block.EnterEvent, heading, false) < block.Filter)
+					if (Microsoft.Xna.Framework.Vector3.Distance(position, block.Center) < (float)block.Group * block.ExitEvent && GeometryUtil.WrapAngleDifference((float)block.EnterEvent, heading, true) < block.Filter)
 					{
 						steps = block.Group;
 						point = block.Center;
@@ -628,7 +628,7 @@ namespace Simulation2
 			ushort steps = 0;
 			foreach (TriggerVolume block in this.Blocks)
 			{
-				if ((int)block.Extents == kind && Microsoft.Xna.Framework.Vector3.Distance(position, block.Center) < (float)block.Group * block.ExitEvent && GeometryUtil.WrapAngleDifference((float)block.EnterEvent, heading, false) < block.Filter)
+				if ((int)block.Extents == kind && Microsoft.Xna.Framework.Vector3.Distance(position, block.Center) < (float)block.Group * block.ExitEvent && GeometryUtil.WrapAngleDifference((float)block.EnterEvent, heading, true) < block.Filter)
 				{
 					steps = block.Group;
 					point = block.Center;

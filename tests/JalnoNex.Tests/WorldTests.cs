@@ -113,6 +113,21 @@ namespace JalnoNex.Tests
         }
 
         [Theory]
+        [InlineData(0f, 0f, 1)]
+        [InlineData(3f, 0f, 1)]
+        [InlineData(357f, 0f, 1)]
+        [InlineData(90f, 0f, 0)]
+        [InlineData(180f, 0f, 0)]
+        [InlineData(0f, 5f, 0)]
+        public void ServicePointAnswersOnlyAStoppedVehicleFacingItsWay(float heading, float speed, int expected)
+        {
+            var screen = new GameScreen(null, null, null, null, null);
+            screen.AddMeshBlock(Vector3.Zero, 0, 0, 1, 90, 10, 0, 4, false, true, 0);
+            Assert.Equal(expected, screen.FindBlockedSignal(new Vector3(0, 0, -300), heading, speed, 0f));
+            Assert.Equal(expected == 1 || speed > 0 && heading == 0f, screen.IsPathBlocked(new Vector3(0, 0, -300), heading, 1));
+        }
+
+        [Theory]
         [InlineData(3, 1, 1)]
         [InlineData(6, 1, 2)]
         [InlineData(3, 3, 3)]
