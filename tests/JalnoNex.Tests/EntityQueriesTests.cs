@@ -123,10 +123,12 @@ namespace JalnoNex.Tests
 
             Assert.Equal(3, queries.TrySetSwitch(0, 7, Vector3.Zero, 1));
             Assert.Equal(6, queries.GetNextNode(2));
+            Assert.Equal(new[] { 5f, 0f, 0f, -1f }, queries.GetNodeInfo(1, false));
             Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 0));
             Assert.Equal(6, queries.GetNextNode(2));
             Assert.Equal(3, queries.TrySetSwitch(1, 7, new Vector3(500, 0, 0), 0));
             Assert.Equal(3, queries.GetNextNode(2));
+            Assert.Equal(new[] { 2f, 0f, 0f, 3f }, queries.GetNodeInfo(1, false));
             Assert.Equal(1, queries.TrySetSwitch(0, 7, new Vector3(0, 0, 9000), 1));
             Assert.Equal(2, queries.TrySetSwitch(3, 7, new Vector3(1500, 0, 0), 1));
             turnout.IsEnabled = true;
