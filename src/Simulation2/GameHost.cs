@@ -22,6 +22,7 @@ namespace Simulation2
 		private readonly SimulationContext context;
 		private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
 		private readonly List<string> settingOrder = new List<string>();
+		private readonly HashSet<string> changedSettings = new HashSet<string>();
 		private readonly object stateLock = new object();
 		private HttpClient http;
 
@@ -677,6 +678,7 @@ namespace Simulation2
 			if (!settings.ContainsKey(key))
 				settingOrder.Add(key);
 			settings[key] = value;
+			changedSettings.Add(key);
 		}
 
 		private bool ReadSettingsFile()
@@ -692,12 +694,25 @@ namespace Simulation2
 				if (split > 0)
 					SetSetting(line.Substring(0, split).Trim(), line.Substring(split + 1).Trim());
 			}
+			changedSettings.Clear();
 			return GetTimeSettings().Split('_').Length == 7;
 		}
 
 		private void SaveSettings()
 		{
-			File.WriteAllLines(ResolvePath(StringTable.SettingsFile()), settingOrder.Select(k => k + StringTable.SettingSeparator() + settings[k]));
+			string path = ResolvePath(StringTable.SettingsFile());
+			List<string> lines = File.Exists(path) ? File.ReadAllLines(path).ToList() : new List<string>();
+			foreach (string key in settingOrder.Where(changedSettings.Contains))
+			{
+				int index = lines.FindIndex(l => l.IndexOf('=') > 0 && l.Substring(0, l.IndexOf('=')).Trim() == key);
+				string line = key + StringTable.SettingSeparator() + settings[key];
+				if (index < 0)
+					lines.Add(line);
+				else
+					lines[index] = line;
+			}
+			File.WriteAllLines(path, lines);
+			changedSettings.Clear();
 		}
 
 		private void ApplyResolution()

@@ -17,7 +17,7 @@ namespace Simulation2
 
         public bool isConnected;
 
-        internal string settingsPath = StringTable.SettingsFilePath();
+        internal string settingsPath = Path.Combine(AppContext.BaseDirectory, StringTable.SettingsFilePath());
         private readonly int[] buttonBindings = new int[ActionCount];
         private readonly int[] axisBindings = new int[AxisActionCount];
         private bool[] buttons = new bool[0];

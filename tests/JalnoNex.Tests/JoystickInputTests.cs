@@ -7,6 +7,7 @@ using Xunit;
 
 namespace JalnoNex.Tests
 {
+    [Collection("cwd")]
     public class JoystickInputTests
     {
         private static bool[] Pressed(int count, int button)
@@ -15,6 +16,32 @@ namespace JalnoNex.Tests
             if (button >= 0)
                 buttons[button] = true;
             return buttons;
+        }
+
+        private static void Capture(JoystickInput joystick)
+        {
+            joystick.OpenControlPanel();
+            for (int action = 0; action < JoystickInput.ActionCount; action++)
+            {
+                foreach (int button in new[] { 15 - action, -1, 15 - action })
+                {
+                    joystick.ApplyState(new int[3], Pressed(16, button), true);
+                    joystick.SavePreviousState();
+                }
+            }
+            Assert.False(joystick.HasBindings());
+            foreach (int[] axes in new[] { new[] { 0, 0, 0 }, new[] { 0, 0, -32768 }, new[] { 0, 0, -32768 }, new[] { 32767, 0, 32767 }, new[] { -32768, 0, 32767 } })
+                joystick.ApplyState(axes, Pressed(16, -1), true);
+            Assert.True(joystick.HasBindings());
+        }
+
+        private static JoystickInput Loaded(string path)
+        {
+            var joystick = new JoystickInput(null);
+            if (path != null)
+                joystick.settingsPath = path;
+            typeof(JoystickInput).GetMethod("LoadBindings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(joystick, null);
+            return joystick;
         }
 
         [Fact]
@@ -43,28 +70,14 @@ namespace JalnoNex.Tests
             try
             {
                 File.WriteAllLines(path, new[] { "resolution=1280x720", "joystick_buttons=1,2" });
-                var joystick = new JoystickInput(null) { settingsPath = path };
-                joystick.OpenControlPanel();
-                for (int action = 0; action < JoystickInput.ActionCount; action++)
-                {
-                    foreach (int button in new[] { 15 - action, -1, 15 - action })
-                    {
-                        joystick.ApplyState(new int[3], Pressed(16, button), true);
-                        joystick.SavePreviousState();
-                    }
-                }
-                Assert.False(joystick.HasBindings());
-                foreach (int[] axes in new[] { new[] { 0, 0, 0 }, new[] { 0, 0, -32768 }, new[] { 0, 0, -32768 }, new[] { 32767, 0, 32767 }, new[] { -32768, 0, 32767 } })
-                    joystick.ApplyState(axes, Pressed(16, -1), true);
-                Assert.True(joystick.HasBindings());
+                Capture(new JoystickInput(null) { settingsPath = path });
 
                 string[] lines = File.ReadAllLines(path);
                 Assert.Equal("resolution=1280x720", lines[0]);
                 Assert.Equal("joystick_buttons=15,14,13,12,11,10,9,8,7,6,5,4,3,2,1", lines[1]);
                 Assert.Contains("joystick_axes=2,0,0", lines);
 
-                var loaded = new JoystickInput(null) { settingsPath = path };
-                typeof(JoystickInput).GetMethod("LoadBindings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(loaded, null);
+                JoystickInput loaded = Loaded(path);
                 Assert.True(loaded.HasBindings());
                 loaded.ApplyState(new[] { 1000, 2000, -3000 }, Pressed(16, 15), true);
                 Assert.True(loaded.IsPressed(0, true));
@@ -86,8 +99,7 @@ namespace JalnoNex.Tests
             try
             {
                 File.WriteAllLines(path, new[] { "joystick_buttons=0,1,x,3,4,5,6,7,8,9,10,11,12,13,14", "joystick_axes=1,2" });
-                var joystick = new JoystickInput(null) { settingsPath = path };
-                typeof(JoystickInput).GetMethod("LoadBindings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(joystick, null);
+                JoystickInput joystick = Loaded(path);
                 Assert.False(joystick.HasBindings());
                 joystick.ApplyState(new[] { 5, 7 }, Pressed(16, 2), true);
                 Assert.True(joystick.IsPressed(2, false));
@@ -97,6 +109,35 @@ namespace JalnoNex.Tests
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void BindingsSurviveTheGameSavingItsSettings()
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "Data", "settings.ini");
+            string original = File.ReadAllText(file);
+            string folder = Directory.GetCurrentDirectory();
+            try
+            {
+                File.WriteAllLines(file, new[] { "resolution=1280x720", "time=14_3_2022_8_20_0_0", "cab1=5" });
+                Directory.SetCurrentDirectory(Path.GetTempPath());
+                var host = new GameHost(null, null, null, null, null);
+                Capture(new JoystickInput(null));
+                host.SetSettings(new ushort[] { 1 }, new[] { "7" });
+                JoystickInput loaded = Loaded(null);
+                Assert.True(loaded.HasBindings());
+                loaded.ApplyState(new int[3], Pressed(16, 15), true);
+                Assert.True(loaded.IsPressed(0, true));
+                string[] lines = File.ReadAllLines(file);
+                Assert.Contains("resolution=1280x720", lines);
+                Assert.Contains("cab1=7", lines);
+                Assert.Contains("joystick_buttons=15,14,13,12,11,10,9,8,7,6,5,4,3,2,1", lines);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(folder);
+                File.WriteAllText(file, original);
             }
         }
     }
