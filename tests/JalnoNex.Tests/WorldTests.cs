@@ -70,6 +70,20 @@ namespace JalnoNex.Tests
             Assert.Equal(expected, (float)target);
         }
 
+        [Theory]
+        [InlineData(0f, 0f, -20f)]
+        [InlineData(0f, -30f, -20f)]
+        [InlineData(300f, 20f, 0f)]
+        [InlineData(300f, -250f, -250f)]
+        [InlineData(300f, -400f, -400f)]
+        [InlineData(300f, 80f, 50f)]
+        [InlineData(300f, 150f, 100f)]
+        public void TrafficAccelerationFollowsTheTargetAndAStoppedCarToldToStayStays(float target, float difference, float expected)
+        {
+            var traffic = new TrafficRenderer(null, null, null, null, null, null, null);
+            Assert.Equal(expected, (float)typeof(TrafficRenderer).GetMethod("ComputeAcceleration", Hidden).Invoke(traffic, new object[] { target, difference }));
+        }
+
         [Fact]
         public void RoadCurveRunsFromStartToEndAndMeasuresItsLength()
         {

@@ -1690,7 +1690,7 @@ namespace Scenery
         private float ComputeAcceleration(float targetSpeed, float speedDifference)
         {
 
-            if (targetSpeed == 0 && speedDifference > -55 && speedDifference < 0) return -20;
+            if (targetSpeed == 0 && speedDifference > -55 && speedDifference <= 0) return -20;
             else if (targetSpeed > 0 && speedDifference < 55 && speedDifference > -55) return 0;
             else if (speedDifference < -300) return -400;
             else if (speedDifference < -200) return -250;
