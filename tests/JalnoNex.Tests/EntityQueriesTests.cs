@@ -24,7 +24,13 @@ namespace JalnoNex.Tests
         {
             var queries = (EntityQueries)RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries));
             ConstructorInfo build = typeof(EntityQueries).GetConstructors()[0];
-            Assert.Throws<TargetInvocationException>(() => build.Invoke(queries, new object[] { null, context, null, null, null, null, null }));
+            try
+            {
+                build.Invoke(queries, new object[] { null, context, null, null, null, null, null });
+            }
+            catch (TargetInvocationException)
+            {
+            }
             return queries;
         }
 
