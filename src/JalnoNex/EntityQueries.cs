@@ -897,6 +897,10 @@ namespace Simulation2
 						{
 							':'
 						});
+						if (pair.Length < 2)
+						{
+							continue;
+						}
 						joined = GeometryUtil.JoinWithSeparator(joined, string.Concat(this.indexMap.IndexOf((int)System.Convert.ToInt16(pair[0])), Resources.StringTable.Text405(), pair[1]), Resources.StringTable.Text138());
 					}
 					this.lights2.Add(timetable);

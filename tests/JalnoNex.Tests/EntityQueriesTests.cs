@@ -90,7 +90,9 @@ namespace JalnoNex.Tests
                 string intervals = string.Join(",", Hourly((7, "15"), (8, "15")));
                 string firstMinutes = string.Join(",", Hourly((7, "2"), (8, "4")));
                 File.WriteAllText(Path.Combine(folder, "timetable.txt"),
-                    "12/A/Body/Sub/1,2/4,6/120:0.5,130:0.25/12-A/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1:0/2:0\n");
+                    "12/A/Body/Sub/1,2/4,6/120:0.5,130:0.25/12-A/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1:0/2:0\n" +
+                    "12/B/Body/Sub/1,2/4,6//12-B/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "\n" +
+                    "12/C/Body/Sub/1,2/4,6//12-C/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1/2\n");
                 var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
                 host.LoadRouteInfo(Path.GetRelativePath(host.ResolvePath("Routes"), folder));
                 var context = Context(7, 40);
@@ -101,6 +103,8 @@ namespace JalnoNex.Tests
                 Assert.Equal(today.AddHours(8).AddMinutes(4), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
                 Assert.Equal(new[] { 130f, 0.25f }, host.GetStopPoint(5, "12", "A", 1));
                 Assert.Equal("1:0/2:0", host.GetRoutePoints("12", "A"));
+                Assert.Equal(today.AddHours(7).AddMinutes(47), queries.GetNextDeparture("12", "C", today.AddHours(7).AddMinutes(40)));
+                Assert.Equal(new[] { 5f, 0f }, host.GetStopPoint(5, "12", "B", 0));
             }
             finally
             {
