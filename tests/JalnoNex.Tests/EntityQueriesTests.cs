@@ -155,6 +155,14 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void TrackCurveLengthRunsToTheEndPoint()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            Assert.InRange(queries.MeasureCurveLength(Vector3.Zero, new Vector3(50, 0, 0), new Vector3(100, 0, 0), new Vector3(150, 0, 0)), 149.9f, 150.1f);
+            Assert.InRange(queries.MeasureCurveLength(Vector3.Zero, new Vector3(1000, 0, 0), new Vector3(2000, 0, 0), new Vector3(3000, 0, 0)), 2999f, 3001f);
+        }
+
+        [Fact]
         public void HourlyAliasesNameTheVariantsServedAndJakoBorrowsThem()
         {
             EntityQueries queries = Queries(Context(7, 0));

@@ -702,6 +702,7 @@ namespace Simulation2
                 total_dist_units = total_dist_units + Vector3.Distance(c3, c2);
                 c3 = c2;
             }
+            total_dist_units = total_dist_units + Vector3.Distance(c3, pos2);
             return total_dist_units;
         }
 
