@@ -876,11 +876,7 @@ namespace Simulation2
 
 		public float[] GetStopPoint(int node, string line, string variant, short index)
 		{
-			DialogLine info = GetLineInfo(line, variant);
-			if (info == null || info.Labels == null || index >= info.Labels.Length)
-				return new float[] { node, 0f };
-			string[] stop = info.Labels[index].Split(':');
-			return new float[] { float.Parse(stop[0], CultureInfo.InvariantCulture), stop.Length > 1 ? float.Parse(stop[1], CultureInfo.InvariantCulture) : 0f };
+			return new float[] { node, 0f };
 		}
 
 		public int GetFare(string line, string variant)
