@@ -372,7 +372,7 @@ namespace Scenery
 				}
 				announcements.Add(announcement);
 			}
-			string[] files = Directory.GetFiles(dataFolder, StringTable.ro(), SearchOption.AllDirectories);
+			string[] files = Directory.Exists(dataFolder) ? Directory.GetFiles(dataFolder, StringTable.ro(), SearchOption.AllDirectories) : new string[0];
 			int fileCount = files.Length;
 			for (int i = 0; i < fileCount; i++)
 			{

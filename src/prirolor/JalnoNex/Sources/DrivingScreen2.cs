@@ -392,7 +392,7 @@ namespace Simulation
 				string[] array2 = ((new string[30]));
 				string[] array3 = ((new string[30]));
 				Vector3 v = ((new Vector3(0f)));
-				string str = (this.inputState.Query(StringTable.aiN() + this.iconName.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Ri() + text + StringTable.Text249() + title, false));
+				string str = (this.inputState.GetLineData(text, title));
 				string[] array4 = new string[5];
 				array4[0] = StringTable.GetString443();
 				float num = 1f;
