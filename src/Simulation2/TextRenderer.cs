@@ -791,7 +791,7 @@ namespace Simulation2 {
         private const string AlphabetPlain = "aabccdceeefghiijklmnnoopqrrssttuuuvwxyyzz";
         private const string AlphabetUpper = "AABCCDCEEEFGHIIJKLMNNOOPQRRSSTTUUUVWXYYZZ";
         private const ushort RowCount = 0x13;
-        private static readonly string dataFolder = (Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + StringTable.XD());
+        private static readonly string dataFolder = Path.Combine(AppContext.BaseDirectory, StringTable.DataFolder());
         private static Dictionary<string, string> glyphs;
     }
 }
