@@ -53,7 +53,7 @@ namespace JalnoNex.Tests
 
         static void EditSettings(string shipped, string edited)
         {
-            File.WriteAllText(SettingsFile, File.ReadAllText(Shipped).Replace(shipped, edited));
+            File.WriteAllText(SettingsFile, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Shipped), shipped, edited));
         }
 
         static GameHost NewHost(SimulationContext context = null)
@@ -203,7 +203,7 @@ namespace JalnoNex.Tests
                 File.WriteAllText(Path.Combine(folder, "krizovatky.txt"), "k/1");
                 File.WriteAllText(Path.Combine(folder, "deko.txt"), "#d1/1");
                 File.WriteAllText(Path.Combine(folder, "info.txt"), "style=2\r\nday_start=4\r\n");
-                EditSettings("\nroute=\n", "\nroute=" + route + "\n");
+                EditSettings("\nroute=[^\n]*\n", "\nroute=" + route + "\n");
                 GameHost host = NewHost();
 
                 host.LoadRouteInfo(host.GetSelectedRoute().Split('/')[5]);
