@@ -355,23 +355,27 @@ namespace Scenery
         public VertexPositionNormalTexture[] BuildQuad(out int[] indices, out BoundingBox bounds, Vector3 startLeft, Vector3 startRight, Vector3 endLeft, Vector3 endRight, float bearing)
         {
             float length = Vector3.Distance(startLeft, endLeft) / InchesPerMeter;
-            VertexPositionNormalTexture[] vertices = new VertexPositionNormalTexture[]
-            {
-                new VertexPositionNormalTexture(startLeft, Vector3.Up, new Vector2(0f, 0f)),
-                new VertexPositionNormalTexture(startRight, Vector3.Up, new Vector2(1f, 0f)),
-                new VertexPositionNormalTexture(endLeft, Vector3.Up, new Vector2(0f, length)),
-                new VertexPositionNormalTexture(endRight, Vector3.Up, new Vector2(1f, length))
-            };
-            Vector3 normal = Vector3.Cross(endLeft - startLeft, startRight - startLeft);
-            if (normal.LengthSquared() > 0f)
-            {
-                normal.Normalize();
-                if (normal.Y < 0f)
-                    normal = -normal;
-                for (int index = 0; index < vertices.Length; index++)
-                    vertices[index].Normal = normal;
-            }
-            indices = new int[] { 0, 2, 1, 1, 2, 3 };
+            Vector3 side = GeometryUtil.MoveAlongHeading(Vector3.Zero, bearing + 90f, 1f);
+            Vector3[] ring = new Vector3[] { side, Vector3.Up, -side, -Vector3.Up, side };
+            Vector3[] ends = new Vector3[] { startLeft, endLeft, startRight, endRight };
+            VertexPositionNormalTexture[] vertices = new VertexPositionNormalTexture[20];
+            for (int end = 0; end < 4; end++)
+                for (int corner = 0; corner < 5; corner++)
+                    vertices[end * 5 + corner] = new VertexPositionNormalTexture(ends[end] + ring[corner] * 0.4f, ring[corner], new Vector2(corner / 4f, (end % 2) * length));
+            indices = new int[48];
+            int cursor = 0;
+            for (int wire = 0; wire < 2; wire++)
+                for (int corner = 0; corner < 4; corner++)
+                {
+                    int a = wire * 10 + corner;
+                    int b = a + 5;
+                    indices[cursor++] = a;
+                    indices[cursor++] = b;
+                    indices[cursor++] = a + 1;
+                    indices[cursor++] = a + 1;
+                    indices[cursor++] = b;
+                    indices[cursor++] = b + 1;
+                }
             bounds = GeometryUtil.ComputeBounds(ref vertices);
             return vertices;
         }
