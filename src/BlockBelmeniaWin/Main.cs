@@ -1018,7 +1018,7 @@ namespace Scenery
                             quests.Add(new Beacon2(tempVec, Convert.ToInt16(fs89[3]),tempFlt));
 
                         }
-                        else if (fs89[0][0] == 'a')
+                        else if (fs89[0][0] == 'x')
                         {
                             Link tempRoomText = new Link();
                             tempRoomText.Id = Convert.ToUInt16(fs89[1]);
@@ -1033,7 +1033,7 @@ namespace Scenery
 
                             links2.Add(tempRoomText);
                         }
-                        else if (fs89[0][0] == 'z')
+                        else if (fs89[0][0] == 'o')
                         {
                             Building tempBuilding = new Building
                             {
@@ -1094,9 +1094,9 @@ namespace Scenery
                 for (int ia = 0; ia < landmarks.Count; ia++) UpdateSegment(ia, true, false);
             }
 
-            string partsText = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.GetRouteName(), StringTable.LookupString1225()));
+            string partsText = contentLocation.ReadFile(System.IO.Path.Combine(RouteFolder(), StringTable.LookupString1225()));
             LoadParts(partsText);
-            string[] entityLines = contentLocation.ReadFile(System.IO.Path.Combine(StringTable.LookupString1224() + contentLocation.GetRouteName(), StringTable.LookupString1226())).Split('\n');
+            string[] entityLines = contentLocation.ReadFile(System.IO.Path.Combine(RouteFolder(), StringTable.LookupString1226())).Split('\n');
             if (entityLines.Count() > 0)
             {
                 for (int id = 0; id < entityLines.Count(); id++)

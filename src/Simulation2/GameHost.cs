@@ -793,7 +793,7 @@ namespace Simulation2
 				ReadFileText(Path.Combine(folder, StringTable.RouteSignalsFile())), EditorFile(folder, StringTable.LookupString1532()),
 				ReadFileText(Path.Combine(folder, StringTable.LookupString1226())), ReadFileText(Path.Combine(folder, StringTable.RouteSurfacesFile())),
 				EditorFile(folder, StringTable.LookupString1536()), sections.Length > 2 ? sections[2] : StringTable.Text48(),
-				ReadFileText(Path.Combine(folder, StringTable.LookupString1225()))
+				ReadFileText(Path.Combine(folder, StringTable.LookupString1225())), sections[0]
 			};
 			routeInfo = new Dictionary<string, string>();
 			foreach (string line in ReadFileText(Path.Combine(folder, StringTable.RouteInfoFile())).Split('\n'))

@@ -835,13 +835,13 @@ namespace JalnoNex
                         if (obsahNacten == false)
                         {
                             teren.LoadMap(komponent[7]);
-                            string dalsiPopisky = entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
+                            string dalsiPopisky = entity.AddLabel(out popisky, graphics.GraphicsDevice, komponent[9], komponent[4], trasa[3], slhodnota);
                             entity.LoadTimetable(zatizeni.GetTimetable());
                             if (komponent[5] != StringTable.Text48() && dalsiPopisky != StringTable.Text48())
                                 komponent[5] += StringTable.Text343();
                             komponent[5] += dalsiPopisky;
                             meridlo.Load(komponent[1]);
-                            silnice.LoadRoad(zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())));
+                            silnice.LoadRoad(komponent[9]);
                             povrch.Load(komponent[5], zatizeni.ContentRoot, zatizeni.DetailLevel);
                             scena.Build(trasa[5], graphics.GraphicsDevice, komponent, zatizeni.GetResolution(), jeZima);
                             entity.UpdateBounds();
@@ -849,7 +849,7 @@ namespace JalnoNex
                         }
                         else
                         {
-                            entity.AddLabel(out popisky, graphics.GraphicsDevice, zatizeni.ReadFile(Path.Combine(StringTable.LookupString1224() + trasa[5], StringTable.LookupString1775())), komponent[4], trasa[3], slhodnota);
+                            entity.AddLabel(out popisky, graphics.GraphicsDevice, komponent[9], komponent[4], trasa[3], slhodnota);
                             entity.LoadTimetable(zatizeni.GetTimetable());
                             entity.UpdateBounds();
                         }
@@ -1064,7 +1064,7 @@ namespace JalnoNex
                         string popis = scena.BuildDescription();
                         popis = zatizeni.Encode(popis);
                         string kolize = editor.SerializeColliders();
-                        zatizeni.WriteFile(kolize, StringTable.LookupString1224() + zatizeni.GetRouteName(), StringTable.LookupString1226());
+                        zatizeni.WriteFile(kolize, StringTable.LookupString1224() + zatizeni.GetRouteName().Replace(StringTable.GetString603(), StringTable.Text48()), StringTable.LookupString1226());
                         kolize = zatizeni.Encode(kolize);
                         editor.IsSaving = true;
                         zatizeni.SendStatus(StringTable.LookupString1790() + popis + StringTable.LookupString1283() + kolize + StringTable.LookupString1283() + zatizeni.GetRouteName().Replace(StringTable.GetString603(), StringTable.Text48()));

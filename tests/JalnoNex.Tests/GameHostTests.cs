@@ -213,7 +213,7 @@ namespace JalnoNex.Tests
                 string[] parts = host.LoadRouteInfo(host.GetSelectedRoute().Split('/')[5]);
 
                 Assert.Equal(host.RequestedRoute, host.LoadedRoute);
-                Assert.Equal(new[] { "dum/1/2\nstrom/3/4", "draty", "vyhybka/1", "zvuk/1", "e/1", "s/1", "k/1", "teren", "#d1/1" }, parts);
+                Assert.Equal(new[] { "dum/1/2\nstrom/3/4", "draty", "vyhybka/1", "zvuk/1", "e/1", "s/1", "k/1", "teren", "#d1/1", "0" }, parts);
                 Assert.Equal(2, host.RouteStyle);
                 Assert.Equal(4, host.DayStartHour);
             });

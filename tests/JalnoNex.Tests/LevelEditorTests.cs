@@ -285,6 +285,46 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, east[5, 6].Y, 1);
         }
 
+        private void AddItem(string list, params (string Field, object Value)[] fields)
+        {
+            var items = (System.Collections.IList)typeof(LevelEditor).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            object item = Activator.CreateInstance(items.GetType().GetGenericArguments()[0]);
+            foreach (var field in fields)
+                item.GetType().GetField(field.Field).SetValue(item, field.Value);
+            items.Add(item);
+        }
+
+        [Fact]
+        public void ObjectLayersSaveIsTheMapTheGameBuildsTracksStopsAndRailingsFrom()
+        {
+            ushort node = editor.AddNode(new Vector3(100f, 0f, 200f), new Vector3(0f, 90f, 0f), 3);
+            AddItem("links2", ("Id", 6), ("TargetId", 2), ("NodeIndex", 1), ("Offset", 0.25f), ("Name", "Zastavka"), ("Extra", ""));
+            AddItem("landmarks", ("Id", 5), ("NextId", 6), ("Kind", (ushort)2), ("Position", new Vector3(300f, 0f, 400f)), ("Height", 12f));
+            editor.SaveObjectLayers();
+            string map = host.LoadRouteInfo(host.GetRouteName())[9];
+            Assert.Equal(RouteFile("rt.txt").Split('|')[0], map);
+            Assert.Equal(new[] { node + "/-1/100/0/200/0/90/0/3", Resources.StringTable.mQ() + "/6/2/1/0.25/Zastavka", Resources.StringTable.Text341() + "/5/6/2/300/12/400", "" }, map.Split('\n'));
+        }
+
+        [Fact]
+        public void TrafficPathsSaveIsTheFileTheGameDrivesTrafficOn()
+        {
+            const string paths = "5/6/100/5/200/90.5/50|6/-1/300/5/400/180/40|";
+            WriteRouteFile("silnice.txt", paths);
+            editor.ProcessCommand("0=LoadTrack");
+            editor.SaveWires();
+            Assert.Equal(paths, host.ReadFile(Path.Combine("Routes/" + host.GetRouteName(), Resources.StringTable.LookupString1780())));
+        }
+
+        [Fact]
+        public void CollidersSaveIsReadByTheGameAsShieldsAndZones()
+        {
+            AddItem("dialogs", ("Sphere", new BoundingSphere(new Vector3(100f, 0f, 200f), 30f)));
+            AddItem("boxRegions", ("Box", new BoundingBox(new Vector3(10f, 0f, 20f), new Vector3(50f, 0f, 60f))));
+            host.WriteFile(editor.SerializeColliders(), "Routes/" + host.GetRouteName(), "ents.txt");
+            Assert.Equal(new[] { Resources.StringTable.ShieldTag() + "/100/200/30", Resources.StringTable.ZoneTag() + "/10/20/50/60" }, host.LoadRouteInfo(host.GetRouteName())[4].Split('\n'));
+        }
+
         [Theory]
         [InlineData("8=1", "5/-1/0/5/0/0/50|", "5/-1/0/5/0/0/55|")]
         [InlineData("8=1", "5/-1/0/5/0/0/160|", "5/-1/0/5/0/0/160|")]
