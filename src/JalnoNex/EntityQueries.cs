@@ -897,6 +897,10 @@ namespace Simulation2
 						{
 							':'
 						});
+						if (pair.Length < 2)
+						{
+							continue;
+						}
 						joined = GeometryUtil.JoinWithSeparator(joined, string.Concat(this.indexMap.IndexOf((int)System.Convert.ToInt16(pair[0])), Resources.StringTable.Text405(), pair[1]), Resources.StringTable.Text138());
 					}
 					this.lights2.Add(timetable);
@@ -1080,6 +1084,10 @@ namespace Simulation2
 			if (last.Hour != next.Hour && this.GetRouteStopTime(category, key, next.Hour) != -1)
 			{
 				minute = this.GetStopTimeAtHour(category, key, next.Hour);
+				if (minute < 0)
+				{
+					minute = 0;
+				}
 				next = next.AddMinutes((double)(-(double)next.Minute)).AddMinutes((double)minute);
 			}
 			return next;
@@ -1105,6 +1113,10 @@ namespace Simulation2
 			if (time.Hour != next.Hour && this.GetRouteStopTime(category, key, next.Hour) != -1)
 			{
 				minute = this.GetStopTimeAtHour(category, key, next.Hour);
+				if (minute < 0)
+				{
+					minute = 0;
+				}
 				next = next.AddMinutes((double)(-(double)next.Minute)).AddMinutes((double)minute);
 			}
 			return next;

@@ -1647,7 +1647,8 @@ namespace Scenery
                 if (leaderSpeed < 11)
                 {
 
-                    if (gap > 2000 && gap < 3500)
+                    if (gap >= 3500) target = desiredSpeed;
+                    else if (gap > 2000)
                     {
                         if (speed > 350) target = 220;
                         else target = 350;
@@ -1689,7 +1690,7 @@ namespace Scenery
         private float ComputeAcceleration(float targetSpeed, float speedDifference)
         {
 
-            if (targetSpeed == 0 && speedDifference > -55 && speedDifference < 0) return -20;
+            if (targetSpeed == 0 && speedDifference > -55 && speedDifference <= 0) return -20;
             else if (targetSpeed > 0 && speedDifference < 55 && speedDifference > -55) return 0;
             else if (speedDifference < -300) return -400;
             else if (speedDifference < -200) return -250;

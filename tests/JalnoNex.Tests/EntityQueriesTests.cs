@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Scenery;
+using Simulation2;
+using Xunit;
+
+namespace JalnoNex.Tests
+{
+    public class EntityQueriesTests
+    {
+        private static SimulationContext Context(int hour, int minute)
+        {
+            var context = new SimulationContext(1f, 1000f);
+            context.Clock.AktualizovatCas(new[] { 16, 3, 2022, hour, minute, 0 });
+            return context;
+        }
+
+        private static EntityQueries Queries(SimulationContext context)
+        {
+            var queries = (EntityQueries)RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries));
+            ConstructorInfo build = typeof(EntityQueries).GetConstructors()[0];
+            try
+            {
+                build.Invoke(queries, new object[] { null, context, null, null, null, null, null });
+            }
+            catch (TargetInvocationException)
+            {
+            }
+            return queries;
+        }
+
+        private static string[] Hourly(params (int hour, string value)[] set)
+        {
+            var values = Enumerable.Repeat("", 24).ToArray();
+            foreach (var (hour, value) in set)
+                values[hour] = value;
+            return values;
+        }
+
+        private static DialogLine Line(string variant, string tag, string[] intervals, string[] firstMinutes)
+        {
+            return new DialogLine("12", variant, "Body")
+            {
+                Tag = tag,
+                Counts = new[] { 1, 2 },
+                Widths = new[] { 4, 6 },
+                Labels = intervals,
+                Options = firstMinutes,
+                Category = "12-" + variant,
+                Rewards = new int[24],
+                Footer = "",
+                Sound = "1:2/2:3"
+            };
+        }
+
+        [Fact]
+        public void NextDepartureFollowsTheHoursIntervalAndFirstMinute()
+        {
+            var context = Context(7, 50);
+            EntityQueries queries = Queries(context);
+            queries.LoadTimetable(new List<DialogLine>
+            {
+                Line("A", "", Hourly((7, "10"), (8, "10")), Hourly((7, "3"), (8, "5"))),
+                Line("B", "", Hourly((7, "10"), (8, "10")), Hourly((7, "3")))
+            });
+            DateTime today = context.Clock.cas.Date;
+            Assert.Equal(today.AddHours(7).AddMinutes(53), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+            Assert.Equal(today.AddHours(8).AddMinutes(5), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(55)));
+            Assert.Equal(today.AddHours(8), queries.GetNextDeparture("12", "B", today.AddHours(7).AddMinutes(55)));
+            Assert.Equal(Tuple.Create(today.AddHours(7).AddMinutes(53), "12-A"), queries.FindNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+            var trains = (List<EntityQueries.EntityRecord>)typeof(EntityQueries).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(53) });
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = today.AddHours(7).AddMinutes(43) });
+            Assert.Equal(today.AddHours(8).AddMinutes(5), queries.GetNextDeparture("12", "A", default(DateTime)));
+        }
+
+        [Fact]
+        public void RouteTimetableFileDrivesTheDeparturesAndStartStops()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "jn_route_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string perHour = string.Join(",", Enumerable.Repeat("0", 24));
+                string intervals = string.Join(",", Hourly((7, "15"), (8, "15")));
+                string firstMinutes = string.Join(",", Hourly((7, "2"), (8, "4")));
+                File.WriteAllText(Path.Combine(folder, "timetable.txt"),
+                    "12/A/Body/Sub/1,2/4,6/120:0.5,130:0.25/12-A/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1:0/2:0\n" +
+                    "12/B/Body/Sub/1,2/4,6//12-B/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "\n" +
+                    "12/C/Body/Sub/1,2/4,6//12-C/" + perHour + "/20/12//foot/" + intervals + "/" + firstMinutes + "/1/2\n");
+                var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
+                host.LoadRouteInfo(Path.GetRelativePath(host.ResolvePath("Routes"), folder));
+                var context = Context(7, 40);
+                EntityQueries queries = Queries(context);
+                queries.LoadTimetable(host.GetTimetable());
+                DateTime today = context.Clock.cas.Date;
+                Assert.Equal(today.AddHours(7).AddMinutes(47), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(40)));
+                Assert.Equal(today.AddHours(8).AddMinutes(4), queries.GetNextDeparture("12", "A", today.AddHours(7).AddMinutes(50)));
+                Assert.Equal(new[] { 130f, 0.25f }, host.GetStopPoint(5, "12", "A", 1));
+                Assert.Equal("1:0/2:0", host.GetRoutePoints("12", "A"));
+                Assert.Equal(today.AddHours(7).AddMinutes(47), queries.GetNextDeparture("12", "C", today.AddHours(7).AddMinutes(40)));
+                Assert.Equal(new[] { 5f, 0f }, host.GetStopPoint(5, "12", "B", 0));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void TrainSetsTheSwitchAheadReservesItAndTheRouteFollowsIt()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
+            int[] next = { 1, 2, 3, 4, -1, 6, -1 };
+            Array track = Array.CreateInstance(nodeType, next.Length);
+            for (int i = 0; i < next.Length; i++)
+            {
+                object node = Activator.CreateInstance(nodeType, true);
+                nodeType.GetField("Id").SetValue(node, next[i]);
+                nodeType.GetField("Position").SetValue(node, new Vector3(i < 5 ? i * 500 : (i - 3) * 500, 0, i < 5 ? 0 : 300));
+                track.SetValue(node, i);
+            }
+            typeof(EntityQueries).GetField("heights", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, track);
+            var platforms = (List<ModelInstance2>)typeof(EntityQueries).GetField("platforms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            var turnout = new ModelInstance2 { StartIndex = 2, Id = 5, Parent = ToggleState.On, PrimitiveCount = -2 };
+            platforms.Add(turnout);
+
+            Assert.Equal(3, queries.TrySetSwitch(0, 7, Vector3.Zero, 1));
+            Assert.Equal(6, queries.GetNextNode(2));
+            Assert.Equal(new[] { 5f, 0f, 0f, -1f }, queries.GetNodeInfo(1, false));
+            Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 0));
+            Assert.Equal(6, queries.GetNextNode(2));
+            Assert.Equal(3, queries.TrySetSwitch(1, 7, new Vector3(500, 0, 0), 0));
+            Assert.Equal(3, queries.GetNextNode(2));
+            Assert.Equal(new[] { 2f, 0f, 0f, 3f }, queries.GetNodeInfo(1, false));
+            Assert.Equal(1, queries.TrySetSwitch(0, 7, new Vector3(0, 0, 9000), 1));
+            Assert.Equal(2, queries.TrySetSwitch(3, 7, new Vector3(1500, 0, 0), 1));
+            turnout.IsEnabled = true;
+            Assert.Equal(4, queries.TrySetSwitch(0, 8, Vector3.Zero, 1));
+            Assert.Equal(3, queries.GetNextNode(2));
+
+            var trains = (List<EntityQueries.EntityRecord>)typeof(EntityQueries).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            trains.Add(new EntityQueries.EntityRecord { Kind = 7 });
+            trains.Add(new EntityQueries.EntityRecord { Kind = 8 });
+            typeof(EntityQueries).GetField("segments", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, Array.CreateInstance(typeof(EntityQueries).GetNestedType("Beacon", BindingFlags.NonPublic), 0));
+            queries.RemoveObjectsById(7);
+            Assert.Equal(new[] { 8 }, trains.Select(t => t.Kind));
+            Assert.Equal(5, queries.TrySetSwitch(0, 8, Vector3.Zero, 1));
+        }
+
+        [Fact]
+        public void TrackCurveLengthRunsToTheEndPoint()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            Assert.InRange(queries.MeasureCurveLength(Vector3.Zero, new Vector3(50, 0, 0), new Vector3(100, 0, 0), new Vector3(150, 0, 0)), 149.9f, 150.1f);
+            Assert.InRange(queries.MeasureCurveLength(Vector3.Zero, new Vector3(1000, 0, 0), new Vector3(2000, 0, 0), new Vector3(3000, 0, 0)), 2999f, 3001f);
+        }
+
+        [Fact]
+        public void HourlyAliasesNameTheVariantsServedAndJakoBorrowsThem()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            string aliases = string.Join(":", Hourly((7, "A,C")));
+            queries.LoadTimetable(new List<DialogLine>
+            {
+                Line("A", aliases, Hourly((7, "10")), Hourly((7, "0"))),
+                Line("B", "jako A", Hourly((7, "10")), Hourly((7, "0"))),
+                Line("C", "jako C", Hourly((7, "10")), Hourly((7, "0"))),
+                Line("D", "", Hourly((7, "10")), Hourly((7, "0")))
+            });
+            Assert.Equal(new[] { "A", "C" }, queries.GetStopsForHour("12", "A", 7));
+            Assert.Equal(new[] { "A" }, queries.GetStopsForHour("12", "A", 8));
+            Assert.Equal(new[] { "A", "C" }, queries.GetStopsForHour("12", "B", 7));
+            Assert.Equal(new[] { "D" }, queries.GetStopsForHour("12", "D", 7));
+            Assert.Equal(new[] { "C" }, queries.GetStopsForHour("12", "C", 7));
+            Assert.Equal(new[] { "X" }, queries.GetStopsForHour("12", "X", 7));
+        }
+    }
+}
