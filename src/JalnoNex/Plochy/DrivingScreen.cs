@@ -1030,9 +1030,9 @@ namespace Simulation {
 			}
 			deceleration += rollingResistance;
 			if (speed < 0f)
-				speed += deceleration * deltaTime;
+				speed = Math.Min(speed + deceleration * deltaTime, 0f);
 			else if (speed > 0f)
-				speed -= deceleration * deltaTime;
+				speed = Math.Max(speed - deceleration * deltaTime, 0f);
 			if (speed < 0f) speed += slopeAngle * -10f * deltaTime;
 			else if (speed > 0f) speed -= slopeAngle * 10f * deltaTime;
 			else {

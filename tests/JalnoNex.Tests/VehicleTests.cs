@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input;
+using Resources;
+using Scenery;
+using Simulation;
+using Simulation2;
+using Xunit;
+
+namespace JalnoNex.Tests
+{
+    public class VehicleTests
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        static T BuiltUpToItsFirstDeviceUse<T>(params object[] constructorArguments)
+        {
+            var built = (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+            try
+            {
+                typeof(T).GetConstructors(Members)[0].Invoke(built, constructorArguments);
+            }
+            catch (TargetInvocationException)
+            {
+            }
+            return built;
+        }
+
+        static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, Members).GetValue(owner);
+        }
+
+        static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, Members).SetValue(owner, value);
+        }
+
+        static readonly Type SoundPlayingNowhere = SoundInstanceWithPlayAsNoOp();
+
+        static Type SoundInstanceWithPlayAsNoOp()
+        {
+            var module = System.Reflection.Emit.AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("SoundPlayingNowhere"), System.Reflection.Emit.AssemblyBuilderAccess.Run).DefineDynamicModule("SoundPlayingNowhere");
+            var type = module.DefineType("SoundPlayingNowhere", TypeAttributes.Public, typeof(SoundEffectInstance));
+            var play = type.DefineMethod("Play", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig, typeof(void), Type.EmptyTypes);
+            play.GetILGenerator().Emit(System.Reflection.Emit.OpCodes.Ret);
+            return type.CreateType();
+        }
+
+        static SoundEffectInstance SoundWithoutAudioDevice()
+        {
+            return (SoundEffectInstance)RuntimeHelpers.GetUninitializedObject(SoundPlayingNowhere);
+        }
+
+        static DrivingScreen RunningBus(params AnimatedProp[] doors)
+        {
+            var context = new SimulationContext(1.6f, 2000f);
+            var joystick = new JoystickInput(context);
+            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
+            host.ControlMode = 1;
+            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
+            SetField(hud, "context", context);
+            hud.layerCodes = new ushort[doors.Length];
+            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
+            var bus = BuiltUpToItsFirstDeviceUse<DrivingScreen>(new object[8]);
+            SetField(bus, "gameScreen", new GameScreen(null, null, host, context, null));
+            SetField(bus, "host", host);
+            SetField(bus, "resources", context);
+            SetField(bus, "hud", hud);
+            SetField(bus, "joystick", joystick);
+            SetField(bus, "cabinScreen", cabin);
+            SetField(bus, "sceneData", new SceneRenderer(null, null, context, host, hud, cabin));
+            SetField(bus, "inputHandler", LightsFrom(""));
+            SetField(bus, "vehicleSounds", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
+            SetField(bus, "reverseBeepSound", SoundWithoutAudioDevice());
+            SetField(bus, "idleSound", SoundWithoutAudioDevice());
+            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(bus, "SoundCache");
+            foreach (string soundEveryBusLoads in new[] { StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb() })
+                sounds[soundEveryBusLoads] = SoundWithoutAudioDevice();
+            ((System.Collections.Generic.List<AnimatedProp>)Field(bus, "ProjectileList")).AddRange(doors);
+            SetField(bus, "displaysInitialized", true);
+            SetField(bus, "Effects", new SceneState[0]);
+            SetField(bus, "Counters", new[] { 200, 400, 800 });
+            SetField(bus, "gearCount", 3);
+            SetField(bus, "IsPaused2", true);
+            SetField(bus, "powerFactor", 1400f);
+            SetField(bus, "brakeFactor", 1.5f);
+            SetField(bus, "hasStopBrake", true);
+            SetField(bus, "Timer", 100f);
+            SetField(bus, "Remaining", 100f);
+            SetField(bus, "tankCapacity", (short)200);
+            SetField(bus, "scrollX", 100f);
+            SetField(bus, "engineRunning", true);
+            SetField(bus, "handbrakeOn", false);
+            SetField(bus, "ignitionStage", 1);
+            SetField(bus, "direction", 1);
+            SetField(bus, "gear", 1);
+            return bus;
+        }
+
+        double clock;
+
+        float Drive(IGameScreen vehicle, int steps, params Keys[] keys)
+        {
+            for (int i = 0; i < steps; i++)
+            {
+                clock += 0.1;
+                vehicle.HandleInput(new GameTime(TimeSpan.FromSeconds(clock), TimeSpan.FromSeconds(0.1)), new KeyboardState(keys), new MouseState(), 0.1f);
+            }
+            return (float)Field(vehicle, "speed");
+        }
+        static Signal2 LightsFrom(string vehicleFile)
+        {
+            return new Signal2(new SimulationContext(1.6f, 2000f), null, new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(vehicleFile))), "", false);
+        }
+
+        [Fact]
+        public void BusSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
+        {
+            DrivingScreen bus = RunningBus();
+            float first = Drive(bus, 2, Keys.Up);
+            float later = Drive(bus, 1, Keys.Up);
+            Assert.True(first > 0f && later > first, first + " then " + later);
+            Assert.Equal(0f, Drive(bus, 40, Keys.Down));
+            Assert.Equal(0f, Drive(bus, 1, Keys.Down));
+            Assert.Equal(0f, Drive(bus, 20));
+        }
+
+        [Fact]
+        public void LightSwitchReachesEachStepAfterItsDelayAndStaysWithinOffAndFull()
+        {
+            Signal2 lights = LightsFrom("");
+            lights.ChangeState(false);
+            lights.Update(0.4f, true);
+            Assert.Equal(0, lights.GetState());
+            lights.Update(0.2f, true);
+            Assert.Equal(1, lights.GetState());
+            lights.ChangeState(false);
+            lights.ChangeState(false);
+            Assert.Equal(2, lights.GetState(true));
+            lights.Update(0.3f, true);
+            Assert.Equal(2, lights.GetState());
+            lights.ChangeState(true);
+            lights.ChangeState(true);
+            lights.ChangeState(true);
+            Assert.Equal(0, lights.GetState(true));
+            lights.Update(0.1f, true);
+            Assert.Equal(0, lights.GetState());
+        }
+    }
+}
