@@ -13,6 +13,12 @@ using Xunit;
 
 namespace JalnoNex.Tests
 {
+    [CollectionDefinition("shares StringTable.Cache", DisableParallelization = true)]
+    public class SharesStringTableCache
+    {
+    }
+
+    [Collection("shares StringTable.Cache")]
     public class VehicleTests
     {
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
