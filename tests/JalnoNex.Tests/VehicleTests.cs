@@ -78,6 +78,7 @@ namespace JalnoNex.Tests
             SetField(bus, "resources", context);
             SetField(bus, "hud", hud);
             SetField(bus, "joystick", joystick);
+            SetField(bus, "terrain", new TerrainMap(null, null, context));
             SetField(bus, "cabinScreen", cabin);
             SetField(bus, "sceneData", new SceneRenderer(null, null, context, host, hud, cabin));
             SetField(bus, "inputHandler", LightsFrom(""));
@@ -88,6 +89,9 @@ namespace JalnoNex.Tests
             foreach (string soundEveryBusLoads in new[] { StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb() })
                 sounds[soundEveryBusLoads] = SoundWithoutAudioDevice();
             ((System.Collections.Generic.List<AnimatedProp>)Field(bus, "ProjectileList")).AddRange(doors);
+            foreach (AnimatedProp door in doors)
+                foreach (string doorSound in new[] { door.MainLabel, door.SecondaryLabel, door.TertiaryLabel })
+                    sounds[doorSound] = SoundWithoutAudioDevice();
             SetField(bus, "displaysInitialized", true);
             SetField(bus, "Effects", new SceneState[0]);
             SetField(bus, "Counters", new[] { 200, 400, 800 });
@@ -106,6 +110,16 @@ namespace JalnoNex.Tests
             SetField(bus, "direction", 1);
             SetField(bus, "gear", 1);
             return bus;
+        }
+
+        static AnimatedProp FrontDoor()
+        {
+            AnimatedProp door = BuiltUpToItsFirstDeviceUse<AnimatedProp>(null, new string[1], "");
+            door.StartMode = 1;
+            door.MainLabel = StringTable.agS() + 1;
+            door.SecondaryLabel = StringTable.agT() + 1;
+            door.TertiaryLabel = StringTable.agR() + 1;
+            return door;
         }
 
         double clock;
@@ -134,6 +148,45 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, Drive(bus, 40, Keys.Down));
             Assert.Equal(0f, Drive(bus, 1, Keys.Down));
             Assert.Equal(0f, Drive(bus, 20));
+        }
+
+        void Press(IGameScreen vehicle, Keys key)
+        {
+            Drive(vehicle, 1, key);
+            Drive(vehicle, 1);
+        }
+
+        [Fact]
+        public void FrontDoorOpensOnlyAtAStandstillAndWhileOpenHoldsTheBusOnTheStopBrake()
+        {
+            AnimatedProp door = FrontDoor();
+            DrivingScreen bus = RunningBus(door);
+            Drive(bus, 3, Keys.Up);
+            Press(bus, Keys.N);
+            Assert.False(door.IsOpen());
+            Drive(bus, 40, Keys.Down);
+            Press(bus, Keys.N);
+            Assert.True(door.IsOpen());
+            Press(bus, Keys.Space);
+            Assert.True((bool)Field(bus, "stopBrakeOn"));
+            Assert.Equal(0f, Drive(bus, 20, Keys.Up));
+        }
+
+        [Fact]
+        public void StopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
+        {
+            DrivingScreen bus = RunningBus();
+            Drive(bus, 3, Keys.Up);
+            Drive(bus, 40, Keys.Down);
+            Assert.True((bool)Field(bus, "stopBrakeOn"));
+            Assert.True(Drive(bus, 3, Keys.Up) > 0f);
+            Assert.False((bool)Field(bus, "stopBrakeOn"));
+            Drive(bus, 40, Keys.Down);
+            Press(bus, Keys.Space);
+            Assert.False((bool)Field(bus, "stopBrakeOn"));
+            Press(bus, Keys.Space);
+            Drive(bus, 3, Keys.Up);
+            Assert.True((bool)Field(bus, "stopBrakeOn"));
         }
 
         [Fact]
