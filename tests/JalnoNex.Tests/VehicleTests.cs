@@ -62,6 +62,12 @@ namespace JalnoNex.Tests
             return (SoundEffectInstance)RuntimeHelpers.GetUninitializedObject(SoundPlayingNowhere);
         }
 
+        static void AddSounds(System.Collections.Generic.Dictionary<string, SoundEffectInstance> sounds, params string[] keys)
+        {
+            foreach (string key in keys)
+                sounds[key] = SoundWithoutAudioDevice();
+        }
+
         static DrivingScreen RunningBus(params AnimatedProp[] doors)
         {
             var context = new SimulationContext(1.6f, 2000f);
@@ -86,12 +92,10 @@ namespace JalnoNex.Tests
             SetField(bus, "reverseBeepSound", SoundWithoutAudioDevice());
             SetField(bus, "idleSound", SoundWithoutAudioDevice());
             var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(bus, "SoundCache");
-            foreach (string soundEveryBusLoads in new[] { StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb() })
-                sounds[soundEveryBusLoads] = SoundWithoutAudioDevice();
+            AddSounds(sounds, StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb());
             ((System.Collections.Generic.List<AnimatedProp>)Field(bus, "ProjectileList")).AddRange(doors);
             foreach (AnimatedProp door in doors)
-                foreach (string doorSound in new[] { door.MainLabel, door.SecondaryLabel, door.TertiaryLabel })
-                    sounds[doorSound] = SoundWithoutAudioDevice();
+                AddSounds(sounds, door.MainLabel, door.SecondaryLabel, door.TertiaryLabel);
             SetField(bus, "displaysInitialized", true);
             SetField(bus, "Effects", new SceneState[0]);
             SetField(bus, "Counters", new[] { 200, 400, 800 });
@@ -131,7 +135,7 @@ namespace JalnoNex.Tests
                 clock += 0.1;
                 vehicle.HandleInput(new GameTime(TimeSpan.FromSeconds(clock), TimeSpan.FromSeconds(0.1)), new KeyboardState(keys), new MouseState(), 0.1f);
             }
-            return (float)Field(vehicle, "speed");
+            return (float)Field(vehicle, vehicle is DrivingScreen2 ? "delayTime" : "speed");
         }
         static Signal2 LightsFrom(string vehicleFile)
         {
@@ -187,6 +191,97 @@ namespace JalnoNex.Tests
             Press(bus, Keys.Space);
             Drive(bus, 3, Keys.Up);
             Assert.True((bool)Field(bus, "stopBrakeOn"));
+        }
+
+        static DrivingScreen2 RunningTram(params AnimatedProp[] doors)
+        {
+            var context = new SimulationContext(1.6f, 2000f);
+            var joystick = new JoystickInput(context);
+            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
+            host.ControlMode = 1;
+            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
+            SetField(hud, "context", context);
+            hud.layerCodes = new ushort[doors.Length];
+            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
+            var terrain = new TerrainMap(null, null, context);
+            var tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
+            SetField(tram, "meshRenderer", new GameScreen(null, null, host, context, null));
+            SetField(tram, "inputState", host);
+            SetField(tram, "context", context);
+            SetField(tram, "inputHandler", terrain);
+            SetField(tram, "interaction", cabin);
+            SetField(tram, "messages", hud);
+            SetField(tram, "controlSettings", joystick);
+            SetField(tram, "distanceGauge", BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, context, null, terrain));
+            SetField(tram, "actorController", LightsFrom(""));
+            SetField(tram, "cameraRig", new SceneRenderer(null, null, context, host, hud, cabin));
+            var poles = (System.Collections.Generic.List<MirrorSetup>)Field(tram, "actorDefinitions");
+            poles.Add(new MirrorSetup { IsVisible = true });
+            poles.Add(new MirrorSetup { IsVisible = true });
+            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(tram, "soundInstances2");
+            AddSounds(sounds, StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.aiB(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb());
+            AddSounds(sounds, StringTable.aIY(), StringTable.aJs(), StringTable.aIw());
+            SetField(tram, "audioManager", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
+            SetField(tram, "lightParts", new SceneState[0]);
+            ((System.Collections.Generic.List<AnimatedProp>)Field(tram, "gauges")).AddRange(doors);
+            foreach (AnimatedProp door in doors)
+                AddSounds(sounds, door.MainLabel, door.SecondaryLabel, door.TertiaryLabel);
+            SetField(tram, "ranking", new[] { 600 });
+            SetField(tram, "countdown", 1);
+            SetField(tram, "accelerationRate", 1400f);
+            SetField(tram, "speedMultiplier", 1.5f);
+            SetField(tram, "coolantLevel", 100f);
+            SetField(tram, "brakeApplied", false);
+            SetField(tram, "isHeadlampAuto", true);
+            SetField(tram, "isDrifting", true);
+            SetField(tram, "isReversing", true);
+            SetField(tram, "crashCount", 1);
+            return tram;
+        }
+
+        [Fact]
+        public void TramSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
+        {
+            DrivingScreen2 tram = RunningTram();
+            float first = Drive(tram, 2, Keys.Up);
+            float later = Drive(tram, 1, Keys.Up);
+            Assert.True(first > 0f && later > first, first + " then " + later);
+            Assert.Equal(0f, Drive(tram, 60, Keys.Down));
+            Assert.Equal(0f, Drive(tram, 1, Keys.Down));
+            Assert.Equal(0f, Drive(tram, 20));
+        }
+
+        [Fact]
+        public void TramFrontDoorOpensOnlyAtAStandstillAndKeepsTheStopBrakeOnWhileOpen()
+        {
+            AnimatedProp door = FrontDoor();
+            DrivingScreen2 tram = RunningTram(door);
+            Drive(tram, 3, Keys.Up);
+            Press(tram, Keys.N);
+            Assert.False(door.IsOpen());
+            Drive(tram, 60, Keys.Down);
+            Press(tram, Keys.N);
+            Assert.True(door.IsOpen());
+            Press(tram, Keys.Space);
+            Drive(tram, 3, Keys.Up);
+            Assert.True((bool)Field(tram, "bellStarted"));
+        }
+
+        [Fact]
+        public void TramStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
+        {
+            DrivingScreen2 tram = RunningTram();
+            Drive(tram, 3, Keys.Up);
+            Drive(tram, 60, Keys.Down);
+            Assert.True((bool)Field(tram, "bellStarted"));
+            Assert.True(Drive(tram, 3, Keys.Up) > 0f);
+            Assert.False((bool)Field(tram, "bellStarted"));
+            Drive(tram, 60, Keys.Down);
+            Press(tram, Keys.Space);
+            Assert.False((bool)Field(tram, "bellStarted"));
+            Press(tram, Keys.Space);
+            Drive(tram, 3, Keys.Up);
+            Assert.True((bool)Field(tram, "bellStarted"));
         }
 
         [Fact]
