@@ -135,7 +135,7 @@ namespace JalnoNex.Tests
                 clock += 0.1;
                 vehicle.HandleInput(new GameTime(TimeSpan.FromSeconds(clock), TimeSpan.FromSeconds(0.1)), new KeyboardState(keys), new MouseState(), 0.1f);
             }
-            return (float)Field(vehicle, vehicle is DrivingScreen2 ? "delayTime" : "speed");
+            return (float)Field(vehicle, vehicle is DrivingScreen2 ? "delayTime" : vehicle is GameScene ? "nearestDistance" : "speed");
         }
         static Signal2 LightsFrom(string vehicleFile)
         {
@@ -282,6 +282,96 @@ namespace JalnoNex.Tests
             Press(tram, Keys.Space);
             Drive(tram, 3, Keys.Up);
             Assert.True((bool)Field(tram, "bellStarted"));
+        }
+
+        static EntityQueries StraightTrack(EntityQueries world)
+        {
+            Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
+            Array nodes = Array.CreateInstance(nodeType, 1);
+            object node = Activator.CreateInstance(nodeType, true);
+            SetField(node, "Length", 1000000f);
+            SetField(node, "End", new Vector3(0f, 0f, -1000000f));
+            SetField(node, "Direction", new Vector3(0f, 0f, -1f));
+            SetField(node, "Start", new Vector3(0f, 0f, -999999f));
+            nodes.SetValue(node, 0);
+            SetField(world, "heights", nodes);
+            return world;
+        }
+
+        static GameScene RunningTrain(params ObjectSettings[] doors)
+        {
+            var context = new SimulationContext(1.6f, 2000f);
+            var joystick = new JoystickInput(context);
+            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
+            host.ControlMode = 1;
+            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
+            SetField(hud, "context", context);
+            hud.layerCodes = new ushort[doors.Length];
+            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
+            var terrain = new TerrainMap(null, null, context);
+            var screen = new GameScreen(null, null, host, context, null);
+            var train = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
+            SetField(train, "cameraController", cabin);
+            SetField(train, "actorManager", new SceneRenderer(null, null, context, host, hud, cabin));
+            SetField(train, "hud", terrain);
+            SetField(train, "scoreKeeper", joystick);
+            SetField(train, "indexer", screen);
+            SetField(train, "feed", host);
+            SetField(train, "config", hud);
+            SetField(train, "distanceScaler", StraightTrack(BuiltUpToItsFirstDeviceUse<EntityQueries>(null, context, null, screen, host, terrain, null)));
+            ((System.Collections.Generic.List<ParticleEmitter>)Field(train, "landmarks")).Add(new ParticleEmitter { Size = new Vector2(100f, 40f), Sequence = new int[4] });
+            ((System.Collections.Generic.List<ModelDefinition>)Field(train, "carriages")).Add(new ModelDefinition());
+            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(train, "soundsByName");
+            for (char soundLoadLevelAddsForEveryTrain = 'a'; soundLoadLevelAddsForEveryTrain <= 'x'; soundLoadLevelAddsForEveryTrain++)
+                AddSounds(sounds, (string)typeof(StringTable).GetMethod("aK" + soundLoadLevelAddsForEveryTrain).Invoke(null, null));
+            SetField(train, "environment", context);
+            ((System.Collections.Generic.List<ObjectSettings>)Field(train, "doors")).AddRange(doors);
+            SetField(train, "soundInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
+            SetField(train, "musicInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
+            SetField(train, "timerA", 3.5f);
+            SetField(train, "phaseA", 30000);
+            SetField(train, "indexK", (ushort)2);
+            SetField(train, "indexJ", (ushort)1);
+            return train;
+        }
+
+        [Fact]
+        public void TrainSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
+        {
+            GameScene train = RunningTrain();
+            float first = Drive(train, 2, Keys.Up);
+            float later = Drive(train, 1, Keys.Up);
+            Assert.True(first > 0f && later > first, first + " then " + later);
+            Assert.Equal(0f, Drive(train, 30, Keys.Down));
+            Assert.Equal(0f, Drive(train, 1, Keys.Down));
+            Assert.Equal(0f, Drive(train, 20));
+        }
+
+        [Fact]
+        public void TrainFrontDoorsOpenOnlyAtAStandstillAndBlockTractionWhileOpen()
+        {
+            var door = new ObjectSettings { MeshIndex = 1, Acceleration = 1f, Scale = 2f };
+            GameScene train = RunningTrain(door);
+            Drive(train, 15, Keys.Up);
+            Press(train, Keys.N);
+            Assert.False(door.IsVisible);
+            Drive(train, 60, Keys.Down);
+            Press(train, Keys.N);
+            Assert.True(door.IsVisible);
+            Press(train, Keys.Space);
+            Assert.True((bool)Field(train, "flagAf"));
+            Assert.Equal(0f, Drive(train, 20, Keys.Up));
+        }
+
+        [Fact]
+        public void TrainStopBrakeCatchesAHardStopAndThrottleReleasesIt()
+        {
+            GameScene train = RunningTrain();
+            Drive(train, 15, Keys.Up);
+            Drive(train, 60, Keys.Down);
+            Assert.True((bool)Field(train, "flagAf"));
+            Assert.True(Drive(train, 3, Keys.Up) > 0f);
+            Assert.False((bool)Field(train, "flagAf"));
         }
 
         [Fact]
