@@ -76,6 +76,7 @@ namespace JalnoNex.Tests
             host.ControlMode = 1;
             var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
             SetField(hud, "context", context);
+            SetField(hud, "soundError", SoundWithoutAudioDevice());
             hud.layerCodes = new ushort[doors.Length];
             var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
             var bus = BuiltUpToItsFirstDeviceUse<DrivingScreen>(new object[8]);
@@ -160,6 +161,30 @@ namespace JalnoNex.Tests
             Drive(vehicle, 1);
         }
 
+        [Theory]
+        [InlineData(16, 0)]
+        [InlineData(13, 600)]
+        [InlineData(12, 1000)]
+        [InlineData(10, 2500)]
+        [InlineData(5, 10000)]
+        public void BusPassingATimedSectionIsFinedByItsExcessOverTheLimit(int secondsFor200Metres, int fine)
+        {
+            DrivingScreen bus = RunningBus();
+            var context = (SimulationContext)Field(bus, "resources");
+            var screen = (GameScreen)Field(bus, "gameScreen");
+            var section = (System.Collections.Generic.List<ColliderShape>)Field(screen, "decals");
+            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
+            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
+            SetField(bus, "BoundingVolume", new BoundingSphere(Vector3.Zero, 50f));
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
+            Drive(bus, 10);
+            SetField(bus, "position", new Vector3(0f, 0f, -7872f));
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, secondsFor200Metres });
+            int before = (int)Field(bus, "lapCount");
+            Drive(bus, 10);
+            Assert.Equal(fine, before - (int)Field(bus, "lapCount"));
+        }
+
         [Fact]
         public void FrontDoorOpensOnlyAtAStandstillAndWhileOpenHoldsTheBusOnTheStopBrake()
         {
@@ -201,6 +226,7 @@ namespace JalnoNex.Tests
             host.ControlMode = 1;
             var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
             SetField(hud, "context", context);
+            SetField(hud, "soundError", SoundWithoutAudioDevice());
             hud.layerCodes = new ushort[doors.Length];
             var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
             var terrain = new TerrainMap(null, null, context);
@@ -306,6 +332,7 @@ namespace JalnoNex.Tests
             host.ControlMode = 1;
             var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
             SetField(hud, "context", context);
+            SetField(hud, "soundError", SoundWithoutAudioDevice());
             hud.layerCodes = new ushort[doors.Length];
             var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
             var terrain = new TerrainMap(null, null, context);
