@@ -401,6 +401,63 @@ namespace JalnoNex.Tests
             Assert.False((bool)Field(train, "flagAf"));
         }
 
+        static string Entry(string kind, params string[] keysAndValues)
+        {
+            var entry = new System.Text.StringBuilder(kind);
+            for (int i = 0; i < keysAndValues.Length; i += 2)
+                entry.Append(" @ ").Append(keysAndValues[i]).Append(" = ").Append(keysAndValues[i + 1]).Append(StringTable.Text102());
+            return entry.ToString();
+        }
+
+        [Fact]
+        public void BusDestinationBoardEntryOfTheVehicleFileBecomesItsDisplay()
+        {
+            DrivingScreen bus = RunningBus();
+            bus.ParseEntry(Entry(StringTable.Text2155(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.Text2158(), StringTable.Text2161(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.Text2164(), "255,128,0", StringTable.Text2167(), "1,2,3"), "");
+            object board = ((System.Collections.IList)Field(bus, "boneNodes"))[0];
+            Assert.Equal((ushort)2, Field(board, "Group"));
+            Assert.Equal((ushort)2, Field(board, "ModelId"));
+            Assert.Equal((ushort)5, Field(board, "MaterialId"));
+            Assert.Equal(new Vector3(1f, 2f, -3f) * 39.36f, Field(board, "Position"));
+            Assert.Equal(new Vector3(0f, 90f, 0f), Field(board, "Rotation"));
+            Assert.Equal(new Color(255, 128, 0, 0), Field(board, "PrimaryTint"));
+            Assert.Equal(new Color(1, 2, 3, 0), Field(board, "AccentTint"));
+            Assert.True((bool)Field(board, "IsTinted"));
+            Assert.Equal(5f, Field(board, "Scale"));
+        }
+
+        [Fact]
+        public void TramPoleEntryOfTheVehicleFileBecomesItsTrolleyPole()
+        {
+            GeometryUtil.InitializeRandom();
+            DrivingScreen2 tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
+            tram.LoadDefinition(Entry(StringTable.Text3717(), StringTable.Text112(), "1", StringTable.Text3721(), "1", StringTable.Text3722(), "3", StringTable.Text3723(), "-2", StringTable.Text3724(), "0", StringTable.Text3725(), "4", StringTable.Text3726(), "6", StringTable.Text3727(), "-1", StringTable.Text3728(), "5", StringTable.Text3729(), "7", StringTable.Text3718(), "20", StringTable.Text3718(), "5"), "");
+            MirrorSetup pole = ((System.Collections.Generic.List<MirrorSetup>)Field(tram, "actorDefinitions"))[0];
+            Assert.Equal((ushort)1, pole.Index);
+            Assert.Equal(new Vector3(1f, 3f, -2f) * 39.36f, pole.Position);
+            Assert.Equal(new Vector3(0f, 4f, 6f) * 39.36f, pole.Eye);
+            Assert.Equal(new Vector3(1f, 5f, 7f) * 39.36f, pole.Up);
+            Assert.Equal(25f, pole.Fov);
+            Assert.True(pole.IsVisible);
+        }
+
+        [Fact]
+        public void DoorEntryOfTheVehicleFileBecomesItsDoor()
+        {
+            string[] entry = Entry(StringTable.Text2126(), StringTable.Text212(), "1", StringTable.Text215(), "70", StringTable.Text221(), "1", StringTable.Text226(), "-2", StringTable.Text227(), "9", StringTable.Text228(), "door_open", StringTable.Text229(), "door_close", StringTable.Text231(), StringTable.Text140(), StringTable.Text233(), "2", StringTable.Text234(), "20").Split('@');
+            AnimatedProp door = BuiltUpToItsFirstDeviceUse<AnimatedProp>(null, entry, "");
+            Assert.Equal(1, door.AnimationMode);
+            Assert.Equal(70f, Field(door, "mainSlideRange"));
+            Assert.Equal(new Vector3(39.36f, 0f, 0f), door.MainStartPos);
+            Assert.Equal(new Vector3(0f, 0f, -78.72f), door.SecondaryStartPos);
+            Assert.Equal(4f, Field(door, "holdDelay"));
+            Assert.Equal("door_open", door.MainLabel);
+            Assert.Equal("door_close", door.SecondaryLabel);
+            Assert.True(door.HasVariant);
+            Assert.Equal(2, door.VariantIndex);
+            Assert.Equal(20f, door.ActivationRange);
+        }
+
         [Fact]
         public void LightSwitchReachesEachStepAfterItsDelayAndStaysWithinOffAndFull()
         {
