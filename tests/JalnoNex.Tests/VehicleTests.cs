@@ -391,6 +391,23 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void TrainPassingATimedSectionIsFinedByItsExcessOverTheLimit()
+        {
+            GameScene train = RunningTrain();
+            var context = (SimulationContext)Field(train, "environment");
+            var section = (System.Collections.Generic.List<ColliderShape>)Field(Field(train, "indexer"), "decals");
+            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
+            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
+            Drive(train, 10);
+            SetField(train, "positionF", new Vector3(0f, 0f, -7872f));
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 12 });
+            int before = (int)Field(train, "countK");
+            Drive(train, 10);
+            Assert.Equal(1000, before - (int)Field(train, "countK"));
+        }
+
+        [Fact]
         public void TrainStopBrakeCatchesAHardStopAndThrottleReleasesIt()
         {
             GameScene train = RunningTrain();

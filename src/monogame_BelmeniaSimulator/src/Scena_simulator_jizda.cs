@@ -539,6 +539,12 @@ namespace Simulation
                 else pantograph.Width = Math.Max(pantograph.Width - raise, 0f);
             }
             PlaceVehicle();
+            if (indexer.TryActivateSignal(new BoundingSphere(positionF, 50f), second != frameCounter, out short excess) == 1 && excess > 0)
+            {
+                int fine = excess < 10 ? 600 : excess < 20 ? 1000 : excess < 40 ? 2500 : 10000;
+                config.PlayNotice(2, 20, string.Format(environment.GameWorld.Translate(Resources.StringTable.LookupString3457()), fine, excess));
+                countK -= fine;
+            }
             if (nearestDistance == 0f) environment.Camera.NastavitVraceniKameryDoDefaultu(true);
             else if (nearestDistance > 220f) environment.Camera.NastavitVraceniKameryDoDefaultu(false);
             int band = currentIndex > 0 ? MathHelper.Clamp((int)(nearestDistance * 6f / currentIndex) + 1, 1, 6) : 1;
