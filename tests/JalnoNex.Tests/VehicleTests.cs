@@ -294,6 +294,24 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void TramPassingATimedSectionIsFinedByItsExcessOverTheLimit()
+        {
+            DrivingScreen2 tram = RunningTram();
+            var context = (SimulationContext)Field(tram, "context");
+            var section = (System.Collections.Generic.List<ColliderShape>)Field(Field(tram, "meshRenderer"), "decals");
+            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
+            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
+            SetField(tram, "boundingVolume", new BoundingSphere(Vector3.Zero, 50f));
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
+            Drive(tram, 10);
+            SetField(tram, "cabPosition", new Vector3(0f, 0f, -7872f));
+            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 12 });
+            int before = (int)Field(tram, "difficulty");
+            Drive(tram, 10);
+            Assert.Equal(1000, before - (int)Field(tram, "difficulty"));
+        }
+
+        [Fact]
         public void TramStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
         {
             DrivingScreen2 tram = RunningTram();
