@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -36,9 +38,9 @@ namespace JalnoNex.Tests
             return built;
         }
 
-        static object Field(object owner, string name)
+        static T Field<T>(object owner, string name)
         {
-            return owner.GetType().GetField(name, Members).GetValue(owner);
+            return (T)owner.GetType().GetField(name, Members).GetValue(owner);
         }
 
         static void SetField(object owner, string name, object value)
@@ -50,10 +52,10 @@ namespace JalnoNex.Tests
 
         static Type SoundInstanceWithPlayAsNoOp()
         {
-            var module = System.Reflection.Emit.AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("SoundPlayingNowhere"), System.Reflection.Emit.AssemblyBuilderAccess.Run).DefineDynamicModule("SoundPlayingNowhere");
+            var module = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName("SoundPlayingNowhere"), AssemblyBuilderAccess.Run).DefineDynamicModule("SoundPlayingNowhere");
             var type = module.DefineType("SoundPlayingNowhere", TypeAttributes.Public, typeof(SoundEffectInstance));
             var play = type.DefineMethod("Play", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig, typeof(void), Type.EmptyTypes);
-            play.GetILGenerator().Emit(System.Reflection.Emit.OpCodes.Ret);
+            play.GetILGenerator().Emit(OpCodes.Ret);
             return type.CreateType();
         }
 
@@ -62,41 +64,61 @@ namespace JalnoNex.Tests
             return (SoundEffectInstance)RuntimeHelpers.GetUninitializedObject(SoundPlayingNowhere);
         }
 
-        static void AddSounds(System.Collections.Generic.Dictionary<string, SoundEffectInstance> sounds, params string[] keys)
+        static void AddSounds(Dictionary<string, SoundEffectInstance> sounds, params string[] keys)
         {
             foreach (string key in keys)
                 sounds[key] = SoundWithoutAudioDevice();
         }
 
+        sealed class Surroundings
+        {
+            public readonly SimulationContext Context = new SimulationContext(1.6f, 2000f);
+            public readonly JoystickInput Joystick;
+            public readonly GameHost Host;
+            public readonly HudRenderer Hud;
+            public readonly CabinScreen Cabin;
+            public readonly TerrainMap Terrain;
+            public readonly GameScreen Screen;
+            public readonly SceneRenderer Scene;
+
+            public Surroundings(int doors)
+            {
+                Joystick = new JoystickInput(Context);
+                Host = new GameHost(null, null, new CryptoHelper(), Context, Joystick);
+                Host.ControlMode = 1;
+                Hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, Context, Vector2.Zero);
+                SetField(Hud, "context", Context);
+                SetField(Hud, "soundError", SoundWithoutAudioDevice());
+                Hud.layerCodes = new ushort[doors];
+                Cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, Context, Host);
+                Terrain = new TerrainMap(null, null, Context);
+                Screen = new GameScreen(null, null, Host, Context, null);
+                Scene = new SceneRenderer(null, null, Context, Host, Hud, Cabin);
+            }
+        }
+
         static DrivingScreen RunningBus(params AnimatedProp[] doors)
         {
-            var context = new SimulationContext(1.6f, 2000f);
-            var joystick = new JoystickInput(context);
-            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
-            host.ControlMode = 1;
-            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
-            SetField(hud, "context", context);
-            SetField(hud, "soundError", SoundWithoutAudioDevice());
-            hud.layerCodes = new ushort[doors.Length];
-            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
+            var around = new Surroundings(doors.Length);
             var bus = BuiltUpToItsFirstDeviceUse<DrivingScreen>(new object[8]);
-            SetField(bus, "gameScreen", new GameScreen(null, null, host, context, null));
-            SetField(bus, "host", host);
-            SetField(bus, "resources", context);
-            SetField(bus, "hud", hud);
-            SetField(bus, "joystick", joystick);
-            SetField(bus, "terrain", new TerrainMap(null, null, context));
-            SetField(bus, "cabinScreen", cabin);
-            SetField(bus, "sceneData", new SceneRenderer(null, null, context, host, hud, cabin));
+            SetField(bus, "gameScreen", around.Screen);
+            SetField(bus, "host", around.Host);
+            SetField(bus, "resources", around.Context);
+            SetField(bus, "hud", around.Hud);
+            SetField(bus, "joystick", around.Joystick);
+            SetField(bus, "terrain", around.Terrain);
+            SetField(bus, "cabinScreen", around.Cabin);
+            SetField(bus, "sceneData", around.Scene);
             SetField(bus, "inputHandler", LightsFrom(""));
             SetField(bus, "vehicleSounds", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
             SetField(bus, "reverseBeepSound", SoundWithoutAudioDevice());
             SetField(bus, "idleSound", SoundWithoutAudioDevice());
-            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(bus, "SoundCache");
+            var sounds = Field<Dictionary<string, SoundEffectInstance>>(bus, "SoundCache");
             AddSounds(sounds, StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb());
-            ((System.Collections.Generic.List<AnimatedProp>)Field(bus, "ProjectileList")).AddRange(doors);
+            Field<List<AnimatedProp>>(bus, "ProjectileList").AddRange(doors);
             foreach (AnimatedProp door in doors)
                 AddSounds(sounds, door.MainLabel, door.SecondaryLabel, door.TertiaryLabel);
+            SetField(bus, "BoundingVolume", new BoundingSphere(Vector3.Zero, 50f));
             SetField(bus, "displaysInitialized", true);
             SetField(bus, "Effects", new SceneState[0]);
             SetField(bus, "Counters", new[] { 200, 400, 800 });
@@ -136,8 +158,31 @@ namespace JalnoNex.Tests
                 clock += 0.1;
                 vehicle.HandleInput(new GameTime(TimeSpan.FromSeconds(clock), TimeSpan.FromSeconds(0.1)), new KeyboardState(keys), new MouseState(), 0.1f);
             }
-            return (float)Field(vehicle, vehicle is DrivingScreen2 ? "delayTime" : vehicle is GameScene ? "nearestDistance" : "speed");
+            return Field<float>(vehicle, vehicle is DrivingScreen2 ? "delayTime" : vehicle is GameScene ? "nearestDistance" : "speed");
         }
+
+        void Press(IGameScreen vehicle, Keys key)
+        {
+            Drive(vehicle, 1, key);
+            Drive(vehicle, 1);
+        }
+
+        int FineForAFiftyLimitOver200Metres(IGameScreen vehicle, string screenField, string contextField, string positionField, string scoreField, int seconds)
+        {
+            var sectionEnd = new Vector3(0f, 0f, -200f * 39.36f);
+            var section = Field<List<ColliderShape>>(Field<GameScreen>(vehicle, screenField), "decals");
+            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
+            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(sectionEnd, 100f) });
+            var gameClock = Field<SimulationContext>(vehicle, contextField).Clock;
+            gameClock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
+            Drive(vehicle, 10);
+            SetField(vehicle, positionField, sectionEnd);
+            gameClock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, seconds });
+            int scoreBefore = Field<int>(vehicle, scoreField);
+            Drive(vehicle, 10);
+            return scoreBefore - Field<int>(vehicle, scoreField);
+        }
+
         static Signal2 LightsFrom(string vehicleFile)
         {
             return new Signal2(new SimulationContext(1.6f, 2000f), null, new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(vehicleFile))), "", false);
@@ -155,12 +200,6 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, Drive(bus, 20));
         }
 
-        void Press(IGameScreen vehicle, Keys key)
-        {
-            Drive(vehicle, 1, key);
-            Drive(vehicle, 1);
-        }
-
         [Theory]
         [InlineData(16, 0)]
         [InlineData(13, 600)]
@@ -169,24 +208,11 @@ namespace JalnoNex.Tests
         [InlineData(5, 10000)]
         public void BusPassingATimedSectionIsFinedByItsExcessOverTheLimit(int secondsFor200Metres, int fine)
         {
-            DrivingScreen bus = RunningBus();
-            var context = (SimulationContext)Field(bus, "resources");
-            var screen = (GameScreen)Field(bus, "gameScreen");
-            var section = (System.Collections.Generic.List<ColliderShape>)Field(screen, "decals");
-            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
-            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
-            SetField(bus, "BoundingVolume", new BoundingSphere(Vector3.Zero, 50f));
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
-            Drive(bus, 10);
-            SetField(bus, "position", new Vector3(0f, 0f, -7872f));
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, secondsFor200Metres });
-            int before = (int)Field(bus, "lapCount");
-            Drive(bus, 10);
-            Assert.Equal(fine, before - (int)Field(bus, "lapCount"));
+            Assert.Equal(fine, FineForAFiftyLimitOver200Metres(RunningBus(), "gameScreen", "resources", "position", "lapCount", secondsFor200Metres));
         }
 
         [Fact]
-        public void FrontDoorOpensOnlyAtAStandstillAndWhileOpenHoldsTheBusOnTheStopBrake()
+        public void BusFrontDoorOpensOnlyAtAStandstillAndWhileOpenHoldsTheBusOnTheStopBrake()
         {
             AnimatedProp door = FrontDoor();
             DrivingScreen bus = RunningBus(door);
@@ -197,61 +223,54 @@ namespace JalnoNex.Tests
             Press(bus, Keys.N);
             Assert.True(door.IsOpen());
             Press(bus, Keys.Space);
-            Assert.True((bool)Field(bus, "stopBrakeOn"));
+            Assert.True(Field<bool>(bus, "stopBrakeOn"));
             Assert.Equal(0f, Drive(bus, 20, Keys.Up));
         }
 
         [Fact]
-        public void StopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
+        public void BusStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
         {
             DrivingScreen bus = RunningBus();
             Drive(bus, 3, Keys.Up);
             Drive(bus, 40, Keys.Down);
-            Assert.True((bool)Field(bus, "stopBrakeOn"));
+            Assert.True(Field<bool>(bus, "stopBrakeOn"));
             Assert.True(Drive(bus, 3, Keys.Up) > 0f);
-            Assert.False((bool)Field(bus, "stopBrakeOn"));
+            Assert.False(Field<bool>(bus, "stopBrakeOn"));
             Drive(bus, 40, Keys.Down);
             Press(bus, Keys.Space);
-            Assert.False((bool)Field(bus, "stopBrakeOn"));
+            Assert.False(Field<bool>(bus, "stopBrakeOn"));
             Press(bus, Keys.Space);
             Drive(bus, 3, Keys.Up);
-            Assert.True((bool)Field(bus, "stopBrakeOn"));
+            Assert.True(Field<bool>(bus, "stopBrakeOn"));
         }
 
         static DrivingScreen2 RunningTram(params AnimatedProp[] doors)
         {
-            var context = new SimulationContext(1.6f, 2000f);
-            var joystick = new JoystickInput(context);
-            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
-            host.ControlMode = 1;
-            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
-            SetField(hud, "context", context);
-            SetField(hud, "soundError", SoundWithoutAudioDevice());
-            hud.layerCodes = new ushort[doors.Length];
-            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
-            var terrain = new TerrainMap(null, null, context);
+            var around = new Surroundings(doors.Length);
             var tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
-            SetField(tram, "meshRenderer", new GameScreen(null, null, host, context, null));
-            SetField(tram, "inputState", host);
-            SetField(tram, "context", context);
-            SetField(tram, "inputHandler", terrain);
-            SetField(tram, "interaction", cabin);
-            SetField(tram, "messages", hud);
-            SetField(tram, "controlSettings", joystick);
-            SetField(tram, "distanceGauge", BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, context, null, terrain));
+            SetField(tram, "meshRenderer", around.Screen);
+            SetField(tram, "inputState", around.Host);
+            SetField(tram, "context", around.Context);
+            SetField(tram, "inputHandler", around.Terrain);
+            SetField(tram, "interaction", around.Cabin);
+            SetField(tram, "messages", around.Hud);
+            SetField(tram, "controlSettings", around.Joystick);
+            SetField(tram, "distanceGauge", BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, around.Context, null, around.Terrain));
             SetField(tram, "actorController", LightsFrom(""));
-            SetField(tram, "cameraRig", new SceneRenderer(null, null, context, host, hud, cabin));
-            var poles = (System.Collections.Generic.List<MirrorSetup>)Field(tram, "actorDefinitions");
-            poles.Add(new MirrorSetup { IsVisible = true });
-            poles.Add(new MirrorSetup { IsVisible = true });
-            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(tram, "soundInstances2");
+            SetField(tram, "cameraRig", around.Scene);
+            SetField(tram, "audioManager", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
+            var polesOnTheWire = Field<List<MirrorSetup>>(tram, "actorDefinitions");
+            polesOnTheWire.Add(new MirrorSetup { IsVisible = true });
+            polesOnTheWire.Add(new MirrorSetup { IsVisible = true });
+            SetField(tram, "isDrifting", true);
+            var sounds = Field<Dictionary<string, SoundEffectInstance>>(tram, "soundInstances2");
             AddSounds(sounds, StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.aiB(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb());
             AddSounds(sounds, StringTable.aIY(), StringTable.aJs(), StringTable.aIw());
-            SetField(tram, "audioManager", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
-            SetField(tram, "lightParts", new SceneState[0]);
-            ((System.Collections.Generic.List<AnimatedProp>)Field(tram, "gauges")).AddRange(doors);
+            Field<List<AnimatedProp>>(tram, "gauges").AddRange(doors);
             foreach (AnimatedProp door in doors)
                 AddSounds(sounds, door.MainLabel, door.SecondaryLabel, door.TertiaryLabel);
+            SetField(tram, "boundingVolume", new BoundingSphere(Vector3.Zero, 50f));
+            SetField(tram, "lightParts", new SceneState[0]);
             SetField(tram, "ranking", new[] { 600 });
             SetField(tram, "countdown", 1);
             SetField(tram, "accelerationRate", 1400f);
@@ -259,7 +278,6 @@ namespace JalnoNex.Tests
             SetField(tram, "coolantLevel", 100f);
             SetField(tram, "brakeApplied", false);
             SetField(tram, "isHeadlampAuto", true);
-            SetField(tram, "isDrifting", true);
             SetField(tram, "isReversing", true);
             SetField(tram, "crashCount", 1);
             return tram;
@@ -290,25 +308,13 @@ namespace JalnoNex.Tests
             Assert.True(door.IsOpen());
             Press(tram, Keys.Space);
             Drive(tram, 3, Keys.Up);
-            Assert.True((bool)Field(tram, "bellStarted"));
+            Assert.True(Field<bool>(tram, "bellStarted"));
         }
 
         [Fact]
         public void TramPassingATimedSectionIsFinedByItsExcessOverTheLimit()
         {
-            DrivingScreen2 tram = RunningTram();
-            var context = (SimulationContext)Field(tram, "context");
-            var section = (System.Collections.Generic.List<ColliderShape>)Field(Field(tram, "meshRenderer"), "decals");
-            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
-            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
-            SetField(tram, "boundingVolume", new BoundingSphere(Vector3.Zero, 50f));
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
-            Drive(tram, 10);
-            SetField(tram, "cabPosition", new Vector3(0f, 0f, -7872f));
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 12 });
-            int before = (int)Field(tram, "difficulty");
-            Drive(tram, 10);
-            Assert.Equal(1000, before - (int)Field(tram, "difficulty"));
+            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTram(), "meshRenderer", "context", "cabPosition", "difficulty", 12));
         }
 
         [Fact]
@@ -317,15 +323,15 @@ namespace JalnoNex.Tests
             DrivingScreen2 tram = RunningTram();
             Drive(tram, 3, Keys.Up);
             Drive(tram, 60, Keys.Down);
-            Assert.True((bool)Field(tram, "bellStarted"));
+            Assert.True(Field<bool>(tram, "bellStarted"));
             Assert.True(Drive(tram, 3, Keys.Up) > 0f);
-            Assert.False((bool)Field(tram, "bellStarted"));
+            Assert.False(Field<bool>(tram, "bellStarted"));
             Drive(tram, 60, Keys.Down);
             Press(tram, Keys.Space);
-            Assert.False((bool)Field(tram, "bellStarted"));
+            Assert.False(Field<bool>(tram, "bellStarted"));
             Press(tram, Keys.Space);
             Drive(tram, 3, Keys.Up);
-            Assert.True((bool)Field(tram, "bellStarted"));
+            Assert.True(Field<bool>(tram, "bellStarted"));
         }
 
         static EntityQueries StraightTrack(EntityQueries world)
@@ -344,33 +350,23 @@ namespace JalnoNex.Tests
 
         static GameScene RunningTrain(params ObjectSettings[] doors)
         {
-            var context = new SimulationContext(1.6f, 2000f);
-            var joystick = new JoystickInput(context);
-            var host = new GameHost(null, null, new CryptoHelper(), context, joystick);
-            host.ControlMode = 1;
-            var hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, context, Vector2.Zero);
-            SetField(hud, "context", context);
-            SetField(hud, "soundError", SoundWithoutAudioDevice());
-            hud.layerCodes = new ushort[doors.Length];
-            var cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, context, host);
-            var terrain = new TerrainMap(null, null, context);
-            var screen = new GameScreen(null, null, host, context, null);
+            var around = new Surroundings(doors.Length);
             var train = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
-            SetField(train, "cameraController", cabin);
-            SetField(train, "actorManager", new SceneRenderer(null, null, context, host, hud, cabin));
-            SetField(train, "hud", terrain);
-            SetField(train, "scoreKeeper", joystick);
-            SetField(train, "indexer", screen);
-            SetField(train, "feed", host);
-            SetField(train, "config", hud);
-            SetField(train, "distanceScaler", StraightTrack(BuiltUpToItsFirstDeviceUse<EntityQueries>(null, context, null, screen, host, terrain, null)));
-            ((System.Collections.Generic.List<ParticleEmitter>)Field(train, "landmarks")).Add(new ParticleEmitter { Size = new Vector2(100f, 40f), Sequence = new int[4] });
-            ((System.Collections.Generic.List<ModelDefinition>)Field(train, "carriages")).Add(new ModelDefinition());
-            var sounds = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)Field(train, "soundsByName");
+            SetField(train, "cameraController", around.Cabin);
+            SetField(train, "actorManager", around.Scene);
+            SetField(train, "hud", around.Terrain);
+            SetField(train, "scoreKeeper", around.Joystick);
+            SetField(train, "indexer", around.Screen);
+            SetField(train, "feed", around.Host);
+            SetField(train, "config", around.Hud);
+            SetField(train, "environment", around.Context);
+            SetField(train, "distanceScaler", StraightTrack(BuiltUpToItsFirstDeviceUse<EntityQueries>(null, around.Context, null, around.Screen, around.Host, around.Terrain, null)));
+            Field<List<ParticleEmitter>>(train, "landmarks").Add(new ParticleEmitter { Size = new Vector2(100f, 40f), Sequence = new int[4] });
+            Field<List<ModelDefinition>>(train, "carriages").Add(new ModelDefinition());
+            var sounds = Field<Dictionary<string, SoundEffectInstance>>(train, "soundsByName");
             for (char soundLoadLevelAddsForEveryTrain = 'a'; soundLoadLevelAddsForEveryTrain <= 'x'; soundLoadLevelAddsForEveryTrain++)
                 AddSounds(sounds, (string)typeof(StringTable).GetMethod("aK" + soundLoadLevelAddsForEveryTrain).Invoke(null, null));
-            SetField(train, "environment", context);
-            ((System.Collections.Generic.List<ObjectSettings>)Field(train, "doors")).AddRange(doors);
+            Field<List<ObjectSettings>>(train, "doors").AddRange(doors);
             SetField(train, "soundInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
             SetField(train, "musicInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
             SetField(train, "timerA", 3.5f);
@@ -404,25 +400,14 @@ namespace JalnoNex.Tests
             Press(train, Keys.N);
             Assert.True(door.IsVisible);
             Press(train, Keys.Space);
-            Assert.True((bool)Field(train, "flagAf"));
+            Assert.True(Field<bool>(train, "flagAf"));
             Assert.Equal(0f, Drive(train, 20, Keys.Up));
         }
 
         [Fact]
         public void TrainPassingATimedSectionIsFinedByItsExcessOverTheLimit()
         {
-            GameScene train = RunningTrain();
-            var context = (SimulationContext)Field(train, "environment");
-            var section = (System.Collections.Generic.List<ColliderShape>)Field(Field(train, "indexer"), "decals");
-            section.Add(new ColliderShape { Id = 2, Kind = 200, Bounds = new BoundingSphere(Vector3.Zero, 100f) });
-            section.Add(new ColliderShape { Id = 1, Kind = 50, Bounds = new BoundingSphere(new Vector3(0f, 0f, -7872f), 100f) });
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 0 });
-            Drive(train, 10);
-            SetField(train, "positionF", new Vector3(0f, 0f, -7872f));
-            context.Clock.AktualizovatCas(new[] { 19, 3, 2022, 7, 0, 12 });
-            int before = (int)Field(train, "countK");
-            Drive(train, 10);
-            Assert.Equal(1000, before - (int)Field(train, "countK"));
+            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTrain(), "indexer", "environment", "positionF", "countK", 12));
         }
 
         [Fact]
@@ -431,9 +416,9 @@ namespace JalnoNex.Tests
             GameScene train = RunningTrain();
             Drive(train, 15, Keys.Up);
             Drive(train, 60, Keys.Down);
-            Assert.True((bool)Field(train, "flagAf"));
+            Assert.True(Field<bool>(train, "flagAf"));
             Assert.True(Drive(train, 3, Keys.Up) > 0f);
-            Assert.False((bool)Field(train, "flagAf"));
+            Assert.False(Field<bool>(train, "flagAf"));
         }
 
         static string Entry(string kind, params string[] keysAndValues)
@@ -449,16 +434,16 @@ namespace JalnoNex.Tests
         {
             DrivingScreen bus = RunningBus();
             bus.ParseEntry(Entry(StringTable.Text2155(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.Text2158(), StringTable.Text2161(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.Text2164(), "255,128,0", StringTable.Text2167(), "1,2,3"), "");
-            object board = ((System.Collections.IList)Field(bus, "boneNodes"))[0];
-            Assert.Equal((ushort)2, Field(board, "Group"));
-            Assert.Equal((ushort)2, Field(board, "ModelId"));
-            Assert.Equal((ushort)5, Field(board, "MaterialId"));
-            Assert.Equal(new Vector3(1f, 2f, -3f) * 39.36f, Field(board, "Position"));
-            Assert.Equal(new Vector3(0f, 90f, 0f), Field(board, "Rotation"));
-            Assert.Equal(new Color(255, 128, 0, 0), Field(board, "PrimaryTint"));
-            Assert.Equal(new Color(1, 2, 3, 0), Field(board, "AccentTint"));
-            Assert.True((bool)Field(board, "IsTinted"));
-            Assert.Equal(5f, Field(board, "Scale"));
+            object board = Field<System.Collections.IList>(bus, "boneNodes")[0];
+            Assert.Equal((ushort)2, Field<object>(board, "Group"));
+            Assert.Equal((ushort)2, Field<object>(board, "ModelId"));
+            Assert.Equal((ushort)5, Field<object>(board, "MaterialId"));
+            Assert.Equal(new Vector3(1f, 2f, -3f) * 39.36f, Field<object>(board, "Position"));
+            Assert.Equal(new Vector3(0f, 90f, 0f), Field<object>(board, "Rotation"));
+            Assert.Equal(new Color(255, 128, 0, 0), Field<object>(board, "PrimaryTint"));
+            Assert.Equal(new Color(1, 2, 3, 0), Field<object>(board, "AccentTint"));
+            Assert.True(Field<bool>(board, "IsTinted"));
+            Assert.Equal(5f, Field<object>(board, "Scale"));
         }
 
         [Fact]
@@ -467,7 +452,7 @@ namespace JalnoNex.Tests
             GeometryUtil.InitializeRandom();
             DrivingScreen2 tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
             tram.LoadDefinition(Entry(StringTable.Text3717(), StringTable.Text112(), "1", StringTable.Text3721(), "1", StringTable.Text3722(), "3", StringTable.Text3723(), "-2", StringTable.Text3724(), "0", StringTable.Text3725(), "4", StringTable.Text3726(), "6", StringTable.Text3727(), "-1", StringTable.Text3728(), "5", StringTable.Text3729(), "7", StringTable.Text3718(), "20", StringTable.Text3718(), "5"), "");
-            MirrorSetup pole = ((System.Collections.Generic.List<MirrorSetup>)Field(tram, "actorDefinitions"))[0];
+            MirrorSetup pole = Field<List<MirrorSetup>>(tram, "actorDefinitions")[0];
             Assert.Equal((ushort)1, pole.Index);
             Assert.Equal(new Vector3(1f, 3f, -2f) * 39.36f, pole.Position);
             Assert.Equal(new Vector3(0f, 4f, 6f) * 39.36f, pole.Eye);
@@ -482,10 +467,10 @@ namespace JalnoNex.Tests
             string[] entry = Entry(StringTable.Text2126(), StringTable.Text212(), "1", StringTable.Text215(), "70", StringTable.Text221(), "1", StringTable.Text226(), "-2", StringTable.Text227(), "9", StringTable.Text228(), "door_open", StringTable.Text229(), "door_close", StringTable.Text231(), StringTable.Text140(), StringTable.Text233(), "2", StringTable.Text234(), "20").Split('@');
             AnimatedProp door = BuiltUpToItsFirstDeviceUse<AnimatedProp>(null, entry, "");
             Assert.Equal(1, door.AnimationMode);
-            Assert.Equal(70f, Field(door, "mainSlideRange"));
+            Assert.Equal(70f, Field<object>(door, "mainSlideRange"));
             Assert.Equal(new Vector3(39.36f, 0f, 0f), door.MainStartPos);
             Assert.Equal(new Vector3(0f, 0f, -78.72f), door.SecondaryStartPos);
-            Assert.Equal(4f, Field(door, "holdDelay"));
+            Assert.Equal(4f, Field<object>(door, "holdDelay"));
             Assert.Equal("door_open", door.MainLabel);
             Assert.Equal("door_close", door.SecondaryLabel);
             Assert.True(door.HasVariant);
