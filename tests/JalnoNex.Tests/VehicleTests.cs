@@ -462,6 +462,23 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void TrainDisplayEntryOfTheVehicleFileBecomesItsDisplayOnItsUnit()
+        {
+            GameScene train = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
+            train.ParseEntry(Entry(StringTable.MaterialEntryKey(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.FrameType0(), StringTable.ColumnsKey(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.AmbientColorKey(), "255,128,0", StringTable.SpecularColorKey(), "1,2,3"), 1);
+            MaterialData display = Field<List<MaterialData>>(train, "listD")[0];
+            Assert.Equal((ushort)3, display.MipLevels);
+            Assert.Equal((ushort)0, display.Frames);
+            Assert.Equal((ushort)5, display.Columns);
+            Assert.Equal(new Vector3(1f, 2f, -3f) * 39.36f, display.Diffuse);
+            Assert.Equal(new Vector3(0f, 90f, 0f), display.Ambient);
+            Assert.Equal(new Color(255, 128, 0, 0), display.AmbientColor);
+            Assert.Equal(new Color(1, 2, 3, 0), display.SpecularColor);
+            Assert.True(display.IsTwoSided);
+            Assert.Equal(0.04f, display.Shininess);
+        }
+
+        [Fact]
         public void DoorEntryOfTheVehicleFileBecomesItsDoor()
         {
             string[] entry = Entry(StringTable.Text2126(), StringTable.Text212(), "1", StringTable.Text215(), "70", StringTable.Text221(), "1", StringTable.Text226(), "-2", StringTable.Text227(), "9", StringTable.Text228(), "door_open", StringTable.Text229(), "door_close", StringTable.Text231(), StringTable.Text140(), StringTable.Text233(), "2", StringTable.Text234(), "20").Split('@');
