@@ -200,6 +200,21 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, Drive(bus, 20));
         }
 
+        [Fact]
+        public void BusAutomaticGearboxShiftsUpThroughItsGearsAndHoldsTheTopGearsSpeed()
+        {
+            DrivingScreen bus = RunningBus();
+            var gears = new List<int> { Field<int>(bus, "gear") };
+            for (int step = 0; step < 120; step++)
+            {
+                Drive(bus, 1, Keys.Up);
+                if (Field<int>(bus, "gear") != gears[gears.Count - 1])
+                    gears.Add(Field<int>(bus, "gear"));
+            }
+            Assert.Equal(new[] { 1, 2, 3 }, gears);
+            Assert.Equal(800f + 150f, Field<float>(bus, "speed"));
+        }
+
         [Theory]
         [InlineData(16, 0)]
         [InlineData(13, 600)]
