@@ -259,94 +259,94 @@ namespace JalnoNex.Tests
             Assert.True(Field<bool>(bus, "stopBrakeOn"));
         }
 
-        static DrivingScreen2 RunningTram(params AnimatedProp[] doors)
+        static DrivingScreen2 RunningTrolleybus(params AnimatedProp[] doors)
         {
             var around = new Surroundings(doors.Length);
-            var tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
-            SetField(tram, "meshRenderer", around.Screen);
-            SetField(tram, "inputState", around.Host);
-            SetField(tram, "context", around.Context);
-            SetField(tram, "inputHandler", around.Terrain);
-            SetField(tram, "interaction", around.Cabin);
-            SetField(tram, "messages", around.Hud);
-            SetField(tram, "controlSettings", around.Joystick);
-            SetField(tram, "distanceGauge", BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, around.Context, null, around.Terrain));
-            SetField(tram, "actorController", LightsFrom(""));
-            SetField(tram, "cameraRig", around.Scene);
-            SetField(tram, "audioManager", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
-            var polesOnTheWire = Field<List<MirrorSetup>>(tram, "actorDefinitions");
+            var trolleybus = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
+            SetField(trolleybus, "meshRenderer", around.Screen);
+            SetField(trolleybus, "inputState", around.Host);
+            SetField(trolleybus, "context", around.Context);
+            SetField(trolleybus, "inputHandler", around.Terrain);
+            SetField(trolleybus, "interaction", around.Cabin);
+            SetField(trolleybus, "messages", around.Hud);
+            SetField(trolleybus, "controlSettings", around.Joystick);
+            SetField(trolleybus, "distanceGauge", BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, around.Context, null, around.Terrain));
+            SetField(trolleybus, "actorController", LightsFrom(""));
+            SetField(trolleybus, "cameraRig", around.Scene);
+            SetField(trolleybus, "audioManager", BuiltUpToItsFirstDeviceUse<VehicleSoundPlayer>('a', "", 0, 0));
+            var polesOnTheWire = Field<List<MirrorSetup>>(trolleybus, "actorDefinitions");
             polesOnTheWire.Add(new MirrorSetup { IsVisible = true });
             polesOnTheWire.Add(new MirrorSetup { IsVisible = true });
-            SetField(tram, "isDrifting", true);
-            var sounds = Field<Dictionary<string, SoundEffectInstance>>(tram, "soundInstances2");
+            SetField(trolleybus, "isDrifting", true);
+            var sounds = Field<Dictionary<string, SoundEffectInstance>>(trolleybus, "soundInstances2");
             AddSounds(sounds, StringTable.aIA(), StringTable.aHM(), StringTable.aIC(), StringTable.aiB(), StringTable.ahC(), StringTable.ahr(), StringTable.aIB(), StringTable.ahA(), StringTable.aha(), StringTable.ahB(), StringTable.ahb());
             AddSounds(sounds, StringTable.aIY(), StringTable.aJs(), StringTable.aIw());
-            Field<List<AnimatedProp>>(tram, "gauges").AddRange(doors);
+            Field<List<AnimatedProp>>(trolleybus, "gauges").AddRange(doors);
             foreach (AnimatedProp door in doors)
                 AddSounds(sounds, door.MainLabel, door.SecondaryLabel, door.TertiaryLabel);
-            SetField(tram, "boundingVolume", new BoundingSphere(Vector3.Zero, 50f));
-            SetField(tram, "lightParts", new SceneState[0]);
-            SetField(tram, "ranking", new[] { 600 });
-            SetField(tram, "countdown", 1);
-            SetField(tram, "accelerationRate", 1400f);
-            SetField(tram, "speedMultiplier", 1.5f);
-            SetField(tram, "coolantLevel", 100f);
-            SetField(tram, "brakeApplied", false);
-            SetField(tram, "isHeadlampAuto", true);
-            SetField(tram, "isReversing", true);
-            SetField(tram, "crashCount", 1);
-            return tram;
+            SetField(trolleybus, "boundingVolume", new BoundingSphere(Vector3.Zero, 50f));
+            SetField(trolleybus, "lightParts", new SceneState[0]);
+            SetField(trolleybus, "ranking", new[] { 600 });
+            SetField(trolleybus, "countdown", 1);
+            SetField(trolleybus, "accelerationRate", 1400f);
+            SetField(trolleybus, "speedMultiplier", 1.5f);
+            SetField(trolleybus, "coolantLevel", 100f);
+            SetField(trolleybus, "brakeApplied", false);
+            SetField(trolleybus, "isHeadlampAuto", true);
+            SetField(trolleybus, "isReversing", true);
+            SetField(trolleybus, "crashCount", 1);
+            return trolleybus;
         }
 
         [Fact]
-        public void TramSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
+        public void TrolleybusSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
         {
-            DrivingScreen2 tram = RunningTram();
-            float first = Drive(tram, 2, Keys.Up);
-            float later = Drive(tram, 1, Keys.Up);
+            DrivingScreen2 trolleybus = RunningTrolleybus();
+            float first = Drive(trolleybus, 2, Keys.Up);
+            float later = Drive(trolleybus, 1, Keys.Up);
             Assert.True(first > 0f && later > first, first + " then " + later);
-            Assert.Equal(0f, Drive(tram, 60, Keys.Down));
-            Assert.Equal(0f, Drive(tram, 1, Keys.Down));
-            Assert.Equal(0f, Drive(tram, 20));
+            Assert.Equal(0f, Drive(trolleybus, 60, Keys.Down));
+            Assert.Equal(0f, Drive(trolleybus, 1, Keys.Down));
+            Assert.Equal(0f, Drive(trolleybus, 20));
         }
 
         [Fact]
-        public void TramFrontDoorOpensOnlyAtAStandstillAndKeepsTheStopBrakeOnWhileOpen()
+        public void TrolleybusFrontDoorOpensOnlyAtAStandstillAndKeepsTheStopBrakeOnWhileOpen()
         {
             AnimatedProp door = FrontDoor();
-            DrivingScreen2 tram = RunningTram(door);
-            Drive(tram, 3, Keys.Up);
-            Press(tram, Keys.N);
+            DrivingScreen2 trolleybus = RunningTrolleybus(door);
+            Drive(trolleybus, 3, Keys.Up);
+            Press(trolleybus, Keys.N);
             Assert.False(door.IsOpen());
-            Drive(tram, 60, Keys.Down);
-            Press(tram, Keys.N);
+            Drive(trolleybus, 60, Keys.Down);
+            Press(trolleybus, Keys.N);
             Assert.True(door.IsOpen());
-            Press(tram, Keys.Space);
-            Drive(tram, 3, Keys.Up);
-            Assert.True(Field<bool>(tram, "bellStarted"));
+            Press(trolleybus, Keys.Space);
+            Drive(trolleybus, 3, Keys.Up);
+            Assert.True(Field<bool>(trolleybus, "bellStarted"));
         }
 
         [Fact]
-        public void TramPassingATimedSectionIsFinedByItsExcessOverTheLimit()
+        public void TrolleybusPassingATimedSectionIsFinedByItsExcessOverTheLimit()
         {
-            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTram(), "meshRenderer", "context", "cabPosition", "difficulty", 12));
+            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTrolleybus(), "meshRenderer", "context", "cabPosition", "difficulty", 12));
         }
 
         [Fact]
-        public void TramStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
+        public void TrolleybusStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
         {
-            DrivingScreen2 tram = RunningTram();
-            Drive(tram, 3, Keys.Up);
-            Drive(tram, 60, Keys.Down);
-            Assert.True(Field<bool>(tram, "bellStarted"));
-            Assert.True(Drive(tram, 3, Keys.Up) > 0f);
-            Assert.False(Field<bool>(tram, "bellStarted"));
-            Drive(tram, 60, Keys.Down);
-            Press(tram, Keys.Space);
-            Assert.False(Field<bool>(tram, "bellStarted"));
-            Press(tram, Keys.Space);
-            Drive(tram, 3, Keys.Up);
-            Assert.True(Field<bool>(tram, "bellStarted"));
+            DrivingScreen2 trolleybus = RunningTrolleybus();
+            Drive(trolleybus, 3, Keys.Up);
+            Drive(trolleybus, 60, Keys.Down);
+            Assert.True(Field<bool>(trolleybus, "bellStarted"));
+            Assert.True(Drive(trolleybus, 3, Keys.Up) > 0f);
+            Assert.False(Field<bool>(trolleybus, "bellStarted"));
+            Drive(trolleybus, 60, Keys.Down);
+            Press(trolleybus, Keys.Space);
+            Assert.False(Field<bool>(trolleybus, "bellStarted"));
+            Press(trolleybus, Keys.Space);
+            Drive(trolleybus, 3, Keys.Up);
+            Assert.True(Field<bool>(trolleybus, "bellStarted"));
         }
 
         static EntityQueries StraightTrack(EntityQueries world)
@@ -363,77 +363,77 @@ namespace JalnoNex.Tests
             return world;
         }
 
-        static GameScene RunningTrain(params ObjectSettings[] doors)
+        static GameScene RunningTram(params ObjectSettings[] doors)
         {
             var around = new Surroundings(doors.Length);
-            var train = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
-            SetField(train, "cameraController", around.Cabin);
-            SetField(train, "actorManager", around.Scene);
-            SetField(train, "hud", around.Terrain);
-            SetField(train, "scoreKeeper", around.Joystick);
-            SetField(train, "indexer", around.Screen);
-            SetField(train, "feed", around.Host);
-            SetField(train, "config", around.Hud);
-            SetField(train, "environment", around.Context);
-            SetField(train, "distanceScaler", StraightTrack(BuiltUpToItsFirstDeviceUse<EntityQueries>(null, around.Context, null, around.Screen, around.Host, around.Terrain, null)));
-            Field<List<ParticleEmitter>>(train, "landmarks").Add(new ParticleEmitter { Size = new Vector2(100f, 40f), Sequence = new int[4] });
-            Field<List<ModelDefinition>>(train, "carriages").Add(new ModelDefinition());
-            var sounds = Field<Dictionary<string, SoundEffectInstance>>(train, "soundsByName");
+            var tram = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
+            SetField(tram, "cameraController", around.Cabin);
+            SetField(tram, "actorManager", around.Scene);
+            SetField(tram, "hud", around.Terrain);
+            SetField(tram, "scoreKeeper", around.Joystick);
+            SetField(tram, "indexer", around.Screen);
+            SetField(tram, "feed", around.Host);
+            SetField(tram, "config", around.Hud);
+            SetField(tram, "environment", around.Context);
+            SetField(tram, "distanceScaler", StraightTrack(BuiltUpToItsFirstDeviceUse<EntityQueries>(null, around.Context, null, around.Screen, around.Host, around.Terrain, null)));
+            Field<List<ParticleEmitter>>(tram, "landmarks").Add(new ParticleEmitter { Size = new Vector2(100f, 40f), Sequence = new int[4] });
+            Field<List<ModelDefinition>>(tram, "carriages").Add(new ModelDefinition());
+            var sounds = Field<Dictionary<string, SoundEffectInstance>>(tram, "soundsByName");
             for (char soundLoadLevelAddsForEveryTrain = 'a'; soundLoadLevelAddsForEveryTrain <= 'x'; soundLoadLevelAddsForEveryTrain++)
                 AddSounds(sounds, (string)typeof(StringTable).GetMethod("aK" + soundLoadLevelAddsForEveryTrain).Invoke(null, null));
-            Field<List<ObjectSettings>>(train, "doors").AddRange(doors);
-            SetField(train, "soundInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
-            SetField(train, "musicInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
-            SetField(train, "timerA", 3.5f);
-            SetField(train, "phaseA", 30000);
-            SetField(train, "indexK", (ushort)2);
-            SetField(train, "indexJ", (ushort)1);
-            return train;
+            Field<List<ObjectSettings>>(tram, "doors").AddRange(doors);
+            SetField(tram, "soundInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
+            SetField(tram, "musicInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
+            SetField(tram, "timerA", 3.5f);
+            SetField(tram, "phaseA", 30000);
+            SetField(tram, "indexK", (ushort)2);
+            SetField(tram, "indexJ", (ushort)1);
+            return tram;
         }
 
         [Fact]
-        public void TrainSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
+        public void TramSpeedRisesOnThrottleThenBrakesToAStandstillAndStaysThere()
         {
-            GameScene train = RunningTrain();
-            float first = Drive(train, 2, Keys.Up);
-            float later = Drive(train, 1, Keys.Up);
+            GameScene tram = RunningTram();
+            float first = Drive(tram, 2, Keys.Up);
+            float later = Drive(tram, 1, Keys.Up);
             Assert.True(first > 0f && later > first, first + " then " + later);
-            Assert.Equal(0f, Drive(train, 30, Keys.Down));
-            Assert.Equal(0f, Drive(train, 1, Keys.Down));
-            Assert.Equal(0f, Drive(train, 20));
+            Assert.Equal(0f, Drive(tram, 30, Keys.Down));
+            Assert.Equal(0f, Drive(tram, 1, Keys.Down));
+            Assert.Equal(0f, Drive(tram, 20));
         }
 
         [Fact]
-        public void TrainFrontDoorsOpenOnlyAtAStandstillAndBlockTractionWhileOpen()
+        public void TramFrontDoorsOpenOnlyAtAStandstillAndBlockTractionWhileOpen()
         {
             var door = new ObjectSettings { MeshIndex = 1, Acceleration = 1f, Scale = 2f };
-            GameScene train = RunningTrain(door);
-            Drive(train, 15, Keys.Up);
-            Press(train, Keys.N);
+            GameScene tram = RunningTram(door);
+            Drive(tram, 15, Keys.Up);
+            Press(tram, Keys.N);
             Assert.False(door.IsVisible);
-            Drive(train, 60, Keys.Down);
-            Press(train, Keys.N);
+            Drive(tram, 60, Keys.Down);
+            Press(tram, Keys.N);
             Assert.True(door.IsVisible);
-            Press(train, Keys.Space);
-            Assert.True(Field<bool>(train, "flagAf"));
-            Assert.Equal(0f, Drive(train, 20, Keys.Up));
+            Press(tram, Keys.Space);
+            Assert.True(Field<bool>(tram, "flagAf"));
+            Assert.Equal(0f, Drive(tram, 20, Keys.Up));
         }
 
         [Fact]
-        public void TrainPassingATimedSectionIsFinedByItsExcessOverTheLimit()
+        public void TramPassingATimedSectionIsFinedByItsExcessOverTheLimit()
         {
-            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTrain(), "indexer", "environment", "positionF", "countK", 12));
+            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTram(), "indexer", "environment", "positionF", "countK", 12));
         }
 
         [Fact]
-        public void TrainStopBrakeCatchesAHardStopAndThrottleReleasesIt()
+        public void TramStopBrakeCatchesAHardStopAndThrottleReleasesIt()
         {
-            GameScene train = RunningTrain();
-            Drive(train, 15, Keys.Up);
-            Drive(train, 60, Keys.Down);
-            Assert.True(Field<bool>(train, "flagAf"));
-            Assert.True(Drive(train, 3, Keys.Up) > 0f);
-            Assert.False(Field<bool>(train, "flagAf"));
+            GameScene tram = RunningTram();
+            Drive(tram, 15, Keys.Up);
+            Drive(tram, 60, Keys.Down);
+            Assert.True(Field<bool>(tram, "flagAf"));
+            Assert.True(Drive(tram, 3, Keys.Up) > 0f);
+            Assert.False(Field<bool>(tram, "flagAf"));
         }
 
         static string Entry(string kind, params string[] keysAndValues)
@@ -462,12 +462,12 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TramPoleEntryOfTheVehicleFileBecomesItsTrolleyPole()
+        public void TrolleybusPoleEntryOfTheVehicleFileBecomesItsTrolleyPole()
         {
             GeometryUtil.InitializeRandom();
-            DrivingScreen2 tram = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
-            tram.LoadDefinition(Entry(StringTable.Text3717(), StringTable.Text112(), "1", StringTable.Text3721(), "1", StringTable.Text3722(), "3", StringTable.Text3723(), "-2", StringTable.Text3724(), "0", StringTable.Text3725(), "4", StringTable.Text3726(), "6", StringTable.Text3727(), "-1", StringTable.Text3728(), "5", StringTable.Text3729(), "7", StringTable.Text3718(), "20", StringTable.Text3718(), "5"), "");
-            MirrorSetup pole = Field<List<MirrorSetup>>(tram, "actorDefinitions")[0];
+            DrivingScreen2 trolleybus = BuiltUpToItsFirstDeviceUse<DrivingScreen2>(new object[9]);
+            trolleybus.LoadDefinition(Entry(StringTable.Text3717(), StringTable.Text112(), "1", StringTable.Text3721(), "1", StringTable.Text3722(), "3", StringTable.Text3723(), "-2", StringTable.Text3724(), "0", StringTable.Text3725(), "4", StringTable.Text3726(), "6", StringTable.Text3727(), "-1", StringTable.Text3728(), "5", StringTable.Text3729(), "7", StringTable.Text3718(), "20", StringTable.Text3718(), "5"), "");
+            MirrorSetup pole = Field<List<MirrorSetup>>(trolleybus, "actorDefinitions")[0];
             Assert.Equal((ushort)1, pole.Index);
             Assert.Equal(new Vector3(1f, 3f, -2f) * 39.36f, pole.Position);
             Assert.Equal(new Vector3(0f, 4f, 6f) * 39.36f, pole.Eye);
@@ -477,11 +477,11 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TrainDisplayEntryOfTheVehicleFileBecomesItsDisplayOnItsUnit()
+        public void TramDisplayEntryOfTheVehicleFileBecomesItsDisplayOnItsUnit()
         {
-            GameScene train = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
-            train.ParseEntry(Entry(StringTable.MaterialEntryKey(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.FrameType0(), StringTable.ColumnsKey(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.AmbientColorKey(), "255,128,0", StringTable.SpecularColorKey(), "1,2,3"), 1);
-            MaterialData display = Field<List<MaterialData>>(train, "listD")[0];
+            GameScene tram = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
+            tram.ParseEntry(Entry(StringTable.MaterialEntryKey(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.FrameType0(), StringTable.ColumnsKey(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.AmbientColorKey(), "255,128,0", StringTable.SpecularColorKey(), "1,2,3"), 1);
+            MaterialData display = Field<List<MaterialData>>(tram, "listD")[0];
             Assert.Equal((ushort)3, display.MipLevels);
             Assert.Equal((ushort)0, display.Frames);
             Assert.Equal((ushort)5, display.Columns);
