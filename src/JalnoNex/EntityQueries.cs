@@ -1165,7 +1165,7 @@ namespace Simulation2
 
 			public bool MatchesValue(EntityRecord record)
 			{
-				return !record.IsDeleted && record.Kind == this.Value;
+				return record.Kind == this.Value;
 			}
 		}
 
@@ -1318,7 +1318,7 @@ namespace Simulation2
 			public bool MatchesIndexedValue(Zone zone)
 			{
 				int node = this.Table.Values[this.Index];
-				return node != this.Table.Count && zone.Index == node && zone.Closed;
+				return zone.Parent != this.Table.Count && zone.Steps == node && zone.Closed;
 			}
 		}
 

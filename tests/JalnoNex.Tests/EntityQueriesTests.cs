@@ -58,6 +58,16 @@ namespace JalnoNex.Tests
             };
         }
 
+        private static object Call(EntityQueries queries, string method, params object[] args)
+        {
+            return typeof(EntityQueries).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(queries, args);
+        }
+
+        private static T Field<T>(EntityQueries queries, string name)
+        {
+            return (T)typeof(EntityQueries).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+        }
+
         [Fact]
         public void NextDepartureFollowsTheHoursIntervalAndFirstMinute()
         {
@@ -167,8 +177,11 @@ namespace JalnoNex.Tests
         {
             EntityQueries queries = Queries(Context(7, 0));
             string aliases = string.Join(":", Hourly((7, "A,C")));
+            DialogLine other = Line("A", string.Join(":", Hourly((7, "A,D"))), Hourly((7, "10")), Hourly((7, "0")));
+            other.Speaker = "13";
             queries.LoadTimetable(new List<DialogLine>
             {
+                other,
                 Line("A", aliases, Hourly((7, "10")), Hourly((7, "0"))),
                 Line("B", "jako A", Hourly((7, "10")), Hourly((7, "0"))),
                 Line("C", "jako C", Hourly((7, "10")), Hourly((7, "0"))),
@@ -180,6 +193,103 @@ namespace JalnoNex.Tests
             Assert.Equal(new[] { "D" }, queries.GetStopsForHour("12", "D", 7));
             Assert.Equal(new[] { "C" }, queries.GetStopsForHour("12", "C", 7));
             Assert.Equal(new[] { "X" }, queries.GetStopsForHour("12", "X", 7));
+        }
+
+        [Fact]
+        public void VehicleSpeedAndStopFindTheTrainOfTheIdEvenOnItsDepotRun()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            var trains = Field<List<EntityQueries.EntityRecord>>(queries, "trains");
+            trains.Add(new EntityQueries.EntityRecord { Kind = 3, Owner = "0", Name = "X", IsDeleted = true, Weight = 9f, IsVisible = true });
+            trains.Add(new EntityQueries.EntityRecord { Kind = 5, Weight = 7f });
+            Assert.Equal(9f, Call(queries, "GetVehicleSpeed", 3));
+            Assert.Equal(true, Call(queries, "IsVehicleStopped", 3));
+            Assert.Equal(7f, Call(queries, "GetVehicleSpeed", 5));
+            Assert.Equal(false, Call(queries, "IsVehicleStopped", 5));
+            Assert.Equal(0f, Call(queries, "GetVehicleSpeed", 6));
+            Assert.Equal(false, Call(queries, "IsVehicleStopped", 6));
+        }
+
+        [Fact]
+        public void RouteRecordsAreChosenByLineAndVariant()
+        {
+            var context = Context(7, 50);
+            EntityQueries queries = Queries(context);
+            DialogLine other = Line("A", "", Hourly((7, "10")), Hourly((7, "7")));
+            other.Speaker = "13";
+            other.Rewards[7] = 2;
+            queries.LoadTimetable(new List<DialogLine>
+            {
+                Line("A", "", Hourly((7, "10")), Hourly((7, "3"))),
+                other,
+                Line("B", "", Hourly((7, "10")), Hourly((7, "6"))),
+                Line("D", "", Hourly(), Hourly())
+            });
+            DateTime now = context.Clock.cas;
+            Assert.Equal(now.AddMinutes(3), queries.GetNextDeparture("12", "A", now));
+            Assert.Equal(now.AddMinutes(7), queries.GetNextDeparture("13", "A", now));
+            Assert.Equal(now.AddMinutes(6), queries.GetNextDeparture("12", "B", now));
+            Assert.Equal((short)3, Call(queries, "GetTotalRouteTime", "12"));
+            Assert.Equal((short)4, Call(queries, "GetTotalRouteTime", "13"));
+        }
+
+        [Fact]
+        public void DispatchAndBestRouteCountOnlyTheTrainsOfTheirLineAndVariant()
+        {
+            var context = Context(7, 40);
+            EntityQueries queries = Queries(context);
+            DialogLine served = Line("A", "", Hourly((7, "10")), Hourly((7, "3")));
+            served.Rewards[7] = 1;
+            DialogLine other = Line("A", "", Hourly((7, "10")), Hourly((7, "3")));
+            other.Speaker = "13";
+            queries.LoadTimetable(new List<DialogLine> { other, served, Line("B", "", Hourly((7, "10")), Hourly((7, "3"))) });
+            DateTime now = context.Clock.cas;
+            var trains = Field<List<EntityQueries.EntityRecord>>(queries, "trains");
+            var earlier = new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = now.AddMinutes(-50) };
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = now.AddMinutes(-10) });
+            trains.Add(earlier);
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "A", LastSeen = now.AddDays(-1) });
+            trains.Add(new EntityQueries.EntityRecord { Owner = "12", Name = "B", LastSeen = now.AddMinutes(-5) });
+            trains.Add(new EntityQueries.EntityRecord { Owner = "13", Name = "A", LastSeen = now.AddMinutes(-5) });
+            for (int i = 0; i < 3; i++)
+                trains.Add(new EntityQueries.EntityRecord { Owner = "13", Name = "B", LastSeen = now.AddMinutes(-5) });
+
+            Assert.Equal("B", Call(queries, "ChooseBestRoute", "12"));
+            Assert.Equal(false, Call(queries, "TryDispatchRoute", "12", "A", now));
+            earlier.LastSeen = now.AddMinutes(-30);
+            Assert.Equal(true, Call(queries, "TryDispatchRoute", "12", "A", now));
+        }
+
+        [Fact]
+        public void RouteIsOccupiedByTheRearOfAnotherTrainOnAListedNode()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            Type zoneType = typeof(EntityQueries).GetNestedType("Zone", BindingFlags.NonPublic);
+            var zones = (System.Collections.IList)typeof(EntityQueries).GetField("zones", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            foreach (var (train, node, closed) in new[] { (9, 4, true), (2, 4, false), (2, 5, true), (3, 6, true) })
+            {
+                object zone = Activator.CreateInstance(zoneType, true);
+                zoneType.GetField("Parent").SetValue(zone, train);
+                zoneType.GetField("Steps").SetValue(zone, node);
+                zoneType.GetField("Closed").SetValue(zone, closed);
+                zones.Add(zone);
+            }
+            Assert.False(queries.IsRouteOccupied(new[] { 4, 9, 3 }, 9));
+            Assert.True(queries.IsRouteOccupied(new[] { 4, 6 }, 9));
+            Assert.False(queries.IsRouteOccupied(new[] { 6 }, 3));
+        }
+
+        [Fact]
+        public void SignalStateReadsTheLivePlatformOfTheId()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            var platforms = Field<List<ModelInstance2>>(queries, "platforms");
+            platforms.Add(new ModelInstance2 { LodIndex = 3, IsVisible = true });
+            platforms.Add(new ModelInstance2 { LodIndex = 5, IsVisible = true, PrimitiveCount = -2 });
+            Assert.True(queries.HasSignalState(3, true));
+            Assert.False(queries.HasSignalState(3, false));
+            Assert.False(queries.HasSignalState(5, true));
+            Assert.False(queries.HasSignalState(7, false));
         }
     }
 }
