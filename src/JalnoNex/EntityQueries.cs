@@ -1329,12 +1329,12 @@ namespace Simulation2
 
 			public bool MatchesPrimary(Sign sign)
 			{
-				return sign.Order == this.RangeKey.Id && sign.Name == this.RangeKey.Road;
+				return sign.Order == this.RangeKey.Id && sign.Hash == this.RangeKey.Phase;
 			}
 
 			public bool MatchesSecondary(Sign sign)
 			{
-				return sign.Order == this.RangeKey.Id && sign.Name == this.RangeKey.Lane;
+				return sign.Order == this.RangeKey.Id && sign.Hash == this.RangeKey.Delay;
 			}
 		}
 
@@ -1345,7 +1345,7 @@ namespace Simulation2
 
 			public bool MatchesPath(Sign sign)
 			{
-				return sign.Order == this.Vehicle.Number && sign.IsActive;
+				return sign.Order == this.Vehicle.Number && sign.Hash == this.Vehicle.LaneOffset;
 			}
 		}
 
@@ -1356,7 +1356,7 @@ namespace Simulation2
 
 			public bool MatchesContextEntry(Sign sign)
 			{
-				return sign.Order == this.Context.Queries.vehicles[this.Slot].Number && sign.IsActive;
+				return sign.Order == this.Context.Queries.vehicles[this.Slot].Number && sign.Hash == this.Context.Queries.vehicles[this.Slot].LaneOffset;
 			}
 		}
 	}

@@ -195,6 +195,24 @@ namespace JalnoNex.Tests
             Assert.Equal(new[] { "X" }, queries.GetStopsForHour("12", "X", 7));
         }
 
+        private static object Make(string type, params (string field, object value)[] set)
+        {
+            Type nested = typeof(EntityQueries).GetNestedType(type, BindingFlags.NonPublic);
+            object made = Activator.CreateInstance(nested, true);
+            foreach (var (field, value) in set)
+                nested.GetField(field).SetValue(made, value);
+            return made;
+        }
+
+        private static int FindSign(System.Collections.IList signs, object filter, string rule)
+        {
+            MethodInfo match = filter.GetType().GetMethod(rule);
+            for (int i = 0; i < signs.Count; i++)
+                if ((bool)match.Invoke(filter, new[] { signs[i] }))
+                    return i;
+            return -1;
+        }
+
         [Fact]
         public void VehicleSpeedAndStopFindTheTrainOfTheIdEvenOnItsDepotRun()
         {
@@ -290,6 +308,27 @@ namespace JalnoNex.Tests
             Assert.False(queries.HasSignalState(3, false));
             Assert.False(queries.HasSignalState(5, true));
             Assert.False(queries.HasSignalState(7, false));
+        }
+
+        [Fact]
+        public void BellowsAndDoorsAttachToTheBodyPartsOfTheirTrain()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            var signs = (System.Collections.IList)typeof(EntityQueries).GetField("bogies", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            signs.Add(Make("Sign", ("Order", 8), ("Hash", 2u), ("IsActive", true)));
+            signs.Add(Make("Sign", ("Order", 7), ("Hash", 1u), ("IsActive", true)));
+            signs.Add(Make("Sign", ("Order", 7), ("Hash", 2u)));
+            object bellows = Make("SlotFilter", ("RangeKey", Make("Stop2", ("Id", 7), ("Phase", 1), ("Delay", 2), ("Road", ""), ("Lane", "mech"))));
+            Assert.Equal(1, FindSign(signs, bellows, "MatchesPrimary"));
+            Assert.Equal(2, FindSign(signs, bellows, "MatchesSecondary"));
+            object door = Make("Vehicle", ("Number", 7), ("LaneOffset", (short)2));
+            Assert.Equal(2, FindSign(signs, Make("PrimaryFilter", ("Vehicle", door)), "MatchesPath"));
+            var vehicles = (System.Collections.IList)typeof(EntityQueries).GetField("vehicles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            vehicles.Add(Make("Vehicle", ("Number", 7), ("LaneOffset", (short)3)));
+            vehicles.Add(door);
+            object train = Make("EntityContext", ("Queries", queries));
+            Assert.Equal(-1, FindSign(signs, Make("PathFilter", ("Context", train), ("Slot", (ushort)0)), "MatchesContextEntry"));
+            Assert.Equal(2, FindSign(signs, Make("PathFilter", ("Context", train), ("Slot", (ushort)1)), "MatchesContextEntry"));
         }
     }
 }
