@@ -330,5 +330,31 @@ namespace JalnoNex.Tests
             Assert.Equal(-1, FindSign(signs, Make("PathFilter", ("Context", train), ("Slot", (ushort)0)), "MatchesContextEntry"));
             Assert.Equal(2, FindSign(signs, Make("PathFilter", ("Context", train), ("Slot", (ushort)1)), "MatchesContextEntry"));
         }
+
+        [Fact]
+        public void RemovingATrainTakesEveryPartCarryingItsId()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            typeof(EntityQueries).GetField("segments", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, Array.CreateInstance(typeof(EntityQueries).GetNestedType("Beacon", BindingFlags.NonPublic), 0));
+            var parts = new[] { ("labels", "Variant"), ("zones", "Parent"), ("bogies", "Order"), ("boundaryMarkers", "Id"), ("overheadWires", "Id"), ("animatedMeshes", "Key"),
+                ("lights", "Tag"), ("vehicles", "Number"), ("paths", "Source"), ("decals", "Stage"), ("decals2", "Stage"), ("trains", "Kind") };
+            foreach (var (list, id) in parts)
+            {
+                var items = (System.Collections.IList)typeof(EntityQueries).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+                Type type = items.GetType().GetGenericArguments()[0];
+                foreach (int train in new[] { 7, 8 })
+                {
+                    object item = Activator.CreateInstance(type, true);
+                    type.GetField(id).SetValue(item, Convert.ChangeType(train, type.GetField(id).FieldType));
+                    items.Add(item);
+                }
+            }
+            queries.RemoveObjectsById(7);
+            foreach (var (list, id) in parts)
+            {
+                var items = (System.Collections.IList)typeof(EntityQueries).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+                Assert.Equal(8, Convert.ToInt32(items.GetType().GetGenericArguments()[0].GetField(id).GetValue(Assert.Single(items))));
+            }
+        }
     }
 }
