@@ -170,6 +170,8 @@ namespace Simulation2
             LoadTexture(StringTable.aEQ(), StringTable.aEq());
             LoadTexture(StringTable.aER(), StringTable.aEr());
             LoadTexture(StringTable.aES(), StringTable.aEs());
+            for (int state = 4; state < 10; state++)
+                LoadTexture(StringTable.CentralModel() + state, StringTable.aEs().TrimEnd('3') + state);
             LoadTexture(StringTable.aET(), StringTable.aEt());
             LoadTexture(StringTable.aEU(), StringTable.aEu());
             LoadTexture(StringTable.aEV(), StringTable.aEv());
