@@ -621,7 +621,7 @@ namespace JalnoNex
             hud.ClearNotices();
             int i = 0;
 
-            string zakladniCesta = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + StringTable.LookupString1769();
+            string zakladniCesta = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + StringTable.LookupString1769();
             string zakladniNazev = StringTable.LookupString1770() + kontext.Clock.VratitDatum(StringTable.LookupString1771()) + StringTable.LookupString1283() + kontext.Clock.VratitCas(StringTable.LookupString1772()) + StringTable.LookupString1283();
             string konecnyCelyNazev = zakladniNazev + i + StringTable.LookupString1773();
 
