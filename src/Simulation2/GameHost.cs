@@ -39,6 +39,7 @@ namespace Simulation2
 		private int menuPage;
 		private int menuCursor;
 		private int pendingConfirm;
+		private bool resolutionPending;
 		private string[] routeFolders = new string[0];
 		private string[] drives = new string[0];
 		private string chosenRoute;
@@ -154,6 +155,11 @@ namespace Simulation2
 		{
 			if (messageSeconds > 0f && messageSeconds != float.MaxValue)
 				messageSeconds -= seconds;
+			if (resolutionPending)
+			{
+				resolutionPending = false;
+				ApplyResolution();
+			}
 			if (busy)
 			{
 				previousKeys = keys;
@@ -387,7 +393,7 @@ namespace Simulation2
 		{
 			SetState(0);
 			SaveSettings();
-			ApplyResolution();
+			resolutionPending = true;
 			menuPage = 0;
 			menuCursor = 0;
 		}
