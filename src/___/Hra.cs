@@ -187,9 +187,10 @@ namespace JalnoNex
                         break;
                     }
                 }
+                if (stav != GameMode.Loading)
+                    AktualizovatOsvetleni();
             }
-
-            if (stav == GameMode.Driving)
+            else if (stav == GameMode.Driving)
             {
                 if (ksClavier.IsKeyDown(Keys.NumPad1) && ksClavierPredchozi.IsKeyUp(Keys.NumPad1))
                     AktualizovatOsvetleni(true, 12);
@@ -1234,6 +1235,8 @@ namespace JalnoNex
         {
             if (hodina == -1) hodina = kontext.Clock.cas.Hour;
             if (stav == GameMode.Editor) hodina = 12;
+            double rocniDoba = Math.Cos(MathHelper.TwoPi * (kontext.Clock.cas.DayOfYear - 172) / 365.25);
+            kontext.Light.PrvotniNastaveniSvetla((ushort)Math.Round(5.5 - 1.5 * rocniDoba), (ushort)Math.Round(18.5 + 2.5 * rocniDoba), true);
 
             if (kontext.Light.AktualizovatNasviceni(hodina) || vynutit)
             {
