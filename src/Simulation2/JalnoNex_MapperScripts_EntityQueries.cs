@@ -154,6 +154,7 @@ namespace Simulation2
             LoadTexture(StringTable.aEh(), StringTable.aEI());
 
             LoadMap(StringTable.aEi(), StringTable.UF());
+            LoadMap(StringTable.HeadSignPinnedModel(), StringTable.UF());
 
             LoadMap(StringTable.aEJ(), StringTable.GetString491());
             LoadTexture(StringTable.aEj(), StringTable.GetString492());
