@@ -187,9 +187,10 @@ namespace JalnoNex
                         break;
                     }
                 }
+                if (stav != GameMode.Loading)
+                    AktualizovatOsvetleni();
             }
-
-            if (stav == GameMode.Driving)
+            else if (stav == GameMode.Driving)
             {
                 if (ksClavier.IsKeyDown(Keys.NumPad1) && ksClavierPredchozi.IsKeyUp(Keys.NumPad1))
                     AktualizovatOsvetleni(true, 12);
@@ -621,7 +622,7 @@ namespace JalnoNex
             hud.ClearNotices();
             int i = 0;
 
-            string zakladniCesta = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + StringTable.LookupString1769();
+            string zakladniCesta = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create) + StringTable.LookupString1769();
             string zakladniNazev = StringTable.LookupString1770() + kontext.Clock.VratitDatum(StringTable.LookupString1771()) + StringTable.LookupString1283() + kontext.Clock.VratitCas(StringTable.LookupString1772()) + StringTable.LookupString1283();
             string konecnyCelyNazev = zakladniNazev + i + StringTable.LookupString1773();
 
@@ -1234,6 +1235,8 @@ namespace JalnoNex
         {
             if (hodina == -1) hodina = kontext.Clock.cas.Hour;
             if (stav == GameMode.Editor) hodina = 12;
+            double rocniDoba = Math.Cos(MathHelper.TwoPi * (kontext.Clock.cas.DayOfYear - 172) / 365.25);
+            kontext.Light.PrvotniNastaveniSvetla((ushort)Math.Round(5.5 - 1.5 * rocniDoba), (ushort)Math.Round(18.5 + 2.5 * rocniDoba), true);
 
             if (kontext.Light.AktualizovatNasviceni(hodina) || vynutit)
             {
