@@ -828,6 +828,7 @@ namespace JalnoNex
                             jeZima = true;
                         }
 
+                        jeZima = kontext.Light.jeZima;
                         posledniPocasi = nastaveniPocasi;
                         posledniVarianta = zatizeni.VariantIndex;
                         cilovaMlhaKonec = kontext.Light.mlhaKonec;
