@@ -1221,1332 +1221,1332 @@ namespace Resources
             Cache[1250] ?? Decode(1250, 20450, 62);
 
         public static string LookupString1251() => 
-            Cache[3380] ?? Decode(3380, 49109, 52);
+            Cache[3376] ?? Decode(3376, 49080, 52);
 
         public static string LookupString1252() => 
-            Cache[3381] ?? Decode(3381, 49161, 3);
+            Cache[3377] ?? Decode(3377, 49132, 3);
 
         public static string LookupString1253() => 
-            Cache[3382] ?? Decode(3382, 49164, 98);
+            Cache[3378] ?? Decode(3378, 49135, 98);
 
         public static string LookupString1254() => 
-            Cache[3383] ?? Decode(3383, 49262, 57);
+            Cache[3379] ?? Decode(3379, 49233, 57);
 
         public static string LookupString1255() => 
-            Cache[3384] ?? Decode(3384, 49319, 52);
+            Cache[3380] ?? Decode(3380, 49290, 52);
 
         public static string LookupString1256() => 
-            Cache[3385] ?? Decode(3385, 49371, 42);
+            Cache[3381] ?? Decode(3381, 49342, 42);
 
         public static string LookupString1257() => 
-            Cache[3386] ?? Decode(3386, 49413, 3);
+            Cache[3382] ?? Decode(3382, 49384, 3);
 
         public static string LookupString1275() => 
-            Cache[3387] ?? Decode(3387, 49416, 2);
+            Cache[3383] ?? Decode(3383, 49387, 2);
 
         public static string LookupString1283() => 
-            Cache[3388] ?? Decode(3388, 49418, 1);
+            Cache[3384] ?? Decode(3384, 49389, 1);
 
         public static string LookupString1284() => 
-            Cache[3389] ?? Decode(3389, 49419, 26);
+            Cache[3385] ?? Decode(3385, 49390, 26);
 
         public static string LookupString1301() => 
-            Cache[3390] ?? Decode(3390, 49445, 2);
+            Cache[3386] ?? Decode(3386, 49416, 2);
 
         public static string LookupString1312() => 
-            Cache[3391] ?? Decode(3391, 49447, 2);
+            Cache[3387] ?? Decode(3387, 49418, 2);
 
         public static string LookupString1319() => 
-            Cache[3392] ?? Decode(3392, 49449, 2);
+            Cache[3388] ?? Decode(3388, 49420, 2);
 
         public static string LookupString1325() => 
-            Cache[3393] ?? Decode(3393, 49451, 2);
+            Cache[3389] ?? Decode(3389, 49422, 2);
 
         public static string LookupString1326() => 
-            Cache[3394] ?? Decode(3394, 49453, 5);
+            Cache[3390] ?? Decode(3390, 49424, 5);
 
         public static string LookupString1327() => 
-            Cache[3395] ?? Decode(3395, 49458, 6);
+            Cache[3391] ?? Decode(3391, 49429, 6);
 
         public static string LookupString1328() => 
-            Cache[3396] ?? Decode(3396, 49464, 8);
+            Cache[3392] ?? Decode(3392, 49435, 8);
 
         public static string LookupString1331() => 
-            Cache[3397] ?? Decode(3397, 49472, 1);
+            Cache[3393] ?? Decode(3393, 49443, 1);
 
         public static string LookupString1332() => 
-            Cache[3398] ?? Decode(3398, 49473, 1);
+            Cache[3394] ?? Decode(3394, 49444, 1);
 
         public static string LookupString1333() => 
-            Cache[3399] ?? Decode(3399, 49474, 4);
+            Cache[3395] ?? Decode(3395, 49445, 4);
 
         public static string LookupString1334() => 
-            Cache[3400] ?? Decode(3400, 49478, 4);
+            Cache[3396] ?? Decode(3396, 49449, 4);
 
         public static string LookupString1336() => 
-            Cache[3401] ?? Decode(3401, 49482, 27);
+            Cache[3397] ?? Decode(3397, 49453, 27);
 
         public static string LookupString1346() => 
-            Cache[3402] ?? Decode(3402, 49509, 2);
+            Cache[3398] ?? Decode(3398, 49480, 2);
 
         public static string LookupString1347() => 
-            Cache[3403] ?? Decode(3403, 49511, 3);
+            Cache[3399] ?? Decode(3399, 49482, 3);
 
         public static string LookupString1348() => 
-            Cache[3404] ?? Decode(3404, 49514, 2);
+            Cache[3400] ?? Decode(3400, 49485, 2);
 
         public static string LookupString1349() => 
-            Cache[3405] ?? Decode(3405, 49516, 30);
+            Cache[3401] ?? Decode(3401, 49487, 30);
 
         public static string LookupString1350() => 
-            Cache[3406] ?? Decode(3406, 49546, 27);
+            Cache[3402] ?? Decode(3402, 49517, 27);
 
         public static string LookupString1351() => 
-            Cache[3407] ?? Decode(3407, 49573, 30);
+            Cache[3403] ?? Decode(3403, 49544, 30);
 
         public static string LookupString1352() => 
-            Cache[3408] ?? Decode(3408, 49603, 45);
+            Cache[3404] ?? Decode(3404, 49574, 45);
 
         public static string LookupString1353() => 
-            Cache[3409] ?? Decode(3409, 49648, 3);
+            Cache[3405] ?? Decode(3405, 49619, 3);
 
         public static string LookupString1354() => 
-            Cache[3410] ?? Decode(3410, 49651, 3);
+            Cache[3406] ?? Decode(3406, 49622, 3);
 
         public static string LookupString1355() => 
-            Cache[3411] ?? Decode(3411, 49654, 13);
+            Cache[3407] ?? Decode(3407, 49625, 13);
 
         public static string LookupString1356() => 
-            Cache[3412] ?? Decode(3412, 49667, 8);
+            Cache[3408] ?? Decode(3408, 49638, 8);
 
         public static string LookupString1357() => 
-            Cache[3413] ?? Decode(3413, 49675, 8);
+            Cache[3409] ?? Decode(3409, 49646, 8);
 
         public static string LookupString1358() => 
-            Cache[3414] ?? Decode(3414, 49683, 10);
+            Cache[3410] ?? Decode(3410, 49654, 10);
 
         public static string LookupString1359() => 
-            Cache[3415] ?? Decode(3415, 49693, 8);
+            Cache[3411] ?? Decode(3411, 49664, 8);
 
         public static string LookupString1360() => 
-            Cache[3416] ?? Decode(3416, 49701, 10);
+            Cache[3412] ?? Decode(3412, 49672, 10);
 
         public static string LookupString1361() => 
-            Cache[3417] ?? Decode(3417, 49711, 37);
+            Cache[3413] ?? Decode(3413, 49682, 37);
 
         public static string LookupString1362() => 
-            Cache[3418] ?? Decode(3418, 49748, 1);
+            Cache[3414] ?? Decode(3414, 49719, 1);
 
         public static string LookupString1363() => 
-            Cache[3419] ?? Decode(3419, 49749, 29);
+            Cache[3415] ?? Decode(3415, 49720, 29);
 
         public static string LookupString1364() => 
-            Cache[3420] ?? Decode(3420, 49778, 35);
+            Cache[3416] ?? Decode(3416, 49749, 35);
 
         public static string LookupString1365() => 
-            Cache[3421] ?? Decode(3421, 49813, 17);
+            Cache[3417] ?? Decode(3417, 49784, 17);
 
         public static string LookupString1366() => 
-            Cache[3422] ?? Decode(3422, 49830, 44);
+            Cache[3418] ?? Decode(3418, 49801, 44);
 
         public static string LookupString1367() => 
-            Cache[3423] ?? Decode(3423, 49874, 45);
+            Cache[3419] ?? Decode(3419, 49845, 45);
 
         public static string LookupString1368() => 
-            Cache[3424] ?? Decode(3424, 49919, 39);
+            Cache[3420] ?? Decode(3420, 49890, 39);
 
         public static string LookupString1369() => 
-            Cache[3425] ?? Decode(3425, 49958, 37);
+            Cache[3421] ?? Decode(3421, 49929, 37);
 
         public static string LookupString1370() => 
-            Cache[3426] ?? Decode(3426, 49995, 41);
+            Cache[3422] ?? Decode(3422, 49966, 41);
 
         public static string LookupString1371() => 
-            Cache[3427] ?? Decode(3427, 50036, 29);
+            Cache[3423] ?? Decode(3423, 50007, 29);
 
         public static string LookupString1372() => 
-            Cache[3428] ?? Decode(3428, 50065, 28);
+            Cache[3424] ?? Decode(3424, 50036, 28);
 
         public static string LookupString1373() => 
-            Cache[3429] ?? Decode(3429, 50093, 34);
+            Cache[3425] ?? Decode(3425, 50064, 34);
 
         public static string LookupString1374() => 
-            Cache[3430] ?? Decode(3430, 50127, 30);
+            Cache[3426] ?? Decode(3426, 50098, 30);
 
         public static string LookupString1375() => 
-            Cache[3431] ?? Decode(3431, 50157, 31);
+            Cache[3427] ?? Decode(3427, 50128, 31);
 
         public static string LookupString1376() => 
-            Cache[3432] ?? Decode(3432, 50188, 2);
+            Cache[3428] ?? Decode(3428, 50159, 2);
 
         public static string LookupString1377() => 
-            Cache[3433] ?? Decode(3433, 50190, 33);
+            Cache[3429] ?? Decode(3429, 50161, 33);
 
         public static string LookupString1378() => 
-            Cache[3434] ?? Decode(3434, 50223, 29);
+            Cache[3430] ?? Decode(3430, 50194, 29);
 
         public static string LookupString1379() => 
-            Cache[3435] ?? Decode(3435, 50252, 2);
+            Cache[3431] ?? Decode(3431, 50223, 2);
 
         public static string LookupString1380() => 
-            Cache[3436] ?? Decode(3436, 50254, 33);
+            Cache[3432] ?? Decode(3432, 50225, 33);
 
         public static string LookupString1381() => 
-            Cache[3437] ?? Decode(3437, 50287, 5);
+            Cache[3433] ?? Decode(3433, 50258, 5);
 
         public static string LookupString1382() => 
-            Cache[3438] ?? Decode(3438, 50292, 4);
+            Cache[3434] ?? Decode(3434, 50263, 4);
 
         public static string LookupString1383() => 
-            Cache[3439] ?? Decode(3439, 50296, 8);
+            Cache[3435] ?? Decode(3435, 50267, 8);
 
         public static string LookupString1384() => 
-            Cache[3440] ?? Decode(3440, 50304, 8);
+            Cache[3436] ?? Decode(3436, 50275, 8);
 
         public static string LookupString1385() => 
-            Cache[3441] ?? Decode(3441, 50312, 10);
+            Cache[3437] ?? Decode(3437, 50283, 10);
 
         public static string LookupString1386() => 
-            Cache[3442] ?? Decode(3442, 50322, 4);
+            Cache[3438] ?? Decode(3438, 50293, 4);
 
         public static string LookupString1387() => 
-            Cache[3443] ?? Decode(3443, 50326, 26);
+            Cache[3439] ?? Decode(3439, 50297, 26);
 
         public static string LookupString1388() => 
-            Cache[3444] ?? Decode(3444, 50352, 21);
+            Cache[3440] ?? Decode(3440, 50323, 21);
 
         public static string LookupString1389() => 
-            Cache[3445] ?? Decode(3445, 50373, 23);
+            Cache[3441] ?? Decode(3441, 50344, 23);
 
         public static string LookupString1390() => 
-            Cache[3446] ?? Decode(3446, 50396, 18);
+            Cache[3442] ?? Decode(3442, 50367, 18);
 
         public static string LookupString1391() => 
-            Cache[3447] ?? Decode(3447, 50414, 18);
+            Cache[3443] ?? Decode(3443, 50385, 18);
 
         public static string LookupString1392() => 
-            Cache[3448] ?? Decode(3448, 50432, 33);
+            Cache[3444] ?? Decode(3444, 50403, 33);
 
         public static string LookupString1393() => 
-            Cache[3449] ?? Decode(3449, 50465, 20);
+            Cache[3445] ?? Decode(3445, 50436, 20);
 
         public static string LookupString1394() => 
-            Cache[3450] ?? Decode(3450, 50485, 49);
+            Cache[3446] ?? Decode(3446, 50456, 49);
 
         public static string LookupString1395() => 
-            Cache[3451] ?? Decode(3451, 50534, 5);
+            Cache[3447] ?? Decode(3447, 50505, 5);
 
         public static string LookupString1396() => 
-            Cache[3452] ?? Decode(3452, 50539, 1);
+            Cache[3448] ?? Decode(3448, 50510, 1);
 
         public static string LookupString1397() => 
-            Cache[3453] ?? Decode(3453, 50540, 4);
+            Cache[3449] ?? Decode(3449, 50511, 4);
 
         public static string LookupString1398() => 
-            Cache[3454] ?? Decode(3454, 50544, 4);
+            Cache[3450] ?? Decode(3450, 50515, 4);
 
         public static string LookupString1399() => 
-            Cache[3455] ?? Decode(3455, 50548, 3);
+            Cache[3451] ?? Decode(3451, 50519, 3);
 
         public static string LookupString1400() => 
-            Cache[3456] ?? Decode(3456, 50551, 2);
+            Cache[3452] ?? Decode(3452, 50522, 2);
 
         public static string LookupString1401() => 
-            Cache[3457] ?? Decode(3457, 50553, 9);
+            Cache[3453] ?? Decode(3453, 50524, 9);
 
         public static string LookupString1402() => 
-            Cache[3458] ?? Decode(3458, 50562, 1);
+            Cache[3454] ?? Decode(3454, 50533, 1);
 
         public static string LookupString1403() => 
-            Cache[3459] ?? Decode(3459, 50563, 11);
+            Cache[3455] ?? Decode(3455, 50534, 11);
 
         public static string LookupString1404() => 
-            Cache[3460] ?? Decode(3460, 50574, 7);
+            Cache[3456] ?? Decode(3456, 50545, 7);
 
         public static string LookupString1405() => 
-            Cache[3461] ?? Decode(3461, 50581, 24);
+            Cache[3457] ?? Decode(3457, 50552, 24);
 
         public static string LookupString1406() => 
-            Cache[3462] ?? Decode(3462, 50605, 26);
+            Cache[3458] ?? Decode(3458, 50576, 26);
 
         public static string LookupString1407() => 
-            Cache[3463] ?? Decode(3463, 50631, 29);
+            Cache[3459] ?? Decode(3459, 50602, 29);
 
         public static string LookupString1408() => 
-            Cache[3464] ?? Decode(3464, 50660, 28);
+            Cache[3460] ?? Decode(3460, 50631, 28);
 
         public static string LookupString1409() => 
-            Cache[3465] ?? Decode(3465, 50688, 40);
+            Cache[3461] ?? Decode(3461, 50659, 40);
 
         public static string LookupString1410() => 
-            Cache[3466] ?? Decode(3466, 50728, 31);
+            Cache[3462] ?? Decode(3462, 50699, 31);
 
         public static string LookupString1411() => 
-            Cache[3467] ?? Decode(3467, 50759, 32);
+            Cache[3463] ?? Decode(3463, 50730, 32);
 
         public static string LookupString1412() => 
-            Cache[3468] ?? Decode(3468, 50791, 23);
+            Cache[3464] ?? Decode(3464, 50762, 23);
 
         public static string LookupString1413() => 
-            Cache[3469] ?? Decode(3469, 50814, 9);
+            Cache[3465] ?? Decode(3465, 50785, 9);
 
         public static string LookupString1414() => 
-            Cache[3470] ?? Decode(3470, 50823, 23);
+            Cache[3466] ?? Decode(3466, 50794, 23);
 
         public static string LookupString1415() => 
-            Cache[3471] ?? Decode(3471, 50846, 33);
+            Cache[3467] ?? Decode(3467, 50817, 33);
 
         public static string LookupString1416() => 
-            Cache[3472] ?? Decode(3472, 50879, 30);
+            Cache[3468] ?? Decode(3468, 50850, 30);
 
         public static string LookupString1423() => 
-            Cache[3473] ?? Decode(3473, 50909, 2);
+            Cache[3469] ?? Decode(3469, 50880, 2);
 
         public static string LookupString1438() => 
-            Cache[3474] ?? Decode(3474, 50911, 15);
+            Cache[3470] ?? Decode(3470, 50882, 15);
 
         public static string LookupString1439() => 
-            Cache[3475] ?? Decode(3475, 50926, 6);
+            Cache[3471] ?? Decode(3471, 50897, 6);
 
         public static string LookupString1444() => 
-            Cache[3476] ?? Decode(3476, 50932, 3);
+            Cache[3472] ?? Decode(3472, 50903, 3);
 
         public static string LookupString1499() => 
-            Cache[3477] ?? Decode(3477, 50935, 3);
+            Cache[3473] ?? Decode(3473, 50906, 3);
 
         public static string LookupString1505() => 
-            Cache[3478] ?? Decode(3478, 50938, 3);
+            Cache[3474] ?? Decode(3474, 50909, 3);
 
         public static string LookupString1508() => 
-            Cache[3479] ?? Decode(3479, 50941, 6);
+            Cache[3475] ?? Decode(3475, 50912, 6);
 
         public static string LookupString1510() => 
-            Cache[3480] ?? Decode(3480, 50947, 10);
+            Cache[3476] ?? Decode(3476, 50918, 10);
 
         public static string LookupString1512() => 
-            Cache[3481] ?? Decode(3481, 50957, 10);
+            Cache[3477] ?? Decode(3477, 50928, 10);
 
         public static string LookupString1515() => 
-            Cache[3482] ?? Decode(3482, 50967, 2);
+            Cache[3478] ?? Decode(3478, 50938, 2);
 
         public static string LookupString1516() => 
-            Cache[3483] ?? Decode(3483, 50969, 2);
+            Cache[3479] ?? Decode(3479, 50940, 2);
 
         public static string LookupString1517() => 
-            Cache[3484] ?? Decode(3484, 50971, 2);
+            Cache[3480] ?? Decode(3480, 50942, 2);
 
         public static string LookupString1518() => 
-            Cache[3485] ?? Decode(3485, 50973, 2);
+            Cache[3481] ?? Decode(3481, 50944, 2);
 
         public static string LookupString1519() => 
-            Cache[3486] ?? Decode(3486, 50975, 2);
+            Cache[3482] ?? Decode(3482, 50946, 2);
 
         public static string LookupString1520() => 
-            Cache[3487] ?? Decode(3487, 50977, 2);
+            Cache[3483] ?? Decode(3483, 50948, 2);
 
         public static string LookupString1521() => 
-            Cache[3488] ?? Decode(3488, 50979, 2);
+            Cache[3484] ?? Decode(3484, 50950, 2);
 
         public static string LookupString1522() => 
-            Cache[3489] ?? Decode(3489, 50981, 11);
+            Cache[3485] ?? Decode(3485, 50952, 11);
 
         public static string LookupString1523() => 
-            Cache[3490] ?? Decode(3490, 50992, 7);
+            Cache[3486] ?? Decode(3486, 50963, 7);
 
         public static string LookupString1524() => 
-            Cache[3491] ?? Decode(3491, 50999, 7);
+            Cache[3487] ?? Decode(3487, 50970, 7);
 
         public static string LookupString1525() => 
-            Cache[3492] ?? Decode(3492, 51006, 11);
+            Cache[3488] ?? Decode(3488, 50977, 11);
 
         public static string LookupString1526() => 
-            Cache[3493] ?? Decode(3493, 51017, 6);
+            Cache[3489] ?? Decode(3489, 50988, 6);
 
         public static string LookupString1527() => 
-            Cache[3494] ?? Decode(3494, 51023, 6);
+            Cache[3490] ?? Decode(3490, 50994, 6);
 
         public static string LookupString1528() => 
-            Cache[3495] ?? Decode(3495, 51029, 7);
+            Cache[3491] ?? Decode(3491, 51000, 7);
 
         public static string LookupString1529() => 
-            Cache[3496] ?? Decode(3496, 51036, 5);
+            Cache[3492] ?? Decode(3492, 51007, 5);
 
         public static string LookupString1530() => 
-            Cache[3497] ?? Decode(3497, 51041, 5);
+            Cache[3493] ?? Decode(3493, 51012, 5);
 
         public static string LookupString1531() => 
-            Cache[3498] ?? Decode(3498, 51046, 8);
+            Cache[3494] ?? Decode(3494, 51017, 8);
 
         public static string LookupString1532() => 
-            Cache[3499] ?? Decode(3499, 51054, 6);
+            Cache[3495] ?? Decode(3495, 51025, 6);
 
         public static string LookupString1533() => 
-            Cache[3500] ?? Decode(3500, 51060, 7);
+            Cache[3496] ?? Decode(3496, 51031, 7);
 
         public static string LookupString1534() => 
-            Cache[3501] ?? Decode(3501, 51067, 8);
+            Cache[3497] ?? Decode(3497, 51038, 8);
 
         public static string LookupString1535() => 
-            Cache[3502] ?? Decode(3502, 51075, 7);
+            Cache[3498] ?? Decode(3498, 51046, 7);
 
         public static string LookupString1536() => 
-            Cache[3503] ?? Decode(3503, 51082, 11);
+            Cache[3499] ?? Decode(3499, 51053, 11);
 
         public static string LookupString1537() => 
-            Cache[3504] ?? Decode(3504, 51093, 1);
+            Cache[3500] ?? Decode(3500, 51064, 1);
 
         public static string LookupString1538() => 
-            Cache[3505] ?? Decode(3505, 51094, 1);
+            Cache[3501] ?? Decode(3501, 51065, 1);
 
         public static string LookupString1539() => 
-            Cache[3506] ?? Decode(3506, 51095, 2);
+            Cache[3502] ?? Decode(3502, 51066, 2);
 
         public static string LookupString1540() => 
-            Cache[3507] ?? Decode(3507, 51097, 2);
+            Cache[3503] ?? Decode(3503, 51068, 2);
 
         public static string LookupString1541() => 
-            Cache[3508] ?? Decode(3508, 51099, 2);
+            Cache[3504] ?? Decode(3504, 51070, 2);
 
         public static string LookupString1542() => 
-            Cache[3509] ?? Decode(3509, 51101, 2);
+            Cache[3505] ?? Decode(3505, 51072, 2);
 
         public static string LookupString1543() => 
-            Cache[3510] ?? Decode(3510, 51103, 2);
+            Cache[3506] ?? Decode(3506, 51074, 2);
 
         public static string LookupString1544() => 
-            Cache[3511] ?? Decode(3511, 51105, 2);
+            Cache[3507] ?? Decode(3507, 51076, 2);
 
         public static string LookupString1545() => 
-            Cache[3512] ?? Decode(3512, 51107, 2);
+            Cache[3508] ?? Decode(3508, 51078, 2);
 
         public static string LookupString1546() => 
-            Cache[3513] ?? Decode(3513, 51109, 2);
+            Cache[3509] ?? Decode(3509, 51080, 2);
 
         public static string LookupString1547() => 
-            Cache[3514] ?? Decode(3514, 51111, 2);
+            Cache[3510] ?? Decode(3510, 51082, 2);
 
         public static string LookupString1548() => 
-            Cache[3515] ?? Decode(3515, 51113, 2);
+            Cache[3511] ?? Decode(3511, 51084, 2);
 
         public static string LookupString1549() => 
-            Cache[3516] ?? Decode(3516, 51115, 2);
+            Cache[3512] ?? Decode(3512, 51086, 2);
 
         public static string LookupString1550() => 
-            Cache[3517] ?? Decode(3517, 51117, 45);
+            Cache[3513] ?? Decode(3513, 51088, 45);
 
         public static string LookupString1551() => 
-            Cache[3518] ?? Decode(3518, 51162, 2);
+            Cache[3514] ?? Decode(3514, 51133, 2);
 
         public static string LookupString1552() => 
-            Cache[3519] ?? Decode(3519, 51164, 13);
+            Cache[3515] ?? Decode(3515, 51135, 13);
 
         public static string LookupString1553() => 
-            Cache[3520] ?? Decode(3520, 51177, 28);
+            Cache[3516] ?? Decode(3516, 51148, 28);
 
         public static string LookupString1554() => 
-            Cache[3521] ?? Decode(3521, 51205, 1);
+            Cache[3517] ?? Decode(3517, 51176, 1);
 
         public static string LookupString1555() => 
-            Cache[3522] ?? Decode(3522, 51206, 2);
+            Cache[3518] ?? Decode(3518, 51177, 2);
 
         public static string LookupString1556() => 
-            Cache[3523] ?? Decode(3523, 51208, 27);
+            Cache[3519] ?? Decode(3519, 51179, 27);
 
         public static string LookupString1557() => 
-            Cache[3524] ?? Decode(3524, 51235, 37);
+            Cache[3520] ?? Decode(3520, 51206, 37);
 
         public static string LookupString1558() => 
-            Cache[3525] ?? Decode(3525, 51272, 2);
+            Cache[3521] ?? Decode(3521, 51243, 2);
 
         public static string LookupString1559() => 
-            Cache[3526] ?? Decode(3526, 51274, 64);
+            Cache[3522] ?? Decode(3522, 51245, 64);
 
         public static string LookupString1560() => 
-            Cache[3527] ?? Decode(3527, 51338, 54);
+            Cache[3523] ?? Decode(3523, 51309, 54);
 
         public static string LookupString1561() => 
-            Cache[3528] ?? Decode(3528, 51392, 2);
+            Cache[3524] ?? Decode(3524, 51363, 2);
 
         public static string LookupString1562() => 
-            Cache[3529] ?? Decode(3529, 51394, 2);
+            Cache[3525] ?? Decode(3525, 51365, 2);
 
         public static string LookupString1563() => 
-            Cache[3530] ?? Decode(3530, 51396, 2);
+            Cache[3526] ?? Decode(3526, 51367, 2);
 
         public static string LookupString1564() => 
-            Cache[3531] ?? Decode(3531, 51398, 8);
+            Cache[3527] ?? Decode(3527, 51369, 8);
 
         public static string LookupString1565() => 
-            Cache[3532] ?? Decode(3532, 51406, 34);
+            Cache[3528] ?? Decode(3528, 51377, 34);
 
         public static string LookupString1566() => 
-            Cache[3533] ?? Decode(3533, 51440, 1);
+            Cache[3529] ?? Decode(3529, 51411, 1);
 
         public static string LookupString1567() => 
-            Cache[3534] ?? Decode(3534, 51441, 33);
+            Cache[3530] ?? Decode(3530, 51412, 33);
 
         public static string LookupString1568() => 
-            Cache[3535] ?? Decode(3535, 51474, 2);
+            Cache[3531] ?? Decode(3531, 51445, 2);
 
         public static string LookupString1569() => 
-            Cache[3536] ?? Decode(3536, 51476, 9);
+            Cache[3532] ?? Decode(3532, 51447, 9);
 
         public static string LookupString1570() => 
-            Cache[3537] ?? Decode(3537, 51485, 14);
+            Cache[3533] ?? Decode(3533, 51456, 14);
 
         public static string LookupString1571() => 
-            Cache[3538] ?? Decode(3538, 51499, 16);
+            Cache[3534] ?? Decode(3534, 51470, 16);
 
         public static string LookupString1572() => 
-            Cache[3539] ?? Decode(3539, 51515, 12);
+            Cache[3535] ?? Decode(3535, 51486, 12);
 
         public static string LookupString1573() => 
-            Cache[3540] ?? Decode(3540, 51527, 15);
+            Cache[3536] ?? Decode(3536, 51498, 15);
 
         public static string LookupString1574() => 
-            Cache[3541] ?? Decode(3541, 51542, 13);
+            Cache[3537] ?? Decode(3537, 51513, 13);
 
         public static string LookupString1575() => 
-            Cache[3542] ?? Decode(3542, 51555, 1);
+            Cache[3538] ?? Decode(3538, 51526, 1);
 
         public static string LookupString1576() => 
-            Cache[3543] ?? Decode(3543, 51556, 1);
+            Cache[3539] ?? Decode(3539, 51527, 1);
 
         public static string LookupString1577() => 
-            Cache[3544] ?? Decode(3544, 51557, 5);
+            Cache[3540] ?? Decode(3540, 51528, 5);
 
         public static string LookupString1578() => 
-            Cache[3545] ?? Decode(3545, 51562, 5);
+            Cache[3541] ?? Decode(3541, 51533, 5);
 
         public static string LookupString1579() => 
-            Cache[3546] ?? Decode(3546, 51567, 4);
+            Cache[3542] ?? Decode(3542, 51538, 4);
 
         public static string LookupString1580() => 
-            Cache[3547] ?? Decode(3547, 51571, 5);
+            Cache[3543] ?? Decode(3543, 51542, 5);
 
         public static string LookupString1581() => 
-            Cache[3548] ?? Decode(3548, 51576, 5);
+            Cache[3544] ?? Decode(3544, 51547, 5);
 
         public static string LookupString1582() => 
-            Cache[3549] ?? Decode(3549, 51581, 5);
+            Cache[3545] ?? Decode(3545, 51552, 5);
 
         public static string LookupString1583() => 
-            Cache[3550] ?? Decode(3550, 51586, 5);
+            Cache[3546] ?? Decode(3546, 51557, 5);
 
         public static string LookupString1584() => 
-            Cache[3551] ?? Decode(3551, 51591, 5);
+            Cache[3547] ?? Decode(3547, 51562, 5);
 
         public static string LookupString1585() => 
-            Cache[3552] ?? Decode(3552, 51596, 5);
+            Cache[3548] ?? Decode(3548, 51567, 5);
 
         public static string LookupString1586() => 
-            Cache[3553] ?? Decode(3553, 51601, 9);
+            Cache[3549] ?? Decode(3549, 51572, 9);
 
         public static string LookupString1587() => 
-            Cache[3554] ?? Decode(3554, 51610, 10);
+            Cache[3550] ?? Decode(3550, 51581, 10);
 
         public static string LookupString1588() => 
-            Cache[3555] ?? Decode(3555, 51620, 9);
+            Cache[3551] ?? Decode(3551, 51591, 9);
 
         public static string LookupString1589() => 
-            Cache[3556] ?? Decode(3556, 51629, 10);
+            Cache[3552] ?? Decode(3552, 51600, 10);
 
         public static string LookupString1590() => 
-            Cache[3557] ?? Decode(3557, 51639, 9);
+            Cache[3553] ?? Decode(3553, 51610, 9);
 
         public static string LookupString1591() => 
-            Cache[3558] ?? Decode(3558, 51648, 10);
+            Cache[3554] ?? Decode(3554, 51619, 10);
 
         public static string LookupString1592() => 
-            Cache[3559] ?? Decode(3559, 51658, 9);
+            Cache[3555] ?? Decode(3555, 51629, 9);
 
         public static string LookupString1593() => 
-            Cache[3560] ?? Decode(3560, 51667, 10);
+            Cache[3556] ?? Decode(3556, 51638, 10);
 
         public static string LookupString1594() => 
-            Cache[3561] ?? Decode(3561, 51677, 9);
+            Cache[3557] ?? Decode(3557, 51648, 9);
 
         public static string LookupString1595() => 
-            Cache[3562] ?? Decode(3562, 51686, 10);
+            Cache[3558] ?? Decode(3558, 51657, 10);
 
         public static string LookupString1596() => 
-            Cache[3563] ?? Decode(3563, 51696, 3);
+            Cache[3559] ?? Decode(3559, 51667, 3);
 
         public static string LookupString1597() => 
-            Cache[3564] ?? Decode(3564, 51699, 31);
+            Cache[3560] ?? Decode(3560, 51670, 31);
 
         public static string LookupString1598() => 
-            Cache[3565] ?? Decode(3565, 51730, 2);
+            Cache[3561] ?? Decode(3561, 51701, 2);
 
         public static string LookupString1599() => 
-            Cache[3566] ?? Decode(3566, 51732, 2);
+            Cache[3562] ?? Decode(3562, 51703, 2);
 
         public static string LookupString1600() => 
-            Cache[3567] ?? Decode(3567, 51734, 2);
+            Cache[3563] ?? Decode(3563, 51705, 2);
 
         public static string LookupString1601() => 
-            Cache[3568] ?? Decode(3568, 51736, 2);
+            Cache[3564] ?? Decode(3564, 51707, 2);
 
         public static string LookupString1602() => 
-            Cache[3569] ?? Decode(3569, 51738, 2);
+            Cache[3565] ?? Decode(3565, 51709, 2);
 
         public static string LookupString1603() => 
-            Cache[3570] ?? Decode(3570, 51740, 2);
+            Cache[3566] ?? Decode(3566, 51711, 2);
 
         public static string LookupString1604() => 
-            Cache[3571] ?? Decode(3571, 51742, 2);
+            Cache[3567] ?? Decode(3567, 51713, 2);
 
         public static string LookupString1605() => 
-            Cache[3572] ?? Decode(3572, 51744, 33);
+            Cache[3568] ?? Decode(3568, 51715, 33);
 
         public static string LookupString1606() => 
-            Cache[3573] ?? Decode(3573, 51777, 2);
+            Cache[3569] ?? Decode(3569, 51748, 2);
 
         public static string LookupString1607() => 
-            Cache[3574] ?? Decode(3574, 51779, 2);
+            Cache[3570] ?? Decode(3570, 51750, 2);
 
         public static string LookupString1608() => 
-            Cache[3575] ?? Decode(3575, 51781, 2);
+            Cache[3571] ?? Decode(3571, 51752, 2);
 
         public static string LookupString1609() => 
-            Cache[3576] ?? Decode(3576, 51783, 51);
+            Cache[3572] ?? Decode(3572, 51754, 51);
 
         public static string LookupString1610() => 
-            Cache[3577] ?? Decode(3577, 51834, 37);
+            Cache[3573] ?? Decode(3573, 51805, 37);
 
         public static string LookupString1611() => 
-            Cache[3578] ?? Decode(3578, 51871, 2);
+            Cache[3574] ?? Decode(3574, 51842, 2);
 
         public static string LookupString1612() => 
-            Cache[3579] ?? Decode(3579, 51873, 39);
+            Cache[3575] ?? Decode(3575, 51844, 39);
 
         public static string LookupString1613() => 
-            Cache[3580] ?? Decode(3580, 51912, 2);
+            Cache[3576] ?? Decode(3576, 51883, 2);
 
         public static string LookupString1614() => 
-            Cache[3581] ?? Decode(3581, 51914, 2);
+            Cache[3577] ?? Decode(3577, 51885, 2);
 
         public static string LookupString1615() => 
-            Cache[3582] ?? Decode(3582, 51916, 2);
+            Cache[3578] ?? Decode(3578, 51887, 2);
 
         public static string LookupString1616() => 
-            Cache[3583] ?? Decode(3583, 51918, 9);
+            Cache[3579] ?? Decode(3579, 51889, 9);
 
         public static string LookupString1617() => 
-            Cache[3584] ?? Decode(3584, 51927, 11);
+            Cache[3580] ?? Decode(3580, 51898, 11);
 
         public static string LookupString1618() => 
-            Cache[3585] ?? Decode(3585, 51938, 13);
+            Cache[3581] ?? Decode(3581, 51909, 13);
 
         public static string LookupString1619() => 
-            Cache[3586] ?? Decode(3586, 51951, 12);
+            Cache[3582] ?? Decode(3582, 51922, 12);
 
         public static string LookupString1620() => 
-            Cache[3587] ?? Decode(3587, 51963, 15);
+            Cache[3583] ?? Decode(3583, 51934, 15);
 
         public static string LookupString1621() => 
-            Cache[3588] ?? Decode(3588, 51978, 15);
+            Cache[3584] ?? Decode(3584, 51949, 15);
 
         public static string LookupString1622() => 
-            Cache[3589] ?? Decode(3589, 51993, 15);
+            Cache[3585] ?? Decode(3585, 51964, 15);
 
         public static string LookupString1623() => 
-            Cache[3590] ?? Decode(3590, 52008, 15);
+            Cache[3586] ?? Decode(3586, 51979, 15);
 
         public static string LookupString1624() => 
-            Cache[3591] ?? Decode(3591, 52023, 13);
+            Cache[3587] ?? Decode(3587, 51994, 13);
 
         public static string LookupString1625() => 
-            Cache[3592] ?? Decode(3592, 52036, 15);
+            Cache[3588] ?? Decode(3588, 52007, 15);
 
         public static string LookupString1626() => 
-            Cache[3593] ?? Decode(3593, 52051, 6);
+            Cache[3589] ?? Decode(3589, 52022, 6);
 
         public static string LookupString1627() => 
-            Cache[3594] ?? Decode(3594, 52057, 7);
+            Cache[3590] ?? Decode(3590, 52028, 7);
 
         public static string LookupString1628() => 
-            Cache[3595] ?? Decode(3595, 52064, 4);
+            Cache[3591] ?? Decode(3591, 52035, 4);
 
         public static string LookupString1629() => 
-            Cache[3596] ?? Decode(3596, 52068, 5);
+            Cache[3592] ?? Decode(3592, 52039, 5);
 
         public static string LookupString1630() => 
-            Cache[3597] ?? Decode(3597, 52073, 5);
+            Cache[3593] ?? Decode(3593, 52044, 5);
 
         public static string LookupString1631() => 
-            Cache[3598] ?? Decode(3598, 52078, 5);
+            Cache[3594] ?? Decode(3594, 52049, 5);
 
         public static string LookupString1632() => 
-            Cache[3599] ?? Decode(3599, 52083, 5);
+            Cache[3595] ?? Decode(3595, 52054, 5);
 
         public static string LookupString1633() => 
-            Cache[3600] ?? Decode(3600, 52088, 5);
+            Cache[3596] ?? Decode(3596, 52059, 5);
 
         public static string LookupString1634() => 
-            Cache[3601] ?? Decode(3601, 52093, 5);
+            Cache[3597] ?? Decode(3597, 52064, 5);
 
         public static string LookupString1635() => 
-            Cache[3602] ?? Decode(3602, 52098, 5);
+            Cache[3598] ?? Decode(3598, 52069, 5);
 
         public static string LookupString1636() => 
-            Cache[3603] ?? Decode(3603, 52103, 5);
+            Cache[3599] ?? Decode(3599, 52074, 5);
 
         public static string LookupString1637() => 
-            Cache[3604] ?? Decode(3604, 52108, 5);
+            Cache[3600] ?? Decode(3600, 52079, 5);
 
         public static string LookupString1638() => 
-            Cache[3605] ?? Decode(3605, 52113, 5);
+            Cache[3601] ?? Decode(3601, 52084, 5);
 
         public static string LookupString1639() => 
-            Cache[3606] ?? Decode(3606, 52118, 10);
+            Cache[3602] ?? Decode(3602, 52089, 10);
 
         public static string LookupString1640() => 
-            Cache[3607] ?? Decode(3607, 52128, 10);
+            Cache[3603] ?? Decode(3603, 52099, 10);
 
         public static string LookupString1641() => 
-            Cache[3608] ?? Decode(3608, 52138, 10);
+            Cache[3604] ?? Decode(3604, 52109, 10);
 
         public static string LookupString1642() => 
-            Cache[3609] ?? Decode(3609, 52148, 10);
+            Cache[3605] ?? Decode(3605, 52119, 10);
 
         public static string LookupString1643() => 
-            Cache[3610] ?? Decode(3610, 52158, 10);
+            Cache[3606] ?? Decode(3606, 52129, 10);
 
         public static string LookupString1644() => 
-            Cache[3611] ?? Decode(3611, 52168, 10);
+            Cache[3607] ?? Decode(3607, 52139, 10);
 
         public static string LookupString1645() => 
-            Cache[3612] ?? Decode(3612, 52178, 10);
+            Cache[3608] ?? Decode(3608, 52149, 10);
 
         public static string LookupString1646() => 
-            Cache[3613] ?? Decode(3613, 52188, 10);
+            Cache[3609] ?? Decode(3609, 52159, 10);
 
         public static string LookupString1647() => 
-            Cache[3614] ?? Decode(3614, 52198, 2);
+            Cache[3610] ?? Decode(3610, 52169, 2);
 
         public static string LookupString1648() => 
-            Cache[3615] ?? Decode(3615, 52200, 2);
+            Cache[3611] ?? Decode(3611, 52171, 2);
 
         public static string LookupString1649() => 
-            Cache[3616] ?? Decode(3616, 52202, 38);
+            Cache[3612] ?? Decode(3612, 52173, 38);
 
         public static string LookupString1650() => 
-            Cache[3617] ?? Decode(3617, 52240, 33);
+            Cache[3613] ?? Decode(3613, 52211, 33);
 
         public static string LookupString1651() => 
-            Cache[3618] ?? Decode(3618, 52273, 2);
+            Cache[3614] ?? Decode(3614, 52244, 2);
 
         public static string LookupString1652() => 
-            Cache[3619] ?? Decode(3619, 52275, 2);
+            Cache[3615] ?? Decode(3615, 52246, 2);
 
         public static string LookupString1653() => 
-            Cache[3620] ?? Decode(3620, 52277, 2);
+            Cache[3616] ?? Decode(3616, 52248, 2);
 
         public static string LookupString1654() => 
-            Cache[3621] ?? Decode(3621, 52279, 2);
+            Cache[3617] ?? Decode(3617, 52250, 2);
 
         public static string LookupString1655() => 
-            Cache[3622] ?? Decode(3622, 52281, 22);
+            Cache[3618] ?? Decode(3618, 52252, 22);
 
         public static string LookupString1656() => 
-            Cache[3623] ?? Decode(3623, 52303, 2);
+            Cache[3619] ?? Decode(3619, 52274, 2);
 
         public static string LookupString1657() => 
-            Cache[3624] ?? Decode(3624, 52305, 2);
+            Cache[3620] ?? Decode(3620, 52276, 2);
 
         public static string LookupString1658() => 
-            Cache[3625] ?? Decode(3625, 52307, 2);
+            Cache[3621] ?? Decode(3621, 52278, 2);
 
         public static string LookupString1659() => 
-            Cache[3626] ?? Decode(3626, 52309, 2);
+            Cache[3622] ?? Decode(3622, 52280, 2);
 
         public static string LookupString1660() => 
-            Cache[3627] ?? Decode(3627, 52311, 9);
+            Cache[3623] ?? Decode(3623, 52282, 9);
 
         public static string LookupString1661() => 
-            Cache[3628] ?? Decode(3628, 52320, 12);
+            Cache[3624] ?? Decode(3624, 52291, 12);
 
         public static string LookupString1662() => 
-            Cache[3629] ?? Decode(3629, 52332, 11);
+            Cache[3625] ?? Decode(3625, 52303, 11);
 
         public static string LookupString1663() => 
-            Cache[3630] ?? Decode(3630, 52343, 1);
+            Cache[3626] ?? Decode(3626, 52314, 1);
 
         public static string LookupString1664() => 
-            Cache[3631] ?? Decode(3631, 52344, 2);
+            Cache[3627] ?? Decode(3627, 52315, 2);
 
         public static string LookupString1665() => 
-            Cache[3632] ?? Decode(3632, 52346, 2);
+            Cache[3628] ?? Decode(3628, 52317, 2);
 
         public static string LookupString1666() => 
-            Cache[3633] ?? Decode(3633, 52348, 2);
+            Cache[3629] ?? Decode(3629, 52319, 2);
 
         public static string LookupString1667() => 
-            Cache[3634] ?? Decode(3634, 52350, 2);
+            Cache[3630] ?? Decode(3630, 52321, 2);
 
         public static string LookupString1668() => 
-            Cache[3635] ?? Decode(3635, 52352, 2);
+            Cache[3631] ?? Decode(3631, 52323, 2);
 
         public static string LookupString1669() => 
-            Cache[3636] ?? Decode(3636, 52354, 2);
+            Cache[3632] ?? Decode(3632, 52325, 2);
 
         public static string LookupString1670() => 
-            Cache[3637] ?? Decode(3637, 52356, 2);
+            Cache[3633] ?? Decode(3633, 52327, 2);
 
         public static string LookupString1671() => 
-            Cache[3638] ?? Decode(3638, 52358, 2);
+            Cache[3634] ?? Decode(3634, 52329, 2);
 
         public static string LookupString1672() => 
-            Cache[3639] ?? Decode(3639, 52360, 2);
+            Cache[3635] ?? Decode(3635, 52331, 2);
 
         public static string LookupString1673() => 
-            Cache[3640] ?? Decode(3640, 52362, 2);
+            Cache[3636] ?? Decode(3636, 52333, 2);
 
         public static string LookupString1674() => 
-            Cache[3641] ?? Decode(3641, 52364, 2);
+            Cache[3637] ?? Decode(3637, 52335, 2);
 
         public static string LookupString1675() => 
-            Cache[3642] ?? Decode(3642, 52366, 2);
+            Cache[3638] ?? Decode(3638, 52337, 2);
 
         public static string LookupString1676() => 
-            Cache[3643] ?? Decode(3643, 52368, 2);
+            Cache[3639] ?? Decode(3639, 52339, 2);
 
         public static string LookupString1677() => 
-            Cache[3644] ?? Decode(3644, 52370, 2);
+            Cache[3640] ?? Decode(3640, 52341, 2);
 
         public static string LookupString1678() => 
-            Cache[3645] ?? Decode(3645, 52372, 2);
+            Cache[3641] ?? Decode(3641, 52343, 2);
 
         public static string LookupString1679() => 
-            Cache[3646] ?? Decode(3646, 52374, 2);
+            Cache[3642] ?? Decode(3642, 52345, 2);
 
         public static string LookupString1680() => 
-            Cache[3647] ?? Decode(3647, 52376, 44);
+            Cache[3643] ?? Decode(3643, 52347, 44);
 
         public static string LookupString1681() => 
-            Cache[3648] ?? Decode(3648, 52420, 39);
+            Cache[3644] ?? Decode(3644, 52391, 39);
 
         public static string LookupString1682() => 
-            Cache[3649] ?? Decode(3649, 52459, 31);
+            Cache[3645] ?? Decode(3645, 52430, 31);
 
         public static string LookupString1709() => 
-            Cache[3650] ?? Decode(3650, 52490, 2);
+            Cache[3646] ?? Decode(3646, 52461, 2);
 
         public static string LookupString1759() => 
-            Cache[3651] ?? Decode(3651, 52492, 8);
+            Cache[3647] ?? Decode(3647, 52463, 8);
 
         public static string LookupString1760() => 
-            Cache[3652] ?? Decode(3652, 52500, 7);
+            Cache[3648] ?? Decode(3648, 52471, 7);
 
         public static string LookupString1761() => 
-            Cache[3653] ?? Decode(3653, 52507, 5);
+            Cache[3649] ?? Decode(3649, 52478, 5);
 
         public static string LookupString1762() => 
-            Cache[3654] ?? Decode(3654, 52512, 26);
+            Cache[3650] ?? Decode(3650, 52483, 26);
 
         public static string LookupString1763() => 
-            Cache[3655] ?? Decode(3655, 52538, 27);
+            Cache[3651] ?? Decode(3651, 52509, 27);
 
         public static string LookupString1764() => 
-            Cache[3656] ?? Decode(3656, 52565, 14);
+            Cache[3652] ?? Decode(3652, 52536, 14);
 
         public static string LookupString1765() => 
-            Cache[3657] ?? Decode(3657, 52579, 62);
+            Cache[3653] ?? Decode(3653, 52550, 62);
 
         public static string LookupString1766() => 
-            Cache[3658] ?? Decode(3658, 52641, 57);
+            Cache[3654] ?? Decode(3654, 52612, 57);
 
         public static string LookupString1767() => 
-            Cache[3659] ?? Decode(3659, 52698, 6);
+            Cache[3655] ?? Decode(3655, 52669, 6);
 
         public static string LookupString1768() => 
-            Cache[3660] ?? Decode(3660, 52704, 59);
+            Cache[3656] ?? Decode(3656, 52675, 59);
 
         public static string LookupString1769() => 
-            Cache[3661] ?? Decode(3661, 52763, 22);
+            Cache[3657] ?? Decode(3657, 52734, 22);
 
         public static string LookupString1770() => 
-            Cache[3662] ?? Decode(3662, 52785, 9);
+            Cache[3658] ?? Decode(3658, 52756, 9);
 
         public static string LookupString1771() => 
-            Cache[3663] ?? Decode(3663, 52794, 10);
+            Cache[3659] ?? Decode(3659, 52765, 10);
 
         public static string LookupString1772() => 
-            Cache[3664] ?? Decode(3664, 52804, 8);
+            Cache[3660] ?? Decode(3660, 52775, 8);
 
         public static string LookupString1773() => 
-            Cache[3665] ?? Decode(3665, 52812, 4);
+            Cache[3661] ?? Decode(3661, 52783, 4);
 
         public static string LookupString1774() => 
-            Cache[3666] ?? Decode(3666, 52816, 7);
+            Cache[3662] ?? Decode(3662, 52787, 7);
 
         public static string LookupString1775() => 
-            Cache[3667] ?? Decode(3667, 52823, 7);
+            Cache[3663] ?? Decode(3663, 52794, 7);
 
         public static string LookupString1776() => 
-            Cache[3668] ?? Decode(3668, 52830, 43);
+            Cache[3664] ?? Decode(3664, 52801, 43);
 
         public static string LookupString1777() => 
-            Cache[3669] ?? Decode(3669, 52873, 13);
+            Cache[3665] ?? Decode(3665, 52844, 13);
 
         public static string LookupString1778() => 
-            Cache[3670] ?? Decode(3670, 52886, 10);
+            Cache[3666] ?? Decode(3666, 52857, 10);
 
         public static string LookupString1779() => 
-            Cache[3671] ?? Decode(3671, 52896, 10);
+            Cache[3667] ?? Decode(3667, 52867, 10);
 
         public static string LookupString1780() => 
-            Cache[3672] ?? Decode(3672, 52906, 11);
+            Cache[3668] ?? Decode(3668, 52877, 11);
 
         public static string LookupString1781() => 
-            Cache[3673] ?? Decode(3673, 52917, 6);
+            Cache[3669] ?? Decode(3669, 52888, 6);
 
         public static string LookupString1782() => 
-            Cache[3674] ?? Decode(3674, 52923, 30);
+            Cache[3670] ?? Decode(3670, 52894, 30);
 
         public static string LookupString1783() => 
-            Cache[3675] ?? Decode(3675, 52953, 7);
+            Cache[3671] ?? Decode(3671, 52924, 7);
 
         public static string LookupString1784() => 
-            Cache[3676] ?? Decode(3676, 52960, 16);
+            Cache[3672] ?? Decode(3672, 52931, 16);
 
         public static string LookupString1785() => 
-            Cache[3677] ?? Decode(3677, 52976, 1);
+            Cache[3673] ?? Decode(3673, 52947, 1);
 
         public static string LookupString1786() => 
-            Cache[3678] ?? Decode(3678, 52977, 4);
+            Cache[3674] ?? Decode(3674, 52948, 4);
 
         public static string LookupString1787() => 
-            Cache[3679] ?? Decode(3679, 52981, 17);
+            Cache[3675] ?? Decode(3675, 52952, 17);
 
         public static string LookupString1788() => 
-            Cache[3680] ?? Decode(3680, 52998, 2);
+            Cache[3676] ?? Decode(3676, 52969, 2);
 
         public static string LookupString1789() => 
-            Cache[3681] ?? Decode(3681, 53000, 7);
+            Cache[3677] ?? Decode(3677, 52971, 7);
 
         public static string LookupString1790() => 
-            Cache[3682] ?? Decode(3682, 53007, 12);
+            Cache[3678] ?? Decode(3678, 52978, 12);
 
         public static string LookupString1848() => 
-            Cache[3683] ?? Decode(3683, 53019, 1);
+            Cache[3679] ?? Decode(3679, 52990, 1);
 
         public static string LookupString1928() => 
-            Cache[3684] ?? Decode(3684, 53020, 4);
+            Cache[3680] ?? Decode(3680, 52991, 4);
 
         public static string LookupString1953() => 
-            Cache[3685] ?? Decode(3685, 53024, 2);
+            Cache[3681] ?? Decode(3681, 52995, 2);
 
         public static string LookupString2076() => 
-            Cache[3686] ?? Decode(3686, 53026, 8);
+            Cache[3682] ?? Decode(3682, 52997, 8);
 
         public static string LookupString2083() => 
-            Cache[3687] ?? Decode(3687, 53034, 1);
+            Cache[3683] ?? Decode(3683, 53005, 1);
 
         public static string LookupString2086() => 
-            Cache[3688] ?? Decode(3688, 53035, 5);
+            Cache[3684] ?? Decode(3684, 53006, 5);
 
         public static string LookupString2360() => 
-            Cache[3689] ?? Decode(3689, 53040, 4);
+            Cache[3685] ?? Decode(3685, 53011, 4);
 
         public static string LookupString2361() => 
-            Cache[3690] ?? Decode(3690, 53044, 5);
+            Cache[3686] ?? Decode(3686, 53015, 5);
 
         public static string LookupString2362() => 
-            Cache[3691] ?? Decode(3691, 53049, 3);
+            Cache[3687] ?? Decode(3687, 53020, 3);
 
         public static string LookupString2363() => 
-            Cache[3692] ?? Decode(3692, 53052, 5);
+            Cache[3688] ?? Decode(3688, 53023, 5);
 
         public static string LookupString2364() => 
-            Cache[3693] ?? Decode(3693, 53057, 6);
+            Cache[3689] ?? Decode(3689, 53028, 6);
 
         public static string LookupString2365() => 
-            Cache[3694] ?? Decode(3694, 53063, 4);
+            Cache[3690] ?? Decode(3690, 53034, 4);
 
         public static string LookupString2366() => 
-            Cache[3695] ?? Decode(3695, 53067, 8);
+            Cache[3691] ?? Decode(3691, 53038, 8);
 
         public static string LookupString2367() => 
-            Cache[3696] ?? Decode(3696, 53075, 5);
+            Cache[3692] ?? Decode(3692, 53046, 5);
 
         public static string LookupString2368() => 
-            Cache[3697] ?? Decode(3697, 53080, 3);
+            Cache[3693] ?? Decode(3693, 53051, 3);
 
         public static string LookupString2369() => 
-            Cache[3698] ?? Decode(3698, 53083, 9);
+            Cache[3694] ?? Decode(3694, 53054, 9);
 
         public static string LookupString2370() => 
-            Cache[3699] ?? Decode(3699, 53092, 12);
+            Cache[3695] ?? Decode(3695, 53063, 12);
 
         public static string LookupString2371() => 
-            Cache[3700] ?? Decode(3700, 53104, 11);
+            Cache[3696] ?? Decode(3696, 53075, 11);
 
         public static string LookupString2372() => 
-            Cache[3701] ?? Decode(3701, 53115, 4);
+            Cache[3697] ?? Decode(3697, 53086, 4);
 
         public static string LookupString2373() => 
-            Cache[3702] ?? Decode(3702, 53119, 2);
+            Cache[3698] ?? Decode(3698, 53090, 2);
 
         public static string LookupString2374() => 
-            Cache[3703] ?? Decode(3703, 53121, 24);
+            Cache[3699] ?? Decode(3699, 53092, 24);
 
         public static string LookupString2375() => 
-            Cache[3704] ?? Decode(3704, 53145, 29);
+            Cache[3700] ?? Decode(3700, 53116, 29);
 
         public static string LookupString2376() => 
-            Cache[3705] ?? Decode(3705, 53174, 8);
+            Cache[3701] ?? Decode(3701, 53145, 8);
 
         public static string LookupString2377() => 
-            Cache[3706] ?? Decode(3706, 53182, 9);
+            Cache[3702] ?? Decode(3702, 53153, 9);
 
         public static string LookupString2527() => 
-            Cache[3707] ?? Decode(3707, 53191, 9);
+            Cache[3703] ?? Decode(3703, 53162, 9);
 
         public static string LookupString2996() => 
-            Cache[3708] ?? Decode(3708, 53200, 13);
+            Cache[3704] ?? Decode(3704, 53171, 13);
 
         public static string LookupString2997() => 
-            Cache[3709] ?? Decode(3709, 53213, 11);
+            Cache[3705] ?? Decode(3705, 53184, 11);
 
         public static string LookupString3089() => 
-            Cache[3710] ?? Decode(3710, 53224, 8);
+            Cache[3706] ?? Decode(3706, 53195, 8);
 
         public static string LookupString3202() => 
-            Cache[3711] ?? Decode(3711, 53232, 9);
+            Cache[3707] ?? Decode(3707, 53203, 9);
 
         public static string LookupString3205() => 
-            Cache[3712] ?? Decode(3712, 53241, 9);
+            Cache[3708] ?? Decode(3708, 53212, 9);
 
         public static string LookupString3218() => 
-            Cache[3713] ?? Decode(3713, 53250, 10);
+            Cache[3709] ?? Decode(3709, 53221, 10);
 
         public static string LookupString3223() => 
-            Cache[3714] ?? Decode(3714, 53260, 7);
+            Cache[3710] ?? Decode(3710, 53231, 7);
 
         public static string LookupString3225() => 
-            Cache[3715] ?? Decode(3715, 53267, 10);
+            Cache[3711] ?? Decode(3711, 53238, 10);
 
         public static string LookupString3226() => 
-            Cache[3716] ?? Decode(3716, 53277, 11);
+            Cache[3712] ?? Decode(3712, 53248, 11);
 
         public static string LookupString3232() => 
-            Cache[3717] ?? Decode(3717, 53288, 9);
+            Cache[3713] ?? Decode(3713, 53259, 9);
 
         public static string LookupString3248() => 
-            Cache[3718] ?? Decode(3718, 53297, 15);
+            Cache[3714] ?? Decode(3714, 53268, 15);
 
         public static string LookupString3270() => 
-            Cache[3719] ?? Decode(3719, 53312, 7);
+            Cache[3715] ?? Decode(3715, 53283, 7);
 
         public static string LookupString3273() => 
-            Cache[3720] ?? Decode(3720, 53319, 8);
+            Cache[3716] ?? Decode(3716, 53290, 8);
 
         public static string LookupString3316() => 
-            Cache[3721] ?? Decode(3721, 53327, 14);
+            Cache[3717] ?? Decode(3717, 53298, 14);
 
         public static string LookupString3317() => 
-            Cache[3722] ?? Decode(3722, 53341, 14);
+            Cache[3718] ?? Decode(3718, 53312, 14);
 
         public static string LookupString3318() => 
-            Cache[3723] ?? Decode(3723, 53355, 13);
+            Cache[3719] ?? Decode(3719, 53326, 13);
 
         public static string LookupString3319() => 
-            Cache[3724] ?? Decode(3724, 53368, 3);
+            Cache[3720] ?? Decode(3720, 53339, 3);
 
         public static string LookupString3320() => 
-            Cache[3725] ?? Decode(3725, 53371, 16);
+            Cache[3721] ?? Decode(3721, 53342, 16);
 
         public static string LookupString3321() => 
-            Cache[3726] ?? Decode(3726, 53387, 9);
+            Cache[3722] ?? Decode(3722, 53358, 9);
 
         public static string LookupString3322() => 
-            Cache[3727] ?? Decode(3727, 53396, 10);
+            Cache[3723] ?? Decode(3723, 53367, 10);
 
         public static string LookupString3323() => 
-            Cache[3728] ?? Decode(3728, 53406, 13);
+            Cache[3724] ?? Decode(3724, 53377, 13);
 
         public static string LookupString3383() => 
-            Cache[3729] ?? Decode(3729, 53419, 14);
+            Cache[3725] ?? Decode(3725, 53390, 14);
 
         public static string LookupString3385() => 
-            Cache[3730] ?? Decode(3730, 53433, 15);
+            Cache[3726] ?? Decode(3726, 53404, 15);
 
         public static string LookupString3387() => 
-            Cache[3731] ?? Decode(3731, 53448, 17);
+            Cache[3727] ?? Decode(3727, 53419, 17);
 
         public static string LookupString3389() => 
-            Cache[3732] ?? Decode(3732, 53465, 12);
+            Cache[3728] ?? Decode(3728, 53436, 12);
 
         public static string LookupString3400() => 
-            Cache[3733] ?? Decode(3733, 53477, 10);
+            Cache[3729] ?? Decode(3729, 53448, 10);
 
         public static string LookupString3404() => 
-            Cache[3734] ?? Decode(3734, 53487, 9);
+            Cache[3730] ?? Decode(3730, 53458, 9);
 
         public static string LookupString3408() => 
-            Cache[3735] ?? Decode(3735, 53496, 13);
+            Cache[3731] ?? Decode(3731, 53467, 13);
 
         public static string LookupString3409() => 
-            Cache[3736] ?? Decode(3736, 53509, 17);
+            Cache[3732] ?? Decode(3732, 53480, 17);
 
         public static string LookupString3422() => 
-            Cache[3737] ?? Decode(3737, 53526, 12);
+            Cache[3733] ?? Decode(3733, 53497, 12);
 
         public static string LookupString3456() => 
-            Cache[3738] ?? Decode(3738, 53538, 10);
+            Cache[3734] ?? Decode(3734, 53509, 10);
 
         public static string LookupString3457() => 
-            Cache[3739] ?? Decode(3739, 53548, 64);
+            Cache[3735] ?? Decode(3735, 53519, 64);
 
         public static string LookupString3458() => 
-            Cache[3740] ?? Decode(3740, 53612, 55);
+            Cache[3736] ?? Decode(3736, 53583, 55);
 
         public static string LookupString3459() => 
-            Cache[3741] ?? Decode(3741, 53667, 70);
+            Cache[3737] ?? Decode(3737, 53638, 70);
 
         public static string LookupString3460() => 
-            Cache[3742] ?? Decode(3742, 53737, 37);
+            Cache[3738] ?? Decode(3738, 53708, 37);
 
         public static string LookupString3461() => 
-            Cache[3743] ?? Decode(3743, 53774, 65);
+            Cache[3739] ?? Decode(3739, 53745, 65);
 
         public static string LookupString3462() => 
-            Cache[3744] ?? Decode(3744, 53839, 43);
+            Cache[3740] ?? Decode(3740, 53810, 43);
 
         public static string LookupString3463() => 
-            Cache[3745] ?? Decode(3745, 53882, 56);
+            Cache[3741] ?? Decode(3741, 53853, 56);
 
         public static string LookupString3464() => 
-            Cache[3746] ?? Decode(3746, 53938, 48);
+            Cache[3742] ?? Decode(3742, 53909, 48);
 
         public static string LookupString3465() => 
-            Cache[3747] ?? Decode(3747, 53986, 52);
+            Cache[3743] ?? Decode(3743, 53957, 52);
 
         public static string LookupString3466() => 
-            Cache[3748] ?? Decode(3748, 54038, 58);
+            Cache[3744] ?? Decode(3744, 54009, 58);
 
         public static string LookupString3467() => 
-            Cache[3749] ?? Decode(3749, 54096, 23);
+            Cache[3745] ?? Decode(3745, 54067, 23);
 
         public static string LookupString3468() => 
-            Cache[3750] ?? Decode(3750, 54119, 31);
+            Cache[3746] ?? Decode(3746, 54090, 31);
 
         public static string LookupString3469() => 
-            Cache[3751] ?? Decode(3751, 54150, 44);
+            Cache[3747] ?? Decode(3747, 54121, 44);
 
         public static string LookupString3470() => 
-            Cache[3752] ?? Decode(3752, 54194, 49);
+            Cache[3748] ?? Decode(3748, 54165, 49);
 
         public static string LookupString3471() => 
-            Cache[3753] ?? Decode(3753, 54243, 54);
+            Cache[3749] ?? Decode(3749, 54214, 54);
 
         public static string LookupString3472() => 
-            Cache[3754] ?? Decode(3754, 54297, 39);
+            Cache[3750] ?? Decode(3750, 54268, 39);
 
         public static string LookupString3473() => 
-            Cache[3755] ?? Decode(3755, 54336, 52);
+            Cache[3751] ?? Decode(3751, 54307, 52);
 
         public static string LookupString3474() => 
-            Cache[3756] ?? Decode(3756, 54388, 45);
+            Cache[3752] ?? Decode(3752, 54359, 45);
 
         public static string LookupString3475() => 
-            Cache[3757] ?? Decode(3757, 54433, 51);
+            Cache[3753] ?? Decode(3753, 54404, 51);
 
         public static string LookupString3476() => 
-            Cache[3758] ?? Decode(3758, 54484, 48);
+            Cache[3754] ?? Decode(3754, 54455, 48);
 
         public static string LookupString3477() => 
-            Cache[3759] ?? Decode(3759, 54532, 36);
+            Cache[3755] ?? Decode(3755, 54503, 36);
 
         public static string LookupString3478() => 
-            Cache[3760] ?? Decode(3760, 54568, 69);
+            Cache[3756] ?? Decode(3756, 54539, 69);
 
         public static string LookupString3479() => 
-            Cache[3761] ?? Decode(3761, 54637, 59);
+            Cache[3757] ?? Decode(3757, 54608, 59);
 
         public static string LookupString3480() => 
-            Cache[3762] ?? Decode(3762, 54696, 55);
+            Cache[3758] ?? Decode(3758, 54667, 55);
 
         public static string LookupString3481() => 
-            Cache[3763] ?? Decode(3763, 54751, 24);
+            Cache[3759] ?? Decode(3759, 54722, 24);
 
         public static string LookupString3482() => 
-            Cache[3764] ?? Decode(3764, 54775, 39);
+            Cache[3760] ?? Decode(3760, 54746, 39);
 
         public static string LookupString3483() => 
-            Cache[3765] ?? Decode(3765, 54814, 17);
+            Cache[3761] ?? Decode(3761, 54785, 17);
 
         public static string LookupString3484() => 
-            Cache[3766] ?? Decode(3766, 54831, 8);
+            Cache[3762] ?? Decode(3762, 54802, 8);
 
         public static string LookupString3485() => 
-            Cache[3767] ?? Decode(3767, 54839, 9);
+            Cache[3763] ?? Decode(3763, 54810, 9);
 
         public static string LookupString3486() => 
-            Cache[3768] ?? Decode(3768, 54848, 10);
+            Cache[3764] ?? Decode(3764, 54819, 10);
 
         public static string LookupString3487() => 
-            Cache[3769] ?? Decode(3769, 54858, 8);
+            Cache[3765] ?? Decode(3765, 54829, 8);
 
         public static string LookupString3488() => 
-            Cache[3770] ?? Decode(3770, 54866, 7);
+            Cache[3766] ?? Decode(3766, 54837, 7);
 
         public static string LookupString3489() => 
-            Cache[3771] ?? Decode(3771, 54873, 49);
+            Cache[3767] ?? Decode(3767, 54844, 49);
 
         public static string LookupString3490() => 
-            Cache[3772] ?? Decode(3772, 54922, 17);
+            Cache[3768] ?? Decode(3768, 54893, 17);
 
         public static string LookupString3491() => 
-            Cache[3773] ?? Decode(3773, 54939, 17);
+            Cache[3769] ?? Decode(3769, 54910, 17);
 
         public static string LookupString3492() => 
-            Cache[3774] ?? Decode(3774, 54956, 35);
+            Cache[3770] ?? Decode(3770, 54927, 35);
 
         public static string LookupString3493() => 
-            Cache[3775] ?? Decode(3775, 54991, 37);
+            Cache[3771] ?? Decode(3771, 54962, 37);
 
         public static string LookupString3494() => 
-            Cache[3776] ?? Decode(3776, 55028, 6);
+            Cache[3772] ?? Decode(3772, 54999, 6);
 
         public static string LookupString3495() => 
-            Cache[3777] ?? Decode(3777, 55034, 38);
+            Cache[3773] ?? Decode(3773, 55005, 38);
 
         public static string LookupString3496() => 
-            Cache[3778] ?? Decode(3778, 55072, 16);
+            Cache[3774] ?? Decode(3774, 55043, 16);
 
         public static string LookupString3497() => 
-            Cache[3779] ?? Decode(3779, 55088, 36);
+            Cache[3775] ?? Decode(3775, 55059, 36);
 
         public static string LookupString3498() => 
-            Cache[3780] ?? Decode(3780, 55124, 17);
+            Cache[3776] ?? Decode(3776, 55095, 17);
 
         public static string LookupString3499() => 
-            Cache[3781] ?? Decode(3781, 55141, 13);
+            Cache[3777] ?? Decode(3777, 55112, 13);
 
         public static string LookupString3500() => 
-            Cache[3782] ?? Decode(3782, 55154, 47);
+            Cache[3778] ?? Decode(3778, 55125, 47);
 
         public static string LookupString3501() => 
-            Cache[3783] ?? Decode(3783, 55201, 18);
+            Cache[3779] ?? Decode(3779, 55172, 18);
 
         public static string LookupString3502() => 
-            Cache[3784] ?? Decode(3784, 55219, 38);
+            Cache[3780] ?? Decode(3780, 55190, 38);
 
         public static string LookupString3503() => 
-            Cache[3785] ?? Decode(3785, 55257, 36);
+            Cache[3781] ?? Decode(3781, 55228, 36);
 
         public static string LookupString3504() => 
-            Cache[3786] ?? Decode(3786, 55293, 11);
+            Cache[3782] ?? Decode(3782, 55264, 11);
 
         public static string LookupString3505() => 
-            Cache[3787] ?? Decode(3787, 55304, 35);
+            Cache[3783] ?? Decode(3783, 55275, 35);
 
         public static string LookupString3506() => 
-            Cache[3788] ?? Decode(3788, 55339, 44);
+            Cache[3784] ?? Decode(3784, 55310, 44);
 
         public static string LookupString3507() => 
-            Cache[3789] ?? Decode(3789, 55383, 37);
+            Cache[3785] ?? Decode(3785, 55354, 37);
 
         public static string LookupString3508() => 
-            Cache[3790] ?? Decode(3790, 55420, 39);
+            Cache[3786] ?? Decode(3786, 55391, 39);
 
         public static string LookupString3509() => 
-            Cache[3791] ?? Decode(3791, 55459, 31);
+            Cache[3787] ?? Decode(3787, 55430, 31);
 
         public static string LookupString3510() => 
-            Cache[3792] ?? Decode(3792, 55490, 7);
+            Cache[3788] ?? Decode(3788, 55461, 7);
 
         public static string LookupString3511() => 
-            Cache[3793] ?? Decode(3793, 55497, 7);
+            Cache[3789] ?? Decode(3789, 55468, 7);
 
         public static string LookupString3512() => 
-            Cache[3794] ?? Decode(3794, 55504, 35);
+            Cache[3790] ?? Decode(3790, 55475, 35);
 
         public static string LookupString3513() => 
-            Cache[3795] ?? Decode(3795, 55539, 57);
+            Cache[3791] ?? Decode(3791, 55510, 57);
 
         public static string LookupString3514() => 
-            Cache[3796] ?? Decode(3796, 55596, 62);
+            Cache[3792] ?? Decode(3792, 55567, 62);
 
         public static string LookupString3515() => 
-            Cache[3797] ?? Decode(3797, 55658, 34);
+            Cache[3793] ?? Decode(3793, 55629, 34);
 
         public static string LookupString3516() => 
-            Cache[3798] ?? Decode(3798, 55692, 57);
+            Cache[3794] ?? Decode(3794, 55663, 57);
 
         public static string LookupString3517() => 
-            Cache[3799] ?? Decode(3799, 55749, 56);
+            Cache[3795] ?? Decode(3795, 55720, 56);
 
         public static string LookupString3518() => 
-            Cache[3800] ?? Decode(3800, 55805, 61);
+            Cache[3796] ?? Decode(3796, 55776, 61);
 
         public static string LookupString3519() => 
-            Cache[3801] ?? Decode(3801, 55866, 16);
+            Cache[3797] ?? Decode(3797, 55837, 16);
 
         public static string LookupString3520() => 
-            Cache[3802] ?? Decode(3802, 55882, 9);
+            Cache[3798] ?? Decode(3798, 55853, 9);
 
         public static string LookupString3521() => 
-            Cache[3803] ?? Decode(3803, 55891, 54);
+            Cache[3799] ?? Decode(3799, 55862, 54);
 
         public static string LookupString3522() => 
-            Cache[3804] ?? Decode(3804, 55945, 10);
+            Cache[3800] ?? Decode(3800, 55916, 10);
 
         public static string LookupString3523() => 
-            Cache[3805] ?? Decode(3805, 55955, 20);
+            Cache[3801] ?? Decode(3801, 55926, 20);
 
         public static string LookupString3524() => 
-            Cache[3806] ?? Decode(3806, 55975, 9);
+            Cache[3802] ?? Decode(3802, 55946, 9);
 
         public static string LookupString3525() => 
-            Cache[3807] ?? Decode(3807, 55984, 3);
+            Cache[3803] ?? Decode(3803, 55955, 3);
 
         public static string LookupString3526() => 
-            Cache[3808] ?? Decode(3808, 55987, 10);
+            Cache[3804] ?? Decode(3804, 55958, 10);
 
         public static string LookupString3527() => 
-            Cache[3809] ?? Decode(3809, 55997, 16);
+            Cache[3805] ?? Decode(3805, 55968, 16);
 
         public static string LookupString3528() => 
-            Cache[3810] ?? Decode(3810, 56013, 19);
+            Cache[3806] ?? Decode(3806, 55984, 19);
 
         public static string LookupString3529() => 
-            Cache[3811] ?? Decode(3811, 56032, 9);
+            Cache[3807] ?? Decode(3807, 56003, 9);
 
         public static string LookupString3530() => 
-            Cache[3812] ?? Decode(3812, 56041, 3);
+            Cache[3808] ?? Decode(3808, 56012, 3);
 
         public static string LookupString3531() => 
-            Cache[3813] ?? Decode(3813, 56044, 53);
+            Cache[3809] ?? Decode(3809, 56015, 53);
 
         public static string LookupString3532() => 
-            Cache[3814] ?? Decode(3814, 56097, 38);
+            Cache[3810] ?? Decode(3810, 56068, 38);
 
         public static string LookupString3533() => 
-            Cache[3815] ?? Decode(3815, 56135, 58);
+            Cache[3811] ?? Decode(3811, 56106, 58);
 
         public static string LookupString3534() => 
-            Cache[3816] ?? Decode(3816, 56193, 42);
+            Cache[3812] ?? Decode(3812, 56164, 42);
 
         public static string LookupString3535() => 
-            Cache[3817] ?? Decode(3817, 56235, 42);
+            Cache[3813] ?? Decode(3813, 56206, 42);
 
         public static string LookupString3536() => 
-            Cache[3818] ?? Decode(3818, 56277, 10);
+            Cache[3814] ?? Decode(3814, 56248, 10);
 
         public static string LookupString3537() => 
-            Cache[3819] ?? Decode(3819, 56287, 8);
+            Cache[3815] ?? Decode(3815, 56258, 8);
 
         public static string LookupString3538() => 
-            Cache[3820] ?? Decode(3820, 56295, 7);
+            Cache[3816] ?? Decode(3816, 56266, 7);
 
         public static string LookupString3539() => 
-            Cache[3821] ?? Decode(3821, 56302, 43);
+            Cache[3817] ?? Decode(3817, 56273, 43);
 
         public static string LookupString3540() => 
-            Cache[3822] ?? Decode(3822, 56345, 15);
+            Cache[3818] ?? Decode(3818, 56316, 15);
     }
 }
