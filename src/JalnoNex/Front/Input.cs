@@ -645,6 +645,7 @@ namespace Scenery
             KeyboardState previousKeyboard = keyboard;
             lastMouseState = mouseState;
             mouseState = mouse;
+            anchor = new Vector2(mouse.X, mouse.Y);
             keyboard = keyboardState;
             if (lastSlot > 0) lastSlot--;
 
