@@ -273,7 +273,7 @@ namespace Scenery
 			return position;
 		}
 
-		public void SetLabelHighlight(int id, bool value = true, bool setEnabled = false)
+		public void SetLabelHighlight(int id, bool value = true, bool setEnabled = true)
 		{
 			for (int index = 0; index < buttons.Count(); index++)
 			{
