@@ -266,6 +266,8 @@ if(parts[1]==Resources.StringTable.GetString534()&&activeIndex==0)
 activeIndex=7;else
 if(parts[1]==Resources.StringTable.GetString535()&&activeIndex==0)
 activeIndex=8;else
+if(parts[1]==Resources.StringTable.LookupString1544()&&activeIndex==0)
+activeIndex=13;else
 if(parts[1]==Resources.StringTable.GetString536())
 {brushScale.X=0f;brushScale.Y=0f;brushScale.Z=0f;scene.Camera.editor_vyskaKurzorupevna=0f;}else
 if(parts[1]==Resources.StringTable.GetString537())scene.Camera.editor_nastavitRotaceKamery=brushScale.Y;else
