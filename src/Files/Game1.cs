@@ -129,6 +129,7 @@ namespace Simulation {
                         else if (entry[0] == StringTable.aGU())
                         {
                             statusText = entry[1];
+                            config.LoadSkin(statusText);
                         }
                         else if (entry[0] == StringTable.aju())
                         {

@@ -635,6 +635,8 @@ namespace Simulation
                 announcer.Update(countC, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, countH, 0, crossingAllowed && countC == arrivals.Count - 1);
             }
             if (second != frameCounter) UpdateDoorStates(arrivals.Count > countC);
+            config.steerAngle = brakeLevel;
+            config.speedLabel = Convert.ToString(Math.Truncate(nearestDistance / 11.1749f));
             SendDisplayData();
             cameraController.Update(mouse, second, delta, positionF, headPosition.Y);
             frameCounter = second;
