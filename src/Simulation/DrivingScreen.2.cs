@@ -25,7 +25,7 @@ namespace Simulation
                                 {
                                     passenger.WasVisible = true;
                                     passenger.IsVisible = false;
-                                    passengersOnBoard++;
+                                    passengerCount++;
                                     Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );
                                     passenger.OffsetZ = bearing + 90f;
@@ -44,7 +44,7 @@ namespace Simulation
                         {
                             passenger.WasVisible = false;
                             passenger.IsVisible = false;
-                            passengersOnBoard--;
+                            passengerCount--;
                             EffectList[i] = passenger;
                         };
                 };
@@ -214,7 +214,7 @@ namespace Simulation
                                             if ( passenger.Pitch < 10f )
                                                 {
                                                     int capacity = (int)((Pair[0]+Pair[1]-15)*capacityFactor);
-                                                    if ( capacity > passengersOnBoard )
+                                                    if ( capacity > passengerCount )
                                                         {
                                                             passenger.FrameCount = 1;
                                                             capacityMessageShown = false;
@@ -325,13 +325,13 @@ namespace Simulation
                                 {
                                     if ( passenger.WasVisible && (Level == passenger.EndIndex) )
                                         {
-                                            passenger.WasVisible = false; passenger.IsVisible = false; passengersOnBoard--; alightingPassengers--;
+                                            passenger.WasVisible = false; passenger.IsVisible = false; passengerCount--; alightingPassengers--;
                                         }
                                     else
                                         {
                                             if ( doorsOpen && (Level == passenger.StartIndex && passenger.FrameCount == 2) )
                                                 {
-                                                    passenger.IsVisible = false; passenger.WasVisible = true; passengersOnBoard++; waitingPassengers--;
+                                                    passenger.IsVisible = false; passenger.WasVisible = true; passengerCount++; waitingPassengers--;
                                                     passenger.Pitch = 80f;
                                                     Vector3[] points = gameScreen.GetTimetableBounds( passenger.EndIndex );
                                                     float bearing = GeometryUtil.ComputeBearing ( points[1], points[0] );

@@ -806,8 +806,6 @@ namespace Simulation
 
 		private bool sessionActive;
 
-		private int passengersOnBoard;
-
 		private SoundEffectInstance startJerkSound;
 
 		private SoundEffect handbrakeReleaseSound;
