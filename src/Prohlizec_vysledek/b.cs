@@ -11,7 +11,7 @@ namespace Simulation2
 		public void Update(GameTime gameTime, KeyboardState keyboardState, bool isActive, bool trackDeparture, ushort viewMode)
 		{
 			HelpText = Resources.StringTable.Text48();
-			foreach (var sign in Signs)
+			foreach (var sign in Signs.ToArray())
 			{
 				if (sign.ModelName == Resources.StringTable.wc())
 				{
