@@ -126,6 +126,19 @@ namespace JalnoNex.Tests
             Assert.Equal(Alignment.AlignRight, signal.GetState());
         }
 
+        [Fact]
+        public void SampleRouteSignalReachesTheTramItsBlockSensorHoldsBeforeTheBlock()
+        {
+            GeometryUtil.InitializeRandom();
+            string[] map = System.IO.File.ReadAllText(StringTableTests.RepoFile("Data/Routes/ukazka/rt.txt")).Split('|')[0].Split('\n');
+            string[] nav = Array.Find(map, line => line.StartsWith("nav/")).Split('/');
+            var signal = new Signal(new SimulationContext(1f, 1000f), new TerrainMap(null, null, null), nav);
+            string[] node = Array.Find(map, line => line.StartsWith(nav[1] + "/")).Split('/');
+            string[] next = Array.Find(map, line => line.StartsWith(node[1] + "/")).Split('/');
+            Vector3 held = Vector3.Lerp(new Vector3(float.Parse(node[2]), 0, float.Parse(node[4])), new Vector3(float.Parse(next[2]), 0, float.Parse(next[4])), 0.97f);
+            Assert.True(signal.IsInRange(signal.KindA, held));
+        }
+
         [Theory]
         [InlineData(0f, 0f, 1)]
         [InlineData(3f, 0f, 1)]
