@@ -62,6 +62,7 @@ SETTINGS = {
                     '/processorParam:PremultiplyAlpha=True', '/processorParam:TextureFormat=Compressed'],
 }
 
+SETTINGS['.x'] = ['/importer:XImporter'] + SETTINGS['.obj'][1:]
 
 def main():
     entries = []
