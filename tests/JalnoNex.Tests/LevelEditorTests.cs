@@ -210,6 +210,7 @@ namespace JalnoNex.Tests
         [InlineData("3=8", 0, 8)]
         [InlineData("3=15", 0, 15)]
         [InlineData("3=17", 0, 17)]
+        [InlineData("3=13", 0, 13)]
         [InlineData("3=2", -200, -200)]
         public void SaveCommandsStartTheirSaveOnlyWhenNoneRuns(string command, int before, int after)
         {
