@@ -361,6 +361,7 @@ namespace Simulation
             {
                 if (keyboard.IsKeyDown(Keys.Q) && keyboardState.IsKeyUp(Keys.Q) && indexK < 2)
                 {
+                    if (indexK == 0) cameraController.StartSession(true, feed.GetDriverName() + Resources.StringTable.rO() + environment.Clock.VratitDatum(Resources.StringTable.aIa()), lineId, fontPath, driverId);
                     indexK++;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
@@ -384,6 +385,11 @@ namespace Simulation
                     nearestDistance = 0f;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
+            }
+            if (keyboard.IsKeyUp(Keys.F3) && keyboardState.IsKeyDown(Keys.F3))
+            {
+                cameraController.isRunning = !cameraController.isRunning;
+                cameraController.isLowered = false;
             }
             lateralOffset = brakeLevel;
             if (scoreKeeper.isConnected)
@@ -634,6 +640,13 @@ namespace Simulation
                     }
                 }
                 announcer.Update(countC, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, countH, 0, crossingAllowed && countC == arrivals.Count - 1);
+                if (second != frameCounter)
+                {
+                    int delaySeconds = environment.Clock.VratitRozdilSekund(arrivals[countC].CreatedAt);
+                    string delayText = Simulation2.GeometryUtil.FormatSecondsAsClock(delaySeconds);
+                    config.headerText = indexer.GetRecordLabel(currentStopId, 2) + Resources.StringTable.LookupString1236() + delayText + Resources.StringTable.Text142();
+                    cameraController.UpdateSpeed(delayText, delaySeconds, nearestDistance);
+                }
             }
             if (second != frameCounter) UpdateDoorStates(arrivals.Count > countC);
             config.steerAngle = brakeLevel;
