@@ -13,7 +13,7 @@ MODEL_RULES = [('Models/Passengers/', 'passenger.obj'), ('Models/Signals/Tram/',
 TEXTURE_RULES = [('Textures/Environment/reflect_DL', 'cross_512.png'), ('Textures/Environment/reflect_OvL', 'cross_512.png'),
                  ('Textures/Environment/reflect_N', 'cross_256.png'), ('Textures/Environment/', 'cross_1024.png'),
                  ('Textures/Sky/environment_cross', 'cross_256.png'), ('Textures/Water/waterNormalMap', 'normal.png'),
-                 ('Textures/Water/', 'white.png'), ('Textures/Menu/cursor', 'white.png')]
+                 ('Textures/Water/', 'white.png'), ('Textures/Menu/cursor', 'white.png'), ('Cab/Display/frame_login', 'cab_frame_login.png')]
 OPAQUE = ('Textures/Ground/', 'Textures/Seasonal/', 'Textures/Terrain/', 'Textures/Roads/', 'Textures/World/',
           'Textures/Sky/', 'Textures/Passengers/', 'Textures/Traffic/Paint/', 'Textures/Strips/', 'Textures/Surfaces/',
           'Textures/Overhead/', 'Textures/GroundDecals/', 'Textures/Vehicle/', 'Models/')
