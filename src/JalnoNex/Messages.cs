@@ -2145,1107 +2145,1107 @@ namespace Resources
 
 		public static string Text1259()
 		{
-			return Cache[3155] ?? Decode(3155, 46862, 2);
+			return Cache[3155] ?? Decode(3155, 46833, 2);
 		}
 
 		public static string Text1261()
 		{
-			return Cache[3156] ?? Decode(3156, 46864, 3);
+			return Cache[3156] ?? Decode(3156, 46835, 3);
 		}
 
 		public static string Text1262()
 		{
-			return Cache[3157] ?? Decode(3157, 46867, 3);
+			return Cache[3157] ?? Decode(3157, 46838, 3);
 		}
 
 		public static string Text1265()
 		{
-			return Cache[3158] ?? Decode(3158, 46870, 4);
+			return Cache[3158] ?? Decode(3158, 46841, 4);
 		}
 
 		public static string Text1283()
 		{
-			return Cache[3159] ?? Decode(3159, 46874, 1);
+			return Cache[3159] ?? Decode(3159, 46845, 1);
 		}
 
 		public static string Text1376()
 		{
-			return Cache[3160] ?? Decode(3160, 46875, 2);
+			return Cache[3160] ?? Decode(3160, 46846, 2);
 		}
 
 		public static string Text1537()
 		{
-			return Cache[3161] ?? Decode(3161, 46877, 1);
+			return Cache[3161] ?? Decode(3161, 46848, 1);
 		}
 
 		public static string Text1538()
 		{
-			return Cache[3162] ?? Decode(3162, 46878, 1);
+			return Cache[3162] ?? Decode(3162, 46849, 1);
 		}
 
 		public static string Text1539()
 		{
-			return Cache[3163] ?? Decode(3163, 46879, 2);
+			return Cache[3163] ?? Decode(3163, 46850, 2);
 		}
 
 		public static string Text1542()
 		{
-			return Cache[3164] ?? Decode(3164, 46881, 2);
+			return Cache[3164] ?? Decode(3164, 46852, 2);
 		}
 
 		public static string Text1543()
 		{
-			return Cache[3165] ?? Decode(3165, 46883, 2);
+			return Cache[3165] ?? Decode(3165, 46854, 2);
 		}
 
 		public static string Text1563()
 		{
-			return Cache[3166] ?? Decode(3166, 46885, 2);
+			return Cache[3166] ?? Decode(3166, 46856, 2);
 		}
 
 		public static string Text1606()
 		{
-			return Cache[3167] ?? Decode(3167, 46887, 2);
+			return Cache[3167] ?? Decode(3167, 46858, 2);
 		}
 
 		public static string Text1660()
 		{
-			return Cache[3168] ?? Decode(3168, 46889, 9);
+			return Cache[3168] ?? Decode(3168, 46860, 9);
 		}
 
 		public static string Text1709()
 		{
-			return Cache[3169] ?? Decode(3169, 46898, 2);
+			return Cache[3169] ?? Decode(3169, 46869, 2);
 		}
 
 		public static string Text1785()
 		{
-			return Cache[3170] ?? Decode(3170, 46900, 1);
+			return Cache[3170] ?? Decode(3170, 46871, 1);
 		}
 
 		public static string Text1848()
 		{
-			return Cache[3171] ?? Decode(3171, 46901, 1);
+			return Cache[3171] ?? Decode(3171, 46872, 1);
 		}
 
 		public static string Text2059()
 		{
-			return Cache[3172] ?? Decode(3172, 46902, 1);
+			return Cache[3172] ?? Decode(3172, 46873, 1);
 		}
 
 		public static string Text2060()
 		{
-			return Cache[3173] ?? Decode(3173, 46903, 2);
+			return Cache[3173] ?? Decode(3173, 46874, 2);
 		}
 
 		public static string Text2061()
 		{
-			return Cache[3174] ?? Decode(3174, 46905, 2);
+			return Cache[3174] ?? Decode(3174, 46876, 2);
 		}
 
 		public static string Text2062()
 		{
-			return Cache[3175] ?? Decode(3175, 46907, 2);
+			return Cache[3175] ?? Decode(3175, 46878, 2);
 		}
 
 		public static string Text2063()
 		{
-			return Cache[3176] ?? Decode(3176, 46909, 3);
+			return Cache[3176] ?? Decode(3176, 46880, 3);
 		}
 
 		public static string Text2064()
 		{
-			return Cache[3177] ?? Decode(3177, 46912, 1);
+			return Cache[3177] ?? Decode(3177, 46883, 1);
 		}
 
 		public static string Text2065()
 		{
-			return Cache[3178] ?? Decode(3178, 46913, 2);
+			return Cache[3178] ?? Decode(3178, 46884, 2);
 		}
 
 		public static string Text2066()
 		{
-			return Cache[3179] ?? Decode(3179, 46915, 2);
+			return Cache[3179] ?? Decode(3179, 46886, 2);
 		}
 
 		public static string Text2067()
 		{
-			return Cache[3180] ?? Decode(3180, 46917, 3);
+			return Cache[3180] ?? Decode(3180, 46888, 3);
 		}
 
 		public static string Text2068()
 		{
-			return Cache[3181] ?? Decode(3181, 46920, 3);
+			return Cache[3181] ?? Decode(3181, 46891, 3);
 		}
 
 		public static string Text2069()
 		{
-			return Cache[3182] ?? Decode(3182, 46923, 2);
+			return Cache[3182] ?? Decode(3182, 46894, 2);
 		}
 
 		public static string Text2070()
 		{
-			return Cache[3183] ?? Decode(3183, 46925, 3);
+			return Cache[3183] ?? Decode(3183, 46896, 3);
 		}
 
 		public static string Text2071()
 		{
-			return Cache[3184] ?? Decode(3184, 46928, 4);
+			return Cache[3184] ?? Decode(3184, 46899, 4);
 		}
 
 		public static string Text2072()
 		{
-			return Cache[3185] ?? Decode(3185, 46932, 2);
+			return Cache[3185] ?? Decode(3185, 46903, 2);
 		}
 
 		public static string Text2073()
 		{
-			return Cache[3186] ?? Decode(3186, 46934, 3);
+			return Cache[3186] ?? Decode(3186, 46905, 3);
 		}
 
 		public static string Text2087()
 		{
-			return Cache[3187] ?? Decode(3187, 46937, 11);
+			return Cache[3187] ?? Decode(3187, 46908, 11);
 		}
 
 		public static string Text2088()
 		{
-			return Cache[3188] ?? Decode(3188, 46948, 7);
+			return Cache[3188] ?? Decode(3188, 46919, 7);
 		}
 
 		public static string Text2091()
 		{
-			return Cache[3189] ?? Decode(3189, 46955, 23);
+			return Cache[3189] ?? Decode(3189, 46926, 23);
 		}
 
 		public static string Text2092()
 		{
-			return Cache[3190] ?? Decode(3190, 46978, 1);
+			return Cache[3190] ?? Decode(3190, 46949, 1);
 		}
 
 		public static string Text2098()
 		{
-			return Cache[3191] ?? Decode(3191, 46979, 4);
+			return Cache[3191] ?? Decode(3191, 46950, 4);
 		}
 
 		public static string Text2106()
 		{
-			return Cache[3192] ?? Decode(3192, 46983, 5);
+			return Cache[3192] ?? Decode(3192, 46954, 5);
 		}
 
 		public static string Text2115()
 		{
-			return Cache[3193] ?? Decode(3193, 46988, 4);
+			return Cache[3193] ?? Decode(3193, 46959, 4);
 		}
 
 		public static string Text2119()
 		{
-			return Cache[3194] ?? Decode(3194, 46992, 6);
+			return Cache[3194] ?? Decode(3194, 46963, 6);
 		}
 
 		public static string Text2126()
 		{
-			return Cache[3195] ?? Decode(3195, 46998, 4);
+			return Cache[3195] ?? Decode(3195, 46969, 4);
 		}
 
 		public static string Text2155()
 		{
-			return Cache[3196] ?? Decode(3196, 47002, 17);
+			return Cache[3196] ?? Decode(3196, 46973, 17);
 		}
 
 		public static string Text2156()
 		{
-			return Cache[3197] ?? Decode(3197, 47019, 5);
+			return Cache[3197] ?? Decode(3197, 46990, 5);
 		}
 
 		public static string Text2157()
 		{
-			return Cache[3198] ?? Decode(3198, 47024, 4);
+			return Cache[3198] ?? Decode(3198, 46995, 4);
 		}
 
 		public static string Text2158()
 		{
-			return Cache[3199] ?? Decode(3199, 47028, 10);
+			return Cache[3199] ?? Decode(3199, 46999, 10);
 		}
 
 		public static string Text2159()
 		{
-			return Cache[3200] ?? Decode(3200, 47038, 9);
+			return Cache[3200] ?? Decode(3200, 47009, 9);
 		}
 
 		public static string Text2160()
 		{
-			return Cache[3201] ?? Decode(3201, 47047, 5);
+			return Cache[3201] ?? Decode(3201, 47018, 5);
 		}
 
 		public static string Text2161()
 		{
-			return Cache[3202] ?? Decode(3202, 47052, 5);
+			return Cache[3202] ?? Decode(3202, 47023, 5);
 		}
 
 		public static string Text2162()
 		{
-			return Cache[3203] ?? Decode(3203, 47057, 11);
+			return Cache[3203] ?? Decode(3203, 47028, 11);
 		}
 
 		public static string Text2163()
 		{
-			return Cache[3204] ?? Decode(3204, 47068, 11);
+			return Cache[3204] ?? Decode(3204, 47039, 11);
 		}
 
 		public static string Text2164()
 		{
-			return Cache[3205] ?? Decode(3205, 47079, 5);
+			return Cache[3205] ?? Decode(3205, 47050, 5);
 		}
 
 		public static string Text2165()
 		{
-			return Cache[3206] ?? Decode(3206, 47084, 6);
+			return Cache[3206] ?? Decode(3206, 47055, 6);
 		}
 
 		public static string Text2166()
 		{
-			return Cache[3207] ?? Decode(3207, 47090, 10);
+			return Cache[3207] ?? Decode(3207, 47061, 10);
 		}
 
 		public static string Text2167()
 		{
-			return Cache[3208] ?? Decode(3208, 47100, 12);
+			return Cache[3208] ?? Decode(3208, 47071, 12);
 		}
 
 		public static string Text2168()
 		{
-			return Cache[3209] ?? Decode(3209, 47112, 10);
+			return Cache[3209] ?? Decode(3209, 47083, 10);
 		}
 
 		public static string Text2277()
 		{
-			return Cache[3210] ?? Decode(3210, 47122, 3);
+			return Cache[3210] ?? Decode(3210, 47093, 3);
 		}
 
 		public static string Text2278()
 		{
-			return Cache[3211] ?? Decode(3211, 47125, 3);
+			return Cache[3211] ?? Decode(3211, 47096, 3);
 		}
 
 		public static string Text2279()
 		{
-			return Cache[3212] ?? Decode(3212, 47128, 3);
+			return Cache[3212] ?? Decode(3212, 47099, 3);
 		}
 
 		public static string Text2280()
 		{
-			return Cache[3213] ?? Decode(3213, 47131, 3);
+			return Cache[3213] ?? Decode(3213, 47102, 3);
 		}
 
 		public static string Text2281()
 		{
-			return Cache[3214] ?? Decode(3214, 47134, 3);
+			return Cache[3214] ?? Decode(3214, 47105, 3);
 		}
 
 		public static string Text2282()
 		{
-			return Cache[3215] ?? Decode(3215, 47137, 3);
+			return Cache[3215] ?? Decode(3215, 47108, 3);
 		}
 
 		public static string Text2283()
 		{
-			return Cache[3216] ?? Decode(3216, 47140, 3);
+			return Cache[3216] ?? Decode(3216, 47111, 3);
 		}
 
 		public static string Text2284()
 		{
-			return Cache[3217] ?? Decode(3217, 47143, 3);
+			return Cache[3217] ?? Decode(3217, 47114, 3);
 		}
 
 		public static string Text2285()
 		{
-			return Cache[3218] ?? Decode(3218, 47146, 3);
+			return Cache[3218] ?? Decode(3218, 47117, 3);
 		}
 
 		public static string Text2286()
 		{
-			return Cache[3219] ?? Decode(3219, 47149, 3);
+			return Cache[3219] ?? Decode(3219, 47120, 3);
 		}
 
 		public static string Text2287()
 		{
-			return Cache[3220] ?? Decode(3220, 47152, 3);
+			return Cache[3220] ?? Decode(3220, 47123, 3);
 		}
 
 		public static string Text2288()
 		{
-			return Cache[3221] ?? Decode(3221, 47155, 3);
+			return Cache[3221] ?? Decode(3221, 47126, 3);
 		}
 
 		public static string Text2289()
 		{
-			return Cache[3222] ?? Decode(3222, 47158, 3);
+			return Cache[3222] ?? Decode(3222, 47129, 3);
 		}
 
 		public static string Text2290()
 		{
-			return Cache[3223] ?? Decode(3223, 47161, 3);
+			return Cache[3223] ?? Decode(3223, 47132, 3);
 		}
 
 		public static string Text2291()
 		{
-			return Cache[3224] ?? Decode(3224, 47164, 3);
+			return Cache[3224] ?? Decode(3224, 47135, 3);
 		}
 
 		public static string Text2292()
 		{
-			return Cache[3225] ?? Decode(3225, 47167, 3);
+			return Cache[3225] ?? Decode(3225, 47138, 3);
 		}
 
 		public static string Text2293()
 		{
-			return Cache[3226] ?? Decode(3226, 47170, 3);
+			return Cache[3226] ?? Decode(3226, 47141, 3);
 		}
 
 		public static string Text2373()
 		{
-			return Cache[3227] ?? Decode(3227, 47173, 2);
+			return Cache[3227] ?? Decode(3227, 47144, 2);
 		}
 
 		public static string Text2374()
 		{
-			return Cache[3228] ?? Decode(3228, 47175, 24);
+			return Cache[3228] ?? Decode(3228, 47146, 24);
 		}
 
 		public static string Text2378()
 		{
-			return Cache[3229] ?? Decode(3229, 47199, 3);
+			return Cache[3229] ?? Decode(3229, 47170, 3);
 		}
 
 		public static string Text2379()
 		{
-			return Cache[3230] ?? Decode(3230, 47202, 3);
+			return Cache[3230] ?? Decode(3230, 47173, 3);
 		}
 
 		public static string Text2380()
 		{
-			return Cache[3231] ?? Decode(3231, 47205, 3);
+			return Cache[3231] ?? Decode(3231, 47176, 3);
 		}
 
 		public static string Text2381()
 		{
-			return Cache[3232] ?? Decode(3232, 47208, 13);
+			return Cache[3232] ?? Decode(3232, 47179, 13);
 		}
 
 		public static string Text2382()
 		{
-			return Cache[3233] ?? Decode(3233, 47221, 3);
+			return Cache[3233] ?? Decode(3233, 47192, 3);
 		}
 
 		public static string Text2383()
 		{
-			return Cache[3234] ?? Decode(3234, 47224, 3);
+			return Cache[3234] ?? Decode(3234, 47195, 3);
 		}
 
 		public static string Text2384()
 		{
-			return Cache[3235] ?? Decode(3235, 47227, 3);
+			return Cache[3235] ?? Decode(3235, 47198, 3);
 		}
 
 		public static string Text2385()
 		{
-			return Cache[3236] ?? Decode(3236, 47230, 3);
+			return Cache[3236] ?? Decode(3236, 47201, 3);
 		}
 
 		public static string Text2386()
 		{
-			return Cache[3237] ?? Decode(3237, 47233, 3);
+			return Cache[3237] ?? Decode(3237, 47204, 3);
 		}
 
 		public static string Text2387()
 		{
-			return Cache[3238] ?? Decode(3238, 47236, 3);
+			return Cache[3238] ?? Decode(3238, 47207, 3);
 		}
 
 		public static string Text2388()
 		{
-			return Cache[3239] ?? Decode(3239, 47239, 3);
+			return Cache[3239] ?? Decode(3239, 47210, 3);
 		}
 
 		public static string Text2389()
 		{
-			return Cache[3240] ?? Decode(3240, 47242, 3);
+			return Cache[3240] ?? Decode(3240, 47213, 3);
 		}
 
 		public static string Text2390()
 		{
-			return Cache[3241] ?? Decode(3241, 47245, 3);
+			return Cache[3241] ?? Decode(3241, 47216, 3);
 		}
 
 		public static string Text2391()
 		{
-			return Cache[3242] ?? Decode(3242, 47248, 3);
+			return Cache[3242] ?? Decode(3242, 47219, 3);
 		}
 
 		public static string Text2392()
 		{
-			return Cache[3243] ?? Decode(3243, 47251, 15);
+			return Cache[3243] ?? Decode(3243, 47222, 15);
 		}
 
 		public static string Text2393()
 		{
-			return Cache[3244] ?? Decode(3244, 47266, 3);
+			return Cache[3244] ?? Decode(3244, 47237, 3);
 		}
 
 		public static string Text2394()
 		{
-			return Cache[3245] ?? Decode(3245, 47269, 3);
+			return Cache[3245] ?? Decode(3245, 47240, 3);
 		}
 
 		public static string Text2622()
 		{
-			return Cache[3246] ?? Decode(3246, 47272, 2);
+			return Cache[3246] ?? Decode(3246, 47243, 2);
 		}
 
 		public static string Text2631()
 		{
-			return Cache[3247] ?? Decode(3247, 47274, 1);
+			return Cache[3247] ?? Decode(3247, 47245, 1);
 		}
 
 		public static string Text2768()
 		{
-			return Cache[3248] ?? Decode(3248, 47275, 11);
+			return Cache[3248] ?? Decode(3248, 47246, 11);
 		}
 
 		public static string Text3032()
 		{
-			return Cache[3249] ?? Decode(3249, 47286, 12);
+			return Cache[3249] ?? Decode(3249, 47257, 12);
 		}
 
 		public static string Text3109()
 		{
-			return Cache[3250] ?? Decode(3250, 47298, 7);
+			return Cache[3250] ?? Decode(3250, 47269, 7);
 		}
 
 		public static string Text3117()
 		{
-			return Cache[3251] ?? Decode(3251, 47305, 9);
+			return Cache[3251] ?? Decode(3251, 47276, 9);
 		}
 
 		public static string Text3119()
 		{
-			return Cache[3252] ?? Decode(3252, 47314, 9);
+			return Cache[3252] ?? Decode(3252, 47285, 9);
 		}
 
 		public static string Text3121()
 		{
-			return Cache[3253] ?? Decode(3253, 47323, 9);
+			return Cache[3253] ?? Decode(3253, 47294, 9);
 		}
 
 		public static string Text3123()
 		{
-			return Cache[3254] ?? Decode(3254, 47332, 9);
+			return Cache[3254] ?? Decode(3254, 47303, 9);
 		}
 
 		public static string Text3125()
 		{
-			return Cache[3255] ?? Decode(3255, 47341, 9);
+			return Cache[3255] ?? Decode(3255, 47312, 9);
 		}
 
 		public static string Text3127()
 		{
-			return Cache[3256] ?? Decode(3256, 47350, 8);
+			return Cache[3256] ?? Decode(3256, 47321, 8);
 		}
 
 		public static string Text3129()
 		{
-			return Cache[3257] ?? Decode(3257, 47358, 8);
+			return Cache[3257] ?? Decode(3257, 47329, 8);
 		}
 
 		public static string Text3131()
 		{
-			return Cache[3258] ?? Decode(3258, 47366, 8);
+			return Cache[3258] ?? Decode(3258, 47337, 8);
 		}
 
 		public static string Text3133()
 		{
-			return Cache[3259] ?? Decode(3259, 47374, 8);
+			return Cache[3259] ?? Decode(3259, 47345, 8);
 		}
 
 		public static string Text3135()
 		{
-			return Cache[3260] ?? Decode(3260, 47382, 8);
+			return Cache[3260] ?? Decode(3260, 47353, 8);
 		}
 
 		public static string Text3138()
 		{
-			return Cache[3261] ?? Decode(3261, 47390, 4);
+			return Cache[3261] ?? Decode(3261, 47361, 4);
 		}
 
 		public static string Text3179()
 		{
-			return Cache[3262] ?? Decode(3262, 47394, 3);
+			return Cache[3262] ?? Decode(3262, 47365, 3);
 		}
 
 		public static string Text3181()
 		{
-			return Cache[3263] ?? Decode(3263, 47397, 3);
+			return Cache[3263] ?? Decode(3263, 47368, 3);
 		}
 
 		public static string Text3198()
 		{
-			return Cache[3264] ?? Decode(3264, 47400, 13);
+			return Cache[3264] ?? Decode(3264, 47371, 13);
 		}
 
 		public static string Text3199()
 		{
-			return Cache[3265] ?? Decode(3265, 47413, 12);
+			return Cache[3265] ?? Decode(3265, 47384, 12);
 		}
 
 		public static string Text3200()
 		{
-			return Cache[3266] ?? Decode(3266, 47425, 20);
+			return Cache[3266] ?? Decode(3266, 47396, 20);
 		}
 
 		public static string Text3208()
 		{
-			return Cache[3267] ?? Decode(3267, 47445, 7);
+			return Cache[3267] ?? Decode(3267, 47416, 7);
 		}
 
 		public static string Text3223()
 		{
-			return Cache[3268] ?? Decode(3268, 47452, 7);
+			return Cache[3268] ?? Decode(3268, 47423, 7);
 		}
 
 		public static string Text3249()
 		{
-			return Cache[3269] ?? Decode(3269, 47459, 7);
+			return Cache[3269] ?? Decode(3269, 47430, 7);
 		}
 
 		public static string Text3250()
 		{
-			return Cache[3270] ?? Decode(3270, 47466, 17);
+			return Cache[3270] ?? Decode(3270, 47437, 17);
 		}
 
 		public static string Text3251()
 		{
-			return Cache[3271] ?? Decode(3271, 47483, 9);
+			return Cache[3271] ?? Decode(3271, 47454, 9);
 		}
 
 		public static string Text3252()
 		{
-			return Cache[3272] ?? Decode(3272, 47492, 8);
+			return Cache[3272] ?? Decode(3272, 47463, 8);
 		}
 
 		public static string Text3253()
 		{
-			return Cache[3273] ?? Decode(3273, 47500, 5);
+			return Cache[3273] ?? Decode(3273, 47471, 5);
 		}
 
 		public static string Text3254()
 		{
-			return Cache[3274] ?? Decode(3274, 47505, 31);
+			return Cache[3274] ?? Decode(3274, 47476, 31);
 		}
 
 		public static string Text3255()
 		{
-			return Cache[3275] ?? Decode(3275, 47536, 59);
+			return Cache[3275] ?? Decode(3275, 47507, 59);
 		}
 
 		public static string Text3256()
 		{
-			return Cache[3276] ?? Decode(3276, 47595, 17);
+			return Cache[3276] ?? Decode(3276, 47566, 17);
 		}
 
 		public static string Text3276()
 		{
-			return Cache[3277] ?? Decode(3277, 47612, 17);
+			return Cache[3277] ?? Decode(3277, 47583, 17);
 		}
 
 		public static string Text3277()
 		{
-			return Cache[3278] ?? Decode(3278, 47629, 22);
+			return Cache[3278] ?? Decode(3278, 47600, 22);
 		}
 
 		public static string Text3278()
 		{
-			return Cache[3279] ?? Decode(3279, 47651, 15);
+			return Cache[3279] ?? Decode(3279, 47622, 15);
 		}
 
 		public static string Text3279()
 		{
-			return Cache[3280] ?? Decode(3280, 47666, 11);
+			return Cache[3280] ?? Decode(3280, 47637, 11);
 		}
 
 		public static string Text3280()
 		{
-			return Cache[3281] ?? Decode(3281, 47677, 5);
+			return Cache[3281] ?? Decode(3281, 47648, 5);
 		}
 
 		public static string Text3281()
 		{
-			return Cache[3282] ?? Decode(3282, 47682, 1);
+			return Cache[3282] ?? Decode(3282, 47653, 1);
 		}
 
 		public static string Text3282()
 		{
-			return Cache[3283] ?? Decode(3283, 47683, 7);
+			return Cache[3283] ?? Decode(3283, 47654, 7);
 		}
 
 		public static string Text3283()
 		{
-			return Cache[3284] ?? Decode(3284, 47690, 10);
+			return Cache[3284] ?? Decode(3284, 47661, 10);
 		}
 
 		public static string Text3284()
 		{
-			return Cache[3285] ?? Decode(3285, 47700, 12);
+			return Cache[3285] ?? Decode(3285, 47671, 12);
 		}
 
 		public static string Text3285()
 		{
-			return Cache[3286] ?? Decode(3286, 47712, 13);
+			return Cache[3286] ?? Decode(3286, 47683, 13);
 		}
 
 		public static string Text3286()
 		{
-			return Cache[3287] ?? Decode(3287, 47725, 1);
+			return Cache[3287] ?? Decode(3287, 47696, 1);
 		}
 
 		public static string Text3287()
 		{
-			return Cache[3288] ?? Decode(3288, 47726, 4);
+			return Cache[3288] ?? Decode(3288, 47697, 4);
 		}
 
 		public static string Text3288()
 		{
-			return Cache[3289] ?? Decode(3289, 47730, 5);
+			return Cache[3289] ?? Decode(3289, 47701, 5);
 		}
 
 		public static string Text3289()
 		{
-			return Cache[3290] ?? Decode(3290, 47735, 5);
+			return Cache[3290] ?? Decode(3290, 47706, 5);
 		}
 
 		public static string Text3290()
 		{
-			return Cache[3291] ?? Decode(3291, 47740, 7);
+			return Cache[3291] ?? Decode(3291, 47711, 7);
 		}
 
 		public static string Text3291()
 		{
-			return Cache[3292] ?? Decode(3292, 47747, 9);
+			return Cache[3292] ?? Decode(3292, 47718, 9);
 		}
 
 		public static string Text3292()
 		{
-			return Cache[3293] ?? Decode(3293, 47756, 13);
+			return Cache[3293] ?? Decode(3293, 47727, 13);
 		}
 
 		public static string Text3293()
 		{
-			return Cache[3294] ?? Decode(3294, 47769, 5);
+			return Cache[3294] ?? Decode(3294, 47740, 5);
 		}
 
 		public static string Text3294()
 		{
-			return Cache[3295] ?? Decode(3295, 47774, 9);
+			return Cache[3295] ?? Decode(3295, 47745, 9);
 		}
 
 		public static string Text3295()
 		{
-			return Cache[3296] ?? Decode(3296, 47783, 6);
+			return Cache[3296] ?? Decode(3296, 47754, 6);
 		}
 
 		public static string Text3296()
 		{
-			return Cache[3297] ?? Decode(3297, 47789, 11);
+			return Cache[3297] ?? Decode(3297, 47760, 11);
 		}
 
 		public static string Text3297()
 		{
-			return Cache[3298] ?? Decode(3298, 47800, 4);
+			return Cache[3298] ?? Decode(3298, 47771, 4);
 		}
 
 		public static string Text3298()
 		{
-			return Cache[3299] ?? Decode(3299, 47804, 54);
+			return Cache[3299] ?? Decode(3299, 47775, 54);
 		}
 
 		public static string Text3324()
 		{
-			return Cache[3300] ?? Decode(3300, 47858, 5);
+			return Cache[3300] ?? Decode(3300, 47829, 5);
 		}
 
 		public static string Text3325()
 		{
-			return Cache[3301] ?? Decode(3301, 47863, 4);
+			return Cache[3301] ?? Decode(3301, 47834, 4);
 		}
 
 		public static string Text3326()
 		{
-			return Cache[3302] ?? Decode(3302, 47867, 4);
+			return Cache[3302] ?? Decode(3302, 47838, 4);
 		}
 
 		public static string Text3327()
 		{
-			return Cache[3303] ?? Decode(3303, 47871, 11);
+			return Cache[3303] ?? Decode(3303, 47842, 11);
 		}
 
 		public static string Text3328()
 		{
-			return Cache[3304] ?? Decode(3304, 47882, 11);
+			return Cache[3304] ?? Decode(3304, 47853, 11);
 		}
 
 		public static string Text3329()
 		{
-			return Cache[3305] ?? Decode(3305, 47893, 11);
+			return Cache[3305] ?? Decode(3305, 47864, 11);
 		}
 
 		public static string Text3330()
 		{
-			return Cache[3306] ?? Decode(3306, 47904, 6);
+			return Cache[3306] ?? Decode(3306, 47875, 6);
 		}
 
 		public static string Text3331()
 		{
-			return Cache[3307] ?? Decode(3307, 47910, 21);
+			return Cache[3307] ?? Decode(3307, 47881, 21);
 		}
 
 		public static string Text3332()
 		{
-			return Cache[3308] ?? Decode(3308, 47931, 13);
+			return Cache[3308] ?? Decode(3308, 47902, 13);
 		}
 
 		public static string Text3333()
 		{
-			return Cache[3309] ?? Decode(3309, 47944, 5);
+			return Cache[3309] ?? Decode(3309, 47915, 5);
 		}
 
 		public static string Text3334()
 		{
-			return Cache[3310] ?? Decode(3310, 47949, 7);
+			return Cache[3310] ?? Decode(3310, 47920, 7);
 		}
 
 		public static string Text3335()
 		{
-			return Cache[3311] ?? Decode(3311, 47956, 22);
+			return Cache[3311] ?? Decode(3311, 47927, 22);
 		}
 
 		public static string Text3336()
 		{
-			return Cache[3312] ?? Decode(3312, 47978, 4);
+			return Cache[3312] ?? Decode(3312, 47949, 4);
 		}
 
 		public static string Text3337()
 		{
-			return Cache[3313] ?? Decode(3313, 47982, 14);
+			return Cache[3313] ?? Decode(3313, 47953, 14);
 		}
 
 		public static string Text3370()
 		{
-			return Cache[3314] ?? Decode(3314, 47996, 20);
+			return Cache[3314] ?? Decode(3314, 47967, 20);
 		}
 
 		public static string Text3400()
 		{
-			return Cache[3315] ?? Decode(3315, 48016, 10);
+			return Cache[3315] ?? Decode(3315, 47987, 10);
 		}
 
 		public static string Text3402()
 		{
-			return Cache[3316] ?? Decode(3316, 48026, 10);
+			return Cache[3316] ?? Decode(3316, 47997, 10);
 		}
 
 		public static string Text3404()
 		{
-			return Cache[3317] ?? Decode(3317, 48036, 9);
+			return Cache[3317] ?? Decode(3317, 48007, 9);
 		}
 
 		public static string Text3408()
 		{
-			return Cache[3318] ?? Decode(3318, 48045, 13);
+			return Cache[3318] ?? Decode(3318, 48016, 13);
 		}
 
 		public static string Text3409()
 		{
-			return Cache[3319] ?? Decode(3319, 48058, 17);
+			return Cache[3319] ?? Decode(3319, 48029, 17);
 		}
 
 		public static string Text3537()
 		{
-			return Cache[3320] ?? Decode(3320, 48075, 8);
+			return Cache[3320] ?? Decode(3320, 48046, 8);
 		}
 
 		public static string Text3627()
 		{
-			return Cache[3321] ?? Decode(3321, 48083, 25);
+			return Cache[3321] ?? Decode(3321, 48054, 25);
 		}
 
 		public static string Text3628()
 		{
-			return Cache[3322] ?? Decode(3322, 48108, 2);
+			return Cache[3322] ?? Decode(3322, 48079, 2);
 		}
 
 		public static string Text3629()
 		{
-			return Cache[3323] ?? Decode(3323, 48110, 13);
+			return Cache[3323] ?? Decode(3323, 48081, 13);
 		}
 
 		public static string Text3630()
 		{
-			return Cache[3324] ?? Decode(3324, 48123, 28);
+			return Cache[3324] ?? Decode(3324, 48094, 28);
 		}
 
 		public static string Text3634()
 		{
-			return Cache[3325] ?? Decode(3325, 48151, 24);
+			return Cache[3325] ?? Decode(3325, 48122, 24);
 		}
 
 		public static string Text3636()
 		{
-			return Cache[3326] ?? Decode(3326, 48175, 31);
+			return Cache[3326] ?? Decode(3326, 48146, 31);
 		}
 
 		public static string Text3637()
 		{
-			return Cache[3327] ?? Decode(3327, 48206, 22);
+			return Cache[3327] ?? Decode(3327, 48177, 22);
 		}
 
 		public static string Text3639()
 		{
-			return Cache[3328] ?? Decode(3328, 48228, 36);
+			return Cache[3328] ?? Decode(3328, 48199, 36);
 		}
 
 		public static string Text3640()
 		{
-			return Cache[3329] ?? Decode(3329, 48264, 23);
+			return Cache[3329] ?? Decode(3329, 48235, 23);
 		}
 
 		public static string Text3641()
 		{
-			return Cache[3330] ?? Decode(3330, 48287, 36);
+			return Cache[3330] ?? Decode(3330, 48258, 36);
 		}
 
 		public static string Text3642()
 		{
-			return Cache[3331] ?? Decode(3331, 48323, 29);
+			return Cache[3331] ?? Decode(3331, 48294, 29);
 		}
 
 		public static string Text3646()
 		{
-			return Cache[3332] ?? Decode(3332, 48352, 1);
+			return Cache[3332] ?? Decode(3332, 48323, 1);
 		}
 
 		public static string Text3647()
 		{
-			return Cache[3333] ?? Decode(3333, 48353, 35);
+			return Cache[3333] ?? Decode(3333, 48324, 35);
 		}
 
 		public static string Text3648()
 		{
-			return Cache[3334] ?? Decode(3334, 48388, 28);
+			return Cache[3334] ?? Decode(3334, 48359, 28);
 		}
 
 		public static string Text3649()
 		{
-			return Cache[3335] ?? Decode(3335, 48416, 1);
+			return Cache[3335] ?? Decode(3335, 48387, 1);
 		}
 
 		public static string Text3650()
 		{
-			return Cache[3336] ?? Decode(3336, 48417, 40);
+			return Cache[3336] ?? Decode(3336, 48388, 40);
 		}
 
 		public static string Text3651()
 		{
-			return Cache[3337] ?? Decode(3337, 48457, 34);
+			return Cache[3337] ?? Decode(3337, 48428, 34);
 		}
 
 		public static string Text3652()
 		{
-			return Cache[3338] ?? Decode(3338, 48491, 32);
+			return Cache[3338] ?? Decode(3338, 48462, 32);
 		}
 
 		public static string Text3653()
 		{
-			return Cache[3339] ?? Decode(3339, 48523, 1);
+			return Cache[3339] ?? Decode(3339, 48494, 1);
 		}
 
 		public static string Text3654()
 		{
-			return Cache[3340] ?? Decode(3340, 48524, 33);
+			return Cache[3340] ?? Decode(3340, 48495, 33);
 		}
 
 		public static string Text3655()
 		{
-			return Cache[3341] ?? Decode(3341, 48557, 34);
+			return Cache[3341] ?? Decode(3341, 48528, 34);
 		}
 
 		public static string Text3656()
 		{
-			return Cache[3342] ?? Decode(3342, 48591, 6);
+			return Cache[3342] ?? Decode(3342, 48562, 6);
 		}
 
 		public static string Text3657()
 		{
-			return Cache[3343] ?? Decode(3343, 48597, 10);
+			return Cache[3343] ?? Decode(3343, 48568, 10);
 		}
 
 		public static string Text3658()
 		{
-			return Cache[3344] ?? Decode(3344, 48607, 7);
+			return Cache[3344] ?? Decode(3344, 48578, 7);
 		}
 
 		public static string Text3659()
 		{
-			return Cache[3345] ?? Decode(3345, 48614, 7);
+			return Cache[3345] ?? Decode(3345, 48585, 7);
 		}
 
 		public static string Text3660()
 		{
-			return Cache[3346] ?? Decode(3346, 48621, 7);
+			return Cache[3346] ?? Decode(3346, 48592, 7);
 		}
 
 		public static string Text3661()
 		{
-			return Cache[3347] ?? Decode(3347, 48628, 13);
+			return Cache[3347] ?? Decode(3347, 48599, 13);
 		}
 
 		public static string Text3662()
 		{
-			return Cache[3348] ?? Decode(3348, 48641, 9);
+			return Cache[3348] ?? Decode(3348, 48612, 9);
 		}
 
 		public static string Text3663()
 		{
-			return Cache[3349] ?? Decode(3349, 48650, 7);
+			return Cache[3349] ?? Decode(3349, 48621, 7);
 		}
 
 		public static string Text3717()
 		{
-			return Cache[3350] ?? Decode(3350, 48657, 3);
+			return Cache[3350] ?? Decode(3350, 48628, 3);
 		}
 
 		public static string Text3718()
 		{
-			return Cache[3351] ?? Decode(3351, 48660, 4);
+			return Cache[3351] ?? Decode(3351, 48631, 4);
 		}
 
 		public static string Text3719()
 		{
-			return Cache[3352] ?? Decode(3352, 48664, 9);
+			return Cache[3352] ?? Decode(3352, 48635, 9);
 		}
 
 		public static string Text3720()
 		{
-			return Cache[3353] ?? Decode(3353, 48673, 10);
+			return Cache[3353] ?? Decode(3353, 48644, 10);
 		}
 
 		public static string Text3721()
 		{
-			return Cache[3354] ?? Decode(3354, 48683, 13);
+			return Cache[3354] ?? Decode(3354, 48654, 13);
 		}
 
 		public static string Text3722()
 		{
-			return Cache[3355] ?? Decode(3355, 48696, 13);
+			return Cache[3355] ?? Decode(3355, 48667, 13);
 		}
 
 		public static string Text3723()
 		{
-			return Cache[3356] ?? Decode(3356, 48709, 13);
+			return Cache[3356] ?? Decode(3356, 48680, 13);
 		}
 
 		public static string Text3724()
 		{
-			return Cache[3357] ?? Decode(3357, 48722, 13);
+			return Cache[3357] ?? Decode(3357, 48693, 13);
 		}
 
 		public static string Text3725()
 		{
-			return Cache[3358] ?? Decode(3358, 48735, 13);
+			return Cache[3358] ?? Decode(3358, 48706, 13);
 		}
 
 		public static string Text3726()
 		{
-			return Cache[3359] ?? Decode(3359, 48748, 13);
+			return Cache[3359] ?? Decode(3359, 48719, 13);
 		}
 
 		public static string Text3727()
 		{
-			return Cache[3360] ?? Decode(3360, 48761, 9);
+			return Cache[3360] ?? Decode(3360, 48732, 9);
 		}
 
 		public static string Text3728()
 		{
-			return Cache[3361] ?? Decode(3361, 48770, 9);
+			return Cache[3361] ?? Decode(3361, 48741, 9);
 		}
 
 		public static string Text3729()
 		{
-			return Cache[3362] ?? Decode(3362, 48779, 9);
+			return Cache[3362] ?? Decode(3362, 48750, 9);
 		}
 
 		public static string Text3730()
 		{
-			return Cache[3363] ?? Decode(3363, 48788, 7);
+			return Cache[3363] ?? Decode(3363, 48759, 7);
 		}
 
 		public static string Text3731()
 		{
-			return Cache[3364] ?? Decode(3364, 48795, 6);
+			return Cache[3364] ?? Decode(3364, 48766, 6);
 		}
 
 		public static string Text3883()
 		{
-			return Cache[3365] ?? Decode(3365, 48801, 24);
+			return Cache[3365] ?? Decode(3365, 48772, 24);
 		}
 
 		public static string Text3884()
 		{
-			return Cache[3366] ?? Decode(3366, 48825, 32);
+			return Cache[3366] ?? Decode(3366, 48796, 32);
 		}
 
 		public static string Text3885()
 		{
-			return Cache[3367] ?? Decode(3367, 48857, 25);
+			return Cache[3367] ?? Decode(3367, 48828, 25);
 		}
 
 		public static string Text3886()
 		{
-			return Cache[3368] ?? Decode(3368, 48882, 26);
+			return Cache[3368] ?? Decode(3368, 48853, 26);
 		}
 
 		public static string Text3887()
 		{
-			return Cache[3369] ?? Decode(3369, 48908, 29);
+			return Cache[3369] ?? Decode(3369, 48879, 29);
 		}
 
 		public static string Text3888()
 		{
-			return Cache[3370] ?? Decode(3370, 48937, 32);
+			return Cache[3370] ?? Decode(3370, 48908, 32);
 		}
 
 		public static string Text3889()
 		{
-			return Cache[3371] ?? Decode(3371, 48969, 34);
+			return Cache[3371] ?? Decode(3371, 48940, 34);
 		}
 
 		public static string Text3890()
 		{
-			return Cache[3372] ?? Decode(3372, 49003, 19);
+			return Cache[3372] ?? Decode(3372, 48974, 19);
 		}
 
 		public static string Text3891()
 		{
-			return Cache[3373] ?? Decode(3373, 49022, 25);
+			return Cache[3373] ?? Decode(3373, 48993, 25);
 		}
 
 		public static string Text3892()
 		{
-			return Cache[3374] ?? Decode(3374, 49047, 15);
+			return Cache[3374] ?? Decode(3374, 49018, 15);
 		}
 
 		public static string Text3893()
 		{
-			return Cache[3375] ?? Decode(3375, 49062, 18);
+			return Cache[3375] ?? Decode(3375, 49033, 18);
 		}
 	}
 }

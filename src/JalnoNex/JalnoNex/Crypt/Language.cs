@@ -1221,1332 +1221,1332 @@ namespace Resources
             Cache[1250] ?? Decode(1250, 20450, 62);
 
         public static string LookupString1251() => 
-            Cache[3376] ?? Decode(3376, 49080, 52);
+            Cache[3376] ?? Decode(3376, 49051, 52);
 
         public static string LookupString1252() => 
-            Cache[3377] ?? Decode(3377, 49132, 3);
+            Cache[3377] ?? Decode(3377, 49103, 3);
 
         public static string LookupString1253() => 
-            Cache[3378] ?? Decode(3378, 49135, 98);
+            Cache[3378] ?? Decode(3378, 49106, 98);
 
         public static string LookupString1254() => 
-            Cache[3379] ?? Decode(3379, 49233, 57);
+            Cache[3379] ?? Decode(3379, 49204, 57);
 
         public static string LookupString1255() => 
-            Cache[3380] ?? Decode(3380, 49290, 52);
+            Cache[3380] ?? Decode(3380, 49261, 52);
 
         public static string LookupString1256() => 
-            Cache[3381] ?? Decode(3381, 49342, 42);
+            Cache[3381] ?? Decode(3381, 49313, 42);
 
         public static string LookupString1257() => 
-            Cache[3382] ?? Decode(3382, 49384, 3);
+            Cache[3382] ?? Decode(3382, 49355, 3);
 
         public static string LookupString1275() => 
-            Cache[3383] ?? Decode(3383, 49387, 2);
+            Cache[3383] ?? Decode(3383, 49358, 2);
 
         public static string LookupString1283() => 
-            Cache[3384] ?? Decode(3384, 49389, 1);
+            Cache[3384] ?? Decode(3384, 49360, 1);
 
         public static string LookupString1284() => 
-            Cache[3385] ?? Decode(3385, 49390, 26);
+            Cache[3385] ?? Decode(3385, 49361, 26);
 
         public static string LookupString1301() => 
-            Cache[3386] ?? Decode(3386, 49416, 2);
+            Cache[3386] ?? Decode(3386, 49387, 2);
 
         public static string LookupString1312() => 
-            Cache[3387] ?? Decode(3387, 49418, 2);
+            Cache[3387] ?? Decode(3387, 49389, 2);
 
         public static string LookupString1319() => 
-            Cache[3388] ?? Decode(3388, 49420, 2);
+            Cache[3388] ?? Decode(3388, 49391, 2);
 
         public static string LookupString1325() => 
-            Cache[3389] ?? Decode(3389, 49422, 2);
+            Cache[3389] ?? Decode(3389, 49393, 2);
 
         public static string LookupString1326() => 
-            Cache[3390] ?? Decode(3390, 49424, 5);
+            Cache[3390] ?? Decode(3390, 49395, 5);
 
         public static string LookupString1327() => 
-            Cache[3391] ?? Decode(3391, 49429, 6);
+            Cache[3391] ?? Decode(3391, 49400, 6);
 
         public static string LookupString1328() => 
-            Cache[3392] ?? Decode(3392, 49435, 8);
+            Cache[3392] ?? Decode(3392, 49406, 8);
 
         public static string LookupString1331() => 
-            Cache[3393] ?? Decode(3393, 49443, 1);
+            Cache[3393] ?? Decode(3393, 49414, 1);
 
         public static string LookupString1332() => 
-            Cache[3394] ?? Decode(3394, 49444, 1);
+            Cache[3394] ?? Decode(3394, 49415, 1);
 
         public static string LookupString1333() => 
-            Cache[3395] ?? Decode(3395, 49445, 4);
+            Cache[3395] ?? Decode(3395, 49416, 4);
 
         public static string LookupString1334() => 
-            Cache[3396] ?? Decode(3396, 49449, 4);
+            Cache[3396] ?? Decode(3396, 49420, 4);
 
         public static string LookupString1336() => 
-            Cache[3397] ?? Decode(3397, 49453, 27);
+            Cache[3397] ?? Decode(3397, 49424, 27);
 
         public static string LookupString1346() => 
-            Cache[3398] ?? Decode(3398, 49480, 2);
+            Cache[3398] ?? Decode(3398, 49451, 2);
 
         public static string LookupString1347() => 
-            Cache[3399] ?? Decode(3399, 49482, 3);
+            Cache[3399] ?? Decode(3399, 49453, 3);
 
         public static string LookupString1348() => 
-            Cache[3400] ?? Decode(3400, 49485, 2);
+            Cache[3400] ?? Decode(3400, 49456, 2);
 
         public static string LookupString1349() => 
-            Cache[3401] ?? Decode(3401, 49487, 30);
+            Cache[3401] ?? Decode(3401, 49458, 30);
 
         public static string LookupString1350() => 
-            Cache[3402] ?? Decode(3402, 49517, 27);
+            Cache[3402] ?? Decode(3402, 49488, 27);
 
         public static string LookupString1351() => 
-            Cache[3403] ?? Decode(3403, 49544, 30);
+            Cache[3403] ?? Decode(3403, 49515, 30);
 
         public static string LookupString1352() => 
-            Cache[3404] ?? Decode(3404, 49574, 45);
+            Cache[3404] ?? Decode(3404, 49545, 45);
 
         public static string LookupString1353() => 
-            Cache[3405] ?? Decode(3405, 49619, 3);
+            Cache[3405] ?? Decode(3405, 49590, 3);
 
         public static string LookupString1354() => 
-            Cache[3406] ?? Decode(3406, 49622, 3);
+            Cache[3406] ?? Decode(3406, 49593, 3);
 
         public static string LookupString1355() => 
-            Cache[3407] ?? Decode(3407, 49625, 13);
+            Cache[3407] ?? Decode(3407, 49596, 13);
 
         public static string LookupString1356() => 
-            Cache[3408] ?? Decode(3408, 49638, 8);
+            Cache[3408] ?? Decode(3408, 49609, 8);
 
         public static string LookupString1357() => 
-            Cache[3409] ?? Decode(3409, 49646, 8);
+            Cache[3409] ?? Decode(3409, 49617, 8);
 
         public static string LookupString1358() => 
-            Cache[3410] ?? Decode(3410, 49654, 10);
+            Cache[3410] ?? Decode(3410, 49625, 10);
 
         public static string LookupString1359() => 
-            Cache[3411] ?? Decode(3411, 49664, 8);
+            Cache[3411] ?? Decode(3411, 49635, 8);
 
         public static string LookupString1360() => 
-            Cache[3412] ?? Decode(3412, 49672, 10);
+            Cache[3412] ?? Decode(3412, 49643, 10);
 
         public static string LookupString1361() => 
-            Cache[3413] ?? Decode(3413, 49682, 37);
+            Cache[3413] ?? Decode(3413, 49653, 37);
 
         public static string LookupString1362() => 
-            Cache[3414] ?? Decode(3414, 49719, 1);
+            Cache[3414] ?? Decode(3414, 49690, 1);
 
         public static string LookupString1363() => 
-            Cache[3415] ?? Decode(3415, 49720, 29);
+            Cache[3415] ?? Decode(3415, 49691, 29);
 
         public static string LookupString1364() => 
-            Cache[3416] ?? Decode(3416, 49749, 35);
+            Cache[3416] ?? Decode(3416, 49720, 35);
 
         public static string LookupString1365() => 
-            Cache[3417] ?? Decode(3417, 49784, 17);
+            Cache[3417] ?? Decode(3417, 49755, 17);
 
         public static string LookupString1366() => 
-            Cache[3418] ?? Decode(3418, 49801, 44);
+            Cache[3418] ?? Decode(3418, 49772, 44);
 
         public static string LookupString1367() => 
-            Cache[3419] ?? Decode(3419, 49845, 45);
+            Cache[3419] ?? Decode(3419, 49816, 45);
 
         public static string LookupString1368() => 
-            Cache[3420] ?? Decode(3420, 49890, 39);
+            Cache[3420] ?? Decode(3420, 49861, 39);
 
         public static string LookupString1369() => 
-            Cache[3421] ?? Decode(3421, 49929, 37);
+            Cache[3421] ?? Decode(3421, 49900, 37);
 
         public static string LookupString1370() => 
-            Cache[3422] ?? Decode(3422, 49966, 41);
+            Cache[3422] ?? Decode(3422, 49937, 41);
 
         public static string LookupString1371() => 
-            Cache[3423] ?? Decode(3423, 50007, 29);
+            Cache[3423] ?? Decode(3423, 49978, 29);
 
         public static string LookupString1372() => 
-            Cache[3424] ?? Decode(3424, 50036, 28);
+            Cache[3424] ?? Decode(3424, 50007, 28);
 
         public static string LookupString1373() => 
-            Cache[3425] ?? Decode(3425, 50064, 34);
+            Cache[3425] ?? Decode(3425, 50035, 34);
 
         public static string LookupString1374() => 
-            Cache[3426] ?? Decode(3426, 50098, 30);
+            Cache[3426] ?? Decode(3426, 50069, 30);
 
         public static string LookupString1375() => 
-            Cache[3427] ?? Decode(3427, 50128, 31);
+            Cache[3427] ?? Decode(3427, 50099, 31);
 
         public static string LookupString1376() => 
-            Cache[3428] ?? Decode(3428, 50159, 2);
+            Cache[3428] ?? Decode(3428, 50130, 2);
 
         public static string LookupString1377() => 
-            Cache[3429] ?? Decode(3429, 50161, 33);
+            Cache[3429] ?? Decode(3429, 50132, 33);
 
         public static string LookupString1378() => 
-            Cache[3430] ?? Decode(3430, 50194, 29);
+            Cache[3430] ?? Decode(3430, 50165, 29);
 
         public static string LookupString1379() => 
-            Cache[3431] ?? Decode(3431, 50223, 2);
+            Cache[3431] ?? Decode(3431, 50194, 2);
 
         public static string LookupString1380() => 
-            Cache[3432] ?? Decode(3432, 50225, 33);
+            Cache[3432] ?? Decode(3432, 50196, 33);
 
         public static string LookupString1381() => 
-            Cache[3433] ?? Decode(3433, 50258, 5);
+            Cache[3433] ?? Decode(3433, 50229, 5);
 
         public static string LookupString1382() => 
-            Cache[3434] ?? Decode(3434, 50263, 4);
+            Cache[3434] ?? Decode(3434, 50234, 4);
 
         public static string LookupString1383() => 
-            Cache[3435] ?? Decode(3435, 50267, 8);
+            Cache[3435] ?? Decode(3435, 50238, 8);
 
         public static string LookupString1384() => 
-            Cache[3436] ?? Decode(3436, 50275, 8);
+            Cache[3436] ?? Decode(3436, 50246, 8);
 
         public static string LookupString1385() => 
-            Cache[3437] ?? Decode(3437, 50283, 10);
+            Cache[3437] ?? Decode(3437, 50254, 10);
 
         public static string LookupString1386() => 
-            Cache[3438] ?? Decode(3438, 50293, 4);
+            Cache[3438] ?? Decode(3438, 50264, 4);
 
         public static string LookupString1387() => 
-            Cache[3439] ?? Decode(3439, 50297, 26);
+            Cache[3439] ?? Decode(3439, 50268, 26);
 
         public static string LookupString1388() => 
-            Cache[3440] ?? Decode(3440, 50323, 21);
+            Cache[3440] ?? Decode(3440, 50294, 21);
 
         public static string LookupString1389() => 
-            Cache[3441] ?? Decode(3441, 50344, 23);
+            Cache[3441] ?? Decode(3441, 50315, 23);
 
         public static string LookupString1390() => 
-            Cache[3442] ?? Decode(3442, 50367, 18);
+            Cache[3442] ?? Decode(3442, 50338, 18);
 
         public static string LookupString1391() => 
-            Cache[3443] ?? Decode(3443, 50385, 18);
+            Cache[3443] ?? Decode(3443, 50356, 18);
 
         public static string LookupString1392() => 
-            Cache[3444] ?? Decode(3444, 50403, 33);
+            Cache[3444] ?? Decode(3444, 50374, 33);
 
         public static string LookupString1393() => 
-            Cache[3445] ?? Decode(3445, 50436, 20);
+            Cache[3445] ?? Decode(3445, 50407, 20);
 
         public static string LookupString1394() => 
-            Cache[3446] ?? Decode(3446, 50456, 49);
+            Cache[3446] ?? Decode(3446, 50427, 49);
 
         public static string LookupString1395() => 
-            Cache[3447] ?? Decode(3447, 50505, 5);
+            Cache[3447] ?? Decode(3447, 50476, 5);
 
         public static string LookupString1396() => 
-            Cache[3448] ?? Decode(3448, 50510, 1);
+            Cache[3448] ?? Decode(3448, 50481, 1);
 
         public static string LookupString1397() => 
-            Cache[3449] ?? Decode(3449, 50511, 4);
+            Cache[3449] ?? Decode(3449, 50482, 4);
 
         public static string LookupString1398() => 
-            Cache[3450] ?? Decode(3450, 50515, 4);
+            Cache[3450] ?? Decode(3450, 50486, 4);
 
         public static string LookupString1399() => 
-            Cache[3451] ?? Decode(3451, 50519, 3);
+            Cache[3451] ?? Decode(3451, 50490, 3);
 
         public static string LookupString1400() => 
-            Cache[3452] ?? Decode(3452, 50522, 2);
+            Cache[3452] ?? Decode(3452, 50493, 2);
 
         public static string LookupString1401() => 
-            Cache[3453] ?? Decode(3453, 50524, 9);
+            Cache[3453] ?? Decode(3453, 50495, 9);
 
         public static string LookupString1402() => 
-            Cache[3454] ?? Decode(3454, 50533, 1);
+            Cache[3454] ?? Decode(3454, 50504, 1);
 
         public static string LookupString1403() => 
-            Cache[3455] ?? Decode(3455, 50534, 11);
+            Cache[3455] ?? Decode(3455, 50505, 11);
 
         public static string LookupString1404() => 
-            Cache[3456] ?? Decode(3456, 50545, 7);
+            Cache[3456] ?? Decode(3456, 50516, 7);
 
         public static string LookupString1405() => 
-            Cache[3457] ?? Decode(3457, 50552, 24);
+            Cache[3457] ?? Decode(3457, 50523, 24);
 
         public static string LookupString1406() => 
-            Cache[3458] ?? Decode(3458, 50576, 26);
+            Cache[3458] ?? Decode(3458, 50547, 26);
 
         public static string LookupString1407() => 
-            Cache[3459] ?? Decode(3459, 50602, 29);
+            Cache[3459] ?? Decode(3459, 50573, 29);
 
         public static string LookupString1408() => 
-            Cache[3460] ?? Decode(3460, 50631, 28);
+            Cache[3460] ?? Decode(3460, 50602, 28);
 
         public static string LookupString1409() => 
-            Cache[3461] ?? Decode(3461, 50659, 40);
+            Cache[3461] ?? Decode(3461, 50630, 40);
 
         public static string LookupString1410() => 
-            Cache[3462] ?? Decode(3462, 50699, 31);
+            Cache[3462] ?? Decode(3462, 50670, 31);
 
         public static string LookupString1411() => 
-            Cache[3463] ?? Decode(3463, 50730, 32);
+            Cache[3463] ?? Decode(3463, 50701, 32);
 
         public static string LookupString1412() => 
-            Cache[3464] ?? Decode(3464, 50762, 23);
+            Cache[3464] ?? Decode(3464, 50733, 23);
 
         public static string LookupString1413() => 
-            Cache[3465] ?? Decode(3465, 50785, 9);
+            Cache[3465] ?? Decode(3465, 50756, 9);
 
         public static string LookupString1414() => 
-            Cache[3466] ?? Decode(3466, 50794, 23);
+            Cache[3466] ?? Decode(3466, 50765, 23);
 
         public static string LookupString1415() => 
-            Cache[3467] ?? Decode(3467, 50817, 33);
+            Cache[3467] ?? Decode(3467, 50788, 33);
 
         public static string LookupString1416() => 
-            Cache[3468] ?? Decode(3468, 50850, 30);
+            Cache[3468] ?? Decode(3468, 50821, 30);
 
         public static string LookupString1423() => 
-            Cache[3469] ?? Decode(3469, 50880, 2);
+            Cache[3469] ?? Decode(3469, 50851, 2);
 
         public static string LookupString1438() => 
-            Cache[3470] ?? Decode(3470, 50882, 15);
+            Cache[3470] ?? Decode(3470, 50853, 15);
 
         public static string LookupString1439() => 
-            Cache[3471] ?? Decode(3471, 50897, 6);
+            Cache[3471] ?? Decode(3471, 50868, 6);
 
         public static string LookupString1444() => 
-            Cache[3472] ?? Decode(3472, 50903, 3);
+            Cache[3472] ?? Decode(3472, 50874, 3);
 
         public static string LookupString1499() => 
-            Cache[3473] ?? Decode(3473, 50906, 3);
+            Cache[3473] ?? Decode(3473, 50877, 3);
 
         public static string LookupString1505() => 
-            Cache[3474] ?? Decode(3474, 50909, 3);
+            Cache[3474] ?? Decode(3474, 50880, 3);
 
         public static string LookupString1508() => 
-            Cache[3475] ?? Decode(3475, 50912, 6);
+            Cache[3475] ?? Decode(3475, 50883, 6);
 
         public static string LookupString1510() => 
-            Cache[3476] ?? Decode(3476, 50918, 10);
+            Cache[3476] ?? Decode(3476, 50889, 10);
 
         public static string LookupString1512() => 
-            Cache[3477] ?? Decode(3477, 50928, 10);
+            Cache[3477] ?? Decode(3477, 50899, 10);
 
         public static string LookupString1515() => 
-            Cache[3478] ?? Decode(3478, 50938, 2);
+            Cache[3478] ?? Decode(3478, 50909, 2);
 
         public static string LookupString1516() => 
-            Cache[3479] ?? Decode(3479, 50940, 2);
+            Cache[3479] ?? Decode(3479, 50911, 2);
 
         public static string LookupString1517() => 
-            Cache[3480] ?? Decode(3480, 50942, 2);
+            Cache[3480] ?? Decode(3480, 50913, 2);
 
         public static string LookupString1518() => 
-            Cache[3481] ?? Decode(3481, 50944, 2);
+            Cache[3481] ?? Decode(3481, 50915, 2);
 
         public static string LookupString1519() => 
-            Cache[3482] ?? Decode(3482, 50946, 2);
+            Cache[3482] ?? Decode(3482, 50917, 2);
 
         public static string LookupString1520() => 
-            Cache[3483] ?? Decode(3483, 50948, 2);
+            Cache[3483] ?? Decode(3483, 50919, 2);
 
         public static string LookupString1521() => 
-            Cache[3484] ?? Decode(3484, 50950, 2);
+            Cache[3484] ?? Decode(3484, 50921, 2);
 
         public static string LookupString1522() => 
-            Cache[3485] ?? Decode(3485, 50952, 11);
+            Cache[3485] ?? Decode(3485, 50923, 11);
 
         public static string LookupString1523() => 
-            Cache[3486] ?? Decode(3486, 50963, 7);
+            Cache[3486] ?? Decode(3486, 50934, 7);
 
         public static string LookupString1524() => 
-            Cache[3487] ?? Decode(3487, 50970, 7);
+            Cache[3487] ?? Decode(3487, 50941, 7);
 
         public static string LookupString1525() => 
-            Cache[3488] ?? Decode(3488, 50977, 11);
+            Cache[3488] ?? Decode(3488, 50948, 11);
 
         public static string LookupString1526() => 
-            Cache[3489] ?? Decode(3489, 50988, 6);
+            Cache[3489] ?? Decode(3489, 50959, 6);
 
         public static string LookupString1527() => 
-            Cache[3490] ?? Decode(3490, 50994, 6);
+            Cache[3490] ?? Decode(3490, 50965, 6);
 
         public static string LookupString1528() => 
-            Cache[3491] ?? Decode(3491, 51000, 7);
+            Cache[3491] ?? Decode(3491, 50971, 7);
 
         public static string LookupString1529() => 
-            Cache[3492] ?? Decode(3492, 51007, 5);
+            Cache[3492] ?? Decode(3492, 50978, 5);
 
         public static string LookupString1530() => 
-            Cache[3493] ?? Decode(3493, 51012, 5);
+            Cache[3493] ?? Decode(3493, 50983, 5);
 
         public static string LookupString1531() => 
-            Cache[3494] ?? Decode(3494, 51017, 8);
+            Cache[3494] ?? Decode(3494, 50988, 8);
 
         public static string LookupString1532() => 
-            Cache[3495] ?? Decode(3495, 51025, 6);
+            Cache[3495] ?? Decode(3495, 50996, 6);
 
         public static string LookupString1533() => 
-            Cache[3496] ?? Decode(3496, 51031, 7);
+            Cache[3496] ?? Decode(3496, 51002, 7);
 
         public static string LookupString1534() => 
-            Cache[3497] ?? Decode(3497, 51038, 8);
+            Cache[3497] ?? Decode(3497, 51009, 8);
 
         public static string LookupString1535() => 
-            Cache[3498] ?? Decode(3498, 51046, 7);
+            Cache[3498] ?? Decode(3498, 51017, 7);
 
         public static string LookupString1536() => 
-            Cache[3499] ?? Decode(3499, 51053, 11);
+            Cache[3499] ?? Decode(3499, 51024, 11);
 
         public static string LookupString1537() => 
-            Cache[3500] ?? Decode(3500, 51064, 1);
+            Cache[3500] ?? Decode(3500, 51035, 1);
 
         public static string LookupString1538() => 
-            Cache[3501] ?? Decode(3501, 51065, 1);
+            Cache[3501] ?? Decode(3501, 51036, 1);
 
         public static string LookupString1539() => 
-            Cache[3502] ?? Decode(3502, 51066, 2);
+            Cache[3502] ?? Decode(3502, 51037, 2);
 
         public static string LookupString1540() => 
-            Cache[3503] ?? Decode(3503, 51068, 2);
+            Cache[3503] ?? Decode(3503, 51039, 2);
 
         public static string LookupString1541() => 
-            Cache[3504] ?? Decode(3504, 51070, 2);
+            Cache[3504] ?? Decode(3504, 51041, 2);
 
         public static string LookupString1542() => 
-            Cache[3505] ?? Decode(3505, 51072, 2);
+            Cache[3505] ?? Decode(3505, 51043, 2);
 
         public static string LookupString1543() => 
-            Cache[3506] ?? Decode(3506, 51074, 2);
+            Cache[3506] ?? Decode(3506, 51045, 2);
 
         public static string LookupString1544() => 
-            Cache[3507] ?? Decode(3507, 51076, 2);
+            Cache[3507] ?? Decode(3507, 51047, 2);
 
         public static string LookupString1545() => 
-            Cache[3508] ?? Decode(3508, 51078, 2);
+            Cache[3508] ?? Decode(3508, 51049, 2);
 
         public static string LookupString1546() => 
-            Cache[3509] ?? Decode(3509, 51080, 2);
+            Cache[3509] ?? Decode(3509, 51051, 2);
 
         public static string LookupString1547() => 
-            Cache[3510] ?? Decode(3510, 51082, 2);
+            Cache[3510] ?? Decode(3510, 51053, 2);
 
         public static string LookupString1548() => 
-            Cache[3511] ?? Decode(3511, 51084, 2);
+            Cache[3511] ?? Decode(3511, 51055, 2);
 
         public static string LookupString1549() => 
-            Cache[3512] ?? Decode(3512, 51086, 2);
+            Cache[3512] ?? Decode(3512, 51057, 2);
 
         public static string LookupString1550() => 
-            Cache[3513] ?? Decode(3513, 51088, 45);
+            Cache[3513] ?? Decode(3513, 51059, 45);
 
         public static string LookupString1551() => 
-            Cache[3514] ?? Decode(3514, 51133, 2);
+            Cache[3514] ?? Decode(3514, 51104, 2);
 
         public static string LookupString1552() => 
-            Cache[3515] ?? Decode(3515, 51135, 13);
+            Cache[3515] ?? Decode(3515, 51106, 13);
 
         public static string LookupString1553() => 
-            Cache[3516] ?? Decode(3516, 51148, 28);
+            Cache[3516] ?? Decode(3516, 51119, 28);
 
         public static string LookupString1554() => 
-            Cache[3517] ?? Decode(3517, 51176, 1);
+            Cache[3517] ?? Decode(3517, 51147, 1);
 
         public static string LookupString1555() => 
-            Cache[3518] ?? Decode(3518, 51177, 2);
+            Cache[3518] ?? Decode(3518, 51148, 2);
 
         public static string LookupString1556() => 
-            Cache[3519] ?? Decode(3519, 51179, 27);
+            Cache[3519] ?? Decode(3519, 51150, 27);
 
         public static string LookupString1557() => 
-            Cache[3520] ?? Decode(3520, 51206, 37);
+            Cache[3520] ?? Decode(3520, 51177, 37);
 
         public static string LookupString1558() => 
-            Cache[3521] ?? Decode(3521, 51243, 2);
+            Cache[3521] ?? Decode(3521, 51214, 2);
 
         public static string LookupString1559() => 
-            Cache[3522] ?? Decode(3522, 51245, 64);
+            Cache[3522] ?? Decode(3522, 51216, 64);
 
         public static string LookupString1560() => 
-            Cache[3523] ?? Decode(3523, 51309, 54);
+            Cache[3523] ?? Decode(3523, 51280, 54);
 
         public static string LookupString1561() => 
-            Cache[3524] ?? Decode(3524, 51363, 2);
+            Cache[3524] ?? Decode(3524, 51334, 2);
 
         public static string LookupString1562() => 
-            Cache[3525] ?? Decode(3525, 51365, 2);
+            Cache[3525] ?? Decode(3525, 51336, 2);
 
         public static string LookupString1563() => 
-            Cache[3526] ?? Decode(3526, 51367, 2);
+            Cache[3526] ?? Decode(3526, 51338, 2);
 
         public static string LookupString1564() => 
-            Cache[3527] ?? Decode(3527, 51369, 8);
+            Cache[3527] ?? Decode(3527, 51340, 8);
 
         public static string LookupString1565() => 
-            Cache[3528] ?? Decode(3528, 51377, 34);
+            Cache[3528] ?? Decode(3528, 51348, 34);
 
         public static string LookupString1566() => 
-            Cache[3529] ?? Decode(3529, 51411, 1);
+            Cache[3529] ?? Decode(3529, 51382, 1);
 
         public static string LookupString1567() => 
-            Cache[3530] ?? Decode(3530, 51412, 33);
+            Cache[3530] ?? Decode(3530, 51383, 33);
 
         public static string LookupString1568() => 
-            Cache[3531] ?? Decode(3531, 51445, 2);
+            Cache[3531] ?? Decode(3531, 51416, 2);
 
         public static string LookupString1569() => 
-            Cache[3532] ?? Decode(3532, 51447, 9);
+            Cache[3532] ?? Decode(3532, 51418, 9);
 
         public static string LookupString1570() => 
-            Cache[3533] ?? Decode(3533, 51456, 14);
+            Cache[3533] ?? Decode(3533, 51427, 14);
 
         public static string LookupString1571() => 
-            Cache[3534] ?? Decode(3534, 51470, 16);
+            Cache[3534] ?? Decode(3534, 51441, 16);
 
         public static string LookupString1572() => 
-            Cache[3535] ?? Decode(3535, 51486, 12);
+            Cache[3535] ?? Decode(3535, 51457, 12);
 
         public static string LookupString1573() => 
-            Cache[3536] ?? Decode(3536, 51498, 15);
+            Cache[3536] ?? Decode(3536, 51469, 15);
 
         public static string LookupString1574() => 
-            Cache[3537] ?? Decode(3537, 51513, 13);
+            Cache[3537] ?? Decode(3537, 51484, 13);
 
         public static string LookupString1575() => 
-            Cache[3538] ?? Decode(3538, 51526, 1);
+            Cache[3538] ?? Decode(3538, 51497, 1);
 
         public static string LookupString1576() => 
-            Cache[3539] ?? Decode(3539, 51527, 1);
+            Cache[3539] ?? Decode(3539, 51498, 1);
 
         public static string LookupString1577() => 
-            Cache[3540] ?? Decode(3540, 51528, 5);
+            Cache[3540] ?? Decode(3540, 51499, 5);
 
         public static string LookupString1578() => 
-            Cache[3541] ?? Decode(3541, 51533, 5);
+            Cache[3541] ?? Decode(3541, 51504, 5);
 
         public static string LookupString1579() => 
-            Cache[3542] ?? Decode(3542, 51538, 4);
+            Cache[3542] ?? Decode(3542, 51509, 4);
 
         public static string LookupString1580() => 
-            Cache[3543] ?? Decode(3543, 51542, 5);
+            Cache[3543] ?? Decode(3543, 51513, 5);
 
         public static string LookupString1581() => 
-            Cache[3544] ?? Decode(3544, 51547, 5);
+            Cache[3544] ?? Decode(3544, 51518, 5);
 
         public static string LookupString1582() => 
-            Cache[3545] ?? Decode(3545, 51552, 5);
+            Cache[3545] ?? Decode(3545, 51523, 5);
 
         public static string LookupString1583() => 
-            Cache[3546] ?? Decode(3546, 51557, 5);
+            Cache[3546] ?? Decode(3546, 51528, 5);
 
         public static string LookupString1584() => 
-            Cache[3547] ?? Decode(3547, 51562, 5);
+            Cache[3547] ?? Decode(3547, 51533, 5);
 
         public static string LookupString1585() => 
-            Cache[3548] ?? Decode(3548, 51567, 5);
+            Cache[3548] ?? Decode(3548, 51538, 5);
 
         public static string LookupString1586() => 
-            Cache[3549] ?? Decode(3549, 51572, 9);
+            Cache[3549] ?? Decode(3549, 51543, 9);
 
         public static string LookupString1587() => 
-            Cache[3550] ?? Decode(3550, 51581, 10);
+            Cache[3550] ?? Decode(3550, 51552, 10);
 
         public static string LookupString1588() => 
-            Cache[3551] ?? Decode(3551, 51591, 9);
+            Cache[3551] ?? Decode(3551, 51562, 9);
 
         public static string LookupString1589() => 
-            Cache[3552] ?? Decode(3552, 51600, 10);
+            Cache[3552] ?? Decode(3552, 51571, 10);
 
         public static string LookupString1590() => 
-            Cache[3553] ?? Decode(3553, 51610, 9);
+            Cache[3553] ?? Decode(3553, 51581, 9);
 
         public static string LookupString1591() => 
-            Cache[3554] ?? Decode(3554, 51619, 10);
+            Cache[3554] ?? Decode(3554, 51590, 10);
 
         public static string LookupString1592() => 
-            Cache[3555] ?? Decode(3555, 51629, 9);
+            Cache[3555] ?? Decode(3555, 51600, 9);
 
         public static string LookupString1593() => 
-            Cache[3556] ?? Decode(3556, 51638, 10);
+            Cache[3556] ?? Decode(3556, 51609, 10);
 
         public static string LookupString1594() => 
-            Cache[3557] ?? Decode(3557, 51648, 9);
+            Cache[3557] ?? Decode(3557, 51619, 9);
 
         public static string LookupString1595() => 
-            Cache[3558] ?? Decode(3558, 51657, 10);
+            Cache[3558] ?? Decode(3558, 51628, 10);
 
         public static string LookupString1596() => 
-            Cache[3559] ?? Decode(3559, 51667, 3);
+            Cache[3559] ?? Decode(3559, 51638, 3);
 
         public static string LookupString1597() => 
-            Cache[3560] ?? Decode(3560, 51670, 31);
+            Cache[3560] ?? Decode(3560, 51641, 31);
 
         public static string LookupString1598() => 
-            Cache[3561] ?? Decode(3561, 51701, 2);
+            Cache[3561] ?? Decode(3561, 51672, 2);
 
         public static string LookupString1599() => 
-            Cache[3562] ?? Decode(3562, 51703, 2);
+            Cache[3562] ?? Decode(3562, 51674, 2);
 
         public static string LookupString1600() => 
-            Cache[3563] ?? Decode(3563, 51705, 2);
+            Cache[3563] ?? Decode(3563, 51676, 2);
 
         public static string LookupString1601() => 
-            Cache[3564] ?? Decode(3564, 51707, 2);
+            Cache[3564] ?? Decode(3564, 51678, 2);
 
         public static string LookupString1602() => 
-            Cache[3565] ?? Decode(3565, 51709, 2);
+            Cache[3565] ?? Decode(3565, 51680, 2);
 
         public static string LookupString1603() => 
-            Cache[3566] ?? Decode(3566, 51711, 2);
+            Cache[3566] ?? Decode(3566, 51682, 2);
 
         public static string LookupString1604() => 
-            Cache[3567] ?? Decode(3567, 51713, 2);
+            Cache[3567] ?? Decode(3567, 51684, 2);
 
         public static string LookupString1605() => 
-            Cache[3568] ?? Decode(3568, 51715, 33);
+            Cache[3568] ?? Decode(3568, 51686, 33);
 
         public static string LookupString1606() => 
-            Cache[3569] ?? Decode(3569, 51748, 2);
+            Cache[3569] ?? Decode(3569, 51719, 2);
 
         public static string LookupString1607() => 
-            Cache[3570] ?? Decode(3570, 51750, 2);
+            Cache[3570] ?? Decode(3570, 51721, 2);
 
         public static string LookupString1608() => 
-            Cache[3571] ?? Decode(3571, 51752, 2);
+            Cache[3571] ?? Decode(3571, 51723, 2);
 
         public static string LookupString1609() => 
-            Cache[3572] ?? Decode(3572, 51754, 51);
+            Cache[3572] ?? Decode(3572, 51725, 51);
 
         public static string LookupString1610() => 
-            Cache[3573] ?? Decode(3573, 51805, 37);
+            Cache[3573] ?? Decode(3573, 51776, 37);
 
         public static string LookupString1611() => 
-            Cache[3574] ?? Decode(3574, 51842, 2);
+            Cache[3574] ?? Decode(3574, 51813, 2);
 
         public static string LookupString1612() => 
-            Cache[3575] ?? Decode(3575, 51844, 39);
+            Cache[3575] ?? Decode(3575, 51815, 39);
 
         public static string LookupString1613() => 
-            Cache[3576] ?? Decode(3576, 51883, 2);
+            Cache[3576] ?? Decode(3576, 51854, 2);
 
         public static string LookupString1614() => 
-            Cache[3577] ?? Decode(3577, 51885, 2);
+            Cache[3577] ?? Decode(3577, 51856, 2);
 
         public static string LookupString1615() => 
-            Cache[3578] ?? Decode(3578, 51887, 2);
+            Cache[3578] ?? Decode(3578, 51858, 2);
 
         public static string LookupString1616() => 
-            Cache[3579] ?? Decode(3579, 51889, 9);
+            Cache[3579] ?? Decode(3579, 51860, 9);
 
         public static string LookupString1617() => 
-            Cache[3580] ?? Decode(3580, 51898, 11);
+            Cache[3580] ?? Decode(3580, 51869, 11);
 
         public static string LookupString1618() => 
-            Cache[3581] ?? Decode(3581, 51909, 13);
+            Cache[3581] ?? Decode(3581, 51880, 13);
 
         public static string LookupString1619() => 
-            Cache[3582] ?? Decode(3582, 51922, 12);
+            Cache[3582] ?? Decode(3582, 51893, 12);
 
         public static string LookupString1620() => 
-            Cache[3583] ?? Decode(3583, 51934, 15);
+            Cache[3583] ?? Decode(3583, 51905, 15);
 
         public static string LookupString1621() => 
-            Cache[3584] ?? Decode(3584, 51949, 15);
+            Cache[3584] ?? Decode(3584, 51920, 15);
 
         public static string LookupString1622() => 
-            Cache[3585] ?? Decode(3585, 51964, 15);
+            Cache[3585] ?? Decode(3585, 51935, 15);
 
         public static string LookupString1623() => 
-            Cache[3586] ?? Decode(3586, 51979, 15);
+            Cache[3586] ?? Decode(3586, 51950, 15);
 
         public static string LookupString1624() => 
-            Cache[3587] ?? Decode(3587, 51994, 13);
+            Cache[3587] ?? Decode(3587, 51965, 13);
 
         public static string LookupString1625() => 
-            Cache[3588] ?? Decode(3588, 52007, 15);
+            Cache[3588] ?? Decode(3588, 51978, 15);
 
         public static string LookupString1626() => 
-            Cache[3589] ?? Decode(3589, 52022, 6);
+            Cache[3589] ?? Decode(3589, 51993, 6);
 
         public static string LookupString1627() => 
-            Cache[3590] ?? Decode(3590, 52028, 7);
+            Cache[3590] ?? Decode(3590, 51999, 7);
 
         public static string LookupString1628() => 
-            Cache[3591] ?? Decode(3591, 52035, 4);
+            Cache[3591] ?? Decode(3591, 52006, 4);
 
         public static string LookupString1629() => 
-            Cache[3592] ?? Decode(3592, 52039, 5);
+            Cache[3592] ?? Decode(3592, 52010, 5);
 
         public static string LookupString1630() => 
-            Cache[3593] ?? Decode(3593, 52044, 5);
+            Cache[3593] ?? Decode(3593, 52015, 5);
 
         public static string LookupString1631() => 
-            Cache[3594] ?? Decode(3594, 52049, 5);
+            Cache[3594] ?? Decode(3594, 52020, 5);
 
         public static string LookupString1632() => 
-            Cache[3595] ?? Decode(3595, 52054, 5);
+            Cache[3595] ?? Decode(3595, 52025, 5);
 
         public static string LookupString1633() => 
-            Cache[3596] ?? Decode(3596, 52059, 5);
+            Cache[3596] ?? Decode(3596, 52030, 5);
 
         public static string LookupString1634() => 
-            Cache[3597] ?? Decode(3597, 52064, 5);
+            Cache[3597] ?? Decode(3597, 52035, 5);
 
         public static string LookupString1635() => 
-            Cache[3598] ?? Decode(3598, 52069, 5);
+            Cache[3598] ?? Decode(3598, 52040, 5);
 
         public static string LookupString1636() => 
-            Cache[3599] ?? Decode(3599, 52074, 5);
+            Cache[3599] ?? Decode(3599, 52045, 5);
 
         public static string LookupString1637() => 
-            Cache[3600] ?? Decode(3600, 52079, 5);
+            Cache[3600] ?? Decode(3600, 52050, 5);
 
         public static string LookupString1638() => 
-            Cache[3601] ?? Decode(3601, 52084, 5);
+            Cache[3601] ?? Decode(3601, 52055, 5);
 
         public static string LookupString1639() => 
-            Cache[3602] ?? Decode(3602, 52089, 10);
+            Cache[3602] ?? Decode(3602, 52060, 10);
 
         public static string LookupString1640() => 
-            Cache[3603] ?? Decode(3603, 52099, 10);
+            Cache[3603] ?? Decode(3603, 52070, 10);
 
         public static string LookupString1641() => 
-            Cache[3604] ?? Decode(3604, 52109, 10);
+            Cache[3604] ?? Decode(3604, 52080, 10);
 
         public static string LookupString1642() => 
-            Cache[3605] ?? Decode(3605, 52119, 10);
+            Cache[3605] ?? Decode(3605, 52090, 10);
 
         public static string LookupString1643() => 
-            Cache[3606] ?? Decode(3606, 52129, 10);
+            Cache[3606] ?? Decode(3606, 52100, 10);
 
         public static string LookupString1644() => 
-            Cache[3607] ?? Decode(3607, 52139, 10);
+            Cache[3607] ?? Decode(3607, 52110, 10);
 
         public static string LookupString1645() => 
-            Cache[3608] ?? Decode(3608, 52149, 10);
+            Cache[3608] ?? Decode(3608, 52120, 10);
 
         public static string LookupString1646() => 
-            Cache[3609] ?? Decode(3609, 52159, 10);
+            Cache[3609] ?? Decode(3609, 52130, 10);
 
         public static string LookupString1647() => 
-            Cache[3610] ?? Decode(3610, 52169, 2);
+            Cache[3610] ?? Decode(3610, 52140, 2);
 
         public static string LookupString1648() => 
-            Cache[3611] ?? Decode(3611, 52171, 2);
+            Cache[3611] ?? Decode(3611, 52142, 2);
 
         public static string LookupString1649() => 
-            Cache[3612] ?? Decode(3612, 52173, 38);
+            Cache[3612] ?? Decode(3612, 52144, 38);
 
         public static string LookupString1650() => 
-            Cache[3613] ?? Decode(3613, 52211, 33);
+            Cache[3613] ?? Decode(3613, 52182, 33);
 
         public static string LookupString1651() => 
-            Cache[3614] ?? Decode(3614, 52244, 2);
+            Cache[3614] ?? Decode(3614, 52215, 2);
 
         public static string LookupString1652() => 
-            Cache[3615] ?? Decode(3615, 52246, 2);
+            Cache[3615] ?? Decode(3615, 52217, 2);
 
         public static string LookupString1653() => 
-            Cache[3616] ?? Decode(3616, 52248, 2);
+            Cache[3616] ?? Decode(3616, 52219, 2);
 
         public static string LookupString1654() => 
-            Cache[3617] ?? Decode(3617, 52250, 2);
+            Cache[3617] ?? Decode(3617, 52221, 2);
 
         public static string LookupString1655() => 
-            Cache[3618] ?? Decode(3618, 52252, 22);
+            Cache[3618] ?? Decode(3618, 52223, 22);
 
         public static string LookupString1656() => 
-            Cache[3619] ?? Decode(3619, 52274, 2);
+            Cache[3619] ?? Decode(3619, 52245, 2);
 
         public static string LookupString1657() => 
-            Cache[3620] ?? Decode(3620, 52276, 2);
+            Cache[3620] ?? Decode(3620, 52247, 2);
 
         public static string LookupString1658() => 
-            Cache[3621] ?? Decode(3621, 52278, 2);
+            Cache[3621] ?? Decode(3621, 52249, 2);
 
         public static string LookupString1659() => 
-            Cache[3622] ?? Decode(3622, 52280, 2);
+            Cache[3622] ?? Decode(3622, 52251, 2);
 
         public static string LookupString1660() => 
-            Cache[3623] ?? Decode(3623, 52282, 9);
+            Cache[3623] ?? Decode(3623, 52253, 9);
 
         public static string LookupString1661() => 
-            Cache[3624] ?? Decode(3624, 52291, 12);
+            Cache[3624] ?? Decode(3624, 52262, 12);
 
         public static string LookupString1662() => 
-            Cache[3625] ?? Decode(3625, 52303, 11);
+            Cache[3625] ?? Decode(3625, 52274, 11);
 
         public static string LookupString1663() => 
-            Cache[3626] ?? Decode(3626, 52314, 1);
+            Cache[3626] ?? Decode(3626, 52285, 1);
 
         public static string LookupString1664() => 
-            Cache[3627] ?? Decode(3627, 52315, 2);
+            Cache[3627] ?? Decode(3627, 52286, 2);
 
         public static string LookupString1665() => 
-            Cache[3628] ?? Decode(3628, 52317, 2);
+            Cache[3628] ?? Decode(3628, 52288, 2);
 
         public static string LookupString1666() => 
-            Cache[3629] ?? Decode(3629, 52319, 2);
+            Cache[3629] ?? Decode(3629, 52290, 2);
 
         public static string LookupString1667() => 
-            Cache[3630] ?? Decode(3630, 52321, 2);
+            Cache[3630] ?? Decode(3630, 52292, 2);
 
         public static string LookupString1668() => 
-            Cache[3631] ?? Decode(3631, 52323, 2);
+            Cache[3631] ?? Decode(3631, 52294, 2);
 
         public static string LookupString1669() => 
-            Cache[3632] ?? Decode(3632, 52325, 2);
+            Cache[3632] ?? Decode(3632, 52296, 2);
 
         public static string LookupString1670() => 
-            Cache[3633] ?? Decode(3633, 52327, 2);
+            Cache[3633] ?? Decode(3633, 52298, 2);
 
         public static string LookupString1671() => 
-            Cache[3634] ?? Decode(3634, 52329, 2);
+            Cache[3634] ?? Decode(3634, 52300, 2);
 
         public static string LookupString1672() => 
-            Cache[3635] ?? Decode(3635, 52331, 2);
+            Cache[3635] ?? Decode(3635, 52302, 2);
 
         public static string LookupString1673() => 
-            Cache[3636] ?? Decode(3636, 52333, 2);
+            Cache[3636] ?? Decode(3636, 52304, 2);
 
         public static string LookupString1674() => 
-            Cache[3637] ?? Decode(3637, 52335, 2);
+            Cache[3637] ?? Decode(3637, 52306, 2);
 
         public static string LookupString1675() => 
-            Cache[3638] ?? Decode(3638, 52337, 2);
+            Cache[3638] ?? Decode(3638, 52308, 2);
 
         public static string LookupString1676() => 
-            Cache[3639] ?? Decode(3639, 52339, 2);
+            Cache[3639] ?? Decode(3639, 52310, 2);
 
         public static string LookupString1677() => 
-            Cache[3640] ?? Decode(3640, 52341, 2);
+            Cache[3640] ?? Decode(3640, 52312, 2);
 
         public static string LookupString1678() => 
-            Cache[3641] ?? Decode(3641, 52343, 2);
+            Cache[3641] ?? Decode(3641, 52314, 2);
 
         public static string LookupString1679() => 
-            Cache[3642] ?? Decode(3642, 52345, 2);
+            Cache[3642] ?? Decode(3642, 52316, 2);
 
         public static string LookupString1680() => 
-            Cache[3643] ?? Decode(3643, 52347, 44);
+            Cache[3643] ?? Decode(3643, 52318, 44);
 
         public static string LookupString1681() => 
-            Cache[3644] ?? Decode(3644, 52391, 39);
+            Cache[3644] ?? Decode(3644, 52362, 39);
 
         public static string LookupString1682() => 
-            Cache[3645] ?? Decode(3645, 52430, 31);
+            Cache[3645] ?? Decode(3645, 52401, 31);
 
         public static string LookupString1709() => 
-            Cache[3646] ?? Decode(3646, 52461, 2);
+            Cache[3646] ?? Decode(3646, 52432, 2);
 
         public static string LookupString1759() => 
-            Cache[3647] ?? Decode(3647, 52463, 8);
+            Cache[3647] ?? Decode(3647, 52434, 8);
 
         public static string LookupString1760() => 
-            Cache[3648] ?? Decode(3648, 52471, 7);
+            Cache[3648] ?? Decode(3648, 52442, 7);
 
         public static string LookupString1761() => 
-            Cache[3649] ?? Decode(3649, 52478, 5);
+            Cache[3649] ?? Decode(3649, 52449, 5);
 
         public static string LookupString1762() => 
-            Cache[3650] ?? Decode(3650, 52483, 26);
+            Cache[3650] ?? Decode(3650, 52454, 26);
 
         public static string LookupString1763() => 
-            Cache[3651] ?? Decode(3651, 52509, 27);
+            Cache[3651] ?? Decode(3651, 52480, 27);
 
         public static string LookupString1764() => 
-            Cache[3652] ?? Decode(3652, 52536, 14);
+            Cache[3652] ?? Decode(3652, 52507, 14);
 
         public static string LookupString1765() => 
-            Cache[3653] ?? Decode(3653, 52550, 62);
+            Cache[3653] ?? Decode(3653, 52521, 62);
 
         public static string LookupString1766() => 
-            Cache[3654] ?? Decode(3654, 52612, 57);
+            Cache[3654] ?? Decode(3654, 52583, 57);
 
         public static string LookupString1767() => 
-            Cache[3655] ?? Decode(3655, 52669, 6);
+            Cache[3655] ?? Decode(3655, 52640, 6);
 
         public static string LookupString1768() => 
-            Cache[3656] ?? Decode(3656, 52675, 59);
+            Cache[3656] ?? Decode(3656, 52646, 59);
 
         public static string LookupString1769() => 
-            Cache[3657] ?? Decode(3657, 52734, 22);
+            Cache[3657] ?? Decode(3657, 52705, 22);
 
         public static string LookupString1770() => 
-            Cache[3658] ?? Decode(3658, 52756, 9);
+            Cache[3658] ?? Decode(3658, 52727, 9);
 
         public static string LookupString1771() => 
-            Cache[3659] ?? Decode(3659, 52765, 10);
+            Cache[3659] ?? Decode(3659, 52736, 10);
 
         public static string LookupString1772() => 
-            Cache[3660] ?? Decode(3660, 52775, 8);
+            Cache[3660] ?? Decode(3660, 52746, 8);
 
         public static string LookupString1773() => 
-            Cache[3661] ?? Decode(3661, 52783, 4);
+            Cache[3661] ?? Decode(3661, 52754, 4);
 
         public static string LookupString1774() => 
-            Cache[3662] ?? Decode(3662, 52787, 7);
+            Cache[3662] ?? Decode(3662, 52758, 7);
 
         public static string LookupString1775() => 
-            Cache[3663] ?? Decode(3663, 52794, 7);
+            Cache[3663] ?? Decode(3663, 52765, 7);
 
         public static string LookupString1776() => 
-            Cache[3664] ?? Decode(3664, 52801, 43);
+            Cache[3664] ?? Decode(3664, 52772, 43);
 
         public static string LookupString1777() => 
-            Cache[3665] ?? Decode(3665, 52844, 13);
+            Cache[3665] ?? Decode(3665, 52815, 13);
 
         public static string LookupString1778() => 
-            Cache[3666] ?? Decode(3666, 52857, 10);
+            Cache[3666] ?? Decode(3666, 52828, 10);
 
         public static string LookupString1779() => 
-            Cache[3667] ?? Decode(3667, 52867, 10);
+            Cache[3667] ?? Decode(3667, 52838, 10);
 
         public static string LookupString1780() => 
-            Cache[3668] ?? Decode(3668, 52877, 11);
+            Cache[3668] ?? Decode(3668, 52848, 11);
 
         public static string LookupString1781() => 
-            Cache[3669] ?? Decode(3669, 52888, 6);
+            Cache[3669] ?? Decode(3669, 52859, 6);
 
         public static string LookupString1782() => 
-            Cache[3670] ?? Decode(3670, 52894, 30);
+            Cache[3670] ?? Decode(3670, 52865, 30);
 
         public static string LookupString1783() => 
-            Cache[3671] ?? Decode(3671, 52924, 7);
+            Cache[3671] ?? Decode(3671, 52895, 7);
 
         public static string LookupString1784() => 
-            Cache[3672] ?? Decode(3672, 52931, 16);
+            Cache[3672] ?? Decode(3672, 52902, 16);
 
         public static string LookupString1785() => 
-            Cache[3673] ?? Decode(3673, 52947, 1);
+            Cache[3673] ?? Decode(3673, 52918, 1);
 
         public static string LookupString1786() => 
-            Cache[3674] ?? Decode(3674, 52948, 4);
+            Cache[3674] ?? Decode(3674, 52919, 4);
 
         public static string LookupString1787() => 
-            Cache[3675] ?? Decode(3675, 52952, 17);
+            Cache[3675] ?? Decode(3675, 52923, 17);
 
         public static string LookupString1788() => 
-            Cache[3676] ?? Decode(3676, 52969, 2);
+            Cache[3676] ?? Decode(3676, 52940, 2);
 
         public static string LookupString1789() => 
-            Cache[3677] ?? Decode(3677, 52971, 7);
+            Cache[3677] ?? Decode(3677, 52942, 7);
 
         public static string LookupString1790() => 
-            Cache[3678] ?? Decode(3678, 52978, 12);
+            Cache[3678] ?? Decode(3678, 52949, 12);
 
         public static string LookupString1848() => 
-            Cache[3679] ?? Decode(3679, 52990, 1);
+            Cache[3679] ?? Decode(3679, 52961, 1);
 
         public static string LookupString1928() => 
-            Cache[3680] ?? Decode(3680, 52991, 4);
+            Cache[3680] ?? Decode(3680, 52962, 4);
 
         public static string LookupString1953() => 
-            Cache[3681] ?? Decode(3681, 52995, 2);
+            Cache[3681] ?? Decode(3681, 52966, 2);
 
         public static string LookupString2076() => 
-            Cache[3682] ?? Decode(3682, 52997, 8);
+            Cache[3682] ?? Decode(3682, 52968, 8);
 
         public static string LookupString2083() => 
-            Cache[3683] ?? Decode(3683, 53005, 1);
+            Cache[3683] ?? Decode(3683, 52976, 1);
 
         public static string LookupString2086() => 
-            Cache[3684] ?? Decode(3684, 53006, 5);
+            Cache[3684] ?? Decode(3684, 52977, 5);
 
         public static string LookupString2360() => 
-            Cache[3685] ?? Decode(3685, 53011, 4);
+            Cache[3685] ?? Decode(3685, 52982, 4);
 
         public static string LookupString2361() => 
-            Cache[3686] ?? Decode(3686, 53015, 5);
+            Cache[3686] ?? Decode(3686, 52986, 5);
 
         public static string LookupString2362() => 
-            Cache[3687] ?? Decode(3687, 53020, 3);
+            Cache[3687] ?? Decode(3687, 52991, 3);
 
         public static string LookupString2363() => 
-            Cache[3688] ?? Decode(3688, 53023, 5);
+            Cache[3688] ?? Decode(3688, 52994, 5);
 
         public static string LookupString2364() => 
-            Cache[3689] ?? Decode(3689, 53028, 6);
+            Cache[3689] ?? Decode(3689, 52999, 6);
 
         public static string LookupString2365() => 
-            Cache[3690] ?? Decode(3690, 53034, 4);
+            Cache[3690] ?? Decode(3690, 53005, 4);
 
         public static string LookupString2366() => 
-            Cache[3691] ?? Decode(3691, 53038, 8);
+            Cache[3691] ?? Decode(3691, 53009, 8);
 
         public static string LookupString2367() => 
-            Cache[3692] ?? Decode(3692, 53046, 5);
+            Cache[3692] ?? Decode(3692, 53017, 5);
 
         public static string LookupString2368() => 
-            Cache[3693] ?? Decode(3693, 53051, 3);
+            Cache[3693] ?? Decode(3693, 53022, 3);
 
         public static string LookupString2369() => 
-            Cache[3694] ?? Decode(3694, 53054, 9);
+            Cache[3694] ?? Decode(3694, 53025, 9);
 
         public static string LookupString2370() => 
-            Cache[3695] ?? Decode(3695, 53063, 12);
+            Cache[3695] ?? Decode(3695, 53034, 12);
 
         public static string LookupString2371() => 
-            Cache[3696] ?? Decode(3696, 53075, 11);
+            Cache[3696] ?? Decode(3696, 53046, 11);
 
         public static string LookupString2372() => 
-            Cache[3697] ?? Decode(3697, 53086, 4);
+            Cache[3697] ?? Decode(3697, 53057, 4);
 
         public static string LookupString2373() => 
-            Cache[3698] ?? Decode(3698, 53090, 2);
+            Cache[3698] ?? Decode(3698, 53061, 2);
 
         public static string LookupString2374() => 
-            Cache[3699] ?? Decode(3699, 53092, 24);
+            Cache[3699] ?? Decode(3699, 53063, 24);
 
         public static string LookupString2375() => 
-            Cache[3700] ?? Decode(3700, 53116, 29);
+            Cache[3700] ?? Decode(3700, 53087, 29);
 
         public static string LookupString2376() => 
-            Cache[3701] ?? Decode(3701, 53145, 8);
+            Cache[3701] ?? Decode(3701, 53116, 8);
 
         public static string LookupString2377() => 
-            Cache[3702] ?? Decode(3702, 53153, 9);
+            Cache[3702] ?? Decode(3702, 53124, 9);
 
         public static string LookupString2527() => 
-            Cache[3703] ?? Decode(3703, 53162, 9);
+            Cache[3703] ?? Decode(3703, 53133, 9);
 
         public static string LookupString2996() => 
-            Cache[3704] ?? Decode(3704, 53171, 13);
+            Cache[3704] ?? Decode(3704, 53142, 13);
 
         public static string LookupString2997() => 
-            Cache[3705] ?? Decode(3705, 53184, 11);
+            Cache[3705] ?? Decode(3705, 53155, 11);
 
         public static string LookupString3089() => 
-            Cache[3706] ?? Decode(3706, 53195, 8);
+            Cache[3706] ?? Decode(3706, 53166, 8);
 
         public static string LookupString3202() => 
-            Cache[3707] ?? Decode(3707, 53203, 9);
+            Cache[3707] ?? Decode(3707, 53174, 9);
 
         public static string LookupString3205() => 
-            Cache[3708] ?? Decode(3708, 53212, 9);
+            Cache[3708] ?? Decode(3708, 53183, 9);
 
         public static string LookupString3218() => 
-            Cache[3709] ?? Decode(3709, 53221, 10);
+            Cache[3709] ?? Decode(3709, 53192, 10);
 
         public static string LookupString3223() => 
-            Cache[3710] ?? Decode(3710, 53231, 7);
+            Cache[3710] ?? Decode(3710, 53202, 7);
 
         public static string LookupString3225() => 
-            Cache[3711] ?? Decode(3711, 53238, 10);
+            Cache[3711] ?? Decode(3711, 53209, 10);
 
         public static string LookupString3226() => 
-            Cache[3712] ?? Decode(3712, 53248, 11);
+            Cache[3712] ?? Decode(3712, 53219, 11);
 
         public static string LookupString3232() => 
-            Cache[3713] ?? Decode(3713, 53259, 9);
+            Cache[3713] ?? Decode(3713, 53230, 9);
 
         public static string LookupString3248() => 
-            Cache[3714] ?? Decode(3714, 53268, 15);
+            Cache[3714] ?? Decode(3714, 53239, 15);
 
         public static string LookupString3270() => 
-            Cache[3715] ?? Decode(3715, 53283, 7);
+            Cache[3715] ?? Decode(3715, 53254, 7);
 
         public static string LookupString3273() => 
-            Cache[3716] ?? Decode(3716, 53290, 8);
+            Cache[3716] ?? Decode(3716, 53261, 8);
 
         public static string LookupString3316() => 
-            Cache[3717] ?? Decode(3717, 53298, 14);
+            Cache[3717] ?? Decode(3717, 53269, 14);
 
         public static string LookupString3317() => 
-            Cache[3718] ?? Decode(3718, 53312, 14);
+            Cache[3718] ?? Decode(3718, 53283, 14);
 
         public static string LookupString3318() => 
-            Cache[3719] ?? Decode(3719, 53326, 13);
+            Cache[3719] ?? Decode(3719, 53297, 13);
 
         public static string LookupString3319() => 
-            Cache[3720] ?? Decode(3720, 53339, 3);
+            Cache[3720] ?? Decode(3720, 53310, 3);
 
         public static string LookupString3320() => 
-            Cache[3721] ?? Decode(3721, 53342, 16);
+            Cache[3721] ?? Decode(3721, 53313, 16);
 
         public static string LookupString3321() => 
-            Cache[3722] ?? Decode(3722, 53358, 9);
+            Cache[3722] ?? Decode(3722, 53329, 9);
 
         public static string LookupString3322() => 
-            Cache[3723] ?? Decode(3723, 53367, 10);
+            Cache[3723] ?? Decode(3723, 53338, 10);
 
         public static string LookupString3323() => 
-            Cache[3724] ?? Decode(3724, 53377, 13);
+            Cache[3724] ?? Decode(3724, 53348, 13);
 
         public static string LookupString3383() => 
-            Cache[3725] ?? Decode(3725, 53390, 14);
+            Cache[3725] ?? Decode(3725, 53361, 14);
 
         public static string LookupString3385() => 
-            Cache[3726] ?? Decode(3726, 53404, 15);
+            Cache[3726] ?? Decode(3726, 53375, 15);
 
         public static string LookupString3387() => 
-            Cache[3727] ?? Decode(3727, 53419, 17);
+            Cache[3727] ?? Decode(3727, 53390, 17);
 
         public static string LookupString3389() => 
-            Cache[3728] ?? Decode(3728, 53436, 12);
+            Cache[3728] ?? Decode(3728, 53407, 12);
 
         public static string LookupString3400() => 
-            Cache[3729] ?? Decode(3729, 53448, 10);
+            Cache[3729] ?? Decode(3729, 53419, 10);
 
         public static string LookupString3404() => 
-            Cache[3730] ?? Decode(3730, 53458, 9);
+            Cache[3730] ?? Decode(3730, 53429, 9);
 
         public static string LookupString3408() => 
-            Cache[3731] ?? Decode(3731, 53467, 13);
+            Cache[3731] ?? Decode(3731, 53438, 13);
 
         public static string LookupString3409() => 
-            Cache[3732] ?? Decode(3732, 53480, 17);
+            Cache[3732] ?? Decode(3732, 53451, 17);
 
         public static string LookupString3422() => 
-            Cache[3733] ?? Decode(3733, 53497, 12);
+            Cache[3733] ?? Decode(3733, 53468, 12);
 
         public static string LookupString3456() => 
-            Cache[3734] ?? Decode(3734, 53509, 10);
+            Cache[3734] ?? Decode(3734, 53480, 10);
 
         public static string LookupString3457() => 
-            Cache[3735] ?? Decode(3735, 53519, 64);
+            Cache[3735] ?? Decode(3735, 53490, 64);
 
         public static string LookupString3458() => 
-            Cache[3736] ?? Decode(3736, 53583, 55);
+            Cache[3736] ?? Decode(3736, 53554, 55);
 
         public static string LookupString3459() => 
-            Cache[3737] ?? Decode(3737, 53638, 70);
+            Cache[3737] ?? Decode(3737, 53609, 70);
 
         public static string LookupString3460() => 
-            Cache[3738] ?? Decode(3738, 53708, 37);
+            Cache[3738] ?? Decode(3738, 53679, 37);
 
         public static string LookupString3461() => 
-            Cache[3739] ?? Decode(3739, 53745, 65);
+            Cache[3739] ?? Decode(3739, 53716, 65);
 
         public static string LookupString3462() => 
-            Cache[3740] ?? Decode(3740, 53810, 43);
+            Cache[3740] ?? Decode(3740, 53781, 43);
 
         public static string LookupString3463() => 
-            Cache[3741] ?? Decode(3741, 53853, 56);
+            Cache[3741] ?? Decode(3741, 53824, 56);
 
         public static string LookupString3464() => 
-            Cache[3742] ?? Decode(3742, 53909, 48);
+            Cache[3742] ?? Decode(3742, 53880, 48);
 
         public static string LookupString3465() => 
-            Cache[3743] ?? Decode(3743, 53957, 52);
+            Cache[3743] ?? Decode(3743, 53928, 52);
 
         public static string LookupString3466() => 
-            Cache[3744] ?? Decode(3744, 54009, 58);
+            Cache[3744] ?? Decode(3744, 53980, 58);
 
         public static string LookupString3467() => 
-            Cache[3745] ?? Decode(3745, 54067, 23);
+            Cache[3745] ?? Decode(3745, 54038, 23);
 
         public static string LookupString3468() => 
-            Cache[3746] ?? Decode(3746, 54090, 31);
+            Cache[3746] ?? Decode(3746, 54061, 31);
 
         public static string LookupString3469() => 
-            Cache[3747] ?? Decode(3747, 54121, 44);
+            Cache[3747] ?? Decode(3747, 54092, 44);
 
         public static string LookupString3470() => 
-            Cache[3748] ?? Decode(3748, 54165, 49);
+            Cache[3748] ?? Decode(3748, 54136, 49);
 
         public static string LookupString3471() => 
-            Cache[3749] ?? Decode(3749, 54214, 54);
+            Cache[3749] ?? Decode(3749, 54185, 54);
 
         public static string LookupString3472() => 
-            Cache[3750] ?? Decode(3750, 54268, 39);
+            Cache[3750] ?? Decode(3750, 54239, 39);
 
         public static string LookupString3473() => 
-            Cache[3751] ?? Decode(3751, 54307, 52);
+            Cache[3751] ?? Decode(3751, 54278, 52);
 
         public static string LookupString3474() => 
-            Cache[3752] ?? Decode(3752, 54359, 45);
+            Cache[3752] ?? Decode(3752, 54330, 45);
 
         public static string LookupString3475() => 
-            Cache[3753] ?? Decode(3753, 54404, 51);
+            Cache[3753] ?? Decode(3753, 54375, 51);
 
         public static string LookupString3476() => 
-            Cache[3754] ?? Decode(3754, 54455, 48);
+            Cache[3754] ?? Decode(3754, 54426, 48);
 
         public static string LookupString3477() => 
-            Cache[3755] ?? Decode(3755, 54503, 36);
+            Cache[3755] ?? Decode(3755, 54474, 36);
 
         public static string LookupString3478() => 
-            Cache[3756] ?? Decode(3756, 54539, 69);
+            Cache[3756] ?? Decode(3756, 54510, 69);
 
         public static string LookupString3479() => 
-            Cache[3757] ?? Decode(3757, 54608, 59);
+            Cache[3757] ?? Decode(3757, 54579, 59);
 
         public static string LookupString3480() => 
-            Cache[3758] ?? Decode(3758, 54667, 55);
+            Cache[3758] ?? Decode(3758, 54638, 55);
 
         public static string LookupString3481() => 
-            Cache[3759] ?? Decode(3759, 54722, 24);
+            Cache[3759] ?? Decode(3759, 54693, 24);
 
         public static string LookupString3482() => 
-            Cache[3760] ?? Decode(3760, 54746, 39);
+            Cache[3760] ?? Decode(3760, 54717, 39);
 
         public static string LookupString3483() => 
-            Cache[3761] ?? Decode(3761, 54785, 17);
+            Cache[3761] ?? Decode(3761, 54756, 17);
 
         public static string LookupString3484() => 
-            Cache[3762] ?? Decode(3762, 54802, 8);
+            Cache[3762] ?? Decode(3762, 54773, 8);
 
         public static string LookupString3485() => 
-            Cache[3763] ?? Decode(3763, 54810, 9);
+            Cache[3763] ?? Decode(3763, 54781, 9);
 
         public static string LookupString3486() => 
-            Cache[3764] ?? Decode(3764, 54819, 10);
+            Cache[3764] ?? Decode(3764, 54790, 10);
 
         public static string LookupString3487() => 
-            Cache[3765] ?? Decode(3765, 54829, 8);
+            Cache[3765] ?? Decode(3765, 54800, 8);
 
         public static string LookupString3488() => 
-            Cache[3766] ?? Decode(3766, 54837, 7);
+            Cache[3766] ?? Decode(3766, 54808, 7);
 
         public static string LookupString3489() => 
-            Cache[3767] ?? Decode(3767, 54844, 49);
+            Cache[3767] ?? Decode(3767, 54815, 49);
 
         public static string LookupString3490() => 
-            Cache[3768] ?? Decode(3768, 54893, 17);
+            Cache[3768] ?? Decode(3768, 54864, 17);
 
         public static string LookupString3491() => 
-            Cache[3769] ?? Decode(3769, 54910, 17);
+            Cache[3769] ?? Decode(3769, 54881, 17);
 
         public static string LookupString3492() => 
-            Cache[3770] ?? Decode(3770, 54927, 35);
+            Cache[3770] ?? Decode(3770, 54898, 35);
 
         public static string LookupString3493() => 
-            Cache[3771] ?? Decode(3771, 54962, 37);
+            Cache[3771] ?? Decode(3771, 54933, 37);
 
         public static string LookupString3494() => 
-            Cache[3772] ?? Decode(3772, 54999, 6);
+            Cache[3772] ?? Decode(3772, 54970, 6);
 
         public static string LookupString3495() => 
-            Cache[3773] ?? Decode(3773, 55005, 38);
+            Cache[3773] ?? Decode(3773, 54976, 38);
 
         public static string LookupString3496() => 
-            Cache[3774] ?? Decode(3774, 55043, 16);
+            Cache[3774] ?? Decode(3774, 55014, 16);
 
         public static string LookupString3497() => 
-            Cache[3775] ?? Decode(3775, 55059, 36);
+            Cache[3775] ?? Decode(3775, 55030, 36);
 
         public static string LookupString3498() => 
-            Cache[3776] ?? Decode(3776, 55095, 17);
+            Cache[3776] ?? Decode(3776, 55066, 17);
 
         public static string LookupString3499() => 
-            Cache[3777] ?? Decode(3777, 55112, 13);
+            Cache[3777] ?? Decode(3777, 55083, 13);
 
         public static string LookupString3500() => 
-            Cache[3778] ?? Decode(3778, 55125, 47);
+            Cache[3778] ?? Decode(3778, 55096, 47);
 
         public static string LookupString3501() => 
-            Cache[3779] ?? Decode(3779, 55172, 18);
+            Cache[3779] ?? Decode(3779, 55143, 18);
 
         public static string LookupString3502() => 
-            Cache[3780] ?? Decode(3780, 55190, 38);
+            Cache[3780] ?? Decode(3780, 55161, 38);
 
         public static string LookupString3503() => 
-            Cache[3781] ?? Decode(3781, 55228, 36);
+            Cache[3781] ?? Decode(3781, 55199, 36);
 
         public static string LookupString3504() => 
-            Cache[3782] ?? Decode(3782, 55264, 11);
+            Cache[3782] ?? Decode(3782, 55235, 11);
 
         public static string LookupString3505() => 
-            Cache[3783] ?? Decode(3783, 55275, 35);
+            Cache[3783] ?? Decode(3783, 55246, 35);
 
         public static string LookupString3506() => 
-            Cache[3784] ?? Decode(3784, 55310, 44);
+            Cache[3784] ?? Decode(3784, 55281, 44);
 
         public static string LookupString3507() => 
-            Cache[3785] ?? Decode(3785, 55354, 37);
+            Cache[3785] ?? Decode(3785, 55325, 37);
 
         public static string LookupString3508() => 
-            Cache[3786] ?? Decode(3786, 55391, 39);
+            Cache[3786] ?? Decode(3786, 55362, 39);
 
         public static string LookupString3509() => 
-            Cache[3787] ?? Decode(3787, 55430, 31);
+            Cache[3787] ?? Decode(3787, 55401, 31);
 
         public static string LookupString3510() => 
-            Cache[3788] ?? Decode(3788, 55461, 7);
+            Cache[3788] ?? Decode(3788, 55432, 7);
 
         public static string LookupString3511() => 
-            Cache[3789] ?? Decode(3789, 55468, 7);
+            Cache[3789] ?? Decode(3789, 55439, 7);
 
         public static string LookupString3512() => 
-            Cache[3790] ?? Decode(3790, 55475, 35);
+            Cache[3790] ?? Decode(3790, 55446, 35);
 
         public static string LookupString3513() => 
-            Cache[3791] ?? Decode(3791, 55510, 57);
+            Cache[3791] ?? Decode(3791, 55481, 57);
 
         public static string LookupString3514() => 
-            Cache[3792] ?? Decode(3792, 55567, 62);
+            Cache[3792] ?? Decode(3792, 55538, 62);
 
         public static string LookupString3515() => 
-            Cache[3793] ?? Decode(3793, 55629, 34);
+            Cache[3793] ?? Decode(3793, 55600, 34);
 
         public static string LookupString3516() => 
-            Cache[3794] ?? Decode(3794, 55663, 57);
+            Cache[3794] ?? Decode(3794, 55634, 57);
 
         public static string LookupString3517() => 
-            Cache[3795] ?? Decode(3795, 55720, 56);
+            Cache[3795] ?? Decode(3795, 55691, 56);
 
         public static string LookupString3518() => 
-            Cache[3796] ?? Decode(3796, 55776, 61);
+            Cache[3796] ?? Decode(3796, 55747, 61);
 
         public static string LookupString3519() => 
-            Cache[3797] ?? Decode(3797, 55837, 16);
+            Cache[3797] ?? Decode(3797, 55808, 16);
 
         public static string LookupString3520() => 
-            Cache[3798] ?? Decode(3798, 55853, 9);
+            Cache[3798] ?? Decode(3798, 55824, 9);
 
         public static string LookupString3521() => 
-            Cache[3799] ?? Decode(3799, 55862, 54);
+            Cache[3799] ?? Decode(3799, 55833, 54);
 
         public static string LookupString3522() => 
-            Cache[3800] ?? Decode(3800, 55916, 10);
+            Cache[3800] ?? Decode(3800, 55887, 10);
 
         public static string LookupString3523() => 
-            Cache[3801] ?? Decode(3801, 55926, 20);
+            Cache[3801] ?? Decode(3801, 55897, 20);
 
         public static string LookupString3524() => 
-            Cache[3802] ?? Decode(3802, 55946, 9);
+            Cache[3802] ?? Decode(3802, 55917, 9);
 
         public static string LookupString3525() => 
-            Cache[3803] ?? Decode(3803, 55955, 3);
+            Cache[3803] ?? Decode(3803, 55926, 3);
 
         public static string LookupString3526() => 
-            Cache[3804] ?? Decode(3804, 55958, 10);
+            Cache[3804] ?? Decode(3804, 55929, 10);
 
         public static string LookupString3527() => 
-            Cache[3805] ?? Decode(3805, 55968, 16);
+            Cache[3805] ?? Decode(3805, 55939, 16);
 
         public static string LookupString3528() => 
-            Cache[3806] ?? Decode(3806, 55984, 19);
+            Cache[3806] ?? Decode(3806, 55955, 19);
 
         public static string LookupString3529() => 
-            Cache[3807] ?? Decode(3807, 56003, 9);
+            Cache[3807] ?? Decode(3807, 55974, 9);
 
         public static string LookupString3530() => 
-            Cache[3808] ?? Decode(3808, 56012, 3);
+            Cache[3808] ?? Decode(3808, 55983, 3);
 
         public static string LookupString3531() => 
-            Cache[3809] ?? Decode(3809, 56015, 53);
+            Cache[3809] ?? Decode(3809, 55986, 53);
 
         public static string LookupString3532() => 
-            Cache[3810] ?? Decode(3810, 56068, 38);
+            Cache[3810] ?? Decode(3810, 56039, 9);
 
         public static string LookupString3533() => 
-            Cache[3811] ?? Decode(3811, 56106, 58);
+            Cache[3811] ?? Decode(3811, 56048, 58);
 
         public static string LookupString3534() => 
-            Cache[3812] ?? Decode(3812, 56164, 42);
+            Cache[3812] ?? Decode(3812, 56106, 42);
 
         public static string LookupString3535() => 
-            Cache[3813] ?? Decode(3813, 56206, 42);
+            Cache[3813] ?? Decode(3813, 56148, 42);
 
         public static string LookupString3536() => 
-            Cache[3814] ?? Decode(3814, 56248, 10);
+            Cache[3814] ?? Decode(3814, 56190, 10);
 
         public static string LookupString3537() => 
-            Cache[3815] ?? Decode(3815, 56258, 8);
+            Cache[3815] ?? Decode(3815, 56200, 8);
 
         public static string LookupString3538() => 
-            Cache[3816] ?? Decode(3816, 56266, 7);
+            Cache[3816] ?? Decode(3816, 56208, 7);
 
         public static string LookupString3539() => 
-            Cache[3817] ?? Decode(3817, 56273, 43);
+            Cache[3817] ?? Decode(3817, 56215, 43);
 
         public static string LookupString3540() => 
-            Cache[3818] ?? Decode(3818, 56316, 15);
+            Cache[3818] ?? Decode(3818, 56258, 15);
     }
 }
