@@ -327,6 +327,22 @@ namespace JalnoNex.Tests
         }
 
         [Theory]
+        [InlineData("0=00000008", null, "3=4")]
+        [InlineData("0=povrchPrvky", "ic_delete", "3=17")]
+        public void SignAndDecorationEditsPutTheirSaveInThePreview(string mode, string edit, string save)
+        {
+            editor.AddLabel(32, 28, save, 0, -30, 150, 25, "", "", 0, false);
+            AddDecal(7, new Vector3(100f, 0f, 200f), Vector3.Zero, 10);
+            editor.ProcessCommand(mode);
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 0);
+            if (edit != null)
+                Call("HandleCommand", edit, -1, "");
+            var buttons = (System.Collections.IList)typeof(LevelEditor).GetField("buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            object button = buttons[buttons.Count - 1];
+            Assert.True(((Vector2)button.GetType().GetField("Position").GetValue(button)).Y >= 0f);
+        }
+
+        [Theory]
         [InlineData("8=1", "5/-1/0/5/0/0/50|", "5/-1/0/5/0/0/55|")]
         [InlineData("8=1", "5/-1/0/5/0/0/160|", "5/-1/0/5/0/0/160|")]
         [InlineData("8=0", "5/-1/0/5/0/0/10|", "5/-1/0/5/0/0/10|")]

@@ -19,7 +19,7 @@ terrain.HoveredSlot=-1;
 terrain.LodIndex=-1;
 mode=currentMode;
 Enum.TryParse<EditMode>(parts[1],true,out mode);
-if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Browse;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
+if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Attachments;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
 if(!(mode==currentMode)){
 if(mode==EditMode.Save){
 columnIndex=0;
@@ -144,6 +144,7 @@ marker.Angle=Convert.ToSingle(fields[3]);marker.Kind=Convert.ToInt16(fields[4]);
 marker.IsFlagged=fields[5]==Resources.StringTable.Text94();lights.Add(marker);
 }
 }
+this.ArrangeLabelLine(Resources.StringTable.GetString531());
 }
 else
 if(mode==EditMode.Cancel)
@@ -902,7 +903,7 @@ selectedIndex=-1;focusedIndex=-1;this.AddModel();currentPhase=ChunkState.Stage8;
 }
 else
 if(parts[0]==Resources.StringTable.LookupString1539()){
-if(currentMode!=EditMode.Browse)this.ProcessCommand(Resources.StringTable.LookupString893(),false,true);
+if(currentMode!=EditMode.Attachments)this.ProcessCommand(Resources.StringTable.LookupString893(),false,true);
 ushort slot=Convert.ToUInt16(parts[1]);
 ushort count=this.CountItemsOfKind(slot,3);
 selectedIndex=-1;
