@@ -887,34 +887,7 @@ namespace Simulation
 											{
 												speed *= 2f;
 											}
-											if (pedestrian.IsLooping)
-											{
-												pedestrian.Volume += speed * 1.65f * elapsed;
-												if (pedestrian.Volume > speed * 0.6f)
-												{
-													pedestrian.IsLooping = false;
-												}
-											}
-											else
-											{
-												pedestrian.Volume -= speed * 1.65f * elapsed;
-												if (pedestrian.Volume < -speed * 0.6f)
-												{
-													pedestrian.IsLooping = true;
-												}
-											}
-											float turn = GeometryUtil.WrapAngleDifference(pedestrian.OffsetY, pedestrian.OffsetZ, false);
-											if (Math.Abs(turn) < 0.03f)
-											{
-												pedestrian.OffsetY = pedestrian.OffsetZ;
-											}
-											else
-											{
-												pedestrian.OffsetY -= turn * 2f * elapsed;
-											}
-											pedestrian.LastPosition = GeometryUtil.MoveAlongHeading(pedestrian.LastPosition, pedestrian.OffsetZ, speed * elapsed);
-											pedestrian.LastPosition.Y = hud.GetHeightAt(pedestrian.LastPosition, true) + heightOffset;
-											pedestrian.Pitch -= speed * elapsed;
+											pedestrian.Walk(speed, elapsed, hud, heightOffset);
 										}
 									}
 								}

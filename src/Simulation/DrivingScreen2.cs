@@ -1331,7 +1331,7 @@ namespace Simulation
                     }
                     else if (stopped)
                     {
-                        this.WalkPassenger(ref state, elapsed);
+                        state.Walk(state.ColorIndex, elapsed, this.inputHandler, 0f);
                     }
                 }
                 else if (state.EndIndex == this.currentRoute && state.WasVisible && doorOpen)
@@ -1350,7 +1350,7 @@ namespace Simulation
                 {
                     if (state.Pitch > 0f)
                     {
-                        this.WalkPassenger(ref state, elapsed);
+                        state.Walk(state.ColorIndex, elapsed, this.inputHandler, 0f);
                     }
                     else
                     {
@@ -1359,39 +1359,6 @@ namespace Simulation
                 }
                 this.pickups[i] = state;
             }
-        }
-
-        private void WalkPassenger(ref SimulationState state, float elapsed)
-        {
-            float speed = state.ColorIndex;
-            if (state.IsLooping)
-            {
-                state.Volume += speed * 1.65f * elapsed;
-                if (state.Volume > speed * 0.6f)
-                {
-                    state.IsLooping = false;
-                }
-            }
-            else
-            {
-                state.Volume -= speed * 1.65f * elapsed;
-                if (state.Volume < -speed * 0.6f)
-                {
-                    state.IsLooping = true;
-                }
-            }
-            float turn = GeometryUtil.WrapAngleDifference(state.OffsetY, state.OffsetZ, false);
-            if (Math.Abs(turn) < 0.03f)
-            {
-                state.OffsetY = state.OffsetZ;
-            }
-            else
-            {
-                state.OffsetY -= turn * 2f * elapsed;
-            }
-            state.LastPosition = GeometryUtil.MoveAlongHeading(state.LastPosition, state.OffsetZ, speed * elapsed);
-            state.LastPosition.Y = this.inputHandler.GetHeightAt(state.LastPosition, true);
-            state.Pitch -= speed * elapsed;
         }
 
         public void SetEnabled(bool skip)

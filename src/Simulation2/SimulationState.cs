@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 
 namespace Simulation2
@@ -26,5 +27,37 @@ namespace Simulation2
         public int LayerIndex;
         public float Volume;
         public bool IsLooping;
+
+        public void Walk(float speed, float elapsed, Scenery.TerrainMap terrain, float heightOffset)
+        {
+            if (IsLooping)
+            {
+                Volume += speed * 1.65f * elapsed;
+                if (Volume > speed * 0.6f)
+                {
+                    IsLooping = false;
+                }
+            }
+            else
+            {
+                Volume -= speed * 1.65f * elapsed;
+                if (Volume < -speed * 0.6f)
+                {
+                    IsLooping = true;
+                }
+            }
+            float turn = GeometryUtil.WrapAngleDifference(OffsetY, OffsetZ, false);
+            if (Math.Abs(turn) < 0.03f)
+            {
+                OffsetY = OffsetZ;
+            }
+            else
+            {
+                OffsetY -= turn * 2f * elapsed;
+            }
+            LastPosition = GeometryUtil.MoveAlongHeading(LastPosition, OffsetZ, speed * elapsed);
+            LastPosition.Y = terrain.GetHeightAt(LastPosition, true) + heightOffset;
+            Pitch -= speed * elapsed;
+        }
     }
 }
