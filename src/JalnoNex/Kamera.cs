@@ -806,6 +806,15 @@ namespace JalnoNex
                 editor_cilovaRotace.Z += (praveTlacitkoMysi.ScrollWheelValue - stavMysi.ScrollWheelValue) * 1.5f;
                 editor_cilovaRotace.Z = MathHelper.Clamp(editor_cilovaRotace.Z, 100, 20000);
             }
+            if (stavMysi.RightButton == ButtonState.Pressed)
+            {
+                editor_cilovaRotace.X += -(praveTlacitkoMysi.X - stavMysi.X) * 30 * delta;
+                editor_cilovaRotace.Y += (praveTlacitkoMysi.Y - stavMysi.Y) * 25 * delta;
+            }
+            if (stavKlavesnice.IsKeyDown(Keys.Up)) editor_poziceKurzoru = GeometryUtil.MoveAlongHeading(editor_poziceKurzoru, editor_trenovanyCil.X, editor_trenovanyCil.Z * delta);
+            if (stavKlavesnice.IsKeyDown(Keys.Down)) editor_poziceKurzoru = GeometryUtil.MoveAlongHeading(editor_poziceKurzoru, editor_trenovanyCil.X + 180, editor_trenovanyCil.Z * delta);
+            if (stavKlavesnice.IsKeyDown(Keys.Left)) editor_poziceKurzoru = GeometryUtil.MoveAlongHeading(editor_poziceKurzoru, editor_trenovanyCil.X + 90, editor_trenovanyCil.Z * delta);
+            if (stavKlavesnice.IsKeyDown(Keys.Right)) editor_poziceKurzoru = GeometryUtil.MoveAlongHeading(editor_poziceKurzoru, editor_trenovanyCil.X - 90, editor_trenovanyCil.Z * delta);
             if (editor_cilovaRotace.X > 360)
                 editor_cilovaRotace.X -= 360;
             else if (editor_cilovaRotace.X < 0)

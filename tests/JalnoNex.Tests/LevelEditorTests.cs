@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using JalnoNex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Scenery;
 using Simulation2;
 using Xunit;
@@ -359,6 +360,25 @@ namespace JalnoNex.Tests
             editor.ProcessCommand(command);
             editor.SaveWires();
             Assert.Equal(after, RouteFile("silnice.txt"));
+        }
+        [Fact]
+        public void EditorKeysMoveTheCursorWhereTheViewLooksAndTheRightMouseButtonTurnsTheView()
+        {
+            Kamera camera = context.Camera;
+            camera.typ = Kamera.CameraType.Editor;
+            camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+            var looks = new Vector2[2];
+            for (int turn = 0; turn < 2; turn++)
+            {
+                Vector3 start = camera.editor_poziceKurzoru;
+                Vector3 look = start - camera.PoziceKamery();
+                looks[turn] = Vector2.Normalize(new Vector2(look.X, look.Z));
+                camera.Update(new KeyboardState(Keys.Up), new MouseState(), 0.05f, 0f);
+                Vector2 moved = Vector2.Normalize(new Vector2(camera.editor_poziceKurzoru.X - start.X, camera.editor_poziceKurzoru.Z - start.Z));
+                Assert.Equal(1f, Vector2.Dot(moved, looks[turn]), 3);
+                camera.Update(new KeyboardState(), new MouseState(200, 0, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released), 0.05f, 0f);
+            }
+            Assert.Equal(0.5f, Vector2.Dot(looks[0], looks[1]), 3);
         }
     }
 }
