@@ -380,5 +380,24 @@ namespace JalnoNex.Tests
             }
             Assert.Equal(0.5f, Vector2.Dot(looks[0], looks[1]), 3);
         }
+
+        private void MouseAt(ButtonState left, float seconds = 0.05f)
+        {
+            editor.Update(new GameTime(), new KeyboardState(), new MouseState(400, 300, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), seconds);
+        }
+
+        [Fact]
+        public void ASelectionsActionButtonsOpenToFullSizeWithinHalfASecond()
+        {
+            FieldInfo alpha = typeof(LevelEditor).GetField("alpha", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int selection = 0; selection < 3; selection++)
+            {
+                MouseAt(ButtonState.Released);
+                Call("ClampPanelPosition", true);
+                Assert.Equal(0f, 0.2f * (5 - (float)alpha.GetValue(editor)));
+                MouseAt(ButtonState.Released, 0.25f);
+                Assert.Equal(1f, 0.2f * (5 - (float)alpha.GetValue(editor)));
+            }
+        }
     }
 }

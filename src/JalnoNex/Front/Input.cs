@@ -651,6 +651,7 @@ namespace Scenery
 
             caretTimer -= seconds;
             if (caretTimer <= -0.5f) caretTimer = 0.5f;
+            alpha = MathHelper.Max(alpha - 20 * seconds, 0);
 
             Viewport viewport = graphicsDevice.Viewport;
             Vector3 near = viewport.Unproject(new Vector3(mouse.X, mouse.Y, 0f), scene.Camera.MaticeProjection(), scene.Camera.MaticeView(), Matrix.Identity);
