@@ -34,10 +34,10 @@ namespace Simulation2 {
 			string name = StringTable.Text48();
 			string lastName = StringTable.Text48();
 
-			Signs.Sort((first, second) => first.ModelName.CompareTo(second.ModelName));
+			global::Scenery.MeshInstance[] sorted = Signs.OrderBy(first => first.ModelName).ToArray();
 
-			for (int i = 0; i < Signs.Count; i++) {
-				sign = Signs[i];
+			for (int i = 0; i < sorted.Length; i++) {
+				sign = sorted[i];
 				position = sign.WorldMatrix.Translation;
 				if (!excluded.Contains(sign.ModelName) && sign.ModelName[0] != 'k') {
 					rotationY = sign.Position.Y == 0 ? StringTable.Text48() : StringTable.Text138() + sign.Position.Y;

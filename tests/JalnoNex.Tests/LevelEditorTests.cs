@@ -24,6 +24,7 @@ namespace JalnoNex.Tests
         private readonly SimulationContext context = new SimulationContext(16f / 9f, 2000f);
         private readonly GameHost host;
         private readonly LevelEditor editor;
+        private readonly GameScreen screen;
 
         public LevelEditorTests()
         {
@@ -31,7 +32,7 @@ namespace JalnoNex.Tests
             host = new GameHost(null, null, null, context, null);
             host.LoadRouteInfo(Path.GetRelativePath(host.ResolvePath("Routes"), route));
             var terrain = new TerrainMap(null, null, context);
-            var screen = new GameScreen(null, null, host, context, terrain);
+            screen = new GameScreen(null, null, host, context, terrain);
             var device = (GraphicsDevice)RuntimeHelpers.GetUninitializedObject(typeof(GraphicsDevice));
             editor = new LevelEditor(null, device, context, screen, host, null, null, null, terrain, null, null, null);
         }
@@ -384,6 +385,38 @@ namespace JalnoNex.Tests
         private void MouseAt(ButtonState left, float seconds = 0.05f)
         {
             editor.Update(new GameTime(), new KeyboardState(), new MouseState(400, 300, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), seconds);
+        }
+
+        [Fact]
+        public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSave()
+        {
+            object assets = typeof(GameScreen).GetField("Assets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+            var models = (System.Collections.IList)assets.GetType().GetField("objekty", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(assets);
+            foreach (string name in new[] { "stanek", "pristresek" })
+            {
+                object model = RuntimeHelpers.GetUninitializedObject(models.GetType().GetGenericArguments()[0]);
+                model.GetType().GetField("Key").SetValue(model, name);
+                models.Add(model);
+                AddItem("portals", ("Name", name));
+            }
+            FieldInfo line = typeof(LevelEditor).GetField("currentLineIndex", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int place = 0; place < 2; place++)
+            {
+                line.SetValue(editor, place);
+                context.Camera.editor_poziceKurzoru = new Vector3(1000f + 12000f * place, 0f, 2000f);
+                MouseAt(ButtonState.Pressed);
+                for (int frame = 0; frame < 20; frame++)
+                    MouseAt(ButtonState.Released);
+            }
+            Assert.Equal("pristresek/13000/2000\nstanek/1000/2000\n", screen.BuildDescription());
+            editor.ProcessCommand("0=popisky");
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 1);
+            Call("HandleCommand", "ic_movexz", -1, "");
+            screen.BuildDescription();
+            context.Camera.editor_poziceKurzoru = new Vector3(1500f, 0f, 2500f);
+            MouseAt(ButtonState.Released);
+            screen.BuildDescription();
+            Assert.Equal("pristresek/1500/2500\nstanek/1000/2000\n", RouteFile("popis_objektu"));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Scenery
             }
             if (currentMode == EditMode.Reset)
             {
-                if (currentTool == CameraMode.Mode0) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString734(), Resources.StringTable.GetString684(), Resources.StringTable.GetString728(), Resources.StringTable.GetString674() };
+                if (currentTool == CameraMode.Mode0 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString734(), Resources.StringTable.GetString684(), Resources.StringTable.GetString728(), Resources.StringTable.GetString674() };
             }
             else if (currentMode == EditMode.Cancel)
             {
@@ -716,6 +716,27 @@ namespace Scenery
                 StoreBrushStroke(false);
                 pendingIndex = (int)brushScale.Y;
                 if (HandleScrollInput(previousKeyboard, 359) > 0) brushScale.Y = pendingIndex;
+            }
+            else if (currentMode == EditMode.Save || currentMode == EditMode.Close || currentMode == EditMode.Reset)
+            {
+                if (currentMode == EditMode.Reset && currentTool == CameraMode.Mode1 && selectedIndex > -1) terrain.UpdatePlacedObject(selectedIndex, cameraPosition2, brushScale, scene.Camera.editor_vyskaKurzorupevna);
+                if (!hovered && IsMouseButtonPressed(0))
+                {
+                    if (currentTool == CameraMode.Mode1) ArrangeLabelLine(Resources.StringTable.Text94());
+                    currentTool = CameraMode.Mode0;
+                    selectedIndex = terrain.PickObject(anchor, cameraPosition2, false, selectedIds.ToArray());
+                    if (selectedIndex > -1)
+                    {
+                        currentMode = EditMode.Reset;
+                        ClampPanelPosition(true);
+                    }
+                    else if (currentMode != EditMode.Reset)
+                    {
+                        terrain.AddSign(cameraPosition2, brushScale, currentMode == EditMode.Save ? portals[currentLineIndex].Name : Resources.StringTable.GetString446() + waypoints[channelIndex].Path.Split('_')[2], scene.Camera.editor_vyskaKurzorupevna);
+                        ArrangeLabelLine(Resources.StringTable.Text94());
+                    }
+                }
+                hovered = false;
             }
         }
 
