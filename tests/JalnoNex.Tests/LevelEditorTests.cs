@@ -286,6 +286,20 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, east[5, 6].Y, 1);
         }
 
+        [Theory]
+        [InlineData("ic_len", "DragPoint")]
+        [InlineData("ic_sampling", "RaiseLower")]
+        [InlineData("ic_flat", "Flatten")]
+        [InlineData("ic_smooth_height", "Smooth")]
+        [InlineData("ic_bbox", "Slope")]
+        [InlineData("ic_cancel", "Navigate")]
+        public void HeightToolsStartTheBrushTheTerrainIsEditedWith(string tool, string brush)
+        {
+            editor.ProcessCommand("15=1");
+            Call("HandleCommand", tool, -1, "");
+            Assert.Equal(brush, typeof(LevelEditor).GetField("currentStep", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor).ToString());
+        }
+
         private void AddItem(string list, params (string Field, object Value)[] fields)
         {
             var items = (System.Collections.IList)typeof(LevelEditor).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);

@@ -33,10 +33,7 @@ namespace Scenery
 			LoadWaypoints,
 			Redo,
 			Volumes,
-			Panel,
 			Attachments,
-			Browse,
-			Regions,
 		}
 
 		private enum BrushMode
@@ -76,22 +73,10 @@ namespace Scenery
 			Slope,
 			Smooth,
 			Adjusting,
-			BoundsAdding,
 			Creating,
-			Editing,
 			EditingParams,
 			Erasing,
-			Flattening,
-			Help1,
-			Help2,
-			Help3,
-			Help4,
-			Help5,
-			Measuring,
 			Painting,
-			Sampling,
-			Smoothing,
-			Waiting,
 		}
 
 		private enum HighlightMode
@@ -100,7 +85,6 @@ namespace Scenery
 			Hover,
 			Selected,
 			Brush,
-			Choosing,
 			Dragging,
 		}
 
@@ -140,18 +124,12 @@ namespace Scenery
 			NodeSelected,
 			Stops,
 			Bridge,
-			CableMoving,
-			Cables,
-			Crossings,
 			Distance,
 			EditingId,
-			EditingParams,
 			Interval,
 			Lamps,
-			Linking,
 			Poles,
 			Ramp,
-			Shelter,
 			Sign,
 			Signals,
 			Spacing,
@@ -173,13 +151,9 @@ namespace Scenery
 			Finished,
 			Focused,
 			Linking,
-			Selected,
-			Dragging,
-			EditingId,
 			EditingValue,
 			Hint,
 			Selection,
-			ShowNodes,
 		}
 
 		private static int[] emptyIndices = new int[0];

@@ -14,7 +14,7 @@ namespace Scenery
             if (currentMode == EditMode.Select)
             {
                 if (currentLayer == EditState.Gate && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString728(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
-                else if (currentLayer == EditState.State7 && selectedIndex > -1)
+                else if (currentLayer == EditState.NodeSelected && selectedIndex > -1)
                 {
                     Node node = nodes[selectedIndex];
                     focusedIndex = this.FindFittingIndex(node.Id);
@@ -25,9 +25,9 @@ namespace Scenery
                     }
                     else actions = new string[] { Resources.StringTable.GetString694(), Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString684(), Resources.StringTable.GetString706() };
                 }
-                else if (currentLayer == EditState.State3) actions = new string[] { Resources.StringTable.GetString682() };
-                else if (currentLayer == EditState.State22 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString672() };
-                else if (currentLayer == EditState.State25 && selectedIndex > -1 && selectedIndices[1] > -1) actions = new string[] { Resources.StringTable.GetString674() };
+                else if (currentLayer == EditState.Adding) actions = new string[] { Resources.StringTable.GetString682() };
+                else if (currentLayer == EditState.CableSelected && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674(), Resources.StringTable.GetString672() };
+                else if (currentLayer == EditState.CablePointSelected && selectedIndex > -1 && selectedIndices[1] > -1) actions = new string[] { Resources.StringTable.GetString674() };
             }
             if (currentMode == EditMode.Reset)
             {
@@ -78,14 +78,14 @@ namespace Scenery
             }
             else if (currentMode == EditMode.Bounds)
             {
-                if (currentStep == BrushMode.Mode12 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString706(), Resources.StringTable.GetString674() };
-                else if (currentStep == BrushMode.Navigate) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString708(), Resources.StringTable.GetString706() };
+                if (currentStep == BrushMode.BoundsSelected && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString706(), Resources.StringTable.GetString674() };
+                else if (currentStep == BrushMode.CellText) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString708(), Resources.StringTable.GetString706() };
                 else if (currentStep == BrushMode.Modified)
                 {
                     if (cells[selectedIndex].IsActive) actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString708(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706(), Resources.StringTable.GetString712() };
                     else actions = new string[] { Resources.StringTable.GetString722(), Resources.StringTable.GetString710(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
                 }
-                else if (currentStep == BrushMode.Mode5)
+                else if (currentStep == BrushMode.CellCreate)
                 {
                     if (cells[selectedIndex].Spacing == 2.5f) actions = new string[] { Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
                     else if (cells[selectedIndex].Spacing == 5) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
@@ -93,15 +93,15 @@ namespace Scenery
                     else if (cells[selectedIndex].Spacing == 50) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString704(), Resources.StringTable.GetString706() };
                     else if (cells[selectedIndex].Spacing == 100) actions = new string[] { Resources.StringTable.GetString696(), Resources.StringTable.GetString698(), Resources.StringTable.GetString700(), Resources.StringTable.GetString702(), Resources.StringTable.GetString706() };
                 }
-                else if (currentStep == BrushMode.Mode4) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString714(), Resources.StringTable.GetString716(), Resources.StringTable.GetString718(), Resources.StringTable.GetString720(), Resources.StringTable.GetString732(), Resources.StringTable.GetString706() };
+                else if (currentStep == BrushMode.Adjusting) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString714(), Resources.StringTable.GetString716(), Resources.StringTable.GetString718(), Resources.StringTable.GetString720(), Resources.StringTable.GetString732(), Resources.StringTable.GetString706() };
                 else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
-                else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString682() };
+                else if (currentStep == BrushMode.ItemMoving) actions = new string[] { Resources.StringTable.GetString682() };
             }
             else if (currentMode == EditMode.Save)
             {
                 if (currentView == HighlightMode.Hover) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
             }
-            else if (currentMode == EditMode.Bounds)
+            else if (currentMode == EditMode.Volumes)
             {
                 if (currentTheme == ChunkToggle.Toggle0)
                 {
@@ -690,7 +690,7 @@ namespace Scenery
             else if (currentMode == EditMode.Select)
             {
                 UpdateSnapPoint();
-                if (currentLayer == EditState.State23 && selectedIndex == -1 && IsMouseButtonPressed(0))
+                if (currentLayer == EditState.Wires && selectedIndex == -1 && IsMouseButtonPressed(0))
                 {
                     selectedIndex = FindIntersectingCable();
                     if (selectedIndex > -1) ClampPanelPosition(true);

@@ -172,10 +172,10 @@ namespace Scenery
         }
       }
       bool cableLayerActive = false;
-      if (this.currentLayer == LevelEditor.EditState.State23 || this.currentLayer == LevelEditor.EditState.State25 || this.currentLayer == LevelEditor.EditState.State22)
+      if (this.currentLayer == LevelEditor.EditState.Wires || this.currentLayer == LevelEditor.EditState.CablePointSelected || this.currentLayer == LevelEditor.EditState.CableSelected)
       {
         cableLayerActive = true;
-        if (this.selectedIndex > -1 && this.selectedIndex < this.cables.Count && this.currentLayer == LevelEditor.EditState.State23)
+        if (this.selectedIndex > -1 && this.selectedIndex < this.cables.Count && this.currentLayer == LevelEditor.EditState.Wires)
         {
           LevelEditor.Cable cable = this.cables[this.selectedIndex];
           if (cable.Points.Count<Vector3>() > 0)
@@ -213,7 +213,7 @@ namespace Scenery
             partId = (ushort) 33;
           else if ((double) entry.CrossAngle <= 55.0)
             partId = (ushort) 32;
-          if (this.currentLayer == LevelEditor.EditState.State19 && this.focusedIndex == (int) index)
+          if (this.currentLayer == LevelEditor.EditState.Ramp && this.focusedIndex == (int) index)
             isFocused = true;
           this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[0], false);
           this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, entry.IsShallow ? this.textures2[StringTable.GetString747()] : (isFocused ? this.textures2[StringTable.GetString745()] : this.meshBuilder2.GetTexture(k.textureId)), entry.Transforms[1], false);

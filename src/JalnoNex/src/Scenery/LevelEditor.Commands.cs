@@ -19,7 +19,7 @@ terrain.HoveredSlot=-1;
 terrain.LodIndex=-1;
 mode=currentMode;
 Enum.TryParse<EditMode>(parts[1],true,out mode);
-if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Attachments;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Panel;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
+if(parts[1]==Resources.StringTable.LookupString1522())mode=EditMode.Select;else if(parts[1]==Resources.StringTable.LookupString1523())mode=EditMode.Save;else if(parts[1]==Resources.StringTable.LookupString1524())mode=EditMode.Reset;else if(parts[1]==Resources.StringTable.LookupString1525())mode=EditMode.Attachments;else if(parts[1]==Resources.StringTable.LookupString1526())mode=EditMode.Reload;else if(parts[1]==Resources.StringTable.LookupString1527())mode=EditMode.Volumes;else if(parts[1]==Resources.StringTable.LookupString1528())mode=EditMode.Close;else if(parts[1]==Resources.StringTable.LookupString1529())mode=EditMode.Bounds;else if(parts[1]==Resources.StringTable.LookupString1530())mode=EditMode.LoadObjects;
 if(!(mode==currentMode)){
 if(mode==EditMode.Save){
 columnIndex=0;
@@ -284,12 +284,12 @@ if(parts[1]==Resources.StringTable.LookupString1346()&&activeIndex==0)
 activeIndex=17;else
 if(parts[1]==Resources.StringTable.LookupString1542()&&activeIndex==0){
 this.ArrangeLabelLine(Resources.StringTable.Text94());
-currentMode=EditMode.Panel;
+currentMode=EditMode.Volumes;
 currentTheme=ChunkToggle.Toggle0;
 }else
 if(parts[1]==Resources.StringTable.LookupString1543()&&activeIndex==0){
 this.ArrangeLabelLine(Resources.StringTable.Text94());
-currentMode=EditMode.Panel;
+currentMode=EditMode.Volumes;
 currentTheme=ChunkToggle.Toggle1;
 }
 }
@@ -921,7 +921,7 @@ if(currentMode!=EditMode.Bounds)this.ProcessCommand(Resources.StringTable.Lookup
 if(parts[1]==Resources.StringTable.Text404())currentStep=BrushMode.Navigate;else
 if(parts[1]==Resources.StringTable.Text94()){currentStep=BrushMode.Adjusting;this.ClampPanelPosition(true);}else
 if(parts[1]==Resources.StringTable.GetString529()){selectedIndex=Convert.ToUInt16(parts[2]);
-currentStep=BrushMode.Editing;}else
+currentStep=BrushMode.Paint;}else
 if(parts[1]==Resources.StringTable.GetString530()){selectedIndex=-1;currentStep=BrushMode.Creating;
 }else
 if(parts[1]==Resources.StringTable.GetString531()){
@@ -944,7 +944,7 @@ selectedIndex=-1;focusedIndex=-1;
 if(parts[1]==Resources.StringTable.Text404())currentLayer=EditState.Platform;else
 if(parts[1]==Resources.StringTable.Text94())currentLayer=EditState.Gate;else
 if(parts[1]==Resources.StringTable.GetString529())currentLayer=EditState.Bridge;else
-if(parts[1]==Resources.StringTable.GetString530())currentLayer=EditState.Shelter;else
+if(parts[1]==Resources.StringTable.GetString530())currentLayer=EditState.Wires;else
 if(parts[1]==Resources.StringTable.GetString531())currentLayer=EditState.Ramp;else
 if(parts[1]==Resources.StringTable.GetString532())
 {

@@ -69,7 +69,7 @@ namespace Scenery
                 }
                 else if (currentMode == EditMode.LoadLinks && selectedIndex > -1)
                 {
-                    currentSort = Option.Dragging;
+                    currentSort = Option.Moving;
 
                     scene.Camera.editor_poziceKurzoru = blocks[selectedIndex].Position;
                     scene.Camera.editor_vyskaKurzorupevna = blocks[selectedIndex].Height;
@@ -101,7 +101,7 @@ namespace Scenery
             {
                 if (currentMode == EditMode.Select)
                 {
-                    if (currentLayer == EditState.NodeSelected && selectedIndex > -1) currentLayer = EditState.Gate; else if (currentLayer == EditState.CableSelected && selectedIndex > -1) currentLayer = EditState.CableMoving;
+                    if (currentLayer == EditState.NodeSelected && selectedIndex > -1) currentLayer = EditState.Gate; else if (currentLayer == EditState.CableSelected && selectedIndex > -1) currentLayer = EditState.Wires;
                 }
                 else if (currentMode == EditMode.Cancel)
                 {
@@ -504,7 +504,7 @@ namespace Scenery
                 }
                 else if (currentMode == EditMode.LoadLinks)
                 {
-                    if (currentSort == Option.Selected && selectedIndex > -1)
+                    if (currentSort == Option.Idle && selectedIndex > -1)
                     {
                         blocks.RemoveAt(selectedIndex);
                         selectedIndex = -1;
@@ -757,7 +757,7 @@ namespace Scenery
 
                         if (setting.Id == attachment.VertexCount)
                         {
-                            currentView = HighlightMode.Choosing;
+                            currentView = HighlightMode.Brush;
                             currentLineIndex = i;
 
                             firstSlot = setting.Category;
@@ -888,7 +888,7 @@ namespace Scenery
                 }
                 if (currentMode == EditMode.LoadLinks)
                 {
-                    if (currentSort == Option.Selected)
+                    if (currentSort == Option.Idle)
                     {
                         spawnIndex = selectedIndex;
                         AddTextEntry(StringTable.BlockLinkPrompt());
@@ -993,7 +993,7 @@ namespace Scenery
             }
             else if (command == StringTable.GetString692())
             {
-                if (currentMode == EditMode.Select) currentLayer = EditState.Linking;
+                if (currentMode == EditMode.Select) currentLayer = EditState.Connect;
                 if (currentMode == EditMode.Cancel)
                 {
                     if (currentState == BrushState.Step0)
@@ -1144,7 +1144,7 @@ namespace Scenery
                 if (currentMode == EditMode.LoadLinks)
                 {
                     pendingIndex = blocks[selectedIndex].Kind;
-                    currentSort = Option.EditingId;
+                    currentSort = Option.Selection;
                 }
 
                 if (currentMode == EditMode.Reload)
@@ -1204,7 +1204,7 @@ namespace Scenery
                         currentStep = BrushMode.Modified;
                         ClampPanelPosition(true);
                     }
-                    else if (currentStep == BrushMode.Waiting)
+                    else if (currentStep == BrushMode.Adjusting)
                         currentStep = BrushMode.Navigate;
                     else if (currentStep == BrushMode.Modified)
                     {
@@ -1318,21 +1318,21 @@ namespace Scenery
                 if (currentMode == EditMode.Bounds)
                 {
                     maxDistance = 20f;
-                    currentStep = BrushMode.Measuring;
+                    currentStep = BrushMode.DragPoint;
                 }
 
             }
             else if (command == StringTable.GetString714())
             {
                 if (currentMode == EditMode.Bounds)
-                    currentStep = BrushMode.Sampling;
+                    currentStep = BrushMode.RaiseLower;
             }
 
             else if (command == StringTable.GetString732())
             {
                 if (currentMode == EditMode.Bounds)
                 {
-                    currentStep = BrushMode.Smoothing;
+                    currentStep = BrushMode.Smooth;
                     brushStrength = 1000 / 4;
                 }
             }
@@ -1340,13 +1340,13 @@ namespace Scenery
             else if (command == StringTable.GetString716())
             {
                 if (currentMode == EditMode.Bounds)
-                    currentStep = BrushMode.Flattening;
+                    currentStep = BrushMode.Flatten;
             }
 
             else if (command == StringTable.GetString720())
             {
                 if (currentMode == EditMode.Bounds)
-                    currentStep = BrushMode.BoundsAdding;
+                    currentStep = BrushMode.Slope;
             }
 
             else if (command == StringTable.GetString694())
@@ -1357,7 +1357,7 @@ namespace Scenery
                     focusedIndex = FindFittingIndex(node.Id);
                     if (focusedIndex > -1)
                     {
-                        currentLayer = EditState.EditingParams;
+                        currentLayer = EditState.Circle;
                         pendingIndex = 0;
                     }
                     else
