@@ -216,7 +216,7 @@ namespace Simulation2
 					spriteBatch.DrawString(smallFont, items[i], new Vector2(box.X, box.Y) + MeasureCentered(smallFont, items[i], box.Width, box.Height, 1f), Color.White);
 				}
 				if (menuPage == 4)
-					spriteBatch.DrawString(smallFont, InfoText(), new Vector2(360, 120), Color.White);
+					spriteBatch.DrawString(smallFont, string.Join(StringTable.Text343(), InfoText().Split('\n').Select(line => GeometryUtil.WrapText(smallFont, line, view.Width - 420, 1f))), new Vector2(360, 120), Color.White);
 				MouseState mouse = Mouse.GetState();
 				spriteBatch.Draw(CursorTexture, new Vector2(mouse.X, mouse.Y), Color.White);
 			}
@@ -385,6 +385,8 @@ namespace Simulation2
 		public void HandleBackRequest()
 		{
 			SetState(0);
+			if (menuPage == 3)
+				ReadSettingsFile();
 			menuPage = menuPage == 2 ? 1 : 0;
 			menuCursor = 0;
 		}

@@ -92,6 +92,13 @@ namespace JalnoNex.Tests
                 Press(host, Keys.Enter);
                 Assert.Equal(1, host.GetState());
                 host.HandleBackRequest();
+                Press(host, Keys.Down);
+                Press(host, Keys.Enter);
+                Press(host, Keys.Enter);
+                Assert.Equal("1", host.GetSetting("weather"));
+                Press(host, Keys.Escape);
+                host.HandleBackRequest();
+                Assert.Equal("0", host.GetSetting("weather"));
 
                 Press(host, Keys.Enter);
                 Assert.Equal(6, host.GetState());
@@ -108,6 +115,7 @@ namespace JalnoNex.Tests
                 string[] record = host.GetSelectedRoute().Split('/');
                 Assert.Equal(new[] { "Noční", "9", "B", "0", "kt8", route, "p", "0", "2" }, record);
                 Assert.Equal(string.Join("/", record), NewHost().GetSelectedRoute());
+                Assert.Contains("weather=0", File.ReadAllLines(SettingsFile));
                 host.SetBusy(false);
                 host.SetState(0);
 
