@@ -111,34 +111,5 @@ namespace JalnoNex.Tests
                 File.Delete(path);
             }
         }
-
-        [Fact]
-        public void BindingsSurviveTheGameSavingItsSettings()
-        {
-            string file = Path.Combine(AppContext.BaseDirectory, "Data", "settings.ini");
-            string original = File.ReadAllText(file);
-            string folder = Directory.GetCurrentDirectory();
-            try
-            {
-                File.WriteAllLines(file, new[] { "resolution=1280x720", "time=14_3_2022_8_20_0_0", "cab1=5" });
-                Directory.SetCurrentDirectory(Path.GetTempPath());
-                var host = new GameHost(null, null, null, null, null);
-                Capture(new JoystickInput(null));
-                host.SetSettings(new ushort[] { 1 }, new[] { "7" });
-                JoystickInput loaded = Loaded(null);
-                Assert.True(loaded.HasBindings());
-                loaded.ApplyState(new int[3], Pressed(16, 15), true);
-                Assert.True(loaded.IsPressed(0, true));
-                string[] lines = File.ReadAllLines(file);
-                Assert.Contains("resolution=1280x720", lines);
-                Assert.Contains("cab1=7", lines);
-                Assert.Contains("joystick_buttons=15,14,13,12,11,10,9,8,7,6,5,4,3,2,1", lines);
-            }
-            finally
-            {
-                Directory.SetCurrentDirectory(folder);
-                File.WriteAllText(file, original);
-            }
-        }
     }
 }

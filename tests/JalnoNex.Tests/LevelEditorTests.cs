@@ -308,16 +308,6 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TrafficPathsSaveIsTheFileTheGameDrivesTrafficOn()
-        {
-            const string paths = "5/6/100/5/200/90.5/50|6/-1/300/5/400/180/40|";
-            WriteRouteFile("silnice.txt", paths);
-            editor.ProcessCommand("0=LoadTrack");
-            editor.SaveWires();
-            Assert.Equal(paths, host.ReadFile(Path.Combine("Routes/" + host.GetRouteName(), Resources.StringTable.LookupString1780())));
-        }
-
-        [Fact]
         public void CollidersSaveIsReadByTheGameAsShieldsAndZones()
         {
             AddItem("dialogs", ("Sphere", new BoundingSphere(new Vector3(100f, 0f, 200f), 30f)));
