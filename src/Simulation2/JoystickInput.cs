@@ -16,8 +16,10 @@ namespace Simulation2
         public const float AxisRange = 32768f;
 
         public bool isConnected;
+        public string captureText;
 
         internal string settingsPath = Path.Combine(AppContext.BaseDirectory, StringTable.SettingsFilePath());
+        private readonly SimulationContext context;
         private readonly int[] buttonBindings = new int[ActionCount];
         private readonly int[] axisBindings = new int[AxisActionCount];
         private bool[] buttons = new bool[0];
@@ -32,6 +34,7 @@ namespace Simulation2
 
         public JoystickInput(SimulationContext context)
         {
+            this.context = context;
             ResetBindings();
         }
 
@@ -73,6 +76,7 @@ namespace Simulation2
         {
             captureStep = 0;
             captureBaseline = null;
+            ShowStep();
         }
 
         public void UpdateButtons(bool driving)
@@ -98,8 +102,11 @@ namespace Simulation2
             if (previousButtons.Length != buttons.Length)
                 previousButtons = new bool[buttons.Length];
             active = driving && captureStep < 0;
+            int step = captureStep;
             if (captureStep >= 0)
                 Capture();
+            if (captureStep != step)
+                ShowStep();
         }
 
         public void SavePreviousState()
@@ -148,6 +155,8 @@ namespace Simulation2
 
         private void Capture()
         {
+            while (captureStep < ActionCount && captureStep >= buttons.Length)
+                buttonBindings[captureStep++] = -1;
             if (captureStep < ActionCount)
             {
                 for (int i = 0; i < buttons.Length; i++)
@@ -188,6 +197,11 @@ namespace Simulation2
                 bindingsLoaded = true;
                 SaveBindings();
             }
+        }
+
+        private void ShowStep()
+        {
+            captureText = captureStep < 0 ? StringTable.Text48() : context.GameWorld.Translate(StringTable.JoystickStepKey() + captureStep);
         }
 
         private void ResetBindings()

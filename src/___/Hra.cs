@@ -225,6 +225,11 @@ namespace JalnoNex
 
             if (joystick.isConnected)
                 joystick.UpdateButtons(stav == GameMode.Driving);
+            if (hud != null && joystick.captureText != null)
+            {
+                hud.titleText = joystick.captureText;
+                joystick.captureText = null;
+            }
 
             if (ksClavier.IsKeyDown(Keys.F5) && stav != GameMode.Loading)
             {

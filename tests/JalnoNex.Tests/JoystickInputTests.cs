@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Scenery;
 using Simulation2;
 using Xunit;
 
@@ -70,7 +71,7 @@ namespace JalnoNex.Tests
             try
             {
                 File.WriteAllLines(path, new[] { "resolution=1280x720", "joystick_buttons=1,2" });
-                Capture(new JoystickInput(null) { settingsPath = path });
+                Capture(new JoystickInput(new SimulationContext(1.6f, 2000f)) { settingsPath = path });
 
                 string[] lines = File.ReadAllLines(path);
                 Assert.Equal("resolution=1280x720", lines[0]);
@@ -89,6 +90,34 @@ namespace JalnoNex.Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ADeviceWithFewerButtonsFinishesWithEachStepShown()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "jn_joy_" + Guid.NewGuid().ToString("N") + ".ini");
+            try
+            {
+                var context = new SimulationContext(1.6f, 2000f);
+                context.GameWorld.Initialize(null, null);
+                var joystick = new JoystickInput(context) { settingsPath = path };
+                joystick.OpenControlPanel();
+                Assert.Equal("Ovladač 1/18: stiskněte tlačítko pro levý blinkr", joystick.captureText);
+                for (int button = 3; button >= 0; button--)
+                    joystick.ApplyState(new int[3], Pressed(4, button), true);
+                Assert.Equal("Ovladač 5/18: stiskněte tlačítko pro akci 5 (zatím bez funkce)", joystick.captureText);
+                joystick.ApplyState(new int[3], Pressed(4, -1), true);
+                Assert.Equal("Ovladač 16/18: pohněte osou řízení", joystick.captureText);
+                foreach (int[] axes in new[] { new[] { 32767, 0, 0 }, new[] { 32767, -32768, 0 }, new[] { 32767, -32768, 32767 } })
+                    joystick.ApplyState(axes, Pressed(4, -1), true);
+                Assert.Equal("", joystick.captureText);
+                Assert.True(joystick.HasBindings());
+                Assert.Contains("joystick_buttons=3,2,1,0,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1", File.ReadAllLines(path));
+            }
+            finally
+            {
+                File.Delete(path);
             }
         }
 

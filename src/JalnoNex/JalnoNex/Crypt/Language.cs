@@ -2548,5 +2548,8 @@ namespace Resources
 
         public static string LookupString3540() => 
             Cache[3818] ?? Decode(3818, 56258, 15);
+
+        public static string JoystickStepKey() => 
+            Cache[3819] ?? Decode(3819, 56273, 14);
     }
 }
