@@ -24,4 +24,5 @@ if [ "$(uname -m)" = aarch64 ]; then
 fi
 python3 gen_mgcb.py
 LD_LIBRARY_PATH="$PWD/../obj/content/lib${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}" dotnet mgcb /@:Content.mgcb "$@"
+python3 fonts.py
 python3 Effects/mgfx.py
