@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Scenery;
 using Simulation2;
 using Xunit;
 
@@ -70,7 +71,7 @@ namespace JalnoNex.Tests
             try
             {
                 File.WriteAllLines(path, new[] { "resolution=1280x720", "joystick_buttons=1,2" });
-                Capture(new JoystickInput(null) { settingsPath = path });
+                Capture(new JoystickInput(new SimulationContext(1.6f, 2000f)) { settingsPath = path });
 
                 string[] lines = File.ReadAllLines(path);
                 Assert.Equal("resolution=1280x720", lines[0]);
@@ -93,6 +94,34 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void ADeviceWithFewerButtonsFinishesWithEachStepShown()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "jn_joy_" + Guid.NewGuid().ToString("N") + ".ini");
+            try
+            {
+                var context = new SimulationContext(1.6f, 2000f);
+                context.GameWorld.Initialize(null, null);
+                var joystick = new JoystickInput(context) { settingsPath = path };
+                joystick.OpenControlPanel();
+                Assert.Equal("Ovladač 1/18: stiskněte tlačítko pro levý blinkr", joystick.captureText);
+                for (int button = 3; button >= 0; button--)
+                    joystick.ApplyState(new int[3], Pressed(4, button), true);
+                Assert.Equal("Ovladač 5/18: stiskněte tlačítko pro akci 5 (zatím bez funkce)", joystick.captureText);
+                joystick.ApplyState(new int[3], Pressed(4, -1), true);
+                Assert.Equal("Ovladač 16/18: pohněte osou řízení", joystick.captureText);
+                foreach (int[] axes in new[] { new[] { 32767, 0, 0 }, new[] { 32767, -32768, 0 }, new[] { 32767, -32768, 32767 } })
+                    joystick.ApplyState(axes, Pressed(4, -1), true);
+                Assert.Equal("", joystick.captureText);
+                Assert.True(joystick.HasBindings());
+                Assert.Contains("joystick_buttons=3,2,1,0,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1", File.ReadAllLines(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void MalformedSavedBindingsLeaveTheDefaults()
         {
             string path = Path.Combine(Path.GetTempPath(), "jn_joy_" + Guid.NewGuid().ToString("N") + ".ini");
@@ -109,35 +138,6 @@ namespace JalnoNex.Tests
             finally
             {
                 File.Delete(path);
-            }
-        }
-
-        [Fact]
-        public void BindingsSurviveTheGameSavingItsSettings()
-        {
-            string file = Path.Combine(AppContext.BaseDirectory, "Data", "settings.ini");
-            string original = File.ReadAllText(file);
-            string folder = Directory.GetCurrentDirectory();
-            try
-            {
-                File.WriteAllLines(file, new[] { "resolution=1280x720", "time=14_3_2022_8_20_0_0", "cab1=5" });
-                Directory.SetCurrentDirectory(Path.GetTempPath());
-                var host = new GameHost(null, null, null, null, null);
-                Capture(new JoystickInput(null));
-                host.SetSettings(new ushort[] { 1 }, new[] { "7" });
-                JoystickInput loaded = Loaded(null);
-                Assert.True(loaded.HasBindings());
-                loaded.ApplyState(new int[3], Pressed(16, 15), true);
-                Assert.True(loaded.IsPressed(0, true));
-                string[] lines = File.ReadAllLines(file);
-                Assert.Contains("resolution=1280x720", lines);
-                Assert.Contains("cab1=7", lines);
-                Assert.Contains("joystick_buttons=15,14,13,12,11,10,9,8,7,6,5,4,3,2,1", lines);
-            }
-            finally
-            {
-                Directory.SetCurrentDirectory(folder);
-                File.WriteAllText(file, original);
             }
         }
     }

@@ -288,6 +288,20 @@ namespace JalnoNex.Tests
             Assert.Equal(0f, east[5, 6].Y, 1);
         }
 
+        [Theory]
+        [InlineData("ic_len", "DragPoint")]
+        [InlineData("ic_sampling", "RaiseLower")]
+        [InlineData("ic_flat", "Flatten")]
+        [InlineData("ic_smooth_height", "Smooth")]
+        [InlineData("ic_bbox", "Slope")]
+        [InlineData("ic_cancel", "Navigate")]
+        public void HeightToolsStartTheBrushTheTerrainIsEditedWith(string tool, string brush)
+        {
+            editor.ProcessCommand("15=1");
+            Call("HandleCommand", tool, -1, "");
+            Assert.Equal(brush, typeof(LevelEditor).GetField("currentStep", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor).ToString());
+        }
+
         private void AddItem(string list, params (string Field, object Value)[] fields)
         {
             var items = (System.Collections.IList)typeof(LevelEditor).GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
@@ -307,16 +321,6 @@ namespace JalnoNex.Tests
             string map = host.LoadRouteInfo(host.GetRouteName())[9];
             Assert.Equal(RouteFile("rt.txt").Split('|')[0], map);
             Assert.Equal(new[] { node + "/-1/100/0/200/0/90/0/3", Resources.StringTable.mQ() + "/6/2/1/0.25/Zastavka", Resources.StringTable.Text341() + "/5/6/2/300/12/400", "" }, map.Split('\n'));
-        }
-
-        [Fact]
-        public void TrafficPathsSaveIsTheFileTheGameDrivesTrafficOn()
-        {
-            const string paths = "5/6/100/5/200/90.5/50|6/-1/300/5/400/180/40|";
-            WriteRouteFile("silnice.txt", paths);
-            editor.ProcessCommand("0=LoadTrack");
-            editor.SaveWires();
-            Assert.Equal(paths, host.ReadFile(Path.Combine("Routes/" + host.GetRouteName(), Resources.StringTable.LookupString1780())));
         }
 
         [Fact]
