@@ -637,6 +637,7 @@ namespace Simulation2
 		public void ReportModifiedVehicle()
 		{
 			SendStatus(StringTable.StatusModifiedVehicle() + GetVehicleName() + StringTable.LookupString1283() + GetClientTag());
+			SetState(2000);
 		}
 
 		public void ReportCheckpoint()

@@ -872,7 +872,10 @@ namespace JalnoNex
                         simulace.LoadLevel(trasa[1], trasa[2], popisky.Split('.'), trasa[4], zatizeni.GetVehicleParameters(), trasa[5], StringTable.Text48(), vzhled, trasa[6], trasa[7], zatizeni.ScenarioId);
                         zatizeni.SetProgress(8);
                         if (zatizeni.GetState() == 2000)
+                        {
                             Exit();
+                            return;
+                        }
                         zatizeni.SetProgress(2);
                         simulace.Refresh();
                         hud.LoadContent(zatizeni.HasCustomSkin(), (short)slhodnota);

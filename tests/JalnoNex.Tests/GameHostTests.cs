@@ -125,6 +125,8 @@ namespace JalnoNex.Tests
                 host.SetState(0);
                 host.ConfirmAction();
                 Assert.Equal(11, host.GetMenuSelection());
+                host.ReportModifiedVehicle();
+                Assert.Equal(2000, host.GetState());
             });
         }
 
