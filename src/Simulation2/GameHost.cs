@@ -659,11 +659,17 @@ namespace Simulation2
 		{
 			if (values == null || !IsCareerMode())
 				return;
-			string[] stored = GetSetting(StringTable.SettingCareerTotals()).Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
+			List<string> vehicles = GetSetting(StringTable.SettingCareerTotals()).Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+			int vehicle = vehicles.FindIndex(v => v.Split('_')[0] == values[0].ToString(CultureInfo.InvariantCulture));
+			string[] stored = vehicle < 0 ? new string[0] : vehicles[vehicle].Split('_');
 			float[] totals = new float[Math.Max(stored.Length, values.Length)];
+			float value;
 			for (int i = 0; i < totals.Length; i++)
-				totals[i] = (i < stored.Length ? float.Parse(stored[i], CultureInfo.InvariantCulture) : 0f) + (i < values.Length ? values[i] : 0f);
-			SetSetting(StringTable.SettingCareerTotals(), string.Join(StringTable.LookupString1283(), totals.Select(t => t.ToString(CultureInfo.InvariantCulture))));
+				totals[i] = (i > 0 && i < stored.Length && float.TryParse(stored[i], NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : 0f) + (i < values.Length ? values[i] : 0f);
+			if (vehicle >= 0)
+				vehicles.RemoveAt(vehicle);
+			vehicles.Add(string.Join(StringTable.LookupString1283(), totals.Select(t => t.ToString(CultureInfo.InvariantCulture))));
+			SetSetting(StringTable.SettingCareerTotals(), string.Join('|', vehicles));
 			SaveSettings();
 		}
 

@@ -249,16 +249,17 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void EndedDrivesAddUpInTheCareerTotals()
+        public void EndedDrivesAddUpInTheCareerTotalsOfTheirVehicleKind()
         {
             InGameFolder(() =>
             {
-                NewHost().ApplyValues(new[] { 1.5f, 2f });
+                NewHost().ApplyValues(new[] { 2f, 1.5f });
                 Assert.Equal("", NewHost().GetSetting("career_totals"));
-                EditSettings("career=0", "career=1");
-                NewHost().ApplyValues(new[] { 1.5f, 2f });
-                NewHost().ApplyValues(new[] { 1.5f, 2f, 1f });
-                Assert.Equal("3_4_1", NewHost().GetSetting("career_totals"));
+                EditSettings("career=0(?s:(.*))career_totals=", "career=1$1career_totals=0_abc_1");
+                NewHost().ApplyValues(new[] { 2f, 1.5f, 5000f });
+                NewHost().ApplyValues(new[] { 2f, 1.5f, 5000f });
+                NewHost().ApplyValues(new[] { 0f, 150f, 0f, 5000f });
+                Assert.Equal("2_3_10000|0_150_1_5000", NewHost().GetSetting("career_totals"));
             });
         }
     }
