@@ -924,7 +924,7 @@ namespace Simulation2
 
 		public string GetServiceList()
 		{
-			return string.Join(StringTable.Text342(), timetable.Select(l => l.Speaker + '/' + l.Body + '/' + l.Speaker + '/' + l.Title));
+			return string.Join(StringTable.Text342(), timetable.Select(l => l.Speaker + '/' + l.Title + '/' + l.Body + '/' + l.Subtitle));
 		}
 
 		private DialogLine ParseTimetableLine(string text)

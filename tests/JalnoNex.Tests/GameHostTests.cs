@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Scenery;
@@ -219,6 +221,21 @@ namespace JalnoNex.Tests
                 Assert.Equal(2, host.RouteStyle);
                 Assert.Equal(4, host.DayStartHour);
             });
+        }
+
+        [Fact]
+        public void TheCabComputerListsTheSampleBusLine()
+        {
+            var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
+            host.LoadRouteInfo("ukazka");
+            var cab = (CabinScreen)RuntimeHelpers.GetUninitializedObject(typeof(CabinScreen));
+            FieldInfo trains = typeof(CabinScreen).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo stations = typeof(CabinScreen).GetField("stations", BindingFlags.NonPublic | BindingFlags.Instance);
+            trains.SetValue(cab, Activator.CreateInstance(trains.FieldType));
+            stations.SetValue(cab, Activator.CreateInstance(stations.FieldType));
+            typeof(CabinScreen).GetMethod("LoadTrains", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cab, new object[] { host.GetServiceList() });
+            Assert.Equal(new[] { "2 Sídliště <> U Trati" },
+                ((System.Collections.IEnumerable)stations.GetValue(cab)).Cast<object>().Select(s => s.GetType().GetField("Code").GetValue(s) + " " + s.GetType().GetField("Name").GetValue(s)));
         }
 
         [Fact]
