@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Scenery;
@@ -133,6 +135,8 @@ namespace JalnoNex.Tests
                 host.SetState(0);
                 host.ConfirmAction();
                 Assert.Equal(11, host.GetMenuSelection());
+                host.ReportModifiedVehicle();
+                Assert.Equal(2000, host.GetState());
             });
         }
 
@@ -228,6 +232,21 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void TheCabComputerListsTheSampleBusLine()
+        {
+            var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
+            host.LoadRouteInfo("ukazka");
+            var cab = (CabinScreen)RuntimeHelpers.GetUninitializedObject(typeof(CabinScreen));
+            FieldInfo trains = typeof(CabinScreen).GetField("trains", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo stations = typeof(CabinScreen).GetField("stations", BindingFlags.NonPublic | BindingFlags.Instance);
+            trains.SetValue(cab, Activator.CreateInstance(trains.FieldType));
+            stations.SetValue(cab, Activator.CreateInstance(stations.FieldType));
+            typeof(CabinScreen).GetMethod("LoadTrains", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cab, new object[] { host.GetServiceList() });
+            Assert.Equal(new[] { "2 Sídliště <> U Trati" },
+                ((System.Collections.IEnumerable)stations.GetValue(cab)).Cast<object>().Select(s => s.GetType().GetField("Code").GetValue(s) + " " + s.GetType().GetField("Name").GetValue(s)));
+        }
+
+        [Fact]
         public void SavingASettingKeepsTheJoystickBindingsWrittenSinceTheGameReadTheFile()
         {
             InGameFolder(() =>
@@ -255,16 +274,17 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void EndedDrivesAddUpInTheCareerTotals()
+        public void EndedDrivesAddUpInTheCareerTotalsOfTheirVehicleKind()
         {
             InGameFolder(() =>
             {
-                NewHost().ApplyValues(new[] { 1.5f, 2f });
+                NewHost().ApplyValues(new[] { 2f, 1.5f });
                 Assert.Equal("", NewHost().GetSetting("career_totals"));
-                EditSettings("career=0", "career=1");
-                NewHost().ApplyValues(new[] { 1.5f, 2f });
-                NewHost().ApplyValues(new[] { 1.5f, 2f, 1f });
-                Assert.Equal("3_4_1", NewHost().GetSetting("career_totals"));
+                EditSettings("career=0(?s:(.*))career_totals=", "career=1$1career_totals=0_abc_1");
+                NewHost().ApplyValues(new[] { 2f, 1.5f, 5000f });
+                NewHost().ApplyValues(new[] { 2f, 1.5f, 5000f });
+                NewHost().ApplyValues(new[] { 0f, 150f, 0f, 5000f });
+                Assert.Equal("2_3_10000|0_150_1_5000", NewHost().GetSetting("career_totals"));
             });
         }
     }
