@@ -165,6 +165,36 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void SampleTramLineRunsPastItsEndRoundALoopBackToItsStart()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            string[][] map = File.ReadAllText(StringTableTests.RepoFile("Data/Routes/ukazka/rt.txt")).Split('|')[0].Split('\n').Select(line => line.Split('/')).ToArray();
+            string[][] nodes = map.Where(f => f[0] != "" && char.IsDigit(f[0][0])).ToArray();
+            Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
+            Array track = Array.CreateInstance(nodeType, nodes.Length);
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                object node = Activator.CreateInstance(nodeType, true);
+                nodeType.GetField("Id").SetValue(node, int.Parse(nodes[i][1]));
+                track.SetValue(node, i);
+            }
+            typeof(EntityQueries).GetField("heights", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, track);
+            var platforms = (List<ModelInstance2>)typeof(EntityQueries).GetField("platforms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(queries);
+            foreach (string[] f in map.Where(f => f[0] == "v"))
+                platforms.Add(new ModelInstance2 { StartIndex = int.Parse(f[1]), Id = int.Parse(f[2]), Parent = f[10] == "0" ? ToggleState.On : ToggleState.Off, PrimitiveCount = -2 });
+
+            var driven = new List<int> { 0 };
+            while (driven.Count <= nodes.Length && (driven.Count == 1 || driven[^1] != 0))
+                driven.Add((int)queries.GetNodeInfo(driven[^1], false)[0]);
+            Assert.Equal(0, driven[^1]);
+            Assert.Contains(4, driven);
+            var scanned = new List<int> { 0 };
+            while (scanned.Count <= nodes.Length && scanned[^1] >= 0 && (scanned.Count == 1 || scanned[^1] != 0))
+                scanned.Add(queries.GetNextNode(scanned[^1]));
+            Assert.Equal(0, scanned[^1]);
+        }
+
+        [Fact]
         public void TrackCurveLengthRunsToTheEndPoint()
         {
             EntityQueries queries = Queries(Context(7, 0));
