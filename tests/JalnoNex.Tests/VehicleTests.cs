@@ -243,6 +243,25 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void BusOpeningItsDoorAtTheFinalStopEarnsTheLinesPointsLessItsPenalty()
+        {
+            DrivingScreen bus = RunningBus(FrontDoor());
+            Field<List<ActorState>>(Field<GameScreen>(bus, "gameScreen"), "Stations").Add(new ActorState { Health = 12, Name = "Sídliště", Heading = new Vector3(-100, 0, 100), Target = new Vector3(100, 0, -100) });
+            SetField(bus, "lineName", "2");
+            SetField(bus, "lineVariant", "A");
+            SetField(bus, "Level", 12);
+            SetField(bus, "delayMinutes", (ushort)4);
+            SetField(bus, "Scores", new int[6]);
+            Field<SimulationContext>(bus, "resources").IsDirty = true;
+            SetField(Field<CabinScreen>(bus, "cabinScreen"), "alarmSound", SoundWithoutAudioDevice());
+            SetField(Field<CabinScreen>(bus, "cabinScreen"), "stopCount", (ushort)1);
+            SetField(Field<HudRenderer>(bus, "hud"), "soundInfo", SoundWithoutAudioDevice());
+            Press(bus, Keys.N);
+            Assert.Equal(16, Field<ushort>(bus, "maxDelay"));
+            Assert.Equal(16, Field<int>(bus, "frameIndex"));
+        }
+
+        [Fact]
         public void BusStopBrakeCatchesAHardStopAndThrottleReleasesItUnlessTheDriverSetIt()
         {
             DrivingScreen bus = RunningBus();

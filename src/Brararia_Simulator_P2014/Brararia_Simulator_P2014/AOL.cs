@@ -750,8 +750,6 @@ namespace Simulation
 
 		private int fareOverride = -1;
 
-		private int rating;
-
 		private int stopHeading;
 
 		private int passengerCount;
@@ -993,8 +991,6 @@ namespace Simulation
 		private SoundEffect hornEndSound;
 
 		private float rollingResistance;
-
-		private int ratingPenalty;
 
 		private float swayVelocity;
 

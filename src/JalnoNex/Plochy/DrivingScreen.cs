@@ -1363,21 +1363,21 @@ namespace Simulation {
 								lastPaidRoute = lineVariant;
 								int count = CountPendingHazards();
 								fareOverride = host.GetFare(lineName, lineVariant);
-								rating -= ratingPenalty;
-								frameIndex += rating;
+								maxDelay -= delayMinutes;
+								frameIndex += maxDelay;
 								phase += count;
 								if (host.IsCareerMode()) cleanliness -= count * 0.002f;
-								if (rating <= 0)
+								if (maxDelay <= 0)
 									hud.PlayNotice(2, 15, resources.GameWorld.Translate(StringTable.LookupString3521()));
 								else {
 									if (fareOverride == -1) lapCount += count * Scores[5];
 									else lapCount += fareOverride;
 									string countText = resources.GameWorld.Translate(StringTable.LookupString3522()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2996());
-									string ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3523()), rating);
+									string ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3523()), maxDelay);
 									if (count == 1) countText = resources.GameWorld.Translate(StringTable.LookupString3524()) + StringTable.LookupString3525() + resources.GameWorld.Translate(StringTable.LookupString2997());
 									else if (count >= 2 && count <= 4) countText = resources.GameWorld.Translate(StringTable.LookupString3526()) + StringTable.LookupString1848() + count + StringTable.LookupString1848() + resources.GameWorld.Translate(StringTable.LookupString2997());
-									if (rating == 1) ratingText = resources.GameWorld.Translate(StringTable.LookupString3527());
-									else if (rating >= 2 && rating <= 4) ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3528()), rating);
+									if (maxDelay == 1) ratingText = resources.GameWorld.Translate(StringTable.LookupString3527());
+									else if (maxDelay >= 2 && maxDelay <= 4) ratingText = string.Format(resources.GameWorld.Translate(StringTable.LookupString3528()), maxDelay);
 									int fare = 0;
 									if (fareOverride == -1) fare = count * Scores[5];
 									else fare = fareOverride;
