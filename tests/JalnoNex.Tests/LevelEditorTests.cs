@@ -63,7 +63,7 @@ namespace JalnoNex.Tests
         [Fact]
         public void WiresSaveIsWhatTheEditorLoadsBack()
         {
-            const string wires = "5/6/100/5/200/90.5/50/0:7:2/2:30/3:4:1/4:9/5:3/6/9:abc|6/-1/300/5/400/180/40/1/7/10:1|7/-1/0/5/0/0/30/3:2/8|";
+            const string wires = "5/6/100/0/200/90.5/50/0:7:2/2:30/3:4:1/4:9/5:3/6/9:abc|6/-1/300/0/400/180/40/1/7/10:1|7/-1/0/0/0/0/30/3:2/8|";
             WriteRouteFile("silnice.txt", wires);
             editor.ProcessCommand("0=LoadTrack");
             editor.SaveWires();
@@ -324,7 +324,7 @@ namespace JalnoNex.Tests
         [Fact]
         public void TrafficPathsSaveIsTheFileTheGameDrivesTrafficOn()
         {
-            const string paths = "5/6/100/5/200/90.5/50|6/-1/300/5/400/180/40|";
+            const string paths = "5/6/100/0/200/90.5/50|6/-1/300/0/400/180/40|";
             WriteRouteFile("silnice.txt", paths);
             editor.ProcessCommand("0=LoadTrack");
             editor.SaveWires();
@@ -357,14 +357,14 @@ namespace JalnoNex.Tests
         }
 
         [Theory]
-        [InlineData("8=1", "5/-1/0/5/0/0/50|", "5/-1/0/5/0/0/55|")]
-        [InlineData("8=1", "5/-1/0/5/0/0/160|", "5/-1/0/5/0/0/160|")]
-        [InlineData("8=0", "5/-1/0/5/0/0/10|", "5/-1/0/5/0/0/10|")]
-        [InlineData("8=5", "5/-1/0/5/0/0/50/6|", "5/-1/0/5/0/0/50/7|")]
-        [InlineData("8=5", "5/-1/0/5/0/0/50/8|", "5/-1/0/5/0/0/50/8|")]
-        [InlineData("8=7", "5/-1/0/5/0/0/50/2:20|", "5/-1/0/5/0/0/50/2:20|")]
-        [InlineData("8=8", "5/-1/0/5/0/0/50/2:4|", "5/-1/0/5/0/0/50/1|")]
-        [InlineData("8=9", "5/-1/0/5/0/0/50/1|", "5/-1/0/5/0/0/50|")]
+        [InlineData("8=1", "5/-1/0/0/0/0/50|", "5/-1/0/0/0/0/55|")]
+        [InlineData("8=1", "5/-1/0/0/0/0/160|", "5/-1/0/0/0/0/160|")]
+        [InlineData("8=0", "5/-1/0/0/0/0/10|", "5/-1/0/0/0/0/10|")]
+        [InlineData("8=5", "5/-1/0/0/0/0/50/6|", "5/-1/0/0/0/0/50/7|")]
+        [InlineData("8=5", "5/-1/0/0/0/0/50/8|", "5/-1/0/0/0/0/50/8|")]
+        [InlineData("8=7", "5/-1/0/0/0/0/50/2:20|", "5/-1/0/0/0/0/50/2:20|")]
+        [InlineData("8=8", "5/-1/0/0/0/0/50/2:4|", "5/-1/0/0/0/0/50/1|")]
+        [InlineData("8=9", "5/-1/0/0/0/0/50/1|", "5/-1/0/0/0/0/50|")]
         public void WireCommandsEditTheSelectedNodeWithinTheirLimits(string command, string before, string after)
         {
             WriteRouteFile("silnice.txt", before);

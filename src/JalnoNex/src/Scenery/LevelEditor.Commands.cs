@@ -33,7 +33,7 @@ if(!hasQueuedChanges){
 hasQueuedChanges=true;
 railNodes.Clear();
 string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});foreach(string record in records){if(record!=Resources.StringTable.Text48()){string[] fields=record.Split(new char[]{'/'});Obstacle node=new Obstacle();node.Id=Convert.ToInt16(fields[0]);
-node.NextId=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true)+5f;
+node.NextId=Convert.ToInt16(fields[1]);node.Position=new Vector3((float)Convert.ToInt32(fields[2]),0,(float)Convert.ToInt32(fields[4]));node.Position.Y=this.GetHeightAt(node.Position,true);
 node.Heading=Convert.ToSingle(fields[5]);node.SpeedLimit=Convert.ToUInt16(fields[6]);node.LinkedId=-1;node.LinkedCount=0;node.Interval=0;node.StopId=-1;
 node.StopIndex=-1;node.SignalId=-1;node.CrossingId=-1;node.Level=0;node.Tag=Resources.StringTable.Text48();node.IsTerminal=false;if(fields.Count()-7>0){int index=7;
 for(;index<fields.Count();index++){string[] option=fields[index].Split(new char[]{':'});if(option[0]==Resources.StringTable.Text404()){
