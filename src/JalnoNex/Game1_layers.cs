@@ -287,21 +287,21 @@ namespace Scenery
 			node.Tag = Resources.StringTable.Text48();
 			node.IsTerminal = false;
 			
+			node.Position = scene.Camera.editor_poziceKurzoru;
+			node.Position.Y += scene.Camera.editor_vyskaKurzorupevna;
+			node.Heading = brushScale.Y;
 			if(selectedIndices[1] > -1)
 			{
 				Obstacle previous = railNodes[selectedIndices[1]];
 				previous.NextId = id;
 				node.Interval = 0;
-				node.Position = scene.Camera.editor_poziceKurzoru;
-				node.Position.Y += scene.Camera.editor_vyskaKurzorupevna;
-				node.Heading = brushScale.Y;
-				node.Width = previous.Width;
+				node.SpeedLimit = previous.SpeedLimit;
 				railNodes[selectedIndices[1]] = previous;
 			}
             else
 			{
 				node.Interval = 5;
-				node.Width = 40; 
+				node.SpeedLimit = 40; 
 			}
 			railNodes.Add(node);
 				

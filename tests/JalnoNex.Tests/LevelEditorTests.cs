@@ -322,6 +322,19 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AddedRoadPointsStandAtTheCursorEachAfterTheLast()
+        {
+            WriteRouteFile("silnice.txt", "");
+            editor.ProcessCommand("0=LoadTrack");
+            context.Camera.editor_poziceKurzoru = new Vector3(100f, 0f, 200f);
+            editor.ProcessCommand("9=1");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 400f);
+            editor.ProcessCommand("9=1");
+            editor.SaveWires();
+            Assert.Equal("0/1/100/0/200/0/40/2:5|1/-1/300/0/400/0/40|", RouteFile("silnice.txt"));
+        }
+
+        [Fact]
         public void TrafficPathsSaveIsTheFileTheGameDrivesTrafficOn()
         {
             const string paths = "5/6/100/0/200/90.5/50|6/-1/300/0/400/180/40|";

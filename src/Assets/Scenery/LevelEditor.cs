@@ -1102,7 +1102,6 @@ namespace Scenery
 			public string Tag;
 			public bool IsTerminal;
 			public int Length;
-			public int Width;
 		}
 
 		private struct Panel

@@ -858,8 +858,8 @@ else
 if(parts[1]==Resources.StringTable.LookupString1679())lastCell=5;}
 else
 if(parts[0]==Resources.StringTable.GetString536()){
-selectedIndices[0]=-1;selectedIndices[1]=-1;channelVolumes[0]=-1;channelVolumes[1]=-1;
-if(currentFilter!=ChunkFlag.Flag1&&parts[1]==Resources.StringTable.Text94())this.AddRailNode();
+if(currentFilter!=ChunkFlag.Flag1||parts[1]!=Resources.StringTable.Text94()){selectedIndices[0]=-1;selectedIndices[1]=-1;channelVolumes[0]=-1;channelVolumes[1]=-1;}
+if(parts[1]==Resources.StringTable.Text94())this.AddRailNode();
 if(parts[1]==Resources.StringTable.Text94())currentFilter=ChunkFlag.Flag1;else
 if(parts[1]==Resources.StringTable.GetString529())currentFilter=ChunkFlag.Flag2;else
 if(parts[1]==Resources.StringTable.GetString530())currentFilter=ChunkFlag.Flag4;else
