@@ -621,7 +621,7 @@ namespace Scenery
 						string[] commandParts = button.Command.Split('=');
 						ProcessCommand(button.Command);
 						
-						if(commandParts[0] == Resources.StringTable.GetString535() && (commandParts[1] == Resources.StringTable.LookupString1516() || commandParts[1] == Resources.StringTable.LookupString1517() || commandParts[1] == Resources.StringTable.LookupString1518() || commandParts[1] == Resources.StringTable.LookupString1519() || commandParts[1] == Resources.StringTable.LookupString1520())) return; 
+						if(commandParts[0] == Resources.StringTable.GetString535() && (commandParts[1] == Resources.StringTable.LookupString1516() || commandParts[1] == Resources.StringTable.LookupString1517() || commandParts[1] == Resources.StringTable.LookupString1518() || commandParts[1] == Resources.StringTable.LookupString1519() || commandParts[1] == Resources.StringTable.LookupString1520() || commandParts[1] == Resources.StringTable.LookupString1666() || commandParts[1] == Resources.StringTable.LookupString1676())) return; 
 					}
 				}
 

@@ -78,6 +78,7 @@ namespace JalnoNex.Tests
             editor.ProcessCommand("0=LoadObjects");
             editor.ExportPanels();
             Assert.Equal(zones, RouteFile("zvuky.txt"));
+            editor.ProcessCommand("8=60=1");
         }
 
         private static readonly string Intersections = string.Join("\n",

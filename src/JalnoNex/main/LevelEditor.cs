@@ -688,7 +688,6 @@ namespace Scenery
 			}
 			IsSaving = true;
 			this.SaveRouteData(Resources.StringTable.QO(), output);
-			cameras.Clear();
 			IsSaving = false;
 		}
 
