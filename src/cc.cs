@@ -141,6 +141,7 @@ namespace Simulation
 										insertIndex++;
 										stopIds = GeometryUtil.InsertStringAt(stopIds, insertion[1], insertIndex);
 									}
+									stopIds = stopIds.Where(id => indexer.JoinNames(new string[] { id }, true) != StringTable.Text48()).ToArray();
 									names = indexer.JoinNames(stopIds, true).Split(new char[]
 									{
 										'|'

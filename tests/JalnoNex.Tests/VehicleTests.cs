@@ -436,6 +436,34 @@ namespace JalnoNex.Tests
             Assert.False(Field<bool>(tram, "flagAf"));
         }
 
+        [Fact]
+        public void TramLineRunsOnlyToTheStopsTheRouteStillHolds()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "jn_route_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "Lines"));
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "Lines", "1-A.txt"), "0/1/Konečná/-/Náměstí\n1/1:2:3\n3/3:4/3:4/3:4");
+                GameScene tram = RunningTram();
+                Field<GameHost>(tram, "feed").LoadRouteInfo(Path.GetRelativePath(Field<GameHost>(tram, "feed").ResolvePath("Routes"), folder));
+                var stops = Field<List<ParticleData>>(Field<GameScreen>(tram, "indexer"), "Timetable");
+                stops.Add(new ParticleData { Lifetime = 1, TextureName = "Západní" });
+                stops.Add(new ParticleData { Lifetime = 3, TextureName = "Konečná" });
+                try
+                {
+                    tram.FormatText("1", true, "A");
+                }
+                catch (NullReferenceException)
+                {
+                }
+                Assert.Equal(new[] { "Západní", "Konečná" }, Field<List<FileTimestamp>>(tram, "arrivals").ConvertAll(arrival => arrival.FileName));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
         static string Entry(string kind, params string[] keysAndValues)
         {
             var entry = new System.Text.StringBuilder(kind);
