@@ -65,7 +65,7 @@ namespace JalnoNex.Tests
         [Fact]
         public void WiresSaveIsWhatTheEditorLoadsBack()
         {
-            const string wires = "5/6/100/5/200/90.5/50/0:7:2/2:30/3:4:1/4:9/5:3/6/9:abc|6/-1/300/5/400/180/40/1/7/10:1|7/-1/0/5/0/0/30/3:2/8|";
+            const string wires = "5/6/100/0/200/90.5/50/0:7:2/2:30/3:4:1/4:9/5:3/6/9:abc|6/-1/300/0/400/180/40/1/7/10:1|7/-1/0/0/0/0/30/3:2/8|";
             WriteRouteFile("silnice.txt", wires);
             editor.ProcessCommand("0=LoadTrack");
             editor.SaveWires();
@@ -80,6 +80,7 @@ namespace JalnoNex.Tests
             editor.ProcessCommand("0=LoadObjects");
             editor.ExportPanels();
             Assert.Equal(zones, RouteFile("zvuky.txt"));
+            editor.ProcessCommand("8=60=1");
         }
 
         private static readonly string Intersections = string.Join("\n",
@@ -324,6 +325,19 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AddedRoadPointsStandAtTheCursorEachAfterTheLast()
+        {
+            WriteRouteFile("silnice.txt", "");
+            editor.ProcessCommand("0=LoadTrack");
+            context.Camera.editor_poziceKurzoru = new Vector3(100f, 0f, 200f);
+            editor.ProcessCommand("9=1");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 400f);
+            editor.ProcessCommand("9=1");
+            editor.SaveWires();
+            Assert.Equal("0/1/100/0/200/0/40/2:5|1/-1/300/0/400/0/40|", RouteFile("silnice.txt"));
+        }
+
+        [Fact]
         public void CollidersSaveIsReadByTheGameAsShieldsAndZones()
         {
             AddItem("dialogs", ("Sphere", new BoundingSphere(new Vector3(100f, 0f, 200f), 30f)));
@@ -349,14 +363,14 @@ namespace JalnoNex.Tests
         }
 
         [Theory]
-        [InlineData("8=1", "5/-1/0/5/0/0/50|", "5/-1/0/5/0/0/55|")]
-        [InlineData("8=1", "5/-1/0/5/0/0/160|", "5/-1/0/5/0/0/160|")]
-        [InlineData("8=0", "5/-1/0/5/0/0/10|", "5/-1/0/5/0/0/10|")]
-        [InlineData("8=5", "5/-1/0/5/0/0/50/6|", "5/-1/0/5/0/0/50/7|")]
-        [InlineData("8=5", "5/-1/0/5/0/0/50/8|", "5/-1/0/5/0/0/50/8|")]
-        [InlineData("8=7", "5/-1/0/5/0/0/50/2:20|", "5/-1/0/5/0/0/50/2:20|")]
-        [InlineData("8=8", "5/-1/0/5/0/0/50/2:4|", "5/-1/0/5/0/0/50/1|")]
-        [InlineData("8=9", "5/-1/0/5/0/0/50/1|", "5/-1/0/5/0/0/50|")]
+        [InlineData("8=1", "5/-1/0/0/0/0/50|", "5/-1/0/0/0/0/55|")]
+        [InlineData("8=1", "5/-1/0/0/0/0/160|", "5/-1/0/0/0/0/160|")]
+        [InlineData("8=0", "5/-1/0/0/0/0/10|", "5/-1/0/0/0/0/10|")]
+        [InlineData("8=5", "5/-1/0/0/0/0/50/6|", "5/-1/0/0/0/0/50/7|")]
+        [InlineData("8=5", "5/-1/0/0/0/0/50/8|", "5/-1/0/0/0/0/50/8|")]
+        [InlineData("8=7", "5/-1/0/0/0/0/50/2:20|", "5/-1/0/0/0/0/50/2:20|")]
+        [InlineData("8=8", "5/-1/0/0/0/0/50/2:4|", "5/-1/0/0/0/0/50/1|")]
+        [InlineData("8=9", "5/-1/0/0/0/0/50/1|", "5/-1/0/0/0/0/50|")]
         public void WireCommandsEditTheSelectedNodeWithinTheirLimits(string command, string before, string after)
         {
             WriteRouteFile("silnice.txt", before);
