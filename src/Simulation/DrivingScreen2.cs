@@ -1207,7 +1207,7 @@ namespace Simulation
         {
             bool wasRunning = this.isHeadlampAuto || this.isInitialized;
             this.isHeadlampAuto = false;
-            this.isInitialized = false;
+            this.isInitialized = powerLost;
             this.actorController.SetPartState(SlotKind.Slot0, false, false);
             if (this.soundInstances2.ContainsKey(StringTable.aIU()))
             {

@@ -349,6 +349,21 @@ namespace JalnoNex.Tests
             Assert.True(Field<bool>(trolleybus, "bellStarted"));
         }
 
+        [Fact]
+        public void TrolleybusWhosePolesLeftTheWireDrivesAgainOnceTheyAreBackOnIt()
+        {
+            DrivingScreen2 trolleybus = RunningTrolleybus();
+            AddSounds(Field<Dictionary<string, SoundEffectInstance>>(trolleybus, "soundInstances2"), StringTable.aIT(), StringTable.aIU());
+            SetField(trolleybus, "bestLap", 2);
+            Field<List<PlacedModel>>(trolleybus, "boneBindings").Add(new PlacedModel { Label = "" });
+            var poles = Field<List<MirrorSetup>>(trolleybus, "actorDefinitions");
+            poles[0] = new MirrorSetup { IsVisible = false };
+            Drive(trolleybus, 3);
+            Assert.Equal(0f, Drive(trolleybus, 5, Keys.Up));
+            poles[0] = new MirrorSetup { IsVisible = true };
+            Assert.True(Drive(trolleybus, 5, Keys.Up) > 0f);
+        }
+
         static EntityQueries StraightTrack(EntityQueries world)
         {
             Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
