@@ -451,6 +451,24 @@ namespace JalnoNex.Tests
             Assert.False(Field<bool>(tram, "flagAf"));
         }
 
+        [Fact]
+        public void TramStandingInABlockHoldsItForTheOtherTrains()
+        {
+            GameScene tram = RunningTram();
+            EntityQueries world = Field<EntityQueries>(tram, "distanceScaler");
+            Field<List<EntityQueries.EntityRecord>>(world, "trains").Add(new EntityQueries.EntityRecord { Kind = -1 });
+            Type blockType = typeof(EntityQueries).GetNestedType("Beacon", BindingFlags.NonPublic);
+            object block = Activator.CreateInstance(blockType, true);
+            SetField(block, "Indices", new[] { 0 });
+            SetField(block, "Count", -2);
+            SetField(block, "Level", -1);
+            Array blocks = Array.CreateInstance(blockType, 1);
+            blocks.SetValue(block, 0);
+            SetField(world, "segments", blocks);
+            Drive(tram, 2);
+            Assert.Equal(-1, Field<int>(block, "Count"));
+        }
+
         static string Entry(string kind, params string[] keysAndValues)
         {
             var entry = new System.Text.StringBuilder(kind);

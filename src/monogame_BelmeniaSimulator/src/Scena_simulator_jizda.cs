@@ -546,6 +546,7 @@ namespace Simulation
             }
             PlaceVehicle();
             distanceScaler.RegisterVehicle(landmarks[0].Capacity, landmarks[landmarks.Count - 1].Emitted, landmarks[landmarks.Count - 1].Gravity, landmarks[0].Spread, nearestDistance, false, delayMinutes, positionF, lineId, fontPath, arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas, arrivals.Select(arrival => arrival.CreatedAt).ToArray(), countC, false, landmarks[0].Extent, landmarks[landmarks.Count - 1].Pivot);
+            distanceScaler.ActivateVehicle();
             if (indexer.TryActivateSignal(new BoundingSphere(positionF, 50f), second != frameCounter, out short excess) == 1 && excess > 0)
             {
                 int fine = excess < 10 ? 600 : excess < 20 ? 1000 : excess < 40 ? 2500 : 10000;
