@@ -686,8 +686,8 @@ namespace Scenery
                 span.To = to;
                 span.Positive = positive;
                 span.IsBranch = isBranch;
-                Vector3 start = WireCorner(from, positive, isBranch ? to : -1);
-                Vector3 end = WireCorner(to, positive, -1);
+                Vector3 start = WireCorner(from, positive);
+                Vector3 end = WireCorner(to, positive);
                 span.Points = SagPoints(start, end);
                 span.Vertices = CreateRibbon(out span.Indices, span.Points, WireWidth);
                 span.Bounds = GeometryUtil.ComputeBounds(ref span.Vertices);
@@ -695,11 +695,11 @@ namespace Scenery
             }
         }
 
-        private Vector3 WireCorner(int index, bool positive, int branchTarget)
+        private Vector3 WireCorner(int index, bool positive)
         {
             WireNode node = nodes[index];
-            float outBearing = branchTarget > -1 ? GeometryUtil.ComputeBearing(node.Position, nodes[branchTarget].Position) : node.OutBearing;
-            float side = positive ? 90f : -90f;
+            float outBearing = node.OutBearing;
+            float side = positive ? -90f : 90f;
             Vector3 first = GeometryUtil.MoveAlongHeading(node.Position, node.InBearing + side, WireOffset);
             if (Math.Abs(GeometryUtil.WrapAngleDifference(node.InBearing, outBearing, false)) < 1f)
                 return first;

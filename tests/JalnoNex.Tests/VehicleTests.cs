@@ -364,6 +364,32 @@ namespace JalnoNex.Tests
             Assert.True(Drive(trolleybus, 5, Keys.Up) > 0f);
         }
 
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, false)]
+        [InlineData(2, true)]
+        public void TrolleybusPolesEachOnItsOwnWireTakeTheWayTheSampleSwitchIsSetTo(int setting, bool branch)
+        {
+            var wire = BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, new SimulationContext(1.6f, 2000f), null, new TerrainMap(null, null, null) { HeightLookupDisabled = true });
+            wire.Load(File.ReadAllText(StringTableTests.RepoFile("Data/Routes/ukazka/rt.txt")).Split('|')[3]);
+            wire.SetSwitch(setting, new Vector3(13697f, 0f, -400f));
+            foreach (bool positive in new[] { true, false })
+            {
+                var poleBase = new Vector3(positive ? 13685.192f : 13708.808f, 121f, 150f);
+                int span = -1;
+                Vector3 contact = Vector3.Zero;
+                for (; poleBase.Z < 600f; poleBase.Z += 0.25f)
+                {
+                    Vector3 found = wire.FindContact(out int onSpan, out float along, positive, poleBase, span, 236f, 180f, false, Vector3.Zero, 0f);
+                    if (onSpan == -1)
+                        found = wire.FindContact(out onSpan, out along, positive, poleBase, -1, 236f, 180f, true, contact, 0f);
+                    span = onSpan;
+                    contact = found;
+                }
+                Assert.InRange(poleBase.X - contact.X, branch ? 15f : -0.01f, branch ? 25f : 0.01f);
+            }
+        }
+
         static EntityQueries StraightTrack(EntityQueries world)
         {
             Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
