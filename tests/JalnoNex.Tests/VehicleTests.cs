@@ -368,6 +368,47 @@ namespace JalnoNex.Tests
             Assert.True(Field<bool>(trolleybus, "bellStarted"));
         }
 
+        [Fact]
+        public void TrolleybusWhosePolesLeftTheWireDrivesAgainOnceTheyAreBackOnIt()
+        {
+            DrivingScreen2 trolleybus = RunningTrolleybus();
+            AddSounds(Field<Dictionary<string, SoundEffectInstance>>(trolleybus, "soundInstances2"), StringTable.aIT(), StringTable.aIU());
+            SetField(trolleybus, "bestLap", 2);
+            Field<List<PlacedModel>>(trolleybus, "boneBindings").Add(new PlacedModel { Label = "" });
+            var poles = Field<List<MirrorSetup>>(trolleybus, "actorDefinitions");
+            poles[0] = new MirrorSetup { IsVisible = false };
+            Drive(trolleybus, 3);
+            Assert.Equal(0f, Drive(trolleybus, 5, Keys.Up));
+            poles[0] = new MirrorSetup { IsVisible = true };
+            Assert.True(Drive(trolleybus, 5, Keys.Up) > 0f);
+        }
+
+        [Theory]
+        [InlineData(0, false)]
+        [InlineData(1, false)]
+        [InlineData(2, true)]
+        public void TrolleybusPolesEachOnItsOwnWireTakeTheWayTheSampleSwitchIsSetTo(int setting, bool branch)
+        {
+            var wire = BuiltUpToItsFirstDeviceUse<DistanceGauge>(null, null, new SimulationContext(1.6f, 2000f), null, new TerrainMap(null, null, null) { HeightLookupDisabled = true });
+            wire.Load(File.ReadAllText(StringTableTests.RepoFile("Data/Routes/ukazka/rt.txt")).Split('|')[3]);
+            wire.SetSwitch(setting, new Vector3(13697f, 0f, -400f));
+            foreach (bool positive in new[] { true, false })
+            {
+                var poleBase = new Vector3(positive ? 13685.192f : 13708.808f, 121f, 150f);
+                int span = -1;
+                Vector3 contact = Vector3.Zero;
+                for (; poleBase.Z < 600f; poleBase.Z += 0.25f)
+                {
+                    Vector3 found = wire.FindContact(out int onSpan, out float along, positive, poleBase, span, 236f, 180f, false, Vector3.Zero, 0f);
+                    if (onSpan == -1)
+                        found = wire.FindContact(out onSpan, out along, positive, poleBase, -1, 236f, 180f, true, contact, 0f);
+                    span = onSpan;
+                    contact = found;
+                }
+                Assert.InRange(poleBase.X - contact.X, branch ? 15f : -0.01f, branch ? 25f : 0.01f);
+            }
+        }
+
         static EntityQueries StraightTrack(EntityQueries world)
         {
             Type nodeType = typeof(EntityQueries).GetNestedType("LaneNode", BindingFlags.NonPublic);
@@ -481,6 +522,24 @@ namespace JalnoNex.Tests
             {
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void TramStandingInABlockHoldsItForTheOtherTrains()
+        {
+            GameScene tram = RunningTram();
+            EntityQueries world = Field<EntityQueries>(tram, "distanceScaler");
+            Field<List<EntityQueries.EntityRecord>>(world, "trains").Add(new EntityQueries.EntityRecord { Kind = -1 });
+            Type blockType = typeof(EntityQueries).GetNestedType("Beacon", BindingFlags.NonPublic);
+            object block = Activator.CreateInstance(blockType, true);
+            SetField(block, "Indices", new[] { 0 });
+            SetField(block, "Count", -2);
+            SetField(block, "Level", -1);
+            Array blocks = Array.CreateInstance(blockType, 1);
+            blocks.SetValue(block, 0);
+            SetField(world, "segments", blocks);
+            Drive(tram, 2);
+            Assert.Equal(-1, Field<int>(block, "Count"));
         }
 
         static string Entry(string kind, params string[] keysAndValues)
