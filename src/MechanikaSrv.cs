@@ -298,7 +298,7 @@ namespace Scenery
                 Anchor node = anchors2[index];
                 if (node.LinkedId > -1)
                 {
-                    Anchor parent = anchors2[this.FindNodeIndex(node.LinkedId)];
+                    Anchor parent = anchors2[this.FindNodeIndex2(node.LinkedId)];
                     int code = gameTimer.MapIndexToCode(node.Kind);
                     if (code > -1)
                     {

@@ -682,11 +682,17 @@ namespace Scenery
                         selectedIndex = focusedIndex;
                         ClampPanelPosition(true);
                     }
+                    else if (currentState == BrushState.Step2 && !hovered && IsMouseButtonPressed(0))
+                    {
+                        AddTrackPoint(anchors2.Exists(point => point.LinkedId == GetMaxPointId() + 1));
+                        RefreshNode(anchors2.Count - 1, true);
+                    }
                 }
                 else if (selectedIndex < anchors2.Count && currentState == BrushState.Step1 && IsMouseButtonPressed(0, true))
                 {
                     MoveNodeTo(selectedIndex, selectedIndex, true);
                 }
+                hovered = false;
             }
             else if (currentMode == EditMode.Select)
             {
