@@ -17,7 +17,7 @@ namespace Simulation2 {
 			isBuilt = false;
 
 			string[] excluded = new string[] { StringTable.Text2293(), StringTable.Text2277(), StringTable.Text2278(), StringTable.Text2279(), StringTable.Text2280(), StringTable.Text2281(), StringTable.Text2282(),
-				StringTable.Text2283(), StringTable.Text2284(), StringTable.Text2285(), StringTable.Text2286(), StringTable.Text1376(), StringTable.Text1542(), StringTable.Text1539(),
+				StringTable.Text2283(), StringTable.Text2284(), StringTable.Text2285(), StringTable.Text2286(), StringTable.StationSignName(), StringTable.Text1542(), StringTable.Text1539(),
 				StringTable.Text1606(), StringTable.Text2373(), StringTable.Text1563(), StringTable.Text1543(), StringTable.Text2285(), StringTable.Text2378(), StringTable.Text2379(),
 				StringTable.Text2287(), StringTable.Text2288(), StringTable.Text2289(), StringTable.Text2290(), StringTable.Text2291(), StringTable.Text2292(), StringTable.Text2380() };
 

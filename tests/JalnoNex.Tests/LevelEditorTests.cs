@@ -406,11 +406,11 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSave()
+        public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSaveWithoutTheGamesStopSigns()
         {
             object assets = typeof(GameScreen).GetField("Assets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
             var models = (System.Collections.IList)assets.GetType().GetField("objekty", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(assets);
-            foreach (string name in new[] { "stanek", "pristresek" })
+            foreach (string name in new[] { "stanek", "pristresek", Resources.StringTable.StationSignName() })
             {
                 object model = RuntimeHelpers.GetUninitializedObject(models.GetType().GetGenericArguments()[0]);
                 model.GetType().GetField("Key").SetValue(model, name);
@@ -426,6 +426,7 @@ namespace JalnoNex.Tests
                 for (int frame = 0; frame < 20; frame++)
                     MouseAt(ButtonState.Released);
             }
+            screen.AddSign(new Vector3(500f, 0f, 500f), Vector3.Zero, Resources.StringTable.StationSignName(), 0f);
             Assert.Equal("pristresek/13000/2000\nstanek/1000/2000\n", screen.BuildDescription());
             editor.ProcessCommand("0=popisky");
             typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 1);
