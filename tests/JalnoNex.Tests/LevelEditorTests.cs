@@ -451,5 +451,19 @@ namespace JalnoNex.Tests
                 Assert.Equal(1f, 0.2f * (5 - (float)alpha.GetValue(editor)));
             }
         }
+
+        [Fact]
+        public void LinkingALabelToARoadOrTrackLeavesTheRoadsBeingEditedToTheirSave()
+        {
+            const string roads = "5/6/100/0/200/90/50/2:4|6/-1/300/0/400/180/40|7/-1/90000/0/0/0/30|";
+            WriteRouteFile("silnice.txt", roads);
+            WriteRouteFile("krizovatky.txt", "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4\nc/1/0/-1/-1/3/a/b/c/d\nc/1/1/-1/-1/4/a/b/c/d\n");
+            editor.ProcessCommand("0=LoadTrack");
+            editor.ProcessCommand("0=LoadLinks");
+            editor.ProcessCommand("8=50=0");
+            editor.ProcessCommand("8=50=1");
+            editor.SaveWires();
+            Assert.Equal(roads, RouteFile("silnice.txt"));
+        }
     }
 }

@@ -680,6 +680,7 @@ this.ProcessCommand(Resources.StringTable.LookupString1334());
 if(parts[1]==Resources.StringTable.LookupString1647())activeItem=Convert.ToInt16(parts[2]);else
 if(parts[1]==Resources.StringTable.LookupString1648()){activeItem=Convert.ToInt16(parts[2]);currentSort=Option.Linking;
 Annotation annotation=annotations[(int)activeItem];
+if(!hasQueuedChanges||annotation.Kind>3)
 if(annotation.Kind==0){railNodes.Clear();
 string data=this.LoadRouteData(Resources.StringTable.LookupString1531());data=data.Replace(Resources.StringTable.GetString528(),Resources.StringTable.Text48());string[] records=data.Split(new char[]{'|'});for(int i=0;i<records.Length;i++){
 string record=records[i];
