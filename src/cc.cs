@@ -141,7 +141,7 @@ namespace Simulation
 										insertIndex++;
 										stopIds = GeometryUtil.InsertStringAt(stopIds, insertion[1], insertIndex);
 									}
-									stopIds = stopIds.Where(id => indexer.JoinNames(new string[] { id }, true) != StringTable.Text48()).ToArray();
+									stopIds = indexer.KeepNamedIds(stopIds, true);
 									names = indexer.JoinNames(stopIds, true).Split(new char[]
 									{
 										'|'

@@ -445,6 +445,7 @@ namespace Simulation
                                 stops = GeometryUtil.InsertStringAt(stops, detour[1], detourIndex);
                             }
 
+                            stops = gameScreen.KeepNamedIds(stops, false);
                             stopNames = gameScreen.JoinNames(stops, false).Split('|');
                             if (stopNames.Count() > 3)
                             {

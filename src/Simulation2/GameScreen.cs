@@ -298,6 +298,11 @@ namespace Simulation2
 			return text;
 		}
 
+		public string[] KeepNamedIds(string[] ids, bool fromTimetable = false)
+		{
+			return ids.Where(id => this.JoinNames(new string[] { id }, fromTimetable) != StringTable.Text48()).ToArray();
+		}
+
 		public Microsoft.Xna.Framework.Vector3 GetStationPosition(int id, ushort kind = 0, bool useFacing = false)
 		{
 			if (useFacing)

@@ -456,26 +456,36 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TramLineRunsOnlyToTheStopsTheRouteStillHolds()
+        public void EachVehiclesLineRunsOnlyToTheStopsTheRouteStillHolds()
         {
             string folder = Path.Combine(Path.GetTempPath(), "jn_route_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(folder, "Lines"));
             try
             {
                 File.WriteAllText(Path.Combine(folder, "Lines", "1-A.txt"), "0/1/Konečná/-/Náměstí\n1/1:2:3\n3/3:4/3:4/3:4");
+                File.WriteAllText(Path.Combine(folder, "Lines", "2-X.txt"), "0/2/Sídliště/-/U Trati\n1/11:12:13\n3/3:3/3:3/3:3");
                 GameScene tram = RunningTram();
-                Field<GameHost>(tram, "feed").LoadRouteInfo(Path.GetRelativePath(Field<GameHost>(tram, "feed").ResolvePath("Routes"), folder));
-                var stops = Field<List<ParticleData>>(Field<GameScreen>(tram, "indexer"), "Timetable");
-                stops.Add(new ParticleData { Lifetime = 1, TextureName = "Západní" });
-                stops.Add(new ParticleData { Lifetime = 3, TextureName = "Konečná" });
-                try
+                DrivingScreen bus = RunningBus();
+                DrivingScreen2 trolleybus = RunningTrolleybus();
+                foreach (var (vehicle, host, screen) in new (object, string, string)[] { (tram, "feed", "indexer"), (bus, "host", "gameScreen"), (trolleybus, "inputState", "meshRenderer") })
                 {
-                    tram.FormatText("1", true, "A");
+                    Field<GameHost>(vehicle, host).LoadRouteInfo(Path.GetRelativePath(Field<GameHost>(vehicle, host).ResolvePath("Routes"), folder));
+                    Field<List<ParticleData>>(Field<GameScreen>(vehicle, screen), "Timetable").AddRange(new[] { new ParticleData { Lifetime = 1, TextureName = "Západní" }, new ParticleData { Lifetime = 3, TextureName = "Konečná" } });
+                    Field<List<ActorState>>(Field<GameScreen>(vehicle, screen), "Stations").AddRange(new[] { new ActorState { Health = 11, Name = "U Trati" }, new ActorState { Health = 13, Name = "Sídliště" } });
                 }
-                catch (NullReferenceException)
+                foreach (Action load in new Action[] { () => tram.FormatText("1", true, "A"), () => bus.FormatText("2", true, "X"), () => trolleybus.FormatText("2", true, "X") })
                 {
+                    try
+                    {
+                        load();
+                    }
+                    catch (Exception loadPastTheStops) when (loadPastTheStops is NullReferenceException || loadPastTheStops is NoAudioHardwareException)
+                    {
+                    }
                 }
                 Assert.Equal(new[] { "Západní", "Konečná" }, Field<List<FileTimestamp>>(tram, "arrivals").ConvertAll(arrival => arrival.FileName));
+                foreach (var (vehicle, stops) in new (object, string)[] { (bus, "ActorList"), (trolleybus, "landmarks") })
+                    Assert.Equal(new[] { "U Trati", "Sídliště" }, System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<object>(Field<System.Collections.IList>(vehicle, stops)), stop => stop.GetType().GetField("Label").GetValue(stop)));
             }
             finally
             {

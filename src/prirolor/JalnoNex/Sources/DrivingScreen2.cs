@@ -447,6 +447,7 @@ namespace Simulation
 								num10++;
 								array2 = GeometryUtil.InsertStringAt(array2, array4[1], num10);
 							}
+							array2 = this.meshRenderer.KeepNamedIds(array2, false);
 							array3 = this.meshRenderer.JoinNames(array2, false).Split(new Char[]
 							{
 								'|'
