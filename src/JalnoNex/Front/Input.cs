@@ -378,7 +378,7 @@ namespace Scenery
             {
                 SoundRef entry = waypoints[channelIndex];
                 string[] parts = entry.Path.Split('_');
-                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], true, Resources.StringTable.MS() + entry.Path)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                 else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                 channelStep = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
@@ -395,7 +395,7 @@ namespace Scenery
                         channelStep = entry.Id;
                         channelIndex = index;
                         string[] parts = entry.Path.Split('_');
-                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], true, Resources.StringTable.MS() + entry.Path)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                         else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
                         fieldValues[3] = Resources.StringTable.nT() + entry.Path;
