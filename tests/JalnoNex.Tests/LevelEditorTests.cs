@@ -208,6 +208,16 @@ namespace JalnoNex.Tests
             Assert.All(lines[2..4], line => Assert.Equal(9, line.Split('/').Length));
         }
 
+        [Fact]
+        public void DeletingAnObjectLeavesTheTrackAsItWas()
+        {
+            editor.ProcessCommand("0=popisky");
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 0);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveObjectLayers();
+            Assert.Equal("", RouteFile("rt.txt"));
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]

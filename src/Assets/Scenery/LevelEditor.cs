@@ -452,9 +452,6 @@ namespace Scenery
 			if (selectedIndex > -1)
 			{
 				var coo = terrain.GetSelectionPoints();
-				ushort kind;
-				ushort.TryParse(terrain.GetSelectedLabel(), out kind);
-				AddNode(coo[0], coo[1], kind, 0, coo[2].Y);
 				selectedIds.Clear();
 				selectedIndex = -1;
 				selectedIds.Add(selectedIndex);
