@@ -208,6 +208,16 @@ namespace JalnoNex.Tests
             Assert.All(lines[2..4], line => Assert.Equal(9, line.Split('/').Length));
         }
 
+        [Fact]
+        public void DeletingAnObjectLeavesTheTrackAsItWas()
+        {
+            editor.ProcessCommand("0=popisky");
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 0);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveObjectLayers();
+            Assert.Equal("", RouteFile("rt.txt"));
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]
@@ -406,11 +416,11 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSave()
+        public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSaveWithoutTheGamesStopSigns()
         {
             object assets = typeof(GameScreen).GetField("Assets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
             var models = (System.Collections.IList)assets.GetType().GetField("objekty", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(assets);
-            foreach (string name in new[] { "stanek", "pristresek" })
+            foreach (string name in new[] { "stanek", "pristresek", Resources.StringTable.StationSignName() })
             {
                 object model = RuntimeHelpers.GetUninitializedObject(models.GetType().GetGenericArguments()[0]);
                 model.GetType().GetField("Key").SetValue(model, name);
@@ -426,6 +436,7 @@ namespace JalnoNex.Tests
                 for (int frame = 0; frame < 20; frame++)
                     MouseAt(ButtonState.Released);
             }
+            screen.AddSign(new Vector3(500f, 0f, 500f), Vector3.Zero, Resources.StringTable.StationSignName(), 0f);
             Assert.Equal("pristresek/13000/2000\nstanek/1000/2000\n", screen.BuildDescription());
             editor.ProcessCommand("0=popisky");
             typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 1);
@@ -449,6 +460,20 @@ namespace JalnoNex.Tests
                 MouseAt(ButtonState.Released, 0.25f);
                 Assert.Equal(1f, 0.2f * (5 - (float)alpha.GetValue(editor)));
             }
+        }
+
+        [Fact]
+        public void LinkingALabelToARoadOrTrackLeavesTheRoadsBeingEditedToTheirSave()
+        {
+            const string roads = "5/6/100/0/200/90/50/2:4|6/-1/300/0/400/180/40|7/-1/90000/0/0/0/30|";
+            WriteRouteFile("silnice.txt", roads);
+            WriteRouteFile("krizovatky.txt", "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4\nc/1/0/-1/-1/3/a/b/c/d\nc/1/1/-1/-1/4/a/b/c/d\n");
+            editor.ProcessCommand("0=LoadTrack");
+            editor.ProcessCommand("0=LoadLinks");
+            editor.ProcessCommand("8=50=0");
+            editor.ProcessCommand("8=50=1");
+            editor.SaveWires();
+            Assert.Equal(roads, RouteFile("silnice.txt"));
         }
     }
 }

@@ -378,7 +378,7 @@ namespace Scenery
             {
                 SoundRef entry = waypoints[channelIndex];
                 string[] parts = entry.Path.Split('_');
-                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], true, Resources.StringTable.MS() + entry.Path)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                 else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                 channelStep = entry.Id;
                 fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
@@ -395,7 +395,7 @@ namespace Scenery
                         channelStep = entry.Id;
                         channelIndex = index;
                         string[] parts = entry.Path.Split('_');
-                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], false)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
+                        if (terrain.TryRegisterModel(Resources.StringTable.GetString446() + parts[2], true, Resources.StringTable.MS() + entry.Path)) model = terrain.GetModel(Resources.StringTable.GetString446() + parts[2]);
                         else model = content.Load<Model>(Resources.StringTable.MS() + entry.Path);
                         fieldValues[2] = Resources.StringTable.nS() + GetLabel(channelStep, 1);
                         fieldValues[3] = Resources.StringTable.nT() + entry.Path;
@@ -682,11 +682,17 @@ namespace Scenery
                         selectedIndex = focusedIndex;
                         ClampPanelPosition(true);
                     }
+                    else if (currentState == BrushState.Step2 && !hovered && IsMouseButtonPressed(0))
+                    {
+                        AddTrackPoint(anchors2.Exists(point => point.LinkedId == GetMaxPointId() + 1));
+                        RefreshNode(anchors2.Count - 1, true);
+                    }
                 }
                 else if (selectedIndex < anchors2.Count && currentState == BrushState.Step1 && IsMouseButtonPressed(0, true))
                 {
                     MoveNodeTo(selectedIndex, selectedIndex, true);
                 }
+                hovered = false;
             }
             else if (currentMode == EditMode.Select)
             {
