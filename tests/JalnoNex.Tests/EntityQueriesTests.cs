@@ -195,6 +195,25 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void SampleRunsTurnIntoReturnRunsTheTimetableHolds()
+        {
+            var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
+            host.LoadRouteInfo("ukazka");
+            EntityQueries queries = Queries(Context(7, 0));
+            queries.LoadTimetable(host.GetTimetable());
+            MethodInfo normalize = typeof(EntityQueries).GetMethod("NormalizeCode", BindingFlags.NonPublic | BindingFlags.Static);
+            var returns = new List<string>();
+            foreach (DialogLine line in host.GetTimetable().Where(l => (int)Call(queries, "GetDefaultStopTime", l.Speaker, l.Title) > 0))
+            {
+                string next = queries.FindNextDeparture(line.Speaker, (string)normalize.Invoke(null, new object[] { line.Title })).Item2;
+                Assert.True((double)Call(queries, "GetRouteWaitTime", line.Speaker, next.Split('-')[1]) > 0);
+                Assert.Equal(line.Counts.Length, host.GetLineInfo(line.Speaker, next.Split('-')[1]).Counts.Length);
+                returns.Add(next);
+            }
+            Assert.Equal(new[] { "1-XZ", "1-X" }, returns);
+        }
+
+        [Fact]
         public void TrackCurveLengthRunsToTheEndPoint()
         {
             EntityQueries queries = Queries(Context(7, 0));

@@ -232,7 +232,7 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TheCabComputerListsTheSampleBusLine()
+        public void TheCabComputerListsTheSampleLines()
         {
             var host = (GameHost)RuntimeHelpers.GetUninitializedObject(typeof(GameHost));
             host.LoadRouteInfo("ukazka");
@@ -242,7 +242,7 @@ namespace JalnoNex.Tests
             trains.SetValue(cab, Activator.CreateInstance(trains.FieldType));
             stations.SetValue(cab, Activator.CreateInstance(stations.FieldType));
             typeof(CabinScreen).GetMethod("LoadTrains", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cab, new object[] { host.GetServiceList() });
-            Assert.Equal(new[] { "2 Sídliště <> U Trati" },
+            Assert.Equal(new[] { "1 Konečná <> Náměstí", "2 Sídliště <> U Trati" },
                 ((System.Collections.IEnumerable)stations.GetValue(cab)).Cast<object>().Select(s => s.GetType().GetField("Code").GetValue(s) + " " + s.GetType().GetField("Name").GetValue(s)));
         }
 
