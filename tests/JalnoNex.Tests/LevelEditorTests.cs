@@ -356,6 +356,22 @@ namespace JalnoNex.Tests
             Assert.Equal(new[] { Resources.StringTable.ShieldTag() + "/100/200/30", Resources.StringTable.ZoneTag() + "/10/20/50/60" }, host.LoadRouteInfo(host.GetRouteName())[4].Split('\n'));
         }
 
+        [Fact]
+        public void TheCollisionMenuEntriesPlaceSpheresAndBoxesWhereTheSceneIsClicked()
+        {
+            foreach (string entry in new[] { Resources.StringTable.LookupString942(), Resources.StringTable.LookupString940() })
+            {
+                editor.ProcessCommand(entry);
+                Assert.Equal("Volumes", editor.currentMode.ToString());
+                context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+                MouseAt(ButtonState.Pressed);
+                Call("HandleCommand", "btn_place", -1, "");
+                for (int frame = 0; frame < 20; frame++)
+                    MouseAt(ButtonState.Released);
+            }
+            Assert.Equal(Resources.StringTable.ShieldTag() + "/1000/2000/39\n" + Resources.StringTable.ZoneTag() + "/1000/2000/1040/2040", editor.SerializeColliders());
+        }
+
         [Theory]
         [InlineData("0=00000008", null, "3=4")]
         [InlineData("0=povrchPrvky", "ic_delete", "3=17")]

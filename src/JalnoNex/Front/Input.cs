@@ -717,6 +717,17 @@ namespace Scenery
                 }
                 else if (IsMouseButtonPressed(0)) StartLinkAtAnchor();
             }
+            else if (currentMode == EditMode.Volumes)
+            {
+                if (!hovered && IsMouseButtonPressed(0))
+                {
+                    selectedPosition = cameraPosition2;
+                    focusedIndex = dialogs.FindIndex(item => pickRay.Intersects(item.Sphere) != null);
+                    selectedIndex = boxRegions.FindIndex(item => pickRay.Intersects(item.Box) != null);
+                    ClampPanelPosition(true);
+                }
+                hovered = false;
+            }
             else if (currentMode == EditMode.Attachments && currentView == HighlightMode.Brush)
             {
                 StoreBrushStroke(false);
