@@ -171,6 +171,17 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AClickWithAChosenDecalPlacesItAtTheCursor()
+        {
+            AddItem("brushSettings", ("Id", (ushort)7), ("Category", (ushort)1), ("Vertices", new VertexPositionNormalTexture[0]), ("Indices", new int[0]));
+            editor.ProcessCommand("16=1");
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+            MouseAt(ButtonState.Pressed);
+            editor.SaveSpans();
+            Assert.Equal("#d7/1000/2000/0", RouteFile("deko.txt"));
+        }
+
+        [Fact]
         public void ProfileSaveKeepsEveryValueInItsPlace()
         {
             var groups = (System.Collections.IList)typeof(LevelEditor).GetField("arrowGroups", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);

@@ -97,6 +97,10 @@ namespace Scenery
                 else if (currentStep == BrushMode.Drawing) actions = new string[] { Resources.StringTable.GetString712(), Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674(), Resources.StringTable.GetString706() };
                 else if (currentStep == BrushMode.ItemMoving) actions = new string[] { Resources.StringTable.GetString682() };
             }
+            else if (currentMode == EditMode.Attachments)
+            {
+                if (selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
+            }
             else if (currentMode == EditMode.Save)
             {
                 if (currentView == HighlightMode.Hover) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString730(), Resources.StringTable.GetString674() };
@@ -728,11 +732,31 @@ namespace Scenery
                 }
                 hovered = false;
             }
-            else if (currentMode == EditMode.Attachments && currentView == HighlightMode.Brush)
+            else if (currentMode == EditMode.Attachments)
             {
-                StoreBrushStroke(false);
-                pendingIndex = (int)brushScale.Y;
-                if (HandleScrollInput(previousKeyboard, 359) > 0) brushScale.Y = pendingIndex;
+                if (currentView == HighlightMode.Brush)
+                {
+                    StoreBrushStroke(false);
+                    pendingIndex = (int)brushScale.Y;
+                    if (HandleScrollInput(previousKeyboard, 359) > 0) brushScale.Y = pendingIndex;
+                }
+                if (!hovered && IsMouseButtonPressed(0))
+                {
+                    selectedIndex = attachments.FindIndex(item => pickRay.Intersects(item.Bounds) != null);
+                    if (selectedIndex > -1) ClampPanelPosition(true);
+                    else if (currentView == HighlightMode.Brush)
+                    {
+                        Attachment attachment = new Attachment();
+                        attachment.VertexCount = brushSettings[currentLineIndex].Id;
+                        attachment.Origin = new Vector3(cameraPosition2.X, 0f, cameraPosition2.Z);
+                        attachment.Size = brushScale;
+                        attachment.IndexCount = 10;
+                        attachment.Vertices = BuildVertices(attachment.Origin, attachment.Size, brushSettings[currentLineIndex], attachment.IndexCount, out attachment.Indices, out attachment.Bounds);
+                        attachments.Add(attachment);
+                        ArrangeLabelLine(Resources.StringTable.LookupString1346());
+                    }
+                }
+                hovered = false;
             }
             else if (currentMode == EditMode.Save || currentMode == EditMode.Close || currentMode == EditMode.Reset)
             {
