@@ -458,6 +458,8 @@ namespace Scenery
             textures2.Add(StringTable.LookupString883(), content.Load<Texture2D>(StringTable.LookupString884()));
             textures2.Add(StringTable.LookupString885(), content.Load<Texture2D>(StringTable.LookupString886()));
             textures2.Add(StringTable.LookupString887(), content.Load<Texture2D>(StringTable.LookupString888()));
+            for (int kind = 0; kind <= 14; kind++)
+                textures2.Add(StringTable.LookupString1379() + kind, content.Load<Texture2D>(StringTable.LinkTexturePath() + kind));
 
             AddLabel(0, -1, StringTable.LookupString889(), 0, 0, 45, 45, StringTable.LookupString890(), StringTable.GetString819(), 0, true);
             AddLabel(3, -1, StringTable.LookupString891(), 46, 0, 45, 45, StringTable.LookupString892(), StringTable.GetString825(), 0, true);

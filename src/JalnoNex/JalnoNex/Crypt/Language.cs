@@ -2551,5 +2551,8 @@ namespace Resources
 
         public static string JoystickStepKey() => 
             Cache[3819] ?? Decode(3819, 56273, 14);
+
+        public static string LinkTexturePath() => 
+            Cache[3820] ?? Decode(3820, 56287, 18);
     }
 }
