@@ -299,6 +299,7 @@ namespace Scenery
                 if (node.LinkedId > -1)
                 {
                     Anchor parent = anchors2[this.FindNodeIndex2(node.LinkedId)];
+                    node.Length = MeasureCurveLength(node.Position, node.Rotation.Y, parent.Position, parent.Rotation.Y, borderWidth);
                     int code = gameTimer.MapIndexToCode(node.Kind);
                     if (code > -1)
                     {

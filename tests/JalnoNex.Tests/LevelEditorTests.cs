@@ -229,6 +229,20 @@ namespace JalnoNex.Tests
             Assert.Equal("", RouteFile("rt.txt"));
         }
 
+        [Fact]
+        public void AClickOnALoadedTrackInChodciLinksItThereIntoTheTrackSave()
+        {
+            typeof(LevelEditor).GetField("gameTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries)));
+            ushort end = editor.AddNode(new Vector3(1000f, 0f, 0f), Vector3.Zero, 0);
+            ushort start = editor.AddNode(Vector3.Zero, new Vector3(0f, 270f, 0f), 0, end);
+            Call("RefreshNode", 1, false);
+            editor.ProcessCommand("0=000016");
+            context.Camera.editor_poziceKurzoru = new Vector3(512f, 0f, 0f);
+            MouseAt(ButtonState.Pressed);
+            editor.SaveObjectLayers();
+            Assert.EndsWith("x/0/0/" + start + "/" + 0.8 + "/\n", RouteFile("rt.txt"));
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]
