@@ -53,13 +53,32 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void PointMarkersSaveIsWhatTheEditorLoadsBack()
+        public void PointMarkersSaveIsWhatTheEditorLoadsBackAndWhatItsClicksPlaceMoveAndDelete()
         {
             const string markers = "3:100:200:45:2/4:-50:60:90:1:1";
             WriteRouteFile("znacky.txt", markers);
             editor.ProcessCommand("0=LoadZones");
             editor.SavePointMarkers();
             Assert.Equal(markers, RouteFile("znacky.txt"));
+            editor.ProcessCommand("0=Redo");
+            editor.ProcessCommand("0=LoadZones");
+            ClickAt(1000f, 2000f);
+            ClickAt(1000f, 2400f);
+            ClickAt(100f, 200f);
+            Call("HandleCommand", "ic_movexz", -1, "");
+            ClickAt(500f, 600f);
+            ClickAt(-50f, 60f);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SavePointMarkers();
+            Assert.Equal("3:500:600:45:2/5:1000:2000:180:10", RouteFile("znacky.txt"));
+        }
+
+        private void ClickAt(float x, float z)
+        {
+            context.Camera.editor_poziceKurzoru = new Vector3(x, 0f, z);
+            for (int frame = 0; frame < 21; frame++)
+                MouseAt(ButtonState.Released);
+            MouseAt(ButtonState.Pressed);
         }
 
         [Fact]

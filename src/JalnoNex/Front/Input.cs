@@ -118,6 +118,7 @@ namespace Scenery
                     else actions = new string[] { Resources.StringTable.GetString672(), Resources.StringTable.GetString736() };
                 }
             }
+            else if (currentMode == EditMode.LoadZones && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString674() };
             if (actions[0] != Resources.StringTable.Text48())
             {
                 for (ushort count = (ushort)actions.Count(), index = 0; index < count; index++)
@@ -729,6 +730,37 @@ namespace Scenery
                     focusedIndex = dialogs.FindIndex(item => pickRay.Intersects(item.Sphere) != null);
                     selectedIndex = boxRegions.FindIndex(item => pickRay.Intersects(item.Box) != null);
                     ClampPanelPosition(true);
+                }
+                hovered = false;
+            }
+            else if (currentMode == EditMode.LoadZones)
+            {
+                if (!hovered && IsMouseButtonPressed(0))
+                {
+                    PointMarker marker;
+                    if (selectedIndex > -1)
+                    {
+                        marker = lights[selectedIndex];
+                        if (pendingCount == 1) marker.Position = cameraPosition2 + new Vector3(0, 20f, 0);
+                        marker.IsSelected = false;
+                        lights[selectedIndex] = marker;
+                        selectedIndex = -1;
+                    }
+                    else if ((selectedIndex = lights.FindIndex(item => Vector3.Distance(item.Position, cameraPosition2) < 60f)) > -1)
+                    {
+                        marker = lights[selectedIndex];
+                        marker.IsSelected = true;
+                        lights[selectedIndex] = marker;
+                        ClampPanelPosition(true);
+                    }
+                    else if (lightDirection == Vector3.Zero) lightDirection = cameraPosition2 + new Vector3(0, 20f, 0);
+                    else
+                    {
+                        lights.Add(new PointMarker { Id = lights.Count > 0 ? lights.Max(item => item.Id) + 1 : 0, Position = lightDirection, Angle = (float)Math.Round(Simulation2.GeometryUtil.ComputeBearing(lightDirection, cameraPosition2), 1), Kind = (int)(Vector3.Distance(cameraPosition2, lightDirection) / 39.36f) });
+                        lightDirection = Vector3.Zero;
+                    }
+                    pendingCount = 0;
+                    ArrangeLabelLine(Resources.StringTable.GetString531());
                 }
                 hovered = false;
             }

@@ -96,6 +96,8 @@ namespace Scenery
                     else if (currentStep == BrushMode.Drawing)
                         currentStep = BrushMode.ItemMoving;
                 }
+                else if (currentMode == EditMode.LoadZones && selectedIndex > -1)
+                    pendingCount = 1;
             }
             else if (command == StringTable.GetString672())
             {
@@ -501,6 +503,11 @@ namespace Scenery
                         boxRegions.RemoveAt(selectedIndex);
                         selectedIndex = -1;
                     }
+                }
+                else if (currentMode == EditMode.LoadZones && selectedIndex > -1)
+                {
+                    lights.RemoveAt(selectedIndex);
+                    selectedIndex = -1;
                 }
                 else if (currentMode == EditMode.LoadLinks)
                 {
