@@ -443,6 +443,46 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLast()
+        {
+            var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
+            FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
+            pieces.SetValue(gauge, Activator.CreateInstance(pieces.FieldType));
+            typeof(LevelEditor).GetField("meshBuilder2", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, gauge);
+            object device = typeof(LevelEditor).GetField("graphicsDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            typeof(GraphicsDevice).GetField("_viewport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new Viewport(0, 0, 800, 600));
+            context.Camera.typ = Kamera.CameraType.Editor;
+            context.Camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+            foreach (float z in new[] { 2000f, 6000f })
+            {
+                Call("HandleCommand", "ic_cancel", -1, "");
+                editor.ProcessCommand("17=1");
+                foreach (float x in new[] { 1000f, 3000f })
+                {
+                    context.Camera.editor_poziceKurzoru = new Vector3(x, 0f, z);
+                    for (int frame = 0; frame < 20; frame++)
+                        MouseAt(ButtonState.Released);
+                    MouseAt(ButtonState.Pressed);
+                }
+            }
+            editor.SaveScene();
+            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2000/0\n2/3/0/1000/0/6000/0\n3/-1/0/3000/0/6000/0\n", RouteFile("rt.txt").Split('|')[3]);
+        }
+
+        [Fact]
+        public void AClickOnAFeederCableSelectsItForItsActionButtons()
+        {
+            object device = typeof(LevelEditor).GetField("graphicsDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            typeof(GraphicsDevice).GetField("_viewport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new Viewport(0, 0, 800, 600));
+            context.Camera.typ = Kamera.CameraType.Editor;
+            context.Camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+            AddItem("cables", ("Points", new[] { new Vector3(-200f, 0f, 0f), new Vector3(200f, 0f, 0f) }), ("AdditionalHeights", new float[2]), ("Bounds", new BoundingBox(new Vector3(-200f, -20f, -20f), new Vector3(200f, 20f, 20f))));
+            editor.ProcessCommand("17=3");
+            MouseAt(ButtonState.Pressed);
+            Assert.Equal("CableSelected", typeof(LevelEditor).GetField("currentLayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor).ToString());
+        }
+
+        [Fact]
         public void AClickPlacesTheChosenObjectAtTheCursorAndAMovedObjectFollowsTheCursorThroughABackupIntoTheSaveWithoutTheGamesStopSigns()
         {
             object assets = typeof(GameScreen).GetField("Assets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);

@@ -704,8 +704,31 @@ namespace Scenery
                 if (currentLayer == EditState.Wires && selectedIndex == -1 && IsMouseButtonPressed(0))
                 {
                     selectedIndex = FindIntersectingCable();
-                    if (selectedIndex > -1) ClampPanelPosition(true);
+                    if (selectedIndex > -1)
+                    {
+                        currentLayer = EditState.CableSelected;
+                        ClampPanelPosition(true);
+                    }
                 }
+                else if ((currentLayer == EditState.Platform || currentLayer == EditState.Gate) && !hovered && IsMouseButtonPressed(0))
+                {
+                    focusedIndex = nodes.FindIndex(node => pickRay.Intersects(new BoundingSphere(OffsetHeight(node.Position, node.HeightOffset, 1), 30f)) != null);
+                    if (currentLayer == EditState.Gate && focusedIndex == -1)
+                    {
+                        AddPlacement(FindFreeId(), cameraPosition2);
+                        focusedIndex = nodes.Count - 1;
+                    }
+                    if (currentLayer == EditState.Gate && selectedIndex > -1 && selectedIndex != focusedIndex && nodes[selectedIndex].ParentId == -1)
+                    {
+                        nodes[selectedIndex].ParentId = nodes[focusedIndex].Id;
+                        RefreshPlacement(selectedIndex, true, true);
+                    }
+                    if (currentLayer == EditState.Platform && focusedIndex > -1) currentLayer = EditState.NodeSelected;
+                    selectedIndex = focusedIndex;
+                    focusedIndex = -1;
+                    ClampPanelPosition(true);
+                }
+                hovered = false;
             }
             else if (currentMode == EditMode.LoadTrack)
             {
