@@ -443,7 +443,7 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLast()
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastAndDeletingOneLeavesTheOtherLines()
         {
             var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
             FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -465,8 +465,9 @@ namespace JalnoNex.Tests
                     MouseAt(ButtonState.Pressed);
                 }
             }
+            Call("HandleCommand", "ic_delete", -1, "");
             editor.SaveScene();
-            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2000/0\n2/3/0/1000/0/6000/0\n3/-1/0/3000/0/6000/0\n", RouteFile("rt.txt").Split('|')[3]);
+            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2000/0\n", RouteFile("rt.txt").Split('|')[3]);
         }
 
         [Fact]

@@ -595,7 +595,7 @@ namespace Scenery
                     return i;
             }
 
-            return 0;
+            return -1;
         }
 
         private int FindIndexByParentId(int parentId) {
