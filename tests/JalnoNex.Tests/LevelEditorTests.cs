@@ -132,6 +132,18 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void FindingASignalOfTheChosenIntersectionLetsItBeDeleted()
+        {
+            WriteRouteFile("krizovatky.txt", Intersections);
+            editor.ProcessCommand("0=LoadLinks");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 200f);
+            foreach (string command in new[] { "8=24", "8=27", "8=29" })
+                editor.ProcessCommand(command);
+            editor.SaveAndReset(true);
+            Assert.Equal(Intersections.Replace("s/1/2/4/100.5/12.5/200.5/1.5/90/3\n", ""), RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
         public void TheGameLoadsTheOverheadLinesZonesAndIntersectionsTheEditorSaved()
         {
             WriteRouteFile("zvuky.txt", "Namesti/100/200/300/400/50/ambient01/110/210/310/410/7/1/120/2/poznamka");
