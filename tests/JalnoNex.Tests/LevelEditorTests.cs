@@ -151,6 +151,18 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void FindingASignalOfTheChosenIntersectionLetsItBeDeleted()
+        {
+            WriteRouteFile("krizovatky.txt", Intersections);
+            editor.ProcessCommand("0=LoadLinks");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 200f);
+            foreach (string command in new[] { "8=24", "8=27", "8=29" })
+                editor.ProcessCommand(command);
+            editor.SaveAndReset(true);
+            Assert.Equal(Intersections.Replace("s/1/2/4/100.5/12.5/200.5/1.5/90/3\n", ""), RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
         public void TheGameLoadsTheOverheadLinesZonesAndIntersectionsTheEditorSaved()
         {
             WriteRouteFile("zvuky.txt", "Namesti/100/200/300/400/50/ambient01/110/210/310/410/7/1/120/2/poznamka");
@@ -473,6 +485,47 @@ namespace JalnoNex.Tests
         private void MouseAt(ButtonState left, float seconds = 0.05f)
         {
             editor.Update(new GameTime(), new KeyboardState(), new MouseState(400, 300, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), seconds);
+        }
+
+        [Fact]
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastAndDeletingOneLeavesTheOtherLines()
+        {
+            var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
+            FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
+            pieces.SetValue(gauge, Activator.CreateInstance(pieces.FieldType));
+            typeof(LevelEditor).GetField("meshBuilder2", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, gauge);
+            object device = typeof(LevelEditor).GetField("graphicsDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            typeof(GraphicsDevice).GetField("_viewport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new Viewport(0, 0, 800, 600));
+            context.Camera.typ = Kamera.CameraType.Editor;
+            context.Camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+            foreach (float z in new[] { 2000f, 6000f })
+            {
+                Call("HandleCommand", "ic_cancel", -1, "");
+                editor.ProcessCommand("17=1");
+                foreach (float x in new[] { 1000f, 3000f })
+                {
+                    context.Camera.editor_poziceKurzoru = new Vector3(x, 0f, z);
+                    for (int frame = 0; frame < 20; frame++)
+                        MouseAt(ButtonState.Released);
+                    MouseAt(ButtonState.Pressed);
+                }
+            }
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveScene();
+            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2000/0\n", RouteFile("rt.txt").Split('|')[3]);
+        }
+
+        [Fact]
+        public void AClickOnAFeederCableSelectsItForItsActionButtons()
+        {
+            object device = typeof(LevelEditor).GetField("graphicsDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            typeof(GraphicsDevice).GetField("_viewport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new Viewport(0, 0, 800, 600));
+            context.Camera.typ = Kamera.CameraType.Editor;
+            context.Camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+            AddItem("cables", ("Points", new[] { new Vector3(-200f, 0f, 0f), new Vector3(200f, 0f, 0f) }), ("AdditionalHeights", new float[2]), ("Bounds", new BoundingBox(new Vector3(-200f, -20f, -20f), new Vector3(200f, 20f, 20f))));
+            editor.ProcessCommand("17=3");
+            MouseAt(ButtonState.Pressed);
+            Assert.Equal("CableSelected", typeof(LevelEditor).GetField("currentLayer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor).ToString());
         }
 
         [Fact]
