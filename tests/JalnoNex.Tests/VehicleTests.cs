@@ -535,7 +535,7 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void TramStandingInABlockHoldsItForTheOtherTrains()
+        public void TramStandingInABlockHoldsItAndItsNextTrackPieceLetsTheTrainsItStoppedGoOn()
         {
             GameScene tram = RunningTram();
             EntityQueries world = Field<EntityQueries>(tram, "distanceScaler");
@@ -550,6 +550,19 @@ namespace JalnoNex.Tests
             SetField(world, "segments", blocks);
             Drive(tram, 2);
             Assert.Equal(-1, Field<int>(block, "Count"));
+
+            var stopped = new EntityQueries.EntityRecord { Kind = 0, Slot = 5, Team = 5 };
+            Field<List<EntityQueries.EntityRecord>>(world, "trains").Add(stopped);
+            SetField(block, "Hidden", false);
+            Array track = Field<Array>(world, "heights");
+            Array twoPieces = Array.CreateInstance(track.GetType().GetElementType(), 2);
+            twoPieces.SetValue(track.GetValue(0), 1);
+            twoPieces.SetValue(Activator.CreateInstance(track.GetType().GetElementType(), true), 0);
+            SetField(twoPieces.GetValue(0), "Id", 1);
+            SetField(twoPieces.GetValue(0), "Length", 1f);
+            SetField(world, "heights", twoPieces);
+            Drive(tram, 3, Keys.Up);
+            Assert.True(stopped.IsLoaded && Field<bool>(block, "Hidden"));
         }
 
         static string Entry(string kind, params string[] keysAndValues)

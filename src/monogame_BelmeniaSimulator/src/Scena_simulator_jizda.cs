@@ -532,6 +532,7 @@ namespace Simulation
                 int node = front.Capacity;
                 float progress = front.Spread;
                 MoveAlongTrack(ref node, ref progress, nearestDistance * delta * direction);
+                if (node != front.Capacity) distanceScaler.ResolveRoute(node);
                 Configure(node, progress);
                 accumulatedDistance += nearestDistance * delta;
                 if (front.Size.Y > 0f) timeScale = Simulation2.GeometryUtil.NormalizeAngle360(timeScale - MathHelper.ToDegrees(nearestDistance * delta * direction / front.Size.Y));
