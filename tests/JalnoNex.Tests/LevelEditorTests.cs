@@ -488,7 +488,7 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastAndDeletingOneLeavesTheOtherLines()
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastDeletingOneLeavesTheOtherLinesAndAMovedPoleFollowsTheCursor()
         {
             var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
             FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -511,8 +511,16 @@ namespace JalnoNex.Tests
                 }
             }
             Call("HandleCommand", "ic_delete", -1, "");
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 1);
+            Call("HandleCommand", "ic_movexz", -1, "");
+            context.Camera.editor_poziceKurzoru = new Vector3(3000f, 0f, 2500f);
+            for (int frame = 0; frame < 20; frame++)
+                MouseAt(ButtonState.Released);
+            MouseAt(ButtonState.Pressed);
+            context.Camera.editor_poziceKurzoru = new Vector3(3000f, 0f, 4000f);
+            MouseAt(ButtonState.Released);
             editor.SaveScene();
-            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2000/0\n", RouteFile("rt.txt").Split('|')[3]);
+            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2500/0\n", RouteFile("rt.txt").Split('|')[3]);
         }
 
         [Fact]

@@ -729,6 +729,12 @@ namespace Scenery
                     focusedIndex = -1;
                     ClampPanelPosition(true);
                 }
+                else if (currentLayer == EditState.Adding && selectedIndex > -1)
+                {
+                    nodes[selectedIndex].Position = cameraPosition2;
+                    RefreshPlacement(selectedIndex, true, true);
+                    if (!hovered && IsMouseButtonPressed(0)) HandleCommand(Resources.StringTable.GetString682());
+                }
                 hovered = false;
             }
             else if (currentMode == EditMode.LoadTrack)
