@@ -488,7 +488,7 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastDeletingOneLeavesTheOtherLinesAndAMovedPoleFollowsTheCursor()
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastDeletingOneLeavesTheOtherLinesAMovedPoleFollowsTheCursorAndClicksLayAFeederCableFromPoleToPole()
         {
             var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
             FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -519,8 +519,16 @@ namespace JalnoNex.Tests
             MouseAt(ButtonState.Pressed);
             context.Camera.editor_poziceKurzoru = new Vector3(3000f, 0f, 4000f);
             MouseAt(ButtonState.Released);
+            editor.ProcessCommand("17=3");
+            foreach (float x in new[] { 1010f, 2990f })
+            {
+                context.Camera.editor_poziceKurzoru = new Vector3(x, 0f, x < 2000f ? 2000f : 2500f);
+                for (int frame = 0; frame < 20; frame++)
+                    MouseAt(ButtonState.Released);
+                MouseAt(ButtonState.Pressed);
+            }
             editor.SaveScene();
-            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2500/0\n", RouteFile("rt.txt").Split('|')[3]);
+            Assert.Equal("k/\nc/1000_216_2000/3000_216_2500\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2500/0\n", RouteFile("rt.txt").Split('|')[3]);
         }
 
         [Fact]

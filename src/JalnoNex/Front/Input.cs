@@ -710,6 +710,20 @@ namespace Scenery
                         currentLayer = EditState.CableSelected;
                         ClampPanelPosition(true);
                     }
+                    else
+                    {
+                        cables.Add(new Cable { Points = new[] { selectedPosition }, AdditionalHeights = new[] { elapsedTime } });
+                        selectedIndex = cables.Count - 1;
+                        RebuildCableMesh(selectedIndex);
+                    }
+                }
+                else if (currentLayer == EditState.Wires && selectedIndex > -1 && !hovered && IsMouseButtonPressed(0))
+                {
+                    Cable cable = cables[selectedIndex];
+                    cable.Points = cable.Points.Append(selectedPosition).ToArray();
+                    cable.AdditionalHeights = cable.AdditionalHeights.Append(elapsedTime).ToArray();
+                    cables[selectedIndex] = cable;
+                    RebuildCableMesh(selectedIndex);
                 }
                 else if ((currentLayer == EditState.Platform || currentLayer == EditState.Gate) && !hovered && IsMouseButtonPressed(0))
                 {
