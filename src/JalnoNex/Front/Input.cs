@@ -710,6 +710,20 @@ namespace Scenery
                         currentLayer = EditState.CableSelected;
                         ClampPanelPosition(true);
                     }
+                    else
+                    {
+                        cables.Add(new Cable { Points = new[] { selectedPosition }, AdditionalHeights = new[] { elapsedTime } });
+                        selectedIndex = cables.Count - 1;
+                        RebuildCableMesh(selectedIndex);
+                    }
+                }
+                else if (currentLayer == EditState.Wires && selectedIndex > -1 && !hovered && IsMouseButtonPressed(0))
+                {
+                    Cable cable = cables[selectedIndex];
+                    cable.Points = cable.Points.Append(selectedPosition).ToArray();
+                    cable.AdditionalHeights = cable.AdditionalHeights.Append(elapsedTime).ToArray();
+                    cables[selectedIndex] = cable;
+                    RebuildCableMesh(selectedIndex);
                 }
                 else if ((currentLayer == EditState.Platform || currentLayer == EditState.Gate) && !hovered && IsMouseButtonPressed(0))
                 {
@@ -728,6 +742,12 @@ namespace Scenery
                     selectedIndex = focusedIndex;
                     focusedIndex = -1;
                     ClampPanelPosition(true);
+                }
+                else if (currentLayer == EditState.Adding && selectedIndex > -1)
+                {
+                    nodes[selectedIndex].Position = cameraPosition2;
+                    RefreshPlacement(selectedIndex, true, true);
+                    if (!hovered && IsMouseButtonPressed(0)) HandleCommand(Resources.StringTable.GetString682());
                 }
                 hovered = false;
             }
