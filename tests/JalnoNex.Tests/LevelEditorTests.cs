@@ -226,6 +226,19 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AChosenProfileRunsFromTheCursorToWhereTheSceneIsClicked()
+        {
+            AddItem("doors", ("Id", (ushort)4), ("Group", (ushort)1));
+            context.Camera.editor_poziceKurzoru = new Vector3(100f, 0f, 200f);
+            editor.ProcessCommand("13=1");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 400f);
+            MouseAt(ButtonState.Pressed);
+            Assert.Equal(Vector3.Zero, typeof(LevelEditor).GetField("gravityDirection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+            editor.SaveHeightmap();
+            Assert.Equal("4/100;200;0/300;400;0", RouteFile("rt.txt").Split('|')[1]);
+        }
+
+        [Fact]
         public void EachRouteFileSaveReplacesOnlyItsOwnSection()
         {
             WriteRouteFile("rt.txt", "objects|heights|terrain|wires");

@@ -796,6 +796,7 @@ namespace Scenery
 			group.Points = new Vector3[] { gravityDirection, gravityDirection };
 			group.Rotations = new Vector3[] { new Vector3(0f, startHeight, 0f), new Vector3(0f, startHeight, 0f) };
 			arrowGroups.Add(group);
+			gravityDirection = Vector3.Zero;
 
 			selectedIndex = arrowGroups.Count - 1;
 			focusedIndex = 1;

@@ -813,6 +813,25 @@ namespace Scenery
                 }
                 hovered = false;
             }
+            else if (currentMode == EditMode.Reload)
+            {
+                if (currentPhase == ChunkState.Stage8 && selectedIndex > -1)
+                {
+                    arrowGroups[selectedIndex].Points[focusedIndex] = new Vector3(cameraPosition2.X, 0f, cameraPosition2.Z);
+                    if (!hovered && IsMouseButtonPressed(0))
+                    {
+                        RebuildMesh(selectedIndex);
+                        currentPhase = ChunkState.Stage0;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (currentPhase == ChunkState.Stage0 && !hovered && IsMouseButtonPressed(0))
+                {
+                    selectedIndex = arrowGroups.FindIndex(item => pickRay.Intersects(item.Bounds) != null);
+                    if (selectedIndex > -1) ClampPanelPosition(true);
+                }
+                hovered = false;
+            }
             else if (currentMode == EditMode.Save || currentMode == EditMode.Close || currentMode == EditMode.Reset)
             {
                 if (currentMode == EditMode.Reset && currentTool == CameraMode.Mode1 && selectedIndex > -1) terrain.UpdatePlacedObject(selectedIndex, cameraPosition2, brushScale, scene.Camera.editor_vyskaKurzorupevna);
