@@ -287,6 +287,22 @@ namespace JalnoNex.Tests
             Assert.EndsWith("x/0/0/" + start + "/" + 0.8 + "/\n", RouteFile("rt.txt"));
         }
 
+        [Fact]
+        public void AClickInKontrolniZnackyOffersAMarkerAtTheCursorAndPicksAPlacedOneForDeleting()
+        {
+            editor.ProcessCommand("10=6");
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+            MouseAt(ButtonState.Pressed);
+            Call("HandleCommand", "btn_place", -1, "");
+            editor.Update(new GameTime(), new KeyboardState(Keys.Enter), new MouseState(), 0.05f);
+            editor.SaveObjectLayers();
+            Assert.EndsWith("k/1000/2000/0\n", RouteFile("rt.txt"));
+            MouseAt(ButtonState.Pressed);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveObjectLayers();
+            Assert.Equal("", RouteFile("rt.txt"));
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]

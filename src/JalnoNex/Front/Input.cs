@@ -679,7 +679,22 @@ namespace Scenery
 
             if (currentMode == EditMode.Cancel)
             {
-                if (selectedIndex == -1)
+                if (currentState == BrushState.Step16)
+                {
+                    if (!hovered && IsMouseButtonPressed(0))
+                    {
+                        selectedIndex = quests.FindIndex(item => Vector3.Distance(item.Sphere.Center, cameraPosition2) < 60f);
+                        selectedPosition = selectedIndex == -1 ? cameraPosition2 : Vector3.Zero;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (currentState == BrushState.Step17 && selectedIndex > -1)
+                {
+                    ushort result = HandleScrollInput(previousKeyboard, 4);
+                    quests[selectedIndex].Kind = pendingIndex;
+                    if (result == 3) currentState = BrushState.Step16;
+                }
+                else if (selectedIndex == -1)
                 {
                     FindHoveredAnchor();
                     if (focusedIndex > -1 && IsMouseButtonPressed(0))
