@@ -226,6 +226,19 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AChosenProfileRunsFromTheCursorToWhereTheSceneIsClicked()
+        {
+            AddItem("doors", ("Id", (ushort)4), ("Group", (ushort)1));
+            context.Camera.editor_poziceKurzoru = new Vector3(100f, 0f, 200f);
+            editor.ProcessCommand("13=1");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 400f);
+            MouseAt(ButtonState.Pressed);
+            Assert.Equal(Vector3.Zero, typeof(LevelEditor).GetField("gravityDirection", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+            editor.SaveHeightmap();
+            Assert.Equal("4/100;200;0/300;400;0", RouteFile("rt.txt").Split('|')[1]);
+        }
+
+        [Fact]
         public void EachRouteFileSaveReplacesOnlyItsOwnSection()
         {
             WriteRouteFile("rt.txt", "objects|heights|terrain|wires");
@@ -272,6 +285,22 @@ namespace JalnoNex.Tests
             MouseAt(ButtonState.Pressed);
             editor.SaveObjectLayers();
             Assert.EndsWith("x/0/0/" + start + "/" + 0.8 + "/\n", RouteFile("rt.txt"));
+        }
+
+        [Fact]
+        public void AClickInKontrolniZnackyOffersAMarkerAtTheCursorAndPicksAPlacedOneForDeleting()
+        {
+            editor.ProcessCommand("10=6");
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+            MouseAt(ButtonState.Pressed);
+            Call("HandleCommand", "btn_place", -1, "");
+            editor.Update(new GameTime(), new KeyboardState(Keys.Enter), new MouseState(), 0.05f);
+            editor.SaveObjectLayers();
+            Assert.EndsWith("k/1000/2000/0\n", RouteFile("rt.txt"));
+            MouseAt(ButtonState.Pressed);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveObjectLayers();
+            Assert.Equal("", RouteFile("rt.txt"));
         }
 
         [Theory]

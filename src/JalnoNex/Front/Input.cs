@@ -679,7 +679,22 @@ namespace Scenery
 
             if (currentMode == EditMode.Cancel)
             {
-                if (selectedIndex == -1)
+                if (currentState == BrushState.Step16)
+                {
+                    if (!hovered && IsMouseButtonPressed(0))
+                    {
+                        selectedIndex = quests.FindIndex(item => Vector3.Distance(item.Sphere.Center, cameraPosition2) < 60f);
+                        selectedPosition = selectedIndex == -1 ? cameraPosition2 : Vector3.Zero;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (currentState == BrushState.Step17 && selectedIndex > -1)
+                {
+                    ushort result = HandleScrollInput(previousKeyboard, 4);
+                    quests[selectedIndex].Kind = pendingIndex;
+                    if (result == 3) currentState = BrushState.Step16;
+                }
+                else if (selectedIndex == -1)
                 {
                     FindHoveredAnchor();
                     if (focusedIndex > -1 && IsMouseButtonPressed(0))
@@ -830,6 +845,25 @@ namespace Scenery
                         attachments.Add(attachment);
                         ArrangeLabelLine(Resources.StringTable.LookupString1346());
                     }
+                }
+                hovered = false;
+            }
+            else if (currentMode == EditMode.Reload)
+            {
+                if (currentPhase == ChunkState.Stage8 && selectedIndex > -1)
+                {
+                    arrowGroups[selectedIndex].Points[focusedIndex] = new Vector3(cameraPosition2.X, 0f, cameraPosition2.Z);
+                    if (!hovered && IsMouseButtonPressed(0))
+                    {
+                        RebuildMesh(selectedIndex);
+                        currentPhase = ChunkState.Stage0;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (currentPhase == ChunkState.Stage0 && !hovered && IsMouseButtonPressed(0))
+                {
+                    selectedIndex = arrowGroups.FindIndex(item => pickRay.Intersects(item.Bounds) != null);
+                    if (selectedIndex > -1) ClampPanelPosition(true);
                 }
                 hovered = false;
             }
