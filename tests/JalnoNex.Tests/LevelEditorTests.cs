@@ -486,7 +486,8 @@ namespace JalnoNex.Tests
         {
             WriteRouteFile("silnice.txt", before);
             editor.ProcessCommand("0=LoadTrack");
-            ((string[])typeof(LevelEditor).GetField("fieldValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor))[4] = "5";
+            context.Camera.editor_poziceKurzoru = new Vector3(40f, 0f, 0f);
+            MouseAt(ButtonState.Pressed);
             editor.ProcessCommand(command);
             editor.SaveWires();
             Assert.Equal(after, RouteFile("silnice.txt"));

@@ -769,8 +769,10 @@ namespace Scenery
             else if (currentMode == EditMode.LoadTrack)
             {
                 UpdateTrackSelection(false);
+                if (!hovered && IsMouseButtonPressed(0)) fieldValues[4] = (selectedIndex = railNodes.FindIndex(node => Vector3.Distance(node.Position, cameraPosition2) < 60f)) > -1 ? railNodes[selectedIndex].Id.ToString() : Resources.StringTable.Text48();
                 if (IsMouseButtonPressed(0)) UpdateTrackSelection(true);
                 else if (IsMouseButtonPressed(2)) ResetSelectionSlots();
+                hovered = false;
             }
             else if (currentMode == EditMode.LoadWaypoints)
             {
