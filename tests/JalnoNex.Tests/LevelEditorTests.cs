@@ -492,6 +492,21 @@ namespace JalnoNex.Tests
             editor.SaveWires();
             Assert.Equal(after, RouteFile("silnice.txt"));
         }
+
+        [Fact]
+        public void AMeasurementRunsFromTheClickedPointToTheCursor()
+        {
+            var anchors = new Vector3[5];
+            typeof(LevelEditor).GetField("anchors", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, anchors);
+            editor.ProcessCommand("8=56");
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
+            MouseAt(ButtonState.Pressed);
+            MouseAt(ButtonState.Released);
+            context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2393.6f);
+            MouseAt(ButtonState.Released);
+            Assert.Equal(new[] { new Vector3(1000f, 0f, 2000f), new Vector3(1000f, 0f, 2393.6f) }, anchors[..2]);
+            Assert.Equal(anchors[0], typeof(LevelEditor).GetField("velocity", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+        }
         [Fact]
         public void EditorKeysMoveTheCursorWhereTheViewLooksAndTheRightMouseButtonTurnsTheView()
         {

@@ -665,6 +665,12 @@ namespace Scenery
 
             cameraPosition2 = scene.Camera.editor_poziceKurzoru;
             cameraPosition2.Y = GetHeightAt(cameraPosition2, true);
+            if (currentTool == CameraMode.Mode3 && firstCell > 0)
+            {
+                anchors[firstCell] = cameraPosition2;
+                UpdateMeasureLabel(velocity, cameraPosition2, false);
+            }
+            if (currentTool == CameraMode.Mode3 && !hovered && IsMouseButtonPressed(0) && firstCell < 4) velocity = anchors[firstCell++] = cameraPosition2;
 
             if (previousKeyboard.IsKeyUp(Keys.Escape) && keyboard.IsKeyDown(Keys.Escape))
             {
