@@ -113,6 +113,8 @@ namespace JalnoNex.Tests
         [Fact]
         public void PlacedSoundZonesAreNumberedPerKindAndLoadBackAsPlaced()
         {
+            editor.AddNode(new Vector3(0f, 0f, 9000f), Vector3.Zero, 0, editor.AddNode(new Vector3(9000f, 0f, 9000f), Vector3.Zero, 0));
+            ushort node = editor.AddNode(new Vector3(1100f, 0f, 2100f), Vector3.Zero, 0, editor.AddNode(new Vector3(3000f, 0f, 2100f), Vector3.Zero, 0));
             context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
             editor.ProcessCommand("8=58=0");
             editor.ProcessCommand("8=58=2");
@@ -120,11 +122,27 @@ namespace JalnoNex.Tests
             editor.ExportPanels();
             string placed = RouteFile("zvuky.txt");
             Assert.Equal(new[] { "Nová oblast/1000/2000/2000/1880/10/ambient01/2000/1860/1000/1860/0/0/10/1/-",
-                "0/1000/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-",
-                "1/1000/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-" }, placed.Split('\n'));
+                "0/" + node + "/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-",
+                "1/" + node + "/0/10/10/Nová oblast/ambient01/2000/1860/1000/1860/0/1/-" }, placed.Split('\n'));
             editor.ProcessCommand("0=LoadObjects");
             editor.ExportPanels();
             Assert.Equal(placed, RouteFile("zvuky.txt"));
+        }
+
+        [Fact]
+        public void TheZoneListShowsEveryZoneAgainAfterANewZone()
+        {
+            WriteRouteFile("zvuky.txt", "12/300/0/40/80/Tunel/wind/10/20/30/40/15/1/x");
+            editor.ProcessCommand("0=LoadObjects");
+            var panels = (System.Collections.IList)typeof(LevelEditor).GetField("panels", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);
+            Func<string> list = () => (string)panels[panels.Count - 1].GetType().GetField("Layout").GetValue(panels[panels.Count - 1]);
+            editor.ProcessCommand("8=58=0");
+            Assert.DoesNotContain("Tunel", list());
+            editor.ProcessCommand("8=66");
+            Assert.Contains("Tunel", list());
+            editor.ProcessCommand("8=58=2");
+            editor.ProcessCommand("8=63");
+            Assert.Contains("Tunel", list());
         }
 
         [Fact]

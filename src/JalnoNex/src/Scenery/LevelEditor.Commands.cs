@@ -809,7 +809,7 @@ searching=false;
 created.Name=Resources.StringTable.LookupString1661();created.SearchName=Resources.StringTable.LookupString1662();
 created.Enabled=false;created.Note=Resources.StringTable.LookupString1663();
 created.Start=scene.Camera.editor_poziceKurzoru;created.End=created.Start;created.End.X+=1000f;created.End.Z-=120f;created.Corner.X=scene.Camera.editor_poziceKurzoru.X+1000f;
-created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;cameras.Add(created);
+created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;if(kind==2)created.Start.X=this.CreateHeightSamples(created.Start)[0];cameras.Add(created);
 channelTarget=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
 }else
 if(parts[1]==Resources.StringTable.LookupString1664())lastCell=1;else
@@ -824,13 +824,13 @@ channelTarget=Convert.ToInt16(parts[2]);cameras.RemoveAt(channelTarget);channelT
 }
 else if(parts[1]==Resources.StringTable.LookupString1666())
 {channelTarget=-1;
-isHighlighted=false;this.BuildInfoText();
+isHighlighted=false;footerText=Resources.StringTable.Text48();this.BuildInfoText();
 this.BuildInfoText();
 }
 else
 if(parts[1]==Resources.StringTable.LookupString1667())lastCell=2;else
 if(parts[1]==Resources.StringTable.LookupString1668())lastCell=3;else
-if(parts[1]==Resources.StringTable.LookupString1669())lastCell=4;else
+if(parts[1]==Resources.StringTable.LookupString1669()){lastCell=4;footerText=Resources.StringTable.Text48();this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1670()){
 Crossing crossing=cameras[channelTarget];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1671()){
