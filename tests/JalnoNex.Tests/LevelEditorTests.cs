@@ -532,8 +532,7 @@ namespace JalnoNex.Tests
             editor.Update(new GameTime(), new KeyboardState(), new MouseState(400, 300, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), seconds);
         }
 
-        [Fact]
-        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastDeletingOneLeavesTheOtherLinesAMovedPoleFollowsTheCursorAndClicksLayAFeederCableFromPoleToPole()
+        private void SetUpOverheadLine()
         {
             var gauge = (DistanceGauge)RuntimeHelpers.GetUninitializedObject(typeof(DistanceGauge));
             FieldInfo pieces = typeof(DistanceGauge).GetField("pieces", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -543,6 +542,12 @@ namespace JalnoNex.Tests
             typeof(GraphicsDevice).GetField("_viewport", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(device, new Viewport(0, 0, 800, 600));
             context.Camera.typ = Kamera.CameraType.Editor;
             context.Camera.Update(new KeyboardState(), new MouseState(), 0.05f, 0f);
+        }
+
+        [Fact]
+        public void ClicksInTheOverheadLinePlacePolesEachSpannedToTheLastDeletingOneLeavesTheOtherLinesAMovedPoleFollowsTheCursorAndClicksLayAFeederCableFromPoleToPole()
+        {
+            SetUpOverheadLine();
             foreach (float z in new[] { 2000f, 6000f })
             {
                 Call("HandleCommand", "ic_cancel", -1, "");
@@ -574,6 +579,22 @@ namespace JalnoNex.Tests
             }
             editor.SaveScene();
             Assert.Equal("k/\nc/1000_216_2000/3000_216_2500\n0/1/0/1000/0/2000/0\n1/-1/0/3000/0/2500/0\n", RouteFile("rt.txt").Split('|')[3]);
+        }
+
+        [Fact]
+        public void ThePoleBeforeADeletedLastPoleMovesAndSaves()
+        {
+            SetUpOverheadLine();
+            editor.ProcessCommand("17=1");
+            foreach (float x in new[] { 1000f, 2000f, 3000f })
+                ClickAt(x, 2000f);
+            Call("HandleCommand", "ic_delete", -1, "");
+            typeof(LevelEditor).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, 1);
+            Call("HandleCommand", "ic_movexz", -1, "");
+            context.Camera.editor_poziceKurzoru = new Vector3(2000f, 0f, 2500f);
+            MouseAt(ButtonState.Released);
+            editor.SaveScene();
+            Assert.Equal("k/\n0/1/0/1000/0/2000/0\n1/-1/0/2000/0/2500/0\n", RouteFile("rt.txt").Split('|')[3]);
         }
 
         [Fact]

@@ -328,6 +328,8 @@ namespace Scenery
                                     ActorEntry entry = constraints[j];
                                     if (entry.FirstId == item.Id || entry.SecondId == item.Id) constraints.RemoveAt(j);
                                 }
+                                for (int j = 0; j < nodes.Count; ++j)
+                                    if (nodes[j].ParentId == item.Id) nodes[j].ParentId = -1;
 
                                 nodes.RemoveAt(i);
                             }
