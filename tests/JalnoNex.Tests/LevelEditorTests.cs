@@ -598,6 +598,16 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AClickOnAButtonInTheFeederCablesBeginsNoCable()
+        {
+            editor.ProcessCommand("17=3");
+            MouseAt(ButtonState.Released);
+            editor.IsHit(new Vector2(390f, 290f), 20, 20);
+            MouseAt(ButtonState.Pressed);
+            Assert.Empty((System.Collections.IList)typeof(LevelEditor).GetField("cables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
+        }
+
+        [Fact]
         public void AClickOnAFeederCableSelectsItForItsActionButtons()
         {
             object device = typeof(LevelEditor).GetField("graphicsDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor);

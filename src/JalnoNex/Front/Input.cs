@@ -723,7 +723,7 @@ namespace Scenery
             else if (currentMode == EditMode.Select)
             {
                 UpdateSnapPoint();
-                if (currentLayer == EditState.Wires && selectedIndex == -1 && IsMouseButtonPressed(0))
+                if (currentLayer == EditState.Wires && selectedIndex == -1 && !hovered && IsMouseButtonPressed(0))
                 {
                     selectedIndex = FindIntersectingCable();
                     if (selectedIndex > -1)
