@@ -607,6 +607,21 @@ namespace JalnoNex.Tests
             Assert.Empty((System.Collections.IList)typeof(LevelEditor).GetField("cables", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor));
         }
 
+        [Theory]
+        [InlineData("0=zvuky")]
+        [InlineData("0=000016")]
+        public void AfterAButtonAClickSetsAMeasuringPointInRuchUlicAndChodci(string mode)
+        {
+            var anchors = new Vector3[5];
+            typeof(LevelEditor).GetField("anchors", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, anchors);
+            editor.ProcessCommand(mode);
+            editor.ProcessCommand("8=56");
+            MouseAt(ButtonState.Released);
+            editor.IsHit(new Vector2(390f, 290f), 20, 20);
+            ClickAt(1000f, 2000f);
+            Assert.Equal(new Vector3(1000f, 0f, 2000f), anchors[0]);
+        }
+
         [Fact]
         public void AClickOnAFeederCableSelectsItForItsActionButtons()
         {

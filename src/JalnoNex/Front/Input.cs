@@ -787,7 +787,9 @@ namespace Scenery
                     if (IsMouseButtonPressed(0)) AttachLinkToAnchor();
                 }
                 else if (IsMouseButtonPressed(0)) StartLinkAtAnchor();
+                hovered = false;
             }
+            else if (currentMode == EditMode.LoadLinks || currentMode == EditMode.LoadObjects) hovered = false;
             else if (currentMode == EditMode.Volumes)
             {
                 if (!hovered && IsMouseButtonPressed(0))
