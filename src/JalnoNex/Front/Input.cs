@@ -723,7 +723,7 @@ namespace Scenery
             else if (currentMode == EditMode.Select)
             {
                 UpdateSnapPoint();
-                if (currentLayer == EditState.Wires && selectedIndex == -1 && IsMouseButtonPressed(0))
+                if (currentLayer == EditState.Wires && selectedIndex == -1 && !hovered && IsMouseButtonPressed(0))
                 {
                     selectedIndex = FindIntersectingCable();
                     if (selectedIndex > -1)
@@ -787,7 +787,9 @@ namespace Scenery
                     if (IsMouseButtonPressed(0)) AttachLinkToAnchor();
                 }
                 else if (IsMouseButtonPressed(0)) StartLinkAtAnchor();
+                hovered = false;
             }
+            else if (currentMode == EditMode.LoadLinks || currentMode == EditMode.LoadObjects) hovered = false;
             else if (currentMode == EditMode.Volumes)
             {
                 if (!hovered && IsMouseButtonPressed(0))
