@@ -89,6 +89,7 @@ namespace JalnoNex.Tests
                 Hud = BuiltUpToItsFirstDeviceUse<HudRenderer>(null, null, Context, Vector2.Zero);
                 SetField(Hud, "context", Context);
                 SetField(Hud, "soundError", SoundWithoutAudioDevice());
+                SetField(Hud, "soundInfo", SoundWithoutAudioDevice());
                 Hud.layerCodes = new ushort[doors];
                 Cabin = BuiltUpToItsFirstDeviceUse<CabinScreen>(null, null, Context, Host);
                 Terrain = new TerrainMap(null, null, Context);
@@ -563,6 +564,26 @@ namespace JalnoNex.Tests
             SetField(world, "heights", twoPieces);
             Drive(tram, 3, Keys.Up);
             Assert.True(stopped.IsLoaded && Field<bool>(block, "Hidden"));
+        }
+
+        [Fact]
+        public void TramAtACabChangeTurnsRoundOntoTheLinkedTrackOnEnter()
+        {
+            GameScene tram = RunningTram();
+            EntityQueries world = Field<EntityQueries>(tram, "distanceScaler");
+            Array track = Field<Array>(world, "heights");
+            Array linked = Array.CreateInstance(track.GetType().GetElementType(), 2);
+            linked.SetValue(track.GetValue(0), 0);
+            linked.SetValue(Activator.CreateInstance(track.GetType().GetElementType(), true), 1);
+            SetField(linked.GetValue(1), "Position", new Vector3(0f, 0f, -1000f));
+            SetField(linked.GetValue(1), "End", new Vector3(0f, 0f, 1000f));
+            SetField(linked.GetValue(1), "Length", 2000f);
+            SetField(world, "heights", linked);
+            typeof(EntityQueries).GetMethod("LoadTrackRecord", Members).Invoke(world, new object[] { new[] { "x", "10", "1", "0", "0" } });
+            SetField(Field<HudRenderer>(tram, "config"), "popupTitle", "shown");
+            Drive(tram, 12);
+            Press(tram, Keys.Enter);
+            Assert.Equal(1, Field<List<ParticleEmitter>>(tram, "landmarks")[0].Capacity);
         }
 
         static string Entry(string kind, params string[] keysAndValues)

@@ -547,6 +547,7 @@ namespace Simulation
             }
             PlaceVehicle();
             distanceScaler.RegisterVehicle(landmarks[0].Capacity, landmarks[landmarks.Count - 1].Emitted, landmarks[landmarks.Count - 1].Gravity, landmarks[0].Spread, nearestDistance, false, delayMinutes, positionF, lineId, fontPath, arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas, arrivals.Select(arrival => arrival.CreatedAt).ToArray(), countC, false, landmarks[0].Extent, landmarks[landmarks.Count - 1].Pivot);
+            targetA = distanceScaler.FindNearbyTrackNode(positionF, lineId, fontPath, targetA);
             distanceScaler.ActivateVehicle();
             if (indexer.TryActivateSignal(new BoundingSphere(positionF, 50f), second != frameCounter, out short excess) == 1 && excess > 0)
             {
@@ -650,7 +651,28 @@ namespace Simulation
                     cameraController.UpdateSpeed(delayText, delaySeconds, nearestDistance);
                 }
             }
-            if (second != frameCounter) UpdateDoorStates(arrivals.Count > countC);
+            if (second != frameCounter)
+            {
+                UpdateDoorStates(arrivals.Count > countC);
+                ushort[] objectAhead = distanceScaler.ScanObjectsAhead(landmarks[0].Capacity, landmarks[0].Spread, indexJ == 2, nearestDistance);
+                indexD = objectAhead[0];
+                indexG = objectAhead[1];
+                if (indexD == 1) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.GatePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.LookupString3497()), 0);
+                else if (indexD == 3) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.WashPromptTitle()), environment.GameWorld.Translate(Resources.StringTable.WashPromptText()), 0);
+                else if (indexD == 6) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.CabChangePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.CabChangePromptText()), 0);
+                else if (indexD == 999) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.LookupString3504()), environment.GameWorld.Translate(Resources.StringTable.LookupString3505()), 4);
+                else config.ShowPopup(Resources.StringTable.Text48(), Resources.StringTable.Text48(), 0);
+            }
+            if (keyboard.IsKeyUp(Keys.Enter) && keyboardState.IsKeyDown(Keys.Enter) && (indexD == 1 || indexD == 3 || indexD == 6))
+            {
+                config.ShowPopup(Resources.StringTable.Text48(), Resources.StringTable.Text48(), 0);
+                if (distanceScaler.ActivateTrackObject(indexG) == 10)
+                {
+                    indexC = indexG;
+                    RebuildPath();
+                }
+                indexD = 0;
+            }
             config.steerAngle = brakeLevel;
             config.speedLabel = Convert.ToString(Math.Truncate(nearestDistance / 11.1749f));
             SendDisplayData();

@@ -2554,5 +2554,20 @@ namespace Resources
 
         public static string LinkTexturePath() => 
             Cache[3820] ?? Decode(3820, 56287, 18);
+
+        public static string GatePromptTitle() => 
+            Cache[3821] ?? Decode(3821, 56305, 6);
+
+        public static string WashPromptTitle() => 
+            Cache[3822] ?? Decode(3822, 56311, 6);
+
+        public static string WashPromptText() => 
+            Cache[3823] ?? Decode(3823, 56317, 40);
+
+        public static string CabChangePromptTitle() => 
+            Cache[3824] ?? Decode(3824, 56357, 19);
+
+        public static string CabChangePromptText() => 
+            Cache[3825] ?? Decode(3825, 56376, 53);
     }
 }
