@@ -303,6 +303,31 @@ namespace JalnoNex.Tests
             Assert.Equal("", RouteFile("rt.txt"));
         }
 
+        [Fact]
+        public void ALinkAddedInNapojeniNaKolejeTakesTheWheelsKindAndValueAndAClickPicksItForDeleting()
+        {
+            typeof(LevelEditor).GetField("gameTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries)));
+            ushort end = editor.AddNode(new Vector3(1000f, 0f, 0f), Vector3.Zero, 0);
+            ushort start = editor.AddNode(Vector3.Zero, new Vector3(0f, 270f, 0f), 0, end);
+            Call("RefreshNode", 1, false);
+            editor.ProcessCommand("10=4");
+            ClickAt(512f, 0f);
+            Call("HandleCommand", "btn_place", -1, "");
+            foreach (int notches in new[] { 10, 3 })
+            {
+                for (int i = 0; i < notches; i++)
+                    editor.Update(new GameTime(), new KeyboardState(), new MouseState(0, 0, -120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), 0.05f);
+                editor.Update(new GameTime(), new KeyboardState(Keys.Enter), new MouseState(), 0.05f);
+            }
+            editor.SaveObjectLayers();
+            Assert.EndsWith("x/10/3/" + start + "/" + 0.8 + "/\n", RouteFile("rt.txt"));
+            editor.Update(new GameTime(), new KeyboardState(Keys.Escape), new MouseState(), 0.05f);
+            ClickAt(512f, 0f);
+            Call("HandleCommand", "ic_delete", -1, "");
+            editor.SaveObjectLayers();
+            Assert.DoesNotContain("x/", RouteFile("rt.txt"));
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]

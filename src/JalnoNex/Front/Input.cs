@@ -47,6 +47,7 @@ namespace Scenery
                     else actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString728(), Resources.StringTable.GetString684(), Resources.StringTable.GetString690(), Resources.StringTable.GetString674() };
                 }
                 else if (currentState == BrushState.Step9 && selectedIndex > -1) actions = new string[] { Resources.StringTable.GetString680(), Resources.StringTable.GetString694(), Resources.StringTable.GetString674() };
+                else if (currentState == BrushState.Step9) actions = new string[] { Resources.StringTable.GetString672() };
                 else if (currentState == BrushState.Step16)
                 {
                     if (selectedIndex == -1) actions = new string[] { Resources.StringTable.GetString672() };
@@ -679,6 +680,7 @@ namespace Scenery
                 selectedIndices[0] = -1;
                 selectedIndices[1] = -1;
                 currentStep = BrushMode.Navigate;
+                if (currentState == BrushState.Step13 || currentState == BrushState.Step14) currentState = BrushState.Step9;
                 ResetSelectionSlots();
                 return;
             }
@@ -699,6 +701,31 @@ namespace Scenery
                     ushort result = HandleScrollInput(previousKeyboard, 4);
                     quests[selectedIndex].Kind = pendingIndex;
                     if (result == 3) currentState = BrushState.Step16;
+                }
+                else if (currentState == BrushState.Step9)
+                {
+                    focusedIndex = links2.FindIndex(link => Vector3.Distance(link.Position, cameraPosition2) < 60f);
+                    if (!hovered && IsMouseButtonPressed(0))
+                    {
+                        selectedIndex = focusedIndex;
+                        ClampPanelPosition(true);
+                    }
+                }
+                else if (currentState == BrushState.Step13 && selectedIndex > -1)
+                {
+                    ushort result = HandleScrollInput(previousKeyboard, 14);
+                    links2[selectedIndex].Id = pendingIndex;
+                    if (result == 3)
+                    {
+                        currentState = BrushState.Step14;
+                        pendingIndex = links2[selectedIndex].TargetId;
+                    }
+                }
+                else if (currentState == BrushState.Step14 && selectedIndex > -1)
+                {
+                    ushort result = HandleScrollInput(previousKeyboard, 999);
+                    links2[selectedIndex].TargetId = pendingIndex;
+                    if (result == 3) currentState = BrushState.Step9;
                 }
                 else if (selectedIndex == -1)
                 {

@@ -118,6 +118,15 @@ namespace Scenery
                         currentState = BrushState.Step17;
                         pendingIndex = 0;
                     }
+                    else if (currentState == BrushState.Step9)
+                    {
+                        StartLinkAtAnchor();
+                        if (selectedIndex > -1)
+                        {
+                            currentState = BrushState.Step13;
+                            pendingIndex = 0;
+                        }
+                    }
                 }
 
                 if (currentMode == EditMode.Reload)
