@@ -291,13 +291,19 @@ namespace JalnoNex.Tests
             Assert.Equal("", RouteFile("rt.txt"));
         }
 
-        [Fact]
-        public void AClickOnALoadedTrackInChodciLinksItThereIntoTheTrackSave()
+        private ushort LinkedTrackFromOriginTo1000()
         {
             typeof(LevelEditor).GetField("gameTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries)));
             ushort end = editor.AddNode(new Vector3(1000f, 0f, 0f), Vector3.Zero, 0);
             ushort start = editor.AddNode(Vector3.Zero, new Vector3(0f, 270f, 0f), 0, end);
             Call("RefreshNode", 1, false);
+            return start;
+        }
+
+        [Fact]
+        public void AClickOnALoadedTrackInChodciLinksItThereIntoTheTrackSave()
+        {
+            ushort start = LinkedTrackFromOriginTo1000();
             editor.ProcessCommand("0=000016");
             context.Camera.editor_poziceKurzoru = new Vector3(512f, 0f, 0f);
             MouseAt(ButtonState.Pressed);
@@ -324,10 +330,7 @@ namespace JalnoNex.Tests
         [Fact]
         public void ALinkAddedInNapojeniNaKolejeTakesTheWheelsKindAndValueAndAClickPicksItForDeleting()
         {
-            typeof(LevelEditor).GetField("gameTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, RuntimeHelpers.GetUninitializedObject(typeof(EntityQueries)));
-            ushort end = editor.AddNode(new Vector3(1000f, 0f, 0f), Vector3.Zero, 0);
-            ushort start = editor.AddNode(Vector3.Zero, new Vector3(0f, 270f, 0f), 0, end);
-            Call("RefreshNode", 1, false);
+            ushort start = LinkedTrackFromOriginTo1000();
             editor.ProcessCommand("10=4");
             ClickAt(512f, 0f);
             Call("HandleCommand", "btn_place", -1, "");
