@@ -105,6 +105,7 @@ namespace JalnoNex
             IsMouseVisible = false;
             IsFixedTimeStep = true;
             Window.Title = StringTable.LookupString1759();
+            Window.TextInput += (sender, e) => { if (stav == GameMode.Editor) editor.ReceiveCharacter(e.Character); };
             Content.RootDirectory = StringTable.LookupString1760();
             AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
 

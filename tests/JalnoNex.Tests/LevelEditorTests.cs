@@ -349,6 +349,39 @@ namespace JalnoNex.Tests
             Assert.DoesNotContain("x/", RouteFile("rt.txt"));
         }
 
+        [Fact]
+        public void TextTypedIntoALinksDescriptionKeepsOnlyAllowedCharactersAndIsSavedOnEnter()
+        {
+            ushort start = LinkedTrackFromOriginTo1000();
+            editor.ProcessCommand("10=4");
+            ClickAt(512f, 0f);
+            Call("HandleCommand", "btn_place", -1, "");
+            Wheel(6);
+            Press(Keys.Enter);
+            Press();
+            Press(Keys.Enter);
+            Call("HandleCommand", "ic_settings", -1, "");
+            Wheel(3);
+            Press(Keys.Enter);
+            foreach (char character in "vrata/:0:0:01")
+                editor.ReceiveCharacter(character);
+            Press(Keys.Back);
+            Press(Keys.Enter);
+            editor.SaveObjectLayers();
+            Assert.EndsWith("x/6/0/" + start + "/" + 0.8 + "//vrata:0:0:0\n", RouteFile("rt.txt"));
+        }
+
+        private void Wheel(int notches)
+        {
+            for (int i = 0; i < notches; i++)
+                editor.Update(new GameTime(), new KeyboardState(), new MouseState(0, 0, -120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), 0.05f);
+        }
+
+        private void Press(params Keys[] keys)
+        {
+            editor.Update(new GameTime(), new KeyboardState(keys), new MouseState(), 0.05f);
+        }
+
         [Theory]
         [InlineData("3=1", 0, 1)]
         [InlineData("3=8", 0, 8)]

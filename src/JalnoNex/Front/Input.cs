@@ -646,6 +646,37 @@ namespace Scenery
             }
             return false;
         }
+        private bool IsTyping => lastCell > 0 || caretVisible || (currentMode == EditMode.Cancel && currentState == BrushState.Step15);
+        public void ReceiveCharacter(char character)
+        {
+            if (IsTyping && global::Simulation2.GeometryUtil.IsValidCharset(character.ToString())) headerText = headerText.Insert(caretPosition++, character.ToString());
+        }
+        private void CommitTypedText()
+        {
+            if (caretVisible)
+            {
+                clusters.Find(cluster => cluster.Id == activeField).Pattern = headerText;
+                ProcessCommand(Resources.StringTable.LookupString1333());
+            }
+            else if (lastCell == 0)
+            {
+                if (pendingIndex == 2) links2[selectedIndex].Name = headerText;
+                else links2[selectedIndex].Extra = headerText;
+                currentState = BrushState.Step9;
+            }
+            else if (lastCell == 4) footerText = headerText;
+            else
+            {
+                Crossing crossing = cameras[channelTarget];
+                if (lastCell == 1) crossing.Name = headerText;
+                else if (lastCell == 2) crossing.Model = headerText;
+                else if (lastCell == 3) crossing.Note = headerText;
+                else if (short.TryParse(headerText, out short offset)) crossing.Start.X = offset;
+                cameras[channelTarget] = crossing;
+            }
+            if (lastCell > 0) BuildInfoText();
+            lastCell = 0;
+        }
         public void Update(GameTime gameTime, KeyboardState keyboardState, MouseState mouse, float seconds)
         {
             KeyboardState previousKeyboard = keyboard;
@@ -680,9 +711,18 @@ namespace Scenery
                 selectedIndices[0] = -1;
                 selectedIndices[1] = -1;
                 currentStep = BrushMode.Navigate;
-                if (currentState == BrushState.Step13 || currentState == BrushState.Step14) currentState = BrushState.Step9;
+                if (currentState == BrushState.Step10 || currentState == BrushState.Step13 || currentState == BrushState.Step14 || currentState == BrushState.Step15) currentState = BrushState.Step9;
+                lastCell = 0;
+                if (caretVisible) ProcessCommand(Resources.StringTable.LookupString1333(), true, false);
+                caretVisible = false;
                 ResetSelectionSlots();
                 return;
+            }
+            if (IsTyping)
+            {
+                if (previousKeyboard.IsKeyUp(Keys.Back) && keyboard.IsKeyDown(Keys.Back) && caretPosition > 0) headerText = headerText.Remove(--caretPosition, 1);
+                if (caretVisible) editTexts[Array.IndexOf(captions, activeField.ToString())] = headerText;
+                if (previousKeyboard.IsKeyUp(Keys.Enter) && keyboard.IsKeyDown(Keys.Enter)) CommitTypedText();
             }
 
             if (currentMode == EditMode.Cancel)
@@ -709,6 +749,20 @@ namespace Scenery
                     {
                         selectedIndex = focusedIndex;
                         ClampPanelPosition(true);
+                    }
+                }
+                else if (currentState == BrushState.Step10 && selectedIndex > -1)
+                {
+                    if (HandleScrollInput(previousKeyboard, 3) == 3)
+                    {
+                        if (pendingIndex == 0) { currentState = BrushState.Step13; pendingIndex = links2[selectedIndex].Id; }
+                        else if (pendingIndex == 1) { currentState = BrushState.Step14; pendingIndex = links2[selectedIndex].TargetId; }
+                        else
+                        {
+                            currentState = BrushState.Step15;
+                            headerText = pendingIndex == 2 ? links2[selectedIndex].Name : links2[selectedIndex].Extra;
+                            caretPosition = (ushort)headerText.Length;
+                        }
                     }
                 }
                 else if (currentState == BrushState.Step13 && selectedIndex > -1)

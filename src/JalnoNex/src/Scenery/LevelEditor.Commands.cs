@@ -12,6 +12,7 @@ if(commitCaret&&caretVisible)
 anchors3[(int)primaryOffset].RouteCost=this.MeasureRouteCost((short)anchors3[(int)primaryOffset].Id);
 caretVisible=false;
 }
+lastCell=0;
 string[] parts=command.Split(new char[]{'='});
 EditMode mode;
 if(parts[0]==Resources.StringTable.Text404()){
@@ -564,7 +565,7 @@ isLoaded=false;pageSize=0;
 activeField=Convert.ToInt16(parts[2]);
 for(int i=0;i<clusters.Count;i++){
 Cluster cluster=clusters[i];
-if(cluster.Id==activeField)caretPosition=Convert.ToUInt16(cluster.Pattern.Length);
+if(cluster.Id==activeField){caretPosition=Convert.ToUInt16(cluster.Pattern.Length);headerText=cluster.Pattern;}
 }
 caretVisible=true;
 }
@@ -812,7 +813,7 @@ created.Start=scene.Camera.editor_poziceKurzoru;created.End=created.Start;create
 created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;if(kind==2)created.Start.X=this.CreateHeightSamples(created.Start)[0];cameras.Add(created);
 channelTarget=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
 }else
-if(parts[1]==Resources.StringTable.LookupString1664())lastCell=1;else
+if(parts[1]==Resources.StringTable.LookupString1664()){lastCell=1;headerText=cameras[channelTarget].Name;caretPosition=(ushort)headerText.Length;}else
 if(parts[1]==Resources.StringTable.LookupString1520()){
 channelTarget=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
 }else
@@ -828,9 +829,9 @@ isHighlighted=false;footerText=Resources.StringTable.Text48();this.BuildInfoText
 this.BuildInfoText();
 }
 else
-if(parts[1]==Resources.StringTable.LookupString1667())lastCell=2;else
-if(parts[1]==Resources.StringTable.LookupString1668())lastCell=3;else
-if(parts[1]==Resources.StringTable.LookupString1669()){lastCell=4;footerText=Resources.StringTable.Text48();this.BuildInfoText();}else
+if(parts[1]==Resources.StringTable.LookupString1667()){lastCell=2;headerText=cameras[channelTarget].Model;caretPosition=(ushort)headerText.Length;}else
+if(parts[1]==Resources.StringTable.LookupString1668()){lastCell=3;headerText=cameras[channelTarget].Note;caretPosition=(ushort)headerText.Length;}else
+if(parts[1]==Resources.StringTable.LookupString1669()){lastCell=4;footerText=headerText=Resources.StringTable.Text48();caretPosition=0;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1670()){
 Crossing crossing=cameras[channelTarget];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1671()){
@@ -856,7 +857,7 @@ if(parts[1]==Resources.StringTable.LookupString1678()){
 Crossing crossing=cameras[channelTarget];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[channelTarget]=crossing;this.BuildInfoText();
 }
 else
-if(parts[1]==Resources.StringTable.LookupString1679())lastCell=5;}
+if(parts[1]==Resources.StringTable.LookupString1679()){lastCell=5;headerText=cameras[channelTarget].Start.X.ToString();caretPosition=(ushort)headerText.Length;}}
 else
 if(parts[0]==Resources.StringTable.GetString536()){
 if(currentFilter!=ChunkFlag.Flag1||parts[1]!=Resources.StringTable.Text94()){selectedIndices[0]=-1;selectedIndices[1]=-1;channelVolumes[0]=-1;channelVolumes[1]=-1;}
