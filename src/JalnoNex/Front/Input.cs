@@ -676,6 +676,7 @@ namespace Scenery
             }
             if (lastCell > 0) BuildInfoText();
             lastCell = 0;
+            headerText = Resources.StringTable.Text48();
         }
         public void Update(GameTime gameTime, KeyboardState keyboardState, MouseState mouse, float seconds)
         {
@@ -713,6 +714,7 @@ namespace Scenery
                 currentStep = BrushMode.Navigate;
                 if (currentState == BrushState.Step10 || currentState == BrushState.Step13 || currentState == BrushState.Step14 || currentState == BrushState.Step15) currentState = BrushState.Step9;
                 lastCell = 0;
+                headerText = Resources.StringTable.Text48();
                 if (caretVisible) ProcessCommand(Resources.StringTable.LookupString1333(), true, false);
                 caretVisible = false;
                 ResetSelectionSlots();

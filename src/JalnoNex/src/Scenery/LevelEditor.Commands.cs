@@ -7,6 +7,7 @@ internal partial class LevelEditor {
 public void ProcessCommand(string command,bool applySelection=true,bool commitCaret=true)
 {
 this.ResetButtonTimers();
+if(lastCell>0||caretVisible)headerText=Resources.StringTable.Text48();
 if(commitCaret&&caretVisible)
 {
 anchors3[(int)primaryOffset].RouteCost=this.MeasureRouteCost((short)anchors3[(int)primaryOffset].Id);
