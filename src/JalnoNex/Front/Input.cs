@@ -717,6 +717,7 @@ namespace Scenery
                 headerText = Resources.StringTable.Text48();
                 if (caretVisible) ProcessCommand(Resources.StringTable.LookupString1333(), true, false);
                 caretVisible = false;
+                scene.Camera.rolovatVzdalenostKamery = true;
                 ResetSelectionSlots();
                 return;
             }
