@@ -713,6 +713,7 @@ namespace Scenery
                 selectedIndices[1] = -1;
                 currentStep = BrushMode.Navigate;
                 if (currentState == BrushState.Step10 || currentState == BrushState.Step13 || currentState == BrushState.Step14 || currentState == BrushState.Step15) currentState = BrushState.Step9;
+                else if (currentState == BrushState.Step17) currentState = BrushState.Step16;
                 lastCell = 0;
                 headerText = Resources.StringTable.Text48();
                 if (caretVisible) ProcessCommand(Resources.StringTable.LookupString1333(), true, false);
