@@ -318,7 +318,7 @@ namespace JalnoNex.Tests
             context.Camera.editor_poziceKurzoru = new Vector3(1000f, 0f, 2000f);
             MouseAt(ButtonState.Pressed);
             Call("HandleCommand", "btn_place", -1, "");
-            editor.Update(new GameTime(), new KeyboardState(Keys.Enter), new MouseState(), 0.05f);
+            Press(Keys.Enter);
             editor.SaveObjectLayers();
             Assert.EndsWith("k/1000/2000/0\n", RouteFile("rt.txt"));
             MouseAt(ButtonState.Pressed);
@@ -336,13 +336,12 @@ namespace JalnoNex.Tests
             Call("HandleCommand", "btn_place", -1, "");
             foreach (int notches in new[] { 10, 3 })
             {
-                for (int i = 0; i < notches; i++)
-                    editor.Update(new GameTime(), new KeyboardState(), new MouseState(0, 0, -120, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released), 0.05f);
-                editor.Update(new GameTime(), new KeyboardState(Keys.Enter), new MouseState(), 0.05f);
+                Wheel(notches);
+                Press(Keys.Enter);
             }
             editor.SaveObjectLayers();
             Assert.EndsWith("x/10/3/" + start + "/" + 0.8 + "/\n", RouteFile("rt.txt"));
-            editor.Update(new GameTime(), new KeyboardState(Keys.Escape), new MouseState(), 0.05f);
+            Press(Keys.Escape);
             ClickAt(512f, 0f);
             Call("HandleCommand", "ic_delete", -1, "");
             editor.SaveObjectLayers();
