@@ -647,6 +647,11 @@ namespace Scenery
             return false;
         }
         private bool IsTyping => lastCell > 0 || caretVisible || (currentMode == EditMode.Cancel && currentState == BrushState.Step15);
+        private void BeginTyping(string text)
+        {
+            headerText = text;
+            caretPosition = (ushort)text.Length;
+        }
         public void ReceiveCharacter(char character)
         {
             if (IsTyping && global::Simulation2.GeometryUtil.IsValidCharset(character.ToString())) headerText = headerText.Insert(caretPosition++, character.ToString());
@@ -764,8 +769,7 @@ namespace Scenery
                         else
                         {
                             currentState = BrushState.Step15;
-                            headerText = pendingIndex == 2 ? links2[selectedIndex].Name : links2[selectedIndex].Extra;
-                            caretPosition = (ushort)headerText.Length;
+                            BeginTyping(pendingIndex == 2 ? links2[selectedIndex].Name : links2[selectedIndex].Extra);
                         }
                     }
                 }

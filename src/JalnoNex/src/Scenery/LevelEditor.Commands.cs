@@ -566,7 +566,7 @@ isLoaded=false;pageSize=0;
 activeField=Convert.ToInt16(parts[2]);
 for(int i=0;i<clusters.Count;i++){
 Cluster cluster=clusters[i];
-if(cluster.Id==activeField){caretPosition=Convert.ToUInt16(cluster.Pattern.Length);headerText=cluster.Pattern;}
+if(cluster.Id==activeField)this.BeginTyping(cluster.Pattern);
 }
 caretVisible=true;
 }
@@ -814,7 +814,7 @@ created.Start=scene.Camera.editor_poziceKurzoru;created.End=created.Start;create
 created.Corner.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Handle.X=scene.Camera.editor_poziceKurzoru.X;created.Handle.Z=scene.Camera.editor_poziceKurzoru.Z-140f;created.Kind=kind;created.Variant=1;if(kind==2)created.Start.X=this.CreateHeightSamples(created.Start)[0];cameras.Add(created);
 channelTarget=cameras.Count()-1;footerText=created.Name;this.BuildInfoText();
 }else
-if(parts[1]==Resources.StringTable.LookupString1664()){lastCell=1;headerText=cameras[channelTarget].Name;caretPosition=(ushort)headerText.Length;}else
+if(parts[1]==Resources.StringTable.LookupString1664()){lastCell=1;this.BeginTyping(cameras[channelTarget].Name);}else
 if(parts[1]==Resources.StringTable.LookupString1520()){
 channelTarget=Convert.ToInt16(parts[2]);isHighlighted=true;this.BuildInfoText();
 }else
@@ -830,9 +830,9 @@ isHighlighted=false;footerText=Resources.StringTable.Text48();this.BuildInfoText
 this.BuildInfoText();
 }
 else
-if(parts[1]==Resources.StringTable.LookupString1667()){lastCell=2;headerText=cameras[channelTarget].Model;caretPosition=(ushort)headerText.Length;}else
-if(parts[1]==Resources.StringTable.LookupString1668()){lastCell=3;headerText=cameras[channelTarget].Note;caretPosition=(ushort)headerText.Length;}else
-if(parts[1]==Resources.StringTable.LookupString1669()){lastCell=4;footerText=headerText=Resources.StringTable.Text48();caretPosition=0;this.BuildInfoText();}else
+if(parts[1]==Resources.StringTable.LookupString1667()){lastCell=2;this.BeginTyping(cameras[channelTarget].Model);}else
+if(parts[1]==Resources.StringTable.LookupString1668()){lastCell=3;this.BeginTyping(cameras[channelTarget].Note);}else
+if(parts[1]==Resources.StringTable.LookupString1669()){lastCell=4;footerText=Resources.StringTable.Text48();this.BeginTyping(footerText);this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1670()){
 Crossing crossing=cameras[channelTarget];crossing.Width-=1;crossing.Width=(ushort)MathHelper.Clamp((int)crossing.Width,1,100);cameras[channelTarget]=crossing;this.BuildInfoText();}else
 if(parts[1]==Resources.StringTable.LookupString1671()){
@@ -858,7 +858,7 @@ if(parts[1]==Resources.StringTable.LookupString1678()){
 Crossing crossing=cameras[channelTarget];float[] samples=this.CreateHeightSamples(crossing.Corner,global::Simulation2.GeometryUtil.ComputeBearing(crossing.Corner,crossing.Handle));crossing.Start.X=samples[0];cameras[channelTarget]=crossing;this.BuildInfoText();
 }
 else
-if(parts[1]==Resources.StringTable.LookupString1679()){lastCell=5;headerText=cameras[channelTarget].Start.X.ToString();caretPosition=(ushort)headerText.Length;}}
+if(parts[1]==Resources.StringTable.LookupString1679()){lastCell=5;this.BeginTyping(cameras[channelTarget].Start.X.ToString());}}
 else
 if(parts[0]==Resources.StringTable.GetString536()){
 if(currentFilter!=ChunkFlag.Flag1||parts[1]!=Resources.StringTable.Text94()){selectedIndices[0]=-1;selectedIndices[1]=-1;channelVolumes[0]=-1;channelVolumes[1]=-1;}
