@@ -175,7 +175,7 @@ namespace Simulation2
                         if (defaultStates[2] == 5) defaultStates[2] = 0;
                         else if (defaultStates[2] == 0) defaultStates[2] = 5;
                     }
-                    else if (phase >= 9 && phase < 25) SetPhase(phase++);
+                    else if (phase >= 9 && phase < 25) SetPhase((ushort)(phase + 1));
                     int zoneIndex = zones.FindIndex(zone => zone.Index == -1 && zone.Parent == -1);
                     if (zoneIndex > -1)
                     {
@@ -245,6 +245,7 @@ namespace Simulation2
                                 platform.LodIndex = 0;
                             }
                         }
+                        targetNode = 0;
                         for (ushort z = 0; z < zones.Count; z++)
                             if (zones[z].Parent == platform.PrimitiveCount && zones[z].Closed)
                             {
