@@ -461,7 +461,7 @@ namespace Scenery
 				terrain.DeleteSelected();
 				ArrangeLabelLine(Resources.StringTable.Text94());
 
-				for (var iii = animations.Count() - 1; iii > 0; iii--)
+				for (var iii = animations.Count() - 1; iii >= 0; iii--)
 				{
 					var cr = animations[iii];
 					var cr1 = new Vector2(coo[0].X, coo[0].Z);
