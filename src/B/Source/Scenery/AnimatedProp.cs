@@ -281,10 +281,13 @@ namespace Scenery
                 RearStart = new Vector3(GeometryUtil.ParseMetersToInches(values[17]), 0f, GeometryUtil.ParseMetersToInches(values[18]));
                 FrontEnd = new Vector3(GeometryUtil.ParseMetersToInches(values[15]), 0f, GeometryUtil.ParseMetersToInches(values[16]));
                 PivotAngles = new Vector2(0f);
-                Vector3 pivotTarget = new Vector3(GeometryUtil.ParseMetersToInches(values[21]), 0f, GeometryUtil.ParseMetersToInches(values[22]));
-                Vector3 origin = new Vector3(0f);
-                PivotAngles.X = Vector3.Distance(origin, pivotTarget);
-                PivotAngles.Y = GeometryUtil.ComputeBearing(origin, pivotTarget) - 180f;
+                if (count >= 23)
+                {
+                    Vector3 pivotTarget = new Vector3(GeometryUtil.ParseMetersToInches(values[21]), 0f, GeometryUtil.ParseMetersToInches(values[22]));
+                    Vector3 origin = new Vector3(0f);
+                    PivotAngles.X = Vector3.Distance(origin, pivotTarget);
+                    PivotAngles.Y = GeometryUtil.ComputeBearing(origin, pivotTarget) - 180f;
+                }
             }
             MainStartPos = new Vector3(GeometryUtil.ParseMetersToInches(values[3]), GeometryUtil.ParseMetersToInches(values[4]), GeometryUtil.ParseMetersToInches(values[5]));
             SecondaryStartPos = new Vector3(GeometryUtil.ParseMetersToInches(values[0]), GeometryUtil.ParseMetersToInches(values[1]), GeometryUtil.ParseMetersToInches(values[2]));
