@@ -1200,7 +1200,7 @@ namespace Scenery
                                 sectionRotation -= this.jointRotation / this.sectionParams[1];
                             }
                         }
-                        sectionPosition += Vector3.Transform(new Vector3(0f, 0f, this.sectionParams[2] + this.sectionOffsets[offsetIndex]), GeometryUtil.RotationXDegrees(sectionRotation.X) * GeometryUtil.RotationYDegrees(sectionRotation.Y));
+                        sectionPosition += Vector3.Transform(new Vector3(0f, 0f, this.sectionParams[2] + this.sectionOffsets[Math.Min(offsetIndex, this.sectionOffsets.Length - 1)]), GeometryUtil.RotationXDegrees(sectionRotation.X) * GeometryUtil.RotationYDegrees(sectionRotation.Y));
                         this.rearBodyPosition = sectionPosition;
                         this.bodyMatrices[1] = Matrix.CreateTranslation(-this.wheelRadiusOffset) * GeometryUtil.RotationZDegrees(this.rollOffset - sectionRotation.Z) * GeometryUtil.RotationXDegrees(sectionRotation.X) * GeometryUtil.RotationYDegrees(sectionRotation.Y) * Matrix.CreateTranslation(new Vector3(sectionPosition.X, sectionPosition.Y + this.wheelRadiusOffset.Y + this.bodyLift.Y, sectionPosition.Z));
                     }
