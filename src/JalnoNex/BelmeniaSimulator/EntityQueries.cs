@@ -139,7 +139,7 @@ namespace Simulation2
 			}
 			else
 			{
-				int? num = timetable.Aliases?[this.context.Clock.cas.Hour]?.Length;
+				int? num = this.GetHourlyStops(line, route).Length;
 				int? num2 = num;
 				int valueOrDefault = num2.GetValueOrDefault();
 				result = (valueOrDefault > 1);
@@ -266,7 +266,7 @@ namespace Simulation2
 					num2 -= array[i];
 					i++;
 				}
-				while (this.IsStopActive(i, line, route))
+				while (i < array.Length && this.IsStopActive(i, line, route))
 				{
 					num++;
 					i++;
