@@ -676,7 +676,7 @@ namespace Simulation {
                             SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agk()) {
+                        } else if (array18[0] == StringTable.agk() && !SoundCache.ContainsKey(StringTable.agL()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agL(), MainSound.CreateInstance());
