@@ -446,6 +446,10 @@ namespace Simulation2
 								slotFilter.RangeKey = this.boundaryMarkers[markerIndex];
 								startSignIndex = this.bogies.FindIndex(new Predicate<Sign>(slotFilter.MatchesPrimary));
 								endSignIndex = this.bogies.FindIndex(new Predicate<Sign>(slotFilter.MatchesSecondary));
+								if (startSignIndex < 0 || endSignIndex < 0)
+								{
+									continue;
+								}
 								offset = new Vector3(0f, 0f, -this.bogies[startSignIndex].Height - slotFilter.RangeKey.Time / 2f);
 								this.viewMatrix = Matrix.CreateTranslation(offset) * this.bogies[startSignIndex].Placement;
 								this.projectionMatrix = default(Matrix);
