@@ -491,8 +491,8 @@ namespace Scenery
                             text += Resources.StringTable.nU() + entry.Width + Resources.StringTable.Ox() + rowOffset;
                             text += Resources.StringTable.nU() + (entry.Enabled ? Resources.StringTable.OH() : Resources.StringTable.Og()) + Resources.StringTable.OY() + rowOffset;
                             text += Resources.StringTable.Oy() + buttonId + Resources.StringTable.OZ() + index + Resources.StringTable.Oz() + rowOffset + Resources.StringTable.oA();
-                            text += Resources.StringTable.Oy() + buttonId + 1 + Resources.StringTable.oa() + index + Resources.StringTable.oB() + rowOffset + Resources.StringTable.oA();
-                            text += Resources.StringTable.Oy() + buttonId + 2 + Resources.StringTable.ob() + index + Resources.StringTable.oC() + rowOffset + Resources.StringTable.oA();
+                            text += Resources.StringTable.Oy() + (buttonId + 1) + Resources.StringTable.oa() + index + Resources.StringTable.oB() + rowOffset + Resources.StringTable.oA();
+                            text += Resources.StringTable.Oy() + (buttonId + 2) + Resources.StringTable.ob() + index + Resources.StringTable.oC() + rowOffset + Resources.StringTable.oA();
                             rowOffset += 27;
                             buttonId += 3;
                             shown++;
@@ -864,8 +864,9 @@ namespace Scenery
             else if (currentMode == EditMode.LoadTrack)
             {
                 UpdateTrackSelection(false);
-                if (!hovered && IsMouseButtonPressed(0)) fieldValues[4] = (selectedIndex = railNodes.FindIndex(node => Vector3.Distance(node.Position, cameraPosition2) < 60f)) > -1 ? railNodes[selectedIndex].Id.ToString() : Resources.StringTable.Text48();
-                if (IsMouseButtonPressed(0)) UpdateTrackSelection(true);
+                bool clicked = IsMouseButtonPressed(0);
+                if (!hovered && clicked) fieldValues[4] = (selectedIndex = railNodes.FindIndex(node => Vector3.Distance(node.Position, cameraPosition2) < 60f)) > -1 ? railNodes[selectedIndex].Id.ToString() : Resources.StringTable.Text48();
+                if (clicked) UpdateTrackSelection(true);
                 else if (IsMouseButtonPressed(2)) ResetSelectionSlots();
                 hovered = false;
             }
