@@ -13,6 +13,7 @@ namespace Scenery
         public float GetSegmentCost(Vector3 from, Vector3 to)
 		{
 			float distance = Vector3.Distance(from, to)/39.36f;
+			if(distance == 0) return 0;
 			float rise = Math.Abs(from.Y - to.Y)/39.36f;
 		
 			float slope = 100f/distance * rise;
@@ -29,6 +30,7 @@ namespace Scenery
 				Anchor point = anchors2[i];
 				if(point.Id == id)
 				{
+					previous = point.Position;
 					for(float t = 0; t < 1.0f; t += 0.05f)
 					{
 						Vector3 sample = GeometryUtil.EvaluateBezier(t, point.Position, point.ControlA, point.ControlB, GetNodePosition(point.LinkedId));
@@ -118,7 +120,7 @@ namespace Scenery
 		public void SelectNearestNode()
 		{
 			float nearest = 60;
-			int nearestId = 0;
+			int nearestId = -1;
 			for(int i = 0; i < railNodes.Count(); i++)
 			{
 				Obstacle node = railNodes[i];
@@ -130,6 +132,7 @@ namespace Scenery
 				}
 			}
 			
+			if(nearestId == -1) return;
 			if(channelVolumes[0] == -1) channelVolumes[0] = nearestId;
 			else channelVolumes[1] = nearestId;
 		}
@@ -139,7 +142,7 @@ namespace Scenery
 			if(mode == 0) 
 			{ 
 				int parentId = GetParentId(nodeId);
-				for(int i = 0; i < railNodes.Count; i++) if(railNodes[i].Id == parentId || railNodes[i].Id == nodeId) railNodes[i].Length = (int)MeasureCurveLength(railNodes[i].Position, railNodes[i].Heading, target, targetAngle, 2); 
+				for(int i = 0; i < railNodes.Count; i++) if((railNodes[i].Id == parentId && railNodes[i].NextId == nodeId) || railNodes[i].Id == nodeId) railNodes[i].Length = (int)MeasureCurveLength(railNodes[i].Position, railNodes[i].Heading, target, targetAngle, 2); 
 			}
 			else if(mode == 1) 
 			{
@@ -330,6 +333,7 @@ namespace Scenery
 						if(offset)
 						{
 							point.Position = GeometryUtil.MoveAlongHeading(scene.Camera.editor_poziceKurzoru, brushScale.Y, 40);
+							point.Rotation.Y = brushScale.Y;
 							scene.Camera.editor_poziceKurzoru = point.Position;
 						}
 						else
