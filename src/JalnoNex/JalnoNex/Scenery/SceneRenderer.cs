@@ -1082,7 +1082,7 @@ namespace Scenery
 						graphics.GraphicsDevice.SetVertexBuffer(meshPart.VertexBuffer, meshPart.VertexOffset);
 						graphics.GraphicsDevice.Indices = meshPart.IndexBuffer;
 						cabinEffect.CurrentTechnique.Passes[0].Apply();
-						graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, meshPart.PrimitiveCount);
+						graphics.GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, meshPart.StartIndex, meshPart.PrimitiveCount);
 					}
 				}
 			}
