@@ -533,7 +533,7 @@ namespace Simulation2
             record.Transform = Matrix.CreateTranslation(link_offset_metres);
             record.Bounds = new BoundingSphere(Vector3.Zero, 20f);
             record.HitBounds = new BoundingSphere(Vector3.Zero, 20f);
-            record.Flags = (uint)(split_working ? 132 : 330);
+            if (!zones.Any(zn => zn.Parent == group_id && zn.Radius == 0f)) record.Flags = (uint)(split_working ? 132 : 330);
             record.IsPinned = GeometryUtil.SharedRandom.Next(0, 2) == 1;
             record.Quota = GeometryUtil.SharedRandom.Next(35, 55);
             trains.Add(record);
