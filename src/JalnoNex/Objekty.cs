@@ -128,7 +128,7 @@ namespace Scenery
                                 graphics.SetVertexBuffer(meshPart.VertexBuffer, meshPart.VertexOffset);
                                 graphics.Indices = meshPart.IndexBuffer;
                                 emaVlastniModel.CurrentTechnique.Passes[0].Apply();
-                                graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, meshPart.PrimitiveCount);
+                                graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, meshPart.StartIndex, meshPart.PrimitiveCount);
                             }
                         }
                         else
@@ -334,7 +334,7 @@ namespace Scenery
                     graphics.SetVertexBuffer(meshPart.VertexBuffer, meshPart.VertexOffset);
                     graphics.Indices = meshPart.IndexBuffer;
                     emaMapModel.CurrentTechnique.Passes[0].Apply();
-                    graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, meshPart.PrimitiveCount);
+                    graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, meshPart.StartIndex, meshPart.PrimitiveCount);
                 }
             }
         }
@@ -360,7 +360,7 @@ namespace Scenery
                 graphics.SetVertexBuffer(meshPart.VertexBuffer, meshPart.VertexOffset);
                 graphics.Indices = meshPart.IndexBuffer;
                 emaMapModel.CurrentTechnique.Passes[0].Apply();
-                graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, meshPart.PrimitiveCount);
+                graphics.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, meshPart.StartIndex, meshPart.PrimitiveCount);
             }
         }
         #endregion
