@@ -1468,7 +1468,7 @@ namespace Simulation {
 										break;
 									}
 								}
-								else if (cue.IsActive) {
+								else if (cue.IsActive && i + 1 < count) {
 									currentStop++;
 									cue.IsActive = false;
 									cue.IsLoaded = true;
