@@ -54,6 +54,7 @@ public void LoadLevel(Vector3 center, bool loadAll = false)
       bool extrasLoaded = false;
       for (int i = 0; i < files.Length; i++)
       {
+        extrasLoaded = false;
         files[i] = files[i].Replace(StringTable.LookupString1217(), StringTable.Text48());
         files[i] = files[i].Replace(StringTable.Text337(), StringTable.Text48());
         files[i] = files[i].Replace(StringTable.Text307(), StringTable.Text138());
