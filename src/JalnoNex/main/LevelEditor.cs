@@ -94,7 +94,7 @@ namespace Scenery
 						string[] cleanedParts = parts;
 						foreach (string entry in cleanedParts)
 						{
-							if (entry[0] != 'a' && entry[0] != 'b' && entry[0] != 'c' && entry[0] != 'd')
+							if (entry.Length > 0 && entry[0] != 'a' && entry[0] != 'b' && entry[0] != 'c' && entry[0] != 'd')
 							{
 								if (entry.Contains(","))
 								{
