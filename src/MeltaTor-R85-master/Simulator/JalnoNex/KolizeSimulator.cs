@@ -1058,7 +1058,7 @@ namespace Scenery
                         if (car.Progress >= 1)
                         {
 
-                            if (nodes[car.NextNodeIndex].SignalState == -1 || nodes[car.NextNodeIndex].NextNode == -1)
+                            if (nodes[car.NextNodeIndex].SignalState == -1 || nodes[car.NextNodeIndex].NextNode == -1 || (car.TakeAlternate && nodes[nodes[car.NextNodeIndex].AltNode].NextNode == -1))
                             {
 
                                 cars.RemoveAt(i);
