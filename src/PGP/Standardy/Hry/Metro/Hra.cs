@@ -43,6 +43,7 @@ namespace Simulation
                     }
                 }
 
+                if (candidates == Resources.StringTable.Text48()) return;
                 string[] parts = candidates.Split('/');
                 ushort[] doorIndices = new ushort[parts.Count()];
 
