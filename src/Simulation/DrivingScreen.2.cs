@@ -386,7 +386,7 @@ namespace Simulation
         // Metoda
         public Vector3 FindSpawnPosition ( float x, float z, int length, float heading )
         {
-            bool searching = true; bool occupied = false;
+            bool searching = true; bool occupied = false; int attempts = 0;
             Vector3 origin = new Vector3 ( x, 6f, z );
             Vector3 result = new Vector3 ( 0f );
             while ( searching )
@@ -408,7 +408,7 @@ namespace Simulation
                                         };
                                 };
                         };
-                    if ( !occupied )
+                    if ( !occupied || ++attempts > length )
                         {
                             return result;
                         };
