@@ -730,7 +730,7 @@ namespace Simulation2 {
 					case 20:
 					width = 38;
 						offset = new Vector3(0.498f, 2.725f, -0.09f);
-						text = PadText(first, second, 39, width);
+						text = PadText(first, second, fontScale, width);
 						break;
 					case 3:
 					case 9:
