@@ -460,14 +460,16 @@ namespace Simulation2
             for (int i = 0; i < controlLinks.Count; i++)
             {
                 for (int i2 = 0; i2 < controlLinks[i].Alternates.Length; i2++) controlLinks[i].Alternates[i2] = indexMap.IndexOf(controlLinks[i].Alternates[i2]);
+                var _puvodniSkupina = controlLinks[i].Group;
+                var _puvodniPocet = controlLinks[i].Count;
                 for (int i1 = 0; i1 < platforms.Count; i1++)
                 {
-                    if (platforms[i1].RenderGroup == controlLinks[i].Group)
+                    if (platforms[i1].RenderGroup == _puvodniSkupina)
                     {
                         controlLinks[i].Group = i1;
                         controlLinks[i].Center = platforms[i1].ViewMatrix.Translation;
                     }
-                    else if (platforms[i1].RenderGroup == controlLinks[i].Count) controlLinks[i].Count = i1;
+                    else if (platforms[i1].RenderGroup == _puvodniPocet) controlLinks[i].Count = i1;
                 }
             }
             int VYSTUP = 0;
