@@ -239,13 +239,13 @@ namespace Simulation2 {
                 }
             }
             else {
+                font = StringTable.Zh();
                 result = this.RenderText(parts[0], StringTable.ZH(), 2, inverted);
                 int columns = this.CountColumns(result);
                 if (columns < width) {
                     font = StringTable.ZH();
                 }
 
-                font = StringTable.Zh();
                 lineFont = StringTable.ZI();
             }
             if (lineFont != StringTable.Text48()) {
@@ -364,7 +364,7 @@ namespace Simulation2 {
 
         private string PadRows(string pattern, ushort height, bool inverted) {
             int missing = height - this.CountRows(pattern);
-            if (missing > 1) {
+            if (missing > 0) {
                 string[] columns = pattern.Split(new char[] { '.' });
                 ushort half = (ushort)(((float)missing) / 2f);
                 string top = StringTable.Text48();
