@@ -648,7 +648,7 @@ namespace Scenery
 				{
 					RenderScreen();
 				}
-				if (movingTicks > idleThreshold && idleThreshold >= 5 && page == 6)
+				if (movingTicks > idleThreshold && idleThreshold >= 5 && page == 6 && stopCount > 0)
 				{
 					page = 7;
 				}
@@ -1423,7 +1423,7 @@ namespace Scenery
 						{
 							lastRow = (ushort)(stopCount - 1);
 						}
-						for (int i = firstRow; i <= lastRow; i++)
+						for (int i = firstRow; i <= lastRow && i < stopCount; i++)
 						{
 							StopItem stop = stops[i];
 							if (listCursor == row)
