@@ -143,7 +143,7 @@ namespace Simulation2
         {
             if (value < -10f)
             {
-                if (hour < 8f && hour > 20f)
+                if (hour < 8f || hour > 20f)
                     return value + 8f;
                 else
                     return value + 12f;
@@ -151,7 +151,7 @@ namespace Simulation2
 
             if (value < 0f)
             {
-                if (hour < 8f && hour > 20f)
+                if (hour < 8f || hour > 20f)
                     return value + 6f;
                 else
                     return value + 10f;
@@ -159,7 +159,7 @@ namespace Simulation2
 
             if (value < 10f)
             {
-                if (hour < 8f && hour > 20f)
+                if (hour < 8f || hour > 20f)
                     return value + 3f;
                 else
                     return value + 6f;
@@ -167,7 +167,7 @@ namespace Simulation2
 
             if (value < 20f)
             {
-                if (hour < 8f && hour > 20f)
+                if (hour < 8f || hour > 20f)
                     return value - 2f;
                 else
                     return value + 1f;
@@ -175,13 +175,13 @@ namespace Simulation2
 
             if (value < 30f)
             {
-                if (hour < 8f && hour > 20f)
+                if (hour < 8f || hour > 20f)
                     return value + 1f;
                 else
                     return value - 3f;
             }
 
-            if (hour < 8f && hour > 20f)
+            if (hour < 8f || hour > 20f)
                 return value + 2f;
             else
                 return value + 3f;
@@ -642,7 +642,7 @@ namespace Simulation2
 
         public static float GetDistanceInCone(float coneWidth, float range, Vector3 target, Vector3 origin, float heading)
         {
-            var angle = (float)Math.Atan(target.X - origin.X) / (target.Z - origin.Z);
+            var angle = (float)Math.Atan((target.X - origin.X) / (target.Z - origin.Z));
             var distance = Vector3.Distance(origin, target);
 
             if (angle <= heading + coneWidth / 2f / 100f && angle >= heading - coneWidth / 2f / 100f && distance <= range)
@@ -654,7 +654,7 @@ namespace Simulation2
         // Check if something's on target
         public static bool IsWithinAngleTolerance(float coneWidth, Vector3 target, Vector3 origin, float heading)
         {
-            var angle = (float)Math.Atan(target.X - origin.X) / (target.Z - origin.Z);
+            var angle = (float)Math.Atan((target.X - origin.X) / (target.Z - origin.Z));
 
             if (angle <= heading + coneWidth / 2f / 100f && angle >= heading - coneWidth / 2f / 100f)
                 return true;
@@ -1028,7 +1028,10 @@ namespace Simulation2
 
                     using (var gzip = new GZipStream(stream, CompressionMode.Decompress))
                     {
-                        gzip.Read(buffer, 0, buffer.Length);
+                        var offset = 0;
+                        int read;
+                        while (offset < buffer.Length && (read = gzip.Read(buffer, offset, buffer.Length - offset)) > 0)
+                            offset += read;
                     }
 
                     return Encoding.UTF8.GetString(buffer);
