@@ -1044,6 +1044,7 @@ namespace JalnoNex
                     {
                         string[] casti = zatizeni.PendingTimeUpdate.Split('_');
                         int[] hodnoty = Array.ConvertAll<string, int>(casti, int.Parse);
+                        kontext.Clock.AktualizovatCas(hodnoty);
                         zatizeni.PendingTimeUpdate = StringTable.Text48();
                         AktualizovatOsvetleni();
                     }
