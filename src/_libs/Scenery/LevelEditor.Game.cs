@@ -63,14 +63,14 @@ namespace Scenery
             if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
             {
               this.links2[this.selectedIndex].Position = vector3;
+              this.links2[this.selectedIndex].NodeIndex = this.anchors2[index].Id;
+              this.links2[this.selectedIndex].Offset = num1;
               double num3 = (double) this.links2[this.selectedIndex].Offset + 0.0500000007450581;
               vector3 = this.ComputeNodePosition((int) this.links2[this.selectedIndex].NodeIndex, (float) num3);
               this.links2[this.selectedIndex].Bearing = GeometryUtil.ComputeBearing(vector3, this.links2[this.selectedIndex].Position);
-              this.links2[this.selectedIndex].NodeIndex = this.anchors2[index].Id;
-              this.links2[this.selectedIndex].Offset = num1;
               this.currentState = LevelEditor.BrushState.Step9;
               this.selectedIndex = -1;
-              break;
+              return;
             }
             num1 += num2;
           }
@@ -106,7 +106,7 @@ namespace Scenery
               this.currentState = LevelEditor.BrushState.Step9;
               this.selectedIndex = this.links2.Count - 1;
               this.ClampPanelPosition(true);
-              break;
+              return;
             }
             num1 += num2;
           }
