@@ -461,7 +461,7 @@ namespace Scenery
                                 }
                                 vertex += 1;
                             }
-                            if (previous > -1)
+                            if (previous > -1 && nodes[previous].Vertices != null)
                             {
                                 ushort previousVertex = 0;
                                 while (previousVertex < vertexTotal)
@@ -486,7 +486,7 @@ namespace Scenery
                                 vertex += 1;
                             }
                             int previous = FindPreviousNode(index);
-                            if (previous > -1)
+                            if (previous > -1 && nodes[previous].Vertices != null)
                             {
                                 ushort previousVertex = 0;
                                 while (previousVertex < vertexTotal)
