@@ -114,7 +114,7 @@ namespace Scenery
         public void BuildBatches(Microsoft.Xna.Framework.Vector3 viewerPosition)
         {
             Microsoft.Xna.Framework.Vector3 objectPosition = Microsoft.Xna.Framework.Vector3.Zero;
-            ObjectTemplate template = templates[0];
+            ObjectTemplate template = null;
             string[] groups = pendingObjects.ToString().Split(new char[]
             {
             '|'
