@@ -1311,7 +1311,7 @@ namespace Scenery
                         device.SetVertexBuffer(part.VertexBuffer, part.VertexOffset);
                         device.Indices = part.IndexBuffer;
                         envEffect.CurrentTechnique.Passes[0].Apply();
-                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, part.PrimitiveCount);
+                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, part.StartIndex, part.PrimitiveCount);
                     }
                 }
                 else DrawMesh(mesh, modelSets[model].BodyBoneTransforms[mesh.ParentBone.Index] * world, alpha);
@@ -1364,7 +1364,7 @@ namespace Scenery
                         device.SetVertexBuffer(part.VertexBuffer, part.VertexOffset);
                         device.Indices = part.IndexBuffer;
                         envEffect.CurrentTechnique.Passes[0].Apply();
-                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, part.PrimitiveCount);
+                        device.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, part.StartIndex, part.PrimitiveCount);
                     }
                 }
                 else
