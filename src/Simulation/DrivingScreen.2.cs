@@ -368,6 +368,7 @@ namespace Simulation
                             candidates.Add ( i );
                         };
                 };
+            if ( candidates.Count == 0 ) return;
             for ( int j = 0; j < EffectList.Count; j++ )
                 {
                     if ( EffectList[j].EndIndex == Level && EffectList[j].WasVisible && !EffectList[j].WasLit )
