@@ -87,6 +87,7 @@ namespace Simulation
         public Vector3 FindFreeSpot(Vector3 origin, int range, float heading) {
             bool searching = true;
             bool occupied = false;
+            int attempts = 0;
             origin.Y += 6f;
             Vector3 spot = new Vector3(0f);
 
@@ -107,7 +108,7 @@ namespace Simulation
                     }
                 }
 
-                if (!occupied) return spot;
+                if (!occupied || ++attempts > range) return spot;
             }
             return spot;
         }
