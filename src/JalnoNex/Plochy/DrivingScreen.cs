@@ -1784,7 +1784,7 @@ namespace Simulation {
 							BindPoses[j] = Matrix.CreateTranslation(-Velocity) * GeometryUtil.RotationZDegrees(kneelRoll - angles.Z - lean) * GeometryUtil.RotationXDegrees(angles.X) * GeometryUtil.RotationYDegrees(angles.Y) * Matrix.CreateTranslation(new Vector3(jointPos.X, jointPos.Y + Velocity.Y + liftOffset.Y, jointPos.Z));
 							if (j < Weights[1]) angles -= trailerAngles / Weights[1];
 						}
-						jointPos += Vector3.Transform(new Vector3(0f, 0f, Weights[2] + Heights[heightIndex]), GeometryUtil.RotationXDegrees(angles.X) * GeometryUtil.RotationYDegrees(angles.Y));
+						jointPos += Vector3.Transform(new Vector3(0f, 0f, Weights[2] + Heights[Math.Min(heightIndex, Heights.Length - 1)]), GeometryUtil.RotationXDegrees(angles.X) * GeometryUtil.RotationYDegrees(angles.Y));
 						trailerPosition = jointPos;
 						Transforms[1] = Matrix.CreateTranslation(-Velocity) * GeometryUtil.RotationZDegrees(kneelRoll - angles.Z - lean) * GeometryUtil.RotationXDegrees(angles.X) * GeometryUtil.RotationYDegrees(angles.Y) * Matrix.CreateTranslation(new Vector3(jointPos.X, jointPos.Y + Velocity.Y + liftOffset.Y, jointPos.Z));
 					}
