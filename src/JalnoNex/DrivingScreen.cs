@@ -671,7 +671,7 @@ namespace Simulation {
                         } else if (array18[0] == StringTable.agJ() && stopBrakeApplySound == null) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agj()) {
+                        } else if (array18[0] == StringTable.agj() && !SoundCache.ContainsKey(StringTable.agK()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
@@ -681,7 +681,7 @@ namespace Simulation {
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agL(), MainSound.CreateInstance());
                             SoundCache[StringTable.agL()].Volume = 0.6f;
-                        } else if (array18[0] == StringTable.agl()) {
+                        } else if (array18[0] == StringTable.agl() && !SoundCache.ContainsKey(StringTable.agM()) ) {
                             SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agM(), MainSound.CreateInstance());
