@@ -499,11 +499,13 @@ namespace Simulation2
             {
                 junctionNodes[i].KindA = indexMap.IndexOf(junctionNodes[i].KindA);
                 junctionNodes[i].KindB = indexMap.IndexOf(junctionNodes[i].KindB);
+                var _puvodniSkupina = junctionNodes[i].Group;
+                var _puvodniVarianta = junctionNodes[i].Variant;
                 for (int i1 = 0; i1 < segments.Length; i1++)
                 {
-                    if (segments[i1].Kind == junctionNodes[i].Group)
+                    if (segments[i1].Kind == _puvodniSkupina)
                         junctionNodes[i].Group = i1;
-                    else if (segments[i1].Kind == junctionNodes[i].Variant)
+                    else if (segments[i1].Kind == _puvodniVarianta)
                         junctionNodes[i].Variant = i1;
                 }
                 lanes.Add(new Sensor(1, 2, junctionNodes[i].KindA, (junctionNodes[i].State == 0 ? 0.97f : 0.4f), StringTable.Text48(), i));
