@@ -1466,7 +1466,7 @@ namespace Scenery
 						{
 							lastRow = (ushort)(announcements.Count - 1);
 						}
-						for (int i = firstRow; i <= lastRow; i++)
+						for (int i = firstRow; i <= lastRow && i < announcements.Count; i++)
 						{
 							AnnouncementItem announcement = announcements[i];
 							if (listCursor == row)
