@@ -347,6 +347,21 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AfterTheWashTheCarWashCountsUpEachSecondAndIsIdleAgainAfterItsHold()
+        {
+            EntityQueries queries = Queries(Context(7, 0));
+            FieldInfo junctions = typeof(EntityQueries).GetField("junctionNodes", BindingFlags.NonPublic | BindingFlags.Instance);
+            junctions.SetValue(queries, Array.CreateInstance(junctions.FieldType.GetElementType(), 0));
+            typeof(EntityQueries).GetField("spawnTimer", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(queries, 1000f);
+            queries.SetPhase(9);
+            for (int second = 1; second <= 15; second++)
+            {
+                queries.Update(new GameTime(TimeSpan.FromSeconds(second), TimeSpan.FromSeconds(0.01)), default, default, 0.01f);
+                Assert.Equal(second < 15 ? 9 + second : 0, queries.phase);
+            }
+        }
+
+        [Fact]
         public void SignalStateReadsTheLivePlatformOfTheId()
         {
             EntityQueries queries = Queries(Context(7, 0));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -181,6 +182,22 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
+        public void AGroupPatternTypedAsOnlyADashIsSavedEmptyOnEnter()
+        {
+            WriteRouteFile("krizovatky.txt", "k/1/2/5/22/0/Hlavni/1/-1/3/-1/4\n");
+            editor.ProcessCommand("0=LoadLinks");
+            context.Camera.editor_poziceKurzoru = new Vector3(300f, 0f, 200f);
+            editor.ProcessCommand("8=24");
+            typeof(LevelEditor).GetField("font", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(editor, new SpriteFont(null, new List<Rectangle> { Rectangle.Empty }, new List<Rectangle> { Rectangle.Empty }, new List<char> { ' ' }, 10, 0f, new List<Vector3> { Vector3.Zero }, ' '));
+            editor.ProcessCommand("8=30");
+            editor.ProcessCommand("8=42=1");
+            editor.ReceiveCharacter('-');
+            Press(Keys.Enter);
+            editor.SaveAndReset(true);
+            Assert.Contains("\ng/1/1//", RouteFile("krizovatky.txt"));
+        }
+
+        [Fact]
         public void TheGameLoadsTheOverheadLinesZonesAndIntersectionsTheEditorSaved()
         {
             WriteRouteFile("zvuky.txt", "Namesti/100/200/300/400/50/ambient01/110/210/310/410/7/1/120/2/poznamka");
@@ -346,6 +363,19 @@ namespace JalnoNex.Tests
             Call("HandleCommand", "ic_delete", -1, "");
             editor.SaveObjectLayers();
             Assert.DoesNotContain("x/", RouteFile("rt.txt"));
+        }
+
+        [Fact]
+        public void AClickInChodciAtTheJointOfTwoTrackPiecesAddsOneLinkAndTheNextClickMovesItThere()
+        {
+            ushort start = LinkedTrackFromOriginTo1000();
+            editor.AddNode(new Vector3(-1000f, 0f, 0f), new Vector3(0f, 270f, 0f), 0, start);
+            Call("RefreshNode", 2, false);
+            editor.ProcessCommand("0=000016");
+            ClickAt(-15f, 0f);
+            ClickAt(-15f, 0f);
+            editor.SaveObjectLayers();
+            Assert.Single(RouteFile("rt.txt").Split('\n'), line => line.StartsWith("x/"));
         }
 
         [Fact]

@@ -279,6 +279,28 @@ namespace JalnoNex.Tests
             Assert.True(Field<bool>(bus, "stopBrakeOn"));
         }
 
+        [Fact]
+        public void BusSeekingAPlaceForANewPassengerAtAStopWhoseStripIsFullGivesUp()
+        {
+            DrivingScreen bus = RunningBus();
+            foreach (float across in new[] { 20f, 60f })
+                Field<List<SimulationState>>(bus, "EffectList").Add(new SimulationState { IsVisible = true, LastPosition = new Vector3(-across, 6f, -40f) });
+            Assert.True(System.Threading.Tasks.Task.Run(() => bus.FindSpawnPosition(0f, 0f, 41, 0f)).Wait(5000));
+        }
+
+        [Fact]
+        public void ArticulatedBusWithoutAMiddleJointDrivesWithItsRearSection()
+        {
+            DrivingScreen bus = RunningBus();
+            SetField(bus, "Effects", new[] { new SceneState { IsBlocked = true }, new SceneState { LaneIndex = 1, IsBlocked = true }, new SceneState { LaneIndex = 3 } });
+            SetField(bus, "isArticulated", true);
+            SetField(bus, "Weights", new float[] { 0f, 1f, 50f, -150f });
+            SetField(bus, "Heights", new float[2]);
+            SetField(bus, "BindPoses", new Matrix[2]);
+            Drive(bus, 1);
+            Assert.NotEqual(Vector3.Zero, Field<Vector3>(bus, "trailerPosition"));
+        }
+
         static DrivingScreen2 RunningTrolleybus(params AnimatedProp[] doors)
         {
             var around = new Surroundings(doors.Length);
@@ -495,6 +517,15 @@ namespace JalnoNex.Tests
             Assert.True(Field<bool>(tram, "flagAf"));
             Assert.True(Drive(tram, 3, Keys.Up) > 0f);
             Assert.False(Field<bool>(tram, "flagAf"));
+        }
+
+        [Fact]
+        public void TramWhoseOnlyDoorIsNotOnTheSideDoorSideNamesServesAStop()
+        {
+            GameScene tram = RunningTram(new ObjectSettings { MeshIndex = 0 });
+            typeof(GameHost).GetMethod("SetSetting", Members).Invoke(Field<GameHost>(tram, "feed"), new object[] { StringTable.SettingDoorSide(), "1" });
+            tram.AssignRoutes(true);
+            Assert.Equal(0, tram.FindNearestVehicle(Vector3.Zero));
         }
 
         [Fact]

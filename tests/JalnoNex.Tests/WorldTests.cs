@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
 using Scenery;
 using Simulation2;
@@ -82,6 +83,35 @@ namespace JalnoNex.Tests
         {
             var traffic = new TrafficRenderer(null, null, null, null, null, null, null);
             Assert.Equal(expected, (float)typeof(TrafficRenderer).GetMethod("ComputeAcceleration", Hidden).Invoke(traffic, new object[] { target, difference }));
+        }
+
+        [Fact]
+        public void TrafficCarTakingAJunctionsBranchIntoADeadEndLeavesTheRoad()
+        {
+            var traffic = new TrafficRenderer(null, null, new SimulationContext(1f, 1000f), null, null, null, null);
+            Type nodeType = typeof(TrafficRenderer).GetNestedType("RoadNode", BindingFlags.NonPublic);
+            Array nodes = Array.CreateInstance(nodeType, 4);
+            short[] next = { 1, 3, -1, -1 }, branch = { -1, 2, -1, -1 };
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                object node = Activator.CreateInstance(nodeType, true);
+                nodeType.GetField("NextNode").SetValue(node, next[i]);
+                nodeType.GetField("AltNode").SetValue(node, branch[i]);
+                nodes.SetValue(node, i);
+            }
+            typeof(TrafficRenderer).GetField("nodes", Hidden).SetValue(traffic, nodes);
+            typeof(TrafficRenderer).GetField("parkedCars", Hidden).SetValue(traffic, Array.CreateInstance(typeof(TrafficRenderer).GetNestedType("SceneObject", BindingFlags.NonPublic), 0));
+            typeof(TrafficRenderer).GetField("trafficDensity", Hidden).SetValue(traffic, 1f);
+            typeof(TrafficRenderer).GetField("collisionTimer", Hidden).SetValue(traffic, 100f);
+            var cars = (System.Collections.IList)typeof(TrafficRenderer).GetField("cars", Hidden).GetValue(traffic);
+            Type carType = typeof(TrafficRenderer).GetNestedType("TrafficCar", BindingFlags.NonPublic);
+            cars.Add(Activator.CreateInstance(carType, true));
+            object car = Activator.CreateInstance(carType, true);
+            foreach (var (field, value) in new (string, object)[] { ("NextNodeIndex", 1), ("TakeAlternate", true), ("Progress", 0.99f), ("Speed", 500f), ("SegmentLength", 1000f), ("GapToLeader", -1f), ("WasVisible", true) })
+                carType.GetField(field).SetValue(car, value);
+            cars.Add(car);
+            traffic.UpdateTraffic(1f, 1);
+            Assert.Single(cars);
         }
 
         [Fact]
@@ -178,6 +208,19 @@ namespace JalnoNex.Tests
             Assert.Equal(lamp, signal.Slot);
             Assert.Equal(9, other.Slot);
             Assert.Equal(2, screen.GetAspect(99));
+        }
+
+        [Fact]
+        public void SceneryOfARouteWithoutDecalsBuildsItsBatchesWithoutThem()
+        {
+            new SceneryRenderer(null, null, null, null).BuildBatches(Vector3.Zero);
+        }
+
+        [Fact]
+        public void BoardTextOneRowShortOfTheBoardIsPaddedToItsNineteenRows()
+        {
+            var text = (TextRenderer)RuntimeHelpers.GetUninitializedObject(typeof(TextRenderer));
+            Assert.Equal("0010101010101010101.0101010101010101010", text.FormatWithPadding("010101010101010101.101010101010101010", 2, 19));
         }
     }
 }
