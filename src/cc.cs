@@ -720,7 +720,7 @@ namespace Simulation
 		public int FindNearestVehicle(Vector3 position)
 		{
 			float bestDistance = 1E+09f;
-			int best = 1;
+			int best = Math.Min(1, doors.Count - 1);
 			for (int i = 0; i < doors.Count<ObjectSettings>(); i++)
 			{
 				ObjectSettings door = doors[i];
