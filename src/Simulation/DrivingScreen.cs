@@ -1,717 +1,1112 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using System;
-using System.IO;
-using System.Linq;
+using Microsoft.Xna.Framework.Input;
 using Resources;
 using Scenery;
 using Simulation2;
-using JalnoNex;
+using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace Simulation
 {
-    internal partial class DrivingScreen : IGameScreen
-    {
-        public void UpdateTrafficStates(bool checkStop)
-        {
-            float distanceFactor = 0;
-            if (checkStop)
-                if (ActorList.Count() > 0)
-                {
-                    distanceToStop = Vector3.Distance(position, gameScreen.GetStationPosition(ActorList[currentStopIndex].Count, 0, false));
-                    distanceFactor = distanceToStop - 100;
-                }
-            for (int i = 0; i < ProjectileList.Count; i++)
-            {
-                if (ProjectileList[i].IsAnimating())
-                    hud.layerCodes[i] = 2;
-                else
-                {
-                    if (ProjectileList[i].Latched && checkStop && (Rng.Next(0, (int)Math.Truncate(distanceFactor / 400)) == 1 || distanceToStop < 3000))
-                    {
-                        if (SoundCache.ContainsKey(StringTable.WarningSoundName()) && !isVisible)
-                            SoundCache[StringTable.WarningSoundName()].Play();
-                        isVisible = true;
-                        hud.layerCodes[i] = 3;
-                    }
-                    else
-                        if (hud.layerCodes[i] != 3)
-                        hud.layerCodes[i] = 1;
-                }
-            }
-        }
+	internal partial class DrivingScreen : IGameScreen
+	{
+		private GameScreen gameScreen;
 
-        public void Stop2()
-        {
-            for (ushort i = 0; i < modelInstances.Count(); i++)
-            {
-                if (modelInstances[i].IsLoaded) modelInstances[i].ApplyLighting(true, resources.Light);
-            }
-        }
+		private GameHost host;
 
-        public float GetElapsed()
-        {
-            return absSpeed;
-        }
+		private SimulationContext resources;
 
-        public void Initialize()
-        {
-            string command = cabinScreen.statusMessage;
-            cabinScreen.statusMessage = StringTable.Text48();
-            if (command != StringTable.Text48())
-            {
-                string[] args = command.Split('/');
-                if (args[0] == StringTable.Text404())
-                {
-                    resources.IsDirty = true;
-                    customTexts = false;
-                    lineName = args[1];
-                    lineVariant = args[2];
-                    routeInfo = host.ResolveRoute(lineName, lineVariant);
-                    lastPaidLine = StringTable.Text48();
-                    lastPaidRoute = StringTable.Text48();
-                    hasRoute = false;
-                    hasSchedule = false;
-                    ClearSchedule();
-                    this.FormatText(lineName, false, lineVariant);
-                    Refresh();
-                    gameScreen.LoadPathData(lineName, lineVariant);
+		private SceneRenderer sceneData;
 
-                    resources.IsDirty = false;
-                    cabinScreen.showDialog = false;
+		private VehicleSoundPlayer vehicleSounds;
 
-                    delayMinutes = 0;
-                    hasLoaded = false;
-                    stopReached = false;
-                    stopAnnounced = false;
-                    departureReady = false;
-                }
-                else if (args[0] == StringTable.Text94() && !engineRunning)
-                {
-                    cabinScreen.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                }
-                else if (args[0] == StringTable.GetString529())
-                {
-                    ushort stopIndex = Convert.ToUInt16(args[1]);
-                    if (stopIndex != currentStopIndex)
-                    {
-                        if (stopIndex > currentStopIndex)
-                        {
-                            delayMinutes = (ushort)((stopIndex - currentStopIndex) * 4);
-                            if (delayMinutes > maxDelay) delayMinutes = maxDelay;
-                            hud.PlayNotice(2, 10, String.Format(resources.GameWorld.Translate(StringTable.DelayMessageKey()), delayMinutes));
-                        }
-                        currentStopIndex = stopIndex;
-                        ResolveApproach(true);
-                        for (int i = 0; i < ActorList.Count; i++)
-                        {
-                            CueState stop = ActorList[i];
-                            if (i == currentStopIndex)
-                            {
-                                Level = stop.Count;
-                                stop.IsActive = true;
-                            }
-                            else if (i != currentStopIndex && stop.IsActive)
-                                stop.IsActive = false;
+		private Texture2D[] Textures;
 
-                            ActorList[i] = stop;
-                        }
-                        cabinScreen.ResetSelection();
-                        isPlaying = gameScreen.IsZoneActive(Level);
-                        stopHeading = gameScreen.GetZoneGroup(Level);
-                        stopTimer = 0;
-                        Refresh();
+		private JoystickInput joystick;
 
-                        vehicleSounds.SetTarget(currentStopIndex, true);
-                    }
-                }
-                else if (args[0] != StringTable.GetString530() && args[0] == StringTable.GetString531())
-                {
-                    string text = StringTable.Text48();
-                    customTexts = true;
-                    textureCount = 0;
-                    textureIndex = 0;
-                    for (ushort i = 1; i < 5; i++)
-                    {
-                        if (args[i] != StringTable.Text48())
-                            text = File.ReadAllText(args[i]).Split('_')[3];
-                        else
-                            text = StringTable.Text48();
+		private CabinScreen cabinScreen;
 
-                        for (ushort j = 0; j < boneNodes.Count; j++)
-                        {
-                            BoneNode node = boneNodes[j];
-                            if (node.MaterialId <= 32 && i == 4)
-                            {
-                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
-                                node.Priority = 0;
-                                boneNodes[j] = node;
-                            }
-                            else if (node.MaterialId <= 90 && i == 3)
-                            {
-                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
-                                node.Priority = 0;
-                                boneNodes[j] = node;
-                            }
-                            else if (node.MaterialId <= 120 && i == 2)
-                            {
-                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
-                                node.Priority = 0;
-                                boneNodes[j] = node;
-                            }
-                            else if (node.MaterialId > 120 && i == 1)
-                            {
-                                node.Label = transforms.FormatWithPadding(text, node.MaterialId, node.MeshId);
-                                node.Priority = 0;
-                                boneNodes[j] = node;
-                            }
-                        }
-                    }
-                }
-            }
-        }
+		private HudRenderer hud;
 
-        private void DrawVehicleModel(Model model, Matrix world)
-        {
-            Matrix[] boneTransforms = new Matrix[model.Bones.Count];
-            model.CopyAbsoluteBoneTransformsTo(boneTransforms);
-            foreach (ModelMesh mesh in model.Meshes)
-            {
-                foreach (BasicEffect effect in mesh.Effects)
-                {
-                    effect.View = resources.Camera.MaticeView();
-                    effect.Projection = resources.Camera.MaticeProjection();
-                    effect.World = boneTransforms[mesh.ParentBone.Index] * world;
-                }
-                mesh.Draw();
-            }
-        }
+		private TextRenderer transforms;
 
-        public void Pause2()
-        {
-            cabinScreen.Draw();
-        }
+		private TerrainMap terrain;
 
-        public void PushHudState()
-        {
-            bool lowReading = false;
-            hud.stage = ignitionStage;
-            hud.brakeValue = brakeInput;
-            hud.powerValue = throttleInput;
-            hud.needleActive = engineRunning;
-            hud.rpm = rpm;
-            if (engineRunning) sceneData.TargetY = rpm;
+		private ModelInstance[] modelInstances;
 
-            hud.displayedCount = passengerCount;
-            hud.gear = (short)gear;
-            hud.speedLabel = Convert.ToString(Math.Truncate(absSpeed / 11.1749F));
-            hud.currentSpeed = absSpeed / 11.1749F;
-            hud.gearSelector = (short)direction;
-            if (isElectric)
-            {
-                hud.speed = scrollY;
-                if (scrollY < 30) lowReading = true;
-            }
-            else
-            {
-                hud.speed = scrollX;
-                if (scrollX < 35) lowReading = true;
-            }
-            hud.ApplySeatFlags(GetVehicleActiveFlags(), inputHandler.GetPartState(SlotKind.Slot6), inputHandler.GetPartState(SlotKind.Slot5), brakeTestActive, isVisible, handbrakeOn, stopBrakeOn, kneelRoll != 0f, inputHandler.GetState(false), inputHandler.GetPartState(SlotKind.Slot4), lowReading, false, heaterOn && !heaterHolding, emergencyBrake, false, false, doorsOpen);
+		private SceneState[] Effects;
 
-            hud.SetRunning(resources.Light.jeTma);
-        }
+		private Signal2 inputHandler;
 
-        public int GetIndex(bool useCurrent = false)
-        {
-            if (useCurrent) return (int)currentSlot;
-            else return (int)axleOffsets[1];
-        }
+		private ContentManager Content;
 
-        public string GetLabel()
-        {
-            return StringTable.Text48();
-        }
+		private GraphicsDeviceManager Graphics;
 
-        public string GetName()
-        {
-            string name = scrollX.ToString() + StringTable.LogSeparator() + lapCount + StringTable.LogSeparator() + zoom + StringTable.LogSeparator() + (int)position.X + StringTable.LogSeparator() + (int)position.Z + StringTable.LogSeparator() + (int)rotation.Y + StringTable.LogSeparator() + host.GetClientTag() + StringTable.LogSeparator() + scrollY;
-            return name;
-        }
+		private BoundingSphere BoundingVolume;
 
-        public bool[] GetVehicleActiveFlags()
-        {
-            bool[] flags = new bool[ProjectileList.Count];
-            for (int i = 0; i < ProjectileList.Count; i++)
-            {
-                if (ProjectileList[i].IsAnimating() || ProjectileList[i].IsOpen())
-                    flags[i] = true;
-                else
-                    flags[i] = false;
-            }
-            return flags;
-        }
+		private Model[] Models;
 
-        public string GetDescription()
-        {
-            return lineName + StringTable.Text249() + lineVariant + StringTable.PathSeparator() + basePath + StringTable.PathSeparator() + routeCode + StringTable.PathSeparator() + passengerCount + StringTable.PathSeparator() + Level;
-        }
+		private Matrix[] BoneTransforms;
 
-        public void Unload()
-        {
-            if (resources.Camera.pocetSnimkuGenerovaniZrcatka > 0)
-            {
-                for (int i = 0; i < sceneData.Sliders.Count; i++)
-                {
-                    if (i == 0)
-                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
-                    else if (i == 1)
-                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
-                    else
-                        sceneData.Sliders[i].Center = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+		private Matrix[] BindPoses;
 
-                    resources.Camera.NastavitPoziciKamery(sceneData.Sliders[i].Center, i + 1);
-                    sceneData.Sliders[i].Offset = sceneData.GetSliderOffset(sceneData.Sliders[i].Center, sceneData.Sliders[i].Group, sceneData.Sliders[i].Scale, rotation.Y, sceneData.Sliders[i].Rotation);
-                    resources.Camera.NastavitCilKamery(sceneData.Sliders[i].Offset, i + 1);
-                }
-            }
+		private Matrix WorldMatrix;
 
-            resources.Camera.rotaceVozidla = rotation;
-            resources.Camera.poziceVozidla = position;
-            resources.Camera.rychlostVozidlaAbs = absSpeed;
-            resources.Camera.rotaceVolantu = steering;
-            if (resources.Camera.pohledLeveZrcatko)
-                resources.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(mirrorCenterLeft) * Transforms[0]).Translation;
-            else if (resources.Camera.pohledPraveZrcatko)
-                resources.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(mirrorCenterRight) * Transforms[0]).Translation;
+		private Matrix ViewMatrix;
 
-            if (resources.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
-                resources.Camera.poziceRidice = (Matrix.CreateTranslation(driverOffset) * Transforms[0]).Translation;
-        }
+		private Matrix ProjectionMatrix;
 
-        public void Resume()
-        {
-            WorldMatrix = GeometryUtil.RotationXDegrees(rotation.X);
-            ViewMatrix = GeometryUtil.RotationYDegrees(rotation.Y);
-            ProjectionMatrix = GeometryUtil.RotationZDegrees(kneelRoll - rotation.Z - lean);
-            Transforms[0] = Matrix.CreateTranslation(-Velocity) * ProjectionMatrix * WorldMatrix * ViewMatrix * Matrix.CreateTranslation(new Vector3(CameraTarget.X, CameraTarget.Y + Velocity.Y + liftOffset.Y, CameraTarget.Z));
-        }
+		private ushort[] Indices;
 
-        public void UpdateSteeringRotation()
-        {
-            PreviousMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(11.25f * steering));
-        }
+		private Texture2D[] DiffuseTextures;
 
-        public float SmoothValue(float input, float current, float rate, float step, float gain, int limit)
-        {
-            int range = limit - stepOffset;
-            input += (gain * rpm) / range;
-            if (input > 1) input = 1;
-            else if (input < -1) input = -1;
-            if (input >= current) current += step * rate;
-            else if (input < current) current -= step * rate;
-            current = MathHelper.Clamp(current, -1, 1);
-            return current;
-        }
+		private Texture2D[] NormalTextures;
 
-        public void SetSpeed(float elapsed)
-        {
-            for (int i = 0; i < ProjectileList.Count; i++)
-                if (ignitionStage > 0 || (ignitionStage == 0 && ProjectileList[i].StartMode == 1))
-                {
-                    if (ProjectileList[i].WasActive && !ProjectileList[i].IsOpen())
-                    {
-                        SoundCache[ProjectileList[i].MainLabel].Stop();
-                        SoundCache[ProjectileList[i].SecondaryLabel].Play();
-                    }
-                    else if (!ProjectileList[i].WasActive && ProjectileList[i].IsOpen())
-                    {
-                        SoundCache[ProjectileList[i].SecondaryLabel].Stop();
-                        SoundCache[ProjectileList[i].MainLabel].Play();
-                    }
-                    ProjectileList[i].Animate(elapsed);
-                }
-        }
+		private Texture2D[] SpecularTextures;
 
-        public bool CanAccept(ushort node)
-        {
-            if (node == zoneIndex && absSpeed < 250) return true;
-            else return false;
-        }
+		private Vector3[] Positions;
 
-        public string FormatText(string lineId, bool randomizeStart, string variant = "A")
-        {
-            textureCount = 0;
-            textureIndex = 0;
-            string result = StringTable.Text48();
-            if (lineId == StringTable.Text404())
-            {
-                if (variant == StringTable.ServiceVariant1())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader1());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText1()), resources.GameWorld.Translate(StringTable.ServiceText1()), StringTable.ServiceNumber1(), true, StringTable.Text48(), StringTable.Text183(), StringTable.Text48(), StringTable.Text48());
-                    host.SendStatus(StringTable.ServiceLog1() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant2())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader2());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText2()), resources.GameWorld.Translate(StringTable.ServiceText2()), StringTable.ServiceNumber2(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.Text183());
-                    host.SendStatus(StringTable.ServiceLog2() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant3())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader3());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText3()), resources.GameWorld.Translate(StringTable.ServiceText3()), StringTable.ServiceNumber3(), true, StringTable.Text48(), StringTable.Text181(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.SendStatus(StringTable.ServiceLog3() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.GetString466())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader4());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText4()), resources.GameWorld.Translate(StringTable.ServiceText4Alt()), StringTable.ServiceNumber4(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                    host.SendStatus(StringTable.ServiceLog4() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant5())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader5());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText5()), resources.GameWorld.Translate(StringTable.ServiceText5()), StringTable.Text48(), true, StringTable.Text48(), StringTable.TertiaryStyle(), StringTable.Text48(), StringTable.TertiaryStyle());
-                    host.SendStatus(StringTable.ServiceLog5() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant6())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader6());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText6()), resources.GameWorld.Translate(StringTable.ServiceText6Alt()), StringTable.Text48(), false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                    host.SendStatus(StringTable.ServiceLog6() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant7())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader7());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText7()), resources.GameWorld.Translate(StringTable.ServiceText7()), StringTable.Text48(), false, StringTable.Text48(), StringTable.SecondaryStyle(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.SendStatus(StringTable.ServiceLog7() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                else if (variant == StringTable.ServiceVariant8())
-                {
-                    hud.headerText = resources.GameWorld.Translate(StringTable.ServiceHeader8());
-                    this.ApplyDisplayTexts(StringTable.Text48(), resources.GameWorld.Translate(StringTable.ServiceText8()), resources.GameWorld.Translate(StringTable.ServiceText8Alt()), StringTable.Text48(), true, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.SecondaryStyle());
-                    host.SendStatus(StringTable.ServiceLog8() + basePath.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.LogSuffix() + host.GetClientTag());
-                }
-                cabinScreen.LoadStopList(hud.headerText + StringTable.HeaderSuffix(), new Vector3(1));
-            }
-            else
-            {
-                string terminus = StringTable.Text48();
-                string via = StringTable.Text48();
-                string extra = StringTable.Text48();
-                string shownStops = StringTable.Text48();
-                string shownIndices = StringTable.Text48();
-                string[] stopTags = new string[] { };
-                string[] stops = new string[30];
-                string[] stopNames = new string[30];
-                Vector3 firstStopPosition = new Vector3(0);
-                string lineData = host.GetLineData(lineId, variant);
-                string[] detour = new String[5];
+		private Vector3[] Normals;
 
-                detour[0] = StringTable.GetString443();
-                float speedFactor = 1;
-                int detourIndex = 0;
-                using (StringReader reader = new StringReader(lineData))
-                {
-                    string line;
-                    while ((line = reader.ReadLine()) != null)
-                    {
-                        string[] parts = line.Split('/');
-                        if (parts[0] == StringTable.Text404())
-                        {
-                            terminus = parts[2].Replace(StringTable.NameToken1(), StringTable.Text342());
-                            terminus = terminus.Replace(StringTable.NameToken2(), StringTable.Text138());
-                            via = parts[4];
-                            if (parts.Count() == 6) extra = parts[5];
-                        }
-                        if (parts[0] == StringTable.Text341())
-                        {
-                            detour = parts[1].Split(':');
-                            int chance = Convert.ToInt16(detour[2]);
-                            if (Rng.Next(0, chance) != 1) detour[0] = StringTable.GetString443();
-                        }
-                        if (parts[0] == StringTable.Text94())
-                        {
-                            stops = parts[1].Split(':');
-                            if (detour[0] != StringTable.GetString443())
-                            {
-                                for (int i = 0; i < stops.Count(); i++)
-                                {
-                                    if (stops[i] == detour[0]) { detourIndex = i; break; }
-                                }
-                                detourIndex++;
-                                stops = GeometryUtil.InsertStringAt(stops, detour[1], detourIndex);
-                            }
+		private Vector3[] TexCoords3D;
 
-                            stops = gameScreen.KeepNamedIds(stops, false);
-                            stopNames = gameScreen.JoinNames(stops, false).Split('|');
-                            if (stopNames.Count() > 3)
-                            {
-                                ushort counter = 0;
-                                for (ushort i = 0; i < stopNames.Count() - 2; i++)
-                                {
-                                    if (counter == 3)
-                                    {
-                                        if (shownStops != StringTable.Text48())
-                                        {
-                                            shownStops += StringTable.Text342();
-                                            shownIndices += StringTable.Text342();
-                                        }
-                                        shownStops += stopNames[i];
-                                        shownIndices += i;
-                                        counter = 0;
-                                    }
-                                    counter++;
-                                }
-                            }
-                        }
-                        if (parts[0] == StringTable.GetString530())
-                        {
-                            DateTime time = resources.Clock.cas;
-                            firstStopPosition = gameScreen.GetStationPosition(Convert.ToInt16(stops[0]), 0, false);
-                            if (randomizeStart)
-                            {
-                                if (host.UseFixedTime) time = host.FixedTime;
-                                else
-                                {
-                                    float delay = Vector3.Distance(firstStopPosition, position) / 300;
-                                    delay += GeometryUtil.SharedRandom.Next(120, 240);
-                                    delay = MathHelper.Clamp(delay, 60, 900);
-                                    time = time.AddSeconds(delay);
-                                }
-                            }
-                            else
-                                time = cabinScreen.currentTime;
-                            time = time.AddSeconds(-time.Second);
-                            int period = 2;
-                            if (time.Hour < 6 || time.Hour > 19) period = 3;
-                            else if ((time.Hour < 17 && time.Hour > 12) || time.Hour < 10 && time.Hour > 5) period = 1;
-                            else period = 2;
-                            int stopCount = stops.Count();
-                            string[] intervals = new string[stopCount];
-                            if (detour[0] != StringTable.GetString443())
-                            {
-                                string[] baseIntervals = parts[period].Split(':');
-                                intervals = GeometryUtil.InsertStringAt(baseIntervals, detour[4], detourIndex);
-                                intervals[detourIndex - 1] = detour[3];
-                            }
-                            else
-                                intervals = parts[period].Split(':');
-                            for (ushort i = 0; i < stops.Count(); i++)
-                            {
-                                CueState stop = new CueState();
-                                if (i == 0) { stop.IsActive = true; Level = Convert.ToInt16(stops[i]); } else stop.IsActive = false;
-                                stop.IsLoaded = false;
-                                stop.Timestamp = time;
-                                stop.Position = gameScreen.GetStationPosition(Convert.ToInt16(stops[i]), 0, false);
-                                stop.Label = stopNames[i];
-                                stop.Count = Convert.ToInt16(stops[i]);
-                                ActorList.Add(stop);
-                                if (i < intervals.Count()) time = time.AddMinutes(Convert.ToInt16(intervals[i]));
-                            }
+		private Vector2 ScreenSize;
 
-                            result = result + StringTable.Text138() + parts[1];
-                        }
-                        if (parts[0] == StringTable.GetString533())
-                        {
-                            parts[1] = parts[1].Replace(StringTable.Text342(), StringTable.Text48());
-                            maxDelay = Convert.ToUInt16(parts[1]);
-                        }
-                        else if (parts[0] == StringTable.GetString534())
-                        {
-                            parts[1] = parts[1].Replace(StringTable.Text342(), StringTable.Text48());
-                            speedFactor = Convert.ToInt16(parts[1]);
-                            speedFactor = speedFactor / 10;
-                        }
-                        if (parts[0] == StringTable.StopsKey())
-                        {
-                            stopTags = parts[1].Split(';');
-                        }
-                    }
-                }
-                if (shownIndices != StringTable.Text48())
-                {
-                    string[] indices = shownIndices.Split('|');
-                    Faces = new UInt16[indices.Count()];
-                    for (ushort i = 0; i < Faces.Count(); i++) Faces[i] = Convert.ToUInt16(indices[i]);
-                }
-                pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, terminus, via, extra, StringTable.Text404(), shownStops, StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
-                currentStopIndex = 0;
-                this.SpawnVehicles(speedFactor);
-                stopHeading = gameScreen.GetZoneGroup(Level);
-                object[] entry = new object[14];
-                entry[0] = StringTable.LineLogPrefix();
-                entry[1] = lineId;
-                entry[2] = StringTable.Text249();
-                entry[3] = variant;
-                entry[4] = StringTable.LogSeparator();
-                entry[5] = basePath.Replace(StringTable.GetString603(), StringTable.Text48());
-                entry[6] = StringTable.LogSeparator();
-                entry[7] = ActorList[0].Timestamp.Hour;
-                entry[8] = StringTable.Text405();
-                entry[9] = ActorList[0].Timestamp.Minute;
-                entry[10] = StringTable.LogSeparator();
-                entry[11] = ActorList.Count();
-                entry[12] = StringTable.LogSeparator();
-                entry[13] = host.GetClientTag();
-                host.SendStatus(string.Concat(entry));
-                string schedule = StringTable.Text48();
-                Vector3[] stopPositions = new Vector3[ActorList.Count];
-                string[] stopLabels = new string[ActorList.Count];
-                bool[] requestStops = new bool[ActorList.Count];
-                for (int i = 0; i < ActorList.Count(); i++)
-                {
-                    CueState stop = ActorList[i];
-                    stopPositions[i] = gameScreen.GetStationPosition(stop.Count, 0, true);
-                    stopLabels[i] = gameScreen.GetStationName(stop.Count);
-                    requestStops[i] = gameScreen.IsZoneActive(stop.Count);
-                    if (schedule != StringTable.Text48()) schedule += StringTable.Text342();
-                    schedule = schedule + stop.Label + StringTable.Text138() + stop.Timestamp.ToString(StringTable.TimeFormat()) + StringTable.Text138() + (gameScreen.IsZoneActive(stop.Count) ? StringTable.Text94() : StringTable.Text404());
-                }
-                cabinScreen.LoadStopList(schedule, gameScreen.GetStationPosition(Level, 0, false));
-                vehicleSounds.Initialize(stopPositions, stopLabels, requestStops, stopTags);
-            }
-            return result;
-        }
+		private Vector2 ScreenOffset;
 
-        public void ClearSchedule()
-        {
-            ActorList.Clear();
-            EffectList.Clear();
-            passengerCount = 0;
-            boardedCount = 0;
-            alightedCount = 0;
-            penaltyCount = 0;
-            bonusCount = 0;
-            statusText = StringTable.Text48();
-        }
+		private Matrix CameraMatrix;
 
-        public void ApplyDisplayTexts(string lineId, string frontText, string sideText, string number, bool lit, string stopList, string frontStyle = "", string rearStyle = "", string sideStyle = "")
-        {
-            bool normalsBuilt = false;
-            bool diffuseBuilt = false;
-            for (ushort i = 0; i < boneNodes.Count; i++)
-            {
-                BoneNode node = boneNodes[i];
-                if (!(displaysLit || node.ModelId < 2) || (node.ModelId <= 1 && !displaysInitialized))
-                {
-                    pendingDisplayTexts = string.Format(StringTable.DisplayFormat(), lineId, frontText, sideText, number, lit ? StringTable.Text94() : StringTable.Text404(), stopList, frontStyle, rearStyle, sideStyle);
-                    return;
-                }
+		private Matrix ProjectionBuffer;
 
-                if (node.MaterialId > 120)
-                {
-                    node.Label = transforms.HyphenateText(lineId, frontText, node.MaterialId, lit, frontStyle, rearStyle);
-                    node.Priority = 0;
-                }
+		private Vector3 CameraPosition;
 
-                else if (node.MaterialId >= 110)
-                {
-                    if (stopList != StringTable.Text48() && lineId != StringTable.Text404())
-                    {
-                        if (!diffuseBuilt)
-                        {
-                            bool fullRefresh = false;
-                            if (lineName == StringTable.Text404() || customTexts) fullRefresh = true;
-                            string[] parts = stopList.Split('|');
-                            textureCount = (UInt16)(parts.Count() + 1);
-                            textureIndex = 0;
-                            DiffuseTextures = new Texture2D[textureCount];
-                            for (ushort j = 0; j < parts.Count(); j++)
-                            {
-                                DiffuseTextures[j] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
-                                DiffuseTextures[j] = transforms.CopyTargetToTexture(DiffuseTextures[j], node.MaterialId);
-                            }
-                            DiffuseTextures[textureCount - 1] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), fullRefresh);
-                            DiffuseTextures[textureCount - 1] = transforms.CopyTargetToTexture(DiffuseTextures[textureCount - 1], node.MaterialId);
-                            diffuseBuilt = true;
-                        }
-                    }
-                    else
-                    {
-                        node.Label = transforms.HyphenateText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
-                        node.Priority = 0;
-                    }
-                }
+		private Vector3 CameraTarget;
 
-                else if (node.MaterialId >= 80)
-                {
-                    if (stopList != StringTable.Text48() && lineId != StringTable.Text404())
-                    {
-                        if (!normalsBuilt)
-                        {
-                            string[] parts = stopList.Split('|');
-                            textureCount = (UInt16)(parts.Count() + 1);
-                            NormalTextures = new Texture2D[textureCount];
-                            for (ushort j = 0; j < parts.Count(); j++)
-                            {
-                                NormalTextures[j] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342() + parts[j], node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
-                                NormalTextures[j] = transforms.CopyTargetToTexture(NormalTextures[j], node.MaterialId);
-                            }
-                            NormalTextures[textureCount - 1] = transforms.RenderGlyphRow(null, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, 0, node.MaterialId, transforms.HyphenateText(lineId, sideText + StringTable.Text342(), node.MaterialId, lit, sideStyle, StringTable.Text48()), true);
-                            NormalTextures[textureCount - 1] = transforms.CopyTargetToTexture(NormalTextures[textureCount - 1], node.MaterialId);
-                            normalsBuilt = true;
-                        }
-                    }
-                    else
-                    {
-                        node.Label = transforms.HyphenateText(lineId, sideText, node.MaterialId, lit, sideStyle, StringTable.Text48());
-                        node.Priority = 0;
-                    }
-                }
-                else
-                {
-                    node.Label = transforms.HyphenateText(lineId, number, node.MaterialId, lit, StringTable.Text48(), StringTable.Text48());
-                    node.Priority = 0;
-                }
-                boneNodes[i] = node;
-            }
-        }
+		private SoundEffect MainSound;
 
-        public void AdvanceDisplayTimers(float elapsed, bool immediate = false)
-        {
-            if (displaysInitialized)
-            {
-                for (ushort i = 0; i < boneNodes.Count(); i++)
-                {
-                    BoneNode node = boneNodes[i];
-                    if (node.Label != StringTable.Text48())
-                    {
-                        node.Scale -= 7f * elapsed;
-                        if (node.Scale < 0)
-                        {
-                            if (node.ModelId <= 1)
-                            {
-                                node.SecondaryTexture = transforms.RenderGlyphRow(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, true);
-                                node.Label = StringTable.Text48();
-                            }
-                            else
-                            {
-                                bool fullRefresh = false;
-                                if (lineName == StringTable.Text404() || customTexts) fullRefresh = true;
-                                node.Scale = 1;
-                                node.SecondaryTexture = transforms.RenderGlyphRow(node.SecondaryTexture, node.IsTinted, node.PrimaryTint, node.SecondaryTint, node.AccentTint, node.ModelId, node.Priority, node.MaterialId, node.Label, fullRefresh);
-                                node.Label = StringTable.Text48();
-                            }
-                            Textures[i] = transforms.CopyTargetToTexture(node.SecondaryTexture, node.MaterialId);
-                        }
-                        boneNodes[i] = node;
-                    }
-                }
-            }
-        }
+		private Stream SoundStream;
 
-        public int CountPendingHazards()
-        {
-            int count = 0;
-            for (int i = 0; i < EffectList.Count(); i++)
-            {
-                SimulationState state = EffectList[i];
-                if (!state.WasLit) count++;
-            }
-            return count;
-        }
-    }
+		private SoundEffect secondarySound;
+
+		private SoundEffect tertiarySound;
+
+		private SoundEffectInstance ActiveSound;
+
+		private SoundEffectInstance soundInstance1;
+
+		private SoundEffectInstance soundInstance2;
+
+		private SoundEffectInstance soundInstance3;
+
+		private SoundEffectInstance soundInstance4;
+
+		private SoundEffectInstance soundInstance5;
+
+		private SoundEffectInstance soundInstance6;
+
+		private SoundEffectInstance soundInstance7;
+
+		private SoundEffectInstance soundInstance8;
+
+		private SoundEffectInstance soundInstance9;
+
+		private SoundEffect soundEffect1;
+
+		private SoundEffect soundEffect2;
+
+		private SoundEffect soundEffect3;
+
+		private SoundEffect soundEffect4;
+
+		private SoundEffectInstance[] SoundPool;
+
+		private SoundEffectInstance[] LoopingSounds;
+
+		private Model MainModel;
+
+		private Model model1;
+
+		private Model model2;
+
+		private Model model3;
+
+		private Model model4;
+
+		private Model model5;
+
+		private Model model6;
+
+		private Model model7;
+
+		private Model model8;
+
+		private Model model9;
+
+		private Model model10;
+
+		private Model model11;
+
+		private Model model12;
+
+		private Model model13;
+
+		private Model model14;
+
+		private Model model15;
+
+		private KeyboardState KeyboardInput;
+
+		private MouseState MouseInput;
+
+		private Matrix CurrentMatrix;
+
+		private Matrix PreviousMatrix;
+
+		private const float MaxSpeed = 40f;
+
+		private const float TurnRadius = 22f;
+
+		private const float DriftLimit = 5f;
+
+		private const float BaseScale = 1f;
+
+		private const float CullDistance = 200f;
+
+		private const float FadeDistance = 100f;
+
+		private float Throttle;
+
+		private int[] Scores;
+
+		private int Lives;
+
+		private int Level;
+
+		private ushort[] Faces;
+
+		private float[] Heights;
+
+		private float Elapsed;
+
+		private float Remaining;
+
+		private BasicEffect Effect;
+
+		private int Phase;
+
+		private float Timer;
+
+		private float hunger;
+
+		private float thirst;
+
+		private float fatigue;
+
+		private float stress;
+
+		private float cleanliness;
+
+		private float sleep;
+
+		private float sickness;
+
+		private float condition;
+
+		private int bruises;
+
+		private int wounds;
+
+		private bool IsPaused2;
+
+		private Vector3 Velocity;
+
+		private Vector3 Acceleration;
+
+		private float auxValue1;
+
+		private float auxValue2;
+
+		private int[] Counters;
+
+		private int counter1;
+
+		private int counter2;
+
+		private int counter3;
+
+		private int counter4;
+
+		private BoundingSphere Bounds = new BoundingSphere(Vector3.Zero, 35f);
+
+		private Vector3[] Corners = new Vector3[]
+		{
+			Vector3.Zero,
+			Vector3.Zero,
+			Vector3.Zero,
+			Vector3.Zero
+		};
+
+		private Matrix[] Transforms = new Matrix[2];
+
+		private Random Rng = new Random();
+
+		private Vector3 position1 = new Vector3(0f);
+
+		private Vector3 position2 = new Vector3(0f);
+
+		private Vector3 position3 = new Vector3(0f);
+
+		private Vector3 mirrorCenterLeft = new Vector3(0f);
+
+		private Vector3 mirrorCenterRight = new Vector3(0f);
+
+		private Vector3 position4 = default(Vector3);
+
+		private Vector3 position5 = new Vector3(0f);
+
+		private Vector3[] positionPair = new Vector3[2];
+
+		private Dictionary<string, Model> ModelCache = new Dictionary<string, Model>();
+
+		private Dictionary<string, Texture2D> TextureCache = new Dictionary<string, Texture2D>();
+
+		private Dictionary<string, SoundEffectInstance> SoundCache = new Dictionary<string, SoundEffectInstance>();
+
+		private Dictionary<string, Matrix[]> BoneCache = new Dictionary<string, Matrix[]>();
+
+		private List<DrivingScreen.CueState> ActorList = new List<DrivingScreen.CueState>();
+
+		private List<AnimatedProp> ProjectileList = new List<AnimatedProp>();
+
+		private List<SimulationState> EffectList = new List<SimulationState>();
+
+		private List<DrivingScreen.BoneNode> boneNodes = new List<DrivingScreen.BoneNode>();
+
+		private List<DrivingScreen.LabelEntry> reportEntries = new List<DrivingScreen.LabelEntry>();
+
+		private float[] Curve = new float[]
+		{
+			0.1f, 0.1f, 0.1f, 0.12f, 0.15f, 0.22f, 0.32f, 0.42f, 0.53f, 0.69f, 0.8f, 0.9f, 1.03f, 1.15f, 1.3f, 1.5f, 1.4f, 1.35f, 1.15f, 1.1f,
+			1f, 1f, 1f, 1f, 1.02f, 1.1f, 1.12f, 1.15f, 1.21f, 1.2f, 1.18f, 1.15f, 1.11f, 1.08f, 1f, 0.95f, 0.9f, 0.85f, 0.8f, 0.72f, 0.55f, 0.4f,
+			0.35f, 0.31f, 0.25f, 0.19f, 0.13f, 0.11f
+		};
+
+		private bool flag1 = false;
+
+		private float amount1 = 0f;
+
+		private bool flag2 = false;
+
+		private bool flag3 = false;
+
+		private bool flag4 = false;
+
+		private bool flag5 = false;
+
+		private bool flag6 = false;
+
+		private bool flag7 = false;
+
+		private bool flag8 = false;
+
+		private bool flag9 = false;
+
+		private bool flag10 = false;
+
+		public string PendingCommand = StringTable.Text48();
+
+		private bool flag11 = false;
+
+		private bool flag12 = false;
+
+		private bool flag13 = false;
+
+		private bool flag14 = false;
+
+		private bool flag15 = false;
+
+		private bool flag16 = true;
+
+		private bool flag17 = false;
+
+		private bool flag18 = false;
+
+		private bool flag19 = false;
+
+		private bool flag20 = false;
+
+		private bool bothActive = false;
+
+		private bool flag21 = true;
+
+		private bool flag22 = false;
+
+		private bool leftActive = false;
+
+		private bool rightActive = false;
+
+		private bool flag23 = true;
+
+		private bool flag24 = false;
+
+		private bool flag25 = false;
+
+		private bool flag26 = false;
+
+		private bool flag27 = false;
+
+		private bool flag28 = false;
+
+		private bool flag29 = false;
+
+		private bool flag30 = false;
+
+		private bool flag31 = false;
+
+		private bool hasLoaded = false;
+
+		private bool flag32 = false;
+
+		private bool flag33 = false;
+
+		private bool flag34 = false;
+
+		private bool isVisible = false;
+
+		private bool flag35 = false;
+
+		private bool flag36 = false;
+
+		private bool isVisible2 = false;
+
+		private bool flag37 = false;
+
+		private bool flag38 = false;
+
+		private bool flag39 = false;
+
+		private bool flag40 = false;
+
+		private bool isPlaying = false;
+
+		private bool isReportReady = false;
+
+		private bool isMuted = false;
+
+		private bool flag41 = false;
+
+		private bool isPaused = false;
+
+		private bool isLoaded = false;
+
+		private bool flag42 = false;
+
+		private bool flag43 = false;
+
+		private bool flag44 = false;
+
+		private bool flag45 = false;
+
+		private bool flag46 = false;
+
+		private bool flag47 = false;
+
+		private bool flag48 = false;
+
+		private bool flag49 = false;
+
+		private InputMode inputMode = InputMode.ModeNone;
+
+		private int value1 = 0;
+
+		private int value2 = 0;
+
+		private int value3 = 255;
+
+		private int value4 = 0;
+
+		private int value5 = -1;
+
+		private int value6 = 0;
+
+		private int value7 = 0;
+
+		private float amount2 = 0f;
+
+		private ushort code1 = 0;
+
+		private int value8 = 0;
+
+		private int value9 = 0;
+
+		private int value10 = 0;
+
+		private int value11 = 0;
+
+		private int value12 = 0;
+
+		private int frameIndex = 0;
+
+		private int lapCount = 0;
+
+		private int phase = 0;
+
+		private int value13 = 1300;
+
+		private int value14 = 10;
+
+		private int value15 = 0;
+
+		private int value16 = 0;
+
+		private int value17 = 0;
+
+		private int value18 = 0;
+
+		private int value19 = 0;
+
+		private int value20 = 0;
+
+		private int value21 = 0;
+
+		private ushort code2 = 1;
+
+		private short code3 = -1;
+
+		private ushort code4 = 0;
+
+		private ushort code5 = 0;
+
+		private ushort code6 = 0;
+
+		private ushort code7 = 0;
+
+		private int value22 = 0;
+
+		private ushort code8 = 0;
+
+		private ushort code9 = 0;
+
+		private float amount3 = 0f;
+
+		private float amount4 = 0f;
+
+		private float amount5 = 0f;
+
+		private float amount6 = 0f;
+
+		private float amount7 = 0f;
+
+		private float amount8 = 0f;
+
+		private float amount9 = 0f;
+
+		private float amount10 = 0f;
+
+		private float amount11 = 0f;
+
+		private float amount12 = 0f;
+
+		private float amount13 = 0f;
+
+		private float amount14 = 0f;
+
+		private float amount15 = 0f;
+
+		private float amount16 = 0f;
+
+		private float amount17 = 0f;
+
+		private float amount18 = 0f;
+
+		private float amount19 = 0f;
+
+		private float amount20 = 1f;
+
+		private float amount21 = 1f;
+
+		private float amount22 = 0f;
+
+		private float amount23 = 0f;
+
+		private float amount24 = 0f;
+
+		private float amount25 = 0f;
+
+		private float amount26 = 0f;
+
+		private float amount27 = 0f;
+
+		private float amount28 = 0f;
+
+		private float amount29 = 0f;
+
+		private float amount30 = 0f;
+
+		private float amount31 = 0f;
+
+		private float amount32 = 0f;
+
+		private float amount33 = 0f;
+
+		private float amount34 = 0f;
+
+		private float amount35 = 0f;
+
+		private float scrollX = 0f;
+
+		private float scrollY = 0f;
+
+		private float amount36 = 0f;
+
+		private float amount37 = 0f;
+
+		private float amount38 = 0f;
+
+		private float amount39 = 0f;
+
+		private float zoom = 0f;
+
+		private float amount40 = 0f;
+
+		private float amount41 = 0f;
+
+		private float amount42 = 0f;
+
+		private float amount43 = 0f;
+
+		private float amount44 = 0f;
+
+		private float amount45 = 0.35f;
+
+		private float amount46 = 0f;
+
+		private float amount47 = 0f;
+
+		private string LabelText = StringTable.Text48();
+
+		private string activeMirrorName = StringTable.Text48();
+
+		private string text1 = StringTable.Text48();
+
+		private string text2 = StringTable.Text48();
+
+		private string text3 = StringTable.Text48();
+
+		private string reportText = StringTable.Text48();
+
+		private string text4 = StringTable.Text404();
+
+		private string text5 = StringTable.Text2059();
+
+		private string basePath = StringTable.Text2087();
+
+		private string text6 = StringTable.Text2088();
+
+		private string text7 = StringTable.Text48();
+
+		private float[] Weights = new float[4];
+
+		private int[] Slots = new int[20];
+
+		private int[] Pair = new int[2];
+
+		private bool isInMirrorSection = false;
+
+		private bool flag50 = false;
+
+		private int[] indexPair = new int[2];
+
+		private float amount48 = 0f;
+
+		private Vector3 offset1 = Vector3.Zero;
+
+		private Vector3 offset2 = Vector3.Zero;
+
+		private float amount49 = 0f;
+
+		private float amount50 = 0f;
+
+		private int value23 = 0;
+
+		private int MaxStage = 13;
+
+		private float[] Gravity = new float[]
+		{
+			49f,
+			3.5f,
+			0.25f
+		};
+
+		private Vector3 rotation;
+
+		private float speed;
+
+		private float throttleInput;
+
+		private float absSpeed;
+
+		private float steering;
+
+		private int tutorialStep;
+
+		private Vector3 position;
+
+		private int ignitionStage;
+
+		private float brakeInput;
+
+		private float soundVolume = 1f;
+
+		private SoundEffectInstance coastSound;
+
+		private string lineName = StringTable.Text404();
+
+		private bool doorsRequested;
+
+		private SoundEffectInstance turboSound;
+
+		private ushort promptKind;
+
+		private bool stopBrakeOn;
+
+		private int direction;
+
+		private int gear;
+
+		private Vector3 liftOffset;
+
+		private float mouseThrottle;
+
+		private float refuelAmount;
+
+		private bool doorsOpen;
+
+		private bool engineRunning;
+
+		private SoundEffectInstance brakeHissSound;
+
+		private Vector3 trailerAngles;
+
+		private float rpm;
+
+		private float deceleration;
+
+		private int probeStep;
+
+		private float brakeDip;
+
+		private bool isElectric;
+
+		private bool heaterOn;
+
+		private ushort textureCount;
+
+		private SoundEffectInstance accelSound;
+
+		private bool hasStopBrake;
+
+		private float indicatorCooldown;
+
+		private int currentStop;
+
+		private float curbVolume;
+
+		private bool handbrakeOn = true;
+
+		private ushort currentStopIndex;
+
+		private string lineVariant = StringTable.Text48();
+
+		private int lastDelay;
+
+		private float collisionPush;
+
+		private float lastSpeed;
+
+		private float idleRpm = 700f;
+
+		private bool doorsMoving;
+
+		private float[] axleOffsets = new float[2];
+
+		private string pendingDisplayTexts = StringTable.Text48();
+
+		private SoundEffect stopBrakeReleaseSound;
+
+		private SoundEffect stopBrakeApplySound;
+
+		private bool hasTurboSounds;
+
+		private int deliverySignal;
+
+		private bool displaysLit;
+
+		private bool rearDoorsActive;
+
+		private int fareOverride = -1;
+
+		private int stopHeading;
+
+		private int passengerCount;
+
+		private float swayTarget;
+
+		private bool isArticulated;
+
+		private int curbHits;
+
+		private bool engineStarting;
+
+		private float articulation;
+
+		private float kneelRoll;
+
+		private float compressorTimer;
+
+		private bool kneeling;
+
+		private int alightingPassengers;
+
+		private float slopeAngle;
+
+		private bool isDoorOverride;
+
+		private bool frontDoorActive;
+
+		private bool atStop;
+
+		private bool routeCompleted;
+
+		private int delaySeconds;
+
+		private float sway;
+
+		private float lean;
+
+		private float curbCheckTimer;
+
+		private float trailerSway;
+
+		private SoundEffectInstance idleSound;
+
+		private float airPressure;
+
+		private bool heaterHolding;
+
+		private float tankCapacity = 250f;
+
+		private int displayResetDelay;
+
+		private bool sessionActive;
+
+		private SoundEffectInstance startJerkSound;
+
+		private SoundEffect handbrakeReleaseSound;
+
+		private SoundEffect handbrakeApplySound;
+
+		private SoundEffectInstance reverseBeepSound;
+
+		private bool deliveryPending;
+
+		private float indicatorTimer;
+
+		private bool stopMode;
+
+		private float closestStopDistance;
+
+		private float stopDistance;
+
+		private float lastSteering;
+
+		private int gearCount = 1;
+
+		private float rpmRange = 1500f;
+
+		private int waitingPassengers;
+
+		private Vector3[] stopPoints = new Vector3[2];
+
+		private float impactForce;
+
+		private float mood = 100f;
+
+		private ushort delayMinutes;
+
+		private bool customTexts;
+
+		private bool edl;
+
+		private bool stopBrakeManual;
+
+		private float brakeHeat;
+
+		private ushort openDoorCount;
+
+		private bool brakeTestActive;
+
+		private bool stopModePending;
+
+		private int totalEarly;
+
+		private int totalLate;
+
+		private bool swayRising;
+
+		private float leanTarget;
+
+		private bool announcementsOn;
+
+		private SoundEffectInstance starterSound;
+
+		private float trailerSwayTarget;
+
+		private float olderSpeed;
+
+		private int coldWarningDelay;
+
+		private float stopLabelTimer;
+
+		private bool hornOn;
+
+		private bool rightCancelArmed;
+
+		private bool leftCancelArmed;
+
+		private bool capacityMessageShown;
+
+		private int vehicleType;
+
+		private bool bellPlayed;
+
+		private Model driverModel;
+
+		private ushort textureIndex;
+
+		private float distanceToStop;
+
+		private bool eja;
+
+		private float egj;
+
+		private short eji;
+
+		private bool eed;
+
+		private bool S;
+
+		private float lockedWheelAngle;
+
+		private float displayedWheelAngle;
+
+		private float lastIndicatorTimer;
+
+		private bool doorAlarmOn;
+
+		private bool doorsMovingBefore;
+
+		private string lastPaidLine = StringTable.Text48();
+
+		private string lastPaidRoute = StringTable.Text48();
+
+		private int previousLevel;
+
+		private string delayLog = StringTable.Text48();
+
+		private float leanScale = 1f;
+
+		private float trailerSwayVelocity;
+
+		private Vector3 trailerPosition;
+
+		private int axleLayout;
+
+		private bool hasMiddleJoint;
+
+		private float starterDrain;
+
+		private bool heaterMode;
+
+		private bool heaterNoticeShown;
+
+		private int secondCounter;
+
+		private bool displaysInitialized;
+
+		private float kneelAngle;
+
+		private short zoneIndex = -1;
+
+		private bool autoDoors;
+
+		private bool bellEnabled;
+
+		private SoundEffectInstance stopSound;
+
+		private Vector3 driverOffset;
+
+		private float overlayParam;
+
+		private ushort maxDelay = 20;
+
+		private float ai;
+
+		private short ejl;
+
+		private bool eea;
+
+		private Model ebu;
+
+		private Model ebx;
+
+		private Model ecb;
+
+		private Model ebq;
+
+		private Model ebt;
+
+		private Model eby;
+
+		private Model eca;
+
+		private Model ebz;
+
+		private Model ebr;
+
+		private Model ebs;
+
+		private Model ebv;
+
+		private Model ebw;
+
+		private bool r;
+
+		private float ehv;
+
+		private SoundEffect hornEndSound;
+
+		private float rollingResistance;
+
+		private float swayVelocity;
+
+		private bool trailerSwayRising;
+
+		private float previousPitch;
+
+		private bool tutorialGoalReached;
+
+		private int startCounter;
+
+		private float powerFactor = 1f;
+
+		private bool heaterModeAvailable;
+
+		private float markerValue;
+
+		private float brakeFactor = 1f;
+
+		private float capacityFactor = 1f;
+
+		private bool passengersHurry;
+
+		private float damageLevel;
+
+		private SoundEffectInstance crashSound;
+
+		private int stepCounter;
+
+		private int tickCounter;
+
+		private bool hasArrived;
+
+		private bool hasDeparted;
+
+		private bool isBoarding;
+
+		private int stopCounter;
+
+		private int lapCounter;
+
+		private bool needsReset;
+
+		private SoundEffectInstance auxSound1;
+
+		private SoundEffectInstance auxSound2;
+
+		private SoundEffectInstance auxSound3;
+
+		private SoundEffectInstance auxSound4;
+
+		private SoundEffectInstance auxSound5;
+
+		private SoundEffectInstance auxSound6;
+
+		private Signal2 signals;
+
+		private bool showDriver;
+
+		private bool showOverlay;
+
+		private Model overlayFront;
+
+		private Model overlayRear;
+
+		private bool isAnnounced;
+
+		private bool isClosing;
+
+		private float stopTimer;
+
+		private bool emergencyBrake;
+
+		private int currentSlot;
+
+		private string routeCode = StringTable.Text48();
+
+		private int stepOffset;
+
+		private string lineFolder = StringTable.Text48();
+
+		private int boardedCount;
+
+		private int alightedCount;
+
+		private int penaltyCount;
+
+		private int bonusCount;
+
+		private string statusText = StringTable.Text48();
+
+		private int routeInfo;
+
+		private bool hasRoute;
+
+		private bool hasSchedule;
+
+		private bool stopReached;
+
+		private bool stopAnnounced;
+
+		private bool departureReady;
+
+		public DrivingScreen(ContentManager content, GraphicsDeviceManager graphics, GameScreen gameScreen, GameHost host, SimulationContext context, HudRenderer hud, JoystickInput joystick, TerrainMap terrain)
+		{
+			this.terrain = terrain;
+			this.cabinScreen = new CabinScreen(content, graphics, context, host);
+			this.transforms = new TextRenderer(content, graphics, host.UseMipmaps);
+			this.sceneData = new SceneRenderer(content, graphics, context, host, hud, this.cabinScreen);
+			this.Graphics = graphics;
+			this.Content = content;
+			this.gameScreen = gameScreen;
+			this.host = host;
+			this.resources = context;
+			this.hud = hud;
+			this.joystick = joystick;
+		}
+	}
 }

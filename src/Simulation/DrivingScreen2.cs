@@ -1,1461 +1,359 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Resources;
-using Scenery;
-using Simulation2;
+using Microsoft.Xna.Framework.Input;
 
-namespace Simulation
-{
-    internal partial class DrivingScreen2 : IGameScreen
-    {
-        public void LoadLevel(string music, string effect, string[] placement, string levelFolder, float[] parameters, string icon, string reserved, string statValues, string lapValues, string expectedSizeKb, short hour)
+namespace Simulation {
+    internal partial class DrivingScreen2 : Simulation2.IGameScreen {
+        private Simulation2.GameScreen meshRenderer;
+        private Simulation2.GameHost inputState;
+        private Scenery.SimulationContext context;
+        private Scenery.TerrainMap inputHandler;
+        private Scenery.VehicleSoundPlayer audioManager;
+        private Scenery.CabinScreen interaction;
+        private Simulation2.HudRenderer messages;
+        private Simulation2.TextRenderer sceneLoader;
+        private Simulation2.JoystickInput controlSettings;
+        private Scenery.DistanceGauge distanceGauge;
+        private Scenery.Signal2 actorController;
+        private Scenery.SceneRenderer cameraRig;
+        private Simulation2.SceneState[] lightParts;
+        private Simulation2.ModelInstance[] checkpoints;
+        private BoundingSphere boundingSphere = new BoundingSphere(Vector3.Zero, 35f);
+        private BoundingSphere boundingVolume;
+        private Matrix worldMatrix;
+        private Matrix viewMatrix;
+        private Matrix projectionMatrix;
+        private Matrix[] boneTransforms;
+        private Matrix carTransform;
+        private Matrix cameraOffset;
+        private Microsoft.Xna.Framework.Audio.SoundEffect engineSound;
+        private Microsoft.Xna.Framework.Content.ContentManager contentManager;
+        private Stream soundStream;
+        private Microsoft.Xna.Framework.Audio.SoundEffect brakeSound;
+        private Microsoft.Xna.Framework.Audio.SoundEffectInstance engineLoop;
+        private Microsoft.Xna.Framework.Audio.SoundEffectInstance brakeLoop;
+        private Microsoft.Xna.Framework.Audio.SoundEffectInstance[] soundInstances;
+        private Microsoft.Xna.Framework.Graphics.Model carModel;
+        private Microsoft.Xna.Framework.Graphics.Model cabModel;
+        private Microsoft.Xna.Framework.Graphics.Model leftMirrorModel;
+        private Microsoft.Xna.Framework.Graphics.Model rightMirrorModel;
+        private Microsoft.Xna.Framework.Input.KeyboardState keyboardState;
+        private Microsoft.Xna.Framework.Input.MouseState mouseState;
+        private Microsoft.Xna.Framework.GraphicsDeviceManager graphicsManager;
+        private Microsoft.Xna.Framework.Graphics.Texture2D[] carTextures;
+        private Microsoft.Xna.Framework.Graphics.Model[] models;
+        private const float maxSpeed = 40f;
+        private Vector3 cabRotation = new Vector3(0f);
+        private Vector3 cabPosition = new Vector3(0f);
+        private Vector3 downforce = new Vector3(0f);
+        private const float boostSpeed = 22f;
+        private const float steerFactor = 1.2f;
+        private Vector3 angularVelocity = new Vector3(0f);
+        private Vector3 contactNormal = new Vector3(0f, 0f, 0f);
+        private Vector3 impactPoint = default(Vector3);
+        private Vector3 eyePosition = new Vector3(0f);
+        private const float turnRate = 6f;
+        private const float minScale = 1f;
+        private const float drawDistance = 200f;
+        private const float fogDistance = 100f;
+        private float ambientVolume;
+        private float speedLimit;
+        private float throttleInput;
+        private Color clearColor;
+        private BasicEffect basicEffect;
+        private Matrix scratchTransform;
+        private int dayCounter;
+        private float coolantLevel;
+        private float brakeForce;
+        private float airPressure;
+        private float fuelLevel2 = 0f;
+        private float moodLevel = 0f;
+        private float cameraDistance;
+        private float boilerHeat;
+        private float boilerPressure;
+        private float headingAngle;
+        private int hitCount;
+        private int frameCounter = 0;
+        private Microsoft.Xna.Framework.Graphics.Texture2D[] highlightTextures;
+        private Microsoft.Xna.Framework.Graphics.Texture2D[] alternateTextures;
+        private Microsoft.Xna.Framework.Graphics.Texture2D[] wallTextures;
+        private Vector3[] lightPositionsA;
+        private Vector3[] lightPositionsB;
+        private Vector3[] lightPositionsC;
+        private VertexPositionColor[] lineVertices = new VertexPositionColor[2]
         {
-            this.audioManager = new VehicleSoundPlayer(this.inputState.GongVariant, this.inputState.VoiceFolder, this.inputState.NextStopAnnouncement, this.inputState.CurrentStopAnnouncement);
-            this.carName = StringTable.Text48();
-            this.checkpoints = new ModelInstance[50];
-            for (ushort index = 0; index < Enumerable.Count<ModelInstance>(this.checkpoints); index += 1)
-            {
-                this.checkpoints[(int)index] = default(ModelInstance);
-            }
-            this.indices = new ushort[0];
-            this.models = new Microsoft.Xna.Framework.Graphics.Model[0];
-            this.modelOffsets = new Matrix[0];
-            string block = StringTable.Text48();
-            this.carModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.UF());
-            this.messages.lapCount = hour;
-            this.messages.timeValue = GeometryUtil.AdjustByRange((float)this.context.Clock.cas.Hour, (float)hour);
-            this.interaction.LoadScreen((ushort)1);
-            this.sceneLoader.LoadTextures();
-            string[] lapParts = lapValues.Split(new char[]
-            {
-                '_'
-            });
-            this.lapTimes = new int[Enumerable.Count<string>(lapParts)];
-            for (int i = 0; i < Enumerable.Count<string>(lapParts); i++)
-            {
-                this.lapTimes[i] = Convert.ToInt16(lapParts[i]);
-            }
-            this.basicEffect = new BasicEffect(this.graphicsManager.GraphicsDevice)
-            {
-                VertexColorEnabled = true
-            };
-            this.clearColor = new Microsoft.Xna.Framework.Color(45, 45, 45);
-            this.iconName = icon;
-            this.musicName = music;
-            this.effectName = effect;
-            this.lastCheckpoint = this.inputState.ResolveRoute(this.musicName, this.effectName);
-            this.cabPosition.X = Convert.ToInt32(placement[0]);
-            this.cabPosition.Z = Convert.ToInt32(placement[2]);
-            this.cabRotation.Y = Convert.ToInt16(placement[1]);
-            if (Enumerable.Count<string>(placement) == 4)
-            {
-                this.couplerOffset.Y = (float)Convert.ToInt16(placement[3]);
-                this.ambientLevel = this.couplerOffset.Y;
-                this.panPosition = this.couplerOffset.Y * -0.8f;
-                this.diffuseLevel = this.panPosition;
-            }
-            float[] referenceDepths = new float[2];
-            this.defaultFolder = StringTable.GetString603() + levelFolder;
-            this.boundingVolume = new BoundingSphere(this.cabPosition, 50f);
-            this.nearPlane = parameters[1];
-            this.alphaValue = parameters[3];
-            this.gearIndex = (int)parameters[4];
-            this.difficulty = (int)parameters[5];
-            this.brakeLevel = (int)parameters[6];
-            string[] stats = statValues.Split(new char[]
-            {
-                '|'
-            });
-            for (ushort index = 0; index < Enumerable.Count<string>(stats); index += 1)
-            {
-                if (Enumerable.Contains<char>(stats[(int)index], 'E'))
-                {
-                    stats[(int)index] = StringTable.Text404();
-                }
-            }
-            this.dayCounter = Convert.ToInt16(stats[0]);
-            this.coolantLevel = Convert.ToSingle(stats[1]);
-            this.brakeForce = Convert.ToSingle(stats[2]);
-            this.airPressure = Convert.ToSingle(stats[3]);
-            this.fuelLevel2 = Convert.ToSingle(stats[4]);
-            this.moodLevel = Convert.ToSingle(stats[5]);
-            this.cameraDistance = Convert.ToSingle(stats[6]);
-            this.boilerHeat = Convert.ToSingle(stats[7]);
-            this.boilerPressure = Convert.ToSingle(stats[8]);
-            this.headingAngle = Convert.ToSingle(stats[9]);
-            this.hitCount = Convert.ToInt16(stats[10]);
-            this.frameCounter = Convert.ToInt16(stats[11]);
-            this.inputState.SetProgress((ushort)1);
-            this.isEndOfRace = false;
-            string line = StringTable.Text48();
-            bool keepActivationRange = false;
-            Stream stream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text239());
-            StreamReader reader = new StreamReader(stream);
-            int depth = 0;
-            string[] parts;
-            while (reader.Peek() > -1)
-            {
-                line = reader.ReadLine();
-                parts = line.Split(new char[]
-                {
-                    ' '
-                });
-
-                if (line.Trim() != StringTable.Text100())
-                {
-                    parts[1] = parts[1].Replace(StringTable.Text141(), StringTable.Text48());
-                    parts[1] = parts[1].Replace(StringTable.Text142(), StringTable.Text48());
-                    if (parts[1] == StringTable.UG())
-                    {
-                        if (depth > 0)
-                        {
-                            block = block + StringTable.Ri() + line.Trim();
-                        }
-                        else
-                        {
-                            block = parts[0];
-                        }
-                        depth++;
-                    }
-                    else
-                    {
-                        block = block + StringTable.Ri() + line.Trim();
-                    }
-                }
-                else
-                {
-                    if (depth > 1)
-                    {
-                        depth--;
-                        block = block + StringTable.Ri() + line.Trim();
-                    }
-                    else
-                    {
-                        this.LoadDefinition(block, this.defaultFolder);
-                        depth--;
-                        block = StringTable.Text48();
-                    }
-                }
-                if (depth == 0)
-                {
-                    string key = parts[0];
-                    if (key == StringTable.Ug())
-                    {
-                        this.isEndOfRace = true;
-                    }
-                    else if (key == StringTable.UH())
-                    {
-                        this.startFrame = Convert.ToInt16(parts[1]);
-                    }
-                    else if (key == StringTable.Uh())
-                    {
-                        this.carVelocity = new Vector3(GeometryUtil.ParseMetersToInches(parts[1]), 0f, 0f);
-                    }
-                    else if (key == StringTable.UI())
-                    {
-                        this.carPosition = new Vector3(0f, GeometryUtil.ParseMetersToInches(parts[1]), 0f);
-                    }
-                    else if (key == StringTable.Ui())
-                    {
-                        this.couplingAttached = (parts[1] != StringTable.Text404());
-                    }
-                    else if (key == StringTable.UJ())
-                    {
-                        this.raceStage = Convert.ToInt16(parts[1]);
-                    }
-                    else if (key == StringTable.Uj())
-                    {
-                        this.totalDistance = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.UK())
-                    {
-                        this.speedMultiplier = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.Uk())
-                    {
-                        this.accelerationRate = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.aGt())
-                    {
-                        this.finishedCount = Convert.ToInt16(parts[1]);
-                        this.messages.fuelCapacity = this.finishedCount;
-                    }
-                    else if (key == StringTable.UL())
-                    {
-                        this.timeScale = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.Ul())
-                    {
-                        this.laneWidths[1] = GeometryUtil.ParseMetersToInches(parts[1]);
-                    }
-                    else if (key == StringTable.UM())
-                    {
-                        this.laneWidths[2] = GeometryUtil.ParseMetersToInches(parts[1]);
-                    }
-                    else if (key == StringTable.Um())
-                    {
-                        this.idleTicks = Convert.ToInt16(parts[1]);
-                    }
-                    else if (key == StringTable.aGU())
-                    {
-                        this.messages.LoadSkin(parts[1]);
-                    }
-                    else if (key == StringTable.UN())
-                    {
-                        this.isGameActive = (parts[1] == StringTable.Text94());
-                    }
-                    else if (key == StringTable.aJN())
-                    {
-                        this.hornReady = (parts[1] == StringTable.Text94());
-                        this.messages.showRearDial = this.hornReady;
-                    }
-                    else if (key == StringTable.aJn())
-                    {
-                        this.isScoreShown = (parts[1] == StringTable.Text94());
-                        this.messages.showSideBar = this.isScoreShown;
-                    }
-                    else if (key == StringTable.aJO())
-                    {
-                        this.sceneHeight = 100f / Convert.ToSingle(parts[1]) * 12f;
-                    }
-                    else if (key == StringTable.aGu())
-                    {
-                        this.isPaused = (parts[1] == StringTable.Text94());
-                        this.messages.showAidLeft = this.isPaused;
-                    }
-                    else if (key == StringTable.aGV())
-                    {
-                        this.carName = parts[1];
-                    }
-                    else if (key == StringTable.Un())
-                    {
-                        keepActivationRange = true;
-                    }
-                    else if (key == StringTable.aIS())
-                    {
-                        this.isIntro = (parts[1] != StringTable.Text404());
-                    }
-                    else if (key == StringTable.afA())
-                    {
-                        this.modelScale = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.afa())
-                    {
-                        this.modelScale2 = Convert.ToSingle(parts[1]);
-                    }
-                    else if (key == StringTable.aGv())
-                    {
-                        this.ignitionOn = (parts[1] == StringTable.Text94());
-                        this.messages.showExtra = this.ignitionOn;
-                    }
-                    else if (key == StringTable.aJo())
-                    {
-                        this.highlightMeshName = parts[1];
-                    }
-
-                    if (parts[0] == StringTable.aJP())
-                    {
-                        if (parts[1] == StringTable.aJp())
-                        {
-                            parts[1] = StringTable.aJQ();
-                        }
-                        this.volume = Convert.ToSingle(parts[1]);
-                    }
-                    if (parts[0] == StringTable.Text114())
-                    {
-                        Stream levelStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1] + StringTable.Text337());
-                        long sizeKb = levelStream.Length;
-                        sizeKb /= 1024L;
-                        long expectedKb = Convert.ToInt16(expectedSizeKb);
-                        if (!(sizeKb <= expectedKb - 2L || sizeKb >= expectedKb + 2L) || this.inputState.AllowModifiedVehicles)
-                        {
-                            this.LoadModel(StringTable.aGW(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        }
-                        else
-                        {
-                            this.inputState.ReportModifiedVehicle();
-                        }
-                    }
-                    else if (parts[0] == StringTable.aGw())
-                    {
-                        this.LoadModel(StringTable.aGX(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.isStarted = true;
-                    }
-                    else if (parts[0] == StringTable.aGx())
-                    {
-                        this.LoadModel(StringTable.aGY(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                    }
-                    else if (parts[0] == StringTable.UP())
-                    {
-                        this.cabModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.cabVisible = true;
-                    }
-                    else if (parts[0] == StringTable.Up())
-                    {
-                        this.leftMirrorModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.isWinnerShown = true;
-                    }
-                    else if (parts[0] == StringTable.UQ())
-                    {
-                        this.rightMirrorModel = this.contentManager.Load<Microsoft.Xna.Framework.Graphics.Model>(StringTable.Text139() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.isWinnerShown = true;
-                    }
-                    else if (parts[0] == StringTable.Uq() || parts[0] == StringTable.aGy())
-                    {
-                        string[] markerParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        string markerPath = StringTable.Text139() + this.defaultFolder + StringTable.Text138() + markerParts[0];
-                        if (parts[0] == StringTable.aGy())
-                        {
-                            markerPath = StringTable.aGZ() + markerParts[0] + StringTable.aGz();
-                        }
-                        this.checkpoints[8] = new ModelInstance(this.contentManager, markerPath, true);
-                        float tilt = 23f;
-                        Vector3 markerPosition = GeometryUtil.ParseVector3Scaled(markerParts[1], markerParts[2], markerParts[3], true);
-                        markerPosition.Z *= -1f;
-                        if (Enumerable.Count<string>(markerParts) == 5)
-                        {
-                            tilt = Convert.ToSingle(markerParts[4]);
-                        }
-                        this.carTransform = Matrix.CreateRotationX(MathHelper.ToRadians(tilt)) * Matrix.CreateTranslation(markerPosition);
-                    }
-                    if (parts[0] == StringTable.UR())
-                    {
-                        this.checkpoints[0] = new ModelInstance(this.contentManager, StringTable.Ur() + parts[1] + StringTable.US(), true);
-                        this.checkpoints[1] = new ModelInstance(this.contentManager, StringTable.Ur() + parts[1] + StringTable.Us(), true);
-                    }
-                    if (parts[0] == StringTable.UT())
-                    {
-                        string[] moduleNames = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        int slot = 0;
-                        foreach (string moduleName in moduleNames)
-                        {
-                            this.checkpoints[slot] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + moduleName, true);
-                            slot++;
-                            if (slot > 1)
-                            {
-                                slot = 1;
-                            }
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    if (parts[0] == StringTable.Ut())
-                    {
-                        string[] timeParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.checkpointTimes[0] = (int)GeometryUtil.ParseMetersToInches(timeParts[0]);
-                        this.checkpointTimes[1] = (int)GeometryUtil.ParseMetersToInches(timeParts[1]);
-                        this.maxHealth = this.checkpointTimes[0] + this.checkpointTimes[1];
-                    }
-                    if (parts[0] == StringTable.UU())
-                    {
-                        string[] trackParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        string[] sideModels = trackParts[1].Split(new char[]
-                        {
-                            ':'
-                        });
-                        this.LoadModel(StringTable.agA(), StringTable.Text139() + this.defaultFolder + StringTable.Text138() + trackParts[2]);
-                        this.checkpoints[5] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + sideModels[0], true);
-                        this.checkpoints[6] = new ModelInstance(this.contentManager, StringTable.Text139() + this.defaultFolder + StringTable.Text138() + sideModels[1], true);
-                        for (int k = 0; k < Enumerable.Count<int>(this.sectorTimes); k++)
-                        {
-                            this.sectorTimes[k] = this.random.Next(5, 7);
-                        }
-                        this.laneWidths[0] = GeometryUtil.ParseMetersToInches(trackParts[3]);
-                        this.laneWidths[1] = Convert.ToSingle(trackParts[4]);
-                        this.laneWidths[2] = GeometryUtil.ParseMetersToInches(trackParts[5]);
-                        this.laneWidths[3] = GeometryUtil.ParseMetersToInches(trackParts[6]);
-                        this.boneTransforms = new Matrix[(int)this.laneWidths[1] + 1];
-                        this.hasCenterMarker = false;
-                        if (Enumerable.Count<string>(trackParts) == 8)
-                        {
-                            this.hasCenterMarker = (trackParts[7] == StringTable.Text94());
-                        }
-                        if (this.hasCenterMarker)
-                        {
-                            this.wallHeights = new float[(int)(this.laneWidths[1] / 2f) + 1];
-                        }
-                        else
-                        {
-                            this.wallHeights = new float[(int)(this.laneWidths[1] + 1f)];
-                        }
-                        ushort wallIndex = 0;
-                        while ((int)wallIndex < Enumerable.Count<float>(this.wallHeights))
-                        {
-                            this.wallHeights[(int)wallIndex] = 0f;
-                            wallIndex += 1;
-                        }
-                    }
-                    if (parts[0] == StringTable.qg())
-                    {
-                        string[] rankParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.countdown = Enumerable.Count<string>(rankParts);
-                        this.ranking = new int[this.countdown];
-                        int rankIndex = 0;
-                        while (rankIndex < this.countdown)
-                        {
-                            this.ranking[rankIndex] = (int)GeometryUtil.ParseSpeedConverted(rankParts[rankIndex]);
-                            rankIndex++;
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    if (parts[0] == StringTable.UV())
-                    {
-                        string[] forceParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.downforce.Z = GeometryUtil.ParseMetersToInches(forceParts[0]) * -1f;
-                        this.downforce.Y = GeometryUtil.ParseMetersToInches(forceParts[1]);
-                        this.downforce.X = GeometryUtil.ParseMetersToInches(forceParts[2]) * -1f;
-                    }
-                    if (parts[0] == StringTable.Uv())
-                    {
-                        string[] motionParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.angularVelocity.Z = GeometryUtil.ParseMetersToInches(motionParts[0]) * -1f;
-                        this.angularVelocity.Y = GeometryUtil.ParseMetersToInches(motionParts[1]);
-                        this.angularVelocity.X = GeometryUtil.ParseMetersToInches(motionParts[2]) * -1f;
-                        if (Enumerable.Count<string>(motionParts) > 3)
-                        {
-                            this.contactNormal.Z = GeometryUtil.ParseMetersToInches(motionParts[3]) * -1f;
-                            this.contactNormal.Y = GeometryUtil.ParseMetersToInches(motionParts[4]);
-                            this.contactNormal.X = GeometryUtil.ParseMetersToInches(motionParts[5]);
-                        }
-                        else
-                        {
-                            this.contactNormal = this.angularVelocity;
-                            this.contactNormal.X *= -1f;
-                        }
-                    }
-                    else if (parts[0] == StringTable.UW())
-                    {
-                        string[] lightDefinitions = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.lightParts = new SceneState[Enumerable.Count<string>(lightDefinitions)];
-                        for (ushort lightIndex = 0; lightIndex < Enumerable.Count<string>(lightDefinitions); lightIndex += 1)
-                        {
-                            string[] lightFields = lightDefinitions[(int)lightIndex].Split(new char[]
-                            {
-                                ':'
-                            });
-                            SceneState light = new SceneState();
-                            light.Size = Vector3.Zero;
-                            light.SizeOffset = Vector3.Zero;
-                            light.Scale = Vector3.Zero;
-                            light.ThresholdScale = 0f;
-                            light.LaneIndex = Convert.ToUInt16(lightFields[0]);
-                            light.Origin = new Vector3(0f, 0f, Convert.ToSingle(lightFields[3]));
-                            light.OriginOffset = this.carVelocity;
-                            light.Heading = 0f;
-                            light.Elevation = 0f;
-                            light.Distance = 0f;
-                            light.Duration = 0f;
-                            light.IsBlocked = true;
-                            light.SegmentIndex = 1;
-                            if (light.LaneIndex == 1 || light.LaneIndex == 2)
-                            {
-                                light.SegmentIndex = 0;
-                            }
-                            this.lightParts[(int)lightIndex] = light;
-                            if (lightFields[0] == StringTable.Text94())
-                            {
-                                referenceDepths[0] = Convert.ToSingle(lightFields[3]);
-                            }
-                            else if (lightFields[0] == StringTable.GetString529())
-                            {
-                                referenceDepths[1] = Convert.ToSingle(lightFields[3]);
-                            }
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.Uw())
-                    {
-                        string[] laneParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        this.junctionLanes[0] = Convert.ToInt16(laneParts[0]);
-                        this.junctionLanes[1] = Convert.ToInt16(laneParts[1]);
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0].IndexOf(StringTable.UX()) != -1 && parts[0] != StringTable.UX())
-                    {
-                        string[] propParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        if (parts.Length == 3)
-                        {
-                            this.gauges.Add(new AnimatedProp(this.contentManager, propParts, this.defaultFolder, true, Convert.ToInt16(parts[2])));
-                        }
-                        else
-                        {
-                            this.gauges.Add(new AnimatedProp(this.contentManager, propParts, this.defaultFolder, true, -1));
-                        }
-                    }
-                    else if (parts[0] == StringTable.aJq())
-                    {
-                        string[] labelParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        int gaugeIndex = (int)Convert.ToInt16(labelParts[0]);
-                        this.gauges[gaugeIndex].MainLabel = labelParts[1];
-                        this.gauges[gaugeIndex].SecondaryLabel = labelParts[2];
-                        this.gauges[gaugeIndex].TertiaryLabel = labelParts[3];
-                    }
-
-                    if (parts[0] == StringTable.aga())
-                    {
-                        this.PlaySound(StringTable.aIW(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agB())
-                    {
-                        this.PlaySound(StringTable.aIR(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agC())
-                    {
-                        this.PlaySound(StringTable.aIr(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agD())
-                    {
-                        this.PlaySound(StringTable.aIq(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJR())
-                    {
-                        this.PlaySound(StringTable.aJr(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJS())
-                    {
-                        this.PlaySound(StringTable.aJs(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agF())
-                    {
-                        this.PlaySound(StringTable.aiA(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agf() && this.isGameActive)
-                    {
-                        this.PlaySound(StringTable.aIw(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
-                    }
-                    else if (parts[0] == StringTable.agQ())
-                    {
-                        this.PlaySound(StringTable.aJT(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
-                        this.endingSoundPlayed = true;
-                    }
-                    else if (parts[0] == StringTable.aJt())
-                    {
-                        this.PlaySound(StringTable.aJU(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
-                        this.alternateEndingPlayed = true;
-                    }
-                    else if (parts[0] == StringTable.agG())
-                    {
-                        this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.engineSound = SoundEffect.FromStream(this.soundStream);
-                        this.brakeLoop = this.engineSound.CreateInstance();
-                        this.brakeLoop.Volume = 0f;
-                        this.brakeLoop.IsLooped = true;
-                    }
-                    else if (parts[0] == StringTable.aJu())
-                    {
-                        this.PlaySound(StringTable.aIu(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJV())
-                    {
-                        this.PlaySound(StringTable.aIV(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agg())
-                    {
-                        this.PlaySound(StringTable.aIT(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agH())
-                    {
-                        this.PlaySound(StringTable.aIt(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agh())
-                    {
-                        this.PlaySound(StringTable.aIZ(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agI())
-                    {
-                        this.PlaySound(StringTable.aIy(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agi())
-                    {
-                        this.PlaySound(StringTable.aIz(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agJ())
-                    {
-                        this.PlaySound(StringTable.ahS(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agj())
-                    {
-                        this.PlaySound(StringTable.agK(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agk())
-                    {
-                        this.PlaySound(StringTable.agL(), parts[1], StringTable.Text48(), 0.6f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agl())
-                    {
-                        this.PlaySound(StringTable.agM(), parts[1], StringTable.Text48(), 0.6f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agm())
-                    {
-                        this.PlaySound(StringTable.aIX(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
-                        this.PlaySound(StringTable.aIx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agn())
-                    {
-                        this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[1]);
-                        this.engineSound = SoundEffect.FromStream(this.soundStream);
-                        this.soundInstances2.Add(StringTable.agO(), this.engineSound.CreateInstance());
-                        this.soundInstances2[StringTable.agO()].Volume = 0.7f;
-                        if (Enumerable.Count<string>(parts) == 3)
-                        {
-                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.defaultFolder + StringTable.Text138() + parts[2]);
-                            this.engineSound = SoundEffect.FromStream(this.soundStream);
-                            this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
-                            this.soundInstances2[StringTable.ago()].Volume = 0.7f;
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agP())
-                    {
-                        this.PlaySound(StringTable.aIY(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agp())
-                    {
-                        this.PlaySound(StringTable.aIU(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agf())
-                    {
-                        this.PlaySound(StringTable.aIw(), parts[1], StringTable.Text48(), 0f, 0f, true, false);
-                    }
-                    else if (parts[0] == StringTable.aJv())
-                    {
-                        this.PlaySound(StringTable.aIv(), parts[1], StringTable.Text48(), this.defaultVolume, 0f, true, false);
-                    }
-                    else if (parts[0] == StringTable.agq())
-                    {
-                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                        {
-                            this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
-                            this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.agr())
-                    {
-                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                        {
-                            this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
-                            this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.ags())
-                    {
-                        for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                        {
-                            this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], StringTable.Text48(), 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
-                            this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                        }
-                        this.inputState.SetProgress((ushort)1);
-                    }
-                    else if (parts[0] == StringTable.aJW())
-                    {
-                        this.PlaySound(StringTable.aJw(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJX())
-                    {
-                        this.PlaySound(StringTable.aJx(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJY())
-                    {
-                        this.PlaySound(StringTable.Text179(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJy())
-                    {
-                        this.PlaySound(StringTable.aJZ(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.aJz())
-                    {
-                        this.PlaySound(StringTable.ajA(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-                    else if (parts[0] == StringTable.agt())
-                    {
-                        this.PlaySound(StringTable.agU(), parts[1], StringTable.Text48(), 1f, 0f, false, false);
-                    }
-
-                    if (parts[0] == StringTable.agu())
-                    {
-                        string[] viewParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        string viewName = this.cameraRig.LoadScene(viewParts[0], (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
-                        if (viewName != StringTable.Text48())
-                        {
-                            this.messages.LoadLayout(viewName, 1, this.checkpointTimes[0] + this.checkpointTimes[1], this.hornReady, this.isScoreShown, (parts.Length <= 2) ? StringTable.Text48() : parts[2]);
-                        }
-                    }
-                    else if (parts[0] == StringTable.Uy())
-                    {
-                        string[] signParts = parts[1].Split(new char[]
-                        {
-                            '/'
-                        });
-                        if (signParts[0] == StringTable.UZ())
-                        {
-                            this.checkpoints[2] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.Uz(), true);
-                            this.markerTransform = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[1], signParts[2], signParts[3], true));
-                        }
-                        else if (signParts[0] == StringTable.uA())
-                        {
-                            this.checkpoints[2] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.ua(), true);
-                            this.markerTransform = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[1], signParts[2], signParts[3], true));
-                            this.checkpoints[3] = new ModelInstance(this.contentManager, StringTable.Ur() + signParts[0] + StringTable.uB(), true);
-                            this.cameraView = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(signParts[4], signParts[5], signParts[6], true));
-                        }
-                    }
-                }
-            }
-            if (this.gauges.Count > 0)
-            {
-                this.messages.stage = this.gauges[0].VariantIndex;
-            }
-
-            if (this.actorController == null)
-            {
-                reader.DiscardBufferedData();
-                reader.BaseStream.Seek(0L, SeekOrigin.Begin);
-                this.actorController = new Signal2(this.context, this.contentManager, reader, this.defaultFolder, this.couplingAttached);
-            }
-            else reader.Close();
-
-            if (this.totalDistance > 0f)
-            {
-                this.messages.showAidRight = true;
-                this.soundInstances2.Add(StringTable.agV(), GeometryUtil.LoadSoundInstance(StringTable.agv(), 1f));
-            }
-            else
-            {
-                this.messages.showAidRight = false;
-            }
-
-            if (this.carName != StringTable.Text48())
-            {
-                stream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text239());
-                reader = new StreamReader(stream);
-                depth = 0;
-                block = StringTable.Text48();
-                while (reader.Peek() > -1)
-                {
-                    line = reader.ReadLine();
-                    parts = line.Split(new char[]
-                    {
-                        ' '
-                    });
-                    if (line.Trim() != StringTable.Text100())
-                    {
-                        parts[1] = parts[1].Replace(StringTable.Text141(), StringTable.Text48());
-                        parts[1] = parts[1].Replace(StringTable.Text142(), StringTable.Text48());
-                        if (parts[1] == StringTable.UG())
-                        {
-                            if (parts[0] == StringTable.UN())
-                            {
-                                if (depth > 0)
-                                {
-                                    block = block + StringTable.Ri() + line.Trim();
-                                }
-                                else
-                                {
-                                    block = parts[0];
-                                }
-                            }
-                            depth++;
-                        }
-                        else
-                        {
-                            block = block + StringTable.Ri() + line.Trim();
-                        }
-                    }
-                    else
-                    {
-                        if (depth > 1)
-                        {
-                            depth--;
-                            block = block + StringTable.Ri() + line.Trim();
-                        }
-                        else
-                        {
-                            this.LoadDefinition(block, this.carName);
-                            depth--;
-                            block = StringTable.Text48();
-                        }
-                    }
-                    if (depth == 0)
-                    {
-                        if (parts[0] == StringTable.UN())
-                        {
-                            this.isGameActive = (parts[1] == StringTable.Text94());
-                        }
-                        if (parts[0] == StringTable.aga())
-                        {
-                            this.PlaySound(StringTable.aIW(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agB() && !this.soundInstances2.ContainsKey(StringTable.agb()))
-                        {
-                            this.PlaySound(StringTable.aIR(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agC() && !this.soundInstances2.ContainsKey(StringTable.agc()))
-                        {
-                            this.PlaySound(StringTable.aIr(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agD() && !this.soundInstances2.ContainsKey(StringTable.agd()))
-                        {
-                            this.PlaySound(StringTable.aIq(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJR() && !this.soundInstances2.ContainsKey(StringTable.age()))
-                        {
-                            this.PlaySound(StringTable.aJr(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJS() && !this.soundInstances2.ContainsKey(StringTable.aJs()))
-                        {
-                            this.PlaySound(StringTable.aJs(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agF())
-                        {
-                            this.PlaySound(StringTable.aiA(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agf() && this.isGameActive)
-                        {
-                            this.PlaySound(StringTable.aIw(), parts[1], this.carName, 0f, 0f, true, false);
-                        }
-                        else if (parts[0] == StringTable.agQ())
-                        {
-                            this.PlaySound(StringTable.aJT(), parts[1], this.carName, 0f, 0f, true, false);
-                            this.endingSoundPlayed = true;
-                        }
-                        else if (parts[0] == StringTable.aJt())
-                        {
-                            this.PlaySound(StringTable.aJU(), parts[1], this.carName, 0f, 0f, true, false);
-                            this.alternateEndingPlayed = true;
-                        }
-                        else if (parts[0] == StringTable.agG())
-                        {
-                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[1]);
-                            this.engineSound = SoundEffect.FromStream(this.soundStream);
-                            this.brakeLoop = this.engineSound.CreateInstance();
-                            this.brakeLoop.Volume = 0f;
-                            this.brakeLoop.IsLooped = true;
-                        }
-                        else if (parts[0] == StringTable.aJu())
-                        {
-                            this.PlaySound(StringTable.aIu(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJV())
-                        {
-                            this.PlaySound(StringTable.aIV(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agg())
-                        {
-                            this.PlaySound(StringTable.aIT(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agH())
-                        {
-                            this.PlaySound(StringTable.aIt(), parts[1], this.carName, this.defaultVolume, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agh())
-                        {
-                            this.PlaySound(StringTable.aIZ(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agI())
-                        {
-                            this.PlaySound(StringTable.aIy(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agi())
-                        {
-                            this.PlaySound(StringTable.aIz(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agJ())
-                        {
-                            this.PlaySound(StringTable.ahS(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agj())
-                        {
-                            this.PlaySound(StringTable.agK(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agk())
-                        {
-                            this.PlaySound(StringTable.agL(), parts[1], this.carName, 0.6f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agl())
-                        {
-                            this.PlaySound(StringTable.agM(), parts[1], this.carName, 0.6f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agm())
-                        {
-                            this.PlaySound(StringTable.aIX(), parts[1], this.carName, 1f, 0f, false, false);
-                            parts[1] = parts[1].Replace(StringTable.Text87(), StringTable.agN());
-                            this.PlaySound(StringTable.aIx(), parts[1], this.carName, 1f, 0f, false, false);
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agn() && !this.soundInstances2.ContainsKey(StringTable.agO()))
-                        {
-                            this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[1]);
-                            this.engineSound = SoundEffect.FromStream(this.soundStream);
-                            this.soundInstances2.Add(StringTable.agO(), this.engineSound.CreateInstance());
-                            this.soundInstances2[StringTable.agO()].Volume = 0.7f;
-                            if (Enumerable.Count<string>(parts) == 3)
-                            {
-                                this.soundStream = TitleContainer.OpenStream(StringTable.Uf() + this.carName + StringTable.Text138() + parts[2]);
-                                this.engineSound = SoundEffect.FromStream(this.soundStream);
-                                this.soundInstances2.Add(StringTable.ago(), this.engineSound.CreateInstance());
-                                this.soundInstances2[StringTable.ago()].Volume = 0.7f;
-                            }
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agP())
-                        {
-                            this.PlaySound(StringTable.aIY(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agp())
-                        {
-                            this.PlaySound(StringTable.aIU(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agf())
-                        {
-                            this.PlaySound(StringTable.aIw(), parts[1], this.carName, 0f, 0f, true, false);
-                            this.endingSoundPlayed = true;
-                        }
-                        else if (parts[0] == StringTable.aJv())
-                        {
-                            this.PlaySound(StringTable.aIv(), parts[1], this.carName, this.defaultVolume, 0f, true, false);
-                        }
-                        else if (parts[0] == StringTable.agq())
-                        {
-                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                            {
-                                if (this.gauges[gaugeIndex].TertiaryLabel == StringTable.Text48())
-                                {
-                                    this.PlaySound(StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 0.25f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
-                                    this.gauges[gaugeIndex].TertiaryLabel = StringTable.agR() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                                }
-                            }
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.agr())
-                        {
-                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                            {
-                                if (this.gauges[gaugeIndex].MainLabel == StringTable.Text48())
-                                {
-                                    this.PlaySound(StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 1f, (float)GeometryUtil.SharedRandom.Next(-20, 20) / 100f, false, false);
-                                    this.gauges[gaugeIndex].MainLabel = StringTable.agS() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                                }
-                            }
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.ags())
-                        {
-                            for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                            {
-                                if (this.gauges[gaugeIndex].SecondaryLabel == StringTable.Text48())
-                                {
-                                    this.PlaySound(StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1), parts[1], this.carName, 1f, (float)GeometryUtil.SharedRandom.Next(-10, 10) / 100f, false, false);
-                                    this.gauges[gaugeIndex].SecondaryLabel = StringTable.agT() + ((this.gauges[gaugeIndex].StartMode != 1) ? 0 : 1);
-                                }
-                            }
-                            this.inputState.SetProgress((ushort)1);
-                        }
-                        else if (parts[0] == StringTable.aJW())
-                        {
-                            this.PlaySound(StringTable.aJw(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJX())
-                        {
-                            this.PlaySound(StringTable.aJx(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJY())
-                        {
-                            this.PlaySound(StringTable.Text179(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJy())
-                        {
-                            this.PlaySound(StringTable.aJZ(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.aJz())
-                        {
-                            this.PlaySound(StringTable.ajA(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                        else if (parts[0] == StringTable.agt())
-                        {
-                            this.PlaySound(StringTable.agU(), parts[1], this.carName, 1f, 0f, false, false);
-                        }
-                    }
-                }
-                reader.Close();
-            }
-            SceneState[] unorderedLights = this.lightParts;
-            this.lightParts = new SceneState[Enumerable.Count<SceneState>(unorderedLights)];
-            for (ushort target = 0; target < Enumerable.Count<SceneState>(unorderedLights); target += 1)
-            {
-                for (ushort source = 0; source < Enumerable.Count<SceneState>(unorderedLights); source += 1)
-                {
-                    if ((target == 0 && unorderedLights[(int)source].LaneIndex == 1) || (target == 1 && unorderedLights[(int)source].LaneIndex == 0) || (target == 2 && unorderedLights[(int)source].LaneIndex == 2) || (target == 2 && unorderedLights[(int)source].LaneIndex == 3))
-                    {
-                        this.lightParts[(int)target] = unorderedLights[(int)source];
-                    }
-                }
-            }
-            for (ushort lightIndex = 0; lightIndex < Enumerable.Count<SceneState>(this.lightParts); lightIndex += 1)
-            {
-                if (this.lightParts[(int)lightIndex].LaneIndex == 2)
-                {
-                    this.selectedCar = 2;
-                    this.lightParts[1].IsBlocked = false;
-                }
-            }
-            this.modelScale = MathHelper.Clamp(this.modelScale, 0f, 1f);
-            this.modelScale2 = MathHelper.Clamp(this.modelScale2, 0f, 1f);
-            this.carTextures = new Texture2D[Enumerable.Count<PlacedModel>(this.boneBindings)];
-            this.inputState.SetProgress((ushort)3);
-            this.fovScale = referenceDepths[0] / referenceDepths[1];
-            this.soundStream = TitleContainer.OpenStream(StringTable.agW());
-            this.brakeSound = SoundEffect.FromStream(this.soundStream);
-            this.speedMultiplier = MathHelper.Clamp(this.speedMultiplier, 0f, 3.5f);
-            this.accelerationRate = MathHelper.Clamp(this.accelerationRate, 0f, 20000f);
-            this.throttleInput = 2f * this.carPosition.Y * 3.1415f;
-            this.LoadModel(StringTable.agw(), StringTable.agX());
-            this.LoadModel(StringTable.agx(), StringTable.agY());
-            this.highlightTextures = new Texture2D[7];
-            this.highlightTextures[0] = this.contentManager.Load<Texture2D>(StringTable.agy());
-            this.highlightTextures[1] = this.contentManager.Load<Texture2D>(StringTable.agZ());
-            this.highlightTextures[2] = this.contentManager.Load<Texture2D>(StringTable.agz());
-            this.highlightTextures[3] = this.contentManager.Load<Texture2D>(StringTable.aHA());
-            this.highlightTextures[4] = this.contentManager.Load<Texture2D>(StringTable.aHa());
-            this.highlightTextures[5] = this.contentManager.Load<Texture2D>(StringTable.aHB());
-            this.highlightTextures[6] = this.contentManager.Load<Texture2D>(StringTable.aHb());
-            this.lightPositionsA = new Vector3[2];
-            this.lightPositionsA[0] = new Vector3(0f, 54.83f, 3.62f);
-            this.lightPositionsA[1] = new Vector3(0f, 54.15f, 0f);
-            this.lightPositionsB = new Vector3[2];
-            this.lightPositionsB[0] = new Vector3(0f, 30.34f, 1.34f);
-            this.lightPositionsB[1] = new Vector3(0f, 28.89f, -1.18f);
-            this.lightPositionsC = new Vector3[2];
-            this.lightPositionsC[0] = new Vector3(0f, -13.5f, 1.89f);
-            this.lightPositionsC[1] = new Vector3(0f, -8.89f, 1.18f);
-            this.inputState.SetProgress((ushort)2);
-            this.LoadModel(StringTable.aja(), StringTable.ajB());
-            this.PlaySound(StringTable.aHC(), StringTable.aHc(), StringTable.Text48(), 0f, 0f, true, true);
-            this.PlaySound(StringTable.aHD(), StringTable.aHd(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHE(), StringTable.aHe(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aIS(), StringTable.ajb(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHF(), StringTable.aHf(), StringTable.Text48(), 0f, -0.5f, true, true);
-            this.PlaySound(StringTable.aHG(), StringTable.aHg(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHH(), StringTable.aHh(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHI(), StringTable.aHi(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHJ(), StringTable.aHj(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHK(), StringTable.aHk(), StringTable.Text48(), 1f, 0f, false, true);
-            this.PlaySound(StringTable.aHL(), StringTable.aHl(), StringTable.Text48(), 1f, 0f, false, true);
-            this.soundInstances = new SoundEffectInstance[]
-            {
-                GeometryUtil.LoadSoundInstance(StringTable.ajC(), 1f),
-                GeometryUtil.LoadSoundInstance(StringTable.ajc(), 1f)
-            };
-            this.soundInstances[0].Volume = 0.35f;
-            this.soundInstances[1].Volume = 0.35f;
-            this.redTint = (this.occupiedSlots * 75 + this.raceStage) / 1000;
-            this.inputState.SetProgress((ushort)1);
-            this.UpdateRotation();
-            this.inputState.SetProgress((ushort)1);
-            if (!this.couplingAttached)
-            {
-                this.couplerOffset.Y = 0f;
-                this.ambientLevel = 0f;
-            }
-            this.context.Camera.maxPosunVenkovniKamery = this.checkpointTimes[0];
-
-            if (!keepActivationRange)
-            {
-                for (int gaugeIndex = 0; gaugeIndex < this.gauges.Count; gaugeIndex++)
-                {
-                    this.gauges[gaugeIndex].ActivationRange = -1f;
-                }
-            }
-            this.messages.layerCodes = new ushort[Enumerable.Count<AnimatedProp>(this.gauges)];
-
-            this.UpdateGauges(false);
-
-            this.textureOffset = this.inputState.GetResolution() / 2f;
-            this.textureOffset.X /= 40f;
-            this.textureOffset.Y /= 50f;
-        }
-
-        private void ArrangeCarriages(bool arrange, int cost, bool mandatory, int count, string text, ushort item)
+            new VertexPositionColor(Vector3.Zero, Color.Lime),
+            new VertexPositionColor(Vector3.Zero, Color.Lime)
+        };
+        private Vector3[] cornerPoints = new Vector3[4] { Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero };
+        private Vector2 lookOffset = Vector2.Zero;
+        private float timeScale;
+        private float totalDistance;
+        private Vector2 textureOffset;
+        private Matrix cameraView;
+        private Matrix markerTransform;
+        private Matrix cameraProjection;
+        private float raceTimer = 0f;
+        private Matrix[] modelOffsets;
+        private ushort[] indices;
+        private Matrix[] bones = new Matrix[2];
+        private Vector3 couplerOffset = Vector3.Zero;
+        private Vector3 modelCenter = Vector3.Zero;
+        private int[] lapTimes;
+        private Random random = new Random();
+        private int currentLap;
+        private Vector3 carPosition;
+        private Vector3 carVelocity;
+        private Vector3 cabPivot;
+        private Vector3 cameraPosition;
+        private Vector3 cameraTarget;
+        private Vector3 lightDirection;
+        private float finalDrive = 0f;
+        private float wheelRadius = 0f;
+        private float scaleFactor = 1f;
+        private float brightness = 0f;
+        private int currentRoute;
+        private ushort[] roadIndices;
+        private float[] wallHeights;
+        private Vector3[] axleOffsets = new Vector3[2] { default(Vector3), default(Vector3) };
+        private Dictionary<string, Model> modelCache = new Dictionary<string, Model>();
+        private Dictionary<string, Texture2D> textureCache = new Dictionary<string, Texture2D>();
+        private Dictionary<string, SoundEffectInstance> soundInstances2 = new Dictionary<string, SoundEffectInstance>();
+        private Dictionary<string, Matrix[]> boneCache = new Dictionary<string, Matrix[]>();
+        private List<Simulation2.TimedRecord> landmarks = new List<Simulation2.TimedRecord>();
+        private List<Scenery.AnimatedProp> gauges = new List<Scenery.AnimatedProp>();
+        private List<Simulation2.SimulationState> pickups = new List<Simulation2.SimulationState>();
+        private List<Simulation2.PlacedModel> boneBindings = new List<Simulation2.PlacedModel>();
+        private List<Simulation2.MirrorSetup> actorDefinitions = new List<Simulation2.MirrorSetup>();
+        private List<Simulation2.MeshTag> carriages = new List<Simulation2.MeshTag>();
+        private float[] heightProfile = new float[48]
         {
-            if (arrange)
-            {
-                ushort row = 0;
-                for (int pass = 0; pass < 2; pass++)
-                {
-                    for (int i = 0; i < this.carriages.Count; i++)
-                    {
-                        MeshTag tag = this.carriages[i];
-                        if (tag.IsLocked == (pass == 0))
-                        {
-                            tag.Group = row;
-                            row += 1;
-                            this.carriages[i] = tag;
-                        }
-                    }
-                }
-                return;
-            }
-            MeshTag entry = new MeshTag();
-            entry.Id = item;
-            entry.Kind = (ushort)MathHelper.Clamp(cost, 0, ushort.MaxValue);
-            entry.IsLocked = mandatory;
-            entry.IsHidden = mandatory;
-            entry.Level = (byte)MathHelper.Clamp(count, 0, byte.MaxValue);
-            entry.Name = text;
-            entry.Group = (ushort)this.carriages.Count;
-            this.carriages.Add(entry);
-        }
-
-        private void BuildCarriageString()
+            0.1f, 0.1f, 0.1f, 0.12f, 0.15f, 0.22f, 0.32f, 0.42f, 0.53f, 0.69f,
+            0.8f, 0.9f, 1.03f, 1.15f, 1.3f, 1.5f, 1.4f, 1.35f, 1.15f, 1.1f,
+            1f, 1f, 1f, 1f, 1.02f, 1.1f, 1.12f, 1.15f, 1.21f, 1.2f,
+            1.18f, 1.15f, 1.11f, 1.08f, 1f, 0.95f, 0.9f, 0.85f, 0.8f, 0.72f,
+            0.55f, 0.4f, 0.35f, 0.31f, 0.25f, 0.19f, 0.13f, 0.11f
+        };
+        private Microsoft.Xna.Framework.Graphics.Model[] wheelModels = new Microsoft.Xna.Framework.Graphics.Model[4];
+        private float[] laneWidths = new float[4];
+        private int[] sectorTimes = new int[20];
+        private string[] menuLabels = new string[2]
         {
-            string marks = StringTable.Text48();
-            int total = 0;
-            for (int i = 0; i < this.carriages.Count; i++)
-            {
-                MeshTag tag = this.carriages[i];
-                if (tag.IsHidden)
-                {
-                    marks = marks + tag.Group + '|';
-                    total += tag.Kind;
-                }
-            }
-            this.messages.pendingText = marks + total;
-        }
+            Resources.StringTable.aJM(),
+            Resources.StringTable.aJm()
+        };
+        public string pendingSound = Resources.StringTable.Text48();
+        private bool headlightsOn;
+        private bool ignitionOn;
+        private bool isStarted;
+        private bool doorsOpen;
+        private bool isDebugView;
+        private bool showHud;
+        private bool useShadows;
+        private bool isIntro = true;
+        private bool isCrashed;
+        private bool isBraking;
+        private bool isDrifting;
+        private bool isBoosting;
+        private bool isOnRoad;
+        private bool isReversing;
+        private bool isAirborne;
+        private bool isCountingDown;
+        private bool hasCheckpoint;
+        private bool armedForStop;
+        private bool isNight;
+        private bool fogLampOn;
+        private bool brakeLightOn;
+        private bool isReplay;
+        private bool isLeftPressed;
+        private bool isRightPressed;
+        private bool isAccelerating;
+        private bool isCameraLocked;
+        private bool isGameOver;
+        private bool hasCenterMarker;
+        private bool isRunning2;
+        private bool endingSoundPlayed;
+        private bool alternateEndingPlayed;
+        private bool isLoaded;
+        private bool isPaused = true;
+        private bool alarmArmed;
+        private bool hornReady;
+        private bool isScoreShown;
+        private bool isPreviewing;
+        private bool hornArmed;
+        private bool emergencyBraking;
+        private bool isTrackLoaded;
+        private bool isNetworkGame;
+        private bool brakeApplied = true;
+        private bool bellStarted;
+        private bool expressMode;
+        private bool isCollided;
+        private bool isHeadlampAuto;
+        private bool cabEngaged;
+        private bool isPhotoMode;
+        private bool couplingAttached;
+        private bool isTurbo;
+        private bool isHornOn;
+        private bool isInitialized;
+        private bool isSpectating;
+        private bool isResetting;
+        private bool isAiControlled;
+        private bool isGhostCar;
+        private bool isCameraAuto = true;
+        private bool isLineVisible;
+        private bool cabVisible;
+        private bool isPaddleShifting;
+        private bool isWinnerShown;
+        private bool isAlarmOn;
+        private bool isGridStart;
+        private bool isFinalLap;
+        private bool isPitStop;
+        private bool isHeadlightsOn;
+        private bool isFogOn;
+        private bool isTextReady;
+        private bool isDamaged;
+        private bool isBackwards;
+        private bool isEndOfRace;
+        private bool isVisible;
+        private bool isRunning = true;
+        private bool isTimeFrozen;
+        private bool isCustomized;
+        private bool isExporting;
+        private int activeCount = 0;
+        private int bestLap = 0;
+        private int position = 0;
+        private int gear = 0;
+        private int lastCheckpoint = -1;
+        private int coinCount = 0;
+        private int boostCharges = 0;
+        private int lives = 0;
+        private int pitCount = 0;
+        private int occupiedSlots = 0;
+        private int crashCount = 0;
+        private int gearIndex = 0;
+        private int difficulty;
+        private int brakeLevel;
+        private int maxLaps = 10;
+        private int queuedAhead = 0;
+        private int deathCount = 0;
+        private int pickupCount = 0;
+        private int totalCheckpoints = 0;
+        private int playerIndex = 0;
+        private int[] junctionLanes = new int[2];
+        private int[] checkpointTimes = new int[2];
+        private int rank = 0;
+        private int shieldCount = 0;
+        private short previousGear = -1;
+        private short lineIndex = -1;
+        private ushort selectedSkin = 0;
+        private ushort selectedCar = 1;
+        private ushort cooldownTicks = 0;
+        private ushort maxBrightness = byte.MaxValue;
+        private ushort volumeLevel = 0;
+        private ushort musicTrack = 0;
+        private ushort sfxTrack = 0;
+        private ushort menuIndex = 0;
+        private ushort colorIndex = 0;
+        private ushort difficultyLevel = 0;
+        private ushort weatherType = 3;
+        private double raceTime = 0.0;
+        private double trackLength = 100.0;
+        private float leftBound = 0f;
+        private float rightBound = 0f;
+        private float topBound = 0f;
+        private float bottomBound = 0f;
+        private float brakePressure = 100f;
+        private float sceneHeight = 100f;
+        private float offsetX = 0f;
+        private float offsetY = 0f;
+        private float offsetZ = 0f;
+        private float modelScale = 0f;
+        private float modelScale2 = 0f;
+        private float yawAngle = 0f;
+        private float torque = 0f;
+        private float horsepower = 0f;
+        private float mass = 0f;
+        private float dragCoefficient = 0f;
+        private float rollResistance = 0f;
+        private float airDensity = 0f;
+        private float brakePedal = 0f;
+        private float clutchPedal = 0f;
+        private float throttlePedal = 0f;
+        private float gearRatio = 0f;
+        private float contrast = 1f;
+        private float fuelLevel = 0f;
+        private float volume = 0.7f;
+        private float lastImpact = 0f;
+        private float delayTime = 0f;
+        private float pitchShift = 0f;
+        private float panPosition = 0f;
+        private float brakeBias = 0f;
+        private float blurAmount = 0f;
+        private float glowAmount = 0f;
+        private float shakeAmount = 0f;
+        private float vibrationLevel = 0f;
+        private float engineRpm = 0f;
+        private float tiltAngle = 0f;
+        private float sliderValue = 0f;
+        private float progressValue = 0f;
+        private float alphaValue = 0f;
+        private float redTint = 0f;
+        private float greenTint = 0f;
+        private float blueTint = 0f;
+        private float fovScale = 0f;
+        private float nearPlane = 0f;
+        private float farPlane = 0f;
+        private float lightIntensity = 0f;
+        private float ambientLevel = 0f;
+        private float specularLevel = 0f;
+        private float diffuseLevel = 0f;
+        private float defaultVolume = 0.35f;
+        private float emissiveLevel = 0f;
+        private int[] ranking;
+        private float speedMultiplier;
+        private string highlightMeshName = Resources.StringTable.Text48();
+        private string carName = Resources.StringTable.Text48();
+        private string trackName = Resources.StringTable.Text48();
+        private string modelName = Resources.StringTable.Text48();
+        private string[] soundNames = new string[2] { Resources.StringTable.Text404(), Resources.StringTable.tp() };
+        private string textureName = Resources.StringTable.Text48();
+        private string fontName = Resources.StringTable.Text48();
+        private string musicName = Resources.StringTable.Text404();
+        private string effectName = Resources.StringTable.tp();
+        private string defaultFolder = Resources.StringTable.Ud();
+        private string iconName = Resources.StringTable.UE();
+        private string languageCode = Resources.StringTable.Text48();
+        private int countdown;
+        private int raceStage;
+        private int finishedCount;
+        private float accelerationRate;
+        private bool isGameActive;
+        private int idleTicks;
+        private float maxHealth;
+        private int startFrame = 13;
+        private ushort openDoorCount;
+        private Vector3 jointPosition;
+        private Vector3 carStartOffset = new Vector3(0f, 0f, 0f);
+        private Vector3 cameraOffset2 = new Vector3(0f, 50f, 0f);
 
-        private void StartEngine()
-        {
-            this.engineRpm = 3f;
-            this.tiltAngle = this.engineRpm;
-            if (this.soundInstances2.ContainsKey(StringTable.agO()))
-            {
-                this.soundInstances2[StringTable.agO()].Play();
-            }
-            if (this.isNetworkGame)
-            {
-                this.actorController.SetPartState(SlotKind.Slot6, true, false);
-            }
-            if (this.isTrackLoaded)
-            {
-                this.actorController.SetPartState(SlotKind.Slot5, true, false);
-            }
-        }
-
-        private void ApplyImpact(float impulse)
-        {
-            float impactSpeed = Math.Abs(this.delayTime);
-            this.lastImpact = impulse;
-            this.delayTime = 0f;
-            if (this.brakeSound != null)
-            {
-                this.brakeSound.Play(MathHelper.Clamp(impactSpeed / 200f, 0.2f, 1f), 0f, 0f);
-            }
-            if (this.inputState.IsCareerMode() && this.hitCount > 0)
-            {
-                this.hitCount--;
-            }
-        }
-
-        private void StopTrain(bool powerLost)
-        {
-            bool wasRunning = this.isHeadlampAuto || this.isInitialized;
-            this.isHeadlampAuto = false;
-            this.isInitialized = powerLost;
-            this.actorController.SetPartState(SlotKind.Slot0, false, false);
-            if (this.soundInstances2.ContainsKey(StringTable.aIU()))
-            {
-                this.soundInstances2[StringTable.aIU()].Stop();
-            }
-            if (this.soundInstances2.ContainsKey(StringTable.aIT()))
-            {
-                this.soundInstances2[StringTable.aIT()].Stop();
-            }
-            if ((wasRunning || powerLost) && this.soundInstances2.ContainsKey(StringTable.ago()))
-            {
-                this.soundInstances2[StringTable.ago()].Play();
-            }
-        }
-
-        private void AssignVehicleTargets()
-        {
-            for (int i = 0; i < this.pickups.Count; i++)
-            {
-                SimulationState state = this.pickups[i];
-                if (state.StartIndex == this.currentRoute && !state.WasVisible && !state.WasLit)
-                {
-                    state.LayerIndex = this.FindNearestIndex(state.LastPosition);
-                    this.pickups[i] = state;
-                }
-            }
-        }
-
-        public void Draw()
-        {
-            this.sceneLoader.ReleaseResources();
-            foreach (SoundEffectInstance sound in this.soundInstances2.Values)
-            {
-                if (sound.State == SoundState.Playing)
-                {
-                    sound.Stop();
-                }
-            }
-            if (this.soundInstances != null)
-            {
-                foreach (SoundEffectInstance sound in this.soundInstances)
-                {
-                    sound.Stop();
-                }
-            }
-            this.soundInstances2.Clear();
-            this.landmarks.Clear();
-            this.pickups.Clear();
-            this.gauges.Clear();
-            this.carriages.Clear();
-            this.modelCache.Clear();
-            this.textureCache.Clear();
-            this.boneCache.Clear();
-            this.cameraRig.ClearAll();
-            this.interaction.isRunning = true;
-            this.audioManager = null;
-            this.occupiedSlots = 0;
-            this.deathCount = 0;
-            this.queuedAhead = 0;
-        }
-
-        public void Refresh()
-        {
-            Vector3[] bounds = this.meshRenderer.GetTimetableBounds(this.currentRoute);
-            float heading = GeometryUtil.ComputeBearing(bounds[1], bounds[0]);
-            this.deathCount = 0;
-            this.queuedAhead = 0;
-            for (int i = 0; i < this.pickups.Count; i++)
-            {
-                SimulationState state = this.pickups[i];
-                if (state.StartIndex == this.currentRoute && !state.WasVisible)
-                {
-                    Vector3 spot = Vector3.Lerp(bounds[0], bounds[1], (float)this.random.NextDouble());
-                    spot = GeometryUtil.MoveAlongHeading(spot, heading + 90f, this.random.Next(-20, 20));
-                    spot.Y = this.inputHandler.GetHeightAt(spot, true);
-                    state.LastPosition = spot;
-                    state.OffsetZ = heading - this.random.Next(70, 90);
-                    state.OffsetY = state.OffsetZ;
-                    state.IsVisible = true;
-                    state.WasLit = false;
-                    state.FrameCount = 0;
-                    state.ColorIndex = this.random.Next(30, 45);
-                    this.pickups[i] = state;
-                    this.deathCount++;
-                }
-                else if (state.EndIndex == this.currentRoute && state.WasVisible)
-                {
-                    this.queuedAhead++;
-                }
-            }
-        }
-
-        public void SetVolume(float elapsed)
-        {
-            if (this.gauges.Count == 0)
-            {
-                return;
-            }
-            bool stopped = Math.Abs(this.brightness) < 1f;
-            for (int i = 0; i < this.pickups.Count; i++)
-            {
-                SimulationState state = this.pickups[i];
-                int door = MathHelper.Clamp(state.LayerIndex, 0, this.gauges.Count - 1);
-                bool doorOpen = stopped && this.gauges[door].IsOpen();
-                if (state.StartIndex == this.currentRoute && state.IsVisible && !state.WasVisible && !state.WasLit)
-                {
-                    Vector3 entrance = this.gauges[door].PivotOffset;
-                    entrance.Y = state.LastPosition.Y;
-                    state.Pitch = Vector3.Distance(state.LastPosition, entrance);
-                    state.OffsetZ = GeometryUtil.ComputeBearing(state.LastPosition, entrance);
-                    if (state.Pitch < 20f)
-                    {
-                        state.FrameCount = 1;
-                        if (doorOpen)
-                        {
-                            state.WasVisible = true;
-                            state.IsVisible = false;
-                            this.occupiedSlots++;
-                            this.deathCount--;
-                        }
-                    }
-                    else if (stopped)
-                    {
-                        state.Walk(state.ColorIndex, elapsed, this.inputHandler, 0f);
-                    }
-                }
-                else if (state.EndIndex == this.currentRoute && state.WasVisible && doorOpen)
-                {
-                    state.WasVisible = false;
-                    state.WasLit = true;
-                    state.IsVisible = true;
-                    state.LastPosition = this.gauges[door].PivotOffset;
-                    state.OffsetZ = this.cabRotation.Y + (this.gauges[door].StartMode == 1 ? 90f : -90f);
-                    state.OffsetY = state.OffsetZ;
-                    state.Pitch = 80f;
-                    this.queuedAhead--;
-                    this.occupiedSlots--;
-                }
-                else if (state.WasLit && state.IsVisible && !state.WasVisible)
-                {
-                    if (state.Pitch > 0f)
-                    {
-                        state.Walk(state.ColorIndex, elapsed, this.inputHandler, 0f);
-                    }
-                    else
-                    {
-                        state.IsVisible = false;
-                    }
-                }
-                this.pickups[i] = state;
-            }
-        }
-
-        public void SetEnabled(bool skip)
-        {
-            bool outside = this.context.Camera.typ != JalnoNex.Kamera.CameraType.Kabina || this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledPraveZrcatko;
-            if (skip || !outside)
-            {
-                return;
-            }
-            for (int i = 0; i < this.gauges.Count; i++)
-            {
-                AnimatedProp leafSet = this.gauges[i];
-                Matrix mainLeaf;
-                Matrix secondaryLeaf;
-                if (leafSet.AnimationMode == 1 || leafSet.AnimationMode == 3)
-                {
-                    Vector3 mainPosition = leafSet.AnimationMode == 3 ? leafSet.MainPivot : leafSet.MainStartPos + leafSet.MainPivot;
-                    Vector3 secondaryPosition = leafSet.AnimationMode == 3 ? leafSet.SecondaryPivot : leafSet.SecondaryStartPos + leafSet.SecondaryPivot;
-                    mainLeaf = GeometryUtil.RotationYDegrees(leafSet.MainAngle + 90f) * Matrix.CreateTranslation(mainPosition);
-                    secondaryLeaf = GeometryUtil.RotationYDegrees(leafSet.SecondaryAngle - 270f) * Matrix.CreateTranslation(secondaryPosition);
-                }
-                else
-                {
-                    mainLeaf = Matrix.CreateTranslation(leafSet.MainStartPos + new Vector3(-leafSet.MainSlide, 0f, leafSet.MainPivot.Z));
-                    secondaryLeaf = Matrix.CreateTranslation(leafSet.SecondaryStartPos + new Vector3(leafSet.SecondarySlide, 0f, leafSet.SecondaryPivot.Z));
-                }
-                if (leafSet.MainModel != null)
-                {
-                    this.DrawModel(leafSet.MainModel, mainLeaf * this.bones[0]);
-                }
-                if (leafSet.SecondaryModel != null)
-                {
-                    this.DrawModel(leafSet.SecondaryModel, secondaryLeaf * this.bones[0]);
-                }
-            }
-        }
-
-        public void Unload()
-        {
-            this.context.Camera.rotaceVozidla = this.cabRotation;
-            this.context.Camera.poziceVozidla = this.cabPosition;
-            if (this.context.Camera.pocetSnimkuGenerovaniZrcatka > 0)
-            {
-                for (int i = 0; i < this.cameraRig.Sliders.Count; i++)
-                {
-                    PartData mirror = this.cameraRig.Sliders[i];
-                    if (mirror.Layer == 0)
-                    {
-                        Vector3 offset = mirror.Group == 1 ? this.contactNormal : this.angularVelocity;
-                        mirror.Position = (Matrix.CreateTranslation(offset) * this.bones[0]).Translation;
-                        this.context.Camera.NastavitPoziciKamery(mirror.Position, i + 1);
-                        mirror.Target = this.cameraRig.GetSliderOffset(mirror.Position, mirror.Group, mirror.Scale, this.cabRotation.Y, mirror.Rotation);
-                        this.context.Camera.NastavitCilKamery(mirror.Target, i + 1);
-                    }
-                }
-            }
-            if (this.context.Camera.pohledLeveZrcatko || this.context.Camera.pohledSberace)
-            {
-                this.context.Camera.poziceLeveZrcatko = (Matrix.CreateTranslation(this.angularVelocity) * this.bones[0]).Translation;
-            }
-            if (this.context.Camera.pohledPraveZrcatko)
-            {
-                this.context.Camera.pozicePraveZrcatko = (Matrix.CreateTranslation(this.contactNormal) * this.bones[0]).Translation;
-            }
-            if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina)
-            {
-                this.context.Camera.poziceRidice = (Matrix.CreateTranslation(this.cameraRig.StartPosition) * this.bones[0]).Translation;
-            }
-        }
-
-        public bool IsRunning()
-        {
-            return this.interaction.isRunning;
-        }
-
-        public void SetActive(bool running)
-        {
-            this.interaction.isRunning = running;
-        }
-
-        public string GetTitle()
-        {
-            return string.Format(StringTable.StatusFormat(), new object[]
-            {
-                this.dayCounter,
-                Math.Max(this.coolantLevel, 0f),
-                Math.Max(this.brakeForce, 0f),
-                Math.Max(this.airPressure, 0f),
-                Math.Max(this.fuelLevel2, 0f),
-                Math.Max(this.moodLevel, 0f),
-                Math.Max(this.cameraDistance, 0f),
-                Math.Max(this.boilerHeat, 0f),
-                Math.Max(this.boilerPressure, 0f),
-                Math.Max(this.headingAngle, 0f),
-                this.hitCount,
-                this.frameCounter
-            });
+        public DrivingScreen2(Microsoft.Xna.Framework.Content.ContentManager content, Microsoft.Xna.Framework.GraphicsDeviceManager graphics, Simulation2.GameScreen screen, Simulation2.GameHost host, Scenery.SimulationContext simulationContext, Simulation2.HudRenderer hud, Simulation2.JoystickInput joystick, Scenery.TerrainMap terrain, Scenery.DistanceGauge gauge) {
+            interaction = new Scenery.CabinScreen(content, graphics, simulationContext, host);
+            sceneLoader = new Simulation2.TextRenderer(content, graphics, host.UseMipmaps);
+            cameraRig = new Scenery.SceneRenderer(content, graphics, simulationContext, host, hud, interaction);
+            graphicsManager = graphics;
+            contentManager = content;
+            inputHandler = terrain;
+            meshRenderer = screen;
+            inputState = host;
+            context = simulationContext;
+            messages = hud;
+            controlSettings = joystick;
+            distanceGauge = gauge;
         }
     }
 }

@@ -46,8 +46,8 @@ namespace JalnoNex.Tests
         }
 
         [Theory]
-        [InlineData("src/JalnoNex/DrivingScreen.cs")]
-        [InlineData("src/JalnoNex/ModelRender.cs")]
+        [InlineData("src/Simulation/DrivingScreen.Loading.cs")]
+        [InlineData("src/Scenery/Signal2.cs")]
         public void HashedSwitchCasesMatchTheirKeys(string file)
         {
             var cases = Regex.Matches(File.ReadAllText(RepoFile(file)),
