@@ -914,7 +914,7 @@ namespace Scenery
                     else if (lightDirection == Vector3.Zero) lightDirection = cameraPosition2 + new Vector3(0, 20f, 0);
                     else
                     {
-                        lights.Add(new PointMarker { Id = lights.Count > 0 ? lights.Max(item => item.Id) + 1 : 0, Position = lightDirection, Angle = (float)Math.Round(Simulation2.GeometryUtil.ComputeBearing(lightDirection, cameraPosition2), 1), Kind = (int)(Vector3.Distance(cameraPosition2, lightDirection) / 39.36f) });
+                        lights.Add(new PointMarker { Id = lights.Count > 0 ? lights.Max(item => item.Id) + 1 : 0, Position = lightDirection, Angle = (float)Math.Round(Simulation2.GeometryUtil.ComputeBearing(lightDirection, cameraPosition2), 1), Kind = (int)(Vector3.Distance(cameraPosition2, lightDirection) / Simulation2.SimConstants.InchesPerMeter) });
                         lightDirection = Vector3.Zero;
                     }
                     pendingCount = 0;

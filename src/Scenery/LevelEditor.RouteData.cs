@@ -570,7 +570,7 @@ namespace Scenery
 				if (position.X < cell.Box.Min.X || position.X > cell.Box.Max.X || position.Z < cell.Box.Min.Z || position.Z > cell.Box.Max.Z) continue;
 
 				int last = cell.Positions.GetLength(0) - 1;
-				float step = cell.Spacing * 39.36f;
+				float step = cell.Spacing * Simulation2.SimConstants.InchesPerMeter;
 				float column = (position.X - cell.Box.Min.X) / step;
 				float row = (position.Z - cell.Box.Min.Z) / step;
 				int left = (int)MathHelper.Clamp((float)Math.Floor(column), 0, last - 1);
@@ -659,7 +659,7 @@ namespace Scenery
 		{
 			var data = new StringBuilder();
 			int size = (int)(100f / spacing) + 1;
-			float step = spacing * 39.36f;
+			float step = spacing * Simulation2.SimConstants.InchesPerMeter;
 			var corner = new Vector3(location.X * 3936f - 1968f, 0f, location.Y * 3936f - 1968f);
 			ushort lastTexture = 0;
 
@@ -1263,12 +1263,12 @@ namespace Scenery
 				IsActive = isActive;
 				Location = location;
 				int size = (int)(100f / Spacing) + 1;
-				var scale = Spacing * 39.36f;
+				var scale = Spacing * Simulation2.SimConstants.InchesPerMeter;
 
 				var entries = data.Split('_');
 				ushort entryIndex = 0;
 
-				Vector3 center = new Vector3(location.X * 100f * 39.36f, 0f, location.Y * 100f * 39.36f);
+				Vector3 center = new Vector3(location.X * 100f * Simulation2.SimConstants.InchesPerMeter, 0f, location.Y * 100f * Simulation2.SimConstants.InchesPerMeter);
 				var min = new Vector3(center.X - 100f * 19.68f, 0f, center.Z - 100f * 19.68f);
 				var max = new Vector3(center.X + 100f * 19.68f, 0f, center.Z + 100f * 19.68f);
 
@@ -1329,8 +1329,8 @@ namespace Scenery
 			{
 				var size = (int)(100f / Spacing + 1f);
 				var count = size * size;
-				var scale = Spacing * 39.36f;
-				var center = new Vector3(Location.X * 100f * 39.36f, 0f, Location.Y * 100f * 39.36f);
+				var scale = Spacing * Simulation2.SimConstants.InchesPerMeter;
+				var center = new Vector3(Location.X * 100f * Simulation2.SimConstants.InchesPerMeter, 0f, Location.Y * 100f * Simulation2.SimConstants.InchesPerMeter);
 
 				Vertices = map.BuildGroundVertices(count, size, scale, global::Scenery.LevelEditor.ExtractHeights(Positions), Weights, center);
 				Positions = global::Scenery.LevelEditor.ToPositionGrid(Vertices, size);

@@ -200,7 +200,7 @@ namespace Scenery
                     if (currentTheme == ChunkToggle.Toggle0)
                     {
                         BoundingSphereItem sphere = new BoundingSphereItem();
-                        sphere.Sphere = new BoundingSphere(selectedPosition, 39.36f);
+                        sphere.Sphere = new BoundingSphere(selectedPosition, SimConstants.InchesPerMeter);
 
                         dialogs.Add(sphere);
 
@@ -870,7 +870,7 @@ namespace Scenery
 
                             scrollX = (float)Math.Round(scrollX, 0);
 
-                            scrollY = (float)(Math.Round((scrollY / 39.36f), 0) * 39.36f);
+                            scrollY = (float)(Math.Round((scrollY / SimConstants.InchesPerMeter), 0) * SimConstants.InchesPerMeter);
                             currentPhase = ChunkState.Stage10;
 
                             ClampPanelPosition(true);

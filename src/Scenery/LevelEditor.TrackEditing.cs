@@ -12,9 +12,9 @@ namespace Scenery
 	{
         public float GetSegmentCost(Vector3 from, Vector3 to)
 		{
-			float distance = Vector3.Distance(from, to)/39.36f;
+			float distance = Vector3.Distance(from, to)/SimConstants.InchesPerMeter;
 			if(distance == 0) return 0;
-			float rise = Math.Abs(from.Y - to.Y)/39.36f;
+			float rise = Math.Abs(from.Y - to.Y)/SimConstants.InchesPerMeter;
 		
 			float slope = 100f/distance * rise;
             
@@ -419,7 +419,7 @@ namespace Scenery
 					else  step = 3;
 				}
 				
-				return (float)Math.Round(Vector3.Distance(origin, start) / 39.36f, 1);
+				return (float)Math.Round(Vector3.Distance(origin, start) / SimConstants.InchesPerMeter, 1);
 				
 			}
 			else return 0; 

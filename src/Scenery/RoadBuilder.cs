@@ -78,7 +78,7 @@ namespace Scenery
                     '.'
                 });
                 waypoint.IndexCount = Convert.ToUInt16(fields[0]);
-                waypoint.Weight = Convert.ToSingle(fields[1]) * 39.36f;
+                waypoint.Weight = Convert.ToSingle(fields[1]) * SimConstants.InchesPerMeter;
                 waypoint.VertexCount = Convert.ToUInt16(fields[2]);
                 if (waypoint.IndexCount > 0)
                 {

@@ -270,7 +270,7 @@ namespace Scenery {
         void DrawBillboardString(SpriteBatch spriteBatch, BasicEffect effect, float rx, float ry, Matrix world, string text) {
             position.X = rx;
             position.Y = ry;
-            effect.World = Matrix.CreateTranslation(position * 39.36f) * world;
+            effect.World = Matrix.CreateTranslation(position * Simulation2.SimConstants.InchesPerMeter) * world;
             spriteBatch.Begin(SpriteSortMode.Deferred, null, null,
                  DepthStencilState.DepthRead, RasterizerState.CullNone, effect);
             spriteBatch.DrawString(_font, text, Vector2.Zero, Color.OrangeRed,

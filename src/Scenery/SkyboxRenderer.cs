@@ -46,7 +46,7 @@ namespace Scenery
             ringVertices = new VertexMultitextured[ringPositions.Count()];
             for (ushort i = 0; i < ringPositions.Count(); ++i)
                 ringVertices[i] = new VertexMultitextured(ringPositions[i] * scale * 1.4f, Vector3.Zero, ringUVs[i], new Vector4(1f, 0.0f, 0.0f, 0.0f));
-            modelScale = Matrix.CreateScale(scale / 39.36f * 1.5f);
+            modelScale = Matrix.CreateScale(scale / Simulation2.SimConstants.InchesPerMeter * 1.5f);
             ringVertexBuffer = new VertexBuffer(graphicsDevice, typeof(VertexMultitextured), ringVertices.Length, BufferUsage.WriteOnly);
             ringVertexBuffer.SetData(ringVertices);
             ringIndexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.ThirtyTwoBits, ringIndices.Length, BufferUsage.WriteOnly);

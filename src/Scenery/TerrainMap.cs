@@ -87,9 +87,9 @@ namespace Scenery {
 							pom.HasMesh = ( kousek[ 3 ] == Resources.StringTable.Text404() ) ? false : true;
 							_deleniStran = (int) ( 100 / pom.CellSize ) + 1;
 							pom.Heights = new float[ _deleniStran, _deleniStran ];
-							velCtverce = pom.CellSize * 39.36f;
-							Pocats.X = pom.Cell.X * 100 * 39.36f;
-							Pocats.Z = pom.Cell.Y * 100 * 39.36f;
+							velCtverce = pom.CellSize * Simulation2.SimConstants.InchesPerMeter;
+							Pocats.X = pom.Cell.X * 100 * Simulation2.SimConstants.InchesPerMeter;
+							Pocats.Z = pom.Cell.Y * 100 * Simulation2.SimConstants.InchesPerMeter;
 							Vector3 min = new Vector3( Pocats.X - 1968, 0, Pocats.Z - 1968 );
 							Vector3 max = new Vector3( Pocats.X + 1968, 0, Pocats.Z + 1968 );
 							pom.Bounds = new BoundingBox( min, max );
@@ -485,7 +485,7 @@ namespace Scenery {
 					st.X = asi.X * 3936;
 					st.Z = asi.Y * 3936;
 					rozd = position - st;
-					float velCtverce = tiles[ i ].CellSize * 39.36f;
+					float velCtverce = tiles[ i ].CellSize * Simulation2.SimConstants.InchesPerMeter;
 					float pomr = ( rozd.X % velCtverce ) / velCtverce, pomq = ( rozd.Z % velCtverce ) / velCtverce;// zjišťuji k 0-1 pro interpolaci vzhledem ke čtverci
 					if ( tiles[ i ].CellSize < 100f ) {
 						pomX = (int) Math.Floor( rozd.X / velCtverce );
@@ -511,12 +511,12 @@ namespace Scenery {
 		}
 
 		public Vector3 GetSlope( Vector3 position, Vector3 rotation ) {
-			Vector3 pom = GeometryUtil.MoveAlongHeading( position, rotation.Y, 39.36f );
+			Vector3 pom = GeometryUtil.MoveAlongHeading( position, rotation.Y, Simulation2.SimConstants.InchesPerMeter );
 			pom.Y = GetHeightAt( pom ) + 2f;
-			rotation.X = GeometryUtil.ComputeSpeedCorrection( position.Y, pom.Y, 39.36f, .003f );
-			pom = GeometryUtil.MoveAlongHeading( position, rotation.Y + 90f, 39.36f );
+			rotation.X = GeometryUtil.ComputeSpeedCorrection( position.Y, pom.Y, Simulation2.SimConstants.InchesPerMeter, .003f );
+			pom = GeometryUtil.MoveAlongHeading( position, rotation.Y + 90f, Simulation2.SimConstants.InchesPerMeter );
 			pom.Y = GetHeightAt( pom ) + 2f;
-			rotation.Z = -1f * GeometryUtil.ComputeSpeedCorrection( position.Y, pom.Y, 39.36f, .003f );
+			rotation.Z = -1f * GeometryUtil.ComputeSpeedCorrection( position.Y, pom.Y, Simulation2.SimConstants.InchesPerMeter, .003f );
 			return rotation;
 		}
 

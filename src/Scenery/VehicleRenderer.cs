@@ -1223,12 +1223,12 @@ namespace Scenery
             if (this.wheelAngle > 360f)
             {
                 this.wheelAngle -= 360f;
-                this.distanceTravelled += this.wheelCircumference / 39.36f / 1000f;
+                this.distanceTravelled += this.wheelCircumference / SimConstants.InchesPerMeter / 1000f;
             }
             else if (this.wheelAngle < 0f)
             {
                 this.wheelAngle += 360f;
-                this.distanceTravelled += this.wheelCircumference / 39.36f / 1000f;
+                this.distanceTravelled += this.wheelCircumference / SimConstants.InchesPerMeter / 1000f;
             }
             this.lastSecond = totalSeconds;
             this.olderSpeed = this.previousSpeed;
@@ -2255,7 +2255,7 @@ namespace Scenery
                         item.hasTertiaryColor = true;
                     }
                 }
-                vector *= 39.36f;
+                vector *= SimConstants.InchesPerMeter;
                 item.textureStep = 0;
                 item.scrollTimer = 5f;
                 if (item.textureType <= 1)
@@ -2345,11 +2345,11 @@ namespace Scenery
                 {
                     this.attachedOffsets[num5] = array9[num5];
                 }
-                this.attachedOffsets[this.attachedOffsets.Length - 1] = Matrix.CreateTranslation(vector2 * 39.36f);
+                this.attachedOffsets[this.attachedOffsets.Length - 1] = Matrix.CreateTranslation(vector2 * SimConstants.InchesPerMeter);
                 return;
             }
             this.attachedOffsets = new Matrix[1];
-            this.attachedOffsets[0] = Matrix.CreateTranslation(vector2 * 39.36f);
+            this.attachedOffsets[0] = Matrix.CreateTranslation(vector2 * SimConstants.InchesPerMeter);
         }
 
         public float[] GetState()

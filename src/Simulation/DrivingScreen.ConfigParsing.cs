@@ -87,7 +87,7 @@ node.AccentTint.B = Convert.ToByte(accent[2]);
 node.IsTinted = true;
 }
 }
-position *= 39.36f;
+position *= SimConstants.InchesPerMeter;
 node.Priority = 0;
 node.Scale = 5f;
 if(!(node.ModelId > 1)) node.Scale = 0.04f;
@@ -151,12 +151,12 @@ if(BoneTransforms.Count() > 0)
 Matrix[] oldTransforms = BoneTransforms;
 BoneTransforms = new Matrix[BoneTransforms.Count() + 1];
 for(ushort j = 0; j < oldTransforms.Count(); j++) BoneTransforms[j] = oldTransforms[j];
-BoneTransforms[BoneTransforms.Count() - 1] = Matrix.CreateTranslation(offset * 39.36f);
+BoneTransforms[BoneTransforms.Count() - 1] = Matrix.CreateTranslation(offset * SimConstants.InchesPerMeter);
 }
 else
 {
 BoneTransforms = new Matrix[1];
-BoneTransforms[0] = Matrix.CreateTranslation(offset * 39.36f);
+BoneTransforms[0] = Matrix.CreateTranslation(offset * SimConstants.InchesPerMeter);
 }
 }
 else if(parts[0] == StringTable.Text3325())

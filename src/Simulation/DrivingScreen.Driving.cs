@@ -1805,8 +1805,8 @@ namespace Simulation {
 			}
 			if (Elapsed > 360f) {
 				Elapsed -= 360f;
-				zoom += Remaining / 39.36f / 1000f;
-				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
+				zoom += Remaining / SimConstants.InchesPerMeter / 1000f;
+				cabinScreen.meterReading += Remaining / SimConstants.InchesPerMeter / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					fatigue -= 0.000005f;
@@ -1821,8 +1821,8 @@ namespace Simulation {
 			}
 			else if (Elapsed < 0f) {
 				Elapsed += 360f;
-				zoom += Remaining / 39.36f / 1000f;
-				cabinScreen.meterReading += Remaining / 39.36f / 1000f;
+				zoom += Remaining / SimConstants.InchesPerMeter / 1000f;
+				cabinScreen.meterReading += Remaining / SimConstants.InchesPerMeter / 1000f;
 				if (host.IsCareerMode()) {
 					hunger -= 0.0001f;
 					thirst -= 0.00005f;

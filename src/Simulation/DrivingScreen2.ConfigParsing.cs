@@ -211,7 +211,7 @@ namespace Simulation
                         item.Opacity = Convert.ToSingle(value);
                     }
                 }
-                vector *= 39.36f;
+                vector *= Simulation2.SimConstants.InchesPerMeter;
                 item.Priority = 0;
                 item.Scale = 5f;
                 if (item.ModelId <= 1)
@@ -297,11 +297,11 @@ namespace Simulation
                     {
                         this.modelOffsets[j] = previousOffsets[j];
                     }
-                    this.modelOffsets[this.modelOffsets.Count<Matrix>() - 1] = Matrix.CreateTranslation(position * 39.36f);
+                    this.modelOffsets[this.modelOffsets.Count<Matrix>() - 1] = Matrix.CreateTranslation(position * Simulation2.SimConstants.InchesPerMeter);
                     return;
                 }
                 this.modelOffsets = new Matrix[1];
-                this.modelOffsets[0] = Matrix.CreateTranslation(position * 39.36f);
+                this.modelOffsets[0] = Matrix.CreateTranslation(position * Simulation2.SimConstants.InchesPerMeter);
                 return;
             }
             else if (parts[0] == Resources.StringTable.Text3325())

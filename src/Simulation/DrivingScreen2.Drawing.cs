@@ -330,7 +330,7 @@ namespace Simulation
 							this.distanceGauge.RegisterContact(akt.Velocity, this.scratchTransform);
 
 							OVN = GeometryUtil.QuaternionFromDirection(akt.Velocity, cubemapnout ? this.cabPivot : this.cameraPosition);
-							this.scratchTransform = Matrix.CreateScale(1, 1, delka / 39.36f) * Matrix.CreateFromQuaternion(OVN) * Matrix.CreateTranslation(cubemapnout ? this.cabPivot : this.cameraPosition);
+							this.scratchTransform = Matrix.CreateScale(1, 1, delka / SimConstants.InchesPerMeter) * Matrix.CreateFromQuaternion(OVN) * Matrix.CreateTranslation(cubemapnout ? this.cabPivot : this.cameraPosition);
 
 							this.DrawModel(this.scratchTransform, StringTable.aja());
 
@@ -338,7 +338,7 @@ namespace Simulation
 							{
 								delka = Vector3.Distance(this.cameraPosition, this.cabPivot);
 								OVN = GeometryUtil.QuaternionFromDirection(this.cameraPosition, this.cabPivot);
-								this.scratchTransform = Matrix.CreateScale(1, 1, delka / 39.36f) * Matrix.CreateFromQuaternion(OVN) *
+								this.scratchTransform = Matrix.CreateScale(1, 1, delka / SimConstants.InchesPerMeter) * Matrix.CreateFromQuaternion(OVN) *
 									Matrix.CreateTranslation(this.cabPivot);
 
 								this.DrawModel(this.scratchTransform, StringTable.aja());

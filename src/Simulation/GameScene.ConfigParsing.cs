@@ -73,7 +73,7 @@ namespace Simulation
                 novePrekazka.Quality = 0;
                 novePrekazka.Shininess = 5;
                 if (novePrekazka.Frames <= 1) novePrekazka.Shininess = 0.04f;
-                novePrekazka.Diffuse = bufferPosun * 39.36f;
+                novePrekazka.Diffuse = bufferPosun * SimConstants.InchesPerMeter;
                 novePrekazka.Ambient = bufferOtoceni;
                 novePrekazka.ShaderName = StringTable.Text48();
                 novePrekazka.UvTransform = Matrix.CreateScale(novePrekazka.Columns, 19, 0) * GeometryUtil.RotationXDegrees(bufferOtoceni.X) * GeometryUtil.RotationYDegrees(bufferOtoceni.Y) * GeometryUtil.RotationZDegrees(bufferOtoceni.Z) * Matrix.CreateTranslation(novePrekazka.Diffuse);
@@ -142,12 +142,12 @@ namespace Simulation
                     {
                         boneMatrices[index] = previousMatrices[index];
                     }
-                    boneMatrices[boneMatrices.Count() - 1] = Matrix.CreateTranslation(bufferPosun * 39.36f);
+                    boneMatrices[boneMatrices.Count() - 1] = Matrix.CreateTranslation(bufferPosun * SimConstants.InchesPerMeter);
                 }
                 else
                 {
                     boneMatrices = new Matrix[1];
-                    boneMatrices[0] = Matrix.CreateTranslation(bufferPosun * 39.36f);
+                    boneMatrices[0] = Matrix.CreateTranslation(bufferPosun * SimConstants.InchesPerMeter);
                 }
             }
             else if (splitinfo[0] == StringTable.AccelerationEntryKey())

@@ -506,24 +506,24 @@ namespace Simulation
             Simulation2.ParticleEmitter front = landmarks[0];
             float direction = indexJ == 2 ? -1f : 1f;
             float grade = -distanceScaler.ComputeGradientFactor(front.Extent, front.Pivot) * direction;
-            float adhesionLimit = ratioA * 9.81f * 39.36f;
+            float adhesionLimit = ratioA * 9.81f * Simulation2.SimConstants.InchesPerMeter;
             float traction = 0f;
             float mass = phaseA + countH * 80f;
             bool pantographUp = listH.Count == 0 || listH.Any(pantograph => pantograph.Width >= 1f);
             if (brakeLevel > 0f && indexK == 2 && indexJ != 0 && doorState == 0 && !flagAf && pantographUp && (currentIndex <= 0 || nearestDistance < currentIndex))
             {
-                traction = timerA * 39.36f * brakeLevel / 50f;
+                traction = timerA * Simulation2.SimConstants.InchesPerMeter * brakeLevel / 50f;
                 if (phaseA > 0) traction = traction * phaseA / mass;
-                if (timerB > 0f && phaseA > 0 && nearestDistance > 39.36f) traction = Math.Min(traction, timerB * 1000f / mass / (nearestDistance / 39.36f) * 39.36f);
+                if (timerB > 0f && phaseA > 0 && nearestDistance > Simulation2.SimConstants.InchesPerMeter) traction = Math.Min(traction, timerB * 1000f / mass / (nearestDistance / Simulation2.SimConstants.InchesPerMeter) * Simulation2.SimConstants.InchesPerMeter);
                 if (ratioA > 0f) traction = Math.Min(traction, adhesionLimit);
             }
             float deceleration = 0f;
-            if (brakeLevel < 0f) deceleration += Math.Min(-brakeLevel, 55f) / 55f * 1.5f * 39.36f;
-            if (brakeLevel < -55f) deceleration += (-brakeLevel - 55f) / 45f * 1.5f * 39.36f;
-            if (flagAf) deceleration += 1.5f * 39.36f;
+            if (brakeLevel < 0f) deceleration += Math.Min(-brakeLevel, 55f) / 55f * 1.5f * Simulation2.SimConstants.InchesPerMeter;
+            if (brakeLevel < -55f) deceleration += (-brakeLevel - 55f) / 45f * 1.5f * Simulation2.SimConstants.InchesPerMeter;
+            if (flagAf) deceleration += 1.5f * Simulation2.SimConstants.InchesPerMeter;
             if (ratioA > 0f && brakeLevel >= -55f) deceleration = Math.Min(deceleration, adhesionLimit);
             deceleration += gravity;
-            nearestDistance += (traction - (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * 39.36f) * delta;
+            nearestDistance += (traction - (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * Simulation2.SimConstants.InchesPerMeter) * delta;
             if (nearestDistance > 0f) nearestDistance = Math.Max(nearestDistance - deceleration * delta, 0f);
             if (nearestDistance < 0f) nearestDistance = 0f;
             if (doorState == 2 && nearestDistance < 5f) nearestDistance = 0f;

@@ -96,14 +96,14 @@ namespace Simulation2
                     else if (split[0] == StringTable.Text3279())
                     {
                         string[] temp = split[1].Split('/');
-                        link_offset_metres = new Vector3(Convert.ToSingle(temp[0]) * 39.36f, Convert.ToSingle(temp[1]) * 39.36f, Convert.ToSingle(temp[2]) * 39.36f);
+                        link_offset_metres = new Vector3(Convert.ToSingle(temp[0]) * SimConstants.InchesPerMeter, Convert.ToSingle(temp[1]) * SimConstants.InchesPerMeter, Convert.ToSingle(temp[2]) * SimConstants.InchesPerMeter);
                     }
 
                     if (split[0] == StringTable.Text2119() && file_index == 0)
                     {
                         string[] frame_split = split[1].Split('/');
-                        record.Frame = (ushort)Math.Round((double)(Convert.ToSingle(frame_split[0]) * 39.36f), 0);
-                        record.Phase = (ushort)Math.Round((double)(Convert.ToSingle(frame_split[1]) * 39.36f), 0);
+                        record.Frame = (ushort)Math.Round((double)(Convert.ToSingle(frame_split[0]) * SimConstants.InchesPerMeter), 0);
+                        record.Phase = (ushort)Math.Round((double)(Convert.ToSingle(frame_split[1]) * SimConstants.InchesPerMeter), 0);
                     }
 
                     if (split[0] == StringTable.Text3280())
@@ -116,12 +116,12 @@ namespace Simulation2
                         zone.Parent = group_id;
                         zone.Index = Convert.ToUInt16(line_split[0]) + file_index;
 
-                        zone.Radius = Convert.ToSingle(line_split[5]) * 39.36f; // convert metres to inches
+                        zone.Radius = Convert.ToSingle(line_split[5]) * SimConstants.InchesPerMeter; // convert metres to inches
 
                         zone.Texture = line_split[2] + link;
                         zone.Material = line_split[1] + link;
-                        zone.Uv.X = Convert.ToSingle(line_split[4]) * 39.36f;
-                        zone.Uv.Y = Convert.ToSingle(line_split[3]) * 39.36f;
+                        zone.Uv.X = Convert.ToSingle(line_split[4]) * SimConstants.InchesPerMeter;
+                        zone.Uv.Y = Convert.ToSingle(line_split[3]) * SimConstants.InchesPerMeter;
 
                         zone.Opacity = 0f;
 
@@ -158,11 +158,11 @@ namespace Simulation2
                         sign.Location = Vector3.Zero;
                         sign.Size = Vector3.Zero;
 
-                        sign.Height = Convert.ToSingle(line_split[4]) * 39.36f;
-                        if (line_split[5] != StringTable.Text249()) sign.Width = Convert.ToSingle(line_split[5]) * 39.36f;
+                        sign.Height = Convert.ToSingle(line_split[4]) * SimConstants.InchesPerMeter;
+                        if (line_split[5] != StringTable.Text249()) sign.Width = Convert.ToSingle(line_split[5]) * SimConstants.InchesPerMeter;
 
                         sign.Code = line_split[6];
-                        sign.Duration = Convert.ToSingle(line_split[7]) * 39.36f;
+                        sign.Duration = Convert.ToSingle(line_split[7]) * SimConstants.InchesPerMeter;
 
                         sign.Flags = Convert.ToUInt16(line_split[8]);
 
@@ -189,7 +189,7 @@ namespace Simulation2
 
                         stop.Limit = Convert.ToUInt16(line_split[4]);
                         stop.Count = Convert.ToUInt16(line_split[6]);
-                        stop.Time = Convert.ToSingle(line_split[5]) * 39.36f;
+                        stop.Time = Convert.ToSingle(line_split[5]) * SimConstants.InchesPerMeter;
 
                         boundaryMarkers.Add(stop);
                     }
@@ -205,7 +205,7 @@ namespace Simulation2
                         Pedestrian wire = new Pedestrian();
                         wire.Speed = 0f;
                         wire.Owner = wire_count;
-                        wire.Target = new Vector2(Convert.ToSingle(line_split[2]) * 39.36f, Convert.ToSingle(line_split[3]) * 39.36f);
+                        wire.Target = new Vector2(Convert.ToSingle(line_split[2]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[3]) * SimConstants.InchesPerMeter);
                         wire.Seed = Convert.ToUInt16(line_split[4]);
                         wire.Frames = Convert.ToInt16(line_split[1]) + file_index;
                         wire.Id = group_id;
@@ -233,7 +233,7 @@ namespace Simulation2
                                 Crossing crossing = new Crossing();
                                 crossing.Rank = wire_count;
                                 crossing.Group = (texLine[1] == StringTable.Text249() ? -1 : Convert.ToInt16(texLine[1]));
-                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * 39.36f, Convert.ToSingle(texLine[4]) * 39.36f);
+                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * SimConstants.InchesPerMeter, Convert.ToSingle(texLine[4]) * SimConstants.InchesPerMeter);
                                 crossing.Channel = 0;
                                 crossing.Sound = texLine[2] + link;
                                 crossing.Key = group_id;
@@ -269,7 +269,7 @@ namespace Simulation2
                         path.Hops = 100;
                         path.IsReversed = line_split[3] != StringTable.Text404();
 
-                        path.Entry = new Vector3(0f, Convert.ToSingle(line_split[2]) * 39.36f, Convert.ToSingle(line_split[1]) * 39.36f);
+                        path.Entry = new Vector3(0f, Convert.ToSingle(line_split[2]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[1]) * SimConstants.InchesPerMeter);
                         path.Exit = path.Entry;
                         path.StartPose = (Matrix.CreateTranslation(path.Entry) * Matrix.CreateRotationY(MathHelper.ToRadians((path.IsReversed ? 0f : 180f))));
 
@@ -346,7 +346,7 @@ namespace Simulation2
                         {
                             Tree tree = new Tree();
                             tree.Color = (uint)Convert.ToUInt16(line_split[0]) + (uint)file_index;
-                            tree.Transform = Matrix.CreateTranslation(new Vector3(Convert.ToSingle(line_split[2]) * 39.36f, Convert.ToSingle(line_split[3]) * 39.36f, Convert.ToSingle(line_split[4]) * 39.36f));
+                            tree.Transform = Matrix.CreateTranslation(new Vector3(Convert.ToSingle(line_split[2]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[3]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[4]) * SimConstants.InchesPerMeter));
                             tree.ModelName = line_split[1];
                             tree.Rotation = Convert.ToInt16(line_split[5]);
                             tree.Scale1 = 1f;
@@ -369,7 +369,7 @@ namespace Simulation2
                         train.Number = group_id;
                         train.Distance = 0f;
                         train.LaneNumber = (short)vehicle_count;
-                        train.Position = new Vector3(Convert.ToSingle(line_split[3]) * 39.36f, Convert.ToSingle(line_split[4]) * 39.36f, Convert.ToSingle(line_split[5]) * 39.36f);
+                        train.Position = new Vector3(Convert.ToSingle(line_split[3]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[4]) * SimConstants.InchesPerMeter, Convert.ToSingle(line_split[5]) * SimConstants.InchesPerMeter);
                         train.LaneOffset = (short)(Convert.ToInt16(line_split[2]) + file_index);
                         train.Reach = Convert.ToSingle(line_split[6]);
                         train.Priority = 0;
@@ -391,7 +391,7 @@ namespace Simulation2
                                 Crossing crossing = new Crossing();
                                 crossing.Rank = vehicle_count;
                                 crossing.Group = (texLine[1] == StringTable.Text249() ? -1 : Convert.ToInt16(texLine[1]));
-                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * 39.36f, Convert.ToSingle(texLine[4]) * 39.36f);
+                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * SimConstants.InchesPerMeter, Convert.ToSingle(texLine[4]) * SimConstants.InchesPerMeter);
                                 crossing.Channel = 1;
                                 crossing.Sound = texLine[2] + link;
                                 crossing.Key = group_id;
@@ -404,7 +404,7 @@ namespace Simulation2
                                 Crossing crossing = new Crossing();
                                 crossing.Rank = vehicle_count;
                                 crossing.Group = (texLine[1] == StringTable.Text249() ? -1 : Convert.ToInt16(texLine[1]));
-                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * 39.36f, Convert.ToSingle(texLine[4]) * 39.36f);
+                                crossing.Offset2 = new Vector2(Convert.ToSingle(texLine[3]) * SimConstants.InchesPerMeter, Convert.ToSingle(texLine[4]) * SimConstants.InchesPerMeter);
                                 crossing.Channel = 1;
                                 crossing.Sound = texLine[2] + link;
                                 crossing.Key = group_id;
@@ -756,7 +756,7 @@ namespace Simulation2
                 float lengths = Vector3.Distance(first, pos);
 
 
-                return (float)Math.Round((lengths / 39.36f), 1);
+                return (float)Math.Round((lengths / SimConstants.InchesPerMeter), 1);
 
             }
             else

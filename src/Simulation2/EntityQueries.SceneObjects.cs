@@ -312,7 +312,7 @@ namespace Simulation2
                     }
                 }
 
-                position *= 39.36f;
+                position *= SimConstants.InchesPerMeter;
 
                 billboard.Scale3 = position;
                 billboard.Rotation3 = rotation;

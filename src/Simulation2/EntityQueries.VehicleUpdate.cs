@@ -218,7 +218,7 @@ namespace Simulation2
                      {
                         box.Entity.IsEnabled = true;
                      }
-                     if (leaderDistance < GeometryUtil.SharedRandom.Next(45, 70) * 39.36f)
+                     if (leaderDistance < GeometryUtil.SharedRandom.Next(45, 70) * SimConstants.InchesPerMeter)
                      {
                         box.Entity.Sequence = (ushort)GeometryUtil.SharedRandom.Next(1, 5);
                         box.Entity.Height = GeometryUtil.SharedRandom.Next(5, 30) / 10;

@@ -35,22 +35,22 @@ namespace Simulation2
 			this.StringIds[23] = this.Assets.AddModel(StringTable.AssetName23(), StringTable.AssetFile23(), 0, false);
 			this.StringIds[24] = this.Assets.AddModel(StringTable.AssetName23(), StringTable.AssetFile24(), 0, false);
 			this.boneTransforms = new Matrix[17];
-			this.boneTransforms[0] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * 39.36f);
-			this.boneTransforms[1] = Matrix.CreateTranslation(new Vector3(-0.299f, -0.471f, 0f) * 39.36f);
-			this.boneTransforms[2] = Matrix.CreateTranslation(new Vector3(-0.299f, -0.471f, 0f) * 39.36f);
-			this.boneTransforms[3] = Matrix.CreateTranslation(new Vector3(-0.051f, 0.155f, -0.158f) * 39.36f);
-			this.boneTransforms[4] = Matrix.CreateTranslation(new Vector3(-0.051f, 0.155f, 0.158f) * 39.36f);
-			this.boneTransforms[5] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.22f, 0.325f) * 39.36f);
-			this.boneTransforms[6] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.186f, 0f) * 39.36f);
-			this.boneTransforms[7] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.186f, 0f) * 39.36f);
+			this.boneTransforms[0] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[1] = Matrix.CreateTranslation(new Vector3(-0.299f, -0.471f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[2] = Matrix.CreateTranslation(new Vector3(-0.299f, -0.471f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[3] = Matrix.CreateTranslation(new Vector3(-0.051f, 0.155f, -0.158f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[4] = Matrix.CreateTranslation(new Vector3(-0.051f, 0.155f, 0.158f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[5] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.22f, 0.325f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[6] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.186f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[7] = Matrix.CreateTranslation(new Vector3(-0.211f, -0.186f, 0f) * SimConstants.InchesPerMeter);
 			this.boneTransforms[8] = Matrix.CreateTranslation(new Vector3(0f));
-			this.boneTransforms[9] = Matrix.CreateTranslation(new Vector3(-0.275f, 0.155f, -0.017f) * 39.36f);
-			this.boneTransforms[10] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * 39.36f);
-			this.boneTransforms[11] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * 39.36f);
-			this.boneTransforms[12] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * 39.36f);
-			this.boneTransforms[13] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * 39.36f);
-			this.boneTransforms[14] = Matrix.CreateTranslation(new Vector3(0.0558f, -0.0349f, 0.0561f) * 39.36f);
-			this.boneTransforms[16] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * 39.36f);
+			this.boneTransforms[9] = Matrix.CreateTranslation(new Vector3(-0.275f, 0.155f, -0.017f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[10] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[11] = Matrix.CreateTranslation(new Vector3(-0.211f, 0.155f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[12] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[13] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[14] = Matrix.CreateTranslation(new Vector3(0.0558f, -0.0349f, 0.0561f) * SimConstants.InchesPerMeter);
+			this.boneTransforms[16] = Matrix.CreateTranslation(new Vector3(-0.2131f, 0.1561f, 0f) * SimConstants.InchesPerMeter);
 			this.ModelTransform = Matrix.CreateRotationY(MathHelper.ToRadians(90f)) * Matrix.CreateTranslation(new Vector3(-7.872f, 0f, 0f));
 			this.offsetTransforms = new Matrix[2];
 			this.offsetTransforms[0] = Matrix.CreateTranslation(new Vector3(0f, 11.020801f, 0f));
@@ -156,7 +156,7 @@ namespace Simulation2
 			if (this.Signals.RouteStyle == 0)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName0(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0f, 1.964f, -0.053f) * 39.36f;
+				textOffset = new Vector3(0f, 1.964f, -0.053f) * SimConstants.InchesPerMeter;
 				fontIndex = 0;
 				upperCase = false;
 				textScale = 0.11f;
@@ -164,7 +164,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 1)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName1(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0f, 2.81f, -0.053f) * 39.36f;
+				textOffset = new Vector3(0f, 2.81f, -0.053f) * SimConstants.InchesPerMeter;
 				fontIndex = 2;
 				upperCase = true;
 				textScale = 0.15f;
@@ -172,7 +172,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 2)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName2(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(-0.269f, 2.805f, -0.003f) * 39.36f;
+				textOffset = new Vector3(-0.269f, 2.805f, -0.003f) * SimConstants.InchesPerMeter;
 				fontIndex = 1;
 				upperCase = false;
 				textScale = 0.1f;
@@ -180,7 +180,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 3)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName3(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0f, 3.4f, -0.07f) * 39.36f;
+				textOffset = new Vector3(0f, 3.4f, -0.07f) * SimConstants.InchesPerMeter;
 				fontIndex = 3;
 				upperCase = true;
 				textScale = 0.18f;
@@ -189,7 +189,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 4)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName4(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0f, 2.115f, -0.01f) * 39.36f;
+				textOffset = new Vector3(0f, 2.115f, -0.01f) * SimConstants.InchesPerMeter;
 				fontIndex = 4;
 				upperCase = true;
 				textScale = 0.11f;
@@ -197,7 +197,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 5)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName5(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0f, 2.92f, -0.05f) * 39.36f;
+				textOffset = new Vector3(0f, 2.92f, -0.05f) * SimConstants.InchesPerMeter;
 				fontIndex = 3;
 				upperCase = true;
 				textScale = 0.1f;
@@ -205,7 +205,7 @@ namespace Simulation2
 			else if (this.Signals.RouteStyle == 6)
 			{
 				this.StringIds[6] = this.Assets.AddModel(StringTable.CabAssetName6(), StringTable.StationSignName(), 0, true);
-				textOffset = new Vector3(0.05f, 2.427f, -0.065f) * 39.36f;
+				textOffset = new Vector3(0.05f, 2.427f, -0.065f) * SimConstants.InchesPerMeter;
 				fontIndex = 5;
 				upperCase = false;
 				showText = false;
@@ -267,7 +267,7 @@ namespace Simulation2
 									body.IsHidden = true;
 									if (body.Flags == 100)
 									{
-										body.Drag = body.Index * 39.36f;
+										body.Drag = body.Index * SimConstants.InchesPerMeter;
 										body.Order = 0;
 									}
 									this.Switches.Add(body);
@@ -545,7 +545,7 @@ namespace Simulation2
 									SoundEffect ambientEffect = SoundEffect.FromStream(soundStream);
 									player.Instance = ambientEffect.CreateInstance();
 									player.Position = new Vector3((float)Convert.ToInt32(array[2]), (float)Convert.ToInt32(array[3]), (float)Convert.ToInt32(array[4]));
-									player.Priority = (ushort)(Convert.ToUInt16(array[5]) * 39.36f);
+									player.Priority = (ushort)(Convert.ToUInt16(array[5]) * SimConstants.InchesPerMeter);
 									player.Instance.Volume = 0f;
 									this.Sounds.Add(player);
 								}

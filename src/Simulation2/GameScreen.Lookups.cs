@@ -780,7 +780,7 @@ namespace Simulation2 {
 				layer = 2;
 			}
 
-			offset *= 39.36f;
+			offset *= SimConstants.InchesPerMeter;
 
 			Vector3 labelPosition = GeometryUtil.MoveAlongHeading(position, heading, offset.Z);
 			labelPosition = GeometryUtil.MoveAlongHeading(labelPosition, heading + 90, offset.X);

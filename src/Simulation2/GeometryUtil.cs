@@ -493,7 +493,7 @@ namespace Simulation2
         // Convert meters to inches
         internal static float ParseMetersToInches(string meters)
         {
-            return Convert.ToSingle(meters) * 39.36f;
+            return Convert.ToSingle(meters) * SimConstants.InchesPerMeter;
         }
 
         internal static Vector3 ParseVector3Scaled(string x, string y, string z, bool scale = true)
@@ -505,7 +505,7 @@ namespace Simulation2
                 Z = Convert.ToSingle(z)
             };
             if (scale)
-                return vector * 39.36f;
+                return vector * SimConstants.InchesPerMeter;
             else
                 return vector;
         }

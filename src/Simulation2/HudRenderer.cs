@@ -1692,7 +1692,7 @@ namespace Simulation2
 
         public void LoadLayout(string layoutName, int line, int length, bool optionA, bool optionB, string variant)
         {
-            length = (int)Math.Round(length / 39.36f, 0);
+            length = (int)Math.Round(length / SimConstants.InchesPerMeter, 0);
             if (length < 13) length = 12;
             else if (length < 16) length = 15;
             else if (length < 19) length = 18;
