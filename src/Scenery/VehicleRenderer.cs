@@ -860,7 +860,7 @@ namespace Scenery
             }
             this.displayTextures = new RenderTarget2D[this.displays.Count];
             this.wheelBaseRatio = axleDistances[0] / axleDistances[1];
-            this.wheelCircumference = 2f * this.wheelRadiusOffset.Y * 3.1415f;
+            this.wheelCircumference = 2f * this.wheelRadiusOffset.Y * SimConstants.Pi;
         }
 
         /// <summary>

@@ -791,7 +791,7 @@ namespace Simulation {
             crashSound = SoundEffect.FromStream(SoundStream).CreateInstance();
             brakeFactor = MathHelper.Clamp(brakeFactor, 0, 3.5f);
             powerFactor = MathHelper.Clamp(powerFactor, 0, 20000);
-            Remaining = 2 * Velocity.Y * 3.1415f;
+            Remaining = 2 * Velocity.Y * SimConstants.Pi;
             LoadModel(StringTable.agw(), StringTable.agX());
             LoadModel(StringTable.agx(), StringTable.agY());
 

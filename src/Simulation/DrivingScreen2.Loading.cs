@@ -1056,7 +1056,7 @@ namespace Simulation
             this.brakeSound = SoundEffect.FromStream(this.soundStream);
             this.speedMultiplier = MathHelper.Clamp(this.speedMultiplier, 0f, 3.5f);
             this.accelerationRate = MathHelper.Clamp(this.accelerationRate, 0f, 20000f);
-            this.throttleInput = 2f * this.carPosition.Y * 3.1415f;
+            this.throttleInput = 2f * this.carPosition.Y * SimConstants.Pi;
             this.LoadModel(StringTable.agw(), StringTable.agX());
             this.LoadModel(StringTable.agx(), StringTable.agY());
             this.highlightTextures = new Texture2D[7];

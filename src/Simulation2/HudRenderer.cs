@@ -826,7 +826,7 @@ namespace Simulation2
                             spriteBatch.Draw(textures[gauges[i].Label], gauges[i].Position, Color.White);
                         else if (gauges[i].Layer == 1)
                         {
-                            rotation = 3.1415f * (currentSpeed * 11.1749f) / gauges[i].Opacity;
+                            rotation = SimConstants.Pi * (currentSpeed * 11.1749f) / gauges[i].Opacity;
                             spriteBatch.Draw(textures[gauges[i].Label],
                                 gauges[i].Position,
                                 null,
@@ -1428,13 +1428,13 @@ namespace Simulation2
                                         case 2: drawMode = indicatorOn ? 1 : 0; break;
                                         case 3: drawMode = currentSpeed < 2 ? 1 : 0; break;
                                         case 4:
-                                            spriteBatch.Draw(textures[element.Label], element.Position, null, Color.White, 3.1415f * (currentSpeed * 10) / 610f, element.Size, 1, SpriteEffects.None, 0);
+                                            spriteBatch.Draw(textures[element.Label], element.Position, null, Color.White, SimConstants.Pi * (currentSpeed * 10) / 610f, element.Size, 1, SpriteEffects.None, 0);
                                             break;
                                         case 5: drawMode = gearSelector == 1 ? 1 : 0; break;
                                         case 6:
                                             if (gearSelector == 2)
                                             {
-                                                spriteBatch.Draw(textures[element.Label], element.Position, null, Color.White, 3.1415f, new Vector2(0), 1, SpriteEffects.None, 0);
+                                                spriteBatch.Draw(textures[element.Label], element.Position, null, Color.White, SimConstants.Pi, new Vector2(0), 1, SpriteEffects.None, 0);
                                             }
                                             break;
                                         case 7: drawMode = seatState == 0 ? 2 : 0; break;
