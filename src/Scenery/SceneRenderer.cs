@@ -496,7 +496,7 @@ namespace Scenery
 			ushort num = 0;
 			Vector3 vector = new Vector3(216f, 255f, 0f);
 			Vector3 posun_X = Vector3.Zero;
-			string text2 = Math.Truncate(Math.Abs(speed) / 11.1749f).ToString();
+			string text2 = Math.Truncate(Math.Abs(speed) / SimConstants.SpeedUnitsPerKmh).ToString();
 			for (int i = 0; i < models[StringTable.Text241()].Meshes.Count; i++)
 			{
 				if (overrideMeshIndices.Contains(i))
@@ -578,7 +578,7 @@ namespace Scenery
 							switch (clip.Frame)
 							{
 							case 1011:
-								clip.Time = currentSpeed / 11.1749f * (0f - clip.Speed);
+								clip.Time = currentSpeed / SimConstants.SpeedUnitsPerKmh * (0f - clip.Speed);
 								break;
 							case 1020:
 								clip.Time = currentY * (0f - clip.Speed);
@@ -887,7 +887,7 @@ namespace Scenery
 						}
 						else if (clip.Frame == 40)
 						{
-							identity = GeometryUtil.RotationYDegrees(speed / 11.1749f * speedometerFactor + clip.Speed) * baseRotation;
+							identity = GeometryUtil.RotationYDegrees(speed / SimConstants.SpeedUnitsPerKmh * speedometerFactor + clip.Speed) * baseRotation;
 						}
 						else if (clip.Frame == 41)
 						{

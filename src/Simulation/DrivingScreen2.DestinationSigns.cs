@@ -212,8 +212,8 @@ namespace Simulation
 			this.messages.powerValue = ((this.isCrashed ? 0f : this.brakeBias));
 			this.messages.needleActive = this.isHeadlampAuto;
 			this.messages.displayedCount = ((this.occupiedSlots));
-			this.messages.speedLabel = ((Convert.ToString(System.Math.Truncate((double)(this.brightness / 11.1749f)))));
-			this.messages.currentSpeed = ((this.brightness / 11.1749f));
+			this.messages.speedLabel = ((Convert.ToString(System.Math.Truncate((double)(this.brightness / SimConstants.SpeedUnitsPerKmh)))));
+			this.messages.currentSpeed = ((this.brightness / SimConstants.SpeedUnitsPerKmh));
 			this.messages.speed = ((this.alphaValue));
 			this.messages.gearSelector = (((short)this.crashCount));
 			this.messages.ApplySeatFlags(this.GetActiveFlags(), this.actorController.GetPartState(SlotKind.Slot6), this.actorController.GetPartState(SlotKind.Slot5), this.expressMode, this.isHornOn, this.brakeApplied, this.bellStarted, this.progressValue != 0f, this.actorController.GetState(false), this.actorController.GetPartState(SlotKind.Slot4), this.alphaValue < 35f, this.hornArmed, this.armedForStop && !this.hasCheckpoint, this.isRightPressed, !this.emergencyBraking && this.isDrifting && this.brakePressure < 100f, this.emergencyBraking, this.doorsOpen);

@@ -674,7 +674,7 @@ namespace Simulation
                 indexD = 0;
             }
             config.steerAngle = brakeLevel;
-            config.speedLabel = Convert.ToString(Math.Truncate(nearestDistance / 11.1749f));
+            config.speedLabel = Convert.ToString(Math.Truncate(nearestDistance / Simulation2.SimConstants.SpeedUnitsPerKmh));
             SendDisplayData();
             cameraController.Update(mouse, second, delta, positionF, headPosition.Y);
             frameCounter = second;
@@ -927,7 +927,7 @@ namespace Simulation
             config.stage = indexK;
             config.needleActive = indexK > 0 ? !false : !true;
             config.displayedCount = countH;
-            config.currentSpeed = nearestDistance / 11.1749f;
+            config.currentSpeed = nearestDistance / Simulation2.SimConstants.SpeedUnitsPerKmh;
             config.SetRunning(environment.Light.jeTma);
             config.isParked = flagR;
         }

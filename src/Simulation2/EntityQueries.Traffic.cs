@@ -68,7 +68,7 @@ namespace Simulation2
 		private void LoadTrackRecord(string[] fields)
 		{
 			int type = System.Convert.ToUInt16(fields[1]);
-			int value = (type == 0) ? ((int)((float)System.Convert.ToInt16(fields[2]) * 11.1749f)) : System.Convert.ToInt16(fields[2]);
+			int value = (type == 0) ? ((int)((float)System.Convert.ToInt16(fields[2]) * SimConstants.SpeedUnitsPerKmh)) : System.Convert.ToInt16(fields[2]);
 			int x = (int)System.Convert.ToUInt16(fields[3]);
 			float z = System.Convert.ToSingle(fields[4]);
 			string pattern = (fields.Length >= 6) ? fields[5] : Resources.StringTable.Text48();

@@ -512,7 +512,7 @@ namespace Simulation2
 
         internal static float ParseSpeedConverted(string speed)
         {
-            return Convert.ToSingle(speed) * 11.1749f;
+            return Convert.ToSingle(speed) * SimConstants.SpeedUnitsPerKmh;
         }
 
         internal static string FormatPaddedValue(float value)

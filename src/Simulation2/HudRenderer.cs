@@ -826,7 +826,7 @@ namespace Simulation2
                             spriteBatch.Draw(textures[gauges[i].Label], gauges[i].Position, Color.White);
                         else if (gauges[i].Layer == 1)
                         {
-                            rotation = SimConstants.Pi * (currentSpeed * 11.1749f) / gauges[i].Opacity;
+                            rotation = SimConstants.Pi * (currentSpeed * SimConstants.SpeedUnitsPerKmh) / gauges[i].Opacity;
                             spriteBatch.Draw(textures[gauges[i].Label],
                                 gauges[i].Position,
                                 null,

@@ -6,7 +6,7 @@ namespace Simulation2
     {
         public const float Pi = 3.1415f;
         public const float InchesPerMeter = 39.36f;
-        public const float SpeedLimitMs = 11.1749f;
+        public const float SpeedUnitsPerKmh = 11.1749f;
         public const ushort GridWidth = 240;
         public const ushort GridHeight = 180;
         public const ushort GridDepth = 30;
