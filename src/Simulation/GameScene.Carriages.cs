@@ -119,7 +119,7 @@ namespace Simulation
             float length = Vector3.Distance(pairVelocities[0], pairVelocities[1]);
             float heading = GeometryUtil.ComputeBearing(pairVelocities[1], pairVelocities[0]);
             Vector3 spot = new Vector3(0f);
-            countN = 0;
+            waitingPassengerCount = 0;
             activeAgentCount = 0;
 
             for (int i = 0; i < pedestrians.Count; i++) {
@@ -138,7 +138,7 @@ namespace Simulation
 
                     pedestrians[i] = pedestrian;
 
-                    countN++;
+                    waitingPassengerCount++;
                 } else if (pedestrian.EndIndex == currentStopId && pedestrian.WasVisible) activeAgentCount++;
             }
         }
@@ -194,7 +194,7 @@ namespace Simulation
             cameraController.isHovering = true;
             brakeLevel = -20f;
             config.PlayNotice(0, 10, string.Format(environment.GameWorld.Translate(Resources.StringTable.aLq()), counters[29]));
-            countK -= counters[29];
+            score -= counters[29];
         }
 
         public void UpdateIndicators(ushort accelerateCommand, ushort decelerateCommand) {
@@ -293,12 +293,12 @@ namespace Simulation
             boneTransformsByName.Clear();
 
             actorManager.ClearAll();
-            indexO = 0;
+            stopListPageCount = 0;
             flagAc = false;
             flagAb = false;
             flagI = false;
-            listD.Clear();
-            indexJ = 0;
+            signDisplays.Clear();
+            reverserPosition = 0;
             cameraController.isRunning = true;
             brakeReleased = false;
 
@@ -358,7 +358,7 @@ namespace Simulation
                             } else if (anim.Source == Resources.StringTable.aFa()) {
                                 if (indexM >= 1 && brakeLevel < -3f) {
                                     anim.Gain = 0.8f;
-                                } else if (indexM == 0 && (brakeLevel < -55f || flagAf) || (indexM == 1 && doorState >= 1) || (indexM == 2 && doorState == 2)) {
+                                } else if (indexM == 0 && (brakeLevel < -55f || stopBrakeOn) || (indexM == 1 && doorState >= 1) || (indexM == 2 && doorState == 2)) {
                                     anim.Gain = 0.4f;
                                 } else if (anim.Gain > 0f) anim.Gain = 0f;
 

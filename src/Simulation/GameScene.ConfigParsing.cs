@@ -79,7 +79,7 @@ namespace Simulation
                 novePrekazka.UvTransform = Matrix.CreateScale(novePrekazka.Columns, 19, 0) * GeometryUtil.RotationXDegrees(bufferOtoceni.X) * GeometryUtil.RotationYDegrees(bufferOtoceni.Y) * GeometryUtil.RotationZDegrees(bufferOtoceni.Z) * Matrix.CreateTranslation(novePrekazka.Diffuse);
                 novePrekazka.DiffuseMap = null;
                 novePrekazka.NormalMap = null;
-                listD.Add(novePrekazka);
+                signDisplays.Add(novePrekazka);
             }
             else if (splitinfo[0] == StringTable.ModelEntryKey())
             {
@@ -303,7 +303,7 @@ namespace Simulation
             float[] values = new float[6];
             values[0] = 2;
             values[1] = accumulatedDistance;
-            values[2] = countK;
+            values[2] = score;
             values[3] = countJ;
             values[4] = routeCode;
             values[5] = countL;
@@ -327,10 +327,10 @@ namespace Simulation
             ParticleEmitter brzdnaChumelka;
             float progress;
             float previousDistance, distance;
-            if (listH.Count() > 1)
+            if (pantographs.Count() > 1)
             {
-                MeshInstance prvniRonWC = listH[0];
-                MeshInstance poslednRonWC = listH[listH.Count() - 1];
+                MeshInstance prvniRonWC = pantographs[0];
+                MeshInstance poslednRonWC = pantographs[pantographs.Count() - 1];
                 float width = prvniRonWC.Width;
                 Vector3 rotation = prvniRonWC.Rotation;
                 float timer = prvniRonWC.Timer;
@@ -346,8 +346,8 @@ namespace Simulation
                 poslednRonWC.Timer = timer;
                 poslednRonWC.IsActive = isActive;
                 poslednRonWC.IsLooping = isLooping;
-                listH[0] = prvniRonWC;
-                listH[listH.Count() - 1] = poslednRonWC;
+                pantographs[0] = prvniRonWC;
+                pantographs[pantographs.Count() - 1] = poslednRonWC;
             }
             if (doors.Any(door => door.IsVisible == true))
             {

@@ -304,11 +304,11 @@ namespace Simulation
 							StringTable.Text48()
 						});
 						currentStopId = arrivals[0].Version;
-						countC = 0;
+						currentStopIndex = 0;
 						arrivalIndex = 0;
 						arrivalCount = arrivals.Count<FileTimestamp>();
 						SpawnPedestrians(demandFactor);
-						countQ = indexer.GetRecordLevel(currentStopId);
+						stopHeading = indexer.GetRecordLevel(currentStopId);
 						feed.SendStatus(string.Concat(new object[]
 						{
 							StringTable.aiO(),
@@ -355,8 +355,8 @@ namespace Simulation
 		{
 			arrivals.Clear();
 			pedestrians.Clear();
-			countH = 0;
-			countN = 0;
+			passengerCount = 0;
+			waitingPassengerCount = 0;
 			activeAgentCount = 0;
 			arrivedCount = 0;
 			countR = 0;
@@ -367,9 +367,9 @@ namespace Simulation
 		{
 			bool rearBuilt = false;
 			bool sideBuilt = false;
-			for (ushort i = 0; i < listD.Count; i += 1)
+			for (ushort i = 0; i < signDisplays.Count; i += 1)
 			{
-				MaterialData material = listD[(int)i];
+				MaterialData material = signDisplays[(int)i];
 				bool notReady = !flagAb && material.Frames >= 2 || (material.Frames <= 1 && !flagI);
 				if (notReady)
 				{
@@ -415,7 +415,7 @@ namespace Simulation
 									if (notBuilt)
 									{
 										bool inverted = false;
-										bool useInverted = lineId == StringTable.Text404() || flagAa;
+										bool useInverted = lineId == StringTable.Text404() || customSignTexts;
 										if (useInverted)
 										{
 											inverted = true;
@@ -424,16 +424,16 @@ namespace Simulation
 										{
 											'|'
 										});
-										indexO = (ushort)(stops.Count<string>() + 1);
-										indexN = 0;
-										normalTextures = new Texture2D[(int)indexO];
+										stopListPageCount = (ushort)(stops.Count<string>() + 1);
+										stopListPage = 0;
+										normalTextures = new Texture2D[(int)stopListPageCount];
 										for (ushort j = 0; j < stops.Count<string>(); j += 1)
 										{
 											normalTextures[(int)j] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342() + stops[(int)j], material.Columns, highlight, sideExtra, StringTable.Text48()), inverted);
 											normalTextures[(int)j] = backgroundRenderer.CopyTargetToTexture(normalTextures[(int)j], material.Columns);
 										}
-										normalTextures[(int)(indexO - 1)] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342(), material.Columns, highlight, sideExtra, StringTable.Text48()), inverted);
-										normalTextures[(int)(indexO - 1)] = backgroundRenderer.CopyTargetToTexture(normalTextures[(int)(indexO - 1)], material.Columns);
+										normalTextures[(int)(stopListPageCount - 1)] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342(), material.Columns, highlight, sideExtra, StringTable.Text48()), inverted);
+										normalTextures[(int)(stopListPageCount - 1)] = backgroundRenderer.CopyTargetToTexture(normalTextures[(int)(stopListPageCount - 1)], material.Columns);
 										sideBuilt = true;
 									}
 								}
@@ -458,15 +458,15 @@ namespace Simulation
 											{
 												'|'
 											});
-											indexO = (ushort)(rearStops.Count<string>() + 1);
-											secondaryTextures = new Texture2D[(int)indexO];
+											stopListPageCount = (ushort)(rearStops.Count<string>() + 1);
+											secondaryTextures = new Texture2D[(int)stopListPageCount];
 											for (ushort k = 0; k < rearStops.Count<string>(); k += 1)
 											{
 												secondaryTextures[(int)k] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342() + rearStops[(int)k], material.Columns, highlight, sideExtra, StringTable.Text48()), true);
 												secondaryTextures[(int)k] = backgroundRenderer.CopyTargetToTexture(secondaryTextures[(int)k], material.Columns);
 											}
-											secondaryTextures[(int)(indexO - 1)] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342(), material.Columns, highlight, sideExtra, StringTable.Text48()), true);
-											secondaryTextures[(int)(indexO - 1)] = backgroundRenderer.CopyTargetToTexture(secondaryTextures[(int)(indexO - 1)], material.Columns);
+											secondaryTextures[(int)(stopListPageCount - 1)] = backgroundRenderer.RenderGlyphRow(null, material.IsTwoSided, material.AmbientColor, material.DiffuseColor, material.SpecularColor, material.Frames, 0, material.Columns, backgroundRenderer.HyphenateText(line, sideText + StringTable.Text342(), material.Columns, highlight, sideExtra, StringTable.Text48()), true);
+											secondaryTextures[(int)(stopListPageCount - 1)] = backgroundRenderer.CopyTargetToTexture(secondaryTextures[(int)(stopListPageCount - 1)], material.Columns);
 											rearBuilt = true;
 										}
 									}
@@ -485,7 +485,7 @@ namespace Simulation
 						}
 					}
 				}
-				listD[(int)i] = material;
+				signDisplays[(int)i] = material;
 			}
 		}
 
@@ -495,9 +495,9 @@ namespace Simulation
 			bool enabled = flagI;
 			if (enabled)
 			{
-				for (ushort i = 0; i < listD.Count<MaterialData>(); i += 1)
+				for (ushort i = 0; i < signDisplays.Count<MaterialData>(); i += 1)
 				{
-					MaterialData material = listD[(int)i];
+					MaterialData material = signDisplays[(int)i];
 					bool hasPending = material.ShaderName != StringTable.Text48();
 					if (hasPending)
 					{
@@ -542,7 +542,7 @@ namespace Simulation
 							else
 							{
 								bool inverted = false;
-								bool useInverted = lineId == StringTable.Text404() || flagAa;
+								bool useInverted = lineId == StringTable.Text404() || customSignTexts;
 								if (useInverted)
 								{
 									inverted = true;
@@ -553,7 +553,7 @@ namespace Simulation
 							}
 							backTextures[(int)i] = backgroundRenderer.CopyTargetToTexture(material.NormalMap, material.Columns);
 						}
-						listD[(int)i] = material;
+						signDisplays[(int)i] = material;
 					}
 				}
 			}
@@ -589,8 +589,8 @@ namespace Simulation
 					}
 					else if (pedestrian.Pitch < 20f && !departing)
 					{
-						countH++;
-						countN--;
+						passengerCount++;
+						waitingPassengerCount--;
 					}
 					else
 					{
@@ -768,7 +768,7 @@ namespace Simulation
 			{
 				bool slowed = false;
 				bool approaching = false;
-				bool vehicleAtStop = Vector3.Distance(landmarks[0].Origin, indexer.GetStationPosition(currentStopId, 2, false)) < 2000f && GeometryUtil.WrapAngleDifference((float)countQ, headPosition.Y, true) < 10f;
+				bool vehicleAtStop = Vector3.Distance(landmarks[0].Origin, indexer.GetStationPosition(currentStopId, 2, false)) < 2000f && GeometryUtil.WrapAngleDifference((float)stopHeading, headPosition.Y, true) < 10f;
 				if (vehicleAtStop)
 				{
 					for (int i = 0; i < pedestrians.Count; i++)
@@ -807,7 +807,7 @@ namespace Simulation
 									if (pedestrian.Pitch < 10f)
 									{
 										int capacity = (int)((offsets[0] + offsets[1] - 15) * scaleB);
-										if (capacity > countH)
+										if (capacity > passengerCount)
 										{
 											pedestrian.LastPosition.Y = GetSpotPosition(pedestrian.LayerIndex).Y + heightOffset;
 											pedestrian.FrameCount = 1;
@@ -823,7 +823,7 @@ namespace Simulation
 							}
 							if (pedestrian.WasVisible && !pedestrian.IsEnabled && pedestrian.Pitch < 80f)
 							{
-								countH--;
+								passengerCount--;
 								activeAgentCount--;
 							}
 							if (pedestrian.Pitch > 5f)
@@ -899,15 +899,15 @@ namespace Simulation
 								{
 									pedestrian.WasVisible = false;
 									pedestrian.IsVisible = false;
-									countH--;
+									passengerCount--;
 									activeAgentCount--;
 								}
 								else if (crossingAllowed && currentStopId == pedestrian.StartIndex && pedestrian.FrameCount == 2)
 								{
 									pedestrian.IsVisible = false;
 									pedestrian.WasVisible = true;
-									countH++;
-									countN--;
+									passengerCount++;
+									waitingPassengerCount--;
 									pedestrian.Pitch = 80f;
 									Vector3[] bounds = indexer.GetTimetableBounds(pedestrian.EndIndex);
 									float bearing = GeometryUtil.ComputeBearing(bounds[1], bounds[0]);

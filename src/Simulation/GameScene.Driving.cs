@@ -24,12 +24,12 @@ namespace Simulation
                         }
                     case 1:
                         {
-                            actorManager.MeshStates[i].Blend = indexJ;
+                            actorManager.MeshStates[i].Blend = reverserPosition;
                             break;
                         }
                     case 2:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 3:
@@ -59,7 +59,7 @@ namespace Simulation
                         }
                     case 10:
                         {
-                            actorManager.MeshStates[i].Loop = flagS && !flagY;
+                            actorManager.MeshStates[i].Loop = stopRequested && !flagY;
                             break;
                         }
                     case 11:
@@ -74,12 +74,12 @@ namespace Simulation
                         }
                     case 13:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 14:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 15:
@@ -89,12 +89,12 @@ namespace Simulation
                         }
                     case 16:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 17:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 18:
@@ -109,7 +109,7 @@ namespace Simulation
                         }
                     case 20:
                         {
-                            actorManager.MeshStates[i].Loop = indexK > 0 && (flagZ || flagY) ? !false : !true;
+                            actorManager.MeshStates[i].Loop = mainSwitchPosition > 0 && (flagZ || flagY) ? !false : !true;
                             break;
                         }
                     case 21:
@@ -119,7 +119,7 @@ namespace Simulation
                         }
                     case 22:
                         {
-                            actorManager.MeshStates[i].Loop = indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 23:
@@ -130,7 +130,7 @@ namespace Simulation
                         }
                     case 25:
                         {
-                            actorManager.MeshStates[i].Loop = indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 26:
@@ -145,32 +145,32 @@ namespace Simulation
                         }
                     case 28:
                         {
-                            actorManager.MeshStates[i].Blend = indexK;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition;
                             break;
                         }
                     case 29:
                         {
-                            actorManager.MeshStates[i].Loop = indexJ != 1 && indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = reverserPosition != 1 && mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 30:
                         {
-                            actorManager.MeshStates[i].Loop = indexJ != 2 && indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = reverserPosition != 2 && mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 31:
                         {
-                            actorManager.MeshStates[i].Loop = indexJ == 1 && indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = reverserPosition == 1 && mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 32:
                         {
-                            actorManager.MeshStates[i].Loop = indexJ == 2 && indexK > 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = reverserPosition == 2 && mainSwitchPosition > 0 ? !false : !true;
                             break;
                         }
                     case 33:
                         {
-                            actorManager.MeshStates[i].Blend = indexJ;
+                            actorManager.MeshStates[i].Blend = reverserPosition;
                             break;
                         }
                     case 35:
@@ -195,12 +195,12 @@ namespace Simulation
                         }
                     case 43:
                         {
-                            actorManager.MeshStates[i].Loop = !(indexK == 0);
+                            actorManager.MeshStates[i].Loop = !(mainSwitchPosition == 0);
                             break;
                         }
                     case 44:
                         {
-                            actorManager.MeshStates[i].Loop = indexK != 0 ? !false : !true;
+                            actorManager.MeshStates[i].Loop = mainSwitchPosition != 0 ? !false : !true;
                             break;
                         }
                     case 45:
@@ -220,7 +220,7 @@ namespace Simulation
                         }
                     case 54:
                         {
-                            actorManager.MeshStates[i].Loop = flagS;
+                            actorManager.MeshStates[i].Loop = stopRequested;
                             break;
                         }
                     case 56:
@@ -230,7 +230,7 @@ namespace Simulation
                         }
                     case 57:
                         {
-                            actorManager.MeshStates[i].Blend = indexK > 0 ? 1f : 0f;
+                            actorManager.MeshStates[i].Blend = mainSwitchPosition > 0 ? 1f : 0f;
                             break;
                         }
                     case 58:
@@ -242,12 +242,12 @@ namespace Simulation
                 //Znělka
                 if (actorManager.MeshStates[i].Frame == 5)
                 {
-                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.IsStatic) ? !false : !true;
+                    actorManager.MeshStates[i].Loop = pantographs.Any(mesh => mesh.IsStatic) ? !false : !true;
                 }
                 //Cvak
                 else if (actorManager.MeshStates[i].Frame == 6)
                 {
-                    actorManager.MeshStates[i].Loop = listH.Any(mesh => mesh.IsActive) ? !false : !true;
+                    actorManager.MeshStates[i].Loop = pantographs.Any(mesh => mesh.IsActive) ? !false : !true;
                 }
                 //Tón mena FH
                 else if (actorManager.MeshStates[i].Frame == 7)
@@ -262,7 +262,7 @@ namespace Simulation
                 //Brzdič
                 else if (actorManager.MeshStates[i].Frame == 34)
                 {
-                    actorManager.MeshStates[i].Loop = flagS && !flagY ? !false : !true;
+                    actorManager.MeshStates[i].Loop = stopRequested && !flagY ? !false : !true;
                     actorManager.MeshStates[i].Blend = emergencyBrake ? 0f : flagY && brakeReleased ? 2f : 1f;
                 }
                 //Tón netón
@@ -273,14 +273,14 @@ namespace Simulation
                 //Návěst volna
                 else if (actorManager.MeshStates[i].Frame == 47)
                 {
-                    if (isShielded && listH[0].IsStatic)
+                    if (isShielded && pantographs[0].IsStatic)
                         actorManager.MeshStates[i].Loop = true;
                 }
                 //Návěst výstraha
                 else if (actorManager.MeshStates[i].Frame == 48)
                 {
-                    if (isShielded && listH.Count > 1)
-                        if (listH[1].IsStatic)
+                    if (isShielded && pantographs.Count > 1)
+                        if (pantographs[1].IsStatic)
                             actorManager.MeshStates[i].Loop = true;
                 }
             }
@@ -289,7 +289,7 @@ namespace Simulation
 
             //Simulace
             if (activeSignalIndex > -1) glassMultiply = distanceScaler.SampleSection(carriages[0].Transform.Translation, activeSignalIndex);
-            actorManager.DrawMeshes(carriages[0].Transform, new Vector2(mouseState.X, mouseState.Y), nearestDistance, indexK > 0 ? !false : !true, indexK, glassMultiply);
+            actorManager.DrawMeshes(carriages[0].Transform, new Vector2(mouseState.X, mouseState.Y), nearestDistance, mainSwitchPosition > 0 ? !false : !true, mainSwitchPosition, glassMultiply);
             DrawLinkedParts();
             actorManager.DrawModel(carriages[0].Transform, glassMultiply);
         }
@@ -359,29 +359,29 @@ namespace Simulation
             elapsedTime += delta;
             if (keyboard.IsKeyDown(Keys.LeftControl))
             {
-                if (keyboard.IsKeyDown(Keys.Q) && keyboardState.IsKeyUp(Keys.Q) && indexK < 2)
+                if (keyboard.IsKeyDown(Keys.Q) && keyboardState.IsKeyUp(Keys.Q) && mainSwitchPosition < 2)
                 {
-                    if (indexK == 0) cameraController.StartSession(true, feed.GetDriverName() + Resources.StringTable.rO() + environment.Clock.VratitDatum(Resources.StringTable.aIa()), lineId, fontPath, driverId);
-                    indexK++;
+                    if (mainSwitchPosition == 0) cameraController.StartSession(true, feed.GetDriverName() + Resources.StringTable.rO() + environment.Clock.VratitDatum(Resources.StringTable.aIa()), lineId, fontPath, driverId);
+                    mainSwitchPosition++;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
-                else if (keyboard.IsKeyDown(Keys.A) && keyboardState.IsKeyUp(Keys.A) && indexK > 0)
+                else if (keyboard.IsKeyDown(Keys.A) && keyboardState.IsKeyUp(Keys.A) && mainSwitchPosition > 0)
                 {
-                    indexK--;
+                    mainSwitchPosition--;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
             }
             else if (nearestDistance < 5f && brakeLevel <= 0f)
             {
-                if (keyboard.IsKeyUp(Keys.E) && keyboardState.IsKeyDown(Keys.E) && indexJ != 1)
+                if (keyboard.IsKeyUp(Keys.E) && keyboardState.IsKeyDown(Keys.E) && reverserPosition != 1)
                 {
-                    indexJ = (ushort)(indexJ == 2 ? 0 : 1);
+                    reverserPosition = (ushort)(reverserPosition == 2 ? 0 : 1);
                     nearestDistance = 0f;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
-                else if (keyboard.IsKeyUp(Keys.W) && keyboardState.IsKeyDown(Keys.W) && indexJ != 2)
+                else if (keyboard.IsKeyUp(Keys.W) && keyboardState.IsKeyDown(Keys.W) && reverserPosition != 2)
                 {
-                    indexJ = (ushort)(indexJ == 1 ? 0 : 2);
+                    reverserPosition = (ushort)(reverserPosition == 1 ? 0 : 2);
                     nearestDistance = 0f;
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
@@ -433,15 +433,15 @@ namespace Simulation
             }
             UpdateSound(brakeLevel - lateralOffset);
             emergencyBrake = brakeLevel <= -95f;
-            brakePressure = (ushort)(brakeLevel < 0f ? Math.Min(-brakeLevel, 100f) : (flagAf ? 60f : 0f));
+            brakePressure = (ushort)(brakeLevel < 0f ? Math.Min(-brakeLevel, 100f) : (stopBrakeOn ? 60f : 0f));
             if ((keyboard.IsKeyUp(Keys.Space) && keyboardState.IsKeyDown(Keys.Space)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(6, true)))
             {
-                if (!flagAf) flagAf = true;
-                else if (doorState == 0) flagAf = false;
+                if (!stopBrakeOn) stopBrakeOn = true;
+                else if (doorState == 0) stopBrakeOn = false;
                 soundsByName[Resources.StringTable.agK()].Play();
             }
-            if (nearestDistance < 11f && brakeLevel < -35f) flagAf = true;
-            else if (flagAf && brakeLevel > 5f && doorState == 0 && !doors.Any(door => door.MaxSpeed > 0f)) flagAf = false;
+            if (nearestDistance < 11f && brakeLevel < -35f) stopBrakeOn = true;
+            else if (stopBrakeOn && brakeLevel > 5f && doorState == 0 && !doors.Any(door => door.MaxSpeed > 0f)) stopBrakeOn = false;
             if ((keyboard.IsKeyUp(Keys.V) && keyboardState.IsKeyDown(Keys.V)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(9, true)))
             {
                 if (doorState == 2)
@@ -450,17 +450,17 @@ namespace Simulation
                     brakeReleased = false;
                     for (int i = 0; i < doors.Count; i++) doors[i].IsVisible = false;
                 }
-                else if (nearestDistance < 11f && indexK > 0)
+                else if (nearestDistance < 11f && mainSwitchPosition > 0)
                 {
                     doorState = 2;
                     brakeReleased = true;
-                    flagAf = true;
+                    stopBrakeOn = true;
                 }
                 soundsByName[Resources.StringTable.agK()].Play();
             }
             bool frontDoor = (keyboard.IsKeyUp(Keys.N) && keyboardState.IsKeyDown(Keys.N)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(10, true));
             bool otherDoors = (keyboard.IsKeyUp(Keys.M) && keyboardState.IsKeyDown(Keys.M)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(11, true));
-            if ((frontDoor || otherDoors) && indexK > 0)
+            if ((frontDoor || otherDoors) && mainSwitchPosition > 0)
             {
                 bool open = !doors.Any(door => !door.IsHidden && (door.MeshIndex == 1) == frontDoor && door.IsVisible);
                 if (!open || nearestDistance < 11f)
@@ -471,7 +471,7 @@ namespace Simulation
                     }
                     if (open)
                     {
-                        flagAf = true;
+                        stopBrakeOn = true;
                         if (doorState == 0) doorState = 1;
                     }
                 }
@@ -504,13 +504,13 @@ namespace Simulation
                 if (forwardSpeed < -3f) forwardSpeed = 3f;
             }
             Simulation2.ParticleEmitter front = landmarks[0];
-            float direction = indexJ == 2 ? -1f : 1f;
+            float direction = reverserPosition == 2 ? -1f : 1f;
             float grade = -distanceScaler.ComputeGradientFactor(front.Extent, front.Pivot) * direction;
             float adhesionLimit = ratioA * 9.81f * Simulation2.SimConstants.InchesPerMeter;
             float traction = 0f;
-            float mass = phaseA + countH * 80f;
-            bool pantographUp = listH.Count == 0 || listH.Any(pantograph => pantograph.Width >= 1f);
-            if (brakeLevel > 0f && indexK == 2 && indexJ != 0 && doorState == 0 && !flagAf && pantographUp && (currentIndex <= 0 || nearestDistance < currentIndex))
+            float mass = phaseA + passengerCount * 80f;
+            bool pantographUp = pantographs.Count == 0 || pantographs.Any(pantograph => pantograph.Width >= 1f);
+            if (brakeLevel > 0f && mainSwitchPosition == 2 && reverserPosition != 0 && doorState == 0 && !stopBrakeOn && pantographUp && (currentIndex <= 0 || nearestDistance < currentIndex))
             {
                 traction = timerA * Simulation2.SimConstants.InchesPerMeter * brakeLevel / 50f;
                 if (phaseA > 0) traction = traction * phaseA / mass;
@@ -520,7 +520,7 @@ namespace Simulation
             float deceleration = 0f;
             if (brakeLevel < 0f) deceleration += Math.Min(-brakeLevel, 55f) / 55f * 1.5f * Simulation2.SimConstants.InchesPerMeter;
             if (brakeLevel < -55f) deceleration += (-brakeLevel - 55f) / 45f * 1.5f * Simulation2.SimConstants.InchesPerMeter;
-            if (flagAf) deceleration += 1.5f * Simulation2.SimConstants.InchesPerMeter;
+            if (stopBrakeOn) deceleration += 1.5f * Simulation2.SimConstants.InchesPerMeter;
             if (ratioA > 0f && brakeLevel >= -55f) deceleration = Math.Min(deceleration, adhesionLimit);
             deceleration += gravity;
             nearestDistance += (traction - (float)Math.Sin(MathHelper.ToRadians(grade)) * 9.81f * Simulation2.SimConstants.InchesPerMeter) * delta;
@@ -537,23 +537,23 @@ namespace Simulation
                 accumulatedDistance += nearestDistance * delta;
                 if (front.Size.Y > 0f) timeScale = Simulation2.GeometryUtil.NormalizeAngle360(timeScale - MathHelper.ToDegrees(nearestDistance * delta * direction / front.Size.Y));
             }
-            for (int i = 0; i < listH.Count; i++)
+            for (int i = 0; i < pantographs.Count; i++)
             {
-                Simulation2.MeshInstance pantograph = listH[i];
+                Simulation2.MeshInstance pantograph = pantographs[i];
                 float raise = (pantograph.Height > 0f ? pantograph.Height : 1f) * delta;
-                pantograph.IsActive = indexK == 2 ? pantograph.Width < 1f : pantograph.Width > 0f;
-                if (indexK == 2) pantograph.Width = Math.Min(pantograph.Width + raise, 1f);
+                pantograph.IsActive = mainSwitchPosition == 2 ? pantograph.Width < 1f : pantograph.Width > 0f;
+                if (mainSwitchPosition == 2) pantograph.Width = Math.Min(pantograph.Width + raise, 1f);
                 else pantograph.Width = Math.Max(pantograph.Width - raise, 0f);
             }
             PlaceVehicle();
-            distanceScaler.RegisterVehicle(landmarks[0].Capacity, landmarks[landmarks.Count - 1].Emitted, landmarks[landmarks.Count - 1].Gravity, landmarks[0].Spread, nearestDistance, false, delayMinutes, positionF, lineId, fontPath, arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas, arrivals.Select(arrival => arrival.CreatedAt).ToArray(), countC, false, landmarks[0].Extent, landmarks[landmarks.Count - 1].Pivot);
+            distanceScaler.RegisterVehicle(landmarks[0].Capacity, landmarks[landmarks.Count - 1].Emitted, landmarks[landmarks.Count - 1].Gravity, landmarks[0].Spread, nearestDistance, false, delayMinutes, positionF, lineId, fontPath, arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas, arrivals.Select(arrival => arrival.CreatedAt).ToArray(), currentStopIndex, false, landmarks[0].Extent, landmarks[landmarks.Count - 1].Pivot);
             targetA = distanceScaler.FindNearbyTrackNode(positionF, lineId, fontPath, targetA);
             distanceScaler.ActivateVehicle();
             if (indexer.TryActivateSignal(new BoundingSphere(positionF, 50f), second != frameCounter, out short excess) == 1 && excess > 0)
             {
                 int fine = excess < 10 ? 600 : excess < 20 ? 1000 : excess < 40 ? 2500 : 10000;
                 config.PlayNotice(2, 20, string.Format(environment.GameWorld.Translate(Resources.StringTable.LookupString3457()), fine, excess));
-                countK -= fine;
+                score -= fine;
             }
             if (nearestDistance == 0f) environment.Camera.NastavitVraceniKameryDoDefaultu(true);
             else if (nearestDistance > 220f) environment.Camera.NastavitVraceniKameryDoDefaultu(false);
@@ -599,19 +599,19 @@ namespace Simulation
             SetSpeed(delta);
             SetVolume(delta);
             AnimateSigns(delta);
-            if (arrivals.Count > countC && lineId != Resources.StringTable.Text404() && !environment.IsDirty)
+            if (arrivals.Count > currentStopIndex && lineId != Resources.StringTable.Text404() && !environment.IsDirty)
             {
                 if (keyboard.IsKeyDown(Keys.LeftShift) || keyboard.IsKeyDown(Keys.RightShift))
                 {
-                    if (keyboard.IsKeyUp(Keys.C) && keyboardState.IsKeyDown(Keys.C) && countC < arrivals.Count - 1)
+                    if (keyboard.IsKeyUp(Keys.C) && keyboardState.IsKeyDown(Keys.C) && currentStopIndex < arrivals.Count - 1)
                     {
-                        cameraController.HandleCommand(Resources.StringTable.sC(), countC + 1);
+                        cameraController.HandleCommand(Resources.StringTable.sC(), currentStopIndex + 1);
                         soundsByName[Resources.StringTable.agK()].Play();
                     }
                 }
                 else if ((keyboard.IsKeyUp(Keys.C) && keyboardState.IsKeyDown(Keys.C)) || (scoreKeeper.isConnected && scoreKeeper.IsPressed(8, true)))
                 {
-                    announcer.Trigger(countC);
+                    announcer.Trigger(currentStopIndex);
                     soundsByName[Resources.StringTable.agK()].Play();
                 }
                 Vector3 stopPosition = indexer.GetStationPosition(currentStopId, 2, false);
@@ -629,23 +629,23 @@ namespace Simulation
                     if (doors.Any(door => !door.IsHidden)) AssignRoutes(true, true);
                     crossingAllowed = false;
                     closestStopDistance = 0f;
-                    flagS = false;
-                    if (countC < arrivals.Count - 1)
+                    stopRequested = false;
+                    if (currentStopIndex < arrivals.Count - 1)
                     {
-                        countC++;
-                        currentStopId = arrivals[countC].Version;
+                        currentStopIndex++;
+                        currentStopId = arrivals[currentStopIndex].Version;
                         flagU = indexer.IsRecordEnabled(currentStopId);
-                        countQ = indexer.GetRecordLevel(currentStopId);
+                        stopHeading = indexer.GetRecordLevel(currentStopId);
                         Refresh();
                         if (doors.Any(door => !door.IsHidden)) AssignRoutes(true);
-                        announcer.SetTarget(countC, false);
+                        announcer.SetTarget(currentStopIndex, false);
                         cameraController.HandleStopEvent(false, indexer.GetStationPosition(currentStopId, 0, false));
                     }
                 }
-                announcer.Update(countC, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, countH, 0, crossingAllowed && countC == arrivals.Count - 1);
+                announcer.Update(currentStopIndex, positionF, cameraController.trainDeparted, delta, nearestDistance, crossingAllowed, doorState != 0, passengerCount, 0, crossingAllowed && currentStopIndex == arrivals.Count - 1);
                 if (second != frameCounter)
                 {
-                    int delaySeconds = environment.Clock.VratitRozdilSekund(arrivals[countC].CreatedAt);
+                    int delaySeconds = environment.Clock.VratitRozdilSekund(arrivals[currentStopIndex].CreatedAt);
                     string delayText = Simulation2.GeometryUtil.FormatSecondsAsClock(delaySeconds);
                     config.headerText = indexer.GetRecordLabel(currentStopId, 2) + Resources.StringTable.LookupString1236() + delayText + Resources.StringTable.Text142();
                     cameraController.UpdateSpeed(delayText, delaySeconds, nearestDistance);
@@ -653,17 +653,17 @@ namespace Simulation
             }
             if (second != frameCounter)
             {
-                UpdateDoorStates(arrivals.Count > countC);
-                ushort[] objectAhead = distanceScaler.ScanObjectsAhead(landmarks[0].Capacity, landmarks[0].Spread, indexJ == 2, nearestDistance);
-                indexD = objectAhead[0];
+                UpdateDoorStates(arrivals.Count > currentStopIndex);
+                ushort[] objectAhead = distanceScaler.ScanObjectsAhead(landmarks[0].Capacity, landmarks[0].Spread, reverserPosition == 2, nearestDistance);
+                objectAheadKind = objectAhead[0];
                 indexG = objectAhead[1];
-                if (indexD == 1) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.GatePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.LookupString3497()), 0);
-                else if (indexD == 3) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.WashPromptTitle()), environment.GameWorld.Translate(Resources.StringTable.WashPromptText()), 0);
-                else if (indexD == 6) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.CabChangePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.CabChangePromptText()), 0);
-                else if (indexD == 999) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.LookupString3504()), environment.GameWorld.Translate(Resources.StringTable.LookupString3505()), 4);
+                if (objectAheadKind == 1) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.GatePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.LookupString3497()), 0);
+                else if (objectAheadKind == 3) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.WashPromptTitle()), environment.GameWorld.Translate(Resources.StringTable.WashPromptText()), 0);
+                else if (objectAheadKind == 6) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.CabChangePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.CabChangePromptText()), 0);
+                else if (objectAheadKind == 999) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.LookupString3504()), environment.GameWorld.Translate(Resources.StringTable.LookupString3505()), 4);
                 else config.ShowPopup(Resources.StringTable.Text48(), Resources.StringTable.Text48(), 0);
             }
-            if (keyboard.IsKeyUp(Keys.Enter) && keyboardState.IsKeyDown(Keys.Enter) && (indexD == 1 || indexD == 3 || indexD == 6))
+            if (keyboard.IsKeyUp(Keys.Enter) && keyboardState.IsKeyDown(Keys.Enter) && (objectAheadKind == 1 || objectAheadKind == 3 || objectAheadKind == 6))
             {
                 config.ShowPopup(Resources.StringTable.Text48(), Resources.StringTable.Text48(), 0);
                 if (distanceScaler.ActivateTrackObject(indexG) == 10)
@@ -671,7 +671,7 @@ namespace Simulation
                     indexC = indexG;
                     RebuildPath();
                 }
-                indexD = 0;
+                objectAheadKind = 0;
             }
             config.steerAngle = brakeLevel;
             config.speedLabel = Convert.ToString(Math.Truncate(nearestDistance / Simulation2.SimConstants.SpeedUnitsPerKmh));
@@ -764,7 +764,7 @@ namespace Simulation
             {
                 if (arrivals.Count() > 0)
                 {
-                    distanceToStop = Vector3.Distance(positionF, indexer.GetStationPosition(arrivals[countC].Version, 2, false));
+                    distanceToStop = Vector3.Distance(positionF, indexer.GetStationPosition(arrivals[currentStopIndex].Version, 2, false));
                     interval = distanceToStop - 100f;
                 }
             }
@@ -776,7 +776,7 @@ namespace Simulation
                 }
                 else if (doors[i].IsAnimated && addInterval && (random.Next(0, (int)Math.Truncate(interval / 400f)) == 1 || distanceToStop < 5000f))
                 {
-                    flagS = true;
+                    stopRequested = true;
                     config.layerCodes[i] = 3;
                 }
                 else if (config.layerCodes[i] != 3)
@@ -796,7 +796,7 @@ namespace Simulation
                 if (s2[0] == Resources.StringTable.Text404())
                 {
                     environment.IsDirty = true;
-                    flagAa = false;
+                    customSignTexts = false;
                     configPath = lineId;
                     lastTag = fontPath;
                     arrivalTime = arrivals.FirstOrDefault()?.CreatedAt ?? environment.Clock.cas;
@@ -818,7 +818,7 @@ namespace Simulation
                     delayMinutes = 0; flagQ = false; brakeReleased = false; isSpawning = false; crossingAllowed = false;
                 }
                 //Spustit situaci
-                else if (s2[0] == Resources.StringTable.Text94() && indexK == 0)
+                else if (s2[0] == Resources.StringTable.Text94() && mainSwitchPosition == 0)
                 {
                     cameraController.StartSession(false, Resources.StringTable.Text48(), Resources.StringTable.Text48(), Resources.StringTable.Text48(), Resources.StringTable.Text48());
                 }
@@ -826,31 +826,31 @@ namespace Simulation
                 else if (s2[0] == Resources.StringTable.GetString529())
                 {
                     ushort stopIndex = Convert.ToUInt16(s2[1]);
-                    if (stopIndex != countC)
+                    if (stopIndex != currentStopIndex)
                     {
-                        if (stopIndex > countC)
+                        if (stopIndex > currentStopIndex)
                         {
-                            delayMinutes = (ushort)((stopIndex - countC) * 4);
+                            delayMinutes = (ushort)((stopIndex - currentStopIndex) * 4);
                             if (delayMinutes > delayLimit)
                             {
                                 delayMinutes = delayLimit;
                             }
                             this.config.PlayNotice(2, 10, string.Format(this.environment.GameWorld.Translate(Resources.StringTable.aiC()), this.delayMinutes));
                         }
-                        countC = stopIndex;
+                        currentStopIndex = stopIndex;
                         BoardPedestrians(true);
                         for (int i = 0; i < arrivals.Count; i++)
                         {
-                            if (i == countC)
+                            if (i == currentStopIndex)
                             {
                                 currentStopId = arrivals[i].Version;
                             }
                         }
                         cameraController.ResetSelection();
                         flagU = indexer.IsRecordEnabled(currentStopId);
-                        countQ = indexer.GetRecordLevel(currentStopId);
+                        stopHeading = indexer.GetRecordLevel(currentStopId);
                         Refresh();
-                        announcer.SetTarget(countC, true);
+                        announcer.SetTarget(currentStopIndex, true);
                     }
                 }
                 //Zastávka
@@ -862,9 +862,9 @@ namespace Simulation
                 else if (s2[0] == Resources.StringTable.GetString531())
                 {
                     string text = Resources.StringTable.Text48();
-                    flagAa = true;
-                    indexO = 0;
-                    indexN = 0;
+                    customSignTexts = true;
+                    stopListPageCount = 0;
+                    stopListPage = 0;
                     for (ushort side = 1; side < 5; side = (ushort)(side + 1))
                     {
                         if (s2[(int)side] != Resources.StringTable.Text48())
@@ -878,36 +878,36 @@ namespace Simulation
                         {
                             text = Resources.StringTable.Text48();
                         }
-                        for (ushort j = 0; j < this.listD.Count; j = (ushort)(j + 1))
+                        for (ushort j = 0; j < this.signDisplays.Count; j = (ushort)(j + 1))
                         {
-                            Simulation2.MaterialData value = this.listD[(int)j];
+                            Simulation2.MaterialData value = this.signDisplays[(int)j];
                             //Strana FU
                             if (value.Columns <= 32 && side == 4)
                             {
                                 value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
                                 value.Quality = 0;
-                                this.listD[(int)j] = value;
+                                this.signDisplays[(int)j] = value;
                             }
                             //Strana FO
                             else if (value.Columns <= 90 && side == 3)
                             {
                                 value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
                                 value.Quality = 0;
-                                this.listD[(int)j] = value;
+                                this.signDisplays[(int)j] = value;
                             }
                             //Buňka dole
                             else if (value.Columns <= 120 && side == 2)
                             {
                                 value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
                                 value.Quality = 0;
-                                this.listD[(int)j] = value;
+                                this.signDisplays[(int)j] = value;
                             }
                             //Buňka nahoře
                             else if (value.Columns > 120 && side == 1)
                             {
                                 value.ShaderName = this.backgroundRenderer.FormatWithPadding(text, value.Columns, value.Rows);
                                 value.Quality = 0;
-                                this.listD[(int)j] = value;
+                                this.signDisplays[(int)j] = value;
                             }
                         }
                     }
@@ -924,9 +924,9 @@ namespace Simulation
         }
         public void SendDisplayData() //HUD
         {
-            config.stage = indexK;
-            config.needleActive = indexK > 0 ? !false : !true;
-            config.displayedCount = countH;
+            config.stage = mainSwitchPosition;
+            config.needleActive = mainSwitchPosition > 0 ? !false : !true;
+            config.displayedCount = passengerCount;
             config.currentSpeed = nearestDistance / Simulation2.SimConstants.SpeedUnitsPerKmh;
             config.SetRunning(environment.Light.jeTma);
             config.isParked = flagR;
@@ -964,7 +964,7 @@ namespace Simulation
         }
         public string GetName() //HUD - Zjištění anotace
         {
-            string value = countK.ToString() + Resources.StringTable.Mr() + routeCode.ToString() + Resources.StringTable.Mr() + ((int)positionF.X).ToString() + Resources.StringTable.Mr() + ((int)positionF.Z).ToString() + Resources.StringTable.Mr() + ((int)headPosition.Y).ToString() + Resources.StringTable.Mr() + this.feed.GetClientTag();
+            string value = score.ToString() + Resources.StringTable.Mr() + routeCode.ToString() + Resources.StringTable.Mr() + ((int)positionF.X).ToString() + Resources.StringTable.Mr() + ((int)positionF.Z).ToString() + Resources.StringTable.Mr() + ((int)headPosition.Y).ToString() + Resources.StringTable.Mr() + this.feed.GetClientTag();
             return value;
         }
         public bool[] GetDoorStates() //HUD - Zjištění zastávek
@@ -980,7 +980,7 @@ namespace Simulation
         public string GetDescription() //HUD - Zjištění pozice podle ODN
         {
             accumulatedDistance = 0f;
-            return lineId + Resources.StringTable.Text249() + fontPath + Resources.StringTable.Ri() + driverId + Resources.StringTable.Ri() + countO.ToString() + Resources.StringTable.Ri() + countH.ToString() + Resources.StringTable.Ri() + currentStopId.ToString();
+            return lineId + Resources.StringTable.Text249() + fontPath + Resources.StringTable.Ri() + driverId + Resources.StringTable.Ri() + countO.ToString() + Resources.StringTable.Ri() + passengerCount.ToString() + Resources.StringTable.Ri() + currentStopId.ToString();
         }
         public void Unload() //Pozice kamery
         {

@@ -66,13 +66,13 @@ namespace Simulation
                         if (!(environment.Camera.typ == JalnoNex.Kamera.CameraType.Kabina))
                         {
                         
-                        for (int j = 0; j < listK.Count(); j++)
+                        for (int j = 0; j < couplers.Count(); j++)
                         {
                             if (j == 0 && environment.Camera.rezimZrcatka || !environment.Camera.rezimZrcatka )
                             {
 
                                 
-                                SceneNode k = listK[j];
+                                SceneNode k = couplers[j];
 
                                 if (k.Priority == p.Id)
                                 {
@@ -90,22 +90,22 @@ namespace Simulation
 
                                             if (k.IsTransparent == true)
                                             {
-                                                for (int l = 0; l < listK.Count(); l++)
+                                                for (int l = 0; l < couplers.Count(); l++)
                                                 {
-                                                    if (listK[l].Stage == k.Shape)
+                                                    if (couplers[l].Stage == k.Shape)
                                                     {
-                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, listK[l].Direction);
-                                                        listK[l].Amplitude = k.Amplitude - 180;
+                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, couplers[l].Direction);
+                                                        couplers[l].Amplitude = k.Amplitude - 180;
 
-                                                        if (k.Direction.Y != listK[l].Direction.Y)
+                                                        if (k.Direction.Y != couplers[l].Direction.Y)
                                                         {
-                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
-                                                            listK[l].Frequency = k.Frequency * -1f;
+                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, couplers[l].Direction);
+                                                            couplers[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
                                                         {
                                                             k.Frequency = 0f;
-                                                            listK[l].Frequency = 0f;
+                                                            couplers[l].Frequency = 0f;
                                                         }
 
                                                         valueAc = k.Amplitude;
@@ -117,7 +117,7 @@ namespace Simulation
 
 
 
-                                            listK[j] = k;
+                                            couplers[j] = k;
                                             DrawModel(Matrix.CreateRotationX(MathHelper.ToRadians(k.Frequency)) * Matrix.CreateRotationY(MathHelper.ToRadians(k.Amplitude)) * Matrix.CreateTranslation(k.Direction), k.Prefix);
 
                                             if (k.Sprite != null) DrawModel(Matrix.CreateRotationX(MathHelper.ToRadians(k.Frequency)) * Matrix.CreateRotationY(MathHelper.ToRadians(k.Amplitude)) * Matrix.CreateTranslation(k.Direction), k.Sprite);
@@ -132,32 +132,32 @@ namespace Simulation
                                         {
                                             if (k.IsTransparent == true)
                                             {
-                                                for (int l = 0; l < listK.Count(); l++)
+                                                for (int l = 0; l < couplers.Count(); l++)
                                                 {
-                                                    if (listK[l].Stage == k.Shape)
+                                                    if (couplers[l].Stage == k.Shape)
                                                     {
-                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, listK[l].Direction);
-                                                        listK[l].Amplitude = k.Amplitude - 180;
+                                                        k.Amplitude = GeometryUtil.ComputeBearing(k.Direction, couplers[l].Direction);
+                                                        couplers[l].Amplitude = k.Amplitude - 180;
 
-                                                        if (k.Direction.Y != listK[l].Direction.Y)                                                        {
-                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, listK[l].Direction);
-                                                            listK[l].Frequency = k.Frequency * -1f;
+                                                        if (k.Direction.Y != couplers[l].Direction.Y)                                                        {
+                                                            k.Frequency = distanceScaler.ComputeGradientFactor(k.Direction, couplers[l].Direction);
+                                                            couplers[l].Frequency = k.Frequency * -1f;
                                                         }
                                                         else
                                                         {
                                                             k.Frequency = 0f;
-                                                            listK[l].Frequency = 0f;
+                                                            couplers[l].Frequency = 0f;
                                                         }
 
-                                                        k.Phase = Vector3.Distance(k.Direction, listK[l].Direction) / 2f / 12.91008f;
-                                                        listK[l].Phase = k.Phase;
+                                                        k.Phase = Vector3.Distance(k.Direction, couplers[l].Direction) / 2f / 12.91008f;
+                                                        couplers[l].Phase = k.Phase;
 
                                                         break;
                                                     }
                                                 }
                                             }
 
-                                            listK[j] = k;
+                                            couplers[j] = k;
 
 
                                             foreach (var mesh in modelsByName[k.Prefix].Meshes)
@@ -295,13 +295,13 @@ namespace Simulation
                                 {
                                     //návěst do 40 pro odjezdové a stěhovací
                                     if (indexM >= 1 && brakeLevel < -3) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), StringTable.TextureSpeed40(), true);
-                                    else if ((indexM == 0 && (brakeLevel < -55 || flagAf)) || (indexM >= 1 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
+                                    else if ((indexM == 0 && (brakeLevel < -55 || stopBrakeOn)) || (indexM >= 1 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureUnlit() : StringTable.TextureUnlitAlt(), false);
                                 }
                                 else if (c == StringTable.ReleaseLight())
                                 {
                                     //odbytové světlo pro odjezdové a stěhovací
-                                    if (brakeLevel < -55 || flagAf) DrawModelMeshes(p.Transform, StringTable.ReleaseLight(), musicEnabled ? StringTable.TextureYellow() : StringTable.TextureLitAlt(), true);
+                                    if (brakeLevel < -55 || stopBrakeOn) DrawModelMeshes(p.Transform, StringTable.ReleaseLight(), musicEnabled ? StringTable.TextureYellow() : StringTable.TextureLitAlt(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.ReleaseLight(), musicEnabled ? StringTable.TextureUnlit() : StringTable.TextureUnlitAlt(), false);
                                 }
                                 else if (c == StringTable.DoorSpeed40())
@@ -313,13 +313,13 @@ namespace Simulation
                                 else if (c == StringTable.SwitchWhiteDouble())
                                 {
                                     //PřestaveníBílá obrácené dvě bílé
-                                    if (indexJ == 2) DrawModelMeshes(p.Transform, StringTable.SwitchWhiteDouble(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
+                                    if (reverserPosition == 2) DrawModelMeshes(p.Transform, StringTable.SwitchWhiteDouble(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.SwitchWhiteDouble(), musicEnabled ? StringTable.TextureUnlit() : StringTable.TextureUnlitAlt(), false);
                                 }
                                 else if (c == StringTable.SwitchWhite())
                                 {
                                     //PřestaveníBílá obrácené
-                                    if (indexJ == 2) DrawModelMeshes(p.Transform, StringTable.SwitchWhite(), StringTable.TextureLit(), true);
+                                    if (reverserPosition == 2) DrawModelMeshes(p.Transform, StringTable.SwitchWhite(), StringTable.TextureLit(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.SwitchWhite(), StringTable.TextureUnlit(), false);
                                 }
                                 else if (c == StringTable.BlockLabel1() || c == StringTable.BlockLabel2() || c == StringTable.BlockLabel3())
@@ -414,11 +414,11 @@ namespace Simulation
 
                     //DOPRAVNÍ ZNAČKY
 
-                    for (int i = 0; i < listD.Count; i++)
+                    for (int i = 0; i < signDisplays.Count; i++)
                     {
-                        MaterialData p = listD[i];
+                        MaterialData p = signDisplays[i];
 
-                        if (!(p.Columns <= 120 && p.Columns >= 80 && indexO != 0) || (p.Columns >= 100 && (p.Ambient.Y == 0 || p.Ambient.Y == 180)))
+                        if (!(p.Columns <= 120 && p.Columns >= 80 && stopListPageCount != 0) || (p.Columns >= 100 && (p.Ambient.Y == 0 || p.Ambient.Y == 180)))
                         {
                             foreach (var mesh in shipModel.Meshes)
                             {
@@ -441,7 +441,7 @@ namespace Simulation
                             {
                                 foreach (BasicEffect effect in mesh.Effects)
                                 {
-                                    effect.Texture = normalTextures[(int)indexN];
+                                    effect.Texture = normalTextures[(int)stopListPage];
                                     effect.View = environment.Camera.MaticeView();
                                     effect.Projection = environment.Camera.MaticeProjection();
                                     effect.LightingEnabled = false;
@@ -457,7 +457,7 @@ namespace Simulation
                             {
                                 foreach (BasicEffect effect in mesh.Effects)
                                 {
-                                    effect.Texture = secondaryTextures[(int)indexN];
+                                    effect.Texture = secondaryTextures[(int)stopListPage];
                                     effect.View = environment.Camera.MaticeView();
                                     effect.Projection = environment.Camera.MaticeProjection();
                                     effect.FogEnabled = false;
@@ -679,33 +679,33 @@ namespace Simulation
                 ///KOLEJE VNĚJŠÍ ZÁVORY
 
 
-                for (int i = 0; i < listH.Count(); i++)
+                for (int i = 0; i < pantographs.Count(); i++)
                 {
 
 
 
 
-                    listH[i].Placement = GeometryUtil.RotationYDegrees(listH[i].Flags) * Matrix.CreateTranslation(listH[i].Location)
-                        * carriages[listH[i].Zone].Transform;
+                    pantographs[i].Placement = GeometryUtil.RotationYDegrees(pantographs[i].Flags) * Matrix.CreateTranslation(pantographs[i].Location)
+                        * carriages[pantographs[i].Zone].Transform;
 
-                    DrawModel(listH[i].Placement, listH[i].Name);
+                    DrawModel(pantographs[i].Placement, pantographs[i].Name);
 
                     for (int j = 0; j < linkedParts.Count; j++)
                     {
                         ViewSettings p = linkedParts[j];
 
-                        if (p.Kind == 0 && p.Segments == listH[i].Index)
+                        if (p.Kind == 0 && p.Segments == pantographs[i].Index)
                         {
                             switch (p.Slot)
                             {
                                 case 0:
-                                    p.World = GeometryUtil.RotationXDegrees(listH[i].Width * p.Elevation);
+                                    p.World = GeometryUtil.RotationXDegrees(pantographs[i].Width * p.Elevation);
                                     break;
                                 case 3:
-                                    p.World = Matrix.CreateScale(1, 1, listH[i].Width * p.Elevation + 1);
+                                    p.World = Matrix.CreateScale(1, 1, pantographs[i].Width * p.Elevation + 1);
                                     break;
                                 case 4:
-                                    p.World = Matrix.CreateScale(1, listH[i].Width * p.Elevation + 1, 1);
+                                    p.World = Matrix.CreateScale(1, pantographs[i].Width * p.Elevation + 1, 1);
                                     break;
                             }
 
@@ -713,14 +713,14 @@ namespace Simulation
 
                             if (p.ShapeCount == -1)
                             {
-                                p.World *= listH[i].Placement;
+                                p.World *= pantographs[i].Placement;
                             }
                             else
                             {
                                 int w = 0;
                                 for (int k = 0; k < linkedParts.Count; k++)
                                 {
-                                    if (linkedParts[k].Kind == 0 && linkedParts[k].Segments == listH[i].Index)
+                                    if (linkedParts[k].Kind == 0 && linkedParts[k].Segments == pantographs[i].Index)
                                     {
                                         if (w == p.ShapeCount)
                                         {
@@ -733,8 +733,8 @@ namespace Simulation
 
                                 if (p.Identifier == StringTable.BarrierTipMesh())
                                 {
-                                    listH[i].Rotation = p.World.Translation;
-                                    listH[i].Rotation.Y += 2.5f;
+                                    pantographs[i].Rotation = p.World.Translation;
+                                    pantographs[i].Rotation.Y += 2.5f;
                                 }
 
                             }

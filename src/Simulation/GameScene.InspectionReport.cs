@@ -358,12 +358,12 @@ namespace Simulation
 
 		public void Clear()
 		{
-			for (ushort index = 0; index < listD.Count(); index++)
+			for (ushort index = 0; index < signDisplays.Count(); index++)
 			{
-				MaterialData material = listD[index];
+				MaterialData material = signDisplays[index];
 				material.NormalMap = backgroundRenderer.RenderStripTexture(material.Columns, material.Frames);
 				backTextures[index] = backgroundRenderer.CopyTargetToTexture(material.NormalMap, material.Columns);
-				listD[index] = material;
+				signDisplays[index] = material;
 			}
 		}
 	}

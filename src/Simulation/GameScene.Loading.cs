@@ -39,7 +39,7 @@ namespace Simulation {
             driverId = StringTable.GetString603() + driverName;
             routeCode = parameters[2];
             countJ = (int)parameters[4];
-            countK = (int)parameters[5];
+            score = (int)parameters[5];
             countL = (int)parameters[6];
             feed.SetProgress((ushort)1);
             int passes = 1;
@@ -320,7 +320,7 @@ namespace Simulation {
                             if (meshEntry[0] == StringTable.afg())
                                 mesh.Height = Convert.ToSingle(meshEntry[1]);
                         }
-                        listH.Add(mesh);
+                        pantographs.Add(mesh);
                         meshCount += 1;
                     }
                     else
@@ -527,7 +527,7 @@ namespace Simulation {
                     if(entry[0]==StringTable.afH()){
                         string[] parts=entry[1].Split('/');
                         SceneNode node=new SceneNode();
-                        node.Stage=(ushort)listK.Count();
+                        node.Stage=(ushort)couplers.Count();
                         node.Priority=pass;
                         node.Shape=100;
                         node.IsTransparent=parts[3]!=StringTable.Text404();
@@ -568,7 +568,7 @@ namespace Simulation {
                             if(nodeEntry[0]==StringTable.Ut())node.Phase = Convert.ToSingle(nodeEntry[1]);
                         }
 
-                        listK.Add(node);
+                        couplers.Add(node);
                     }
                 }
                 config.layerCodes=new ushort[doors.Count()];
@@ -577,16 +577,16 @@ namespace Simulation {
             }
             if (passes > 1)
             {
-                int half = listK.Count / passes;
+                int half = couplers.Count / passes;
                 landmarks[2].Lifetime = secondLifetime;
-                for (int i = 1; i < listK.Count - half; i += 2)
+                for (int i = 1; i < couplers.Count - half; i += 2)
                 {
-                    listK[i].IsFlipped=true;
-                    listK[i].Shape = i+half-1;
-                    if (listK[i].Order == 1) listK[i].Prefix = listK[i].Suffix;
-                    listK[i+half-1].IsFlipped=true;
-                    listK[i+half-1].Shape = i;
-                    if (listK[i + half-1].Order == 1) listK[i+half - 1].Prefix = listK[i+ half - 1].Suffix;
+                    couplers[i].IsFlipped=true;
+                    couplers[i].Shape = i+half-1;
+                    if (couplers[i].Order == 1) couplers[i].Prefix = couplers[i].Suffix;
+                    couplers[i+half-1].IsFlipped=true;
+                    couplers[i+half-1].Shape = i;
+                    if (couplers[i + half-1].Order == 1) couplers[i+half - 1].Prefix = couplers[i+ half - 1].Suffix;
                 }
             }
 
@@ -608,7 +608,7 @@ namespace Simulation {
             meshDepth = MathHelper.Clamp(meshDepth, 0, 1);
             countB =MathHelper.Clamp(countB, 0, 60);
 
-            backTextures = new Texture2D[listD.Count()];
+            backTextures = new Texture2D[signDisplays.Count()];
             LoadModel(StringTable.aEJ(), StringTable.GetString491());
             texturesByName.Add(StringTable.aEj(), contentManager.Load<Texture2D>(StringTable.GetString492()));
             texturesByName.Add(StringTable.aEK(), contentManager.Load<Texture2D>(StringTable.VJ()));
@@ -676,7 +676,7 @@ namespace Simulation {
             positionsC[0] = new Vector3(0.0f, -13.5f, 1.89f);
             positionsC[1] = new Vector3(0.0f, -8.89f, 1.18f);
             feed.SetProgress((ushort)2);
-            valueW = (countH * 80 + phaseA) / 880;
+            valueW = (passengerCount * 80 + phaseA) / 880;
             feed.SetProgress((ushort)1);
             curveValues = new float[landmarks.Count()-1];
             for(int i=1;i<landmarks.Count();i++){

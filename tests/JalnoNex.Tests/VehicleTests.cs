@@ -469,8 +469,8 @@ namespace JalnoNex.Tests
             SetField(tram, "musicInstances", Array.ConvertAll(doors, door => SoundWithoutAudioDevice()));
             SetField(tram, "timerA", 3.5f);
             SetField(tram, "phaseA", 30000);
-            SetField(tram, "indexK", (ushort)2);
-            SetField(tram, "indexJ", (ushort)1);
+            SetField(tram, "mainSwitchPosition", (ushort)2);
+            SetField(tram, "reverserPosition", (ushort)1);
             return tram;
         }
 
@@ -498,14 +498,14 @@ namespace JalnoNex.Tests
             Press(tram, Keys.N);
             Assert.True(door.IsVisible);
             Press(tram, Keys.Space);
-            Assert.True(Field<bool>(tram, "flagAf"));
+            Assert.True(Field<bool>(tram, "stopBrakeOn"));
             Assert.Equal(0f, Drive(tram, 20, Keys.Up));
         }
 
         [Fact]
         public void TramPassingATimedSectionIsFinedByItsExcessOverTheLimit()
         {
-            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTram(), "indexer", "environment", "positionF", "countK", 12));
+            Assert.Equal(1000, FineForAFiftyLimitOver200Metres(RunningTram(), "indexer", "environment", "positionF", "score", 12));
         }
 
         [Fact]
@@ -514,9 +514,9 @@ namespace JalnoNex.Tests
             GameScene tram = RunningTram();
             Drive(tram, 15, Keys.Up);
             Drive(tram, 60, Keys.Down);
-            Assert.True(Field<bool>(tram, "flagAf"));
+            Assert.True(Field<bool>(tram, "stopBrakeOn"));
             Assert.True(Drive(tram, 3, Keys.Up) > 0f);
-            Assert.False(Field<bool>(tram, "flagAf"));
+            Assert.False(Field<bool>(tram, "stopBrakeOn"));
         }
 
         [Fact]
@@ -662,7 +662,7 @@ namespace JalnoNex.Tests
         {
             GameScene tram = BuiltUpToItsFirstDeviceUse<GameScene>(new object[10]);
             tram.ParseEntry(Entry(StringTable.MaterialEntryKey(), StringTable.Text112(), "2", StringTable.Text103(), StringTable.FrameType0(), StringTable.ColumnsKey(), "5", StringTable.Text105(), "1", StringTable.Text106(), "2", StringTable.Text107(), "-3", StringTable.Text108(), "90", StringTable.AmbientColorKey(), "255,128,0", StringTable.SpecularColorKey(), "1,2,3"), 1);
-            MaterialData display = Field<List<MaterialData>>(tram, "listD")[0];
+            MaterialData display = Field<List<MaterialData>>(tram, "signDisplays")[0];
             Assert.Equal((ushort)3, display.MipLevels);
             Assert.Equal((ushort)0, display.Frames);
             Assert.Equal((ushort)5, display.Columns);
