@@ -356,9 +356,9 @@ namespace Simulation
                                 }
                                 lightType = 1;
                             } else if (anim.Source == Resources.StringTable.aFa()) {
-                                if (indexM >= 1 && brakeLevel < -3f) {
+                                if (lampMode >= 1 && brakeLevel < -3f) {
                                     anim.Gain = 0.8f;
-                                } else if (indexM == 0 && (brakeLevel < -55f || stopBrakeOn) || (indexM == 1 && doorState >= 1) || (indexM == 2 && doorState == 2)) {
+                                } else if (lampMode == 0 && (brakeLevel < -55f || stopBrakeOn) || (lampMode == 1 && doorState >= 1) || (lampMode == 2 && doorState == 2)) {
                                     anim.Gain = 0.4f;
                                 } else if (anim.Gain > 0f) anim.Gain = 0f;
 
@@ -366,14 +366,14 @@ namespace Simulation
                             } else if (anim.Source == Resources.StringTable.aez() && carriage.IsLocked) {
                                 if (flagN || flagF) {
                                     if (anim.Gain < 2f) anim.Gain += 55f * elapsedSeconds;
-                                } else if ((indexM == 0 && (doorState >= 1 && !flagC)) || (indexM == 1 && doorState >= 1) || (indexM == 2 && doorState == 2)) {
+                                } else if ((lampMode == 0 && (doorState >= 1 && !flagC)) || (lampMode == 1 && doorState >= 1) || (lampMode == 2 && doorState == 2)) {
                                     float difference = 1f - anim.Gain;
                                     if (Math.Abs(difference) > 0.4f) {
                                         anim.Gain += difference * 50f * elapsedSeconds;
                                     } else anim.Gain = 1f;
                                 } else if (anim.Gain > 0f) anim.Gain -= 50f * elapsedSeconds;
                             } else if (anim.Source == Resources.StringTable.aeX()) {
-                                if (brakeLevel < -3f && indexM == 0) {
+                                if (brakeLevel < -3f && lampMode == 0) {
                                     if (anim.Gain < 0.3f) anim.Gain += 55f * elapsedSeconds;
                                 } else {
                                     if (anim.Gain > 0f) anim.Gain -= 50f * elapsedSeconds;
@@ -381,7 +381,7 @@ namespace Simulation
 
                                 lightType = 2;
                             } else if (anim.Source == Resources.StringTable.aFB()) {
-                                if (doorState == 1 && indexM >= 1) {
+                                if (doorState == 1 && lampMode >= 1) {
                                     if (anim.Gain < 0.3f) anim.Gain += 55f * elapsedSeconds;
                                 } else {
                                     if (anim.Gain > 0f) anim.Gain -= 50f * elapsedSeconds;

@@ -373,7 +373,7 @@ namespace Simulation
             config.PlayNotice(0, 20, environment.GameWorld.Translate(StringTable.StatusNoticeKey()));
             accelerating = false;
             decelerating = false;
-            nodeIndex = distanceScaler.GetTrackObjectLink(indexC);
+            nodeIndex = distanceScaler.GetTrackObjectLink(cabChangeObjectIndex);
             bufferPozice = distanceScaler.GetNodePosition(nodeIndex, 0f);
             brzdnaChumelka = landmarks[landmarks.Count() - 1];
             progress = 0;

@@ -634,7 +634,7 @@ namespace Simulation
                     {
                         currentStopIndex++;
                         currentStopId = arrivals[currentStopIndex].Version;
-                        flagU = indexer.IsRecordEnabled(currentStopId);
+                        isRequestStop = indexer.IsRecordEnabled(currentStopId);
                         stopHeading = indexer.GetRecordLevel(currentStopId);
                         Refresh();
                         if (doors.Any(door => !door.IsHidden)) AssignRoutes(true);
@@ -656,7 +656,7 @@ namespace Simulation
                 UpdateDoorStates(arrivals.Count > currentStopIndex);
                 ushort[] objectAhead = distanceScaler.ScanObjectsAhead(landmarks[0].Capacity, landmarks[0].Spread, reverserPosition == 2, nearestDistance);
                 objectAheadKind = objectAhead[0];
-                indexG = objectAhead[1];
+                objectAheadIndex = objectAhead[1];
                 if (objectAheadKind == 1) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.GatePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.LookupString3497()), 0);
                 else if (objectAheadKind == 3) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.WashPromptTitle()), environment.GameWorld.Translate(Resources.StringTable.WashPromptText()), 0);
                 else if (objectAheadKind == 6) config.ShowPopup(environment.GameWorld.Translate(Resources.StringTable.CabChangePromptTitle()), environment.GameWorld.Translate(Resources.StringTable.CabChangePromptText()), 0);
@@ -666,9 +666,9 @@ namespace Simulation
             if (keyboard.IsKeyUp(Keys.Enter) && keyboardState.IsKeyDown(Keys.Enter) && (objectAheadKind == 1 || objectAheadKind == 3 || objectAheadKind == 6))
             {
                 config.ShowPopup(Resources.StringTable.Text48(), Resources.StringTable.Text48(), 0);
-                if (distanceScaler.ActivateTrackObject(indexG) == 10)
+                if (distanceScaler.ActivateTrackObject(objectAheadIndex) == 10)
                 {
-                    indexC = indexG;
+                    cabChangeObjectIndex = objectAheadIndex;
                     RebuildPath();
                 }
                 objectAheadKind = 0;
@@ -847,7 +847,7 @@ namespace Simulation
                             }
                         }
                         cameraController.ResetSelection();
-                        flagU = indexer.IsRecordEnabled(currentStopId);
+                        isRequestStop = indexer.IsRecordEnabled(currentStopId);
                         stopHeading = indexer.GetRecordLevel(currentStopId);
                         Refresh();
                         announcer.SetTarget(currentStopIndex, true);

@@ -261,20 +261,20 @@ namespace Simulation
                                 else if (c == StringTable.DoorLight1() || c == StringTable.DoorLight2() || c == StringTable.DoorLight3() || c == StringTable.DoorLight4())
                                 {
                                     //MPD světla pokud je povolená do jakékoliv cesty
-                                    if ((indexM != 2 && doorState == 2) || (indexM == 2 && doorState == 2)) DrawModelMeshes(p.Transform, c, StringTable.TextureLit(), true);
+                                    if ((lampMode != 2 && doorState == 2) || (lampMode == 2 && doorState == 2)) DrawModelMeshes(p.Transform, c, StringTable.TextureLit(), true);
                                     else DrawModelMeshes(p.Transform, c, StringTable.TextureUnlit(), false);
                                 }
                                 else if (c == StringTable.ProgressMoving())
                                 {                                    
                                     //PostupováStěhovací s pohyblivoudn návěstí
-                                    if (brakeLevel < -3 && indexM == 0) DrawModelMeshes(p.Transform, StringTable.ProgressMoving(), StringTable.TextureMoving(), true);
-                                    else if ((indexM != 2 && doorState == 2) || (indexM == 2 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.ProgressMoving(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
+                                    if (brakeLevel < -3 && lampMode == 0) DrawModelMeshes(p.Transform, StringTable.ProgressMoving(), StringTable.TextureMoving(), true);
+                                    else if ((lampMode != 2 && doorState == 2) || (lampMode == 2 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.ProgressMoving(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.ProgressMoving(), musicEnabled ? StringTable.TextureUnlit() : StringTable.TextureUnlitAlt(), false);
                                 }
                                 else if (c == StringTable.SubstituteMoving())
                                 {                                    
                                     //ZástupnáStěhovací s pohyblivoudn návěstí
-                                    if (brakeLevel < -3 && indexM == 0) DrawModelMeshes(p.Transform, StringTable.SubstituteMoving(), StringTable.TextureYellow(), true);
+                                    if (brakeLevel < -3 && lampMode == 0) DrawModelMeshes(p.Transform, StringTable.SubstituteMoving(), StringTable.TextureYellow(), true);
                                     else if (doorState == 2) DrawModelMeshes(p.Transform, StringTable.SubstituteMoving(), StringTable.TextureLit(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.SubstituteMoving(), StringTable.TextureUnlit(), false);
                                 }
@@ -284,7 +284,7 @@ namespace Simulation
                                     if (p.IsLocked == true)
                                     {
                                         if (flagN || flagF)  DrawModelMeshes(p.Transform, StringTable.Speed40Light(), StringTable.TextureSpeed40(), true);
-                                        else if (indexM == 0 && doorState >= 1 && !flagC || (indexM == 1 && doorState >= 1) || (indexM == 2 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Light(), StringTable.TextureLit(), true);
+                                        else if (lampMode == 0 && doorState >= 1 && !flagC || (lampMode == 1 && doorState >= 1) || (lampMode == 2 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Light(), StringTable.TextureLit(), true);
                                         else DrawModelMeshes(p.Transform, StringTable.Speed40Light(), StringTable.TextureUnlit(), false);
                                     }
                                     else DrawModelMeshes(p.Transform, StringTable.Speed40Light(), StringTable.TextureUnlit(), false);
@@ -294,8 +294,8 @@ namespace Simulation
                                 else if (c == StringTable.Speed40Departure())
                                 {
                                     //návěst do 40 pro odjezdové a stěhovací
-                                    if (indexM >= 1 && brakeLevel < -3) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), StringTable.TextureSpeed40(), true);
-                                    else if ((indexM == 0 && (brakeLevel < -55 || stopBrakeOn)) || (indexM >= 1 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
+                                    if (lampMode >= 1 && brakeLevel < -3) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), StringTable.TextureSpeed40(), true);
+                                    else if ((lampMode == 0 && (brakeLevel < -55 || stopBrakeOn)) || (lampMode >= 1 && doorState == 2)) DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureLit() : StringTable.TextureLitAlt(), true);
                                     else DrawModelMeshes(p.Transform, StringTable.Speed40Departure(), musicEnabled ? StringTable.TextureUnlit() : StringTable.TextureUnlitAlt(), false);
                                 }
                                 else if (c == StringTable.ReleaseLight())
@@ -358,11 +358,11 @@ namespace Simulation
 
 
                     //DROTY
-                    for (int i = 0; i < listG.Count(); i++)
+                    for (int i = 0; i < bellows.Count(); i++)
                     {
 
 
-                        SoundCue p = listG[i];
+                        SoundCue p = bellows[i];
 
                         ModelDefinition a4 = carriages[p.Tier];
                         ModelDefinition a3 = carriages[p.Level];

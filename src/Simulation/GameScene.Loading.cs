@@ -137,7 +137,7 @@ namespace Simulation {
                         }
                         else if (entry[0] == StringTable.Text143())
                         {
-                            indexM = Convert.ToUInt16(entry[1]);
+                            lampMode = Convert.ToUInt16(entry[1]);
                         }
                         else if (entry[0] == StringTable.Un())
                         {
@@ -181,7 +181,7 @@ namespace Simulation {
                         }
                         else if (entry[0] == StringTable.ajY())
                         {
-                            countB = Convert.ToInt16(entry[1]);
+                            doorCloseDelay = Convert.ToInt16(entry[1]);
                         }
                         else if (entry[0] == StringTable.aJo())
                         {
@@ -269,7 +269,7 @@ namespace Simulation {
                         cue.Group = Convert.ToUInt16(parts[4]);
                         cue.Slot = Convert.ToUInt16(parts[6]);
                         cue.Volume = GeometryUtil.ParseMetersToInches(parts[5]);
-                        listG.Add(cue);
+                        bellows.Add(cue);
                     }
                     else
                     if (entry[0] == StringTable.afd())
@@ -606,7 +606,7 @@ namespace Simulation {
 
             animationTime = MathHelper.Clamp(animationTime, 0, 1);
             meshDepth = MathHelper.Clamp(meshDepth, 0, 1);
-            countB =MathHelper.Clamp(countB, 0, 60);
+            doorCloseDelay =MathHelper.Clamp(doorCloseDelay, 0, 60);
 
             backTextures = new Texture2D[signDisplays.Count()];
             LoadModel(StringTable.aEJ(), StringTable.GetString491());
