@@ -18,7 +18,7 @@ namespace Simulation {
             vehicleSounds = new VehicleSoundPlayer(host.GongVariant, host.VoiceFolder, host.NextStopAnnouncement, host.CurrentStopAnnouncement);
 
             modelInstances = new ModelInstance[50];
-            for (ushort ushort0 = 0; ushort0 < modelInstances.Count(); ushort0++) modelInstances[ushort0] = default(ModelInstance);
+            for (ushort i = 0; i < modelInstances.Count(); i++) modelInstances[i] = default(ModelInstance);
 
             Indices = new ushort[0];
             Models = new Model[0];
@@ -37,7 +37,7 @@ namespace Simulation {
 
             string[] variables = usedModule.Split('_');
             Scores = new int[variables.Count()];
-            for (int os0 = 0; os0 < variables.Count(); os0++) { Scores[os0] = Convert.ToInt16(variables[os0]); }
+            for (int i = 0; i < variables.Count(); i++) { Scores[i] = Convert.ToInt16(variables[i]); }
 
             Effect = new BasicEffect(Graphics.GraphicsDevice);
             Effect.VertexColorEnabled = true;
@@ -70,7 +70,7 @@ namespace Simulation {
             phase = (int)pos[6];
 
             string[] set = rezim.Split('|');
-            for (ushort ushort0 = 0; ushort0 < set.Count(); ushort0++) if (set[ushort0].Contains('E')) set[ushort0] = StringTable.Text404();
+            for (ushort i = 0; i < set.Count(); i++) if (set[i].Contains('E')) set[i] = StringTable.Text404();
 
             Phase       = Convert.ToInt16(set[0]);
             Timer       = Convert.ToSingle(set[1]);
@@ -88,7 +88,7 @@ namespace Simulation {
             host.SetProgress(1);
             isPaused = false;
             StreamReader reader = new StreamReader(TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text239()));
-            int int1 = 0;
+            int depth = 0;
             while (reader.Peek() > -1) {
                 string inputString = reader.ReadLine();
                 variables = inputString.Split(' ');
@@ -96,163 +96,163 @@ namespace Simulation {
                     variables[1] = variables[1].Replace(StringTable.Text141(), StringTable.Text48());
                     variables[1] = variables[1].Replace(StringTable.Text142(), StringTable.Text48());
                     if (variables[1] == StringTable.UG()) {
-                        if (int1 > 0) iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim(); else iniDataMainUser = variables[0];
-                        int1++;
+                        if (depth > 0) iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim(); else iniDataMainUser = variables[0];
+                        depth++;
                     } else iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim();
-                } else if (int1 > 1) {
-                    int1--;
+                } else if (depth > 1) {
+                    depth--;
                     iniDataMainUser = iniDataMainUser + StringTable.Ri() + inputString.Trim();
                 } else {
                     ParseEntry(iniDataMainUser, basePath);
-                    int1--;
+                    depth--;
                     iniDataMainUser = StringTable.Text48();
                 }
-                string string0 = variables[0];
-                switch (Fnv1aHash.ComputeHash(string0)) {
+                string key = variables[0];
+                switch (Fnv1aHash.ComputeHash(key)) {
                     case 68963164U:
-                        if (!(string0 == StringTable.aGT())) { break; }
+                        if (!(key == StringTable.aGT())) { break; }
                         IsPaused2 = (variables[1] == StringTable.Text404() ? false : true);
                         hud.isGearVisible = IsPaused2;
                         break;
                     case 126493673U:
-                        if (!(string0 == StringTable.Uo())) { break; }
+                        if (!(key == StringTable.Uo())) { break; }
                         eja = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                     case 392810960U:
-                        if (!(string0 == StringTable.afa())) { break; }
+                        if (!(key == StringTable.afa())) { break; }
                         overlayParam = Convert.ToSingle(variables[1]);
                         break;
                     case 416797868U:
-                        if (!(string0 == StringTable.Uk())) { break; }
+                        if (!(key == StringTable.Uk())) { break; }
                         powerFactor = Convert.ToSingle(variables[1]) * 1.3f;
                         break;
                     case 477430860U:
-                        if (!(string0 == StringTable.afA())) { break; }
+                        if (!(key == StringTable.afA())) { break; }
                         egj = Convert.ToSingle(variables[1]);
                         break;
                     case 498783582U:
-                        if (!(string0 == StringTable.Ug())) { break; }
+                        if (!(key == StringTable.Ug())) { break; }
                         isPaused = true;
                         break;
                     case 587685023U:
-                        if (!(string0 == StringTable.UL())) { break; }
+                        if (!(key == StringTable.UL())) { break; }
                         ai = Convert.ToSingle(variables[1]);
                         break;
                     case 740338321U:
-                        if (!(string0 == StringTable.aGu())) { break; }
+                        if (!(key == StringTable.aGu())) { break; }
                         hasStopBrake = (variables[1] == StringTable.Text94() ? true : false);
                         hud.showAidLeft = hasStopBrake;
                         break;
                     case 910790543U:
-                        if (!(string0 == StringTable.UK())) { break; }
+                        if (!(key == StringTable.UK())) { break; }
                         brakeFactor = Convert.ToSingle(variables[1]);
                         break;
                     case 1018880643U:
-                        if (!(string0 == StringTable.UJ())) { break; }
+                        if (!(key == StringTable.UJ())) { break; }
                         eji = Convert.ToInt16(variables[1]);
                         break;
                     case 1784597119U:
-                        if (!(string0 == StringTable.Ui())) { break; }
+                        if (!(key == StringTable.Ui())) { break; }
                         isArticulated = (variables[1] == StringTable.Text404() ? false : true);
                         break;
                     case 1804522661U:
-                        if (!(string0 == StringTable.aGv())) { break; }
+                        if (!(key == StringTable.aGv())) { break; }
                         heaterModeAvailable = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                     case 1817665653U:
-                        if (!(string0 == StringTable.Un())) { break; }
+                        if (!(key == StringTable.Un())) { break; }
                         isLoaded = true;
                         break;
                     case 2030449540U:
-                        if (!(string0 == StringTable.UN())) { break; }
+                        if (!(key == StringTable.UN())) { break; }
                         isInMirrorSection = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                     case 2112188875U:
-                        if (!(string0 == StringTable.aGt())) { break; }
+                        if (!(key == StringTable.aGt())) { break; }
                         tankCapacity = Convert.ToInt16(variables[1]);
                         hud.maxSpeed = tankCapacity;
                         break;
                     case 2321964895U:
-                        if (!(string0 == StringTable.Text143())) { break; }
+                        if (!(key == StringTable.Text143())) { break; }
                         eed = true;
                         break;
                     case 2360633322U:
-                        if (!(string0 == StringTable.UH())) { break; }
+                        if (!(key == StringTable.UH())) { break; }
                         MaxStage = Convert.ToInt16(variables[1]);
                         break;
                     case 2506603627U:
-                        if (!(string0 == StringTable.aGV())) { break; }
+                        if (!(key == StringTable.aGV())) { break; }
                         iniDataSecUser = variables[1];
                         break;
                     case 2881378921U:
-                        if (!(string0 == StringTable.Um())) { break; }
+                        if (!(key == StringTable.Um())) { break; }
                         ejl = Convert.ToInt16(variables[1]);
                         break;
                     case 3586403607U:
-                        if (!(string0 == StringTable.aGU())) { break; }
+                        if (!(key == StringTable.aGU())) { break; }
                         hud.LoadSkin(variables[1]);
                         break;
                     case 3862992595U:
-                        if (!(string0 == StringTable.Ul())) { break; }
+                        if (!(key == StringTable.Ul())) { break; }
                         Weights[1] = GeometryUtil.ParseMetersToInches(variables[1]);
                         break;
                     case 3879770214U:
-                        if (!(string0 == StringTable.UM())) { break; }
+                        if (!(key == StringTable.UM())) { break; }
                         Weights[2] = GeometryUtil.ParseMetersToInches(variables[1]);
                         break;
                     case 4034581294U:
-                        if (!(string0 == StringTable.UI())) { break; }
+                        if (!(key == StringTable.UI())) { break; }
                         Velocity = new Vector3(0f, Convert.ToSingle(GeometryUtil.ParseMetersToInches(variables[1])), 0f);
                         break;
                     case 4188739694U:
-                        if (!(string0 == StringTable.Uj())) { break; }
+                        if (!(key == StringTable.Uj())) { break; }
                         kneelAngle = Convert.ToSingle(variables[1]);
                         break;
                     case 4230409629U:
-                        if (!(string0 == StringTable.Uh())) { break; }
+                        if (!(key == StringTable.Uh())) { break; }
                         Acceleration = new Vector3(GeometryUtil.ParseMetersToInches(variables[1]), 0f, 0f);
                         break;
                     case 4279973397U:
-                        if (!(string0 == StringTable.UO())) { break; }
+                        if (!(key == StringTable.UO())) { break; }
                         eea = (variables[1] == StringTable.Text94() ? true : false);
                         break;
                 }
                 if (!eed) {
-                    switch (Fnv1aHash.ComputeHash(string0)) {
+                    switch (Fnv1aHash.ComputeHash(key)) {
                         case 371350564U:
-                            if (!(string0 == StringTable.Text151())) break;
+                            if (!(key == StringTable.Text151())) break;
                             ebu = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 603288171U:
-                            if (!(string0 == StringTable.Text152())) break;
+                            if (!(key == StringTable.Text152())) break;
                             ebx = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 783703126U:
-                            if (!(string0 == StringTable.Text148())) break;
+                            if (!(key == StringTable.Text148())) break;
                             ecb = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 938154209U:
-                            if (!(string0 == StringTable.Text144())) break;
+                            if (!(key == StringTable.Text144())) break;
                             ebq = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 2007464569U:
-                            if (!(string0 == StringTable.Text149())) break;
+                            if (!(key == StringTable.Text149())) break;
                             ebt = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 2312342104U:
-                            if (!(string0 == StringTable.Text145())) break;
+                            if (!(key == StringTable.Text145())) break;
                             eby = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 2440793904U:
-                            if (!(string0 == StringTable.Text150())) break;
+                            if (!(key == StringTable.Text150())) break;
                             eca = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 2500971040U:
-                            if (!(string0 == StringTable.Text147())) break;
+                            if (!(key == StringTable.Text147())) break;
                             ebz = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                         case 3309933737U:
-                            if (!(string0 == StringTable.Text146())) break;
+                            if (!(key == StringTable.Text146())) break;
                             ebr = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                             break;
                     }
@@ -277,127 +277,127 @@ namespace Simulation {
                         if (lista[1] == StringTable.Text194()) S = true;
                     }
                 }
-                if (string0 == StringTable.Text114()) {
-                    Stream input9 = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1] + StringTable.Text337());
-                    long lnd0 = input9.Length;
-                    lnd0 /= 1024;
-                    long lnd1 = Convert.ToInt16(soundSize);
-                    if (!(lnd0 <= (lnd1 - 2) || lnd0 >= (lnd1 + 2)) || host.AllowModifiedVehicles) LoadModel(StringTable.aGW(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                if (key == StringTable.Text114()) {
+                    Stream modelFile = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1] + StringTable.Text337());
+                    long sizeKb = modelFile.Length;
+                    sizeKb /= 1024;
+                    long expectedSizeKb = Convert.ToInt16(soundSize);
+                    if (!(sizeKb <= (expectedSizeKb - 2) || sizeKb >= (expectedSizeKb + 2)) || host.AllowModifiedVehicles) LoadModel(StringTable.aGW(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     else host.ReportModifiedVehicle();
-                } else if (string0 == StringTable.aGw()) {
+                } else if (key == StringTable.aGw()) {
                     LoadModel(StringTable.aGX(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     edl = true;
-                } else if (string0 == StringTable.aGx()) LoadModel(StringTable.aGY(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
-                else if (string0 == StringTable.UP()) {
+                } else if (key == StringTable.aGx()) LoadModel(StringTable.aGY(), StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
+                else if (key == StringTable.UP()) {
                     driverModel = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     showDriver = true;
-                } else if (string0 == StringTable.Up()) {
+                } else if (key == StringTable.Up()) {
                     overlayFront = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     showOverlay = true;
-                } else if (string0 == StringTable.UQ()) {
+                } else if (key == StringTable.UQ()) {
                     overlayRear = Content.Load<Model>(StringTable.Text139() + basePath + StringTable.Text138() + variables[1]);
                     showOverlay = true;
-                } else if (string0 == StringTable.Uq() || string0 == StringTable.aGy()) {
-                    string[] str05 = variables[1].Split('/');
-                    string str06 = StringTable.Text139() + basePath + StringTable.Text138() + str05[0];
+                } else if (key == StringTable.Uq() || key == StringTable.aGy()) {
+                    string[] parts = variables[1].Split('/');
+                    string modelPath = StringTable.Text139() + basePath + StringTable.Text138() + parts[0];
 
-                    if (string0 == StringTable.aGy()) {
-                        str06 = StringTable.aGZ() + str05[0] + StringTable.aGz();
+                    if (key == StringTable.aGy()) {
+                        modelPath = StringTable.aGZ() + parts[0] + StringTable.aGz();
                     }
 
-                    modelInstances[8] = new ModelInstance(Content, str06, true);
+                    modelInstances[8] = new ModelInstance(Content, modelPath, true);
 
-                    float num05 = 20f;
-                    Vector3 vector007 = GeometryUtil.ParseVector3Scaled(str05[1], str05[2], str05[3], true);
-                    vector007.Z *= -1f;
+                    float tilt = 20f;
+                    Vector3 offset = GeometryUtil.ParseVector3Scaled(parts[1], parts[2], parts[3], true);
+                    offset.Z *= -1f;
 
-                    if (str05.Count() == 5) {
-                        num05 = Convert.ToSingle(str05[4]);
+                    if (parts.Count() == 5) {
+                        tilt = Convert.ToSingle(parts[4]);
                     }
 
-                    CurrentMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(num05)) * Matrix.CreateTranslation(vector007);
+                    CurrentMatrix = Matrix.CreateRotationX(MathHelper.ToRadians(tilt)) * Matrix.CreateTranslation(offset);
                 }
                 if (variables[0] == StringTable.UR()) {
                     modelInstances[0] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.US(), true);
                     modelInstances[1] = new ModelInstance(Content, StringTable.Ur() + variables[1] + StringTable.Us(), true);
                 }
                 if (variables[0] == StringTable.UT()) {
-                    string[] _var08 = variables[1].Split('/');
-                    int int2 = 0;
-                    foreach (string string09 in _var08) {
-                        modelInstances[int2] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + string09, true);
-                        int2++;
-                        if (int2 > 1) int2 = 1;
+                    string[] wheelModels = variables[1].Split('/');
+                    int index = 0;
+                    foreach (string wheelModel in wheelModels) {
+                        modelInstances[index] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + wheelModel, true);
+                        index++;
+                        if (index > 1) index = 1;
                     }
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.Ut()) {
-                    string[] _var0a = variables[1].Split('/');
-                    axleOffsets[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[0]));
-                    axleOffsets[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(_var0a[1]));
+                    string[] parts = variables[1].Split('/');
+                    axleOffsets[0] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(parts[0]));
+                    axleOffsets[1] = (int)Convert.ToSingle(GeometryUtil.ParseMetersToInches(parts[1]));
                     currentSlot = (int)(axleOffsets[0] + axleOffsets[1]);
                 }
                 if (variables[0] == StringTable.UU()) {
-                    string[] var0b = variables[1].Split('/');
-                    string[] var0c = var0b[1].Split(':');
-                    modelInstances[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[0], true);
-                    modelInstances[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + var0c[1], true);
-                    LoadModel(StringTable.agA(), StringTable.Text139() + basePath + StringTable.Text138() + var0b[2]);
-                    for (int os1 = 0; os1 < Slots.Count(); os1++) Slots[os1] = Rng.Next(5, 7);
-                    Weights[0] = GeometryUtil.ParseMetersToInches(var0b[3]);
-                    Weights[1] = Convert.ToSingle(var0b[4]);
-                    Weights[2] = GeometryUtil.ParseMetersToInches(var0b[5]);
-                    Weights[3] = GeometryUtil.ParseMetersToInches(var0b[6]);
+                    string[] parts = variables[1].Split('/');
+                    string[] jointModels = parts[1].Split(':');
+                    modelInstances[5] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + jointModels[0], true);
+                    modelInstances[6] = new ModelInstance(Content, StringTable.Text139() + basePath + StringTable.Text138() + jointModels[1], true);
+                    LoadModel(StringTable.agA(), StringTable.Text139() + basePath + StringTable.Text138() + parts[2]);
+                    for (int i = 0; i < Slots.Count(); i++) Slots[i] = Rng.Next(5, 7);
+                    Weights[0] = GeometryUtil.ParseMetersToInches(parts[3]);
+                    Weights[1] = Convert.ToSingle(parts[4]);
+                    Weights[2] = GeometryUtil.ParseMetersToInches(parts[5]);
+                    Weights[3] = GeometryUtil.ParseMetersToInches(parts[6]);
                     BindPoses = new Matrix[(int)Weights[1] + 1];
                     hasMiddleJoint = false;
-                    if (var0b.Count() == 8) hasMiddleJoint = (var0b[7] == StringTable.Text94() ? true : false);
+                    if (parts.Count() == 8) hasMiddleJoint = (parts[7] == StringTable.Text94() ? true : false);
                     if (hasMiddleJoint) Heights = new float[(int)(Weights[1] / 2f) + 1];
                     else Heights = new float[(int)(Weights[1] + 1f)];
-                    for (ushort ushort6 = 0; ushort6 < Heights.Count(); ushort6++) Heights[ushort6] = 0;
+                    for (ushort i = 0; i < Heights.Count(); i++) Heights[i] = 0;
                 }
                 if (variables[0] == StringTable.Uu()) {
-                    string[] _var0d = variables[1].Split('/');
-                    vehicleType = Convert.ToInt16(_var0d[0]);
+                    string[] parts = variables[1].Split('/');
+                    vehicleType = Convert.ToInt16(parts[0]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.qg()) {
-                    string[] _var0e = variables[1].Split('/');
-                    gearCount = _var0e.Count();
+                    string[] speeds = variables[1].Split('/');
+                    gearCount = speeds.Count();
                     Counters = new int[gearCount];
-                    for (int os1 = 0; os1 < gearCount; os1++) Counters[os1] = (int)GeometryUtil.ParseSpeedConverted(_var0e[os1]);
+                    for (int i = 0; i < gearCount; i++) Counters[i] = (int)GeometryUtil.ParseSpeedConverted(speeds[i]);
                     host.SetProgress(1);
                 }
                 if (variables[0] == StringTable.UV()) {
-                    string[] _var0f = variables[1].Split('/');
-                    driverOffset.Z = GeometryUtil.ParseMetersToInches(_var0f[0]) * -1;
-                    driverOffset.Y = GeometryUtil.ParseMetersToInches(_var0f[1]);
-                    driverOffset.X = GeometryUtil.ParseMetersToInches(_var0f[2]) * -1;
+                    string[] parts = variables[1].Split('/');
+                    driverOffset.Z = GeometryUtil.ParseMetersToInches(parts[0]) * -1;
+                    driverOffset.Y = GeometryUtil.ParseMetersToInches(parts[1]);
+                    driverOffset.X = GeometryUtil.ParseMetersToInches(parts[2]) * -1;
                 }
                 if (variables[0] == StringTable.Uv()) {
-                    string[] _var10 = variables[1].Split('/');
-                    mirrorCenterLeft.Z = -GeometryUtil.ParseMetersToInches(_var10[0]);
-                    mirrorCenterLeft.Y = GeometryUtil.ParseMetersToInches(_var10[1]);
-                    mirrorCenterLeft.X = -GeometryUtil.ParseMetersToInches(_var10[2]);
-                    if (_var10.Count() > 3) {
-                        mirrorCenterRight.Z = -GeometryUtil.ParseMetersToInches(_var10[3]);
-                        mirrorCenterRight.Y = GeometryUtil.ParseMetersToInches(_var10[4]);
-                        mirrorCenterRight.X = GeometryUtil.ParseMetersToInches(_var10[5]);
+                    string[] parts = variables[1].Split('/');
+                    mirrorCenterLeft.Z = -GeometryUtil.ParseMetersToInches(parts[0]);
+                    mirrorCenterLeft.Y = GeometryUtil.ParseMetersToInches(parts[1]);
+                    mirrorCenterLeft.X = -GeometryUtil.ParseMetersToInches(parts[2]);
+                    if (parts.Count() > 3) {
+                        mirrorCenterRight.Z = -GeometryUtil.ParseMetersToInches(parts[3]);
+                        mirrorCenterRight.Y = GeometryUtil.ParseMetersToInches(parts[4]);
+                        mirrorCenterRight.X = GeometryUtil.ParseMetersToInches(parts[5]);
                     } else {
                         mirrorCenterRight = mirrorCenterLeft;
                         mirrorCenterRight.X *= -1;
                     }
                 } else if (variables[0] == StringTable.UW()) {
-                    string[] _var11 = variables[1].Split('/');
-                    Effects = new SceneState[_var11.Count()];
-                    for (ushort ushort3 = 0; ushort3 < _var11.Count(); ushort3++) {
-                        string[] string3 = _var11[ushort3].Split(':');
+                    string[] axles = variables[1].Split('/');
+                    Effects = new SceneState[axles.Count()];
+                    for (ushort i = 0; i < axles.Count(); i++) {
+                        string[] fields = axles[i].Split(':');
                         SceneState hhh = new SceneState();
                         hhh.Size = Vector3.Zero;
                         hhh.SizeOffset = Vector3.Zero;
                         hhh.Scale = Vector3.Zero;
                         hhh.ThresholdScale = 0;
-                        hhh.LaneIndex = Convert.ToUInt16(string3[0]);
-                        hhh.Origin = new Vector3(0, 0, Convert.ToSingle(string3[3]));
+                        hhh.LaneIndex = Convert.ToUInt16(fields[0]);
+                        hhh.Origin = new Vector3(0, 0, Convert.ToSingle(fields[3]));
                         hhh.OriginOffset = Acceleration;
                         hhh.Heading = 0;
                         hhh.Elevation = 0;
@@ -406,15 +406,15 @@ namespace Simulation {
                         hhh.IsBlocked = true;
                         hhh.SegmentIndex = 1;
                         if (hhh.LaneIndex == 1 || hhh.LaneIndex == 2) hhh.SegmentIndex = 0;
-                        Effects[ushort3] = hhh;
-                        if (string3[0] == StringTable.Text94()) retardation[0] = Convert.ToSingle(string3[3]);
-                        else if (string3[0] == StringTable.GetString529()) retardation[1] = Convert.ToSingle(string3[3]);
+                        Effects[i] = hhh;
+                        if (fields[0] == StringTable.Text94()) retardation[0] = Convert.ToSingle(fields[3]);
+                        else if (fields[0] == StringTable.GetString529()) retardation[1] = Convert.ToSingle(fields[3]);
                     }
                     host.SetProgress(1);
                 } else if (variables[0] == StringTable.Uw()) {
-                    string[] _var13 = variables[1].Split('/');
-                    Pair[0] = Convert.ToInt16(_var13[0]);
-                    Pair[1] = Convert.ToInt16(_var13[1]);
+                    string[] parts = variables[1].Split('/');
+                    Pair[0] = Convert.ToInt16(parts[0]);
+                    Pair[1] = Convert.ToInt16(parts[1]);
                     host.SetProgress(1);
                 } else if (variables[0].IndexOf(StringTable.UX()) != -1 && variables[0] != StringTable.UX()) {
                     string[] pipe = variables[1].Split('/');
@@ -483,8 +483,8 @@ namespace Simulation {
                         stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
                     } else if (variables[0] == StringTable.agj()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
-                        SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
-                        SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
+                        SoundEffect sound = SoundEffect.FromStream(SoundStream);
+                        SoundCache.Add(StringTable.agK(), sound.CreateInstance());
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agk()) {
                         SoundStream = TitleContainer.OpenStream(StringTable.Uf() + basePath + StringTable.Text138() + variables[1]);
@@ -542,21 +542,21 @@ namespace Simulation {
                         coastSound.IsLooped = true;
                         hasTurboSounds = true;
                     } else if (variables[0] == StringTable.agq()) {
-                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                            PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
-                            ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        for (int i = 0; i < ProjectileList.Count; i++) {
+                            PlaySound(StringTable.agR() + (ProjectileList[i].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                            ProjectileList[i].TertiaryLabel = StringTable.agR() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                         }
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agr()) {
-                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                            PlaySound(StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
-                            ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        for (int i = 0; i < ProjectileList.Count; i++) {
+                            PlaySound(StringTable.agS() + (ProjectileList[i].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
+                            ProjectileList[i].MainLabel = StringTable.agS() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                         }
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.ags()) {
-                        for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                            PlaySound(StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
-                            ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        for (int i = 0; i < ProjectileList.Count; i++) {
+                            PlaySound(StringTable.agT() + (ProjectileList[i].StartMode == 1 ? 1 : 0), variables[1], StringTable.Text48(), 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                            ProjectileList[i].SecondaryLabel = StringTable.agT() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                         }
                         host.SetProgress(1);
                     } else if (variables[0] == StringTable.agt()) {
@@ -570,17 +570,17 @@ namespace Simulation {
                     var entryName = sceneData.LoadScene(carvService[0], variables.Length > 2 ? variables[2] : StringTable.Text48());
                     if (entryName != StringTable.Text48()) hud.LoadLayout(entryName, 0, (int)(axleOffsets[0] + axleOffsets[1]), false, false, (variables.Length > 2 ? variables[2] : StringTable.Text48()));
                 } else if (variables[0] == StringTable.Uy()) {
-                    string[] _var16 = variables[1].Split('/');
-                    if (_var16[0] == StringTable.UZ()) {
-                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.Uz(), true);
-                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
+                    string[] parts = variables[1].Split('/');
+                    if (parts[0] == StringTable.UZ()) {
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + parts[0] + StringTable.Uz(), true);
+                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(parts[1], parts[2], parts[3], true));
                     }
-                    else if (_var16[0] == StringTable.uA())
+                    else if (parts[0] == StringTable.uA())
                     {
-                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.ua(), true);
-                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[1], _var16[2], _var16[3], true));
-                        modelInstances[3] = new ModelInstance(Content, StringTable.Ur() + _var16[0] + StringTable.uB(), true);
-                        CameraMatrix = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(_var16[4], _var16[5], _var16[6], true));
+                        modelInstances[2] = new ModelInstance(Content, StringTable.Ur() + parts[0] + StringTable.ua(), true);
+                        ProjectionBuffer = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(parts[1], parts[2], parts[3], true));
+                        modelInstances[3] = new ModelInstance(Content, StringTable.Ur() + parts[0] + StringTable.uB(), true);
+                        CameraMatrix = Matrix.CreateTranslation(GeometryUtil.ParseVector3Scaled(parts[4], parts[5], parts[6], true));
                     }
                 }
             }
@@ -596,169 +596,169 @@ namespace Simulation {
             }
             else hud.showAidRight = false;
 
-            string string2;
+            string line;
             if (iniDataSecUser != StringTable.Text48()) {
                 Stream Dink = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text239());
                 reader = new StreamReader(Dink);
                 while (reader.Peek() > -1) {
-                    string2 = reader.ReadLine();
-                    string2 = string2.Trim();
-                    if (string2 != StringTable.Text100()) {
-                        string[] array18 = string2.Split(' ');
-                        array18[1] = array18[1].Replace(StringTable.Text141(), StringTable.Text48());
-                        array18[1] = array18[1].Replace(StringTable.Text142(), StringTable.Text48());
-                        if (array18[0] == StringTable.UN()) isInMirrorSection = (array18[1] == StringTable.Text94() ? true : false);
-                        if (array18[0] == StringTable.aga() && accelSound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                    line = reader.ReadLine();
+                    line = line.Trim();
+                    if (line != StringTable.Text100()) {
+                        string[] fields = line.Split(' ');
+                        fields[1] = fields[1].Replace(StringTable.Text141(), StringTable.Text48());
+                        fields[1] = fields[1].Replace(StringTable.Text142(), StringTable.Text48());
+                        if (fields[0] == StringTable.UN()) isInMirrorSection = (fields[1] == StringTable.Text94() ? true : false);
+                        if (fields[0] == StringTable.aga() && accelSound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             accelSound = MainSound.CreateInstance();
-                        } else if (array18[0] == StringTable.agB() && !SoundCache.ContainsKey(StringTable.agb()) )
+                        } else if (fields[0] == StringTable.agB() && !SoundCache.ContainsKey(StringTable.agb()) )
                         {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agb(), MainSound.CreateInstance());
-                        } else if (array18[0] == StringTable.agC() && !SoundCache.ContainsKey(StringTable.agc()) )
+                        } else if (fields[0] == StringTable.agC() && !SoundCache.ContainsKey(StringTable.agc()) )
                         {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agc(), MainSound.CreateInstance());
-                        } else if (array18[0] == StringTable.agD() && !SoundCache.ContainsKey(StringTable.agd()) )
+                        } else if (fields[0] == StringTable.agD() && !SoundCache.ContainsKey(StringTable.agd()) )
                         {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agd(), MainSound.CreateInstance());
-                        } else if (array18[0] == StringTable.agE() && !SoundCache.ContainsKey(StringTable.age()) )
+                        } else if (fields[0] == StringTable.agE() && !SoundCache.ContainsKey(StringTable.age()) )
                         {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.age(), MainSound.CreateInstance());
-                        } else if (array18[0] == StringTable.agF()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agF()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             startJerkSound = MainSound.CreateInstance();
-                        } else if (array18[0] == StringTable.agf() && isInMirrorSection) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agf() && isInMirrorSection) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             coastSound = MainSound.CreateInstance();
                             coastSound.Volume = 0;
                             coastSound.IsLooped = true;
-                        } else if (array18[0] == StringTable.agG()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agG()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             brakeHissSound = MainSound.CreateInstance();
                             brakeHissSound.Volume = 0;
                             brakeHissSound.IsLooped = true;
-                        } else if (array18[0] == StringTable.agg()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agg()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             starterSound = MainSound.CreateInstance();
                             starterSound.Volume = soundVolume;
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agH()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agH()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             stopSound = MainSound.CreateInstance();
                             stopSound.Volume = soundVolume;
-                        } else if (array18[0] == StringTable.agh() && handbrakeReleaseSound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agh() && handbrakeReleaseSound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             handbrakeReleaseSound = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agI() && handbrakeApplySound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agI() && handbrakeApplySound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             handbrakeApplySound = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agi() && stopBrakeReleaseSound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             stopBrakeReleaseSound = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agJ() && stopBrakeApplySound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agJ() && stopBrakeApplySound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             stopBrakeApplySound = SoundEffect.FromStream(SoundStream);
-                        } else if (array18[0] == StringTable.agj() && !SoundCache.ContainsKey(StringTable.agK()) ) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
-                            SoundEffect sundEffect0 = SoundEffect.FromStream(SoundStream);
-                            SoundCache.Add(StringTable.agK(), sundEffect0.CreateInstance());
+                        } else if (fields[0] == StringTable.agj() && !SoundCache.ContainsKey(StringTable.agK()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
+                            SoundEffect sound = SoundEffect.FromStream(SoundStream);
+                            SoundCache.Add(StringTable.agK(), sound.CreateInstance());
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agk() && !SoundCache.ContainsKey(StringTable.agL()) ) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agk() && !SoundCache.ContainsKey(StringTable.agL()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agL(), MainSound.CreateInstance());
                             SoundCache[StringTable.agL()].Volume = 0.6f;
-                        } else if (array18[0] == StringTable.agl() && !SoundCache.ContainsKey(StringTable.agM()) ) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agl() && !SoundCache.ContainsKey(StringTable.agM()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agM(), MainSound.CreateInstance());
                             SoundCache[StringTable.agM()].Volume = 0.6f;
-                        } else if (array18[0] == StringTable.agm()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agm()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             ActiveSound = MainSound.CreateInstance();
-                            array18[1] = array18[1].Replace(StringTable.Text87(), StringTable.agN());
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                            fields[1] = fields[1].Replace(StringTable.Text87(), StringTable.agN());
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             hornEndSound = SoundEffect.FromStream(SoundStream);
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agn() && !SoundCache.ContainsKey(StringTable.agO()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agO(), MainSound.CreateInstance());
                             SoundCache[StringTable.agO()].Volume = 0.7f;
-                            if (array18.Count() == 3) {
-                                SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[2]);
+                            if (fields.Count() == 3) {
+                                SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[2]);
                                 MainSound = SoundEffect.FromStream(SoundStream);
                                 SoundCache.Add(StringTable.ago(), MainSound.CreateInstance());
                                 SoundCache[StringTable.ago()].Volume = 0.7f;
                             }
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agP()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agP()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             reverseBeepSound = MainSound.CreateInstance();
-                        } else if (array18[0] == StringTable.agp() && idleSound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agp() && idleSound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             idleSound = MainSound.CreateInstance();
                             idleSound.Volume = soundVolume;
                             idleSound.IsLooped = true;
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agQ()) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agQ()) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             turboSound = MainSound.CreateInstance();
                             turboSound.Volume = soundVolume;
                             turboSound.IsLooped = true;
                             hasTurboSounds = true;
-                        } else if (array18[0] == StringTable.agf() && coastSound == null) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agf() && coastSound == null) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             coastSound = MainSound.CreateInstance();
                             coastSound.Volume = soundVolume;
                             coastSound.IsLooped = true;
                             hasTurboSounds = true;
-                        } else if (array18[0] == StringTable.agq()) {
-                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                                if (ProjectileList[os2].TertiaryLabel == StringTable.Text48())
+                        } else if (fields[0] == StringTable.agq()) {
+                            for (int i = 0; i < ProjectileList.Count; i++) {
+                                if (ProjectileList[i].TertiaryLabel == StringTable.Text48())
                                 {
-                                    PlaySound(StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
-                                    ProjectileList[os2].TertiaryLabel = StringTable.agR() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                                    PlaySound(StringTable.agR() + (ProjectileList[i].StartMode == 1 ? 1 : 0), fields[1], iniDataSecUser, 0.25f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                                    ProjectileList[i].TertiaryLabel = StringTable.agR() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                                 }
                             }
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agr()) {
-                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                                if (ProjectileList[os2].MainLabel == StringTable.Text48())
+                        } else if (fields[0] == StringTable.agr()) {
+                            for (int i = 0; i < ProjectileList.Count; i++) {
+                                if (ProjectileList[i].MainLabel == StringTable.Text48())
                                 {
-                                    PlaySound(StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
-                                    ProjectileList[os2].MainLabel = StringTable.agS() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                                    PlaySound(StringTable.agS() + (ProjectileList[i].StartMode == 1 ? 1 : 0), fields[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-20, 20) / 100), false, false);
+                                    ProjectileList[i].MainLabel = StringTable.agS() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                                 }
                             }
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.ags()) {
-                            for (int os2 = 0; os2 < ProjectileList.Count; os2++) {
-                                if (ProjectileList[os2].SecondaryLabel == StringTable.Text48()) {
-                                    PlaySound(StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0), array18[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
-                                    ProjectileList[os2].SecondaryLabel = StringTable.agT() + (ProjectileList[os2].StartMode == 1 ? 1 : 0);
+                        } else if (fields[0] == StringTable.ags()) {
+                            for (int i = 0; i < ProjectileList.Count; i++) {
+                                if (ProjectileList[i].SecondaryLabel == StringTable.Text48()) {
+                                    PlaySound(StringTable.agT() + (ProjectileList[i].StartMode == 1 ? 1 : 0), fields[1], iniDataSecUser, 1f, ((float)GeometryUtil.SharedRandom.Next(-10, 10) / 100), false, false);
+                                    ProjectileList[i].SecondaryLabel = StringTable.agT() + (ProjectileList[i].StartMode == 1 ? 1 : 0);
                                 }
                             }
                             host.SetProgress(1);
-                        } else if (array18[0] == StringTable.agt() && !SoundCache.ContainsKey(StringTable.agU()) ) {
-                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + array18[1]);
+                        } else if (fields[0] == StringTable.agt() && !SoundCache.ContainsKey(StringTable.agU()) ) {
+                            SoundStream = TitleContainer.OpenStream(StringTable.Uf() + iniDataSecUser + StringTable.Text138() + fields[1]);
                             MainSound = SoundEffect.FromStream(SoundStream);
                             SoundCache.Add(StringTable.agU(), MainSound.CreateInstance());
                         }
@@ -766,16 +766,16 @@ namespace Simulation {
                 }
                 reader.Close();
             }
-            SceneState[] array13 = Effects;
+            SceneState[] loadedEffects = Effects;
             Effects = new SceneState[Effects.Count()];
-            ushort ushort5 = 0;
-            while (ushort5 < array13.Count()) {
-                for (ushort ushort6 = 0; ushort6 < array13.Count(); ushort6++) {
-                    if ((ushort5 == 0 && array13[ushort6].LaneIndex == 1) || (ushort5 ==
-                        1 && array13[ushort6].LaneIndex == 0) || (ushort5 == 2 && array13[ushort6].LaneIndex == 2) || (ushort5 == 2 && array13[ushort6].LaneIndex == 3))
-                        Effects[ushort5] = array13[ushort6];
+            ushort slot = 0;
+            while (slot < loadedEffects.Count()) {
+                for (ushort i = 0; i < loadedEffects.Count(); i++) {
+                    if ((slot == 0 && loadedEffects[i].LaneIndex == 1) || (slot ==
+                        1 && loadedEffects[i].LaneIndex == 0) || (slot == 2 && loadedEffects[i].LaneIndex == 2) || (slot == 2 && loadedEffects[i].LaneIndex == 3))
+                        Effects[slot] = loadedEffects[i];
                 }
-                ushort5++;
+                slot++;
             }
             for (ushort id = 0; id < Effects.Count(); id++) if (Effects[id].LaneIndex == 2) { axleLayout = 2; Effects[1].IsBlocked = false; }
 
