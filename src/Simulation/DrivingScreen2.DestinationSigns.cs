@@ -15,21 +15,21 @@ namespace Simulation
 		public void Initialize()
 		{
 			this.interaction.suppressRender = true;
-			string text = this.interaction.statusMessage;
-			if (!(text == StringTable.Text48()))
+			string command = this.interaction.statusMessage;
+			if (!(command == StringTable.Text48()))
 			{
 				this.interaction.statusMessage = StringTable.Text48();
-				string[] array = text.Split(new Char[]
+				string[] parts = command.Split(new Char[]
 				{
 					'/'
 				});
-				if (!(array[0] != StringTable.Text404()))
+				if (!(parts[0] != StringTable.Text404()))
 				{
 					this.isResetting = false;
 					this.context.IsDirty = (true);
 					this.isVisible = (false);
-					this.musicName = ((array[1]));
-					this.effectName = ((array[2]));
+					this.musicName = ((parts[1]));
+					this.effectName = ((parts[2]));
 					this.lastCheckpoint = ((this.inputState.ResolveRoute(this.musicName, this.effectName)));
 					this.textureName = ((StringTable.Text48()));
 					this.fontName = ((StringTable.Text48()));
@@ -47,25 +47,25 @@ namespace Simulation
 					this.isGameOver = (false);
 					this.cabEngaged = (false);
 				}
-				else if (array[0] == StringTable.Text94() && !this.isHeadlampAuto)
+				else if (parts[0] == StringTable.Text94() && !this.isHeadlampAuto)
 				{
 					this.interaction.StartSession(false, StringTable.Text48(), StringTable.Text48(), StringTable.Text48(), StringTable.Text48());
 				}
-				else if (array[0] == StringTable.GetString529())
+				else if (parts[0] == StringTable.GetString529())
 				{
-					ushort num2 = (ushort)(System.Convert.ToUInt16(array[1]));
-					if (num2 != this.gear)
+					ushort stopIndex = (ushort)(System.Convert.ToUInt16(parts[1]));
+					if (stopIndex != this.gear)
 					{
-						if (num2 > this.gear)
+						if (stopIndex > this.gear)
 						{
-							this.sfxTrack = (ushort)((num2 - this.gear) * 4);
+							this.sfxTrack = (ushort)((stopIndex - this.gear) * 4);
 							if (this.sfxTrack > this.menuIndex)
 							{
 								this.sfxTrack = (this.menuIndex);
 							}
 							this.messages.PlayNotice((ushort)2, (short)10, (string.Format(this.context.GameWorld.Translate(StringTable.aiC()), this.sfxTrack)));
 						}
-						this.gear = (num2);
+						this.gear = (stopIndex);
 						this.isResetting = (false);
 						this.UpdateStopState(true);
 						for (int i = 0; i < this.landmarks.Count; i++)
@@ -77,17 +77,17 @@ namespace Simulation
 									this.isResetting = (true);
 								}
 								this.currentRoute = ((this.landmarks[i].Count));
-								TimedRecord value2 = this.landmarks[i];
-								value2.IsActive = true;
-								this.landmarks[i] = value2;
+								TimedRecord record = this.landmarks[i];
+								record.IsActive = true;
+								this.landmarks[i] = record;
 							}
 							else
 							{
 								if (i != (int)this.gear && this.landmarks[i].IsActive)
 								{
-									TimedRecord value3 = this.landmarks[i];
-									value3.IsActive = (false);
-									this.landmarks[i] = value3;
+									TimedRecord record = this.landmarks[i];
+									record.IsActive = (false);
+									this.landmarks[i] = record;
 								}
 							}
 						}
@@ -107,20 +107,20 @@ namespace Simulation
 						this.audioManager.SetTarget((ushort)this.gear, true);
 					}
 				}
-				else if (array[0] != StringTable.GetString530())
+				else if (parts[0] != StringTable.GetString530())
 				{
-					if (array[0] == StringTable.GetString531())
+					if (parts[0] == StringTable.GetString531())
 					{
 						string labelKey = StringTable.Text48();
 						this.isVisible = (true);
 						this.difficultyLevel = 0;
 						this.colorIndex = 0;
-						int num = 1;
-						while ((ushort)num < 5)
+						int signIndex = 1;
+						while ((ushort)signIndex < 5)
 						{
-							if (array[num] != StringTable.Text48())
+							if (parts[signIndex] != StringTable.Text48())
 							{
-								labelKey = (System.IO.File.ReadAllText(array[num]).Split(new Char[]
+								labelKey = (System.IO.File.ReadAllText(parts[signIndex]).Split(new Char[]
 								{
 									'_'
 								})[3]);
@@ -133,7 +133,7 @@ namespace Simulation
 							while (i < this.boneBindings.Count)
 							{
 								PlacedModel value = this.boneBindings[i];
-								if (value.MaterialId <= 32 && (ushort)num == 4)
+								if (value.MaterialId <= 32 && (ushort)signIndex == 4)
 								{
 									value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 									value.Priority = (0);
@@ -141,7 +141,7 @@ namespace Simulation
 								}
 								else
 								{
-									if (value.MaterialId <= 90 && (ushort)num == 3)
+									if (value.MaterialId <= 90 && (ushort)signIndex == 3)
 									{
 										value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 										value.Priority = (0);
@@ -149,7 +149,7 @@ namespace Simulation
 									}
 									else
 									{
-										if (value.MaterialId <= 120 && (ushort)num == 2)
+										if (value.MaterialId <= 120 && (ushort)signIndex == 2)
 										{
 											value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 											value.Priority = (0);
@@ -157,7 +157,7 @@ namespace Simulation
 										}
 										else
 										{
-											if (value.MaterialId > 120 && (ushort)num == 1)
+											if (value.MaterialId > 120 && (ushort)signIndex == 1)
 											{
 												value.Label = (this.sceneLoader.FormatWithPadding(labelKey, value.MaterialId, value.MeshId));
 												value.Priority = (0);
@@ -168,7 +168,7 @@ namespace Simulation
 								}
 								i++;
 							}
-							num++;
+							signIndex++;
 						}
 					}
 				}
@@ -178,15 +178,15 @@ namespace Simulation
 
 		private void DrawModel(Model model, Matrix world)
 		{
-			Matrix[] array = ((new Matrix[model.Bones.Count]));
-			model.CopyAbsoluteBoneTransformsTo(array);
+			Matrix[] transforms = ((new Matrix[model.Bones.Count]));
+			model.CopyAbsoluteBoneTransformsTo(transforms);
 			foreach (ModelMesh modelMesh in model.Meshes)
 			{
 				foreach (BasicEffect basicEffect in modelMesh.Effects)
 				{
 					basicEffect.View = (this.context.Camera.MaticeView());
 					basicEffect.Projection = (this.context.Camera.MaticeProjection());
-					basicEffect.World = (array[modelMesh.ParentBone.Index] * world);
+					basicEffect.World = (transforms[modelMesh.ParentBone.Index] * world);
 				}
 				modelMesh.Draw();
 			}
@@ -246,19 +246,19 @@ namespace Simulation
 
 		public bool[] GetActiveFlags()
 		{
-			bool[] array = ((new bool[this.gauges.Count]));
+			bool[] flags = ((new bool[this.gauges.Count]));
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
 				if (this.gauges[i].IsMoving || this.gauges[i].IsOpen())
 				{
-					array[i] = true;
+					flags[i] = true;
 				}
 				else
 				{
-					array[i] = false;
+					flags[i] = false;
 				}
 			}
-			return array;
+			return flags;
 		}
 
 		public string GetDescription()
@@ -388,74 +388,74 @@ namespace Simulation
 				string routeExtra = (StringTable.Text48());
 				string stopIndexes = (StringTable.Text48());
 				string stopNames = (StringTable.Text48());
-				string[] array = System.Array.Empty<string>();
-				string[] array2 = ((new string[30]));
-				string[] array3 = ((new string[30]));
-				Vector3 v = ((new Vector3(0f)));
-				string str = (this.inputState.GetLineData(text, title));
-				string[] array4 = new string[5];
-				array4[0] = StringTable.GetString443();
-				float num = 1f;
-				using (StringReader stringReader = new StringReader(str))
+				string[] groupDefinitions = System.Array.Empty<string>();
+				string[] stopIds = ((new string[30]));
+				string[] stopLabels = ((new string[30]));
+				Vector3 firstStopPosition = ((new Vector3(0f)));
+				string lineData = (this.inputState.GetLineData(text, title));
+				string[] extraStop = new string[5];
+				extraStop[0] = StringTable.GetString443();
+				float passengerFactor = 1f;
+				using (StringReader stringReader = new StringReader(lineData))
 				{
-					string text4;
-					int num10 = 0;
-					while ((text4 = stringReader.ReadLine()) != null)
+					string line;
+					int insertIndex = 0;
+					while ((line = stringReader.ReadLine()) != null)
 					{
-						string[] array5 = text4.Split(new Char[]
+						string[] fields = line.Split(new Char[]
 						{
 							'/'
 						});
-						if (array5[0] == StringTable.Text404())
+						if (fields[0] == StringTable.Text404())
 						{
-							routeName = array5[2].Replace(StringTable.aCZ(), StringTable.Text342());
+							routeName = fields[2].Replace(StringTable.aCZ(), StringTable.Text342());
 							routeName = routeName.Replace(StringTable.aCY(), StringTable.Text138());
-							routeCode = array5[4];
-							if (array5.Count<string>() == 6)
+							routeCode = fields[4];
+							if (fields.Count<string>() == 6)
 							{
-								routeExtra = array5[5];
+								routeExtra = fields[5];
 							}
 						}
-						if (array5[0] == StringTable.Text341())
+						if (fields[0] == StringTable.Text341())
 						{
-							array4 = array5[1].Split(new Char[]
+							extraStop = fields[1].Split(new Char[]
 							{
 								':'
 							});
-							short num11 = System.Convert.ToInt16(array4[2]);
-							if (this.random.Next(0, (int)num11) != 1)
+							short odds = System.Convert.ToInt16(extraStop[2]);
+							if (this.random.Next(0, (int)odds) != 1)
 							{
-								array4[0] = StringTable.GetString443();
+								extraStop[0] = StringTable.GetString443();
 							}
 						}
-						if (array5[0] == StringTable.Text94())
+						if (fields[0] == StringTable.Text94())
 						{
-							array2 = array5[1].Split(new Char[]
+							stopIds = fields[1].Split(new Char[]
 							{
 								':'
 							});
-							if (array4[0] != StringTable.GetString443())
+							if (extraStop[0] != StringTable.GetString443())
 							{
-								for (int m = 0; m < array2.Count<string>(); m++)
+								for (int m = 0; m < stopIds.Count<string>(); m++)
 								{
-									if (array2[m] == array4[0])
+									if (stopIds[m] == extraStop[0])
 									{
-										num10 = m;
+										insertIndex = m;
 										break;
 									}
 								}
-								num10++;
-								array2 = GeometryUtil.InsertStringAt(array2, array4[1], num10);
+								insertIndex++;
+								stopIds = GeometryUtil.InsertStringAt(stopIds, extraStop[1], insertIndex);
 							}
-							array2 = this.meshRenderer.KeepNamedIds(array2, false);
-							array3 = this.meshRenderer.JoinNames(array2, false).Split(new Char[]
+							stopIds = this.meshRenderer.KeepNamedIds(stopIds, false);
+							stopLabels = this.meshRenderer.JoinNames(stopIds, false).Split(new Char[]
 							{
 								'|'
 							});
-							if (array3.Count<string>() > 3)
+							if (stopLabels.Count<string>() > 3)
 							{
 								ushort step = 0;
-								for (ushort num12 = 0; num12 < array3.Count<string>() - 2; num12++)
+								for (ushort i = 0; i < stopLabels.Count<string>() - 2; i++)
 								{
 									if (step == 3)
 									{
@@ -464,18 +464,18 @@ namespace Simulation
 											stopNames += StringTable.Text342().ToString();
 											stopIndexes += StringTable.Text342().ToString();
 										}
-										stopNames += (array3[(int)num12]);
-										stopIndexes = (stopIndexes + num12);
+										stopNames += (stopLabels[(int)i]);
+										stopIndexes = (stopIndexes + i);
 										step = 0;
 									}
 									step++;
 								}
 							}
 						}
-						if (array5[0] == StringTable.GetString530())
+						if (fields[0] == StringTable.GetString530())
 						{
 							DateTime cas = this.context.Clock.cas;
-							v = ((this.meshRenderer.GetStationPosition((int)System.Convert.ToInt16(array2[0]), (ushort)0, false)));
+							firstStopPosition = ((this.meshRenderer.GetStationPosition((int)System.Convert.ToInt16(stopIds[0]), (ushort)0, false)));
 							if (want)
 							{
 								if (this.inputState.UseFixedTime)
@@ -484,10 +484,10 @@ namespace Simulation
 								}
 								else
 								{
-									float num13 = (Vector3.Distance(v, this.cabPosition) / 300f);
-									num13 += (float)GeometryUtil.SharedRandom.Next(120, 240);
-									num13 = MathHelper.Clamp(num13, 60f, 900f);
-									cas = cas.AddSeconds((double)num13);
+									float startDelay = (Vector3.Distance(firstStopPosition, this.cabPosition) / 300f);
+									startDelay += (float)GeometryUtil.SharedRandom.Next(120, 240);
+									startDelay = MathHelper.Clamp(startDelay, 60f, 900f);
+									cas = cas.AddSeconds((double)startDelay);
 								}
 							}
 							else
@@ -495,45 +495,45 @@ namespace Simulation
 								cas = this.interaction.currentTime;
 							}
 							cas = cas.AddSeconds((double)(-(double)cas.Second));
-							int num14 = 2;
+							int timesField = 2;
 							if (cas.Hour < 6 || cas.Hour > 19)
 							{
-								num14 = 3;
+								timesField = 3;
 							}
 							else
 							{
 								if ((cas.Hour < 10 && cas.Hour > 5) || (cas.Hour < 17 && cas.Hour > 12))
 								{
-									num14 = 1;
+									timesField = 1;
 								}
 								else
 								{
-									num14 = 2;
+									timesField = 2;
 								}
 							}
-							int num15 = array2.Count<string>();
-							string[] array6 = ((new string[num15]));
-							if (array4[0] != StringTable.GetString443())
+							int stopCount = stopIds.Count<string>();
+							string[] travelTimes = ((new string[stopCount]));
+							if (extraStop[0] != StringTable.GetString443())
 							{
-								string[] array7 = array5[num14].Split(new Char[]
+								string[] routeTimes = fields[timesField].Split(new Char[]
 								{
 									':'
 								});
-								array6 = GeometryUtil.InsertStringAt(array7, array4[4], num10);
-								array6[num10 - 1] = array4[3];
+								travelTimes = GeometryUtil.InsertStringAt(routeTimes, extraStop[4], insertIndex);
+								travelTimes[insertIndex - 1] = extraStop[3];
 							}
 							else
 							{
-								array6 = array5[num14].Split(new Char[]
+								travelTimes = fields[timesField].Split(new Char[]
 								{
 									':'
 								});
 							}
-							int num16 = 0;
-							foreach (string s in array2)
+							int stopIndex = 0;
+							foreach (string s in stopIds)
 							{
 								TimedRecord record = new TimedRecord();
-								if (num16 == 0)
+								if (stopIndex == 0)
 								{
 									record.IsActive = true;
 									this.currentRoute = ((System.Convert.ToInt16(s)));
@@ -545,31 +545,31 @@ namespace Simulation
 								record.IsLoaded = (false);
 								record.Timestamp = (cas);
 								record.Position = (this.meshRenderer.GetStationPosition((int)System.Convert.ToInt16(s), (ushort)0, false));
-								record.Label = (array3[num16]);
+								record.Label = (stopLabels[stopIndex]);
 								record.Count = (System.Convert.ToInt16(s));
 								this.landmarks.Add(record);
-								if (num16 < array6.Count<string>())
+								if (stopIndex < travelTimes.Count<string>())
 								{
-									cas = cas.AddMinutes((double)System.Convert.ToInt16(array6[num16]));
+									cas = cas.AddMinutes((double)System.Convert.ToInt16(travelTimes[stopIndex]));
 								}
-								num16++;
+								stopIndex++;
 							}
-							result = (result + StringTable.Text138() + array5[1]);
+							result = (result + StringTable.Text138() + fields[1]);
 						}
-						if (array5[0] == StringTable.GetString533())
+						if (fields[0] == StringTable.GetString533())
 						{
-							array5[1] = array5[1].Replace(StringTable.Text342(), StringTable.Text48());
-							this.menuIndex = ((System.Convert.ToUInt16(array5[1])));
+							fields[1] = fields[1].Replace(StringTable.Text342(), StringTable.Text48());
+							this.menuIndex = ((System.Convert.ToUInt16(fields[1])));
 						}
-						else if (array5[0] == StringTable.GetString534())
+						else if (fields[0] == StringTable.GetString534())
 						{
-							array5[1] = array5[1].Replace(StringTable.Text342(), StringTable.Text48());
-							num = (float)(System.Convert.ToInt16(array5[1]));
-							num /= 10f;
+							fields[1] = fields[1].Replace(StringTable.Text342(), StringTable.Text48());
+							passengerFactor = (float)(System.Convert.ToInt16(fields[1]));
+							passengerFactor /= 10f;
 						}
-						if (array5[0] == StringTable.ain())
+						if (fields[0] == StringTable.ain())
 						{
-							array = array5[1].Split(new Char[]
+							groupDefinitions = fields[1].Split(new Char[]
 							{
 								';'
 							});
@@ -578,14 +578,14 @@ namespace Simulation
 				}
 				if (stopIndexes != StringTable.Text48())
 				{
-					string[] array8 = stopIndexes.Split(new char[]
+					string[] indexes = stopIndexes.Split(new char[]
 					{
 						Convert.ToChar("|")
 					});
-					this.roadIndices = ((new ushort[array8.Count<string>()]));
-					for (ushort num17 = 0; num17 < (ushort)this.roadIndices.Count<ushort>(); num17 += 1)
+					this.roadIndices = ((new ushort[indexes.Count<string>()]));
+					for (ushort i = 0; i < (ushort)this.roadIndices.Count<ushort>(); i += 1)
 					{
-						this.roadIndices[(int)num17] = (Convert.ToUInt16(array8[(int)num17]));
+						this.roadIndices[(int)i] = (Convert.ToUInt16(indexes[(int)i]));
 					}
 				}
 				this.trackName = (string.Format(StringTable.uL(), new object[]
@@ -601,27 +601,27 @@ namespace Simulation
 					StringTable.Text48()
 				}));
 				this.gear = (0);
-				this.SpawnPassengers(num);
+				this.SpawnPassengers(passengerFactor);
 				this.playerIndex = ((this.meshRenderer.GetZoneGroup(this.currentRoute)));
 				this.inputState.SendStatus(StringTable.aiO() + text + StringTable.Text249() + title + StringTable.Mr() + this.defaultFolder.Replace(StringTable.GetString603(), StringTable.Text48()) + StringTable.Mr() + this.landmarks[0].Timestamp.Hour.ToString() + StringTable.Text405() + this.landmarks[0].Timestamp.Minute.ToString() + StringTable.Mr() + this.landmarks.Count<TimedRecord>().ToString() + StringTable.Mr() + this.inputState.GetClientTag());
-				string a6 = (StringTable.Text48());
-				var v2 = (new Microsoft.Xna.Framework.Vector3[this.landmarks.Count]);
-				var s2 = (new string[this.landmarks.Count]);
-				var b2 = ((new bool[this.landmarks.Count]));
-				for (int num18 = 0; num18 < this.landmarks.Count<TimedRecord>(); num18++)
+				string stopList = (StringTable.Text48());
+				var stopPositions = (new Microsoft.Xna.Framework.Vector3[this.landmarks.Count]);
+				var stationNames = (new string[this.landmarks.Count]);
+				var stopsEnabled = ((new bool[this.landmarks.Count]));
+				for (int i = 0; i < this.landmarks.Count<TimedRecord>(); i++)
 				{
-					TimedRecord record2 = this.landmarks[num18];
-					v2[num18] = this.meshRenderer.GetStationPosition(record2.Count, (ushort)0, true);
-					s2[num18] = this.meshRenderer.GetRecordName(record2.Count);
-					b2[num18] = this.meshRenderer.IsRecordEnabled(record2.Count);
-					if (a6 != StringTable.Text48())
+					TimedRecord record = this.landmarks[i];
+					stopPositions[i] = this.meshRenderer.GetStationPosition(record.Count, (ushort)0, true);
+					stationNames[i] = this.meshRenderer.GetRecordName(record.Count);
+					stopsEnabled[i] = this.meshRenderer.IsRecordEnabled(record.Count);
+					if (stopList != StringTable.Text48())
 					{
-						a6 += StringTable.Text342().ToString();
+						stopList += StringTable.Text342().ToString();
 					}
-					a6 = (a6 + record2.Label + StringTable.Text138() + record2.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.IsRecordEnabled(record2.Count) ? StringTable.Text94() : StringTable.Text404()));
+					stopList = (stopList + record.Label + StringTable.Text138() + record.Timestamp.ToString(StringTable.UD()) + StringTable.Text138() + (this.meshRenderer.IsRecordEnabled(record.Count) ? StringTable.Text94() : StringTable.Text404()));
 				}
-				this.interaction.LoadStopList(a6, this.meshRenderer.GetStationPosition(this.currentRoute, (ushort)0, false));
-				this.audioManager.Initialize(v2, s2, b2, array);
+				this.interaction.LoadStopList(stopList, this.meshRenderer.GetStationPosition(this.currentRoute, (ushort)0, false));
+				this.audioManager.Initialize(stopPositions, stationNames, stopsEnabled, groupDefinitions);
 			}
 			return result;
 		}
@@ -638,8 +638,8 @@ namespace Simulation
 
 		public void UpdateLabelTextures(string dName, string oznaceni, string nazev, string aDruh, bool BUSvyjizd, string aCile, string aCasyCil = "", string retezId = "", string suzeID = "")
 		{
-			bool flag = false;
-			bool flag2 = false;
+			bool wallTexturesBuilt = false;
+			bool alternateTexturesBuilt = false;
 			int i = 0;
 			while (i < this.boneBindings.Count)
 			{
@@ -671,24 +671,24 @@ namespace Simulation
 					{
 						if (!(aCile == StringTable.Text48()) && dName != StringTable.Text404())
 						{
-							if (!flag2)
+							if (!alternateTexturesBuilt)
 							{
-								bool flag4 = this.musicName == StringTable.Text404() || this.isVisible;
-								string[] array = aCile.Split(new Char[]
+								bool singleColor = this.musicName == StringTable.Text404() || this.isVisible;
+								string[] destinations = aCile.Split(new Char[]
 								{
 									Convert.ToChar("|")
 								});
-								this.difficultyLevel = ((ushort)(array.Count<string>() + 1));
+								this.difficultyLevel = ((ushort)(destinations.Count<string>() + 1));
 								this.colorIndex = ((0));
 								this.alternateTextures = ((new Texture2D[(int)this.difficultyLevel]));
-								for (ushort num = 0; num < (ushort)array.Count<string>(); num += 1)
+								for (ushort destinationIndex = 0; destinationIndex < (ushort)destinations.Count<string>(); destinationIndex += 1)
 								{
-									this.alternateTextures[(int)num] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + array[(int)num], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
-									this.alternateTextures[(int)num] = (this.sceneLoader.CopyTargetToTexture(this.alternateTextures[(int)num], value.MaterialId));
+									this.alternateTextures[(int)destinationIndex] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + destinations[(int)destinationIndex], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), singleColor));
+									this.alternateTextures[(int)destinationIndex] = (this.sceneLoader.CopyTargetToTexture(this.alternateTextures[(int)destinationIndex], value.MaterialId));
 								}
-								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), flag4));
+								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), singleColor));
 								this.alternateTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.CopyTargetToTexture(this.alternateTextures[(int)this.difficultyLevel - 1], value.MaterialId));
-								flag2 = true;
+								alternateTexturesBuilt = true;
 							}
 						}
 						else
@@ -703,22 +703,22 @@ namespace Simulation
 						{
 							if (!(aCile == StringTable.Text48()) && dName != StringTable.Text404())
 							{
-								if (!flag)
+								if (!wallTexturesBuilt)
 								{
-									string[] array2 = aCile.Split(new Char[]
+									string[] destinations = aCile.Split(new Char[]
 									{
 										Convert.ToChar("|")
 									});
-									this.difficultyLevel = ((ushort)(array2.Count<string>() + 1));
+									this.difficultyLevel = ((ushort)(destinations.Count<string>() + 1));
 									this.wallTextures = ((new Texture2D[(int)this.difficultyLevel]));
-									for (ushort num2 = 0; num2 < (ushort)array2.Count<string>(); num2 += 1)
+									for (ushort destinationIndex = 0; destinationIndex < (ushort)destinations.Count<string>(); destinationIndex += 1)
 									{
-										this.wallTextures[(int)num2] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + array2[(int)num2], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
-										this.wallTextures[(int)num2] = (this.sceneLoader.CopyTargetToTexture(this.wallTextures[(int)num2], value.MaterialId));
+										this.wallTextures[(int)destinationIndex] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342() + destinations[(int)destinationIndex], value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
+										this.wallTextures[(int)destinationIndex] = (this.sceneLoader.CopyTargetToTexture(this.wallTextures[(int)destinationIndex], value.MaterialId));
 									}
 									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.RenderGlyphRow((Texture2D)null, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, (ushort)0, value.MaterialId, this.sceneLoader.HyphenateText(dName, nazev + StringTable.Text342(), value.MaterialId, BUSvyjizd, suzeID, StringTable.Text48()), (bool)true));
 									this.wallTextures[(int)this.difficultyLevel - 1] = (this.sceneLoader.CopyTargetToTexture(this.wallTextures[(int)this.difficultyLevel - 1], value.MaterialId));
-									flag = true;
+									wallTexturesBuilt = true;
 								}
 							}
 							else
@@ -744,9 +744,9 @@ namespace Simulation
 			force = true;
 			if (this.isReversing)
 			{
-				for (ushort num = 0; num < this.boneBindings.Count<PlacedModel>(); num += 1)
+				for (ushort modelIndex = 0; modelIndex < this.boneBindings.Count<PlacedModel>(); modelIndex += 1)
 				{
-					PlacedModel value = this.boneBindings[(int)num];
+					PlacedModel value = this.boneBindings[(int)modelIndex];
 					if (value.Label != StringTable.Text48())
 					{
 						value.Scale -= 7f * ana;
@@ -762,36 +762,36 @@ namespace Simulation
 								else
 								{
 									value.Scale = 0.04f;
-									string[] array = value.Label.Split(new Char[]
+									string[] labelParts = value.Label.Split(new Char[]
 									{
 										'.'
 									});
-									value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, array[0], true));
+									value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, labelParts[0], true));
 									value.Label = (StringTable.Text48());
-									if (array.Count<string>() > 1)
+									if (labelParts.Count<string>() > 1)
 									{
 										value.Priority++;
-										for (ushort num2 = 1; num2 < (ushort)array.Count<string>(); num2 += 1)
+										for (ushort i = 1; i < (ushort)labelParts.Count<string>(); i += 1)
 										{
 											if (value.Label != StringTable.Text48())
 											{
 												value.Label += StringTable.NZ();
 											}
-											value.Label += (array[(int)num2]);
+											value.Label += (labelParts[(int)i]);
 										}
 									}
 								}
 							}
 							else
 							{
-								bool flag = this.musicName == StringTable.Text404() || this.isVisible;
+								bool singleColor = this.musicName == StringTable.Text404() || this.isVisible;
 								value.Scale = 1f;
-								value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, flag));
+								value.SecondaryTexture = (this.sceneLoader.RenderGlyphRow(value.SecondaryTexture, value.IsTinted, value.PrimaryTint, value.SecondaryTint, value.AccentTint, value.ModelId, value.Priority, value.MaterialId, value.Label, singleColor));
 								value.Label = (StringTable.Text48());
 							}
-							this.carTextures[(int)num] = (this.sceneLoader.CopyTargetToTexture(value.SecondaryTexture, value.MaterialId));
+							this.carTextures[(int)modelIndex] = (this.sceneLoader.CopyTargetToTexture(value.SecondaryTexture, value.MaterialId));
 						}
-						this.boneBindings[(int)num] = value;
+						this.boneBindings[(int)modelIndex] = value;
 					}
 				}
 			}
@@ -799,16 +799,16 @@ namespace Simulation
 
 		public int CountPending()
 		{
-			int num = 0;
+			int pending = 0;
 			for (int i = 0; i < this.pickups.Count<SimulationState>(); i++)
 			{
 				SimulationState state = this.pickups[i];
 				if (!state.WasLit)
 				{
-					num++;
+					pending++;
 				}
 			}
-			return num;
+			return pending;
 		}
 
 		public void UpdateStopState(bool clear)
@@ -824,17 +824,17 @@ namespace Simulation
 						state.IsVisible = false;
 						this.occupiedSlots++;
 						this.deathCount--;
-						Vector3[] array = this.meshRenderer.GetTimetableBounds(state.EndIndex);
-						float num = (GeometryUtil.ComputeBearing(array[1], array[0]));
-						state.OffsetZ = num + 90f;
+						Vector3[] bounds = this.meshRenderer.GetTimetableBounds(state.EndIndex);
+						float bearing = (GeometryUtil.ComputeBearing(bounds[1], bounds[0]));
+						state.OffsetZ = bearing + 90f;
 					}
 					else
 					{
 						state.WasLit = true;
 						state.IsVisible = false;
-						Vector3[] array2 = this.meshRenderer.GetTimetableBounds(state.EndIndex);
-						float num2 = (GeometryUtil.ComputeBearing(array2[1], array2[0]));
-						state.OffsetZ = num2 + 90f;
+						Vector3[] bounds = this.meshRenderer.GetTimetableBounds(state.EndIndex);
+						float bearing = (GeometryUtil.ComputeBearing(bounds[1], bounds[0]));
+						state.OffsetZ = bearing + 90f;
 					}
 					this.pickups[i] = state;
 				}
@@ -854,67 +854,67 @@ namespace Simulation
 
 		public void SpawnPassengers(float normalizace)
 		{
-			int num = (this.landmarks.Count);
-			for (int i = 0; i < num - 1; i++)
+			int stopCount = (this.landmarks.Count);
+			for (int i = 0; i < stopCount - 1; i++)
 			{
 				TimedRecord record = (this.landmarks[i]);
-				float num2 = 1f;
+				float demandFactor = 1f;
 				if (this.context.Clock.VratitDenVtydnu() == 6 || this.context.Clock.cas.Hour < 19)
 				{
-					num2 -= 0.6f;
+					demandFactor -= 0.6f;
 				}
 				else
 				{
 					if (this.context.Clock.VratitDenVtydnu() == 0)
 					{
-						num2 -= 0.8f;
+						demandFactor -= 0.8f;
 					}
 				}
 				if (this.context.Clock.VratitDenVtydnu() == 5 || this.context.Clock.VratitDenVtydnu() == 6)
 				{
 					if (this.context.Clock.cas.Hour == 19)
 					{
-						num2 += 0.3f;
+						demandFactor += 0.3f;
 					}
 					else
 					{
 						if (this.context.Clock.cas.Hour == 20)
 						{
-							num2 += 0.5f;
+							demandFactor += 0.5f;
 						}
 						else
 						{
 							if (this.context.Clock.cas.Hour == 21)
 							{
-								num2 += 0.6f;
+								demandFactor += 0.6f;
 							}
 							else
 							{
 								if (this.context.Clock.cas.Hour == 22)
 								{
-									num2 += 0.5f;
+									demandFactor += 0.5f;
 								}
 								else
 								{
 									if (this.context.Clock.cas.Hour == 23)
 									{
-										num2 += 0.2f;
+										demandFactor += 0.2f;
 									}
 								}
 							}
 						}
 					}
 				}
-				int num3 = (int)(this.context.Clock.cas.Hour * 2 + (this.context.Clock.cas.Minute > 29 ? 1 : 0));
-				double num4 = ((double)(100 - 100 / num * (i + 1)) / 100.0);
+				int halfHour = (int)(this.context.Clock.cas.Hour * 2 + (this.context.Clock.cas.Minute > 29 ? 1 : 0));
+				double remainingShare = ((double)(100 - 100 / stopCount * (i + 1)) / 100.0);
 				int value = (this.meshRenderer.GetTimetableLimit(record.Count, 0));
-				int num5 = (Convert.ToInt16(this.random.Next(0, 40 - value) * num4 * this.heightProfile[num3] * num2));
-				float num6 = (this.headingAngle + this.boilerPressure + this.cameraDistance + this.fuelLevel2) / 400f;
-				float num7 = normalizace * num6;
-				num5 = ((int)((float)num5 * num7));
-				if (num5 > 0)
+				int passengerCount = (Convert.ToInt16(this.random.Next(0, 40 - value) * remainingShare * this.heightProfile[halfHour] * demandFactor));
+				float conditionFactor = (this.headingAngle + this.boilerPressure + this.cameraDistance + this.fuelLevel2) / 400f;
+				float scale = normalizace * conditionFactor;
+				passengerCount = ((int)((float)passengerCount * scale));
+				if (passengerCount > 0)
 				{
-					for (int j = 0; j < num5; j++)
+					for (int j = 0; j < passengerCount; j++)
 					{
 						SimulationState state = new SimulationState();
 						state.FrameCount = 0;
@@ -923,34 +923,34 @@ namespace Simulation
 						state.IsSelected = (true);
 						state.Opacity = (this.random.Next(20));
 						state.LayerIndex = 1;
-						if (i + 1 < num)
+						if (i + 1 < stopCount)
 						{
-							bool flag = true;
-							int num8 = 0;
-							int num10 = 0;
-							while (flag)
+							bool searching = true;
+							int destination = 0;
+							int odds = 0;
+							while (searching)
 							{
-								num8 = this.landmarks[this.random.Next(i + 1, num)].Count;
-								num10 = this.meshRenderer.GetTimetableLimit(num8, 1);
-								if (num10 > 4 && num10 < 8)
+								destination = this.landmarks[this.random.Next(i + 1, stopCount)].Count;
+								odds = this.meshRenderer.GetTimetableLimit(destination, 1);
+								if (odds > 4 && odds < 8)
 								{
-									num10 = (num10 * this.random.Next(1, 3));
+									odds = (odds * this.random.Next(1, 3));
 								}
 								else
 								{
-									if (num10 > 7 && num10 < 15)
+									if (odds > 7 && odds < 15)
 									{
-										num10 = (num10 * this.random.Next(3, 5));
+										odds = (odds * this.random.Next(3, 5));
 									}
 									else
 									{
-										num10 = (num10 * this.random.Next(5, 8));
+										odds = (odds * this.random.Next(5, 8));
 									}
 								}
-								if (this.random.Next(1, num10) == 1)
+								if (this.random.Next(1, odds) == 1)
 								{
-									state.EndIndex = (num8);
-									flag = false;
+									state.EndIndex = (destination);
+									searching = false;
 								}
 							}
 						}
@@ -977,17 +977,17 @@ namespace Simulation
 
 		public int FindNearestIndex(Microsoft.Xna.Framework.Vector3 position)
 		{
-			float num = (4000f);
+			float nearestDistance = (4000f);
 			int result = (1);
-			int num2 = this.inputState.GetDoorSide();
+			int doorSide = this.inputState.GetDoorSide();
 			for (int i = 0; i < this.gauges.Count; i++)
 			{
-				if (num2 == 0 || (num2 == 1 && this.gauges[i].StartMode == 1) || (num2 == 2 && (this.gauges[i].StartMode == 0 || this.gauges[i].StartMode == 2)))
+				if (doorSide == 0 || (doorSide == 1 && this.gauges[i].StartMode == 1) || (doorSide == 2 && (this.gauges[i].StartMode == 0 || this.gauges[i].StartMode == 2)))
 				{
-					float num3 = (Vector3.Distance(this.gauges[i].PivotOffset, position));
-					if (num3 < num)
+					float distance = (Vector3.Distance(this.gauges[i].PivotOffset, position));
+					if (distance < nearestDistance)
 					{
-						num = (num3);
+						nearestDistance = (distance);
 						result = (i);
 					}
 				}
