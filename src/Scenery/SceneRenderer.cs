@@ -167,45 +167,45 @@ namespace Scenery
 			{
 				using (StreamReader streamReader = new StreamReader(stream))
 				{
-					string text = StringTable.Text48();
+					string layoutName = StringTable.Text48();
 					while (streamReader.Peek() > -1)
 					{
-						string text2 = streamReader.ReadLine();
-						string[] array = text2.Split(' ');
-						array[1] = array[1].Replace(StringTable.Text141(), StringTable.Text48());
-						array[1] = array[1].Replace(StringTable.Text142(), StringTable.Text48());
-						string[] array2 = array[1].Split('/');
-						if (array[0] == StringTable.Text114() || (array[0] == (StringTable.Text240() + variant) && variant != StringTable.Text48()))
+						string line = streamReader.ReadLine();
+						string[] fields = line.Split(' ');
+						fields[1] = fields[1].Replace(StringTable.Text141(), StringTable.Text48());
+						fields[1] = fields[1].Replace(StringTable.Text142(), StringTable.Text48());
+						string[] values = fields[1].Split('/');
+						if (fields[0] == StringTable.Text114() || (fields[0] == (StringTable.Text240() + variant) && variant != StringTable.Text48()))
 						{
-							LoadModel(StringTable.Text241(), StringTable.Text242() + sceneName + StringTable.Text138() + array2[0]);
+							LoadModel(StringTable.Text241(), StringTable.Text242() + sceneName + StringTable.Text138() + values[0]);
 						}
-						else if (array[0] == StringTable.Text243())
+						else if (fields[0] == StringTable.Text243())
 						{
-							LoadModel(StringTable.Text244(), StringTable.Text242() + sceneName + StringTable.Text138() + array2[0]);
+							LoadModel(StringTable.Text244(), StringTable.Text242() + sceneName + StringTable.Text138() + values[0]);
 						}
-						else if (array[0] == StringTable.Text245())
+						else if (fields[0] == StringTable.Text245())
 						{
-							StartPosition = GetMeshPosition(StringTable.Text241(), array[1]);
+							StartPosition = GetMeshPosition(StringTable.Text241(), fields[1]);
 						}
-						else if (array[0] == StringTable.Text246())
+						else if (fields[0] == StringTable.Text246())
 						{
-							interactiveMode = (array[1] == StringTable.Text140());
+							interactiveMode = (fields[1] == StringTable.Text140());
 						}
-						else if (array[0] == StringTable.Text247())
+						else if (fields[0] == StringTable.Text247())
 						{
-							if (array2[0] == StringTable.Text248())
+							if (values[0] == StringTable.Text248())
 							{
 								BoneOverride boneOverride = new BoneOverride();
-								boneOverride.MeshName = array2[1];
+								boneOverride.MeshName = values[1];
 								boneOverride.Transform = Matrix.Identity;
-								boneOverride.Mode = Convert.ToInt16(array2[2]);
+								boneOverride.Mode = Convert.ToInt16(values[2]);
 								overrides.Add(boneOverride);
 							}
 							else
 							{
 								ClipData clip = new ClipData();
-								clip.Frame = Convert.ToUInt16(array2[0]);
-								clip.ClipName = array2[1];
+								clip.Frame = Convert.ToUInt16(values[0]);
+								clip.ClipName = values[1];
 								clip.Paused = false;
 								if (clip.Frame == 1023)
 								{
@@ -213,15 +213,15 @@ namespace Scenery
 								}
 								else if (clip.Frame < 1000)
 								{
-									clip.Speed = Convert.ToSingle(array2[2]);
+									clip.Speed = Convert.ToSingle(values[2]);
 								}
 								if (clip.Frame == 40)
 								{
-									speedometerFactor = Convert.ToSingle(array2[3]);
+									speedometerFactor = Convert.ToSingle(values[3]);
 								}
 								else if (clip.Frame == 49)
 								{
-									gaugeFactor = Convert.ToSingle(array2[3]);
+									gaugeFactor = Convert.ToSingle(values[3]);
 								}
 								if (clip.Frame < 1000)
 								{
@@ -233,14 +233,14 @@ namespace Scenery
 									{
 										clip.Repeat = 0;
 									}
-									if (array2.Length >= 6)
+									if (values.Length >= 6)
 									{
-										clip.Repeat = Convert.ToInt16(array2[5]);
+										clip.Repeat = Convert.ToInt16(values[5]);
 									}
-									if (array2.Length >= 5 && array2[3] != StringTable.Text48() && array2[4] != StringTable.Text48())
+									if (values.Length >= 5 && values[3] != StringTable.Text48() && values[4] != StringTable.Text48())
 									{
-										clip.Sound = array2[3];
-										clip.Event = array2[4];
+										clip.Sound = values[3];
+										clip.Event = values[4];
 									}
 								}
 								clip.Start = 0;
@@ -280,56 +280,56 @@ namespace Scenery
 								else if (clip.Frame >= 1000)
 								{
 									clip.Start = 3;
-									if (array2[2] != StringTable.Text249())
+									if (values[2] != StringTable.Text249())
 									{
-										clip.Repeat = Convert.ToInt16(array2[2]);
-										clip.Speed = Convert.ToSingle(array2[3]);
-										clip.Reverse = (array2[4] == StringTable.Text94());
-										clip.Priority = Convert.ToInt16(array2[5]);
-										clip.Enabled = (array2[6] == StringTable.Text94());
+										clip.Repeat = Convert.ToInt16(values[2]);
+										clip.Speed = Convert.ToSingle(values[3]);
+										clip.Reverse = (values[4] == StringTable.Text94());
+										clip.Priority = Convert.ToInt16(values[5]);
+										clip.Enabled = (values[6] == StringTable.Text94());
 									}
 								}
 								clips.Add(clip);
 							}
 						}
-						else if (array[0] == StringTable.Text250() || (array[0] == StringTable.Text251() + variant && variant != StringTable.Text48()))
+						else if (fields[0] == StringTable.Text250() || (fields[0] == StringTable.Text251() + variant && variant != StringTable.Text48()))
 						{
-							if (!(variant != StringTable.Text48()) || array.Length <= 2)
+							if (!(variant != StringTable.Text48()) || fields.Length <= 2)
 							{
-								textures.Add(array2[0], content.Load<Texture2D>(StringTable.Text242() + sceneName + StringTable.Text138() + array2[1]));
+								textures.Add(values[0], content.Load<Texture2D>(StringTable.Text242() + sceneName + StringTable.Text138() + values[1]));
 							}
-							else if (variant == array[2])
+							else if (variant == fields[2])
 							{
-								textures.Add(array2[0], content.Load<Texture2D>(StringTable.Text242() + sceneName + StringTable.Text138() + array2[1]));
+								textures.Add(values[0], content.Load<Texture2D>(StringTable.Text242() + sceneName + StringTable.Text138() + values[1]));
 							}
 						}
-						else if (array[0] == StringTable.Text252())
+						else if (fields[0] == StringTable.Text252())
 						{
-							this.baseRotation = GeometryUtil.RotationXFromString(array[1]);
+							this.baseRotation = GeometryUtil.RotationXFromString(fields[1]);
 						}
-						else if (array[0] == StringTable.Text253() + variant)
+						else if (fields[0] == StringTable.Text253() + variant)
 						{
-							text = array[1];
+							layoutName = fields[1];
 						}
-						else if (array[0] == StringTable.Text254() && text == StringTable.Text48())
+						else if (fields[0] == StringTable.Text254() && layoutName == StringTable.Text48())
 						{
-							text = array[1];
+							layoutName = fields[1];
 						}
 					}
-					for (int num = clips.Count - 1; num >= 0; num--)
+					for (int clipIndex = clips.Count - 1; clipIndex >= 0; clipIndex--)
 					{
-						bool flag = false;
+						bool meshFound = false;
 						for (int i = 0; i < models[StringTable.Text241()].Meshes.Count; i++)
 						{
-							if (models[StringTable.Text241()].Meshes[i].Name == clips[num].ClipName)
+							if (models[StringTable.Text241()].Meshes[i].Name == clips[clipIndex].ClipName)
 							{
-								flag = true;
+								meshFound = true;
 								break;
 							}
 						}
-						if (!flag)
+						if (!meshFound)
 						{
-							clips.RemoveAt(num);
+							clips.RemoveAt(clipIndex);
 						}
 					}
 					boneOverrides = overrides.ToArray();
@@ -346,7 +346,7 @@ namespace Scenery
 						}
 					}
 					MeshStates = clips.ToArray();
-					return text;
+					return layoutName;
 				}
 			}
 		}
@@ -362,50 +362,50 @@ namespace Scenery
 			}
 			if (currentSpeed != targetSpeed)
 			{
-				float num = targetSpeed - currentSpeed;
-				if (Math.Abs(num) < 0.1f)
+				float deltaSpeed = targetSpeed - currentSpeed;
+				if (Math.Abs(deltaSpeed) < 0.1f)
 				{
 					currentSpeed = targetSpeed;
 				}
 				else
 				{
-					currentSpeed += num * 10f * deltaTime;
+					currentSpeed += deltaSpeed * 10f * deltaTime;
 				}
 			}
 			if (currentY != TargetY)
 			{
-				float num2 = TargetY - currentY;
-				if (Math.Abs(num2) < 0.1f)
+				float deltaY = TargetY - currentY;
+				if (Math.Abs(deltaY) < 0.1f)
 				{
 					currentY = TargetY;
 				}
 				else
 				{
-					currentY += num2 * 7f * deltaTime;
+					currentY += deltaY * 7f * deltaTime;
 				}
 			}
 			if (currentX != TargetX)
 			{
-				float num3 = TargetX - currentX;
-				if (Math.Abs(num3) < 0.1f)
+				float deltaX = TargetX - currentX;
+				if (Math.Abs(deltaX) < 0.1f)
 				{
 					currentX = TargetX;
 				}
 				else
 				{
-					currentX += num3 * 10f * deltaTime;
+					currentX += deltaX * 10f * deltaTime;
 				}
 			}
 			if (currentZ != TargetZ)
 			{
-				float num4 = TargetZ - currentZ;
-				if (Math.Abs(num4) < 0.1f)
+				float deltaZ = TargetZ - currentZ;
+				if (Math.Abs(deltaZ) < 0.1f)
 				{
 					currentZ = TargetZ;
 				}
 				else
 				{
-					currentZ += num4 * 10f * deltaTime;
+					currentZ += deltaZ * 10f * deltaTime;
 				}
 			}
 			if (host.ControlMode != 3 || context.FrameCounter == 2)
@@ -419,15 +419,15 @@ namespace Scenery
 					ActiveControl = -1;
 				}
 				hoveredControl = -1;
-				float num5 = previousMouse.X - mouse.X;
-				float num6 = 0f;
+				float mouseDeltaX = previousMouse.X - mouse.X;
+				float previousTime = 0f;
 				if (ActiveControl == 50 && hoveredSlider > -1)
 				{
 					for (int i = 0; i < Sliders.Count; i++)
 					{
 						if (Sliders[i].Order == hoveredSlider && Sliders[i].Layer == 0)
 						{
-							Sliders[i].Scale -= num5 * 5f * deltaTime;
+							Sliders[i].Scale -= mouseDeltaX * 5f * deltaTime;
 							Sliders[i].Scale = MathHelper.Clamp(Sliders[i].Scale, Sliders[i].Weight, Sliders[i].Length);
 							SelectedSlider = i;
 						}
@@ -437,20 +437,20 @@ namespace Scenery
 				{
 					if (MeshStates[activeMeshIndex].Speed > 0f)
 					{
-						MeshStates[activeMeshIndex].Time += num5 * 4f * deltaTime;
+						MeshStates[activeMeshIndex].Time += mouseDeltaX * 4f * deltaTime;
 						MeshStates[activeMeshIndex].Time = MathHelper.Clamp(MeshStates[activeMeshIndex].Time, 0f, MeshStates[activeMeshIndex].Speed);
 					}
 					else
 					{
-						num6 = MeshStates[activeMeshIndex].Time;
+						previousTime = MeshStates[activeMeshIndex].Time;
 						if (ActiveControl == 1013)
 						{
-							MeshStates[activeMeshIndex].Time += (0f - num5) * -8f * deltaTime;
-							if (MeshStates[activeMeshIndex].Time >= 0f && num6 < -0.1f)
+							MeshStates[activeMeshIndex].Time += (0f - mouseDeltaX) * -8f * deltaTime;
+							if (MeshStates[activeMeshIndex].Time >= 0f && previousTime < -0.1f)
 							{
 								ReachedTop = true;
 							}
-							else if (MeshStates[activeMeshIndex].Time < -0.1f && num6 == 0f)
+							else if (MeshStates[activeMeshIndex].Time < -0.1f && previousTime == 0f)
 							{
 								ReachedBottom = true;
 							}
@@ -459,16 +459,16 @@ namespace Scenery
 						{
 							if (MeshStates[activeMeshIndex].Time <= 0f)
 							{
-								MeshStates[activeMeshIndex].Time += num5 * -4f * deltaTime;
+								MeshStates[activeMeshIndex].Time += mouseDeltaX * -4f * deltaTime;
 							}
 							if (ActiveControl == 1012)
 							{
-								if (MeshStates[activeMeshIndex].Time >= 0f && num6 < -0.1f)
+								if (MeshStates[activeMeshIndex].Time >= 0f && previousTime < -0.1f)
 								{
 									hitLimit = true;
 								}
 								MeshStates[activeMeshIndex].Time = MathHelper.Clamp(MeshStates[activeMeshIndex].Time, MeshStates[activeMeshIndex].Speed, 0f);
-								isSwinging = (Math.Abs(num6 - MeshStates[activeMeshIndex].Time) > 0.3f);
+								isSwinging = (Math.Abs(previousTime - MeshStates[activeMeshIndex].Time) > 0.3f);
 							}
 						}
 						MeshStates[activeMeshIndex].Time = MathHelper.Clamp(MeshStates[activeMeshIndex].Time, MeshStates[activeMeshIndex].Speed, 0f);
@@ -486,17 +486,17 @@ namespace Scenery
 			identity = Matrix.Identity;
 			targetSpeed = speed;
 			bool awn = false;
-			bool flag = false;
-			string text = StringTable.Text48();
-			bool flag2 = true;
-			bool flag3 = false;
-			bool flag4 = true;
-			bool flag5 = false;
-			bool flag6 = false;
-			ushort num = 0;
-			Vector3 vector = new Vector3(216f, 255f, 0f);
+			bool illuminated = false;
+			string textureName = StringTable.Text48();
+			bool sceneLit = true;
+			bool digitLit = false;
+			bool visible = true;
+			bool actionHandled = false;
+			bool useCabinEffect = false;
+			ushort clipFrame = 0;
+			Vector3 digitColor = new Vector3(216f, 255f, 0f);
 			Vector3 posun_X = Vector3.Zero;
-			string text2 = Math.Truncate(Math.Abs(speed) / SimConstants.SpeedUnitsPerKmh).ToString();
+			string speedText = Math.Truncate(Math.Abs(speed) / SimConstants.SpeedUnitsPerKmh).ToString();
 			for (int i = 0; i < models[StringTable.Text241()].Meshes.Count; i++)
 			{
 				if (overrideMeshIndices.Contains(i))
@@ -504,14 +504,14 @@ namespace Scenery
 					continue;
 				}
 				identity = Matrix.Identity;
-				text = StringTable.Text48();
-				flag2 = true;
-				flag3 = false;
-				flag4 = true;
-				flag5 = false;
-				flag6 = false;
+				textureName = StringTable.Text48();
+				sceneLit = true;
+				digitLit = false;
+				visible = true;
+				actionHandled = false;
+				useCabinEffect = false;
 				awn = false;
-				flag = false;
+				illuminated = false;
 				for (int j = 0; j < Enumerable.Count(MeshStates); j++)
 				{
 					ClipData clip = MeshStates[j];
@@ -521,41 +521,41 @@ namespace Scenery
 					}
 					if (clip.Event != null)
 					{
-						text = clip.Event;
+						textureName = clip.Event;
 					}
-					num = clip.Frame;
+					clipFrame = clip.Frame;
 					if (clip.Start == 1)
 					{
 						if (clip.Loop)
 						{
-							text = clip.Sound;
-							flag2 = false;
+							textureName = clip.Sound;
+							sceneLit = false;
 						}
 						else
 						{
-							text = clip.Event;
+							textureName = clip.Event;
 						}
 					}
 					else if (clip.Start == 2)
 					{
-						flag2 = false;
+						sceneLit = false;
 						if (!clip.Loop)
 						{
-							flag4 = false;
+							visible = false;
 						}
 						else
 						{
-							text = clip.Sound;
+							textureName = clip.Sound;
 						}
 					}
 					else if (clip.Start == 3)
 					{
-						flag6 = true;
-						flag = clip.Loop;
+						useCabinEffect = true;
+						illuminated = clip.Loop;
 						if (clip.Frame != 1012 && clip.Frame != 1013)
 						{
-							float num2 = clip.Blend * clip.Speed - clip.Time;
-							if (Math.Abs(num2) < 0.1f)
+							float timeDelta = clip.Blend * clip.Speed - clip.Time;
+							if (Math.Abs(timeDelta) < 0.1f)
 							{
 								clip.Time = clip.Blend * clip.Speed;
 								if (clip.Paused && clip.Reverse)
@@ -566,14 +566,14 @@ namespace Scenery
 							}
 							else
 							{
-								clip.Time += num2 * 15f * elapsed;
+								clip.Time += timeDelta * 15f * elapsed;
 							}
 						}
 						if (clip.Frame >= 1020 && clip.Frame <= 1040 || clip.Frame == 1011)
 						{
 							if (lightState == 2)
 							{
-								flag = true;
+								illuminated = true;
 							}
 							switch (clip.Frame)
 							{
@@ -626,9 +626,9 @@ namespace Scenery
 						}
 						else if (clip.Frame == 1012)
 						{
-							flag6 = false;
-							Vector3 vector2 = GeometryUtil.MoveAlongHeading(Vector3.Zero, clip.Repeat, clip.Time);
-							identity = Matrix.CreateTranslation(vector2);
+							useCabinEffect = false;
+							Vector3 offset = GeometryUtil.MoveAlongHeading(Vector3.Zero, clip.Repeat, clip.Time);
+							identity = Matrix.CreateTranslation(offset);
 							if (clip.Priority > -1)
 							{
 								boneOverrides[clip.Priority].Transform = identity;
@@ -636,7 +636,7 @@ namespace Scenery
 						}
 						else if (clip.Frame == 1013)
 						{
-							flag6 = false;
+							useCabinEffect = false;
 							sliderPosition = clip.Time;
 							identity = GeometryUtil.RotationYDegrees(sliderPosition);
 							if (clip.Priority > -1)
@@ -646,18 +646,18 @@ namespace Scenery
 						}
 						else if (clip.Frame == 1014)
 						{
-							flag6 = false;
+							useCabinEffect = false;
 							identity = GeometryUtil.RotationYDegrees(sliderPosition);
 						}
 						else if (clip.Frame >= 1200 && clip.Frame < 1400)
 						{
 							if (clip.Frame == 1303)
 							{
-								flag = (lightState > 0);
+								illuminated = (lightState > 0);
 							}
 							else
 							{
-								flag = useAlternateState;
+								illuminated = useAlternateState;
 							}
 							if ((clip.Enabled && clip.Time == 0f) || (!clip.Enabled && clip.Time > 4f))
 							{
@@ -670,7 +670,7 @@ namespace Scenery
 						}
 						if (lightState == 0)
 						{
-							flag = false;
+							illuminated = false;
 							awn = false;
 						}
 						if (clip.Frame == 1210 || clip.Frame == 1225)
@@ -707,8 +707,8 @@ namespace Scenery
 							break;
 						case 15:
 						{
-							float num3 = clip.Speed * ((float)Math.Round(clip.Blend, 1) / 40f);
-							identity = GeometryUtil.RotationYDegrees(num3) * baseRotation;
+							float angle = clip.Speed * ((float)Math.Round(clip.Blend, 1) / 40f);
+							identity = GeometryUtil.RotationYDegrees(angle) * baseRotation;
 							break;
 						}
 						}
@@ -716,76 +716,76 @@ namespace Scenery
 						{
 							if (clip.Blend > 0f)
 							{
-								flag3 = true;
-								flag2 = false;
-								if (Enumerable.Count(text2) == 1)
+								digitLit = true;
+								sceneLit = false;
+								if (Enumerable.Count(speedText) == 1)
 								{
-									text = StringTable.Text255() + text2[0];
+									textureName = StringTable.Text255() + speedText[0];
 								}
-								else if (Enumerable.Count(text2) == 2)
+								else if (Enumerable.Count(speedText) == 2)
 								{
-									text = StringTable.Text255() + text2[1];
+									textureName = StringTable.Text255() + speedText[1];
 								}
 							}
 							else
 							{
-								text = StringTable.Text256();
+								textureName = StringTable.Text256();
 							}
 						}
 						else if (clip.Frame == 14)
 						{
 							if (clip.Blend > 0f)
 							{
-								flag3 = true;
-								flag2 = false;
-								if (Enumerable.Count(text2) == 2)
+								digitLit = true;
+								sceneLit = false;
+								if (Enumerable.Count(speedText) == 2)
 								{
-									text = StringTable.Text255() + text2[0];
+									textureName = StringTable.Text255() + speedText[0];
 								}
 								else
 								{
-									text = StringTable.Text256();
+									textureName = StringTable.Text256();
 								}
 							}
 							else
 							{
-								text = StringTable.Text256();
+								textureName = StringTable.Text256();
 							}
 						}
 						else if (clip.Frame == 16)
 						{
 							if (clip.Blend == 0f)
 							{
-								text = StringTable.Text257();
+								textureName = StringTable.Text257();
 							}
 							else
 							{
-								text = StringTable.Text258();
-								flag2 = false;
+								textureName = StringTable.Text258();
+								sceneLit = false;
 							}
 						}
 						else if (clip.Frame == 17)
 						{
 							if (clip.Blend == 0f && !hud.hasCustomBackdrop)
 							{
-								text = StringTable.Text257();
+								textureName = StringTable.Text257();
 							}
 							else
 							{
-								text = StringTable.Text259();
-								flag2 = (lightState <= 0);
+								textureName = StringTable.Text259();
+								sceneLit = (lightState <= 0);
 							}
 						}
 						else if (clip.Frame == 23)
 						{
 							if (clip.Loop)
 							{
-								text = clip.Sound;
-								flag2 = false;
+								textureName = clip.Sound;
+								sceneLit = false;
 							}
 							else
 							{
-								text = clip.Event;
+								textureName = clip.Event;
 							}
 							identity = GeometryUtil.RotationYDegrees(clip.Speed * clip.Blend);
 						}
@@ -848,12 +848,12 @@ namespace Scenery
 						{
 							if (clip.Loop && clip.Repeat == 1)
 							{
-								text = clip.Sound;
-								flag2 = false;
+								textureName = clip.Sound;
+								sceneLit = false;
 							}
 							else
 							{
-								text = clip.Event;
+								textureName = clip.Event;
 							}
 							if (clip.Blend == 0f)
 							{
@@ -891,8 +891,8 @@ namespace Scenery
 						}
 						else if (clip.Frame == 41)
 						{
-							text = clip.Sound;
-							flag2 = false;
+							textureName = clip.Sound;
+							sceneLit = false;
 							identity = GeometryUtil.RotationYDegrees(clip.Speed);
 						}
 						else if (clip.Frame == 42)
@@ -903,16 +903,16 @@ namespace Scenery
 						{
 							if (clip.Loop)
 							{
-								flag2 = false;
-								text = clip.Sound;
+								sceneLit = false;
+								textureName = clip.Sound;
 							}
 						}
 						else if (clip.Frame == 48)
 						{
 							if (clip.Loop)
 							{
-								flag2 = false;
-								text = clip.Sound;
+								sceneLit = false;
+								textureName = clip.Sound;
 							}
 						}
 						else if (clip.Frame == 49)
@@ -929,19 +929,19 @@ namespace Scenery
 							{
 								sliderPosition = clip.Time;
 							}
-							Vector3 vector3 = GeometryUtil.MoveAlongHeading(Vector3.Zero, -49f, sliderPosition);
-							identity = Matrix.CreateTranslation(vector3);
+							Vector3 sliderOffset = GeometryUtil.MoveAlongHeading(Vector3.Zero, -49f, sliderPosition);
+							identity = Matrix.CreateTranslation(sliderOffset);
 						}
 						else if (clip.Frame == 53)
 						{
-							text = clip.Event;
+							textureName = clip.Event;
 						}
 						else if (clip.Frame == 54)
 						{
 							if (clip.Loop)
 							{
-								flag2 = false;
-								text = clip.Sound;
+								sceneLit = false;
+								textureName = clip.Sound;
 							}
 						}
 						else if (clip.Frame == 56)
@@ -970,21 +970,21 @@ namespace Scenery
 					}
 					if (clip.Frame == 51)
 					{
-						if (JalnoNex.Mesh3D.IntersectDistanceBox(JalnoNex.Mesh3D.VytvoritBoundingBox(models[StringTable.Text241()].Meshes[i], boneTransforms[StringTable.Text241()][models[StringTable.Text241()].Meshes[i].ParentBone.Index] * identity, value), new Vector2(cursor.X, cursor.Y), context.Camera.MaticeView(), context.Camera.MaticeProjection(), graphics.GraphicsDevice.Viewport).HasValue && !flag5)
+						if (JalnoNex.Mesh3D.IntersectDistanceBox(JalnoNex.Mesh3D.VytvoritBoundingBox(models[StringTable.Text241()].Meshes[i], boneTransforms[StringTable.Text241()][models[StringTable.Text241()].Meshes[i].ParentBone.Index] * identity, value), new Vector2(cursor.X, cursor.Y), context.Camera.MaticeView(), context.Camera.MaticeProjection(), graphics.GraphicsDevice.Viewport).HasValue && !actionHandled)
 						{
-							flag5 = TryHandleAction(clip.Frame, j, (int)clip.Speed);
+							actionHandled = TryHandleAction(clip.Frame, j, (int)clip.Speed);
 						}
 					}
-					else if (JalnoNex.Mesh3D.IntersectDistanceBox(JalnoNex.Mesh3D.VytvoritBoundingBox(models[StringTable.Text241()].Meshes[i], identity * boneTransforms[StringTable.Text241()][models[StringTable.Text241()].Meshes[i].ParentBone.Index], value), new Vector2(cursor.X, cursor.Y), context.Camera.MaticeView(), context.Camera.MaticeProjection(), graphics.GraphicsDevice.Viewport).HasValue && !flag5)
+					else if (JalnoNex.Mesh3D.IntersectDistanceBox(JalnoNex.Mesh3D.VytvoritBoundingBox(models[StringTable.Text241()].Meshes[i], identity * boneTransforms[StringTable.Text241()][models[StringTable.Text241()].Meshes[i].ParentBone.Index], value), new Vector2(cursor.X, cursor.Y), context.Camera.MaticeView(), context.Camera.MaticeProjection(), graphics.GraphicsDevice.Viewport).HasValue && !actionHandled)
 					{
-						flag5 = TryHandleAction(clip.Frame, j, (int)clip.Speed);
+						actionHandled = TryHandleAction(clip.Frame, j, (int)clip.Speed);
 					}
 				}
-				if (!flag4)
+				if (!visible)
 				{
 					continue;
 				}
-				if (num == 51)
+				if (clipFrame == 51)
 				{
 					identity = boneTransforms[StringTable.Text241()][models[StringTable.Text241()].Meshes[i].ParentBone.Index] * identity * world;
 				}
@@ -994,26 +994,26 @@ namespace Scenery
 				}
 				if (ActiveSequence > 0)
 				{
-					if (ActiveSequence == num)
+					if (ActiveSequence == clipFrame)
 					{
 						Vector3 translation = identity.Translation;
-						if (num == 2)
+						if (clipFrame == 2)
 						{
 							translation.Y += 1.56f;
 						}
-						else if (num == 1)
+						else if (clipFrame == 1)
 						{
 							translation.Y += 5f;
 						}
 						DrawExtraModel(Matrix.CreateTranslation(translation), StringTable.Text236());
 					}
-					num = 0;
+					clipFrame = 0;
 				}
-				if (!flag6)
+				if (!useCabinEffect)
 				{
 					foreach (BasicEffect effect in models[StringTable.Text241()].Meshes[i].Effects)
 					{
-						if (flag2)
+						if (sceneLit)
 						{
 							effect.LightingEnabled = true;
 							effect.DirectionalLight0.Enabled = true;
@@ -1021,7 +1021,7 @@ namespace Scenery
 							effect.DirectionalLight0.DiffuseColor = context.Light.difuseV1 * brightness;
 							effect.AmbientLightColor = context.Light.barvaV1 * brightness;
 						}
-						else if (text == StringTable.Text259())
+						else if (textureName == StringTable.Text259())
 						{
 							effect.LightingEnabled = true;
 							effect.DirectionalLight0.Enabled = true;
@@ -1029,7 +1029,7 @@ namespace Scenery
 							effect.DirectionalLight0.DiffuseColor = new Vector3(0.15f);
 							effect.AmbientLightColor = new Vector3(hud.fuelRate);
 						}
-						else if (text == StringTable.Text258())
+						else if (textureName == StringTable.Text258())
 						{
 							effect.LightingEnabled = true;
 							effect.DirectionalLight0.Enabled = true;
@@ -1041,24 +1041,24 @@ namespace Scenery
 						{
 							effect.LightingEnabled = false;
 						}
-						if (flag3)
+						if (digitLit)
 						{
 							effect.LightingEnabled = false;
-							effect.AmbientLightColor = vector;
+							effect.AmbientLightColor = digitColor;
 						}
 						effect.View = context.Camera.PohledKabina.maticeView;
 						effect.Projection = context.Camera.PohledKabina.maticeProjection_dalka;
-						if (text == StringTable.Text258())
+						if (textureName == StringTable.Text258())
 						{
 							effect.Texture = cabinScreen.GetRenderTarget(true);
 						}
-						else if (text == StringTable.Text259())
+						else if (textureName == StringTable.Text259())
 						{
 							effect.Texture = hud.ActiveTexture();
 						}
-						else if (text != StringTable.Text48())
+						else if (textureName != StringTable.Text48())
 						{
-							effect.Texture = textures[text];
+							effect.Texture = textures[textureName];
 						}
 						effect.World = identity;
 					}
@@ -1074,7 +1074,7 @@ namespace Scenery
 						cabinEffect.Parameters[StringTable.Text263()].SetValue(context.Light.barvaV2 * brightness);
 						cabinEffect.Parameters[StringTable.Text264()].SetValue(context.Light.difuseV2 * brightness);
 						cabinEffect.Parameters[StringTable.Text265()].SetValue(context.Light.ambientV2 * brightness);
-						cabinEffect.Parameters[StringTable.Text266()].SetValue(flag);
+						cabinEffect.Parameters[StringTable.Text266()].SetValue(illuminated);
 						cabinEffect.Parameters[StringTable.Text267()].SetValue(awn);
 						cabinEffect.Parameters[StringTable.Text268()].SetValue(textures[StringTable.Text269()]);
 						cabinEffect.Parameters[StringTable.Text270()].SetValue(textures[StringTable.Text271()]);
@@ -1181,116 +1181,116 @@ namespace Scenery
 				}
 				hoveredControl = action;
 				activeMeshIndex = meshIndex;
-				string text;
-				text = StringTable.Text48();
+				string label;
+				label = StringTable.Text48();
 				switch (action)
 				{
 				case 0:
-					text = context.GameWorld.Translate(StringTable.Text274());
+					label = context.GameWorld.Translate(StringTable.Text274());
 					break;
 				case 1:
-					text = context.GameWorld.Translate(StringTable.Text275());
+					label = context.GameWorld.Translate(StringTable.Text275());
 					break;
 				case 2:
-					text = context.GameWorld.Translate(StringTable.Text276());
+					label = context.GameWorld.Translate(StringTable.Text276());
 					break;
 				case 3:
-					text = context.GameWorld.Translate(StringTable.Text277());
+					label = context.GameWorld.Translate(StringTable.Text277());
 					break;
 				case 4:
-					text = context.GameWorld.Translate(StringTable.Text278());
+					label = context.GameWorld.Translate(StringTable.Text278());
 					break;
 				case 5:
-					text = context.GameWorld.Translate(StringTable.Text279());
+					label = context.GameWorld.Translate(StringTable.Text279());
 					break;
 				case 6:
-					text = context.GameWorld.Translate(StringTable.Text280());
+					label = context.GameWorld.Translate(StringTable.Text280());
 					break;
 				case 7:
-					text = context.GameWorld.Translate(StringTable.Text281());
+					label = context.GameWorld.Translate(StringTable.Text281());
 					break;
 				case 8:
-					text = context.GameWorld.Translate(StringTable.Text282());
+					label = context.GameWorld.Translate(StringTable.Text282());
 					break;
 				case 9:
-					text = context.GameWorld.Translate(StringTable.Text283());
+					label = context.GameWorld.Translate(StringTable.Text283());
 					break;
 				case 10:
-					text = context.GameWorld.Translate(StringTable.Text284());
+					label = context.GameWorld.Translate(StringTable.Text284());
 					break;
 				case 11:
-					text = context.GameWorld.Translate(StringTable.Text285());
+					label = context.GameWorld.Translate(StringTable.Text285());
 					break;
 				case 13:
-					text = context.GameWorld.Translate(StringTable.Text286());
+					label = context.GameWorld.Translate(StringTable.Text286());
 					break;
 				case 14:
-					text = context.GameWorld.Translate(StringTable.Text287());
+					label = context.GameWorld.Translate(StringTable.Text287());
 					break;
 				case 15:
-					text = context.GameWorld.Translate(StringTable.Text288());
+					label = context.GameWorld.Translate(StringTable.Text288());
 					break;
 				case 18:
-					text = context.GameWorld.Translate(StringTable.Text289());
+					label = context.GameWorld.Translate(StringTable.Text289());
 					break;
 				case 19:
-					text = context.GameWorld.Translate(StringTable.Text290());
+					label = context.GameWorld.Translate(StringTable.Text290());
 					break;
 				case 20:
-					text = context.GameWorld.Translate(StringTable.Text291());
+					label = context.GameWorld.Translate(StringTable.Text291());
 					break;
 				case 21:
-					text = context.GameWorld.Translate(StringTable.Text292());
+					label = context.GameWorld.Translate(StringTable.Text292());
 					break;
 				case 22:
-					text = context.GameWorld.Translate(StringTable.Text293());
+					label = context.GameWorld.Translate(StringTable.Text293());
 					break;
 				case 23:
-					text = context.GameWorld.Translate(StringTable.Text294());
+					label = context.GameWorld.Translate(StringTable.Text294());
 					break;
 				case 24:
-					text = context.GameWorld.Translate(StringTable.Text295());
+					label = context.GameWorld.Translate(StringTable.Text295());
 					break;
 				case 28:
-					text = context.GameWorld.Translate(StringTable.Text296());
+					label = context.GameWorld.Translate(StringTable.Text296());
 					break;
 				case 34:
-					text = context.GameWorld.Translate(StringTable.Text297());
+					label = context.GameWorld.Translate(StringTable.Text297());
 					break;
 				case 37:
-					text = context.GameWorld.Translate(StringTable.Text298());
+					label = context.GameWorld.Translate(StringTable.Text298());
 					break;
 				case 39:
-					text = context.GameWorld.Translate(StringTable.Text299());
+					label = context.GameWorld.Translate(StringTable.Text299());
 					break;
 				case 44:
-					text = context.GameWorld.Translate(StringTable.Text300());
+					label = context.GameWorld.Translate(StringTable.Text300());
 					break;
 				case 45:
-					text = context.GameWorld.Translate(StringTable.Text301());
+					label = context.GameWorld.Translate(StringTable.Text301());
 					break;
 				case 47:
-					text = context.GameWorld.Translate(StringTable.Text302());
+					label = context.GameWorld.Translate(StringTable.Text302());
 					break;
 				case 48:
-					text = context.GameWorld.Translate(StringTable.Text303());
+					label = context.GameWorld.Translate(StringTable.Text303());
 					break;
 				case 50:
-					text = context.GameWorld.Translate(StringTable.Text304());
+					label = context.GameWorld.Translate(StringTable.Text304());
 					break;
 				case 51:
-					text = context.GameWorld.Translate(StringTable.Text305());
+					label = context.GameWorld.Translate(StringTable.Text305());
 					break;
 				case 1012:
-					text = context.GameWorld.Translate(StringTable.Text306());
+					label = context.GameWorld.Translate(StringTable.Text306());
 					break;
 				case 1013:
-					text = context.GameWorld.Translate(StringTable.Text305());
+					label = context.GameWorld.Translate(StringTable.Text305());
 					break;
 				}
-				if (text != StringTable.Text48())
+				if (label != StringTable.Text48())
 				{
-					hud.ShowFloatingLabel(action, mousePosition, text);
+					hud.ShowFloatingLabel(action, mousePosition, label);
 					return true;
 				}
 			}
@@ -1332,13 +1332,13 @@ namespace Scenery
 
 		private Vector3 GetMeshPosition(string key, string meshName)
 		{
-			Matrix[] array = new Matrix[models[key].Bones.Count];
-			models[key].CopyAbsoluteBoneTransformsTo(array);
+			Matrix[] transforms = new Matrix[models[key].Bones.Count];
+			models[key].CopyAbsoluteBoneTransformsTo(transforms);
 			foreach (ModelMesh mesh in models[key].Meshes)
 			{
 				if (mesh.Name == meshName)
 				{
-					return array[mesh.ParentBone.Index].Translation;
+					return transforms[mesh.ParentBone.Index].Translation;
 				}
 			}
 			return Vector3.Zero;
