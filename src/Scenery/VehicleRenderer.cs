@@ -780,10 +780,10 @@ namespace Scenery
                             item.RearModelAlt = this.content.Load<Model>(StringTable.Text139() + this.vehicleFolder + StringTable.Text138() + bogieParts[13]);
                             item.frontBogieOffset = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[17]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[18]));
                             item.rearBogieOffset = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[15]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[16]));
-                            Vector3 vector = new Vector3(GeometryUtil.ParseMetersToInches(StringTable.Ux()), 0f, GeometryUtil.ParseMetersToInches(StringTable.UY()));
-                            Vector3 vector2 = new Vector3(0f);
-                            item.bogieAngles.X = Vector3.Distance(vector2, vector);
-                            item.bogieAngles.Y = GeometryUtil.ComputeBearing(vector2, vector) - 180f;
+                            Vector3 couplingPoint = new Vector3(GeometryUtil.ParseMetersToInches(StringTable.Ux()), 0f, GeometryUtil.ParseMetersToInches(StringTable.UY()));
+                            Vector3 origin = new Vector3(0f);
+                            item.bogieAngles.X = Vector3.Distance(origin, couplingPoint);
+                            item.bogieAngles.Y = GeometryUtil.ComputeBearing(origin, couplingPoint) - 180f;
                         }
                         if (partCount >= 21)
                         {
@@ -792,10 +792,10 @@ namespace Scenery
                             item.frontBogieOffset = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[17]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[18]));
                             item.rearBogieOffset = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[15]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[16]));
                             item.bogieAngles = new Vector2(0f);
-                            Vector3 vector3 = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[21]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[22]));
-                            Vector3 vector4 = new Vector3(0f);
-                            item.bogieAngles.X = Vector3.Distance(vector4, vector3);
-                            item.bogieAngles.Y = GeometryUtil.ComputeBearing(vector4, vector3) - 180f;
+                            Vector3 couplingPoint = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[21]), 0f, GeometryUtil.ParseMetersToInches(bogieParts[22]));
+                            Vector3 origin = new Vector3(0f);
+                            item.bogieAngles.X = Vector3.Distance(origin, couplingPoint);
+                            item.bogieAngles.Y = GeometryUtil.ComputeBearing(origin, couplingPoint) - 180f;
                         }
                         item.frontPosition = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[3]), GeometryUtil.ParseMetersToInches(bogieParts[4]), GeometryUtil.ParseMetersToInches(bogieParts[5]));
                         item.rearPosition = new Vector3(GeometryUtil.ParseMetersToInches(bogieParts[0]), GeometryUtil.ParseMetersToInches(bogieParts[1]), GeometryUtil.ParseMetersToInches(bogieParts[2]));
@@ -1267,20 +1267,20 @@ namespace Scenery
             {
                 this.partModels[3].Draw(this.context.Camera.MaticeView(), this.context.Camera.MaticeProjection(), this.secondaryAccessoryOffset * this.bodyMatrices[0]);
             }
-            Matrix matrix = default(Matrix);
+            Matrix rearBodyMatrix = default(Matrix);
             this.partModels[8].Draw(this.context.Camera.MaticeView(), this.context.Camera.MaticeProjection(), this.lampBaseMatrix * this.lampMatrix * this.bodyMatrices[0]);
             if (this.usesNamedModels)
             {
                 if (this.isArticulated)
                 {
-                    matrix = this.bodyMatrices[1];
+                    rearBodyMatrix = this.bodyMatrices[1];
                 }
                 if (this.showPartB)
                 {
                     this.DrawNamedModel(StringTable.Text161(), this.bodyMatrices[0], true);
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.Text162(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text162(), rearBodyMatrix, true);
                     }
                 }
                 else
@@ -1288,7 +1288,7 @@ namespace Scenery
                     this.DrawNamedModel(StringTable.uC(), this.bodyMatrices[0], false);
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.uc(), matrix, false);
+                        this.DrawNamedModel(StringTable.uc(), rearBodyMatrix, false);
                     }
                 }
                 if (this.showPartA)
@@ -1296,7 +1296,7 @@ namespace Scenery
                     this.DrawNamedModel(StringTable.Text159(), this.bodyMatrices[0], true);
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.Text160(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text160(), rearBodyMatrix, true);
                     }
                 }
                 else
@@ -1304,36 +1304,36 @@ namespace Scenery
                     this.DrawNamedModel(StringTable.uD(), this.bodyMatrices[0], false);
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.ud(), matrix, false);
+                        this.DrawNamedModel(StringTable.ud(), rearBodyMatrix, false);
                     }
                 }
-                bool flag = false;
-                string text = StringTable.uE();
+                bool useTailModels = false;
+                string brakeModelPrefix = StringTable.uE();
                 if (!this.namedModels.ContainsKey(StringTable.Text170()))
                 {
-                    text = StringTable.ue();
-                    flag = true;
+                    brakeModelPrefix = StringTable.ue();
+                    useTailModels = true;
                 }
                 if (this.showPartC)
                 {
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(text + StringTable.uF(), matrix, true);
+                        this.DrawNamedModel(brakeModelPrefix + StringTable.uF(), rearBodyMatrix, true);
                     }
                     else
                     {
-                        this.DrawNamedModel(text + StringTable.uF(), this.bodyMatrices[0], true);
+                        this.DrawNamedModel(brakeModelPrefix + StringTable.uF(), this.bodyMatrices[0], true);
                     }
                 }
-                else if (!this.namedModels.ContainsKey(StringTable.uf()) && !flag)
+                else if (!this.namedModels.ContainsKey(StringTable.uf()) && !useTailModels)
                 {
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(text + StringTable.GetString567(), matrix, false);
+                        this.DrawNamedModel(brakeModelPrefix + StringTable.GetString567(), rearBodyMatrix, false);
                     }
                     else
                     {
-                        this.DrawNamedModel(text + StringTable.GetString567(), this.bodyMatrices[0], false);
+                        this.DrawNamedModel(brakeModelPrefix + StringTable.GetString567(), this.bodyMatrices[0], false);
                     }
                 }
                 if (this.showPartD)
@@ -1344,13 +1344,13 @@ namespace Scenery
                     }
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.Text169(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text169(), rearBodyMatrix, true);
                     }
-                    if (flag && !this.showPartC)
+                    if (useTailModels && !this.showPartC)
                     {
                         if (this.isArticulated)
                         {
-                            this.DrawNamedModel(StringTable.Text168(), matrix, true);
+                            this.DrawNamedModel(StringTable.Text168(), rearBodyMatrix, true);
                         }
                         else
                         {
@@ -1366,13 +1366,13 @@ namespace Scenery
                     }
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.uG(), matrix, false);
+                        this.DrawNamedModel(StringTable.uG(), rearBodyMatrix, false);
                     }
-                    if (flag && !this.showPartC)
+                    if (useTailModels && !this.showPartC)
                     {
                         if (this.isArticulated)
                         {
-                            this.DrawNamedModel(StringTable.ug(), matrix, true);
+                            this.DrawNamedModel(StringTable.ug(), rearBodyMatrix, true);
                         }
                         else
                         {
@@ -1385,7 +1385,7 @@ namespace Scenery
                     this.DrawNamedModel(StringTable.Text194(), this.bodyMatrices[0], true);
                     if (this.isArticulated && !this.showPartD)
                     {
-                        this.DrawNamedModel(StringTable.Text169(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text169(), rearBodyMatrix, true);
                     }
                 }
                 else if (this.namedModels.ContainsKey(StringTable.Text165()))
@@ -1396,7 +1396,7 @@ namespace Scenery
                 {
                     if (this.isArticulated)
                     {
-                        this.DrawNamedModel(StringTable.Text163(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text163(), rearBodyMatrix, true);
                     }
                     else
                     {
@@ -1405,7 +1405,7 @@ namespace Scenery
                 }
                 else if (this.isArticulated)
                 {
-                    this.DrawNamedModel(StringTable.uH(), matrix, false);
+                    this.DrawNamedModel(StringTable.uH(), rearBodyMatrix, false);
                 }
                 else
                 {
@@ -1430,7 +1430,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.Text171()))
                     {
-                        this.DrawNamedModel(StringTable.Text171(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text171(), rearBodyMatrix, true);
                     }
                 }
                 else
@@ -1441,7 +1441,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.ui()))
                     {
-                        this.DrawNamedModel(StringTable.ui(), matrix, false);
+                        this.DrawNamedModel(StringTable.ui(), rearBodyMatrix, false);
                     }
                 }
                 if (this.showPartI)
@@ -1452,7 +1452,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.Text173()))
                     {
-                        this.DrawNamedModel(StringTable.Text173(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text173(), rearBodyMatrix, true);
                     }
                 }
                 else
@@ -1463,7 +1463,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.uj()))
                     {
-                        this.DrawNamedModel(StringTable.uj(), matrix, true);
+                        this.DrawNamedModel(StringTable.uj(), rearBodyMatrix, true);
                     }
                 }
                 if (this.showPartJ || this.showPartJAlt)
@@ -1474,7 +1474,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.Text175()))
                     {
-                        this.DrawNamedModel(StringTable.Text175(), matrix, true);
+                        this.DrawNamedModel(StringTable.Text175(), rearBodyMatrix, true);
                     }
                 }
                 else
@@ -1485,7 +1485,7 @@ namespace Scenery
                     }
                     if (this.isArticulated && this.namedModels.ContainsKey(StringTable.uk()))
                     {
-                        this.DrawNamedModel(StringTable.uk(), matrix, true);
+                        this.DrawNamedModel(StringTable.uk(), rearBodyMatrix, true);
                     }
                 }
             }
@@ -1672,15 +1672,15 @@ namespace Scenery
 
         private void DrawModel(Model model, Matrix world)
         {
-            Matrix[] array = new Matrix[model.Bones.Count];
-            model.CopyAbsoluteBoneTransformsTo(array);
+            Matrix[] transforms = new Matrix[model.Bones.Count];
+            model.CopyAbsoluteBoneTransformsTo(transforms);
             foreach (ModelMesh modelMesh in model.Meshes)
             {
                 foreach (BasicEffect effect in modelMesh.Effects)
                 {
                     effect.View = this.context.Camera.MaticeView();
                     effect.Projection = this.context.Camera.MaticeProjection();
-                    effect.World = array[modelMesh.ParentBone.Index] * world;
+                    effect.World = transforms[modelMesh.ParentBone.Index] * world;
                 }
                 modelMesh.Draw();
             }
@@ -1712,21 +1712,21 @@ namespace Scenery
                     {
                         if (!frontDone)
                         {
-                            bool flag = false;
+                            bool singleColor = false;
                             if (this.displayMode == StringTable.Text404() || this.alternativeFont)
                             {
-                                flag = true;
+                                singleColor = true;
                             }
-                            string[] array = stops.Split('|');
-                            this.routeFrameCount = (ushort)(array.Length + 1);
+                            string[] stopNames = stops.Split('|');
+                            this.routeFrameCount = (ushort)(stopNames.Length + 1);
                             this.routeFrameIndex = 0;
                             this.frontRouteTextures = new Texture2D[this.routeFrameCount];
-                            for (ushort i = 0; i < array.Length; i++)
+                            for (ushort i = 0; i < stopNames.Length; i++)
                             {
-                                this.frontRouteTextures[i] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342() + array[i], entry.textureStyle, compact, routeExtra, StringTable.Text48()), flag);
+                                this.frontRouteTextures[i] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342() + stopNames[i], entry.textureStyle, compact, routeExtra, StringTable.Text48()), singleColor);
                                 this.frontRouteTextures[i] = this.textRenderer.CopyTargetToTexture(this.frontRouteTextures[i], entry.textureStyle);
                             }
-                            this.frontRouteTextures[this.routeFrameCount - 1] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342(), entry.textureStyle, compact, routeExtra, StringTable.Text48()), flag);
+                            this.frontRouteTextures[this.routeFrameCount - 1] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342(), entry.textureStyle, compact, routeExtra, StringTable.Text48()), singleColor);
                             this.frontRouteTextures[this.routeFrameCount - 1] = this.textRenderer.CopyTargetToTexture(this.frontRouteTextures[this.routeFrameCount - 1], entry.textureStyle);
                             frontDone = true;
                         }
@@ -1743,12 +1743,12 @@ namespace Scenery
                     {
                         if (!sideDone)
                         {
-                            string[] array2 = stops.Split('|');
-                            this.routeFrameCount = (ushort)(array2.Length + 1);
+                            string[] stopNames = stops.Split('|');
+                            this.routeFrameCount = (ushort)(stopNames.Length + 1);
                             this.sideRouteTextures = new Texture2D[this.routeFrameCount];
-                            for (ushort i = 0; i < array2.Length; i++)
+                            for (ushort i = 0; i < stopNames.Length; i++)
                             {
-                                this.sideRouteTextures[i] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342() + array2[i], entry.textureStyle, compact, routeExtra, StringTable.Text48()), true);
+                                this.sideRouteTextures[i] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342() + stopNames[i], entry.textureStyle, compact, routeExtra, StringTable.Text48()), true);
                                 this.sideRouteTextures[i] = this.textRenderer.CopyTargetToTexture(this.sideRouteTextures[i], entry.textureStyle);
                             }
                             this.sideRouteTextures[this.routeFrameCount - 1] = this.textRenderer.RenderGlyphRow(null, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, 0, entry.textureStyle, this.textRenderer.HyphenateText(primaryText, routeText + StringTable.Text342(), entry.textureStyle, compact, routeExtra, StringTable.Text48()), true);
@@ -1793,13 +1793,13 @@ namespace Scenery
                 {
                     if (entry.textureType > 1)
                     {
-                        bool flag = false;
+                        bool singleColor = false;
                         if (this.displayMode == StringTable.Text404() || this.alternativeFont)
                         {
-                            flag = true;
+                            singleColor = true;
                         }
                         entry.scrollTimer = 1f;
-                        entry.currentTexture = this.textRenderer.RenderGlyphRow(entry.currentTexture, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, entry.textureStep, entry.textureStyle, entry.pendingText, flag);
+                        entry.currentTexture = this.textRenderer.RenderGlyphRow(entry.currentTexture, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, entry.textureStep, entry.textureStyle, entry.pendingText, singleColor);
                         entry.pendingText = StringTable.Text48();
                     }
                     else if (this.context.Camera.typ == JalnoNex.Kamera.CameraType.Kabina || immediate)
@@ -1810,19 +1810,19 @@ namespace Scenery
                     else
                     {
                         entry.scrollTimer = 0.04f;
-                        string[] array = entry.pendingText.Split('.');
-                        entry.currentTexture = this.textRenderer.RenderGlyphRow(entry.currentTexture, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, entry.textureStep, entry.textureStyle, array[0], true);
+                        string[] textParts = entry.pendingText.Split('.');
+                        entry.currentTexture = this.textRenderer.RenderGlyphRow(entry.currentTexture, entry.hasTertiaryColor, entry.primaryColor, entry.secondaryColor, entry.tertiaryColor, entry.textureType, entry.textureStep, entry.textureStyle, textParts[0], true);
                         entry.pendingText = StringTable.Text48();
-                        if (array.Length > 1)
+                        if (textParts.Length > 1)
                         {
                             entry.textureStep++;
-                            for (ushort i = 1; i < array.Length; i++)
+                            for (ushort i = 1; i < textParts.Length; i++)
                             {
                                 if (entry.pendingText != StringTable.Text48())
                                 {
                                     entry.pendingText += StringTable.NZ();
                                 }
-                                entry.pendingText += array[i];
+                                entry.pendingText += textParts[i];
                             }
                         }
                     }
@@ -1845,8 +1845,8 @@ namespace Scenery
             {
                 for (ushort index = 0; index < this.attachedModels.Length; index++)
                 {
-                    Matrix[] array = new Matrix[this.attachedModels[index].Bones.Count];
-                    this.attachedModels[index].CopyAbsoluteBoneTransformsTo(array);
+                    Matrix[] transforms = new Matrix[this.attachedModels[index].Bones.Count];
+                    this.attachedModels[index].CopyAbsoluteBoneTransformsTo(transforms);
                     foreach (ModelMesh mesh in this.attachedModels[index].Meshes)
                     {
                         foreach (BasicEffect effect in mesh.Effects)
@@ -1862,7 +1862,7 @@ namespace Scenery
                             effect.AmbientLightColor = this.context.Light.barvaV1;
                             effect.View = this.context.Camera.MaticeView();
                             effect.Projection = this.context.Camera.MaticeProjection();
-                            effect.World = array[mesh.ParentBone.Index] * this.attachedOffsets[index] * ((this.attachedBodyIndex[index] != 0) ? this.bodyMatrices[1] : this.bodyMatrices[0]);
+                            effect.World = transforms[mesh.ParentBone.Index] * this.attachedOffsets[index] * ((this.attachedBodyIndex[index] != 0) ? this.bodyMatrices[1] : this.bodyMatrices[0]);
                         }
                         mesh.Draw();
                     }
@@ -1961,8 +1961,8 @@ namespace Scenery
                 {
                     continue;
                 }
-                float radians2 = MathHelper.ToRadians(bogie.rearYaw - 270f);
-                Matrix rearRotation = Matrix.CreateRotationY(radians2);
+                float rearRadians = MathHelper.ToRadians(bogie.rearYaw - 270f);
+                Matrix rearRotation = Matrix.CreateRotationY(rearRadians);
                 foreach (ModelMesh mesh in bogie.RearModelAlt.Meshes)
                 {
                     foreach (BasicEffect effect in mesh.Effects)
@@ -1985,8 +1985,8 @@ namespace Scenery
             }
             if (this.hasUnderbody)
             {
-                Matrix[] array3 = new Matrix[this.underbodyModel.Bones.Count];
-                this.underbodyModel.CopyAbsoluteBoneTransformsTo(array3);
+                Matrix[] transforms = new Matrix[this.underbodyModel.Bones.Count];
+                this.underbodyModel.CopyAbsoluteBoneTransformsTo(transforms);
                 foreach (ModelMesh mesh in this.underbodyModel.Meshes)
                 {
                     foreach (BasicEffect effect in mesh.Effects)
@@ -2002,15 +2002,15 @@ namespace Scenery
                         effect.AmbientLightColor = this.context.Light.barvaV1;
                         effect.View = this.context.Camera.MaticeView();
                         effect.Projection = this.context.Camera.MaticeProjection();
-                        effect.World = array3[mesh.ParentBone.Index] * this.bodyMatrices[0] * Matrix.CreateTranslation(new Vector3(0f, 0f - this.bodyLift.Y + 1.12f, 0f));
+                        effect.World = transforms[mesh.ParentBone.Index] * this.bodyMatrices[0] * Matrix.CreateTranslation(new Vector3(0f, 0f - this.bodyLift.Y + 1.12f, 0f));
                     }
                     mesh.Draw();
                 }
             }
             if (this.hasRoof)
             {
-                Matrix[] array4 = new Matrix[this.roofModel.Bones.Count];
-                this.roofModel.CopyAbsoluteBoneTransformsTo(array4);
+                Matrix[] transforms = new Matrix[this.roofModel.Bones.Count];
+                this.roofModel.CopyAbsoluteBoneTransformsTo(transforms);
                 foreach (ModelMesh mesh in this.roofModel.Meshes)
                 {
                     foreach (BasicEffect effect in mesh.Effects)
@@ -2026,14 +2026,14 @@ namespace Scenery
                         effect.AmbientLightColor = this.context.Light.barvaV1;
                         effect.View = this.context.Camera.MaticeView();
                         effect.Projection = this.context.Camera.MaticeProjection();
-                        effect.World = array4[mesh.ParentBone.Index] * this.bodyMatrices[0];
+                        effect.World = transforms[mesh.ParentBone.Index] * this.bodyMatrices[0];
                     }
                     mesh.Draw();
                 }
                 if (this.isArticulated)
                 {
-                    Matrix[] array5 = new Matrix[this.rearRoofModel.Bones.Count];
-                    this.rearRoofModel.CopyAbsoluteBoneTransformsTo(array5);
+                    Matrix[] rearTransforms = new Matrix[this.rearRoofModel.Bones.Count];
+                    this.rearRoofModel.CopyAbsoluteBoneTransformsTo(rearTransforms);
                     foreach (ModelMesh mesh in this.rearRoofModel.Meshes)
                     {
                         foreach (BasicEffect effect in mesh.Effects)
@@ -2049,7 +2049,7 @@ namespace Scenery
                             effect.AmbientLightColor = this.context.Light.barvaV1;
                             effect.View = this.context.Camera.MaticeView();
                             effect.Projection = this.context.Camera.MaticeProjection();
-                            effect.World = array5[mesh.ParentBone.Index] * this.bodyMatrices[1];
+                            effect.World = rearTransforms[mesh.ParentBone.Index] * this.bodyMatrices[1];
                         }
                         mesh.Draw();
                     }
@@ -2061,8 +2061,8 @@ namespace Scenery
             }
             for (ushort index = 0; index < this.attachedModels.Length; index++)
             {
-                Matrix[] array6 = new Matrix[this.attachedModels[index].Bones.Count];
-                this.attachedModels[index].CopyAbsoluteBoneTransformsTo(array6);
+                Matrix[] transforms = new Matrix[this.attachedModels[index].Bones.Count];
+                this.attachedModels[index].CopyAbsoluteBoneTransformsTo(transforms);
                 foreach (ModelMesh mesh in this.attachedModels[index].Meshes)
                 {
                     foreach (BasicEffect effect in mesh.Effects)
@@ -2074,7 +2074,7 @@ namespace Scenery
                         effect.AmbientLightColor = this.context.Light.barvaV1;
                         effect.View = this.context.Camera.MaticeView();
                         effect.Projection = this.context.Camera.MaticeProjection();
-                        effect.World = array6[mesh.ParentBone.Index] * this.attachedOffsets[index] * ((this.attachedBodyIndex[index] != 0) ? this.bodyMatrices[1] : this.bodyMatrices[0]);
+                        effect.World = transforms[mesh.ParentBone.Index] * this.attachedOffsets[index] * ((this.attachedBodyIndex[index] != 0) ? this.bodyMatrices[1] : this.bodyMatrices[0]);
                     }
                     mesh.Draw();
                 }
@@ -2086,8 +2086,8 @@ namespace Scenery
         /// </summary>
         public void DrawNamedModel(string name, Matrix world, bool unlit)
         {
-            Matrix[] array = new Matrix[this.namedModels[name].Bones.Count];
-            this.namedModels[name].CopyAbsoluteBoneTransformsTo(array);
+            Matrix[] transforms = new Matrix[this.namedModels[name].Bones.Count];
+            this.namedModels[name].CopyAbsoluteBoneTransformsTo(transforms);
             if (unlit)
             {
                 foreach (ModelMesh mesh in this.namedModels[name].Meshes)
@@ -2097,7 +2097,7 @@ namespace Scenery
                         effect.FogEnabled = false;
                         effect.View = this.context.Camera.MaticeView();
                         effect.Projection = this.context.Camera.MaticeProjection();
-                        effect.World = array[mesh.ParentBone.Index] * world;
+                        effect.World = transforms[mesh.ParentBone.Index] * world;
                     }
                     mesh.Draw();
                 }
@@ -2118,7 +2118,7 @@ namespace Scenery
                     effect.AmbientLightColor = this.context.Light.barvaV1;
                     effect.View = this.context.Camera.MaticeView();
                     effect.Projection = this.context.Camera.MaticeProjection();
-                    effect.World = array[mesh.ParentBone.Index] * world;
+                    effect.World = transforms[mesh.ParentBone.Index] * world;
                 }
                 mesh.Draw();
             }
@@ -2161,195 +2161,195 @@ namespace Scenery
         /// </summary>
         public void ParseLine(string line)
         {
-            string[] array = line.Split('@');
-            array[0] = array[0].Trim();
-            if (array[0] == StringTable.ul())
+            string[] fields = line.Split('@');
+            fields[0] = fields[0].Trim();
+            if (fields[0] == StringTable.ul())
             {
                 DisplayEntry item = default(DisplayEntry);
-                Vector3 vector = new Vector3(0f);
+                Vector3 displayPosition = new Vector3(0f);
                 Vector3 value = new Vector3(0f);
                 item.frameIndex = 0;
                 item.hasTertiaryColor = false;
                 item.loopCount = 19;
-                for (ushort num = 1; num < array.Length; num++)
+                for (ushort i = 1; i < fields.Length; i++)
                 {
-                    string text = array[num].Replace(StringTable.Text102(), StringTable.Text48());
-                    string[] array2 = text.Split('=');
-                    string text2 = array2[0].Trim();
-                    string text3 = array2[1].Trim();
-                    if (text2 == StringTable.Text112())
+                    string setting = fields[i].Replace(StringTable.Text102(), StringTable.Text48());
+                    string[] keyAndValue = setting.Split('=');
+                    string settingKey = keyAndValue[0].Trim();
+                    string settingValue = keyAndValue[1].Trim();
+                    if (settingKey == StringTable.Text112())
                     {
-                        item.frameIndex = Convert.ToUInt16(text3);
+                        item.frameIndex = Convert.ToUInt16(settingValue);
                     }
-                    else if (text2 == StringTable.Text103())
+                    else if (settingKey == StringTable.Text103())
                     {
-                        if (text3 == StringTable.uM())
+                        if (settingValue == StringTable.uM())
                         {
                             item.textureType = 0;
                         }
-                        else if (text3 == StringTable.um())
+                        else if (settingValue == StringTable.um())
                         {
                             item.textureType = 1;
                         }
-                        else if (text3 == StringTable.uN())
+                        else if (settingValue == StringTable.uN())
                         {
                             item.textureType = 2;
                         }
-                        else if (text3 == StringTable.un())
+                        else if (settingValue == StringTable.un())
                         {
                             item.textureType = 3;
                         }
-                        else if (text3 == StringTable.uO())
+                        else if (settingValue == StringTable.uO())
                         {
                             item.textureType = 3;
                         }
                     }
-                    else if (text2 == StringTable.uo())
+                    else if (settingKey == StringTable.uo())
                     {
-                        item.textureStyle = Convert.ToUInt16(text3);
+                        item.textureStyle = Convert.ToUInt16(settingValue);
                     }
-                    else if (text2 == StringTable.Text105())
+                    else if (settingKey == StringTable.Text105())
                     {
-                        vector.X = Convert.ToSingle(text3);
+                        displayPosition.X = Convert.ToSingle(settingValue);
                     }
-                    else if (text2 == StringTable.Text106())
+                    else if (settingKey == StringTable.Text106())
                     {
-                        vector.Y = Convert.ToSingle(text3);
+                        displayPosition.Y = Convert.ToSingle(settingValue);
                     }
-                    else if (text2 == StringTable.Text107())
+                    else if (settingKey == StringTable.Text107())
                     {
-                        vector.Z = Convert.ToSingle(text3);
+                        displayPosition.Z = Convert.ToSingle(settingValue);
                     }
-                    else if (text2 == StringTable.uP())
+                    else if (settingKey == StringTable.uP())
                     {
-                        value.X = Convert.ToInt16(text3);
+                        value.X = Convert.ToInt16(settingValue);
                     }
-                    else if (text2 == StringTable.up())
+                    else if (settingKey == StringTable.up())
                     {
-                        value.Z = Convert.ToInt16(text3);
+                        value.Z = Convert.ToInt16(settingValue);
                     }
-                    else if (text2 == StringTable.Text108())
+                    else if (settingKey == StringTable.Text108())
                     {
-                        value.Y = Convert.ToInt16(text3);
+                        value.Y = Convert.ToInt16(settingValue);
                     }
-                    else if (text2 == StringTable.uQ() || text2 == StringTable.uq())
+                    else if (settingKey == StringTable.uQ() || settingKey == StringTable.uq())
                     {
-                        string[] array3 = text3.Split(',');
-                        item.primaryColor.R = Convert.ToByte(array3[0]);
-                        item.primaryColor.G = Convert.ToByte(array3[1]);
-                        item.primaryColor.B = Convert.ToByte(array3[2]);
+                        string[] rgb = settingValue.Split(',');
+                        item.primaryColor.R = Convert.ToByte(rgb[0]);
+                        item.primaryColor.G = Convert.ToByte(rgb[1]);
+                        item.primaryColor.B = Convert.ToByte(rgb[2]);
                     }
-                    else if (text2 == StringTable.uR())
+                    else if (settingKey == StringTable.uR())
                     {
-                        string[] array4 = text3.Split(',');
-                        item.secondaryColor.R = Convert.ToByte(array4[0]);
-                        item.secondaryColor.G = Convert.ToByte(array4[1]);
-                        item.secondaryColor.B = Convert.ToByte(array4[2]);
+                        string[] rgb = settingValue.Split(',');
+                        item.secondaryColor.R = Convert.ToByte(rgb[0]);
+                        item.secondaryColor.G = Convert.ToByte(rgb[1]);
+                        item.secondaryColor.B = Convert.ToByte(rgb[2]);
                     }
-                    else if (text2 == StringTable.ur())
+                    else if (settingKey == StringTable.ur())
                     {
-                        string[] array5 = text3.Split(',');
-                        item.tertiaryColor.R = Convert.ToByte(array5[0]);
-                        item.tertiaryColor.G = Convert.ToByte(array5[1]);
-                        item.tertiaryColor.B = Convert.ToByte(array5[2]);
+                        string[] rgb = settingValue.Split(',');
+                        item.tertiaryColor.R = Convert.ToByte(rgb[0]);
+                        item.tertiaryColor.G = Convert.ToByte(rgb[1]);
+                        item.tertiaryColor.B = Convert.ToByte(rgb[2]);
                         item.hasTertiaryColor = true;
                     }
                 }
-                vector *= SimConstants.InchesPerMeter;
+                displayPosition *= SimConstants.InchesPerMeter;
                 item.textureStep = 0;
                 item.scrollTimer = 5f;
                 if (item.textureType <= 1)
                 {
                     item.scrollTimer = 0.04f;
                 }
-                item.entryScale = vector;
+                item.entryScale = displayPosition;
                 item.entryOffset = value;
                 item.pendingText = StringTable.Text48();
-                item.displayMatrix = Matrix.CreateScale(item.textureStyle, 19f, 0f) * GeometryUtil.RotationXDegrees(value.X) * GeometryUtil.RotationYDegrees(value.Y) * GeometryUtil.RotationZDegrees(value.Z) * Matrix.CreateTranslation(vector);
+                item.displayMatrix = Matrix.CreateScale(item.textureStyle, 19f, 0f) * GeometryUtil.RotationXDegrees(value.X) * GeometryUtil.RotationYDegrees(value.Y) * GeometryUtil.RotationZDegrees(value.Z) * Matrix.CreateTranslation(displayPosition);
                 item.baseTexture = null;
                 item.currentTexture = null;
                 this.displays.Add(item);
                 return;
             }
-            if (array[0] != StringTable.uS())
+            if (fields[0] != StringTable.uS())
             {
                 return;
             }
-            bool flag = false;
-            bool flag2 = false;
-            Vector3 vector2 = new Vector3(0f);
-            for (ushort num2 = 1; num2 < array.Length; num2++)
+            bool hasModel = false;
+            bool hasBodyIndex = false;
+            Vector3 attachmentPosition = new Vector3(0f);
+            for (ushort i = 1; i < fields.Length; i++)
             {
-                string text4 = array[num2].Replace(StringTable.Text102(), StringTable.Text48());
-                string[] array6 = text4.Split('=');
-                string text5 = array6[0].Trim();
-                string text6 = array6[1].Trim();
-                if (text5 == StringTable.Text114() && !flag)
+                string setting = fields[i].Replace(StringTable.Text102(), StringTable.Text48());
+                string[] keyAndValue = setting.Split('=');
+                string settingKey = keyAndValue[0].Trim();
+                string settingValue = keyAndValue[1].Trim();
+                if (settingKey == StringTable.Text114() && !hasModel)
                 {
-                    flag = true;
+                    hasModel = true;
                     if (this.attachedModels.Length != 0)
                     {
-                        Model[] array7 = this.attachedModels;
+                        Model[] previousModels = this.attachedModels;
                         this.attachedModels = new Model[this.attachedModels.Length + 1];
-                        for (ushort num3 = 0; num3 < array7.Length; num3++)
+                        for (ushort j = 0; j < previousModels.Length; j++)
                         {
-                            this.attachedModels[num3] = array7[num3];
+                            this.attachedModels[j] = previousModels[j];
                         }
-                        this.attachedModels[this.attachedModels.Length - 1] = this.content.Load<Model>(StringTable.Text139() + this.vehicleFolder + StringTable.Text138() + text6);
+                        this.attachedModels[this.attachedModels.Length - 1] = this.content.Load<Model>(StringTable.Text139() + this.vehicleFolder + StringTable.Text138() + settingValue);
                     }
                     else
                     {
                         this.attachedModels = new Model[1];
-                        this.attachedModels[0] = this.content.Load<Model>(StringTable.Text139() + this.vehicleFolder + StringTable.Text138() + text6);
+                        this.attachedModels[0] = this.content.Load<Model>(StringTable.Text139() + this.vehicleFolder + StringTable.Text138() + settingValue);
                     }
                     continue;
                 }
-                if (text5 == StringTable.Text105())
+                if (settingKey == StringTable.Text105())
                 {
-                    vector2.X = Convert.ToSingle(text6);
+                    attachmentPosition.X = Convert.ToSingle(settingValue);
                     continue;
                 }
-                if (text5 == StringTable.Text106())
+                if (settingKey == StringTable.Text106())
                 {
-                    vector2.Y = Convert.ToSingle(text6);
+                    attachmentPosition.Y = Convert.ToSingle(settingValue);
                     continue;
                 }
-                if (text5 == StringTable.Text107())
+                if (settingKey == StringTable.Text107())
                 {
-                    vector2.Z = Convert.ToSingle(text6);
+                    attachmentPosition.Z = Convert.ToSingle(settingValue);
                     continue;
                 }
-                if (text5 == StringTable.Text112() && !flag2)
+                if (settingKey == StringTable.Text112() && !hasBodyIndex)
                 {
-                    flag2 = true;
+                    hasBodyIndex = true;
                     if (this.attachedBodyIndex.Length != 0)
                     {
-                        ushort[] array8 = this.attachedBodyIndex;
+                        ushort[] previousBodyIndices = this.attachedBodyIndex;
                         this.attachedBodyIndex = new ushort[this.attachedBodyIndex.Length + 1];
-                        for (ushort num4 = 0; num4 < array8.Length; num4++)
+                        for (ushort j = 0; j < previousBodyIndices.Length; j++)
                         {
-                            this.attachedBodyIndex[num4] = array8[num4];
+                            this.attachedBodyIndex[j] = previousBodyIndices[j];
                         }
-                        this.attachedBodyIndex[this.attachedBodyIndex.Length - 1] = Convert.ToUInt16(text6);
+                        this.attachedBodyIndex[this.attachedBodyIndex.Length - 1] = Convert.ToUInt16(settingValue);
                         continue;
                     }
                     this.attachedBodyIndex = new ushort[1];
-                    this.attachedBodyIndex[0] = Convert.ToUInt16(text6);
+                    this.attachedBodyIndex[0] = Convert.ToUInt16(settingValue);
                 }
             }
             if (this.attachedOffsets.Length != 0)
             {
-                Matrix[] array9 = this.attachedOffsets;
+                Matrix[] previousOffsets = this.attachedOffsets;
                 this.attachedOffsets = new Matrix[this.attachedOffsets.Length + 1];
-                for (ushort num5 = 0; num5 < array9.Length; num5++)
+                for (ushort i = 0; i < previousOffsets.Length; i++)
                 {
-                    this.attachedOffsets[num5] = array9[num5];
+                    this.attachedOffsets[i] = previousOffsets[i];
                 }
-                this.attachedOffsets[this.attachedOffsets.Length - 1] = Matrix.CreateTranslation(vector2 * SimConstants.InchesPerMeter);
+                this.attachedOffsets[this.attachedOffsets.Length - 1] = Matrix.CreateTranslation(attachmentPosition * SimConstants.InchesPerMeter);
                 return;
             }
             this.attachedOffsets = new Matrix[1];
-            this.attachedOffsets[0] = Matrix.CreateTranslation(vector2 * SimConstants.InchesPerMeter);
+            this.attachedOffsets[0] = Matrix.CreateTranslation(attachmentPosition * SimConstants.InchesPerMeter);
         }
 
         public float[] GetState()
