@@ -39,14 +39,14 @@ namespace Scenery
         start.Y += this.GetHeightAt(start, true);
         end.Y += this.GetHeightAt(end, true);
       }
-      Vector2 vector2_1 = new Vector2(start.X, start.Z);
-      Vector2 vector2_2 = new Vector2(end.X, end.Z);
-      float num1 = start.Y - end.Y;
-      float num2 = Vector2.Distance(vector2_1, vector2_2);
-      float num3 = Vector3.Distance(start, end);
-      float num4 = GeometryUtil.AngleOppositeFirst(num1, num2, num3);
-      float num5 = 90f - GeometryUtil.AngleOppositeSecond(num1, num2, num3);
-      this.fieldValues[3] = StringTable.ng().ToString() + num4.ToString() + StringTable.nH().ToString() + num5.ToString();
+      Vector2 flatStart = new Vector2(start.X, start.Z);
+      Vector2 flatEnd = new Vector2(end.X, end.Z);
+      float heightDifference = start.Y - end.Y;
+      float flatDistance = Vector2.Distance(flatStart, flatEnd);
+      float directDistance = Vector3.Distance(start, end);
+      float slope = GeometryUtil.AngleOppositeFirst(heightDifference, flatDistance, directDistance);
+      float angle = 90f - GeometryUtil.AngleOppositeSecond(heightDifference, flatDistance, directDistance);
+      this.fieldValues[3] = StringTable.ng().ToString() + slope.ToString() + StringTable.nH().ToString() + angle.ToString();
     }
 
     private void AttachLinkToAnchor()
@@ -55,24 +55,24 @@ namespace Scenery
       {
         if (this.anchors2[index].LinkedId > -1 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < (double) this.anchors2[index].Length + 400.0)
         {
-          float num1 = 0.0f;
-          float num2 = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
-          while ((double) num1 < 1.0)
+          float offset = 0.0f;
+          float step = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
+          while ((double) offset < 1.0)
           {
-            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].Id, num1);
-            if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
+            Vector3 point = this.ComputeNodePosition((int) this.anchors2[index].Id, offset);
+            if ((double) Vector3.Distance(point, this.cameraPosition2) < 30.0)
             {
-              this.links2[this.selectedIndex].Position = vector3;
+              this.links2[this.selectedIndex].Position = point;
               this.links2[this.selectedIndex].NodeIndex = this.anchors2[index].Id;
-              this.links2[this.selectedIndex].Offset = num1;
-              double num3 = (double) this.links2[this.selectedIndex].Offset + 0.0500000007450581;
-              vector3 = this.ComputeNodePosition((int) this.links2[this.selectedIndex].NodeIndex, (float) num3);
-              this.links2[this.selectedIndex].Bearing = GeometryUtil.ComputeBearing(vector3, this.links2[this.selectedIndex].Position);
+              this.links2[this.selectedIndex].Offset = offset;
+              double aheadOffset = (double) this.links2[this.selectedIndex].Offset + 0.0500000007450581;
+              point = this.ComputeNodePosition((int) this.links2[this.selectedIndex].NodeIndex, (float) aheadOffset);
+              this.links2[this.selectedIndex].Bearing = GeometryUtil.ComputeBearing(point, this.links2[this.selectedIndex].Position);
               this.currentState = LevelEditor.BrushState.Step9;
               this.selectedIndex = -1;
               return;
             }
-            num1 += num2;
+            offset += step;
           }
         }
       }
@@ -84,22 +84,22 @@ namespace Scenery
       {
         if (this.anchors2[index].LinkedId > -1 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < 12000.0 && (double) Vector3.Distance(this.anchors2[index].Position, this.cameraPosition2) < (double) this.anchors2[index].Length + 400.0)
         {
-          float num1 = 0.0f;
-          float num2 = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
-          while ((double) num1 < 1.0)
+          float offset = 0.0f;
+          float step = 1f / ((float) ((double) this.anchors2[index].Length / ((double) this.anchors2[index].Length / 25.0)));
+          while ((double) offset < 1.0)
           {
-            Vector3 vector3 = this.ComputeNodePosition((int) this.anchors2[index].Id, num1);
-            if ((double) Vector3.Distance(vector3, this.cameraPosition2) < 30.0)
+            Vector3 point = this.ComputeNodePosition((int) this.anchors2[index].Id, offset);
+            if ((double) Vector3.Distance(point, this.cameraPosition2) < 30.0)
             {
               LevelEditor.Link link = new LevelEditor.Link();
               link.NodeIndex = this.anchors2[index].Id;
-              link.Offset = num1;
+              link.Offset = offset;
               link.TargetId = 0;
               link.Id = 0;
-              link.Position = vector3;
-              double num3 = (double) link.Offset + 0.0500000007450581;
-              vector3 = this.ComputeNodePosition((int) link.NodeIndex, (float) num3);
-              link.Bearing = GeometryUtil.ComputeBearing(vector3, link.Position);
+              link.Position = point;
+              double aheadOffset = (double) link.Offset + 0.0500000007450581;
+              point = this.ComputeNodePosition((int) link.NodeIndex, (float) aheadOffset);
+              link.Bearing = GeometryUtil.ComputeBearing(point, link.Position);
               link.Name = StringTable.Text48();
               link.Extra = StringTable.Text48();
               this.links2.Add(link);
@@ -108,7 +108,7 @@ namespace Scenery
               this.ClampPanelPosition(true);
               return;
             }
-            num1 += num2;
+            offset += step;
           }
         }
       }
@@ -156,16 +156,16 @@ namespace Scenery
           LevelEditor.Node node = this.nodes[this.selectedIndex];
           Vector3 start = this.OffsetHeight(node.Position, node.HeightOffset, (ushort) 1);
           Vector3 end = this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1);
-          float num1 = GeometryUtil.ComputeBearing(start, end);
-          Vector3 vector3_1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
-          Vector3 vector3_2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
-          Vector3 vector3_3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
-          Vector3 vector3_4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
+          float bearing = GeometryUtil.ComputeBearing(start, end);
+          Vector3 corner1 = GeometryUtil.MoveAlongHeading(start, bearing + 90f, 11.8f);
+          Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, bearing - 90f, 11.8f);
+          Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, bearing + 90f, 11.8f);
+          Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, bearing - 90f, 11.8f);
           VertexPositionNormalTexture[] vertexData;
           int[] indices;
           BoundingBox boundingBox;
-          vertexData = this.meshBuilder2.BuildQuad(out indices, out boundingBox, vector3_1, vector3_2, vector3_3, vector3_4, num1);
-          Matrix matrix = GeometryUtil.RotationYDegrees(num1) * Matrix.CreateTranslation(this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1));
+          vertexData = this.meshBuilder2.BuildQuad(out indices, out boundingBox, corner1, corner2, corner3, corner4, bearing);
+          Matrix matrix = GeometryUtil.RotationYDegrees(bearing) * Matrix.CreateTranslation(this.OffsetHeight(this.cameraPosition2, 0.0f, (ushort) 1));
           DistanceGauge.Piece k = this.meshBuilder2.GetMesh((ushort) 8);
           this.meshBuilder.DrawMesh(vertexData, indices, this.textures2[StringTable.GetString744()], Matrix.Identity, false);
           this.meshBuilder.DrawMesh(k.vertices, k.primitiveCount, this.textures2[StringTable.GetString747()], matrix, false);
@@ -352,11 +352,11 @@ namespace Scenery
       }
       if (found)
         return;
-      for (ushort index1 = 0; (int) index1 < this.cables.Count; ++index1)
+      for (ushort cableIndex = 0; (int) cableIndex < this.cables.Count; ++cableIndex)
       {
-        if ((int) index1 != this.selectedIndex)
+        if ((int) cableIndex != this.selectedIndex)
         {
-          LevelEditor.Cable cable = this.cables[(int) index1];
+          LevelEditor.Cable cable = this.cables[(int) cableIndex];
           ushort num = 0;
           while ((int) num < cable.Points.Count<Vector3>())
           {
@@ -382,29 +382,29 @@ namespace Scenery
         LevelEditor.Cable cable = this.cables[index];
         if (this.pickRay.Intersects(cable.Bounds).HasValue && cable.Points.Count<Vector3>() > 1)
         {
-          ushort num1 = 0;
-          float num2 = 0.0f;
-          float num3 = 0.0f;
-          float num4 = 0.0f;
-          float num5 = 0.0f;
-          for (this.boundingSphere.Radius = 15f; (int) num1 < cable.Points.Count<Vector3>() - 1; ++num1)
+          ushort pointIndex = 0;
+          float bearing = 0.0f;
+          float segmentLength = 0.0f;
+          float distanceAlong = 0.0f;
+          float dropPerStep = 0.0f;
+          for (this.boundingSphere.Radius = 15f; (int) pointIndex < cable.Points.Count<Vector3>() - 1; ++pointIndex)
           {
-            this.boundingSphere.Center = cable.Points[(int) num1];
-            this.boundingSphere.Center.Y += cable.AdditionalHeights[(int) num1];
-            num2 = GeometryUtil.ComputeBearing(cable.Points[(int) num1], cable.Points[(int) num1 + 1]);
-            num3 = Vector3.Distance(cable.Points[(int) num1], cable.Points[(int) num1 + 1]);
-            double num6 = (double) cable.Points[(int) num1].Y + (double) cable.AdditionalHeights[(int) num1];
-            Vector3 nextPoint = cable.Points[(int) num1 + 1];
-            double num7 = (double) cable.AdditionalHeights[(int) num1 + 1];
-            double num8 = (double) nextPoint.Y + num7;
-            num5 = (float) (num6 - num8);
-            num5 /= num3 / 20f;
-            for (num4 = 0.0f; (double) num4 < (double) num3; num4 += 20f)
+            this.boundingSphere.Center = cable.Points[(int) pointIndex];
+            this.boundingSphere.Center.Y += cable.AdditionalHeights[(int) pointIndex];
+            bearing = GeometryUtil.ComputeBearing(cable.Points[(int) pointIndex], cable.Points[(int) pointIndex + 1]);
+            segmentLength = Vector3.Distance(cable.Points[(int) pointIndex], cable.Points[(int) pointIndex + 1]);
+            double pointHeight = (double) cable.Points[(int) pointIndex].Y + (double) cable.AdditionalHeights[(int) pointIndex];
+            Vector3 nextPoint = cable.Points[(int) pointIndex + 1];
+            double nextAdditionalHeight = (double) cable.AdditionalHeights[(int) pointIndex + 1];
+            double nextHeight = (double) nextPoint.Y + nextAdditionalHeight;
+            dropPerStep = (float) (pointHeight - nextHeight);
+            dropPerStep /= segmentLength / 20f;
+            for (distanceAlong = 0.0f; (double) distanceAlong < (double) segmentLength; distanceAlong += 20f)
             {
               if (this.pickRay.Intersects(this.boundingSphere).HasValue)
                 return index;
-              this.boundingSphere.Center = GeometryUtil.MoveAlongHeading(this.boundingSphere.Center, num2, 20f);
-              this.boundingSphere.Center.Y -= num5;
+              this.boundingSphere.Center = GeometryUtil.MoveAlongHeading(this.boundingSphere.Center, bearing, 20f);
+              this.boundingSphere.Center.Y -= dropPerStep;
             }
           }
         }
@@ -467,23 +467,23 @@ namespace Scenery
         LevelEditor.Node parent = this.nodes[this.FindIndexById(node.ParentId)];
         Vector3 start = this.OffsetHeight(node.Position, node.HeightOffset, (ushort) 1);
         Vector3 end = this.OffsetHeight(parent.Position, parent.HeightOffset, (ushort) 1);
-        float num1 = GeometryUtil.ComputeBearing(start, end);
+        float bearing = GeometryUtil.ComputeBearing(start, end);
         int childIndex = this.FindIndexByParentId(node.Id);
         if (childIndex > -1)
         {
           LevelEditor.Node child = this.nodes[childIndex];
           float childBearing = GeometryUtil.ComputeBearing(child.Position, node.Position);
-          node.TurnAngle = GeometryUtil.WrapAngleDifference(childBearing, num1, true);
+          node.TurnAngle = GeometryUtil.WrapAngleDifference(childBearing, bearing, true);
           if (refreshChild)
             this.RefreshPlacement(childIndex, false, false, true);
         }
         if (refreshParent)
           this.RefreshPlacement(this.FindIndexById(node.ParentId), false, false, true);
-        Vector3 corner1 = GeometryUtil.MoveAlongHeading(start, num1 + 90f, 11.8f);
-        Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, num1 - 90f, 11.8f);
-        Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, num1 + 90f, 11.8f);
-        Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, num1 - 90f, 11.8f);
-        node.Vertices = this.meshBuilder2.BuildQuad(out node.Indices, out node.Bounds, corner1, corner2, corner3, corner4, num1);
+        Vector3 corner1 = GeometryUtil.MoveAlongHeading(start, bearing + 90f, 11.8f);
+        Vector3 corner2 = GeometryUtil.MoveAlongHeading(start, bearing - 90f, 11.8f);
+        Vector3 corner3 = GeometryUtil.MoveAlongHeading(end, bearing + 90f, 11.8f);
+        Vector3 corner4 = GeometryUtil.MoveAlongHeading(end, bearing - 90f, 11.8f);
+        node.Vertices = this.meshBuilder2.BuildQuad(out node.Indices, out node.Bounds, corner1, corner2, corner3, corner4, bearing);
         this.nodes[nodeIndex] = node;
         this.UpdateNodeGeometry(nodeIndex, rebuildCurbs);
         if (rebuildCurbs)
