@@ -153,8 +153,8 @@ namespace Simulation2
 			if (!flag)
 			{
 				DateTime time = this.context.Clock.cas;
-				bool flag2 = departureKey == StringTable.Text48();
-				if (flag2)
+				bool isEmptyKey = departureKey == StringTable.Text48();
+				if (isEmptyKey)
 				{
 					departureKey = string.Concat(new object[]
 					{
@@ -176,76 +176,76 @@ namespace Simulation2
 				while (num < this.lights2.Count)
 				{
 					Timetable timetable = this.lights2[num];
-					int num2 = this.GetDefaultStopTime(timetable.Title, timetable.Description);
-					bool flag3 = list.Contains(timetable.Title + StringTable.Text249() + timetable.Description) || num2 < 1;
-					if (!flag3)
+					int interval = this.GetDefaultStopTime(timetable.Title, timetable.Description);
+					bool skip = list.Contains(timetable.Title + StringTable.Text249() + timetable.Description) || interval < 1;
+					if (!skip)
 					{
 						SortedList<DateTime, string> sortedList = this.BuildDepartureSchedule(timetable.Title, timetable.Description, time);
-						bool flag4 = sortedList.Values.Distinct<string>().Contains(array[0] + StringTable.Text249() + array[1]);
-						int num3 = -1;
-						int num4 = sortedList.Values.Distinct<string>().Count<string>();
-						bool flag5 = flag4;
+						bool containsKeyRoute = sortedList.Values.Distinct<string>().Contains(array[0] + StringTable.Text249() + array[1]);
+						int endIndex = -1;
+						int routeCount = sortedList.Values.Distinct<string>().Count<string>();
+						bool flag5 = containsKeyRoute;
 						if (flag5)
 						{
-							num3 = sortedList.IndexOfKey(endTime);
+							endIndex = sortedList.IndexOfKey(endTime);
 						}
 						for (int i = 0; i < sortedList.Count; i++)
 						{
-							bool flag6 = i >= 3;
-							if (flag6)
+							bool limitReached = i >= 3;
+							if (limitReached)
 							{
 								break;
 							}
-							string[] array2 = sortedList.Values[i].Split(new char[]
+							string[] lineAndRoute = sortedList.Values[i].Split(new char[]
 							{
 								'-'
 							});
-							int num5 = this.GetValue(0, 0, array2[0], array2[1]);
-							float[] array3 = this.clock.GetStopPoint(num5, array2[0], array2[1], (short)i);
-							bool flag7 = array3[0] != (float)num5;
-							if (flag7)
+							int startNode = this.GetValue(0, 0, lineAndRoute[0], lineAndRoute[1]);
+							float[] stopPoint = this.clock.GetStopPoint(startNode, lineAndRoute[0], lineAndRoute[1], (short)i);
+							bool isOtherNode = stopPoint[0] != (float)startNode;
+							if (isOtherNode)
 							{
-								array3[0] = (float)this.indexMap.IndexOf((int)array3[0]);
+								stopPoint[0] = (float)this.indexMap.IndexOf((int)stopPoint[0]);
 							}
 							Console.WriteLine(StringTable.aFS(), new object[]
 							{
-								array2[0],
-								array2[1],
+								lineAndRoute[0],
+								lineAndRoute[1],
 								i,
-								array3[0],
-								array3[1]
+								stopPoint[0],
+								stopPoint[1]
 							});
-							bool flag8 = num3 == i && flag4;
-							if (flag8)
+							bool isKeyDeparture = endIndex == i && containsKeyRoute;
+							if (isKeyDeparture)
 							{
-								this.channelLevels = array3;
+								this.channelLevels = stopPoint;
 								this.AdvanceDeparture(array[0], array[1], endTime);
 							}
 							else
 							{
-								this.LoadRoute((ushort)array3[0], array3[1], array2[0], array2[1], sortedList.Keys[i], 0, true, StringTable.Text48(), 1);
+								this.LoadRoute((ushort)stopPoint[0], stopPoint[1], lineAndRoute[0], lineAndRoute[1], sortedList.Keys[i], 0, true, StringTable.Text48(), 1);
 							}
-							bool flag9 = (flag4 && i >= num3) || (!flag4 && (num4 == 1 || (num4 >= 2 && i >= 1)));
-							if (flag9)
+							bool isLast = (containsKeyRoute && i >= endIndex) || (!containsKeyRoute && (routeCount == 1 || (routeCount >= 2 && i >= 1)));
+							if (isLast)
 							{
 								break;
 							}
 						}
 						list.AddRange(sortedList.Values.Distinct<string>());
-						this.FillGaps(timetable.Title, timetable.Description, num2);
+						this.FillGaps(timetable.Title, timetable.Description, interval);
 					}
 					num++;
 				}
-				foreach (Timetable timetable2 in this.lights2)
+				foreach (Timetable timetable in this.lights2)
 				{
-					string text = this.ChooseBestRoute(timetable2.Title);
-					int num6 = this.lights2.First((Timetable f) => f.Title == timetable2.Title).Starts.Length - 1;
-					int num7 = this.trains.Count((EntityRecord p) => p.Owner == timetable2.Title && timetable2.Description == p.Name);
-					short num8 = this.GetTotalRouteTime(timetable2.Title);
-					bool flag10 = (int)num8 - num7 > 0;
-					if (flag10)
+					string text = this.ChooseBestRoute(timetable.Title);
+					int lastStopIndex = this.lights2.First((Timetable f) => f.Title == timetable.Title).Starts.Length - 1;
+					int trainCount = this.trains.Count((EntityRecord p) => p.Owner == timetable.Title && timetable.Description == p.Name);
+					short neededTrains = this.GetTotalRouteTime(timetable.Title);
+					bool needsTrain = (int)neededTrains - trainCount > 0;
+					if (needsTrain)
 					{
-						this.LoadRoute(this.GetValue(num6, 0, timetable2.Title, text), 0.8f, timetable2.Title, text, this.context.Clock.cas.AddMinutes((double)(-timetable2.Interval)).AddSeconds((double)(-this.context.Clock.cas.Second)), num6, false, StringTable.Text48(), 1);
+						this.LoadRoute(this.GetValue(lastStopIndex, 0, timetable.Title, text), 0.8f, timetable.Title, text, this.context.Clock.cas.AddMinutes((double)(-timetable.Interval)).AddSeconds((double)(-this.context.Clock.cas.Second)), lastStopIndex, false, StringTable.Text48(), 1);
 					}
 				}
 			}
@@ -257,13 +257,13 @@ namespace Simulation2
 			int num = 0;
 			int[] array = this.GetIntervals(line, route);
 			DateTime dateTime = this.GetPreviousDeparture(line, route, this.context.Clock.cas);
-			int num2 = interval - (int)Math.Ceiling(dateTime.Subtract(this.context.Clock.cas).TotalMinutes);
-			num2 -= array[0];
+			int remainingMinutes = interval - (int)Math.Ceiling(dateTime.Subtract(this.context.Clock.cas).TotalMinutes);
+			remainingMinutes -= array[0];
 			while (i < array.Length)
 			{
-				while (num2 > 0 && i < array.Length)
+				while (remainingMinutes > 0 && i < array.Length)
 				{
-					num2 -= array[i];
+					remainingMinutes -= array[i];
 					i++;
 				}
 				while (i < array.Length && this.IsStopActive(i, line, route))
@@ -271,13 +271,13 @@ namespace Simulation2
 					num++;
 					i++;
 				}
-				bool flag = num2 > 0;
+				bool flag = remainingMinutes > 0;
 				if (flag)
 				{
 					break;
 				}
 				dateTime = dateTime.AddMinutes((double)(-interval));
-				num2 = interval;
+				remainingMinutes = interval;
 				this.EnsureVisibleStop(line, route, i, array.Length, dateTime);
 				i -= num;
 				num = 0;
@@ -291,24 +291,24 @@ namespace Simulation2
 			while (num > 0)
 			{
 				Vector3 b = this.GetNodePosition(this.FindNodeIndex(this.GetValue(num, 0, line, route)), 0.5f);
-				bool flag2 = Vector3.Distance(this.context.Camera.PoziceKamery(), b) > 20000f;
-				if (flag2)
+				bool isFar = Vector3.Distance(this.context.Camera.PoziceKamery(), b) > 20000f;
+				if (isFar)
 				{
 					flag = true;
 					break;
 				}
 				num--;
 			}
-			bool flag3 = !flag;
-			if (flag3)
+			bool notFound = !flag;
+			if (notFound)
 			{
 				num = start;
 			}
 			while (num < count && !flag)
 			{
-				Vector3 b2 = this.GetNodePosition(this.FindNodeIndex(this.GetValue(num, 0, line, route)), 0.5f);
-				bool flag4 = Vector3.Distance(this.context.Camera.PoziceKamery(), b2) > 20000f;
-				if (flag4)
+				Vector3 nodePosition = this.GetNodePosition(this.FindNodeIndex(this.GetValue(num, 0, line, route)), 0.5f);
+				bool isFar = Vector3.Distance(this.context.Camera.PoziceKamery(), nodePosition) > 20000f;
+				if (isFar)
 				{
 					flag = true;
 					break;
@@ -330,8 +330,8 @@ namespace Simulation2
 				bool flag = this.segments[i].Indices.Contains(num);
 				if (flag)
 				{
-					bool flag2 = this.segments[i].Count > -2 || this.segments[this.segments[i].Level].Count > -2;
-					if (flag2)
+					bool isActive = this.segments[i].Count > -2 || this.segments[this.segments[i].Level].Count > -2;
+					if (isActive)
 					{
 						return true;
 					}
@@ -383,34 +383,34 @@ namespace Simulation2
 			{
 				for (ushort num = 0; num < this.lights2.Count; num += 1)
 				{
-					bool flag2 = this.lights2[(int)num].Title == line && this.lights2[(int)num].Description == route;
-					if (flag2)
+					bool isMatch = this.lights2[(int)num].Title == line && this.lights2[(int)num].Description == route;
+					if (isMatch)
 					{
-						bool flag3 = mode == 0;
-						if (flag3)
+						bool wantsKind = mode == 0;
+						if (wantsKind)
 						{
 							return this.carModel.GetRecordKind(this.lights2[(int)num].Starts[index]);
 						}
-						bool flag4 = mode == 1;
-						if (flag4)
+						bool wantsRaw = mode == 1;
+						if (wantsRaw)
 						{
 							return this.lights2[(int)num].Starts[index];
 						}
 					}
 				}
 				int[] values = this.clock.GetLineInfo(line, route).Counts;
-				bool flag5 = index < values.Length;
-				if (flag5)
+				bool inRange = index < values.Length;
+				if (inRange)
 				{
-					bool flag6 = mode == 0;
-					if (flag6)
+					bool wantsKind = mode == 0;
+					if (wantsKind)
 					{
 						result = this.carModel.GetRecordKind(values[index]);
 					}
 					else
 					{
-						bool flag7 = mode == 1;
-						if (flag7)
+						bool wantsRaw = mode == 1;
+						if (wantsRaw)
 						{
 							result = values[index];
 						}
@@ -514,7 +514,7 @@ namespace Simulation2
 			string text = StringTable.aFT();
 			string text2 = StringTable.aFt();
 			string text3 = StringTable.aFT();
-			string text4 = this.clock.GetFleetStyle();
+			string fleetStyle = this.clock.GetFleetStyle();
 			string[] array = new string[]
 			{
 				StringTable.aFU(),
@@ -523,12 +523,12 @@ namespace Simulation2
 				StringTable.aFv(),
 				StringTable.aFW()
 			};
-			bool flag3 = !array.Contains(text4);
-			if (flag3)
+			bool unknownStyle = !array.Contains(fleetStyle);
+			if (unknownStyle)
 			{
-				text4 = array[GeometryUtil.SharedRandom.Next(0, array.Length)];
+				fleetStyle = array[GeometryUtil.SharedRandom.Next(0, array.Length)];
 			}
-			string text5 = text4;
+			string text5 = fleetStyle;
 			if (text5 == StringTable.aFU())
 			{
 				text = StringTable.aFT();
@@ -617,11 +617,11 @@ namespace Simulation2
 							}
 							else
 							{
-								bool flag12 = this.clock.HasWeekendService(line);
-								if (flag12)
+								bool hasWeekendService = this.clock.HasWeekendService(line);
+								if (hasWeekendService)
 								{
-									bool flag13 = this.context.Clock.VratitDenVtydnu() == 6 || this.context.Clock.VratitDenVtydnu() == 0;
-									if (flag13)
+									bool isWeekend = this.context.Clock.VratitDenVtydnu() == 6 || this.context.Clock.VratitDenVtydnu() == 0;
+									if (isWeekend)
 									{
 										kind = 1;
 										bool flag14 = GeometryUtil.SharedRandom.Next(1, 3) == 2;

@@ -920,7 +920,7 @@ namespace Simulation2
         {
             node = (short)this.indexMap.IndexOf((int)node);
             int previous = this.FindNodeIndex((int)node);
-            int previous2 = this.FindNodeIndex(previous);
+            int beforePrevious = this.FindNodeIndex(previous);
             for (int i = 0; i < this.zones.Count; i++)
             {
                 if (this.zones[i].Index == 0 || this.zones[i].Index == -1)
@@ -933,7 +933,7 @@ namespace Simulation2
                     {
                         return true;
                     }
-                    if (this.zones[i].Steps == previous2)
+                    if (this.zones[i].Steps == beforePrevious)
                     {
                         return true;
                     }
@@ -1028,8 +1028,8 @@ namespace Simulation2
                                                 }
                                                 else
                                                 {
-                                                    Vector3 vector2 = new Vector3(crossing.Offset2.X, 0f, crossing.Offset2.Y);
-                                                    crossing.Pose = Matrix.CreateRotationY(MathHelper.ToRadians((float)this.vehicles[(int)filter.Slot].Distance * crossing.Volume)) * Matrix.CreateTranslation(vector2);
+                                                    Vector3 offset = new Vector3(crossing.Offset2.X, 0f, crossing.Offset2.Y);
+                                                    crossing.Pose = Matrix.CreateRotationY(MathHelper.ToRadians((float)this.vehicles[(int)filter.Slot].Distance * crossing.Volume)) * Matrix.CreateTranslation(offset);
                                                     int partIndex = 0;
                                                     for (int j = 0; j < this.animatedMeshes.Count; j++)
                                                     {

@@ -124,20 +124,20 @@ namespace Simulation2
 
             worldBounds = new BoundingSphere(Vector3.Zero, 109.0f);
 
-            List<LaneNode> list1 = new List<LaneNode>();
+            List<LaneNode> laneNodes = new List<LaneNode>();
             animator.LoadTextures();
 
             // Nacteni modelu
             LoadMap(StringTable.adm(), StringTable.adN());
             LoadMap(StringTable.adn(), StringTable.adO());
-            ushort ushortVar2 = clock.VariantIndex;
+            ushort variantIndex = clock.VariantIndex;
             LoadMap(StringTable.ado(), StringTable.adP());
             LoadMap(StringTable.adp(), StringTable.adQ());
             LoadMap(StringTable.adq(), StringTable.adR());
             LoadTexture(StringTable.adr(), StringTable.adS());
-            LoadTexture(StringTable.ads(), StringTable.adT() + ushortVar2 + StringTable.ZL());
-            LoadTexture(StringTable.adt(), StringTable.adT() + ushortVar2 + StringTable.Text182());
-            LoadTexture(StringTable.adU(), StringTable.adT() + ushortVar2 + StringTable.Zp());
+            LoadTexture(StringTable.ads(), StringTable.adT() + variantIndex + StringTable.ZL());
+            LoadTexture(StringTable.adt(), StringTable.adT() + variantIndex + StringTable.Text182());
+            LoadTexture(StringTable.adU(), StringTable.adT() + variantIndex + StringTable.Zp());
             LoadTexture(StringTable.adu(), StringTable.adV());
             LoadTexture(StringTable.adv(), StringTable.adW());
             LoadTexture(StringTable.adw(), StringTable.adX());
@@ -251,7 +251,7 @@ namespace Simulation2
                                 _navestidlo.FromId = Convert.ToInt16(parsedLine[10]);
                         if (parsedLine.Length > 11)
                             _navestidlo.ToId = Convert.ToInt16(parsedLine[11]);
-                        list1.Add(_navestidlo);
+                        laneNodes.Add(_navestidlo);
                     }
                     else if (parsedLine[0] == StringTable.Text391())
                     {
@@ -377,17 +377,17 @@ namespace Simulation2
 
                             for (int i = 0; i < (parsedLine.Length - 13); i++)
                             {
-                                String[] parsedLine2 = parsedLine[i + 13].Split(new char[1] { '_' });
-                                _pom.Indices[i] = Convert.ToInt16(parsedLine2[0]);
-                                _pom.Alternates[i] = Convert.ToInt16(parsedLine2[1]);
-                                _vectorP = GeometryUtil.ParseVector3Scaled(parsedLine2[2], parsedLine2[3], parsedLine2[4], false);
+                                String[] partFields = parsedLine[i + 13].Split(new char[1] { '_' });
+                                _pom.Indices[i] = Convert.ToInt16(partFields[0]);
+                                _pom.Alternates[i] = Convert.ToInt16(partFields[1]);
+                                _vectorP = GeometryUtil.ParseVector3Scaled(partFields[2], partFields[3], partFields[4], false);
                                 _vectorP.Y += heightMap.GetHeightAt(_vectorP, true);
-                                _pom.AbsoluteTransforms[i] = GeometryUtil.RotationYFromString(parsedLine2[5]) * Matrix.CreateTranslation(_vectorP);
+                                _pom.AbsoluteTransforms[i] = GeometryUtil.RotationYFromString(partFields[5]) * Matrix.CreateTranslation(_vectorP);
                                 _pom.MeshBounds[i] = new BoundingSphere(_vectorP, 40.0f);
 
-                                _vectorP = GeometryUtil.ParseVector3Scaled(parsedLine2[6], parsedLine2[7], parsedLine2[8], false);
+                                _vectorP = GeometryUtil.ParseVector3Scaled(partFields[6], partFields[7], partFields[8], false);
                                 _vectorP.Y += heightMap.GetHeightAt(_vectorP, true);
-                                _pom.Transforms[i] = GeometryUtil.RotationYFromString(parsedLine2[9]) * Matrix.CreateTranslation(_vectorP);
+                                _pom.Transforms[i] = GeometryUtil.RotationYFromString(partFields[9]) * Matrix.CreateTranslation(_vectorP);
                                 _pom.PartBounds[i] = new BoundingSphere(_vectorP, 40.0f);
                             }
                         }
@@ -419,7 +419,7 @@ namespace Simulation2
                 }
             }
 
-            heights = list1.ToArray();
+            heights = laneNodes.ToArray();
 
             interpolator.NodeCount = _cisloHradel;
 
@@ -452,24 +452,24 @@ namespace Simulation2
                 _navestidlo.Category = indexMap.IndexOf(_navestidlo.Category);
                 if (_navestidlo.Type == 10) _navestidlo.Layer = indexMap.IndexOf(_navestidlo.Layer);
                 else if (_navestidlo.Type == 11)
-                    for (int i1 = 0; i1 < _navestidlo.Options.Length; i1++)
-                        _navestidlo.Options[i1] = indexMap.IndexOf(_navestidlo.Options[i1]);
+                    for (int optionIndex = 0; optionIndex < _navestidlo.Options.Length; optionIndex++)
+                        _navestidlo.Options[optionIndex] = indexMap.IndexOf(_navestidlo.Options[optionIndex]);
                 else if (_navestidlo.Type == 13) _cisloVyhyb++;
                 lanes[i] = _navestidlo;
             }
             for (int i = 0; i < controlLinks.Count; i++)
             {
-                for (int i2 = 0; i2 < controlLinks[i].Alternates.Length; i2++) controlLinks[i].Alternates[i2] = indexMap.IndexOf(controlLinks[i].Alternates[i2]);
+                for (int alternateIndex = 0; alternateIndex < controlLinks[i].Alternates.Length; alternateIndex++) controlLinks[i].Alternates[alternateIndex] = indexMap.IndexOf(controlLinks[i].Alternates[alternateIndex]);
                 var _puvodniSkupina = controlLinks[i].Group;
                 var _puvodniPocet = controlLinks[i].Count;
-                for (int i1 = 0; i1 < platforms.Count; i1++)
+                for (int platformIndex = 0; platformIndex < platforms.Count; platformIndex++)
                 {
-                    if (platforms[i1].RenderGroup == _puvodniSkupina)
+                    if (platforms[platformIndex].RenderGroup == _puvodniSkupina)
                     {
-                        controlLinks[i].Group = i1;
-                        controlLinks[i].Center = platforms[i1].ViewMatrix.Translation;
+                        controlLinks[i].Group = platformIndex;
+                        controlLinks[i].Center = platforms[platformIndex].ViewMatrix.Translation;
                     }
-                    else if (platforms[i1].RenderGroup == _puvodniPocet) controlLinks[i].Count = i1;
+                    else if (platforms[platformIndex].RenderGroup == _puvodniPocet) controlLinks[i].Count = platformIndex;
                 }
             }
             int VYSTUP = 0;
@@ -501,12 +501,12 @@ namespace Simulation2
                 junctionNodes[i].KindB = indexMap.IndexOf(junctionNodes[i].KindB);
                 var _puvodniSkupina = junctionNodes[i].Group;
                 var _puvodniVarianta = junctionNodes[i].Variant;
-                for (int i1 = 0; i1 < segments.Length; i1++)
+                for (int segmentIndex = 0; segmentIndex < segments.Length; segmentIndex++)
                 {
-                    if (segments[i1].Kind == _puvodniSkupina)
-                        junctionNodes[i].Group = i1;
-                    else if (segments[i1].Kind == _puvodniVarianta)
-                        junctionNodes[i].Variant = i1;
+                    if (segments[segmentIndex].Kind == _puvodniSkupina)
+                        junctionNodes[i].Group = segmentIndex;
+                    else if (segments[segmentIndex].Kind == _puvodniVarianta)
+                        junctionNodes[i].Variant = segmentIndex;
                 }
                 lanes.Add(new Sensor(1, 2, junctionNodes[i].KindA, (junctionNodes[i].State == 0 ? 0.97f : 0.4f), StringTable.Text48(), i));
             }
@@ -569,7 +569,7 @@ namespace Simulation2
             }
             for (int i = 0; i < routeDefinitions.Length; i++)
             {
-                for (int i1 = 0; i1 < routeDefinitions[i].Waypoints.Length; i1++) routeDefinitions[i].Waypoints[i1] = indexMap.IndexOf(routeDefinitions[i].Waypoints[i1]);
+                for (int waypointIndex = 0; waypointIndex < routeDefinitions[i].Waypoints.Length; waypointIndex++) routeDefinitions[i].Waypoints[waypointIndex] = indexMap.IndexOf(routeDefinitions[i].Waypoints[waypointIndex]);
                 routeDefinitions[i].PointA = GetNodePosition(routeDefinitions[i].Waypoints[0], 0.0f);
                 routeDefinitions[i].PointB = GetNodePosition(routeDefinitions[i].Waypoints[1], 0.0f);
                 routeDefinitions[i].PointC = GetNodePosition(routeDefinitions[i].Waypoints[routeDefinitions[i].Waypoints.Length - 2], 0.0f);
