@@ -562,7 +562,7 @@ namespace Simulation2 {
                 this.spriteBatch.Draw(background, this.backgroundRect, Color.White);
             }
             Vector2 vector = new Vector2((float)(column * 8), 1f);
-            Vector2 vector2 = new Vector2((float)((column * 8) + 6), 0f);
+            Vector2 shadowPosition = new Vector2((float)((column * 8) + 6), 0f);
             foreach (string str in columns) {
                 this.dotColor = Color.White * 0.3f;
                 this.dotColor.A = 0xff;
@@ -573,7 +573,7 @@ namespace Simulation2 {
                         }
                         else if (mode <= 1) {
                             this.spriteBatch.Draw(this.dotOffTexture, vector, Color.Black);
-                            this.spriteBatch.Draw(this.dotShadowTexture, vector2, Color.White);
+                            this.spriteBatch.Draw(this.dotShadowTexture, shadowPosition, Color.White);
                         }
                         else if (mode == 3) {
                             if ((column < 0x1c) && !singleColor && drawUnlit) {
@@ -601,15 +601,15 @@ namespace Simulation2 {
                         }
                     }
                     vector.Y += 8f;
-                    vector2.Y += 8f;
+                    shadowPosition.Y += 8f;
                     this.dotColor *= 1.06f;
                     this.dotColor.A = 0xff;
                 }
                 column = (ushort)(column + 1);
                 vector.X += 8f;
                 vector.Y = 1f;
-                vector2.X += 8f;
-                vector2.Y = 0f;
+                shadowPosition.X += 8f;
+                shadowPosition.Y = 0f;
             }
             this.spriteBatch.End();
             this.graphics.GraphicsDevice.SetRenderTargets(null);
@@ -643,7 +643,7 @@ namespace Simulation2 {
             this.graphics.GraphicsDevice.Clear(transparent);
             this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
             Vector2 position = new Vector2(0f, 1f);
-            Vector2 vector2 = new Vector2(6f, 0f);
+            Vector2 shadowPosition = new Vector2(6f, 0f);
             for (ushort i = 0; i < width; i = (ushort)(i + 1)) {
                 for (ushort j = 0; j < 0x13; j = (ushort)(j + 1)) {
                     if (mode < 2) {
@@ -653,15 +653,15 @@ namespace Simulation2 {
                         this.spriteBatch.Draw(this.dotDimTexture, position, Color.White);
                     }
                     if (mode == 1) {
-                        this.spriteBatch.Draw(this.dotShadowTexture, vector2, Color.White);
+                        this.spriteBatch.Draw(this.dotShadowTexture, shadowPosition, Color.White);
                     }
                     position.Y += 8f;
-                    vector2.Y += 8f;
+                    shadowPosition.Y += 8f;
                 }
                 position.X += 8f;
                 position.Y = 1f;
-                vector2.X += 8f;
-                vector2.Y = 0f;
+                shadowPosition.X += 8f;
+                shadowPosition.Y = 0f;
             }
             this.spriteBatch.End();
             this.graphics.GraphicsDevice.SetRenderTargets(null);
@@ -714,44 +714,44 @@ namespace Simulation2 {
                     return textured;
                 }
                 if (width >= 80) {
-                    Texture2D textured2 = new Texture2D(this.graphics.GraphicsDevice, 0x100, 0x40);
-                    Color[] colorArray2 = new Color[0x4000];
-                    this.stripMedium.GetData<Color>(colorArray2);
-                    textured2.SetData<Color>(colorArray2);
+                    Texture2D mediumTexture = new Texture2D(this.graphics.GraphicsDevice, 0x100, 0x40);
+                    Color[] mediumData = new Color[0x4000];
+                    this.stripMedium.GetData<Color>(mediumData);
+                    mediumTexture.SetData<Color>(mediumData);
                     if (this.useMipmaps) {
-                        textured2 = GeometryUtil.RenderToMipmappedTexture(ref this.spriteBatch, this.graphics.GraphicsDevice, textured2);
+                        mediumTexture = GeometryUtil.RenderToMipmappedTexture(ref this.spriteBatch, this.graphics.GraphicsDevice, mediumTexture);
                     }
-                    return textured2;
+                    return mediumTexture;
                 }
-                Texture2D textured3 = new Texture2D(this.graphics.GraphicsDevice, 0x80, 0x40);
-                Color[] colorArray3 = new Color[0x2000];
-                this.stripSmall.GetData<Color>(colorArray3);
-                textured3.SetData<Color>(colorArray3);
+                Texture2D smallTexture = new Texture2D(this.graphics.GraphicsDevice, 0x80, 0x40);
+                Color[] smallData = new Color[0x2000];
+                this.stripSmall.GetData<Color>(smallData);
+                smallTexture.SetData<Color>(smallData);
                 if (this.useMipmaps) {
-                    textured3 = GeometryUtil.RenderToMipmappedTexture(ref this.spriteBatch, this.graphics.GraphicsDevice, textured3);
+                    smallTexture = GeometryUtil.RenderToMipmappedTexture(ref this.spriteBatch, this.graphics.GraphicsDevice, smallTexture);
                 }
-                return textured3;
+                return smallTexture;
             }
             catch {
                 if (width >= 110) {
-                    Texture2D textured4 = new Texture2D(this.graphics.GraphicsDevice, 0x200, 0x40);
-                    Color[] colorArray4 = new Color[0x8000];
-                    this.stripLarge.GetData<Color>(colorArray4);
-                    textured4.SetData<Color>(colorArray4);
-                    return textured4;
+                    Texture2D largeTexture = new Texture2D(this.graphics.GraphicsDevice, 0x200, 0x40);
+                    Color[] largeData = new Color[0x8000];
+                    this.stripLarge.GetData<Color>(largeData);
+                    largeTexture.SetData<Color>(largeData);
+                    return largeTexture;
                 }
                 if (width >= 80) {
-                    Texture2D textured5 = new Texture2D(this.graphics.GraphicsDevice, 0x100, 0x40);
-                    Color[] colorArray5 = new Color[0x4000];
-                    this.stripMedium.GetData<Color>(colorArray5);
-                    textured5.SetData<Color>(colorArray5);
-                    return textured5;
+                    Texture2D mediumTexture = new Texture2D(this.graphics.GraphicsDevice, 0x100, 0x40);
+                    Color[] mediumData = new Color[0x4000];
+                    this.stripMedium.GetData<Color>(mediumData);
+                    mediumTexture.SetData<Color>(mediumData);
+                    return mediumTexture;
                 }
-                Texture2D textured6 = new Texture2D(this.graphics.GraphicsDevice, 0x80, 0x40);
-                Color[] colorArray6 = new Color[0x2000];
-                this.stripSmall.GetData<Color>(colorArray6);
-                textured6.SetData<Color>(colorArray6);
-                return textured6;
+                Texture2D smallTexture = new Texture2D(this.graphics.GraphicsDevice, 0x80, 0x40);
+                Color[] smallData = new Color[0x2000];
+                this.stripSmall.GetData<Color>(smallData);
+                smallTexture.SetData<Color>(smallData);
+                return smallTexture;
             }
         }
 
