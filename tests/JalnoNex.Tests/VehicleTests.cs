@@ -280,12 +280,13 @@ namespace JalnoNex.Tests
         }
 
         [Fact]
-        public void BusSeekingAPlaceForANewPassengerAtAStopWhoseStripIsFullGivesUp()
+        public async System.Threading.Tasks.Task BusSeekingAPlaceForANewPassengerAtAStopWhoseStripIsFullGivesUp()
         {
             DrivingScreen bus = RunningBus();
             foreach (float across in new[] { 20f, 60f })
                 Field<List<SimulationState>>(bus, "EffectList").Add(new SimulationState { IsVisible = true, LastPosition = new Vector3(-across, 6f, -40f) });
-            Assert.True(System.Threading.Tasks.Task.Run(() => bus.FindSpawnPosition(0f, 0f, 41, 0f)).Wait(5000));
+            var search = System.Threading.Tasks.Task.Run(() => bus.FindSpawnPosition(0f, 0f, 41, 0f));
+            Assert.Same(search, await System.Threading.Tasks.Task.WhenAny(search, System.Threading.Tasks.Task.Delay(5000)));
         }
 
         [Fact]
