@@ -139,10 +139,7 @@ namespace Simulation2
 			}
 			else
 			{
-				int? num = this.GetHourlyStops(line, route).Length;
-				int? num2 = num;
-				int valueOrDefault = num2.GetValueOrDefault();
-				result = (valueOrDefault > 1);
+				result = (this.GetHourlyStops(line, route).Length > 1);
 			}
 			return result;
 		}
