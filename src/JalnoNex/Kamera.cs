@@ -1077,8 +1077,8 @@ namespace JalnoNex
             if (pohledy[indexAktivniKamery].frustumVelke.Contains(bs) != ContainmentType.Disjoint)
             {
                 if (pohledy[indexAktivniKamery].frustumMale.Contains(bs) != ContainmentType.Disjoint)
-                    return 2;
-                return 1;
+                    return 1;
+                return 2;
             }
             return 0;
         }
