@@ -560,6 +560,7 @@ namespace Scenery
 				}
 			}
 			output = contentLocation.Encode(output);
+			this.RunInSta(output);
 		}
 
 		public void RunInSta(string text)
