@@ -475,7 +475,7 @@ namespace Simulation2
 									{
 										this.projectionMatrix *= this.overlayMatrix;
 									}
-									this.DrawLitModel((segment != slotFilter.RangeKey.Limit / 2f || !(slotFilter.RangeKey.Road != StringTable.Text48())) ? slotFilter.RangeKey.Lane : slotFilter.RangeKey.Road, this.projectionMatrix * this.viewMatrix, slotFilter.Holder.Entity.Index);
+									this.DrawLitModel((segment != slotFilter.RangeKey.Limit / 2 || !(slotFilter.RangeKey.Road != StringTable.Text48())) ? slotFilter.RangeKey.Lane : slotFilter.RangeKey.Road, this.projectionMatrix * this.viewMatrix, slotFilter.Holder.Entity.Index);
 								}
 							}
 						}
