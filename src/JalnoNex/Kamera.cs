@@ -331,6 +331,7 @@ namespace JalnoNex
                         venkovni_cilovaRotace = venkovni_pozice;
                         NastavitMaticeProjekce(dohledovaVzdalenost);
                     }
+                    prepnoutDoKabiny = false;
                     typ = CameraType.Venkovni;
                 }
                 #endregion
