@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Scenery;
 using Simulation2;
 using Xunit;
@@ -208,6 +209,22 @@ namespace JalnoNex.Tests
             Assert.Equal(lamp, signal.Slot);
             Assert.Equal(9, other.Slot);
             Assert.Equal(2, screen.GetAspect(99));
+        }
+
+        [Fact]
+        public void KeySixFromTheRearBogieViewGivesTheOutsideViewAndStaysThere()
+        {
+            var camera = new Kamera(16f / 9f, 2000f);
+            camera.ResetDefault(false, 16f / 9f, 2);
+            foreach (var key in new[] { Keys.D5, Keys.D8, Keys.D6 })
+            {
+                camera.Update(new KeyboardState(key), new MouseState(), 0.1f, 2000f);
+                for (int frame = 0; frame < 5; frame++)
+                    camera.Update(new KeyboardState(), new MouseState(), 0.1f, 2000f);
+                if (key == Keys.D5)
+                    Assert.Equal(Kamera.CameraType.Kabina, camera.typ);
+            }
+            Assert.Equal(Kamera.CameraType.Venkovni, camera.typ);
         }
 
         [Fact]
