@@ -216,14 +216,17 @@ namespace JalnoNex.Tests
         {
             var camera = new Kamera(16f / 9f, 2000f);
             camera.ResetDefault(false, 16f / 9f, 2);
-            foreach (var key in new[] { Keys.D5, Keys.D8, Keys.D6 })
+            void Press(Keys key)
             {
                 camera.Update(new KeyboardState(key), new MouseState(), 0.1f, 2000f);
                 for (int frame = 0; frame < 5; frame++)
                     camera.Update(new KeyboardState(), new MouseState(), 0.1f, 2000f);
-                if (key == Keys.D5)
-                    Assert.Equal(Kamera.CameraType.Kabina, camera.typ);
             }
+
+            Press(Keys.D5);
+            Assert.Equal(Kamera.CameraType.Kabina, camera.typ);
+            Press(Keys.D8);
+            Press(Keys.D6);
             Assert.Equal(Kamera.CameraType.Venkovni, camera.typ);
         }
 
